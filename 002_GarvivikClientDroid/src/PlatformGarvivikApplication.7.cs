@@ -1,0 +1,116 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using AndroidX.Work;
+using Garvivik.Client.Diagnostics;
+using Garvivik.Client.Droid.Views;
+using Garvivik.Client.Droid.Workers;
+using Garvivik.Client.Repositories;
+using Garvivik.Shared;
+using Garvivik.Shared.Responses;
+using Mio.Destructive;
+
+namespace Garvivik.Client.Droid
+{
+
+    public partial class PlatformGarvivikApplication : GarvivikApplication
+    {
+        /// <summary>
+        /// Android用お知らせのアラートダイアログ。
+        /// </summary>
+        public class OkOnlyAnnouncementDialog : OkOnlyDialog<OkOnlyAnnouncementDialog.Parameters>
+        {
+            public class Parameters
+            {
+                public Parameters()
+                {
+                }
+            }
+        }
+
+        /// <summary>
+        /// Android用お知らせの確認ダイアログ。
+        /// </summary>
+        public class OkCancelAnnouncementDialog : OkCancelDialog<OkCancelAnnouncementDialog.Parameters>
+        {
+            public class Parameters
+            {
+                public Parameters()
+                {
+                }
+            }
+        }
+        private partial class MasterCache : IMasterCache
+        {
+            /// <summary>
+            /// Writes the responses to the file mapped to TResponse. A type with no entry in the
+            /// map throws before anything is written.
+            /// </summary>
+            private async Task WriteLocallyAsync<TResponse>(TResponse[] responses, Func<TResponse[], byte[]> serializer)
+            {
+                var fileName = _fileNamesByType[typeof(TResponse)];
+                // Null responses produce an empty file instead of leaving the old one in place. A
+                // later read then hands zero bytes to the deserializer.
+                var bytes = responses is {} ? serializer(responses.ToArray()) : Array.Empty<byte>();
+                await fileName.AsDestructive().WriteAsync(bytes).ConfigureAwait(false);
+            }
+
+            /// <summary>
+            /// Reads the cached file for TResponse. Reading and deserializing are profiled under
+            /// separate names so that their costs can be compared.
+            /// </summary>
+            private async Task<TResponse[]> ReadLocallyAsync<TResponse>(Func<byte[], TResponse[]> deserializer)
+                where TResponse : MasterResponseBase
+            {
+                var fileName = _fileNamesByType[typeof(TResponse)];
+                byte[] bytes;
+                // With no session, the profiling scope is null; a using block on null just skips
+                // disposal, so the read still runs.
+                using (session?.Profile($"MasterCache.{typeof(TResponse).Name}.ReadBytes", ProfilerCategory.Logics))
+                {
+                    bytes = await fileName.ReadAllBytesAsync().ConfigureAwait(false);
+                }
+
+                using (session?.Profile($"MasterCache.{typeof(TResponse).Name}.Deserialize", ProfilerCategory.Logics))
+                {
+                    // The deserializer gets whatever bytes are on disk, including the empty array
+                    // stored for null responses, so it must accept zero length.
+                    return deserializer(bytes);
+                }
+            }
+        }
+        private class Reinitializer
+        {
+        }
+        private class ApplicationPreparation
+        {
+        }
+        private class PlatformInitializer
+        {
+        }
+        private sealed class PlatformUserInitializer : UserInitializer
+        {
+        }
+        private sealed class PlatformCalendarInitializer : CalendarInitializer
+        {
+        }
+
+        /// <summary>
+        /// アプリケーションのアップデートに失敗したことを表す例外。
+        /// </summary>
+        public class ApplicationUpdateException : System.Exception
+        {
+            /// <summary>
+            /// Carries only a message, with no inner exception.
+            /// </summary>
+            public ApplicationUpdateException(string message) : base(message)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Fixed value: this platform class always reports the Android smartphone attribute.
+        /// </summary>
+        public static DeviceAttribute DeviceAttribute => DeviceAttribute.AndroidSmartphone;
+    }
+}

@@ -1,0 +1,11 @@
+namespace Garvivik.Client.Droid.ViewModels
+{
+    /// <summary>
+    /// The two sizes a drawer can take.
+    /// </summary>
+    public enum DrawerSize
+    {
+        Shown,
+        Expanded
+    }
+}

@@ -1,0 +1,29 @@
+using Android.Content;
+using Garvivik.Client.Droid.Views.BusinessDomains.Billing;
+using Garvivik.Client.Droid.Views.BusinessDomains.CalendarSupporting;
+using Garvivik.Client.Droid.Views.BusinessDomains.CalendarSupporting.Drawers;
+using Garvivik.Client.Droid.Views.Schedule.Focus;
+using Garvivik.Client.Droid.Views.Schedule.Focus.Recyclers;
+using Garvivik.Client.Logics.Procedures.Calendar.AggregationByTerm;
+using Garvivik.Shared;
+using static Garvivik.Client.Droid.Views.BusinessDomains.Billing.ExclusiveFunctions.UnlimitedSchedule.PremiumDocumentFragment;
+
+namespace Garvivik.Client.Droid.ViewModels
+{
+    /// <summary>
+    /// One term in a navigable sequence of terms.
+    /// </summary>
+    public interface IScheduleFocusDrawerContainerTerm
+    {
+        UserTerm Value { get; }
+        /// <summary>
+        /// Check IsFirstTerm or IsLastTerm before stepping further. The result of stepping past
+        /// either end is left to the implementation.
+        /// </summary>
+        bool IsFirstTerm { get; }
+        bool IsLastTerm { get; }
+
+        IScheduleFocusDrawerContainerTerm GetPreviousTerm();
+        IScheduleFocusDrawerContainerTerm GetNextTerm();
+    }
+}

@@ -1,0 +1,10 @@
+using Garvivik.Client.Droid.Views.Components;
+
+namespace Garvivik.Client.Droid.Views;
+
+/// <summary>
+/// Holder for one day header row in the schedule focus drawer.
+/// </summary>
+public class CalendarScheduleFocusDrawerDayHeaderItemHolder : RecyclerViewViewHolder
+{
+}

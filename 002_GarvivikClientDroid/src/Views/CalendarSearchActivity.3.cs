@@ -1,0 +1,19 @@
+using Android.App;
+using Android.Content.PM;
+using Garvivik.Client.Droid.ViewModels;
+using Garvivik.Client.Droid.Views.Components;
+using Garvivik.Client.Droid.Views.Infrastructures;
+
+namespace Garvivik.Client.Droid.Views
+{
+    [Activity(ParentActivity = typeof(MainTabActivity), ScreenOrientation = ScreenOrientation.Portrait)]
+    public partial class CalendarSearchActivity : ViewModelActivityBase<CalendarSearchActivity.Args, CalendarSearchViewModel>
+    {
+        /// <summary>
+        /// Adapter tied to the search view model, which supplies the result rows.
+        /// </summary>
+        private class Adapter : ViewModelRecyclerViewAdapter<CalendarSearchViewModel>
+        {
+        }
+    }
+}

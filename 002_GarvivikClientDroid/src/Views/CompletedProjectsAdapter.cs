@@ -1,0 +1,28 @@
+using System.Reactive.Linq;
+using System.Text.Json;
+using System.Text.Json.Serialization;
+
+using Android.Runtime;
+using Android.Text;
+using Android.Views;
+using Android.Widget;
+
+using AndroidX.Core.Content;
+using AndroidX.Preference;
+
+using Garvivik.Client.Droid.Sound;
+using Garvivik.Client.Droid.ViewModels;
+using Garvivik.Client.Droid.Views.Helpers;
+using Garvivik.Client.Droid.Views.Components;
+
+using AndroidX.RecyclerView.Widget;
+
+namespace Garvivik.Client.Droid.Views
+{
+    /// <summary>
+    /// Adapter for the list of completed projects.
+    /// </summary>
+    public class CompletedProjectsAdapter : ViewModelRecyclerViewAdapter<CompletedProjectsViewModel>
+    {
+    }
+}

@@ -1,0 +1,59 @@
+using System;
+using System.Threading.Tasks;
+using Android.App;
+using Android.Content;
+using Android.Net;
+using Garvivik.Client.Droid.Storages;
+using Garvivik.Client.Droid.Views.BusinessDomains.Billing;
+using Garvivik.Client.Droid.Views.BusinessDomains.Billing.ExclusiveFunctions.CommercePlanner;
+using Garvivik.Client.Droid.Views.BusinessDomains.StampShop.ThemeShop;
+using Garvivik.Client.Logics.Logging;
+using Garvivik.Client.Logics.WebContentsAction;
+using Garvivik.Shared;
+using AndroidResource = Garvivik.Client.Droid.Resources.AndroidResource;
+using Consts = Garvivik.Client.Droid.Resources.Consts;
+using Guid = System.Guid;
+using IProgressIndicatorBehavior = Garvivik.Client.Droid.IProgressIndicatorBehavior;
+using GarvivikActivity = Garvivik.Client.Droid.Views.Infrastructures.GarvivikActivity;
+using GarvivikStamp = Garvivik.Client.Logics.Entities.StampShop.GarvivikStamp;
+using StampShopDetailFragmentArgs = Garvivik.Client.Droid.Views.BusinessDomains.StampShop.StampShopDetailFragmentArgs;
+using SubscriptionFreeTrialFragment = Garvivik.Client.Droid.Views.BusinessDomains.Billing.ExclusiveFunctions.CommercePlanner.SubscriptionFreeTrialFragment;
+using ThemeShopDetailFragmentArgs = Garvivik.Client.Droid.Views.BusinessDomains.StampShop.ThemeShop.ThemeShopDetailFragmentArgs;
+
+namespace Garvivik.Client.Droid.Views.Components
+{
+    internal abstract partial class WebContentsActionHandlerBase : IWebContentsActionHandler
+    {
+        /// <summary>
+        /// Package of the Play Store app, used to target store intents.
+        /// </summary>
+        private const string _playStorePackage = "com.android.vending";
+        /// <summary>
+        /// The app id is appended to this prefix.
+        /// </summary>
+        private const string _playStoreUrl = "https://play.google.com/store/apps/details?id=";
+
+        private readonly IWebContentsActionResultReceiver _receiver;
+
+        /// <summary>
+        /// Each subtype handles a shop or plan action and returns a bool result.
+        /// </summary>
+        protected abstract bool OnStampShopDetail(StampShopDetail stampShopDetail);
+        
+        protected abstract bool OnBuiltinStampShopDetail(BuiltinStampShopDetail stampShopDetail);
+
+        protected abstract bool OnThemeShopDetail(ThemeShopDetail themeShopDetail);
+
+        protected abstract bool OnPlanGuidance();
+
+        /// <summary>
+        /// Disposing the returned object closes the indicator.
+        /// </summary>
+        protected abstract Task<IDisposable> ShowProgressIndicatorAsync(ProgressIndicatorDialog indicator);
+
+        /// <summary>
+        /// Opens the URL inside the app's own web view.
+        /// </summary>
+        protected abstract void OpenUrlUsingWebView(string webContentsUrl);
+    }
+}

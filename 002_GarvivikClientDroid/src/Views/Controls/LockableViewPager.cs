@@ -1,0 +1,39 @@
+using System.Diagnostics;
+using Android.Content;
+using Android.Runtime;
+using Android.Util;
+using Android.Views;
+using AndroidX.ViewPager.Widget;
+using JetBrains.Annotations;
+using Java.Interop;
+
+namespace Garvivik.Client.Droid.Views.Controls;
+
+/// <summary>
+/// スワイプによるページングを制御可能なViewPager
+/// </summary>
+/// <remarks>
+/// GoogleのLinearLayoutなどではスクロールによるpage changeを有効にしているため、
+/// ScrollView上ではGestureがそちらに取られやすくなっている。その挙動を抑えることで、スクロールを優先する。
+/// </remarks>
+[Register("jp/co/garvivik/views/controls/LockableViewPager")]
+[UsedImplicitly]
+public sealed partial class LockableViewPager : ViewPager
+{
+    private partial class PageChangeListener
+        : Java.Lang.Object
+        , IOnPageChangeListener
+    {
+        /// <summary>
+        /// The scroll state is only written to the debug output here; it drives no behaviour.
+        /// </summary>
+        public void OnPageScrollStateChanged(int state) => Debug.WriteLine($"state = {state}");
+
+        /// <summary>
+        /// Intermediate scroll offsets are ignored on purpose.
+        /// </summary>
+        public void OnPageScrolled(int position, float positionOffset, int positionOffsetPixels)
+        {
+        }
+    }
+}

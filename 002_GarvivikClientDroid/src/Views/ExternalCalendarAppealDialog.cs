@@ -1,0 +1,27 @@
+using Android.Animation;
+using Android.Graphics;
+using Android.OS;
+using Android.Views;
+using Android.Widget;
+using Garvivik.Client.Data.Logics.AppealEvents;
+using Garvivik.Client.Data.Logics.HiddenItems;
+using Garvivik.Client.Data.Reactive;
+using Garvivik.Client.Droid.Views.Components;
+using Garvivik.Client.Droid.Views.Helpers;
+using Garvivik.Client.Droid.Views.Infrastructures;
+using Garvivik.Client.Droid.Views.Settings.ExternalCalendar;
+using Garvivik.Client.Logics;
+using Garvivik.Client.Logics.AppealEvents;
+using Lottie.Drawables;
+
+namespace Garvivik.Client.Droid.Views;
+
+/// <summary>
+/// Appeal dialog for the external calendar feature; only the tracking event sent when it is hidden
+/// differs from the base.
+/// </summary>
+public class ExternalCalendarAppealDialog : OnboardingAppealDialog
+{
+    protected override string TrackingEventType { get; }
+        = TrackingEventTypes.AppealDialogExternalCalendarHidden;
+}

@@ -1,0 +1,25 @@
+using Android.Animation;
+using Android.Graphics;
+using Android.OS;
+using Android.Views;
+using Android.Widget;
+using Garvivik.Client.Data.Logics.AppealEvents;
+using Garvivik.Client.Data.Logics.HiddenItems;
+using Garvivik.Client.Data.Reactive;
+using Garvivik.Client.Droid.Views.Components;
+using Garvivik.Client.Droid.Views.Helpers;
+using Garvivik.Client.Droid.Views.Infrastructures;
+using Garvivik.Client.Logics;
+using Garvivik.Client.Logics.AppealEvents;
+using Lottie.Drawables;
+
+namespace Garvivik.Client.Droid.Views;
+
+/// <summary>
+/// Base for onboarding appeal dialogs. Subclasses must override the tracking event type, because
+/// this default returns null.
+/// </summary>
+public abstract class OnboardingAppealDialog : FeatureAppealDialog
+{
+    protected override string TrackingEventType => null!;
+}

@@ -1,0 +1,19 @@
+using Android.Views;
+using Android.Widget;
+
+namespace Garvivik.Client.Droid.Views;
+
+public class TimelineCalendarPage : LinearLayout, Components.ICleanable
+{
+	private class GestureListener : GestureDetector.SimpleOnGestureListener
+	{
+		/// <summary>
+		/// Returning true claims the down event; without it the detector drops the rest of the
+		/// gesture.
+		/// </summary>
+		public override bool OnDown(MotionEvent e)
+		{
+			return true;
+		}
+	}
+}

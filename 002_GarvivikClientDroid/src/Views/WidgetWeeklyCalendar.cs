@@ -1,0 +1,39 @@
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Garvivik.Client.Droid.ViewModels;
+using Garvivik.Client.Droid.Views.Helpers;
+using Garvivik.Client.Infrastructures.Extensions;
+using Garvivik.Shared;
+using LBApplication = GarvivikApplication;
+
+namespace Garvivik.Client.Droid.Views
+{
+    [BroadcastReceiver(Label = "@string/widget_name_week_calendar", Name = "jp.co.garvivik.widget.WidgetWeeklyCalendar")]
+    [IntentFilter(new[] {"android.appwidget.action.APPWIDGET_UPDATE", "android.appwidget.action.APPWIDGET_ENABLED", "jp.co.garvivik.widget.ACTION_NEXT_CLICK",
+        "jp.co.garvivik.widget.ACTION_PREV_CLICK"})]
+    [MetaData("android.appwidget.provider", Resource = "@xml/widget_weekly_calendar")]
+    public class WidgetWeeklyCalendar : WidgetCalendarBase<WidgetWeeklyCalendar.Updater>
+    {
+        public class Updater : UpdaterBase
+        {
+            protected override UserDate GetInitialDate()
+                => LBApplication.Current.Clock.Now().UserDate;
+
+            protected override UserDate GetNextTargetDate(UserDate targetDate)
+                => targetDate.AddDays(7);
+
+            protected override UserDate GetPreviousTargetDate(UserDate targetDate)
+                => targetDate.AddDays(-7);
+
+            protected override WidgetCalendarBaseViewModel GetViewModel(Context context, UserDate targetDate)
+                => new WidgetWeeklyCalendarViewModel(ThemeHelper.GetGarvivikTheme(context), targetDate);
+
+            protected override (int previewWidth, int previewHeight, bool previewResize) GetNonSizeModeSettings()
+                => (
+                    ViewHelper.DipToPixels(320).Let(it => (int) it),
+                    ViewHelper.DipToPixels(100).Let(it => (int) it),
+                    false);
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using AndroidX.Work;
+using JetBrains.Annotations;
+
+namespace Garvivik.Client.Droid.Workers
+{
+    /// <summary>
+    /// アプリバックグラウンド遷移ワーカー。
+    /// </summary>
+    [UsedImplicitly]
+    public class OnEnterBackgroundWorker : Worker
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using AndroidX.Work;
+using JetBrains.Annotations;
+
+namespace Garvivik.Client.Droid.Workers;
+
+/// <summary>
+/// Marked as used because WorkManager creates it by reflection, not by direct code.
+/// </summary>
+[UsedImplicitly]
+public class WidgetUpdateWorker : Worker
+{
+}

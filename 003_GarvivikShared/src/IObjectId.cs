@@ -1,0 +1,22 @@
+#nullable enable
+using System;
+
+namespace Garvivik.Shared
+{
+    /// <summary>
+    /// Restricts ids to value types implementing IObjectId.
+    /// </summary>
+    public interface IIdentifiable<TId> where TId : struct, IObjectId
+    {
+        TId ObjectId { get; }
+    }
+
+    /// <summary>
+    /// Exposes the raw value behind a typed id.
+    /// </summary>
+    public interface IObjectId<out TValue> : IObjectId
+        where TValue : struct, IComparable<TValue>, IEquatable<TValue>
+    {
+        TValue UnsafeGetValue();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Garvivik.Shared.Logics
+{
+    /// <summary>
+    /// Produces dates for MonthlyDayOfWeekRepeatSettings repeats.
+    /// </summary>
+    public class MonthlyDayOfWeekRoutineDateProvider : RoutineDateProviderBase<MonthlyDayOfWeekRepeatSettings>
+	{
+	}
+}

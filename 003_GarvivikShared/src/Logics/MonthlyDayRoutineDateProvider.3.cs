@@ -1,0 +1,5 @@
+namespace Garvivik.Shared.Logics;
+
+public partial class MonthlyDayRoutineDateProvider : RoutineDateProviderBase<MonthlyDayRepeatSettings>
+{
+}

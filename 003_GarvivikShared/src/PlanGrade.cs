@@ -1,0 +1,14 @@
+#nullable enable
+
+namespace Garvivik.Shared
+{
+    /// <summary>
+    /// Ordered from lowest to highest grade, so grades can be compared numerically.
+    /// </summary>
+    public enum PlanGrade
+    {
+        Free = 1,
+        Basic = 2,
+        Premium = 3,
+    }
+}

@@ -1,0 +1,30 @@
+using Garvivik.Shared.Annotations;
+
+namespace Garvivik.Shared.Requests.Commerce;
+
+/// <summary>
+/// Reports a plan purchase; TransactionId is required, OriginalTransactionId is nullable.
+/// </summary>
+[Preserve(AllMembers = true)]
+public class AppleStoreKit2PlanCommodityPurchasedRequest
+{
+    /// <summary>
+    /// 対象のAppleStoreKit2ProducvtID.jsonファイルに定義されているCommodityId
+    /// </summary>
+    public PlanCommodityId PlanCommodityId { get; set; }
+
+    /// <summary>
+    /// 購入レシートに記載されているトランザクションID
+    /// </summary>
+    public BillingTransactionId TransactionId { get; set; }
+
+    /// <summary>
+    /// 購入レシートに記載されているオリジナルトランザクションID
+    /// </summary>
+    public BillingTransactionId? OriginalTransactionId { get; set; }
+
+    /// <summary>
+    /// Number of earlier attempts to send this same purchase.
+    /// </summary>
+    public int RetryCount { get; set; }
+}

@@ -1,0 +1,11 @@
+using Newtonsoft.Json;
+
+namespace Garvivik.Shared.Requests.Commerce
+{
+    /// <summary>
+    /// Carries no fields.
+    /// </summary>
+    public class GetAdRemovalCommoditiesRequest
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Garvivik.Shared.Requests.Commerce
+{
+    /// <summary>
+    /// Carries no fields.
+    /// </summary>
+    public class GetContinuousPlanCommodityRequest
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using Newtonsoft.Json;
+
+namespace Garvivik.Shared.Requests.Commerce
+{
+
+    /// <summary>
+    /// Carries no fields.
+    /// </summary>
+    public class GoogleGetPlanGuidancePageRequest
+    {
+    }
+}

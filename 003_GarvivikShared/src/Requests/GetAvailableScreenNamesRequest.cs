@@ -1,0 +1,10 @@
+namespace Garvivik.Shared.Requests
+{
+    public class GetAvailableScreenNamesRequest
+    {
+        /// <summary>
+        /// The screen name to base the availability check on.
+        /// </summary>
+        public string ScreenName { get; set; }
+    }
+}

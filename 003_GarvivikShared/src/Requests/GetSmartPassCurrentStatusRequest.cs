@@ -1,0 +1,9 @@
+namespace Garvivik.Shared.Requests
+{
+    /// <summary>
+    /// Carries no fields.
+    /// </summary>
+    public class GetSmartPassCurrentStatusRequest
+    {
+    }
+}

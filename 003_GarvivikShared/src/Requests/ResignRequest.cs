@@ -1,0 +1,10 @@
+namespace Garvivik.Shared.Requests
+{
+    public class ResignRequest
+    {
+        /// <summary>
+        /// The password is required to resign.
+        /// </summary>
+        public Password Password { get; set; }
+    }
+}

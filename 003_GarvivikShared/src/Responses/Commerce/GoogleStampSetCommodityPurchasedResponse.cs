@@ -1,0 +1,10 @@
+namespace Garvivik.Shared.Responses.Commerce
+{
+    public class GoogleStampSetCommodityPurchasedResponse
+    {
+        /// <summary>
+        /// Stamp set statuses after the purchase.
+        /// </summary>
+        public StampSetStatusResponse[] StampSetStatuses { get; set; }
+    }
+}

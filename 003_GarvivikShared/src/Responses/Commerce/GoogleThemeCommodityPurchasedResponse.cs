@@ -1,0 +1,10 @@
+namespace Garvivik.Shared.Responses.Commerce
+{
+    public class GoogleThemeCommodityPurchasedResponse
+    {
+        /// <summary>
+        /// Theme statuses after the purchase.
+        /// </summary>
+        public ThemeStatusResponse[] ThemeStatuses { get; set; }
+    }
+}

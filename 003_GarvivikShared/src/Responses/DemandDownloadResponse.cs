@@ -1,0 +1,10 @@
+namespace Garvivik.Shared.Responses
+{
+    /// <summary>
+    /// Carries only the location to fetch the file from.
+    /// </summary>
+    public class DemandDownloadResponse
+    {
+        public string Uri { get; set; }
+    }
+}

@@ -1,0 +1,17 @@
+using Garvivik.Shared;
+using Garvivik.Shared.Types;
+
+namespace Garvivik.Shared.Responses.Synchronization
+{
+    /// <summary>
+    /// Reminder on a single schedule, with a minute margin.
+    /// </summary>
+    public class ScheduleReminderResponse: SynchronizationResponseBase, IIdentifiable<ScheduleReminderId>
+    {
+        public ScheduleReminderId ScheduleReminderId { get; set; }
+        public ScheduleId ScheduleId { get; set; }
+        public MarginMinutes MarginMinutes { get; set; }
+
+        ScheduleReminderId IIdentifiable<ScheduleReminderId>.ObjectId => ScheduleReminderId;
+    }
+}

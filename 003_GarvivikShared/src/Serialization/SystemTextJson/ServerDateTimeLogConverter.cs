@@ -1,0 +1,18 @@
+using System;
+using System.Text.Json;
+using System.Text.Json.Serialization;
+
+namespace Garvivik.Shared.Serialization.SystemTextJson;
+
+/// <summary>
+/// Log-only converter for server dates; reading is never supported.
+/// </summary>
+public class ServerDateTimeLogConverter : JsonConverter<JstServerDateTime>
+{
+    public override JstServerDateTime Read(ref Utf8JsonReader reader, Type typeToConvert,
+        JsonSerializerOptions options)
+    {
+        // Log converters only write, so any attempt to read through one fails here.
+        throw new NotSupportedException();
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using System.Text.Json;
+using System.Text.Json.Serialization;
+
+namespace Garvivik.Shared.Serialization.SystemTextJson;
+
+/// <summary>
+/// Log-only converter for user times; reading always throws.
+/// </summary>
+public class UserTimeLogConverter : JsonConverter<UserTime>
+{
+    public override UserTime Read(ref Utf8JsonReader reader, Type typeToConvert,
+        JsonSerializerOptions options)
+    {
+        // Reading through a log converter is never supported.
+        throw new NotSupportedException();
+    }
+}

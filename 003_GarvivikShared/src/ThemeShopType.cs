@@ -1,0 +1,15 @@
+#nullable enable
+using System.Collections.Immutable;
+
+namespace Garvivik.Shared
+{
+    /// <summary>
+    /// Starts at 0, so an unset value reads as Default.
+    /// </summary>
+    public enum ThemeShopType
+    {
+        Default = 0,
+
+        FirstRunPresent = 1,
+    }
+}

@@ -1,0 +1,10 @@
+using Garvivik.Shared.Media;
+
+namespace Garvivik.Client.Logics.Domains.Calendar
+{
+    public interface IDayColorProvider : System.IDisposable
+    {
+        Color? GetTextColorFor(UserDate date);
+        void Refresh();
+    }
+}

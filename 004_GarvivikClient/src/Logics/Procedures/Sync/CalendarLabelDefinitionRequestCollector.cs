@@ -1,0 +1,40 @@
+using JetBrains.Annotations;
+using Garvivik.Client.Repositories;
+using Garvivik.Client.Repositories.Defaults;
+using Garvivik.Shared;
+using Garvivik.Shared.Logics.Validators;
+using Garvivik.Shared.Preferences;
+using Garvivik.Shared.Requests.Synchronization;
+using Realms;
+
+namespace Garvivik.Client.Logics.Procedures.Sync
+{
+    /// <summary>
+    /// Collects sync requests for calendar label definitions; all behaviour beyond building the
+    /// provider comes from the base class.
+    /// </summary>
+    public class CalendarLabelDefinitionRequestCollector : CalendarLabelDefinitionRequestCollectorBase
+    {
+        public CalendarLabelDefinitionRequestCollector([NotNull] IInboundSyncRepository repository) : base(repository)
+        {
+        }
+
+        /// <summary>
+        /// Called once per local record; sendAll is passed through to the provider unchanged.
+        /// </summary>
+        protected override SyncRequestProvider<CalendarLabelDefinitionRequest> CreateRequestProvider(CalendarLabelDefinitionRealmObjectV1 data, bool sendAll)
+        {
+            return new CalendarLabelDefinitionRequestProvider(data, Repository, sendAll);
+        }
+
+        /// <summary>
+        /// Adds nothing to its base and exists so the collector has a concrete type to construct.
+        /// </summary>
+        protected class CalendarLabelDefinitionRequestProvider : CalendarLabelDefinitionRequestProviderBase
+        {
+            public CalendarLabelDefinitionRequestProvider([NotNull] CalendarLabelDefinitionRealmObjectV1 data, [NotNull] IInboundSyncRepository repository, bool sendAll) : base(data, repository, sendAll)
+            {
+            }
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using Garvivik.Client.Logics.Procedures;
+using Garvivik.Client.Repositories;
+using Garvivik.Client.Repositories.Core;
+using Garvivik.Client.Repositories.Entities;
+using Garvivik.Shared;
+using Garvivik.Shared.Responses.Synchronization;
+using Nito.AsyncEx.Synchronous;
+using JetBrains.Annotations;
+using Realms;
+
+namespace Garvivik.Client.Logics.Procedures.Sync
+{
+    /// <summary>
+    /// Applies notebook responses; every step, ID mapping included, comes from the base receptor.
+    /// </summary>
+    public class NotebookResponseReceptor : NotebookResponseReceptorBase
+    {
+        public NotebookResponseReceptor(UserId userId, [NotNull] IOutboundSyncRepositoryImpl repository)
+            : base(userId, repository)
+        {
+        }
+    }
+}

@@ -1,0 +1,37 @@
+using Garvivik.Shared;
+
+namespace Garvivik.Client.Repositories.Defaults
+{
+    internal class DefaultNoteDetailRepository : DefaultAttachmentFileRepository, INoteDetailRepository
+    {
+        public DefaultNoteDetailRepository(DefaultDbRepositoryConstructionArgs args) : base(args)
+        {
+        }
+
+        /// <summary>
+        /// Both lookups throw when the record does not exist.
+        /// </summary>
+        public NoteData GetById(ClientNoteId id)
+        {
+            return this.GetNoteData(id, throwIfNotExists: true);
+        }
+
+        public NotebookData GetNotebookById(ClientNotebookId id)
+        {
+            return this.GetNotebookData(id, throwIfNotExists: true);
+        }
+
+        public void Update(NoteData data)
+        {
+            this.UpdateData(data, throwIfNotChanged: false);
+        }
+
+        /// <summary>
+        /// Deletion is stamped with the given time rather than removed silently.
+        /// </summary>
+        public void Delete(ClientNoteId id, JstClientDateTime updatedAt)
+        {
+            this.DeleteNote(id, updatedAt);
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using Garvivik.Shared;
+using Realms;
+using JetBrains.Annotations;
+using Garvivik.Client.Models.Common;
+using Garvivik.Client.Repositories.Models.Calendar;
+using Garvivik.Client.Repositories.Models.Login;
+
+namespace Garvivik.Client.Repositories
+{
+    public interface IAccountCreationRepository : IDbRepository, System.IDisposable
+    {
+        UserData GetUser(UserId userId);
+
+        /// <remarks>このメソッドはUserDataに保存されているユーザー設定のうち下記だけを更新する<br />・ Name（ユーザ名）</remarks>
+        void Update(UserData data);
+    }
+}
