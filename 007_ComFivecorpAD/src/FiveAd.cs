@@ -52,7 +52,7 @@ namespace Com.Five_corp.AD {
 		}
 #pragma warning restore 0169
 
-		public static int SdkVersion {
+		public static unsafe int SdkVersion {
 			[Register ("getSdkVersion", "()I", "")]
 			get {
 				const string __id = "getSdkVersion.()I";
@@ -68,7 +68,7 @@ namespace Com.Five_corp.AD {
 		/// Calls the static getSingleton on every read. Whether the result is null before
 		/// Initialize is decided by the Java side.
 		/// </summary>
-		public static global::Com.Five_corp.AD.FiveAd Singleton {
+		public static unsafe global::Com.Five_corp.AD.FiveAd Singleton {
 			[Register ("getSingleton", "()Lcom/five_corp/ad/FiveAd;", "")]
 			get {
 				const string __id = "getSingleton.()Lcom/five_corp/ad/FiveAd;";
@@ -80,7 +80,7 @@ namespace Com.Five_corp.AD {
 			}
 		}
 
-		public virtual int Version {
+		public virtual unsafe int Version {
 			[Register ("getVersion", "()I", "GetGetVersionHandler")]
 			get {
 				const string __id = "getVersion.()I";

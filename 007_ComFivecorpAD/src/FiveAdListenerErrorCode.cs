@@ -28,7 +28,7 @@ namespace Com.Five_corp.AD {
 		internal FiveAdListenerErrorCode (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) {}
 
 		[Register ("values", "()[Lcom/five_corp/ad/FiveAdListener$ErrorCode;", "")]
-		public static FiveAdListenerErrorCode[] Values ()
+		public static unsafe FiveAdListenerErrorCode[] Values ()
 		{
 			const string __id = "values.()[Lcom/five_corp/ad/FiveAdListener$ErrorCode;";
 			try {

@@ -40,7 +40,7 @@ namespace Com.Socdm.D.Adgeneration.Nativead {
 		}
 
 		[global::Android.Runtime.Register (".ctor", "()V", "")]
-		public ADGNativeAdOnClickListener () : base (IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
+		public unsafe ADGNativeAdOnClickListener () : base (IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
 		{
 			const string __id = "()V";
 
