@@ -1,8 +1,12 @@
-// Stands in for the Android host: Android.App of Mono.Android. Applications, activities and
-// services get their lifecycle calls from the host runner (a later step); nothing is shown.
+// Stands in for the Android host: Android.App of Mono.Android. Applications, activities, services
+// and dialogs get their lifecycle calls from the host runner; notifications and alarms are
+// recorded by the managers, not shown or fired by a system.
 using System;
+using System.Collections.Generic;
 using Android.Content;
+using Android.OS;
 using Android.Runtime;
+using Android.Views;
 
 namespace Android.App
 {
@@ -12,15 +16,296 @@ namespace Android.App
         public Application() { }
         protected Application(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
-        public static Context Context { get; internal set; }
+        /// <summary>The running application (set when the host creates it).</summary>
+        public static Context Context { get; set; }
+        public static Handler SynchronizationContext => new Handler(Looper.MainLooper);
+
+        readonly List<IActivityLifecycleCallbacks> lifecycleCallbacks = new();
+        public IReadOnlyList<IActivityLifecycleCallbacks> ActivityLifecycleCallbacks => lifecycleCallbacks;
+        public void RegisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback) => lifecycleCallbacks.Add(callback);
+        public void UnregisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback) => lifecycleCallbacks.Remove(callback);
 
         public virtual void OnCreate() { Context ??= this; }
         public virtual void OnTerminate() { }
         public virtual void OnLowMemory() { }
         public virtual void OnTrimMemory(TrimMemory level) { }
+        public virtual void OnConfigurationChanged(Content.Res.Configuration newConfig) { }
+
+        public interface IActivityLifecycleCallbacks : IJavaObject
+        {
+            void OnActivityCreated(Activity activity, Bundle savedInstanceState);
+            void OnActivityStarted(Activity activity);
+            void OnActivityResumed(Activity activity);
+            void OnActivityPaused(Activity activity);
+            void OnActivityStopped(Activity activity);
+            void OnActivitySaveInstanceState(Activity activity, Bundle outState);
+            void OnActivityDestroyed(Activity activity);
+        }
     }
 
     public enum TrimMemory { Complete = 80, Moderate = 60, Background = 40, UiHidden = 20, RunningCritical = 15, RunningLow = 10, RunningModerate = 5 }
+    public enum Result { Canceled = 0, Ok = -1, FirstUser = 1 }
+
+    [Register("android/app/Activity", DoNotGenerateAcw = true)]
+    public class Activity : ContextThemeWrapper
+    {
+        public Activity() { }
+        protected Activity(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public virtual Intent Intent { get; set; } = new Intent();
+        public Application Application => Application.Context as Application;
+        public Window Window => window ??= new Window(this);
+        Window window;
+        public IWindowManager WindowManager => (IWindowManager)GetSystemService(WindowService);
+        public virtual LayoutInflater LayoutInflater => LayoutInflater.From(this);
+        public virtual MenuInflater MenuInflater => new MenuInflater(this);
+        public View CurrentFocus => Window.CurrentFocus;
+        public bool IsFinishing { get; private set; }
+        public bool IsDestroyed { get; internal set; }
+        public bool IsChangingConfigurations => false;
+        public virtual string Title { get; set; }
+        public virtual Java.Lang.ICharSequence TitleFormatted { get => Title == null ? null : new Java.Lang.String(Title); set => Title = value?.ToString(); }
+        public virtual Content.PM.ScreenOrientation RequestedOrientation { get; set; }
+        public ComponentName ComponentName => new ComponentName(this, GetType());
+        public ComponentName CallingActivity { get; internal set; }
+        public virtual ActionBar ActionBar => null;
+        public int TaskId => 1;
+        public Activity Parent => null;
+
+        /// <summary>The result the activity sets for its caller (read by the host runner).</summary>
+        public Result ResultCode { get; private set; } = Result.Canceled;
+        public Intent ResultData { get; private set; }
+        public void SetResult(Result resultCode) { ResultCode = resultCode; ResultData = null; }
+        public void SetResult(Result resultCode, Intent data) { ResultCode = resultCode; ResultData = data; }
+
+        protected virtual void OnCreate(Bundle savedInstanceState) { }
+        public virtual void OnCreate(Bundle savedInstanceState, PersistableBundle persistentState) => OnCreate(savedInstanceState);
+        protected virtual void OnPostCreate(Bundle savedInstanceState) { }
+        protected virtual void OnStart() { }
+        protected virtual void OnRestart() { }
+        protected virtual void OnResume() { }
+        protected virtual void OnPostResume() { }
+        protected virtual void OnPause() { }
+        protected virtual void OnStop() { }
+        protected virtual void OnDestroy() { IsDestroyed = true; }
+        protected virtual void OnNewIntent(Intent intent) { }
+        protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
+        protected virtual void OnSaveInstanceState(Bundle outState) { }
+        protected virtual void OnRestoreInstanceState(Bundle savedInstanceState) { }
+        protected virtual void OnUserLeaveHint() { }
+        protected virtual void OnTitleChanged(Java.Lang.ICharSequence title, Graphics.Color color) { }
+        public virtual void OnBackPressed() => Finish();
+        public virtual void OnConfigurationChanged(Content.Res.Configuration newConfig) { }
+        public virtual void OnWindowFocusChanged(bool hasFocus) { }
+        public virtual void OnAttachedToWindow() { }
+        public virtual void OnDetachedFromWindow() { }
+        public virtual void OnLowMemory() { }
+        public virtual void OnTrimMemory(TrimMemory level) { }
+        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Content.PM.Permission[] grantResults) { }
+        public virtual bool OnCreateOptionsMenu(IMenu menu) => true;
+        public virtual bool OnPrepareOptionsMenu(IMenu menu) => true;
+        public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
+        public virtual bool OnMenuOpened(int featureId, IMenu menu) => true;
+        public virtual bool OnNavigateUp() { Finish(); return true; }
+        public virtual bool OnKeyDown(Keycode keyCode, KeyEvent e) { if (keyCode == Keycode.Back) { OnBackPressed(); return true; } return false; }
+        public virtual bool OnKeyUp(Keycode keyCode, KeyEvent e) => false;
+        public virtual bool OnTouchEvent(MotionEvent e) => false;
+        public virtual bool DispatchTouchEvent(MotionEvent ev) => Window.DecorView.DispatchTouchEvent(ev) || OnTouchEvent(ev);
+        public virtual bool DispatchKeyEvent(KeyEvent e) => (CurrentFocus?.DispatchKeyEvent(e) ?? false) || (e.Action == KeyEventActions.Down ? OnKeyDown(e.KeyCode, e) : OnKeyUp(e.KeyCode, e));
+        public virtual void OnActionModeStarted(ActionMode mode) { }
+        public virtual void OnActionModeFinished(ActionMode mode) { }
+
+        public virtual void SetContentView(int layoutResID) => Window.SetContentView(layoutResID);
+        public virtual void SetContentView(View view) => Window.SetContentView(view);
+        public virtual void SetContentView(View view, ViewGroup.LayoutParams @params) => Window.SetContentView(view, @params);
+        public virtual void AddContentView(View view, ViewGroup.LayoutParams @params) => Window.AddContentView(view, @params);
+        public T FindViewById<T>(int id) where T : View => Window.FindViewById<T>(id);
+        public View FindViewById(int id) => Window.FindViewById<View>(id);
+
+        public virtual void Finish() { IsFinishing = true; HostActivities.Finished(this); }
+        public void FinishAffinity() => Finish();
+        public void FinishAndRemoveTask() => Finish();
+        public void Recreate() => HostActivities.Recreate(this);
+        public bool MoveTaskToBack(bool nonRoot) => true;
+        public virtual void InvalidateOptionsMenu() { }
+        public void RunOnUiThread(Action action)
+        {
+            if (Looper.MainLooper.IsCurrentThread) action();
+            else new Handler(Looper.MainLooper).Post(action);
+        }
+        public void RunOnUiThread(Java.Lang.IRunnable action) => RunOnUiThread(action.Run);
+
+        public virtual void StartActivityForResult(Intent intent, int requestCode) => HostRequests.Add(HostRequestKind.StartActivityForResult, this, intent, requestCode);
+        public virtual void StartActivityForResult(Intent intent, int requestCode, Bundle options) => StartActivityForResult(intent, requestCode);
+        public virtual void OverridePendingTransition(int enterAnim, int exitAnim) { }
+        public virtual void RequestPermissions(string[] permissions, int requestCode) => new Handler(Looper.MainLooper).Post(() =>
+            OnRequestPermissionsResult(requestCode, permissions, Array.ConvertAll(permissions, p => CheckSelfPermission(p))));
+        public virtual bool ShouldShowRequestPermissionRationale(string permission) => false;
+        public void SetFinishOnTouchOutside(bool finish) { }
+        public void SetShowWhenLocked(bool showWhenLocked) { }
+        public void SetTurnScreenOn(bool turnScreenOn) { }
+    }
+
+    /// <summary>The activities the host has made, and what they asked of it.</summary>
+    public static class HostActivities
+    {
+        public static readonly List<Activity> Running = new();
+        public static event Action<Activity> FinishRequested;
+        public static event Action<Activity> RecreateRequested;
+        internal static void Finished(Activity a) => FinishRequested?.Invoke(a);
+        internal static void Recreate(Activity a) => RecreateRequested?.Invoke(a);
+    }
+
+    public sealed class PersistableBundle : Java.Lang.Object { }
+
+    [Register("android/app/Service", DoNotGenerateAcw = true)]
+    public abstract class Service : ContextWrapper
+    {
+        protected Service() { }
+        protected Service(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        public Application Application => Application.Context as Application;
+        public virtual void OnCreate() { }
+        public virtual StartCommandResult OnStartCommand(Intent intent, StartCommandFlags flags, int startId) => StartCommandResult.Sticky;
+        public abstract IBinder OnBind(Intent intent);
+        public virtual bool OnUnbind(Intent intent) => false;
+        public virtual void OnDestroy() { }
+        public virtual void OnTaskRemoved(Intent rootIntent) { }
+        public virtual void OnLowMemory() { }
+        public virtual void OnTrimMemory(TrimMemory level) { }
+        public bool Stopped { get; private set; }
+        public void StopSelf() => Stopped = true;
+        public void StopSelf(int startId) => Stopped = true;
+        public bool StopSelfResult(int startId) { Stopped = true; return true; }
+        public Notification ForegroundNotification { get; private set; }
+        public void StartForeground(int id, Notification notification) => ForegroundNotification = notification;
+        public void StartForeground(int id, Notification notification, Content.PM.ForegroundService type) => ForegroundNotification = notification;
+        public void StopForeground(bool removeNotification) => ForegroundNotification = null;
+        public void StopForeground(StopForegroundFlags flags) => ForegroundNotification = null;
+    }
+
+    public enum StartCommandResult { StickyCompatibility = 0, Sticky = 1, NotSticky = 2, RedeliverIntent = 3 }
+    [Flags] public enum StartCommandFlags { None = 0, Redelivery = 1, Retry = 2 }
+    [Flags] public enum StopForegroundFlags { Detach = 2, Remove = 1 }
+
+    public abstract class ActionBar : Java.Lang.Object
+    {
+        public abstract string Title { get; set; }
+        public abstract void SetDisplayHomeAsUpEnabled(bool showHomeAsUp);
+        public abstract void Show();
+        public abstract void Hide();
+    }
+
+    // Manifest declarations, read by the host runner.
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ActivityAttribute : Attribute
+    {
+        public string Name { get; set; }
+        public string Label { get; set; }
+        public bool MainLauncher { get; set; }
+        public int Icon { get; set; }
+        public int RoundIcon { get; set; }
+        public int Theme { get; set; }
+        public bool Exported { get; set; }
+        public bool NoHistory { get; set; }
+        public bool Enabled { get; set; } = true;
+        public bool Immersive { get; set; }
+        public bool ExcludeFromRecents { get; set; }
+        public bool ResizeableActivity { get; set; }
+        public bool HardwareAccelerated { get; set; }
+        public bool AlwaysRetainTaskState { get; set; }
+        public bool ClearTaskOnLaunch { get; set; }
+        public bool FinishOnTaskLaunch { get; set; }
+        public string TaskAffinity { get; set; }
+        public Type ParentActivity { get; set; }
+        public Content.PM.LaunchMode LaunchMode { get; set; }
+        public Content.PM.ScreenOrientation ScreenOrientation { get; set; }
+        public Content.PM.ConfigChanges ConfigurationChanges { get; set; }
+        public SoftInput WindowSoftInputMode { get; set; }
+        public Content.PM.DocumentLaunchMode DocumentLaunchMode { get; set; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ServiceAttribute : Attribute
+    {
+        public string Name { get; set; }
+        public string Label { get; set; }
+        public bool Exported { get; set; }
+        public bool Enabled { get; set; } = true;
+        public string Permission { get; set; }
+        public string Process { get; set; }
+        public bool DirectBootAware { get; set; }
+        public Content.PM.ForegroundService ForegroundServiceType { get; set; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Assembly)]
+    public sealed class ApplicationAttribute : Attribute
+    {
+        public string Name { get; set; }
+        public string Label { get; set; }
+        public int Icon { get; set; }
+        public int RoundIcon { get; set; }
+        public int Theme { get; set; }
+        public bool AllowBackup { get; set; }
+        public Type BackupAgent { get; set; }
+        public bool Debuggable { get; set; }
+        public bool LargeHeap { get; set; }
+        public bool SupportsRtl { get; set; }
+        public bool HardwareAccelerated { get; set; }
+        public bool ExtractNativeLibs { get; set; }
+        public bool ResizeableActivity { get; set; }
+        public bool UsesCleartextTraffic { get; set; }
+        public int NetworkSecurityConfig { get; set; }
+        public string FullBackupContent { get; set; }
+        public bool RestoreAnyVersion { get; set; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Assembly, AllowMultiple = true)]
+    public sealed class MetaDataAttribute : Attribute
+    {
+        public MetaDataAttribute(string name) { Name = name; }
+        public string Name { get; }
+        public string Value { get; set; }
+        public string Resource { get; set; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class IntentFilterAttribute : Attribute
+    {
+        public IntentFilterAttribute(string[] actions) { Actions = actions; }
+        public string[] Actions { get; }
+        public string[] Categories { get; set; }
+        public string DataScheme { get; set; }
+        public string DataHost { get; set; }
+        public string DataPath { get; set; }
+        public string DataPathPrefix { get; set; }
+        public string DataMimeType { get; set; }
+        public string[] DataSchemes { get; set; }
+        public string[] DataHosts { get; set; }
+        public string[] DataMimeTypes { get; set; }
+        public int Priority { get; set; }
+        public string Label { get; set; }
+        public bool AutoVerify { get; set; }
+    }
+
+    [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
+    public sealed class UsesPermissionAttribute : Attribute
+    {
+        public UsesPermissionAttribute() { }
+        public UsesPermissionAttribute(string name) { Name = name; }
+        public string Name { get; set; }
+        public int MaxSdkVersion { get; set; }
+    }
+}
+
+namespace Android.Views
+{
+    public class ContextThemeWrapper : ContextWrapper
+    {
+        public ContextThemeWrapper() { }
+        public ContextThemeWrapper(Context @base, int themeResId) : base(@base) { SetTheme(themeResId); }
+        public ContextThemeWrapper(Context @base, Content.Res.Resources.Theme theme) : base(@base) { Theme.SetTo(theme); }
+        protected ContextThemeWrapper(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+    }
 }
 
 namespace Android.Content

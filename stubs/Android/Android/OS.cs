@@ -59,3 +59,202 @@ namespace Android.OS
 
     public interface IParcelable : IJavaObject { }
 }
+
+namespace Android.OS
+{
+    /// <summary>A looper's queue: posted work runs in order, each when its time has come, on the
+    /// thread that runs the loop (the host runner runs the main looper).</summary>
+    [Register("android/os/Looper", DoNotGenerateAcw = true)]
+    public sealed class Looper : Java.Lang.Object
+    {
+        static readonly Looper main = new Looper();
+        [ThreadStatic] static Looper current;
+        readonly List<(long When, long Seq, Handler Owner, Action Work, object Token)> queue = new();
+        long seq;
+        bool quit;
+
+        public static Looper MainLooper => main;
+        public static Looper MyLooper() => current;
+        public static void Prepare() => current ??= new Looper();
+        public static void PrepareMainLooper() => current = main;
+        public System.Threading.Thread Thread { get; private set; }
+        public bool IsCurrentThread => Thread == System.Threading.Thread.CurrentThread;
+
+        internal void Enqueue(Handler owner, Action work, long delayMillis, object token = null)
+        {
+            lock (queue)
+            {
+                queue.Add((SystemClock.UptimeMillis() + Math.Max(0, delayMillis), seq++, owner, work, token));
+                System.Threading.Monitor.PulseAll(queue);
+            }
+        }
+
+        internal void Remove(Handler owner, Func<Action, object, bool> match)
+        {
+            lock (queue) queue.RemoveAll(x => x.Owner == owner && match(x.Work, x.Token));
+        }
+
+        /// <summary>Runs every piece of work that is due now; answers how many ran.</summary>
+        public int RunPending()
+        {
+            Thread ??= System.Threading.Thread.CurrentThread;
+            int n = 0;
+            while (TryTakeDue(out var work)) { work(); n++; }
+            return n;
+        }
+
+        bool TryTakeDue(out Action work)
+        {
+            lock (queue)
+            {
+                work = null;
+                if (queue.Count == 0) return false;
+                var now = SystemClock.UptimeMillis();
+                int best = -1;
+                for (int i = 0; i < queue.Count; i++)
+                    if (queue[i].When <= now && (best < 0 || queue[i].When < queue[best].When || (queue[i].When == queue[best].When && queue[i].Seq < queue[best].Seq)))
+                        best = i;
+                if (best < 0) return false;
+                work = queue[best].Work;
+                queue.RemoveAt(best);
+                return true;
+            }
+        }
+
+        /// <summary>Runs the queue on the calling thread until Quit.</summary>
+        public static void Loop()
+        {
+            var l = current ?? main;
+            l.Thread = System.Threading.Thread.CurrentThread;
+            while (!l.quit)
+            {
+                l.RunPending();
+                lock (l.queue)
+                    if (!l.quit) System.Threading.Monitor.Wait(l.queue, 10);
+            }
+        }
+
+        public void Quit() { lock (queue) { quit = true; System.Threading.Monitor.PulseAll(queue); } }
+        public void QuitSafely() => Quit();
+    }
+
+    [Register("android/os/Handler", DoNotGenerateAcw = true)]
+    public class Handler : Java.Lang.Object
+    {
+        readonly Action<Message> callback;
+
+        public Handler() : this(Looper.MyLooper() ?? Looper.MainLooper) { }
+        public Handler(Looper looper) { Looper = looper; }
+        public Handler(Looper looper, Action<Message> callback) : this(looper) { this.callback = callback; }
+        public Handler(Action<Message> callback) : this() { this.callback = callback; }
+
+        public Looper Looper { get; }
+
+        public bool Post(Action action) { Looper.Enqueue(this, action, 0); return true; }
+        public bool Post(Java.Lang.IRunnable r) { Looper.Enqueue(this, r.Run, 0, r); return true; }
+        public bool PostDelayed(Action action, long delayMillis) { Looper.Enqueue(this, action, delayMillis); return true; }
+        public bool PostDelayed(Java.Lang.IRunnable r, long delayMillis) { Looper.Enqueue(this, r.Run, delayMillis, r); return true; }
+        public bool PostAtFrontOfQueue(Action action) => Post(action);
+        public void RemoveCallbacks(Action action) => Looper.Remove(this, (w, t) => w == action);
+        public void RemoveCallbacks(Java.Lang.IRunnable r) => Looper.Remove(this, (w, t) => t == r);
+        public void RemoveCallbacksAndMessages(Java.Lang.Object token) => Looper.Remove(this, (w, t) => token == null || t == token);
+
+        public bool SendMessage(Message msg) => SendMessageDelayed(msg, 0);
+        public bool SendMessageDelayed(Message msg, long delayMillis) { msg.Target = this; Looper.Enqueue(this, () => DispatchMessage(msg), delayMillis, msg); return true; }
+        public bool SendEmptyMessage(int what) => SendMessage(new Message { What = what });
+        public bool SendEmptyMessageDelayed(int what, long delayMillis) => SendMessageDelayed(new Message { What = what }, delayMillis);
+        public void RemoveMessages(int what) => Looper.Remove(this, (w, t) => t is Message m && m.What == what);
+        public Message ObtainMessage(int what) => new Message { What = what, Target = this };
+        public Message ObtainMessage(int what, Java.Lang.Object obj) => new Message { What = what, Obj = obj, Target = this };
+
+        public virtual void DispatchMessage(Message msg)
+        {
+            if (callback != null) callback(msg);
+            else HandleMessage(msg);
+        }
+
+        public virtual void HandleMessage(Message msg) { }
+    }
+
+    [Register("android/os/Message", DoNotGenerateAcw = true)]
+    public sealed class Message : Java.Lang.Object
+    {
+        public int What { get; set; }
+        public int Arg1 { get; set; }
+        public int Arg2 { get; set; }
+        public Java.Lang.Object Obj { get; set; }
+        public Bundle Data { get; set; }
+        public Handler Target { get; set; }
+        public static Message Obtain() => new Message();
+        public void SendToTarget() => Target?.SendMessage(this);
+    }
+
+    public static class SystemClock
+    {
+        static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        public static long UptimeMillis() => clock.ElapsedMilliseconds;
+        public static long ElapsedRealtime() => clock.ElapsedMilliseconds;
+        public static long CurrentThreadTimeMillis() => clock.ElapsedMilliseconds;
+        public static void Sleep(long ms) => System.Threading.Thread.Sleep((int)ms);
+    }
+
+    public enum BuildVersionCodes
+    {
+        Base = 1, Kitkat = 19, Lollipop = 21, LollipopMr1 = 22, M = 23, N = 24, NMr1 = 25, O = 26, OMr1 = 27, P = 28, Q = 29, R = 30, S = 31, SV2 = 32, Tiramisu = 33, UpsideDownCake = 34,
+    }
+
+    /// <summary>The device the host stands for.</summary>
+    public static class Build
+    {
+        public static string Model { get; set; } = "Host";
+        public static string Manufacturer { get; set; } = "Host";
+        public static string Brand { get; set; } = "host";
+        public static string Device { get; set; } = "host";
+        public static string Product { get; set; } = "host";
+
+        public static class VERSION
+        {
+            public static BuildVersionCodes SdkInt { get; set; } = BuildVersionCodes.Tiramisu;
+            public static string Release { get; set; } = "13";
+        }
+    }
+
+    /// <summary>The host process.</summary>
+    public static class Process
+    {
+        public static int MyPid() => System.Environment.ProcessId;
+        public static int MyUid() => 10000;
+        public static int MyTid() => System.Environment.CurrentManagedThreadId;
+        public static void KillProcess(int pid) { if (pid == MyPid()) System.Environment.Exit(0); }
+    }
+
+    public interface IBinder : IJavaObject { }
+
+    public class Binder : Java.Lang.Object, IBinder
+    {
+        public Binder() { }
+    }
+}
+
+namespace Android.OS
+{
+    /// <summary>Shared storage folders, under the host's data folder.</summary>
+    public static class Environment
+    {
+        public const string DirectoryPictures = "Pictures";
+        public const string DirectoryDownloads = "Download";
+        public const string DirectoryDocuments = "Documents";
+        public static string ExternalStorageState => "mounted";
+        public const string MediaMounted = "mounted";
+
+        public static Java.IO.File ExternalStorageDirectory => Dir("external");
+        public static Java.IO.File GetExternalStoragePublicDirectory(string type) => Dir(System.IO.Path.Combine("external", type ?? ""));
+
+        static Java.IO.File Dir(string name)
+        {
+            var path = System.IO.Path.Combine(Content.Context.HostDataDirectory, name);
+            System.IO.Directory.CreateDirectory(path);
+            return new Java.IO.File(path);
+        }
+    }
+}

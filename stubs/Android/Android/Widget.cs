@@ -24,3 +24,673 @@ namespace Android.Widget
         }
     }
 }
+
+namespace Android.Widget
+{
+    using System.Collections.Generic;
+    using Android.Graphics;
+    using Android.Graphics.Drawables;
+    using Android.Text;
+    using Android.Content.Res;
+
+    public enum Orientation { Horizontal = 0, Vertical = 1 }
+
+    [Register("android/widget/TextView", DoNotGenerateAcw = true)]
+    public class TextView : View
+    {
+        Java.Lang.ICharSequence text = new Java.Lang.String("");
+        readonly List<ITextWatcher> watchers = new();
+        IInputFilter[] filters = System.Array.Empty<IInputFilter>();
+        Drawable[] compound = new Drawable[4];
+
+        public TextView(Context context) : base(context) { }
+        public TextView(Context context, Util.IAttributeSet attrs) : base(context, attrs) { }
+        public TextView(Context context, Util.IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        protected TextView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public event EventHandler<TextChangedEventArgs> TextChanged;
+        public event EventHandler<TextChangedEventArgs> BeforeTextChanged;
+        public event EventHandler<AfterTextChangedEventArgs> AfterTextChanged;
+        public event EventHandler<EditorActionEventArgs> EditorAction;
+
+        public virtual string Text { get => text.ToString(); set => SetText(new Java.Lang.String(value ?? ""), BufferType.Normal); }
+        public virtual Java.Lang.ICharSequence TextFormatted { get => text; set => SetText(value, BufferType.Normal); }
+        public void SetText(string value, BufferType type) => SetText(new Java.Lang.String(value ?? ""), type);
+        public void SetText(int resid) => Text = Context.GetString(resid);
+        public void SetText(char[] value, int start, int len) => Text = new string(value, start, len);
+
+        /// <summary>Sets the text through the input filters, telling watchers before and after.</summary>
+        public virtual void SetText(Java.Lang.ICharSequence value, BufferType type)
+        {
+            value ??= new Java.Lang.String("");
+            var old = text;
+            foreach (var w in watchers.ToArray()) w.BeforeTextChanged(old, 0, old.Length(), value.Length());
+            BeforeTextChanged?.Invoke(this, new TextChangedEventArgs(old, 0, old.Length(), value.Length()));
+            text = type == BufferType.Editable || this is EditText ? (value as IEditable ?? new SpannableStringBuilder(value)) : type == BufferType.Spannable ? (value as ISpannable ?? new SpannableString(value)) : value;
+            layout = null;
+            foreach (var w in watchers.ToArray()) w.OnTextChanged(text, 0, old.Length(), text.Length());
+            TextChanged?.Invoke(this, new TextChangedEventArgs(text, 0, old.Length(), text.Length()));
+            if (text is IEditable e) { foreach (var w in watchers.ToArray()) w.AfterTextChanged(e); AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs(e)); }
+            RequestLayout();
+        }
+
+        public void Append(string value) => SetText(new Java.Lang.String(Text + value), BufferType.Normal);
+        public int Length() => text.Length();
+        public void AddTextChangedListener(ITextWatcher watcher) => watchers.Add(watcher);
+        public void RemoveTextChangedListener(ITextWatcher watcher) => watchers.Remove(watcher);
+        public IInputFilter[] GetFilters() => filters;
+        public void SetFilters(IInputFilter[] value) => filters = value ?? System.Array.Empty<IInputFilter>();
+
+        public virtual string Hint { get => HintFormatted?.ToString(); set => HintFormatted = value == null ? null : new Java.Lang.String(value); }
+        public virtual Java.Lang.ICharSequence HintFormatted { get; set; }
+        public void SetHint(int resid) => Hint = Context.GetString(resid);
+        public ColorStateList TextColors { get; private set; } = ColorStateList.ValueOf(Color.Black);
+        public int CurrentTextColor => TextColors.DefaultColor;
+        public void SetTextColor(Color color) => TextColors = ColorStateList.ValueOf(color);
+        public void SetTextColor(ColorStateList colors) => TextColors = colors;
+        public ColorStateList HintTextColors { get; private set; }
+        public void SetHintTextColor(Color color) => HintTextColors = ColorStateList.ValueOf(color);
+        public void SetHintTextColor(ColorStateList colors) => HintTextColors = colors;
+        public ColorStateList LinkTextColors { get; private set; }
+        public void SetLinkTextColor(Color color) => LinkTextColors = ColorStateList.ValueOf(color);
+        public TextPaint Paint { get; } = new TextPaint { TextSize = 14 * 2.625f };
+        public float TextSize { get => Paint.TextSize; set => SetTextSize(Util.ComplexUnitType.Sp, value); }
+        public void SetTextSize(Util.ComplexUnitType unit, float size) { Paint.TextSize = Util.TypedValue.ApplyDimension(unit, size, Resources?.DisplayMetrics ?? new Util.DisplayMetrics()); layout = null; RequestLayout(); }
+        public Typeface Typeface { get => Paint.Typeface; set => Paint.Typeface = value; }
+        public void SetTypeface(Typeface tf, TypefaceStyle style) => Paint.Typeface = Typeface.Create(tf, style);
+        public void SetTypeface(Typeface tf) => Paint.Typeface = tf;
+        public int TextAppearance { get; private set; }
+        public void SetTextAppearance(int resId) => TextAppearance = resId;
+        public void SetTextAppearance(Context context, int resId) => TextAppearance = resId;
+        public GravityFlags Gravity { get; set; } = GravityFlags.Top | GravityFlags.Start;
+        public int MaxLines { get; set; } = int.MaxValue;
+        public void SetMaxLines(int maxLines) => MaxLines = maxLines;
+        public int MinLines { get; set; }
+        public void SetMinLines(int minLines) => MinLines = minLines;
+        public void SetLines(int lines) { MinLines = MaxLines = lines; }
+        public int MaxWidth { get; set; } = int.MaxValue;
+        public void SetMaxWidth(int maxPixels) => MaxWidth = maxPixels;
+        public int MaxEms { get; set; }
+        public void SetMaxEms(int maxEms) => MaxEms = maxEms;
+        public void SetSingleLine() => SetSingleLine(true);
+        public void SetSingleLine(bool singleLine) { IsSingleLine = singleLine; if (singleLine) MaxLines = 1; }
+        public bool IsSingleLine { get; private set; }
+        public TextUtils.TruncateAt Ellipsize { get; set; }
+        public void SetEllipsize(TextUtils.TruncateAt where) => Ellipsize = where;
+        public float LineSpacingExtra { get; private set; }
+        public float LineSpacingMultiplier { get; private set; } = 1;
+        public void SetLineSpacing(float add, float mult) { LineSpacingExtra = add; LineSpacingMultiplier = mult; layout = null; }
+        public int LineHeight => (int)MathF.Round(Paint.FontSpacing * LineSpacingMultiplier + LineSpacingExtra);
+        public bool IncludeFontPadding { get; set; } = true;
+        public void SetIncludeFontPadding(bool includepad) => IncludeFontPadding = includepad;
+        public Text.Method.IMovementMethod MovementMethod { get; set; }
+        public Text.Method.ITransformationMethod TransformationMethod { get; set; }
+        public Text.Util.MatchOptions AutoLinkMask { get; set; }
+        public bool LinksClickable { get; set; } = true;
+        public bool TextIsSelectable { get; private set; }
+        public void SetTextIsSelectable(bool selectable) => TextIsSelectable = selectable;
+        public bool IsTextSelectable => TextIsSelectable;
+        public InputTypes InputType { get; set; } = InputTypes.ClassText;
+        public Views.InputMethods.ImeAction ImeOptions { get; set; }
+        public void SetRawInputType(InputTypes type) => InputType = type;
+        public bool CursorVisible { get; set; } = true;
+        public void SetCursorVisible(bool visible) => CursorVisible = visible;
+        public bool HorizontallyScrolling { get; private set; }
+        public void SetHorizontallyScrolling(bool whether) => HorizontallyScrolling = whether;
+        public int CompoundDrawablePadding { get; set; }
+        public ColorStateList CompoundDrawableTintList { get; set; }
+        public Drawable[] GetCompoundDrawables() => (Drawable[])compound.Clone();
+        public Drawable[] GetCompoundDrawablesRelative() => (Drawable[])compound.Clone();
+        public void SetCompoundDrawables(Drawable left, Drawable top, Drawable right, Drawable bottom) => compound = new[] { left, top, right, bottom };
+        public void SetCompoundDrawablesRelative(Drawable start, Drawable top, Drawable end, Drawable bottom) => compound = new[] { start, top, end, bottom };
+        public void SetCompoundDrawablesWithIntrinsicBounds(Drawable left, Drawable top, Drawable right, Drawable bottom) => SetCompoundDrawables(WithBounds(left), WithBounds(top), WithBounds(right), WithBounds(bottom));
+        public void SetCompoundDrawablesRelativeWithIntrinsicBounds(Drawable start, Drawable top, Drawable end, Drawable bottom) => SetCompoundDrawablesRelative(WithBounds(start), WithBounds(top), WithBounds(end), WithBounds(bottom));
+        public void SetCompoundDrawablesWithIntrinsicBounds(int left, int top, int right, int bottom) => SetCompoundDrawablesWithIntrinsicBounds(D(left), D(top), D(right), D(bottom));
+        public void SetCompoundDrawablesRelativeWithIntrinsicBounds(int start, int top, int end, int bottom) => SetCompoundDrawablesRelativeWithIntrinsicBounds(D(start), D(top), D(end), D(bottom));
+        Drawable D(int id) => id == 0 ? null : Context.GetDrawable(id);
+        static Drawable WithBounds(Drawable d) { d?.SetBounds(0, 0, Math.Max(0, d.IntrinsicWidth), Math.Max(0, d.IntrinsicHeight)); return d; }
+
+        Layout layout;
+        /// <summary>The text laid out in the view's inner width (made once the view has a width).</summary>
+        public Layout Layout => layout ??= Width <= 0 ? null : new StaticLayout(text, Paint, Math.Max(0, Width - PaddingLeft - PaddingRight), Android.Text.Layout.Alignment.AlignNormal, LineSpacingMultiplier, LineSpacingExtra, IncludeFontPadding);
+        public int LineCount => Layout?.LineCount ?? 0;
+        protected override void OnSizeChanged(int w, int h, int oldw, int oldh) { layout = null; base.OnSizeChanged(w, h, oldw, oldh); }
+
+        public override bool OnTouchEvent(MotionEvent e)
+        {
+            if (MovementMethod != null && text is ISpannable s && MovementMethod.OnTouchEvent(this, s, e)) return true;
+            return base.OnTouchEvent(e);
+        }
+
+        /// <summary>An editor action (IME "done", "go", ...) the host runner delivers.</summary>
+        public void OnEditorAction(Views.InputMethods.ImeAction actionCode)
+        {
+            var a = new EditorActionEventArgs(false, actionCode, null);
+            EditorAction?.Invoke(this, a);
+            if (!a.Handled && actionCode == Views.InputMethods.ImeAction.Next) FocusSearch(FocusSearchDirection.Forward)?.RequestFocus();
+        }
+
+        public View FocusSearch(FocusSearchDirection direction) => null;
+
+        public enum BufferType { Normal, Spannable, Editable }
+
+        public class EditorActionEventArgs : EventArgs
+        {
+            public EditorActionEventArgs(bool handled, Views.InputMethods.ImeAction actionId, KeyEvent e) { Handled = handled; ActionId = actionId; Event = e; }
+            public bool Handled { get; set; }
+            public Views.InputMethods.ImeAction ActionId { get; }
+            public KeyEvent Event { get; }
+        }
+    }
+
+    [Register("android/widget/EditText", DoNotGenerateAcw = true)]
+    public class EditText : TextView
+    {
+        public EditText(Context context) : base(context) { Focusable = FocusableInTouchMode = true; }
+        public EditText(Context context, Util.IAttributeSet attrs) : base(context, attrs) { Focusable = FocusableInTouchMode = true; }
+        public EditText(Context context, Util.IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { Focusable = FocusableInTouchMode = true; }
+        protected EditText(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public IEditable EditableText => TextFormatted as IEditable;
+        public int SelectionStart { get; private set; }
+        public int SelectionEnd { get; private set; }
+        public void SetSelection(int index) => SetSelection(index, index);
+        public void SetSelection(int start, int stop)
+        {
+            if (start < 0 || stop > Length()) throw new Java.Lang.IndexOutOfBoundsException($"setSpan ({start} ... {stop}) ends beyond length {Length()}");
+            SelectionStart = start; SelectionEnd = stop;
+        }
+        public void SelectAll() => SetSelection(0, Length());
+        public void ExtendSelection(int index) => SelectionEnd = index;
+    }
+
+    public class AutoCompleteTextView : EditText
+    {
+        public AutoCompleteTextView(Context context) : base(context) { }
+        protected AutoCompleteTextView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+    }
+
+    [Register("android/widget/Button", DoNotGenerateAcw = true)]
+    public class Button : TextView
+    {
+        public Button(Context context) : base(context) { Clickable = Focusable = true; }
+        public Button(Context context, Util.IAttributeSet attrs) : base(context, attrs) { Clickable = Focusable = true; }
+        public Button(Context context, Util.IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { Clickable = Focusable = true; }
+        protected Button(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+    }
+
+    public abstract class CompoundButton : Button, ICheckable
+    {
+        bool isChecked, broadcasting;
+        IOnCheckedChangeListener listener;
+        protected CompoundButton(Context context) : base(context) { }
+        protected CompoundButton(Context context, Util.IAttributeSet attrs) : base(context, attrs) { }
+        protected CompoundButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public event EventHandler<CheckedChangeEventArgs> CheckedChange;
+        public Drawable ButtonDrawable { get; private set; }
+        public ColorStateList ButtonTintList { get; set; }
+        public void SetButtonDrawable(Drawable drawable) => ButtonDrawable = drawable;
+        public void SetButtonDrawable(int resId) => ButtonDrawable = resId == 0 ? null : Context.GetDrawable(resId);
+        public void SetOnCheckedChangeListener(IOnCheckedChangeListener l) => listener = l;
+
+        public virtual bool Checked
+        {
+            get => isChecked;
+            set
+            {
+                if (isChecked == value) return;
+                isChecked = value;
+                if (broadcasting) return;
+                broadcasting = true;
+                listener?.OnCheckedChanged(this, value);
+                CheckedChange?.Invoke(this, new CheckedChangeEventArgs(value));
+                broadcasting = false;
+            }
+        }
+
+        public virtual void Toggle() => Checked = !Checked;
+        public override bool PerformClick() { Toggle(); return base.PerformClick(); }
+
+        public interface IOnCheckedChangeListener : IJavaObject { void OnCheckedChanged(CompoundButton buttonView, bool isChecked); }
+
+        public class CheckedChangeEventArgs : EventArgs
+        {
+            public CheckedChangeEventArgs(bool isChecked) { IsChecked = isChecked; }
+            public bool IsChecked { get; }
+        }
+    }
+
+    public interface ICheckable : IJavaObject { bool Checked { get; set; } void Toggle(); }
+
+    public class CheckBox : CompoundButton
+    {
+        public CheckBox(Context context) : base(context) { }
+        public CheckBox(Context context, Util.IAttributeSet attrs) : base(context, attrs) { }
+        protected CheckBox(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+    }
+
+    public class RadioButton : CompoundButton
+    {
+        public RadioButton(Context context) : base(context) { }
+        public RadioButton(Context context, Util.IAttributeSet attrs) : base(context, attrs) { }
+        protected RadioButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        public override void Toggle() { if (!Checked) base.Toggle(); }
+    }
+
+    public class Switch : CompoundButton
+    {
+        public Switch(Context context) : base(context) { }
+        public Switch(Context context, Util.IAttributeSet attrs) : base(context, attrs) { }
+        protected Switch(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        public ColorStateList ThumbTintList { get; set; }
+        public ColorStateList TrackTintList { get; set; }
+        public string TextOn { get; set; }
+        public string TextOff { get; set; }
+    }
+
+    public class ImageView : View
+    {
+        public ImageView(Context context) : base(context) { }
+        public ImageView(Context context, Util.IAttributeSet attrs) : base(context, attrs) { }
+        public ImageView(Context context, Util.IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        protected ImageView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public Drawable Drawable { get; private set; }
+        public int ImageResource { get; private set; }
+        public ColorStateList ImageTintList { get; set; }
+        public PorterDuff.Mode ImageTintMode { get; set; }
+        public ScaleType GetScaleType() => scaleType;
+        public void SetScaleType(ScaleType type) => scaleType = type;
+        ScaleType scaleType = ScaleType.FitCenter;
+        public bool AdjustViewBounds { get; set; }
+        public void SetAdjustViewBounds(bool adjustViewBounds) => AdjustViewBounds = adjustViewBounds;
+        public int ImageAlpha { get; set; } = 255;
+        public Matrix ImageMatrix { get; set; } = new Matrix();
+        public ColorFilter ColorFilter { get; private set; }
+        public virtual void SetImageDrawable(Drawable drawable) { Drawable = drawable; ImageResource = 0; }
+        public virtual void SetImageResource(int resId) { Drawable = resId == 0 ? null : Context.GetDrawable(resId); ImageResource = resId; }
+        public virtual void SetImageBitmap(Bitmap bm) => SetImageDrawable(bm == null ? null : new BitmapDrawable(Resources, bm));
+        public virtual void SetImageURI(Android.Net.Uri uri) => SetImageDrawable(uri?.Scheme == "file" ? Drawable.CreateFromPath(uri.Path) : null);
+        public void SetColorFilter(ColorFilter cf) => ColorFilter = cf;
+        public void SetColorFilter(Color color, PorterDuff.Mode mode) => ColorFilter = new PorterDuffColorFilter(color, mode);
+        public void SetColorFilter(Color color) => SetColorFilter(color, PorterDuff.Mode.SrcAtop);
+        public void ClearColorFilter() => ColorFilter = null;
+
+        public sealed class ScaleType : Java.Lang.Object
+        {
+            ScaleType(string name) { Name = name; }
+            public string Name { get; }
+            public static ScaleType Center { get; } = new ScaleType("CENTER");
+            public static ScaleType CenterCrop { get; } = new ScaleType("CENTER_CROP");
+            public static ScaleType CenterInside { get; } = new ScaleType("CENTER_INSIDE");
+            public static ScaleType FitCenter { get; } = new ScaleType("FIT_CENTER");
+            public static ScaleType FitEnd { get; } = new ScaleType("FIT_END");
+            public static ScaleType FitStart { get; } = new ScaleType("FIT_START");
+            public static ScaleType FitXy { get; } = new ScaleType("FIT_XY");
+            public static ScaleType Matrix { get; } = new ScaleType("MATRIX");
+            public override string ToString() => Name;
+        }
+    }
+
+    public class ImageButton : ImageView
+    {
+        public ImageButton(Context context) : base(context) { Clickable = Focusable = true; }
+        public ImageButton(Context context, Util.IAttributeSet attrs) : base(context, attrs) { Clickable = Focusable = true; }
+        protected ImageButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+    }
+
+    public class LinearLayout : ViewGroup
+    {
+        public LinearLayout(Context context) : base(context) { }
+        public LinearLayout(Context context, Util.IAttributeSet attrs) : base(context, attrs) { }
+        public LinearLayout(Context context, Util.IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        protected LinearLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public Orientation Orientation { get; set; }
+        public GravityFlags Gravity { get; set; }
+        public void SetGravity(GravityFlags gravity) => Gravity = gravity;
+        public float WeightSum { get; set; } = -1;
+        public bool BaselineAligned { get; set; } = true;
+        public Drawable DividerDrawable { get; set; }
+        public ShowDividers ShowDividers { get; set; }
+
+        public new class LayoutParams : MarginLayoutParams
+        {
+            public LayoutParams(int width, int height) : base(width, height) { }
+            public LayoutParams(int width, int height, float weight) : base(width, height) { Weight = weight; }
+            public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
+            public float Weight { get; set; }
+            public GravityFlags Gravity { get; set; } = (GravityFlags)(-1);
+        }
+    }
+
+    [Flags] public enum ShowDividers { None = 0, Beginning = 1, Middle = 2, End = 4 }
+
+    public class RelativeLayout : ViewGroup
+    {
+        public RelativeLayout(Context context) : base(context) { }
+        public RelativeLayout(Context context, Util.IAttributeSet attrs) : base(context, attrs) { }
+        protected RelativeLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        public GravityFlags Gravity { get; set; }
+        public void SetGravity(GravityFlags gravity) => Gravity = gravity;
+
+        public new class LayoutParams : MarginLayoutParams
+        {
+            readonly Dictionary<LayoutRules, int> rules = new();
+            public LayoutParams(int width, int height) : base(width, height) { }
+            public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
+            public void AddRule(LayoutRules verb) => rules[verb] = -1;
+            public void AddRule(LayoutRules verb, int subject) => rules[verb] = subject;
+            public void RemoveRule(LayoutRules verb) => rules.Remove(verb);
+            public int[] GetRules() { var r = new int[22]; foreach (var kv in rules) r[(int)kv.Key] = kv.Value; return r; }
+        }
+    }
+
+    public enum LayoutRules
+    {
+        LeftOf = 0, RightOf = 1, Above = 2, Below = 3, AlignBaseline = 4, AlignLeft = 5, AlignTop = 6, AlignRight = 7, AlignBottom = 8,
+        AlignParentLeft = 9, AlignParentTop = 10, AlignParentRight = 11, AlignParentBottom = 12, CenterInParent = 13, CenterHorizontal = 14,
+        CenterVertical = 15, StartOf = 16, EndOf = 17, AlignStart = 18, AlignEnd = 19, AlignParentStart = 20, AlignParentEnd = 21,
+    }
+
+    public class ScrollView : FrameLayout
+    {
+        public ScrollView(Context context) : base(context) { }
+        public ScrollView(Context context, Util.IAttributeSet attrs) : base(context, attrs) { }
+        protected ScrollView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        public bool FillViewport { get; set; }
+        public bool SmoothScrollingEnabled { get; set; } = true;
+        public void SmoothScrollTo(int x, int y) => ScrollTo(x, y);
+        public void SmoothScrollBy(int dx, int dy) => ScrollBy(dx, dy);
+        public bool FullScroll(FocusSearchDirection direction) { ScrollTo(0, direction == FocusSearchDirection.Down ? Math.Max(0, (GetChildAt(0)?.Height ?? 0) - Height) : 0); return true; }
+        public override bool CanScrollVertically(int direction) => direction < 0 ? ScrollY > 0 : ScrollY < Math.Max(0, (GetChildAt(0)?.Height ?? 0) - Height);
+    }
+
+    public class HorizontalScrollView : FrameLayout
+    {
+        public HorizontalScrollView(Context context) : base(context) { }
+        public HorizontalScrollView(Context context, Util.IAttributeSet attrs) : base(context, attrs) { }
+        protected HorizontalScrollView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        public void SmoothScrollTo(int x, int y) => ScrollTo(x, y);
+    }
+
+    public class ProgressBar : View
+    {
+        public ProgressBar(Context context) : base(context) { }
+        public ProgressBar(Context context, Util.IAttributeSet attrs) : base(context, attrs) { }
+        public ProgressBar(Context context, Util.IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        protected ProgressBar(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        int progress;
+        public virtual int Max { get; set; } = 100;
+        public virtual int Min { get; set; }
+        public virtual int Progress { get => progress; set => SetProgress(value, false); }
+        public virtual void SetProgress(int value, bool animate) { value = Math.Clamp(value, Min, Max); if (value == progress) return; progress = value; OnProgressRefresh(value, false); }
+        internal virtual void OnProgressRefresh(int value, bool fromUser) { }
+        public bool Indeterminate { get; set; }
+        public ColorStateList ProgressTintList { get; set; }
+        public ColorStateList IndeterminateTintList { get; set; }
+        public Drawable ProgressDrawable { get; set; }
+    }
+
+    public abstract class AbsSeekBar : ProgressBar
+    {
+        protected AbsSeekBar(Context context) : base(context) { }
+        protected AbsSeekBar(Context context, Util.IAttributeSet attrs) : base(context, attrs) { }
+        protected AbsSeekBar(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        public Drawable Thumb { get; set; }
+        public ColorStateList ThumbTintList { get; set; }
+    }
+
+    public class SeekBar : AbsSeekBar
+    {
+        IOnSeekBarChangeListener listener;
+        public SeekBar(Context context) : base(context) { }
+        public SeekBar(Context context, Util.IAttributeSet attrs) : base(context, attrs) { }
+        protected SeekBar(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        public event EventHandler<ProgressChangedEventArgs> ProgressChanged;
+        public event EventHandler<StartTrackingTouchEventArgs> StartTrackingTouch;
+        public event EventHandler<StopTrackingTouchEventArgs> StopTrackingTouch;
+        public void SetOnSeekBarChangeListener(IOnSeekBarChangeListener l) => listener = l;
+        internal override void OnProgressRefresh(int value, bool fromUser)
+        {
+            listener?.OnProgressChanged(this, value, fromUser);
+            ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, value, fromUser));
+        }
+
+        /// <summary>A drag by the user, as the host runner delivers it.</summary>
+        public void UserSetProgress(int value)
+        {
+            listener?.OnStartTrackingTouch(this); StartTrackingTouch?.Invoke(this, new StartTrackingTouchEventArgs(this));
+            value = Math.Clamp(value, Min, Max);
+            if (value != Progress) { base.SetProgress(value, false); }
+            listener?.OnStopTrackingTouch(this); StopTrackingTouch?.Invoke(this, new StopTrackingTouchEventArgs(this));
+        }
+
+        public interface IOnSeekBarChangeListener : IJavaObject
+        {
+            void OnProgressChanged(SeekBar seekBar, int progress, bool fromUser);
+            void OnStartTrackingTouch(SeekBar seekBar);
+            void OnStopTrackingTouch(SeekBar seekBar);
+        }
+
+        public class ProgressChangedEventArgs : EventArgs
+        {
+            public ProgressChangedEventArgs(SeekBar seekBar, int progress, bool fromUser) { SeekBar = seekBar; Progress = progress; FromUser = fromUser; }
+            public SeekBar SeekBar { get; } public int Progress { get; } public bool FromUser { get; }
+        }
+        public class StartTrackingTouchEventArgs : EventArgs { public StartTrackingTouchEventArgs(SeekBar s) { SeekBar = s; } public SeekBar SeekBar { get; } }
+        public class StopTrackingTouchEventArgs : EventArgs { public StopTrackingTouchEventArgs(SeekBar s) { SeekBar = s; } public SeekBar SeekBar { get; } }
+    }
+
+    public class RadioGroup : LinearLayout
+    {
+        public RadioGroup(Context context) : base(context) { }
+        public RadioGroup(Context context, Util.IAttributeSet attrs) : base(context, attrs) { }
+        public event EventHandler<CheckedChangeEventArgs> CheckedChange;
+        public int CheckedRadioButtonId { get; private set; } = -1;
+        public void Check(int id)
+        {
+            if (id == CheckedRadioButtonId) return;
+            for (int i = 0; i < ChildCount; i++) if (GetChildAt(i) is RadioButton r) r.Checked = r.Id == id;
+            CheckedRadioButtonId = id;
+            CheckedChange?.Invoke(this, new CheckedChangeEventArgs(id));
+        }
+        public void ClearCheck() => Check(-1);
+        public class CheckedChangeEventArgs : EventArgs { public CheckedChangeEventArgs(int checkedId) { CheckedId = checkedId; } public int CheckedId { get; } }
+    }
+
+    public class TableLayout : LinearLayout
+    {
+        public TableLayout(Context context) : base(context) { Orientation = Orientation.Vertical; }
+        public TableLayout(Context context, Util.IAttributeSet attrs) : base(context, attrs) { Orientation = Orientation.Vertical; }
+        public bool StretchAllColumns { get; set; }
+        public bool ShrinkAllColumns { get; set; }
+        public void SetColumnStretchable(int columnIndex, bool isStretchable) { }
+    }
+
+    public class TableRow : LinearLayout
+    {
+        public TableRow(Context context) : base(context) { }
+        public TableRow(Context context, Util.IAttributeSet attrs) : base(context, attrs) { }
+    }
+
+    public class GridLayout : ViewGroup
+    {
+        public GridLayout(Context context) : base(context) { }
+        public GridLayout(Context context, Util.IAttributeSet attrs) : base(context, attrs) { }
+        public int ColumnCount { get; set; }
+        public int RowCount { get; set; }
+    }
+
+    public class Space : View
+    {
+        public Space(Context context) : base(context) { }
+        public Space(Context context, Util.IAttributeSet attrs) : base(context, attrs) { }
+    }
+
+    public class ListView : ViewGroup
+    {
+        public ListView(Context context) : base(context) { }
+        public ListView(Context context, Util.IAttributeSet attrs) : base(context, attrs) { }
+        public IListAdapter Adapter { get; set; }
+        public Drawable Divider { get; set; }
+        public int DividerHeight { get; set; }
+    }
+
+    public interface IListAdapter : IJavaObject { int Count { get; } }
+
+    public class DatePicker : FrameLayout
+    {
+        public DatePicker(Context context) : base(context) { }
+        public DatePicker(Context context, Util.IAttributeSet attrs) : base(context, attrs) { }
+        public event EventHandler<DateChangedEventArgs> DateChanged;
+        public int Year { get; private set; } = DateTime.Today.Year;
+        public int Month { get; private set; } = DateTime.Today.Month - 1;
+        public int DayOfMonth { get; private set; } = DateTime.Today.Day;
+        public long MinDate { get; set; }
+        public long MaxDate { get; set; } = long.MaxValue;
+        public DateTime DateTime { get => new DateTime(Year, Month + 1, DayOfMonth); set => UpdateDate(value.Year, value.Month - 1, value.Day); }
+        public void UpdateDate(int year, int month, int dayOfMonth)
+        {
+            Year = year; Month = month; DayOfMonth = dayOfMonth;
+            DateChanged?.Invoke(this, new DateChangedEventArgs(year, month, dayOfMonth));
+        }
+        public void Init(int year, int monthOfYear, int dayOfMonth, IOnDateChangedListener onDateChangedListener) { Year = year; Month = monthOfYear; DayOfMonth = dayOfMonth; }
+        public interface IOnDateChangedListener : IJavaObject { void OnDateChanged(DatePicker view, int year, int monthOfYear, int dayOfMonth); }
+        public class DateChangedEventArgs : EventArgs
+        {
+            public DateChangedEventArgs(int year, int monthOfYear, int dayOfMonth) { Year = year; MonthOfYear = monthOfYear; DayOfMonth = dayOfMonth; }
+            public int Year { get; } public int MonthOfYear { get; } public int DayOfMonth { get; }
+        }
+    }
+
+    public enum ToastLength { Short = 0, Long = 1 }
+
+    /// <summary>A toast is recorded (the last shown is kept), not displayed.</summary>
+    public class Toast : Java.Lang.Object
+    {
+        public static Toast LastShown { get; private set; }
+        public Toast(Context context) { Context = context; }
+        public Context Context { get; }
+        public string Text { get; private set; }
+        public ToastLength Duration { get; set; }
+        public View View { get; set; }
+        public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(context) { Text = text, Duration = duration };
+        public static Toast MakeText(Context context, Java.Lang.ICharSequence text, ToastLength duration) => MakeText(context, text?.ToString(), duration);
+        public static Toast MakeText(Context context, int resId, ToastLength duration) => MakeText(context, context.GetString(resId), duration);
+        public void SetText(string s) => Text = s;
+        public void SetText(int resId) => Text = Context.GetString(resId);
+        public void SetGravity(GravityFlags gravity, int xOffset, int yOffset) { }
+        public void Show() => LastShown = this;
+        public void Cancel() { if (LastShown == this) LastShown = null; }
+    }
+
+    /// <summary>A popup window: content view, size and listeners; showing attaches its content.</summary>
+    public class PopupWindow : Java.Lang.Object
+    {
+        IOnDismissListener dismissListener;
+        public PopupWindow() { }
+        public PopupWindow(Context context) { }
+        public PopupWindow(View contentView) { ContentView = contentView; }
+        public PopupWindow(View contentView, int width, int height) : this(contentView, width, height, false) { }
+        public PopupWindow(View contentView, int width, int height, bool focusable) { ContentView = contentView; Width = width; Height = height; Focusable = focusable; }
+        public PopupWindow(int width, int height) { Width = width; Height = height; }
+
+        public event EventHandler DismissEvent;
+        public View ContentView { get; set; }
+        public int Width { get; set; }
+        public int Height { get; set; }
+        public bool Focusable { get; set; }
+        public bool Touchable { get; set; } = true;
+        public bool OutsideTouchable { get; set; }
+        public bool ClippingEnabled { get; set; } = true;
+        public Drawable BackgroundDrawable { get; set; }
+        public void SetBackgroundDrawable(Drawable background) => BackgroundDrawable = background;
+        public float Elevation { get; set; }
+        public int AnimationStyle { get; set; }
+        public bool IsShowing { get; private set; }
+        public View Anchor { get; private set; }
+        public void SetOnDismissListener(IOnDismissListener l) => dismissListener = l;
+        public void SetTouchInterceptor(View.IOnTouchListener l) { }
+
+        void Show(View anchor)
+        {
+            if (IsShowing) return;
+            Anchor = anchor; IsShowing = true;
+            ContentView?.DispatchAttachedToWindow(true);
+        }
+
+        public void ShowAsDropDown(View anchor) => Show(anchor);
+        public void ShowAsDropDown(View anchor, int xoff, int yoff) => Show(anchor);
+        public void ShowAsDropDown(View anchor, int xoff, int yoff, GravityFlags gravity) => Show(anchor);
+        public void ShowAtLocation(View parent, GravityFlags gravity, int x, int y) => Show(parent);
+        public void Update() { }
+        public void Update(int width, int height) { Width = width; Height = height; }
+        public void Update(View anchor, int xoff, int yoff, int width, int height) { Anchor = anchor; Width = width; Height = height; }
+        public void Update(int x, int y, int width, int height) { Width = width; Height = height; }
+
+        public void Dismiss()
+        {
+            if (!IsShowing) return;
+            IsShowing = false;
+            ContentView?.DispatchAttachedToWindow(false);
+            dismissListener?.OnDismiss();
+            DismissEvent?.Invoke(this, EventArgs.Empty);
+        }
+
+        public interface IOnDismissListener : IJavaObject { void OnDismiss(); }
+    }
+
+    /// <summary>Remote views: a layout id and the recorded operations on its views.</summary>
+    public class RemoteViews : Java.Lang.Object, Android.OS.IParcelable
+    {
+        public RemoteViews(string packageName, int layoutId) { Package = packageName; LayoutId = layoutId; }
+        public string Package { get; }
+        public int LayoutId { get; }
+        public readonly List<(string Method, int ViewId, object Value)> Actions = new();
+
+        void Add(string method, int viewId, object value) => Actions.Add((method, viewId, value));
+        public void SetTextViewText(int viewId, string text) => Add("setText", viewId, text);
+        public void SetTextViewText(int viewId, Java.Lang.ICharSequence text) => Add("setText", viewId, text?.ToString());
+        public void SetTextColor(int viewId, Color color) => Add("setTextColor", viewId, color);
+        public void SetTextViewTextSize(int viewId, Util.ComplexUnitType units, float size) => Add("setTextSize", viewId, size);
+        public void SetImageViewResource(int viewId, int srcId) => Add("setImageResource", viewId, srcId);
+        public void SetImageViewBitmap(int viewId, Bitmap bitmap) => Add("setImageBitmap", viewId, bitmap);
+        public void SetViewVisibility(int viewId, ViewStates visibility) => Add("setVisibility", viewId, visibility);
+        public void SetOnClickPendingIntent(int viewId, App.PendingIntent pendingIntent) => Add("setOnClickPendingIntent", viewId, pendingIntent);
+        public void SetOnClickFillInIntent(int viewId, Intent fillInIntent) => Add("setOnClickFillInIntent", viewId, fillInIntent);
+        public void SetPendingIntentTemplate(int viewId, App.PendingIntent pendingIntentTemplate) => Add("setPendingIntentTemplate", viewId, pendingIntentTemplate);
+        public void SetRemoteAdapter(int viewId, Intent intent) => Add("setRemoteAdapter", viewId, intent);
+        public void SetEmptyView(int viewId, int emptyViewId) => Add("setEmptyView", viewId, emptyViewId);
+        public void SetInt(int viewId, string methodName, int value) => Add(methodName, viewId, value);
+        public void SetBoolean(int viewId, string methodName, bool value) => Add(methodName, viewId, value);
+        public void SetString(int viewId, string methodName, string value) => Add(methodName, viewId, value);
+        public void SetFloat(int viewId, string methodName, float value) => Add(methodName, viewId, value);
+        public void SetColorStateList(int viewId, string methodName, ColorStateList value) => Add(methodName, viewId, value);
+        public void SetViewPadding(int viewId, int left, int top, int right, int bottom) => Add("setPadding", viewId, new[] { left, top, right, bottom });
+        public void AddView(int viewId, RemoteViews nestedView) => Add("addView", viewId, nestedView);
+        public void RemoveAllViews(int viewId) => Add("removeAllViews", viewId, null);
+        public void SetContentDescription(int viewId, string contentDescription) => Add("setContentDescription", viewId, contentDescription);
+        public void SetScrollPosition(int viewId, int position) => Add("smoothScrollToPosition", viewId, position);
+    }
+
+    public abstract class RemoteViewsService : App.Service
+    {
+        public abstract IRemoteViewsFactory OnGetViewFactory(Intent intent);
+        public override Android.OS.IBinder OnBind(Intent intent) => new Android.OS.Binder();
+
+        public interface IRemoteViewsFactory : IJavaObject
+        {
+            void OnCreate();
+            void OnDataSetChanged();
+            void OnDestroy();
+            int Count { get; }
+            RemoteViews GetViewAt(int position);
+            RemoteViews LoadingView { get; }
+            int ViewTypeCount { get; }
+            long GetItemId(int position);
+            bool HasStableIds { get; }
+        }
+    }
+}

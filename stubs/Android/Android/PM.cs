@@ -1,0 +1,80 @@
+// Stands in for the Android host: Android.Content.PM of Mono.Android (package manager and the
+// manifest enums). The package manager knows the one app the host runs.
+using System;
+using System.Collections.Generic;
+using Android.Runtime;
+
+namespace Android.Content.PM
+{
+    public enum Permission { Granted = 0, Denied = -1 }
+    public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1, User = 2, Behind = 3, Sensor = 4, Nosensor = 5, SensorLandscape = 6, SensorPortrait = 7, FullSensor = 10, Locked = 14, FullUser = 13, UserPortrait = 12 }
+    [Flags] public enum ConfigChanges { Mcc = 1, Mnc = 2, Locale = 4, Touchscreen = 8, Keyboard = 16, KeyboardHidden = 32, Navigation = 64, Orientation = 128, ScreenLayout = 256, UiMode = 512, ScreenSize = 1024, SmallestScreenSize = 2048, Density = 4096, LayoutDirection = 8192, FontScale = 1073741824 }
+    public enum LaunchMode { Multiple = 0, SingleTop = 1, SingleTask = 2, SingleInstance = 3 }
+    public enum DocumentLaunchMode { None = 0, IntoExisting = 1, Always = 2, Never = 3 }
+    [Flags] public enum ForegroundService { TypeNone = 0, TypeDataSync = 1, TypeMediaPlayback = 2, TypeLocation = 8, TypeShortService = 2048 }
+    [Flags] public enum PackageInfoFlags { Activities = 1, Receivers = 2, Services = 4, MetaData = 128, Signatures = 64 }
+    [Flags] public enum ApplicationInfoFlags { Debuggable = 2, System = 1 }
+    public enum ComponentEnabledState { Default = 0, Enabled = 1, Disabled = 2 }
+    [Flags] public enum ComponentEnableOption { DontKillApp = 1 }
+
+    public class PackageItemInfo : Java.Lang.Object
+    {
+        public string Name;
+        public string PackageName;
+        public Android.OS.Bundle MetaData = new();
+    }
+
+    public class ApplicationInfo : PackageItemInfo
+    {
+        public ApplicationInfoFlags Flags;
+        public string DataDir;
+        public int TargetSdkVersion = 33;
+        public int MinSdkVersion = 24;
+        public string SourceDir;
+    }
+
+    public class PackageInfo : Java.Lang.Object
+    {
+        public string PackageName;
+        public string VersionName;
+        public int VersionCode;
+        public long LongVersionCode;
+        public long FirstInstallTime;
+        public long LastUpdateTime;
+        public ApplicationInfo ApplicationInfo;
+    }
+
+    public class ResolveInfo : Java.Lang.Object { public ActivityInfo ActivityInfo; }
+    public class ActivityInfo : PackageItemInfo { }
+
+    /// <summary>Answers for the app the host runs (its version comes from the host's settings).</summary>
+    public class PackageManager : Java.Lang.Object
+    {
+        public const string FeatureCamera = "android.hardware.camera";
+        public static string HostVersionName { get; set; } = "1.0";
+        public static int HostVersionCode { get; set; } = 1;
+        readonly Dictionary<string, ComponentEnabledState> componentStates = new();
+
+        public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags) => GetPackageInfo(packageName, (int)flags);
+        public PackageInfo GetPackageInfo(string packageName, int flags)
+        {
+            if (packageName != Context.HostPackageName) throw new NameNotFoundException(packageName);
+            return new PackageInfo { PackageName = packageName, VersionName = HostVersionName, VersionCode = HostVersionCode, LongVersionCode = HostVersionCode, ApplicationInfo = GetApplicationInfo(packageName, 0) };
+        }
+
+        public ApplicationInfo GetApplicationInfo(string packageName, PackageInfoFlags flags) => GetApplicationInfo(packageName, (int)flags);
+        public ApplicationInfo GetApplicationInfo(string packageName, int flags) => new ApplicationInfo { PackageName = packageName, Name = packageName, DataDir = Context.HostDataDirectory };
+        public Intent GetLaunchIntentForPackage(string packageName) => packageName == Context.HostPackageName ? new Intent(Intent.ActionMain).AddCategory(Intent.CategoryLauncher).SetPackage(packageName) : null;
+        public bool HasSystemFeature(string name) => false;
+        public ResolveInfo ResolveActivity(Intent intent, PackageInfoFlags flags) => null;
+        public IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags) => new List<ResolveInfo>();
+        public void SetComponentEnabledSetting(ComponentName componentName, ComponentEnabledState newState, ComponentEnableOption flags) { lock (componentStates) componentStates[componentName.FlattenToString()] = newState; }
+        public ComponentEnabledState GetComponentEnabledSetting(ComponentName componentName) { lock (componentStates) return componentStates.TryGetValue(componentName.FlattenToString(), out var s) ? s : ComponentEnabledState.Default; }
+
+        public class NameNotFoundException : Android.Util.AndroidException
+        {
+            public NameNotFoundException() { }
+            public NameNotFoundException(string name) : base(name) { }
+        }
+    }
+}

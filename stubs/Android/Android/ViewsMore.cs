@@ -1,0 +1,261 @@
+// Stands in for the Android host: more of Android.Views of Mono.Android (input events, menus,
+// inflater, window, animators). Values are kept; the host runner feeds input events.
+using System;
+using System.Collections.Generic;
+using Android.Content;
+using Android.Runtime;
+
+namespace Android.Views
+{
+    public enum MeasureSpecMode { Unspecified = 0, AtMost = unchecked((int)0x80000000), Exactly = 0x40000000 }
+    public enum DescendantFocusability { BeforeDescendants = 0x20000, AfterDescendants = 0x40000, BlockDescendants = 0x60000 }
+    [Flags] public enum FocusSearchDirection { Backward = 1, Forward = 2, Left = 17, Up = 33, Right = 66, Down = 130 }
+    [Flags] public enum StatusBarVisibility { Visible = 0, Hidden = 1 }
+    [Flags]
+    public enum SystemUiFlags
+    {
+        Visible = 0, LowProfile = 1, HideNavigation = 2, Fullscreen = 4, LayoutStable = 256, LayoutHideNavigation = 512, LayoutFullscreen = 1024,
+        Immersive = 2048, ImmersiveSticky = 4096, LightStatusBar = 8192, LightNavigationBar = 16,
+    }
+    [Flags]
+    public enum SoftInput { StateUnspecified = 0, StateUnchanged = 1, StateHidden = 2, StateAlwaysHidden = 3, StateVisible = 4, StateAlwaysVisible = 5, AdjustUnspecified = 0, AdjustResize = 16, AdjustPan = 32, AdjustNothing = 48 }
+    [Flags]
+    public enum WindowManagerFlags
+    {
+        DimBehind = 2, NotFocusable = 8, NotTouchable = 16, KeepScreenOn = 128, LayoutInScreen = 256, LayoutNoLimits = 512, Fullscreen = 1024,
+        Secure = 8192, TranslucentStatus = 67108864, TranslucentNavigation = 134217728, DrawsSystemBarBackgrounds = unchecked((int)0x80000000),
+    }
+
+    public enum MotionEventActions { Down = 0, Up = 1, Move = 2, Cancel = 3, Outside = 4, PointerDown = 5, PointerUp = 6, HoverMove = 7, Scroll = 8, HoverEnter = 9, HoverExit = 10, Mask = 255, PointerIndexMask = 0xff00 }
+
+    /// <summary>A touch event: action, position and time, as the host runner makes it.</summary>
+    public sealed class MotionEvent : Java.Lang.Object
+    {
+        float x, y, rawX, rawY;
+        MotionEvent() { }
+
+        public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, MetaKeyStates metaState)
+            => new MotionEvent { DownTime = downTime, EventTime = eventTime, Action = action, x = x, y = y, rawX = x, rawY = y };
+        public static MotionEvent Obtain(long downTime, long eventTime, int action, float x, float y, int metaState)
+            => Obtain(downTime, eventTime, (MotionEventActions)action, x, y, 0);
+        public static MotionEvent Obtain(MotionEvent other)
+            => new MotionEvent { DownTime = other.DownTime, EventTime = other.EventTime, Action = other.Action, x = other.x, y = other.y, rawX = other.rawX, rawY = other.rawY };
+
+        public MotionEventActions Action { get; set; }
+        public MotionEventActions ActionMasked => Action & MotionEventActions.Mask;
+        public int ActionIndex => 0;
+        public long DownTime { get; private set; }
+        public long EventTime { get; private set; }
+        public int PointerCount => 1;
+        public float GetX() => x;
+        public float GetY() => y;
+        public float GetX(int pointerIndex) => x;
+        public float GetY(int pointerIndex) => y;
+        public float RawX => rawX;
+        public float RawY => rawY;
+        public int GetPointerId(int pointerIndex) => 0;
+        public int FindPointerIndex(int pointerId) => pointerId == 0 ? 0 : -1;
+        public void SetLocation(float x, float y) { this.x = x; this.y = y; }
+        public void OffsetLocation(float deltaX, float deltaY) { x += deltaX; y += deltaY; }
+        public void Recycle() { }
+    }
+
+    [Flags] public enum MetaKeyStates { None = 0, ShiftOn = 1, AltOn = 2, CtrlOn = 4096 }
+
+    public enum KeyEventActions { Down = 0, Up = 1, Multiple = 2 }
+
+    public enum Keycode
+    {
+        Unknown = 0, Back = 4, Enter = 66, Del = 67, Tab = 61, Space = 62, Escape = 111, Menu = 82, Search = 84,
+        DpadUp = 19, DpadDown = 20, DpadLeft = 21, DpadRight = 22, DpadCenter = 23, VolumeUp = 24, VolumeDown = 25, NumpadEnter = 160,
+    }
+
+    public class KeyEvent : Java.Lang.Object
+    {
+        public KeyEvent(KeyEventActions action, Keycode code) { Action = action; KeyCode = code; }
+        public KeyEventActions Action { get; }
+        public Keycode KeyCode { get; }
+        public int RepeatCount { get; set; }
+        public bool IsCanceled => false;
+        public bool IsShiftPressed => false;
+        public bool IsCtrlPressed => false;
+        public long EventTime { get; } = Android.OS.SystemClock.UptimeMillis();
+    }
+
+    public enum DragAction { Started = 1, Location = 2, Drop = 3, Ended = 4, Entered = 5, Exited = 6 }
+
+    public class DragEvent : Java.Lang.Object
+    {
+        public DragEvent(DragAction action, float x, float y, ClipData clipData, Java.Lang.Object localState, bool result)
+        { Action = action; X = x; Y = y; ClipData = clipData; LocalState = localState; Result = result; }
+        public DragAction Action { get; }
+        public float X { get; }
+        public float Y { get; }
+        public ClipData ClipData { get; }
+        public ClipDescription ClipDescription => ClipData?.Description;
+        public Java.Lang.Object LocalState { get; }
+        public bool Result { get; }
+        public float GetX() => X;
+        public float GetY() => Y;
+    }
+
+    public sealed class ViewTreeObserver : Java.Lang.Object
+    {
+        public event EventHandler GlobalLayout;
+        public event EventHandler<PreDrawEventArgs> PreDraw;
+        public event EventHandler ScrollChanged;
+        readonly List<IOnGlobalLayoutListener> globalLayoutListeners = new();
+        readonly List<IOnPreDrawListener> preDrawListeners = new();
+
+        public bool IsAlive => true;
+        public void AddOnGlobalLayoutListener(IOnGlobalLayoutListener l) => globalLayoutListeners.Add(l);
+        public void RemoveOnGlobalLayoutListener(IOnGlobalLayoutListener l) => globalLayoutListeners.Remove(l);
+        public void RemoveGlobalOnLayoutListener(IOnGlobalLayoutListener l) => globalLayoutListeners.Remove(l);
+        public void AddOnPreDrawListener(IOnPreDrawListener l) => preDrawListeners.Add(l);
+        public void RemoveOnPreDrawListener(IOnPreDrawListener l) => preDrawListeners.Remove(l);
+
+        /// <summary>Raised by the host runner after a layout pass.</summary>
+        public void DispatchOnGlobalLayout()
+        {
+            foreach (var l in globalLayoutListeners.ToArray()) l.OnGlobalLayout();
+            GlobalLayout?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>Raised by the host runner before a draw; false cancels it.</summary>
+        public bool DispatchOnPreDraw()
+        {
+            bool go = true;
+            foreach (var l in preDrawListeners.ToArray()) go &= l.OnPreDraw();
+            if (PreDraw != null) { var e = new PreDrawEventArgs(true); PreDraw(this, e); go &= e.Handled; }
+            return go;
+        }
+
+        public void DispatchOnScrollChanged() => ScrollChanged?.Invoke(this, EventArgs.Empty);
+
+        public interface IOnGlobalLayoutListener : IJavaObject { void OnGlobalLayout(); }
+        public interface IOnPreDrawListener : IJavaObject { bool OnPreDraw(); }
+        public class PreDrawEventArgs : EventArgs { public PreDrawEventArgs(bool handled) { Handled = handled; } public bool Handled { get; set; } }
+    }
+
+    /// <summary>Animates view properties: the target values are applied when the animation runs
+    /// on the main looper after its duration.</summary>
+    public class ViewPropertyAnimator : Java.Lang.Object
+    {
+        readonly View view;
+        readonly List<Action> changes = new();
+        Animation.Animator.IAnimatorListener listener;
+        Action startAction, endAction;
+        long duration = 300, startDelay;
+        int generation;
+
+        internal ViewPropertyAnimator(View view) { this.view = view; }
+
+        ViewPropertyAnimator Add(Action a) { if (changes.Count == 0) Schedule(); changes.Add(a); return this; }
+
+        void Schedule()
+        {
+            int g = ++generation;
+            new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(() =>
+            {
+                if (g != generation) return;
+                startAction?.Invoke(); listener?.OnAnimationStart(null);
+                new Android.OS.Handler(Android.OS.Looper.MainLooper).PostDelayed(() => { if (g == generation) Finish(); }, startDelay + duration);
+            });
+        }
+
+        void Finish()
+        {
+            var todo = changes.ToArray(); changes.Clear();
+            foreach (var c in todo) c();
+            var end = endAction; endAction = null; startAction = null;
+            end?.Invoke(); listener?.OnAnimationEnd(null);
+        }
+
+        public ViewPropertyAnimator Alpha(float value) => Add(() => view.Alpha = value);
+        public ViewPropertyAnimator AlphaBy(float value) => Add(() => view.Alpha += value);
+        public ViewPropertyAnimator ScaleX(float value) => Add(() => view.ScaleX = value);
+        public ViewPropertyAnimator ScaleY(float value) => Add(() => view.ScaleY = value);
+        public ViewPropertyAnimator TranslationX(float value) => Add(() => view.TranslationX = value);
+        public ViewPropertyAnimator TranslationY(float value) => Add(() => view.TranslationY = value);
+        public ViewPropertyAnimator TranslationZ(float value) => Add(() => view.TranslationZ = value);
+        public ViewPropertyAnimator TranslationXBy(float value) => Add(() => view.TranslationX += value);
+        public ViewPropertyAnimator TranslationYBy(float value) => Add(() => view.TranslationY += value);
+        public ViewPropertyAnimator X(float value) => Add(() => view.X = value);
+        public ViewPropertyAnimator Y(float value) => Add(() => view.Y = value);
+        public ViewPropertyAnimator Rotation(float value) => Add(() => view.Rotation = value);
+        public ViewPropertyAnimator SetDuration(long d) { duration = d; return this; }
+        public ViewPropertyAnimator SetStartDelay(long d) { startDelay = d; return this; }
+        public ViewPropertyAnimator SetInterpolator(Animation.ITimeInterpolator interpolator) => this;
+        public ViewPropertyAnimator SetListener(Animation.Animator.IAnimatorListener l) { listener = l; return this; }
+        public ViewPropertyAnimator WithStartAction(Action a) { startAction = a; return this; }
+        public ViewPropertyAnimator WithEndAction(Action a) { endAction = a; return this; }
+        public ViewPropertyAnimator WithStartAction(Java.Lang.IRunnable r) => WithStartAction(r.Run);
+        public ViewPropertyAnimator WithEndAction(Java.Lang.IRunnable r) => WithEndAction(r.Run);
+        public ViewPropertyAnimator WithLayer() => this;
+        public long Duration => duration;
+        public void Start() { }
+        public void Cancel() { generation++; changes.Clear(); listener?.OnAnimationCancel(null); }
+    }
+
+    public sealed class WindowInsets : Java.Lang.Object
+    {
+        public WindowInsets() { }
+        public WindowInsets(int left, int top, int right, int bottom) { SystemWindowInsetLeft = left; SystemWindowInsetTop = top; SystemWindowInsetRight = right; SystemWindowInsetBottom = bottom; }
+        public int SystemWindowInsetLeft { get; }
+        public int SystemWindowInsetTop { get; }
+        public int SystemWindowInsetRight { get; }
+        public int SystemWindowInsetBottom { get; }
+        public WindowInsets ConsumeSystemWindowInsets() => new WindowInsets();
+    }
+
+    public abstract class ViewOutlineProvider : Java.Lang.Object
+    {
+        public static ViewOutlineProvider Background { get; } = new BoundsProvider();
+        public static ViewOutlineProvider Bounds { get; } = new BoundsProvider();
+        public static ViewOutlineProvider PaddedBounds { get; } = new BoundsProvider();
+        public abstract void GetOutline(View view, Graphics.Outline outline);
+        sealed class BoundsProvider : ViewOutlineProvider
+        {
+            public override void GetOutline(View view, Graphics.Outline outline) => outline.SetRect(0, 0, view.Width, view.Height);
+        }
+    }
+}
+
+namespace Android.Content
+{
+    public class ClipDescription : Java.Lang.Object
+    {
+        public ClipDescription(string label, string[] mimeTypes) { Label = label; MimeTypes = mimeTypes ?? Array.Empty<string>(); }
+        public string Label { get; }
+        public string[] MimeTypes { get; }
+        public const string MimetypeTextPlain = "text/plain";
+        public bool HasMimeType(string mimeType) => Array.IndexOf(MimeTypes, mimeType) >= 0;
+        public int MimeTypeCount => MimeTypes.Length;
+        public string GetMimeType(int index) => MimeTypes[index];
+    }
+
+    public class ClipData : Java.Lang.Object
+    {
+        readonly List<Item> items = new();
+        public ClipData(string label, string[] mimeTypes, Item item) : this(new ClipDescription(label, mimeTypes), item) { }
+        public ClipData(ClipDescription description, Item item) { Description = description; items.Add(item); }
+        public ClipDescription Description { get; }
+        public int ItemCount => items.Count;
+        public Item GetItemAt(int index) => items[index];
+        public void AddItem(Item item) => items.Add(item);
+        public static ClipData NewPlainText(string label, string text) => new ClipData(label, new[] { ClipDescription.MimetypeTextPlain }, new Item(text));
+        public static ClipData NewPlainText(string label, Java.Lang.ICharSequence text) => NewPlainText(label, text?.ToString());
+        public static ClipData NewUri(ContentResolver resolver, string label, Android.Net.Uri uri) => new ClipData(label, new[] { "text/uri-list" }, new Item(uri));
+
+        public class Item : Java.Lang.Object
+        {
+            public Item(string text) { Text = text; }
+            public Item(Android.Net.Uri uri) { Uri = uri; }
+            public Item(Intent intent) { Intent = intent; }
+            public string Text { get; }
+            public Android.Net.Uri Uri { get; }
+            public Intent Intent { get; }
+            public string CoerceToText(Context context) => Text ?? Uri?.ToString();
+        }
+    }
+}
