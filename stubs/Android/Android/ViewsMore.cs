@@ -7,6 +7,7 @@ using Android.Runtime;
 
 namespace Android.Views
 {
+    public enum OverScrollMode { Always = 0, IfContentScrolls = 1, Never = 2 }
     public enum MeasureSpecMode { Unspecified = 0, AtMost = unchecked((int)0x80000000), Exactly = 0x40000000 }
     public enum DescendantFocusability { BeforeDescendants = 0x20000, AfterDescendants = 0x40000, BlockDescendants = 0x60000 }
     [Flags] public enum FocusSearchDirection { Backward = 1, Forward = 2, Left = 17, Up = 33, Right = 66, Down = 130 }
