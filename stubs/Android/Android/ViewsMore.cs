@@ -260,3 +260,112 @@ namespace Android.Content
         }
     }
 }
+
+namespace Android.Views
+{
+    /// <summary>Turns touch events into taps, long presses, scrolls and flings for its listener.</summary>
+    public class GestureDetector : Java.Lang.Object
+    {
+        readonly IOnGestureListener listener;
+        MotionEvent down, lastUp;
+        float lastX, lastY;
+        bool scrolled;
+
+        public GestureDetector(Context context, IOnGestureListener listener) : this(context, listener, null) { }
+        public GestureDetector(Context context, IOnGestureListener listener, Android.OS.Handler handler) { this.listener = listener; }
+        public GestureDetector(IOnGestureListener listener) { this.listener = listener; }
+        public bool IsLongpressEnabled { get; set; } = true;
+        public IOnDoubleTapListener DoubleTapListener { get; private set; }
+        public void SetOnDoubleTapListener(IOnDoubleTapListener l) => DoubleTapListener = l;
+
+        public bool OnTouchEvent(MotionEvent e)
+        {
+            switch (e.ActionMasked)
+            {
+                case MotionEventActions.Down:
+                    bool isDouble = lastUp != null && e.EventTime - lastUp.EventTime < 300 && DoubleTapListener != null;
+                    down = MotionEvent.Obtain(e); lastX = e.GetX(); lastY = e.GetY(); scrolled = false;
+                    if (isDouble) { DoubleTapListener.OnDoubleTap(down); lastUp = null; }
+                    return listener.OnDown(e);
+                case MotionEventActions.Move:
+                    if (down == null) return false;
+                    float dx = lastX - e.GetX(), dy = lastY - e.GetY();
+                    if (!scrolled && Math.Abs(e.GetX() - down.GetX()) < 8 && Math.Abs(e.GetY() - down.GetY()) < 8) return false;
+                    scrolled = true; lastX = e.GetX(); lastY = e.GetY();
+                    return listener.OnScroll(down, e, dx, dy);
+                case MotionEventActions.Up:
+                    if (down == null) return false;
+                    bool handled;
+                    if (!scrolled && IsLongpressEnabled && e.EventTime - down.DownTime >= 500) { listener.OnLongPress(down); handled = true; }
+                    else if (!scrolled) { handled = listener.OnSingleTapUp(e); DoubleTapListener?.OnSingleTapConfirmed(e); }
+                    else
+                    {
+                        float t = Math.Max(1, e.EventTime - down.EventTime) / 1000f;
+                        handled = listener.OnFling(down, e, (e.GetX() - down.GetX()) / t, (e.GetY() - down.GetY()) / t);
+                    }
+                    lastUp = MotionEvent.Obtain(e); down = null;
+                    return handled;
+                case MotionEventActions.Cancel:
+                    down = null;
+                    return false;
+            }
+            return false;
+        }
+
+        public interface IOnGestureListener : IJavaObject
+        {
+            bool OnDown(MotionEvent e);
+            bool OnFling(MotionEvent e1, MotionEvent e2, float velocityX, float velocityY);
+            void OnLongPress(MotionEvent e);
+            bool OnScroll(MotionEvent e1, MotionEvent e2, float distanceX, float distanceY);
+            void OnShowPress(MotionEvent e);
+            bool OnSingleTapUp(MotionEvent e);
+        }
+
+        public interface IOnDoubleTapListener : IJavaObject
+        {
+            bool OnDoubleTap(MotionEvent e);
+            bool OnDoubleTapEvent(MotionEvent e);
+            bool OnSingleTapConfirmed(MotionEvent e);
+        }
+
+        public class SimpleOnGestureListener : Java.Lang.Object, IOnGestureListener, IOnDoubleTapListener
+        {
+            public virtual bool OnDown(MotionEvent e) => false;
+            public virtual bool OnFling(MotionEvent e1, MotionEvent e2, float velocityX, float velocityY) => false;
+            public virtual void OnLongPress(MotionEvent e) { }
+            public virtual bool OnScroll(MotionEvent e1, MotionEvent e2, float distanceX, float distanceY) => false;
+            public virtual void OnShowPress(MotionEvent e) { }
+            public virtual bool OnSingleTapUp(MotionEvent e) => false;
+            public virtual bool OnDoubleTap(MotionEvent e) => false;
+            public virtual bool OnDoubleTapEvent(MotionEvent e) => false;
+            public virtual bool OnSingleTapConfirmed(MotionEvent e) => false;
+        }
+    }
+
+    /// <summary>Pinch scaling; with a single pointer there is no scale, so it reports none.</summary>
+    public class ScaleGestureDetector : Java.Lang.Object
+    {
+        readonly IOnScaleGestureListener listener;
+        public ScaleGestureDetector(Context context, IOnScaleGestureListener listener) { this.listener = listener; }
+        public float ScaleFactor { get; private set; } = 1;
+        public float FocusX { get; private set; }
+        public float FocusY { get; private set; }
+        public bool IsInProgress { get; private set; }
+        public bool OnTouchEvent(MotionEvent e) { FocusX = e.GetX(); FocusY = e.GetY(); return false; }
+
+        public interface IOnScaleGestureListener : IJavaObject
+        {
+            bool OnScale(ScaleGestureDetector detector);
+            bool OnScaleBegin(ScaleGestureDetector detector);
+            void OnScaleEnd(ScaleGestureDetector detector);
+        }
+
+        public class SimpleOnScaleGestureListener : Java.Lang.Object, IOnScaleGestureListener
+        {
+            public virtual bool OnScale(ScaleGestureDetector detector) => false;
+            public virtual bool OnScaleBegin(ScaleGestureDetector detector) => true;
+            public virtual void OnScaleEnd(ScaleGestureDetector detector) { }
+        }
+    }
+}

@@ -1,0 +1,416 @@
+// Stands in for AndroidX Core (AndroidX.Core.*): compat helpers forwarding to the framework
+// stand-ins, the notification builder, window insets and the nested scroll view.
+using System;
+using System.Collections.Generic;
+using Android.App;
+using Android.Content;
+using Android.Content.Res;
+using Android.Graphics;
+using Android.Graphics.Drawables;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+
+namespace AndroidX.Core.Content
+{
+    public static class ContextCompat
+    {
+        public static Drawable GetDrawable(Context context, int id) => context.GetDrawable(id);
+        public static Color GetColor(Context context, int id) => context.GetColor(id);
+        public static int GetColorInt(Context context, int id) => context.GetColor(id).ToArgb();
+        public static ColorStateList GetColorStateList(Context context, int id) => context.GetColorStateList(id);
+        public static Android.Content.PM.Permission CheckSelfPermission(Context context, string permission) => context.CheckSelfPermission(permission);
+        public static Java.Util.Concurrent.IExecutor GetMainExecutor(Context context) => new Java.Util.Concurrent.HandlerExecutor(new Handler(Looper.MainLooper));
+        public static void StartForegroundService(Context context, Intent intent) => context.StartForegroundService(intent);
+        public static Java.IO.File[] GetExternalFilesDirs(Context context, string type) => new[] { context.GetExternalFilesDir(type) };
+        public static Java.Lang.Object GetSystemService(Context context, Java.Lang.Class serviceClass) => context.GetSystemService(serviceClass);
+    }
+
+    /// <summary>Content URIs for app files: content://authority/path-under-data.</summary>
+    public class FileProvider : ContentProvider
+    {
+        public static Android.Net.Uri GetUriForFile(Context context, string authority, Java.IO.File file)
+        {
+            var rel = System.IO.Path.GetRelativePath(Context.HostDataDirectory, file.AbsolutePath).Replace('\\', '/');
+            return Android.Net.Uri.Parse("content://" + authority + "/" + Uri.EscapeDataString(rel).Replace("%2F", "/"));
+        }
+
+        public override bool OnCreate() => true;
+        public override Android.Database.ICursor Query(Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder) => null;
+        public override string GetType(Android.Net.Uri uri) => "application/octet-stream";
+        public override Android.Net.Uri Insert(Android.Net.Uri uri, ContentValues values) => null;
+        public override int Delete(Android.Net.Uri uri, string selection, string[] selectionArgs) => 0;
+        public override int Update(Android.Net.Uri uri, ContentValues values, string selection, string[] selectionArgs) => 0;
+    }
+}
+
+namespace AndroidX.Core.Content.Resources
+{
+    public static class ResourcesCompat
+    {
+        public static Drawable GetDrawable(Android.Content.Res.Resources res, int id, Android.Content.Res.Resources.Theme theme) => res.GetDrawable(id, theme);
+        public static Color GetColor(Android.Content.Res.Resources res, int id, Android.Content.Res.Resources.Theme theme) => res.GetColor(id, theme);
+        public static ColorStateList GetColorStateList(Android.Content.Res.Resources res, int id, Android.Content.Res.Resources.Theme theme) => res.GetColorStateList(id, theme);
+        public static float GetFloat(Android.Content.Res.Resources res, int id) => res.GetFraction(id, 1, 1);
+        public static Typeface GetFont(Context context, int id) => Typeface.Default;
+    }
+}
+
+namespace AndroidX.Core.Graphics
+{
+    public static class ColorUtils
+    {
+        public static int SetAlphaComponent(int color, int alpha) => (color & 0x00FFFFFF) | (alpha << 24);
+        public static int BlendARGB(int color1, int color2, float ratio)
+        {
+            float inv = 1 - ratio;
+            return Color.Argb((int)(Color.GetAlphaComponent(color1) * inv + Color.GetAlphaComponent(color2) * ratio), (int)(Color.GetRedComponent(color1) * inv + Color.GetRedComponent(color2) * ratio),
+                (int)(Color.GetGreenComponent(color1) * inv + Color.GetGreenComponent(color2) * ratio), (int)(Color.GetBlueComponent(color1) * inv + Color.GetBlueComponent(color2) * ratio));
+        }
+        public static double CalculateLuminance(int color)
+        {
+            static double Lin(int c) { var v = c / 255.0; return v < 0.03928 ? v / 12.92 : Math.Pow((v + 0.055) / 1.055, 2.4); }
+            return 0.2126 * Lin(Color.GetRedComponent(color)) + 0.7152 * Lin(Color.GetGreenComponent(color)) + 0.0722 * Lin(Color.GetBlueComponent(color));
+        }
+        public static int CompositeColors(int foreground, int background) => BlendARGB(background, foreground, Color.GetAlphaComponent(foreground) / 255f) | unchecked((int)0xFF000000);
+    }
+
+    public sealed class Insets : Java.Lang.Object
+    {
+        Insets(int left, int top, int right, int bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
+        public static Insets None { get; } = new Insets(0, 0, 0, 0);
+        public static Insets Of(int left, int top, int right, int bottom) => new Insets(left, top, right, bottom);
+        public int Left { get; }
+        public int Top { get; }
+        public int Right { get; }
+        public int Bottom { get; }
+    }
+}
+
+namespace AndroidX.Core.Graphics.Drawable
+{
+    public static class DrawableCompat
+    {
+        public static Android.Graphics.Drawables.Drawable Wrap(Android.Graphics.Drawables.Drawable drawable) => drawable;
+        public static void SetTint(Android.Graphics.Drawables.Drawable drawable, int tint) => drawable.SetTint(tint);
+        public static void SetTintList(Android.Graphics.Drawables.Drawable drawable, ColorStateList tint) => drawable.SetTintList(tint);
+        public static void SetTintMode(Android.Graphics.Drawables.Drawable drawable, PorterDuff.Mode mode) => drawable.SetTintMode(mode);
+        public static Android.Graphics.Drawables.Drawable Unwrap(Android.Graphics.Drawables.Drawable drawable) => drawable;
+    }
+
+    public static class DrawableKt
+    {
+        public static Bitmap ToBitmap(Android.Graphics.Drawables.Drawable drawable, int width, int height, Bitmap.Config config)
+        {
+            var b = Bitmap.CreateBitmap(width, height, config ?? Bitmap.Config.Argb8888);
+            var old = drawable.CopyBounds();
+            drawable.SetBounds(0, 0, width, height);
+            drawable.Draw(new Canvas(b));
+            drawable.Bounds = old;
+            return b;
+        }
+    }
+}
+
+namespace AndroidX.Core.View
+{
+    using Android.Views;
+
+    public interface IOnApplyWindowInsetsListener : IJavaObject { WindowInsetsCompat OnApplyWindowInsets(Android.Views.View v, WindowInsetsCompat insets); }
+    public interface IViewPropertyAnimatorListener : IJavaObject
+    {
+        void OnAnimationStart(Android.Views.View view);
+        void OnAnimationEnd(Android.Views.View view);
+        void OnAnimationCancel(Android.Views.View view);
+    }
+
+    public sealed class WindowInsetsCompat : Java.Lang.Object
+    {
+        readonly Dictionary<int, AndroidX.Core.Graphics.Insets> insets = new();
+        WindowInsetsCompat() { }
+        public static WindowInsetsCompat Consumed { get; } = new WindowInsetsCompat();
+        public AndroidX.Core.Graphics.Insets GetInsets(int typeMask) { var r = AndroidX.Core.Graphics.Insets.None; foreach (var kv in insets) if ((kv.Key & typeMask) != 0) r = kv.Value; return r; }
+        public bool IsVisible(int typeMask) => typeMask != Type.Ime();
+        public int SystemWindowInsetLeft => GetInsets(Type.SystemBars()).Left;
+        public int SystemWindowInsetTop => GetInsets(Type.SystemBars()).Top;
+        public int SystemWindowInsetRight => GetInsets(Type.SystemBars()).Right;
+        public int SystemWindowInsetBottom => GetInsets(Type.SystemBars()).Bottom;
+        public WindowInsets ToWindowInsets() => new WindowInsets(SystemWindowInsetLeft, SystemWindowInsetTop, SystemWindowInsetRight, SystemWindowInsetBottom);
+        public static WindowInsetsCompat ToWindowInsetsCompat(WindowInsets insets) => new Builder().SetInsets(Type.SystemBars(), AndroidX.Core.Graphics.Insets.Of(insets.SystemWindowInsetLeft, insets.SystemWindowInsetTop, insets.SystemWindowInsetRight, insets.SystemWindowInsetBottom)).Build();
+
+        public sealed class Builder : Java.Lang.Object
+        {
+            readonly WindowInsetsCompat result = new();
+            public Builder() { }
+            public Builder(WindowInsetsCompat insets) { foreach (var kv in insets.insets) result.insets[kv.Key] = kv.Value; }
+            public Builder SetInsets(int typeMask, AndroidX.Core.Graphics.Insets insets) { result.insets[typeMask] = insets; return this; }
+            public Builder SetSystemWindowInsets(AndroidX.Core.Graphics.Insets insets) => SetInsets(Type.SystemBars(), insets);
+            public WindowInsetsCompat Build() => result;
+        }
+
+        public static class Type
+        {
+            public static int StatusBars() => 1;
+            public static int NavigationBars() => 2;
+            public static int Ime() => 8;
+            public static int SystemBars() => 7;
+            public static int DisplayCutout() => 128;
+            public static int SystemGestures() => 16;
+        }
+    }
+
+    /// <summary>Property animation via the framework animator stand-in.</summary>
+    public sealed class ViewPropertyAnimatorCompat : Java.Lang.Object
+    {
+        readonly Android.Views.View view;
+        readonly ViewPropertyAnimator animator;
+        internal ViewPropertyAnimatorCompat(Android.Views.View view) { this.view = view; animator = view.Animate(); }
+        public ViewPropertyAnimatorCompat Alpha(float value) { animator.Alpha(value); return this; }
+        public ViewPropertyAnimatorCompat TranslationX(float value) { animator.TranslationX(value); return this; }
+        public ViewPropertyAnimatorCompat TranslationY(float value) { animator.TranslationY(value); return this; }
+        public ViewPropertyAnimatorCompat ScaleX(float value) { animator.ScaleX(value); return this; }
+        public ViewPropertyAnimatorCompat ScaleY(float value) { animator.ScaleY(value); return this; }
+        public ViewPropertyAnimatorCompat SetDuration(long value) { animator.SetDuration(value); return this; }
+        public ViewPropertyAnimatorCompat SetStartDelay(long value) { animator.SetStartDelay(value); return this; }
+        public ViewPropertyAnimatorCompat SetInterpolator(Android.Views.Animations.IInterpolator value) { animator.SetInterpolator(value); return this; }
+        public ViewPropertyAnimatorCompat WithEndAction(Action action) { animator.WithEndAction(action); return this; }
+        public ViewPropertyAnimatorCompat WithStartAction(Action action) { animator.WithStartAction(action); return this; }
+        public ViewPropertyAnimatorCompat SetListener(IViewPropertyAnimatorListener listener)
+        {
+            animator.WithStartAction(() => listener?.OnAnimationStart(view)).WithEndAction(() => listener?.OnAnimationEnd(view));
+            return this;
+        }
+        public void Start() => animator.Start();
+        public void Cancel() => animator.Cancel();
+    }
+
+    public static class ViewCompat
+    {
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Android.Views.View, IOnApplyWindowInsetsListener> insetListeners = new();
+
+        public static ViewPropertyAnimatorCompat Animate(Android.Views.View view) => new ViewPropertyAnimatorCompat(view);
+        public static void SetTranslationZ(Android.Views.View view, float translationZ) => view.TranslationZ = translationZ;
+        public static float GetTranslationZ(Android.Views.View view) => view.TranslationZ;
+        public static void SetElevation(Android.Views.View view, float elevation) => view.Elevation = elevation;
+        public static float GetElevation(Android.Views.View view) => view.Elevation;
+        public static void SetBackgroundTintList(Android.Views.View view, ColorStateList tintList) => view.BackgroundTintList = tintList;
+        public static void RequestApplyInsets(Android.Views.View view) => view.RequestApplyInsets();
+        public static void SetOnApplyWindowInsetsListener(Android.Views.View view, IOnApplyWindowInsetsListener listener) { insetListeners.Remove(view); if (listener != null) insetListeners.Add(view, listener); }
+        public static bool IsAttachedToWindow(Android.Views.View view) => view.IsAttachedToWindow;
+        public static bool IsLaidOut(Android.Views.View view) => view.IsLaidOut;
+        public static int GenerateViewId() => Android.Views.View.GenerateViewId();
+        public static void PostOnAnimation(Android.Views.View view, Action action) => view.Post(action);
+        public static void SetNestedScrollingEnabled(Android.Views.View view, bool enabled) { }
+        public static bool StartDragAndDrop(Android.Views.View v, ClipData data, Android.Views.View.DragShadowBuilder shadowBuilder, Java.Lang.Object localState, int flags) => v.StartDragAndDrop(data, shadowBuilder, localState, flags);
+        public static void UpdateDragShadow(Android.Views.View v, Android.Views.View.DragShadowBuilder shadowBuilder) => v.UpdateDragShadow(shadowBuilder);
+
+        /// <summary>Insets as the host runner delivers them to a view's registered listener.</summary>
+        public static WindowInsetsCompat DispatchApplyWindowInsets(Android.Views.View view, WindowInsetsCompat insets)
+            => insetListeners.TryGetValue(view, out var l) ? l.OnApplyWindowInsets(view, insets) : insets;
+    }
+
+    public static class WindowCompat
+    {
+        public static void SetDecorFitsSystemWindows(Window window, bool decorFitsSystemWindows) => window.SetDecorFitsSystemWindows(decorFitsSystemWindows);
+        public static WindowInsetsControllerCompat GetInsetsController(Window window, Android.Views.View view) => new WindowInsetsControllerCompat();
+    }
+
+    public sealed class WindowInsetsControllerCompat : Java.Lang.Object
+    {
+        public bool AppearanceLightStatusBars { get; set; }
+        public bool AppearanceLightNavigationBars { get; set; }
+        public void Show(int types) { }
+        public void Hide(int types) { }
+    }
+
+    public static class MenuItemCompat
+    {
+        public static void SetIconTintList(IMenuItem item, ColorStateList tint) { }
+        public static void SetContentDescription(IMenuItem item, string contentDescription) { }
+    }
+
+    public class GestureDetectorCompat : Java.Lang.Object
+    {
+        readonly GestureDetector detector;
+        public GestureDetectorCompat(Context context, GestureDetector.IOnGestureListener listener) { detector = new GestureDetector(context, listener); }
+        public bool OnTouchEvent(MotionEvent e) => detector.OnTouchEvent(e);
+        public bool IsLongpressEnabled { get => detector.IsLongpressEnabled; set => detector.IsLongpressEnabled = value; }
+    }
+}
+
+namespace AndroidX.Core.Widget
+{
+    using Android.Widget;
+
+    public class NestedScrollView : FrameLayout
+    {
+        public NestedScrollView(Context context) : base(context) { }
+        public NestedScrollView(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
+        public NestedScrollView(Context context, Android.Util.IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        protected NestedScrollView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        public bool FillViewport { get; set; }
+        public bool SmoothScrollingEnabled { get; set; } = true;
+        public void SmoothScrollTo(int x, int y) => ScrollTo(x, y);
+        public void SmoothScrollBy(int dx, int dy) => ScrollBy(dx, dy);
+        public bool FullScroll(FocusSearchDirection direction) { ScrollTo(0, direction == FocusSearchDirection.Down ? Math.Max(0, (GetChildAt(0)?.Height ?? 0) - Height) : 0); return true; }
+        public override bool CanScrollVertically(int direction) => direction < 0 ? ScrollY > 0 : ScrollY < Math.Max(0, (GetChildAt(0)?.Height ?? 0) - Height);
+    }
+
+    public static class TextViewCompat
+    {
+        public static void SetTextAppearance(TextView textView, int resId) => textView.SetTextAppearance(resId);
+        public static void SetCompoundDrawableTintList(TextView textView, ColorStateList tint) => textView.CompoundDrawableTintList = tint;
+        public static void SetAutoSizeTextTypeWithDefaults(TextView textView, int autoSizeTextType) { }
+        public static void SetAutoSizeTextTypeUniformWithConfiguration(TextView textView, int min, int max, int step, int unit) { }
+    }
+
+    public static class ImageViewCompat
+    {
+        public static void SetImageTintList(ImageView view, ColorStateList tintList) => view.ImageTintList = tintList;
+        public static ColorStateList GetImageTintList(ImageView view) => view.ImageTintList;
+    }
+}
+
+namespace AndroidX.Core.App
+{
+    public abstract class SharedElementCallback : Java.Lang.Object
+    {
+        public virtual void OnMapSharedElements(IList<string> names, IDictionary<string, Android.Views.View> sharedElements) { }
+        public virtual void OnSharedElementStart(IList<string> sharedElementNames, IList<Android.Views.View> sharedElements, IList<Android.Views.View> sharedElementSnapshots) { }
+        public virtual void OnSharedElementEnd(IList<string> sharedElementNames, IList<Android.Views.View> sharedElements, IList<Android.Views.View> sharedElementSnapshots) { }
+    }
+
+    public static class ActivityCompat
+    {
+        public static void RequestPermissions(Android.App.Activity activity, string[] permissions, int requestCode) => activity.RequestPermissions(permissions, requestCode);
+        public static bool ShouldShowRequestPermissionRationale(Android.App.Activity activity, string permission) => activity.ShouldShowRequestPermissionRationale(permission);
+        public static void FinishAfterTransition(Android.App.Activity activity) => activity.Finish();
+        public static void StartPostponedEnterTransition(Android.App.Activity activity) { }
+        public static void PostponeEnterTransition(Android.App.Activity activity) { }
+        public static void SetExitSharedElementCallback(Android.App.Activity activity, SharedElementCallback callback) { }
+        public static void SetEnterSharedElementCallback(Android.App.Activity activity, SharedElementCallback callback) { }
+    }
+
+    public static class ActivityOptionsCompat
+    {
+        public static Bundle MakeSceneTransitionAnimation(Android.App.Activity activity, Android.Views.View sharedElement, string sharedElementName) => new Bundle();
+    }
+
+    public class NotificationManagerCompat : Java.Lang.Object
+    {
+        readonly NotificationManager manager;
+        NotificationManagerCompat(Context context) { manager = (NotificationManager)context.GetSystemService(Context.NotificationService); }
+        public static NotificationManagerCompat From(Context context) => new NotificationManagerCompat(context);
+        public void Notify(int id, Notification notification) => manager.Notify(id, notification);
+        public void Notify(string tag, int id, Notification notification) => manager.Notify(tag, id, notification);
+        public void Cancel(int id) => manager.Cancel(id);
+        public void Cancel(string tag, int id) => manager.Cancel(tag, id);
+        public void CancelAll() => manager.CancelAll();
+        public bool AreNotificationsEnabled() => manager.AreNotificationsEnabled();
+    }
+
+    public static class NotificationCompat
+    {
+        public const int PriorityMin = -2, PriorityLow = -1, PriorityDefault = 0, PriorityHigh = 1, PriorityMax = 2;
+        public const int VisibilityPublic = 1, VisibilityPrivate = 0, VisibilitySecret = -1;
+        public const int DefaultAll = -1, DefaultSound = 1, DefaultVibrate = 2, DefaultLights = 4;
+        public const string CategoryReminder = "reminder", CategoryEvent = "event", CategoryAlarm = "alarm", CategoryMessage = "msg";
+
+        /// <summary>Builds the framework notification stand-in from the values set.</summary>
+        public class Builder : Java.Lang.Object
+        {
+            readonly Notification n = new();
+            public Builder(Context context) { Context = context; }
+            public Builder(Context context, string channelId) : this(context) { n.ChannelId = channelId; }
+            public Context Context { get; }
+            public Builder SetContentTitle(string title) { n.Title = title; return this; }
+            public Builder SetContentTitle(Java.Lang.ICharSequence title) { n.Title = title?.ToString(); return this; }
+            public Builder SetContentText(string text) { n.Text = text; return this; }
+            public Builder SetContentText(Java.Lang.ICharSequence text) { n.Text = text?.ToString(); return this; }
+            public Builder SetSubText(string text) { n.SubText = text; return this; }
+            public Builder SetTicker(string text) { n.Ticker = text; return this; }
+            public Builder SetSmallIcon(int icon) { n.SmallIconResource = icon; return this; }
+            public Builder SetLargeIcon(Bitmap icon) { n.LargeIcon = icon; return this; }
+            public Builder SetContentIntent(PendingIntent intent) { n.ContentIntent = intent; return this; }
+            public Builder SetDeleteIntent(PendingIntent intent) { n.DeleteIntent = intent; return this; }
+            public Builder SetAutoCancel(bool autoCancel) => Flag(NotificationFlags.AutoCancel, autoCancel);
+            public Builder SetOngoing(bool ongoing) => Flag(NotificationFlags.OngoingEvent, ongoing);
+            public Builder SetOnlyAlertOnce(bool onlyAlertOnce) => Flag(NotificationFlags.OnlyAlertOnce, onlyAlertOnce);
+            Builder Flag(NotificationFlags f, bool on) { n.Flags = on ? n.Flags | f : n.Flags & ~f; return this; }
+            public Builder SetPriority(int priority) { n.Priority = (NotificationPriority)priority; return this; }
+            public Builder SetVisibility(int visibility) { n.Visibility = (NotificationVisibility)visibility; return this; }
+            public Builder SetDefaults(int defaults) { n.Defaults = (NotificationDefaults)defaults; return this; }
+            public Builder SetWhen(long when) { n.When = when; return this; }
+            public Builder SetShowWhen(bool show) => this;
+            public Builder SetColor(int argb) { n.Color = new Color(argb); return this; }
+            public Builder SetNumber(int number) { n.Number = number; return this; }
+            public Builder SetGroup(string groupKey) { n.Group = groupKey; return this; }
+            public Builder SetGroupSummary(bool isGroupSummary) => Flag(NotificationFlags.GroupSummary, isGroupSummary);
+            public Builder SetCategory(string category) { n.Category = category; return this; }
+            public Builder SetChannelId(string channelId) { n.ChannelId = channelId; return this; }
+            public Builder SetSound(Android.Net.Uri sound) => this;
+            public Builder SetVibrate(long[] pattern) => this;
+            public Builder SetLights(int argb, int onMs, int offMs) => this;
+            public Builder SetProgress(int max, int progress, bool indeterminate) => this;
+            public Builder SetCustomContentView(Android.Widget.RemoteViews contentView) { n.ContentView = contentView; return this; }
+            public Builder SetCustomBigContentView(Android.Widget.RemoteViews contentView) => this;
+            public Builder SetContent(Android.Widget.RemoteViews views) { n.ContentView = views; return this; }
+            public Builder SetStyle(Style style) { style?.Apply(n); return this; }
+            public Builder AddAction(int icon, string title, PendingIntent intent) { n.Actions.Add(new Notification.Action(icon, title, intent)); return this; }
+            public Builder SetExtras(Bundle extras) { n.Extras.PutAll(extras); return this; }
+            public Builder SetForegroundServiceBehavior(int behavior) => this;
+            public Notification Build() => n;
+        }
+
+        public abstract class Style : Java.Lang.Object { internal abstract void Apply(Notification n); }
+
+        public class BigTextStyle : Style
+        {
+            string text, title, summary;
+            public BigTextStyle BigText(string cs) { text = cs; return this; }
+            public BigTextStyle BigText(Java.Lang.ICharSequence cs) { text = cs?.ToString(); return this; }
+            public BigTextStyle SetBigContentTitle(string t) { title = t; return this; }
+            public BigTextStyle SetSummaryText(string t) { summary = t; return this; }
+            internal override void Apply(Notification n) { n.BigText = text; if (title != null) n.Title = title; if (summary != null) n.SubText = summary; }
+        }
+
+        public class InboxStyle : Style
+        {
+            readonly List<string> lines = new();
+            string title, summary;
+            public InboxStyle() { }
+            public InboxStyle(Builder builder) { builder.SetStyle(this); }
+            public InboxStyle AddLine(string cs) { lines.Add(cs); return this; }
+            public InboxStyle AddLine(Java.Lang.ICharSequence cs) { lines.Add(cs?.ToString()); return this; }
+            public InboxStyle SetBigContentTitle(string t) { title = t; return this; }
+            public InboxStyle SetBigContentTitle(Java.Lang.ICharSequence t) { title = t?.ToString(); return this; }
+            public InboxStyle SetSummaryText(string t) { summary = t; return this; }
+            public InboxStyle SetSummaryText(Java.Lang.ICharSequence t) { summary = t?.ToString(); return this; }
+            internal override void Apply(Notification n) { n.Lines.Clear(); n.Lines.AddRange(lines); if (title != null) n.Title = title; if (summary != null) n.SubText = summary; }
+        }
+    }
+}
+
+namespace Java.Util.Concurrent
+{
+    public interface IExecutor : IJavaObject { void Execute(Java.Lang.IRunnable command); }
+
+    internal sealed class HandlerExecutor : Java.Lang.Object, IExecutor
+    {
+        readonly Handler handler;
+        public HandlerExecutor(Handler handler) { this.handler = handler; }
+        public void Execute(Java.Lang.IRunnable command) => handler.Post(command);
+    }
+
+    public sealed class TimeUnit : Java.Lang.Object
+    {
+        readonly long ms;
+        TimeUnit(long ms) { this.ms = ms; }
+        public static TimeUnit Milliseconds { get; } = new TimeUnit(1);
+        public static TimeUnit Seconds { get; } = new TimeUnit(1000);
+        public static TimeUnit Minutes { get; } = new TimeUnit(60000);
+        public static TimeUnit Hours { get; } = new TimeUnit(3600000);
+        public static TimeUnit Days { get; } = new TimeUnit(86400000);
+        public long ToMillis(long duration) => duration * ms;
+    }
+}
