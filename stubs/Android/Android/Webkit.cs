@@ -22,6 +22,23 @@ namespace Android.Webkit
         public virtual void LoadUrl(string url, IDictionary<string, string> additionalHttpHeaders) => LoadUrl(url);
         public virtual void LoadData(string data, string mimeType, string encoding) { LoadedData = data; Url = "about:blank"; }
         public virtual void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl) { LoadedData = data; Url = baseUrl; }
+        public WebSettings Settings { get; } = new WebSettings();
+        public WebViewClient WebViewClient { get; private set; }
+        public WebChromeClient WebChromeClient { get; private set; }
+        public void SetWebViewClient(WebViewClient client) => WebViewClient = client;
+        public void SetWebChromeClient(WebChromeClient client) => WebChromeClient = client;
+        public string Title { get; private set; }
+        public int Progress { get; private set; }
+        public bool CanGoBack() => false;
+        public void GoBack() { }
+        public void Reload() { }
+        public void StopLoading() { }
+        public void Destroy() { }
+        public void ClearCache(bool includeDiskFiles) { }
+        public void ClearHistory() { }
+        public void EvaluateJavascript(string script, IValueCallback resultCallback) => resultCallback?.OnReceiveValue(null);
+        public void AddJavascriptInterface(Java.Lang.Object @object, string name) { }
+        public static void SetWebContentsDebuggingEnabled(bool enabled) { }
     }
 
     public interface IWebResourceRequest : IJavaObject
@@ -49,5 +66,82 @@ namespace Android.Widget
         public AbsoluteLayout(Context context) : base(context) { }
         public AbsoluteLayout(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
         protected AbsoluteLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+    }
+}
+
+namespace Android.Webkit
+{
+    public class WebViewClient : Java.Lang.Object
+    {
+        public virtual bool ShouldOverrideUrlLoading(WebView view, string url) => false;
+        public virtual void OnPageStarted(WebView view, string url, Android.Graphics.Bitmap favicon) { }
+        public virtual void OnPageFinished(WebView view, string url) { }
+        public virtual void OnReceivedError(WebView view, IWebResourceRequest request, WebResourceError error) { }
+        public virtual void OnReceivedSslError(WebView view, SslErrorHandler handler, Android.Net.Http.SslError error) => handler.Cancel();
+        public virtual WebResourceResponse ShouldInterceptRequest(WebView view, IWebResourceRequest request) => null;
+    }
+
+    public abstract class WebResourceError : Java.Lang.Object
+    {
+        public abstract ClientError ErrorCode { get; }
+        public abstract Java.Lang.ICharSequence Description { get; }
+    }
+
+    public enum ClientError { Unknown = -1, HostLookup = -2, Connect = -6, Timeout = -8, FailedSslHandshake = -11 }
+
+    public class SslErrorHandler : Java.Lang.Object
+    {
+        public bool? Proceeded { get; private set; }
+        public virtual void Proceed() => Proceeded = true;
+        public virtual void Cancel() => Proceeded = false;
+    }
+
+    public class WebChromeClient : Java.Lang.Object
+    {
+        public virtual void OnProgressChanged(WebView view, int newProgress) { }
+        public virtual void OnReceivedTitle(WebView view, string title) { }
+    }
+
+    public class WebSettings : Java.Lang.Object
+    {
+        public bool JavaScriptEnabled { get; set; }
+        public bool DomStorageEnabled { get; set; }
+        public bool LoadWithOverviewMode { get; set; }
+        public bool UseWideViewPort { get; set; }
+        public bool BuiltInZoomControls { get; set; }
+        public bool DisplayZoomControls { get; set; }
+        public bool AllowFileAccess { get; set; }
+        public bool SupportZoom { get; set; }
+        public string UserAgentString { get; set; } = "Mozilla/5.0 (Linux; Android 13) AppleWebKit/537.36";
+        public CacheModes CacheMode { get; set; }
+        public int TextZoom { get; set; } = 100;
+        public MixedContentHandling MixedContentMode { get; set; }
+        public void SetSupportZoom(bool support) => SupportZoom = support;
+    }
+
+    public enum CacheModes { Default = -1, Normal = 0, CacheElseNetwork = 1, NoCache = 2, CacheOnly = 3 }
+    public enum MixedContentHandling { AlwaysAllow = 0, NeverAllow = 1, CompatibilityMode = 2 }
+
+    public sealed class CookieManager : Java.Lang.Object
+    {
+        public static CookieManager Instance { get; } = new CookieManager();
+        readonly Dictionary<string, string> cookies = new();
+        public void SetCookie(string url, string value) => cookies[url] = value;
+        public string GetCookie(string url) => cookies.TryGetValue(url, out var v) ? v : null;
+        public void RemoveAllCookies(IValueCallback callback) => cookies.Clear();
+        public void Flush() { }
+        public void SetAcceptCookie(bool accept) { }
+    }
+
+    public interface IValueCallback : IJavaObject { void OnReceiveValue(Java.Lang.Object value); }
+}
+
+namespace Android.Net.Http
+{
+    public class SslError : Java.Lang.Object
+    {
+        public SslError(int error, string url) { PrimaryError = error; Url = url; }
+        public int PrimaryError { get; }
+        public string Url { get; }
     }
 }
