@@ -278,6 +278,10 @@ namespace Android.App
         public string DataHost { get; set; }
         public string DataPath { get; set; }
         public string DataPathPrefix { get; set; }
+        public string DataPathPattern { get; set; }
+        public string[] DataPathPatterns { get; set; }
+        public string[] DataPathPrefixes { get; set; }
+        public string[] DataPaths { get; set; }
         public string DataMimeType { get; set; }
         public string[] DataSchemes { get; set; }
         public string[] DataHosts { get; set; }
