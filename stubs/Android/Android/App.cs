@@ -69,6 +69,7 @@ namespace Android.App
         public ComponentName ComponentName => new ComponentName(this, GetType());
         public ComponentName CallingActivity { get; internal set; }
         public virtual ActionBar ActionBar => null;
+        public virtual Intent ParentActivityIntent => null;
         public int TaskId => 1;
         public Activity Parent => null;
 
@@ -202,9 +203,9 @@ namespace Android.App
         public string Name { get; set; }
         public string Label { get; set; }
         public bool MainLauncher { get; set; }
-        public int Icon { get; set; }
-        public int RoundIcon { get; set; }
-        public int Theme { get; set; }
+        public string Icon { get; set; }
+        public string RoundIcon { get; set; }
+        public string Theme { get; set; }
         public bool Exported { get; set; }
         public bool NoHistory { get; set; }
         public bool Enabled { get; set; } = true;
@@ -242,9 +243,9 @@ namespace Android.App
     {
         public string Name { get; set; }
         public string Label { get; set; }
-        public int Icon { get; set; }
-        public int RoundIcon { get; set; }
-        public int Theme { get; set; }
+        public string Icon { get; set; }
+        public string RoundIcon { get; set; }
+        public string Theme { get; set; }
         public bool AllowBackup { get; set; }
         public Type BackupAgent { get; set; }
         public bool Debuggable { get; set; }
@@ -254,7 +255,7 @@ namespace Android.App
         public bool ExtractNativeLibs { get; set; }
         public bool ResizeableActivity { get; set; }
         public bool UsesCleartextTraffic { get; set; }
-        public int NetworkSecurityConfig { get; set; }
+        public string NetworkSecurityConfig { get; set; }
         public string FullBackupContent { get; set; }
         public bool RestoreAnyVersion { get; set; }
     }

@@ -202,6 +202,7 @@ namespace Android.App
     /// <summary>Keeps the posted notifications and the channels.</summary>
     public class NotificationManager : Java.Lang.Object
     {
+        public static NotificationManager FromContext(Context context) => (NotificationManager)context.GetSystemService(Context.NotificationService);
         public static readonly Dictionary<(string Tag, int Id), Notification> Posted = new();
         public static readonly Dictionary<string, NotificationChannel> Channels = new();
         public static readonly Dictionary<string, NotificationChannelGroup> ChannelGroups = new();
@@ -238,6 +239,16 @@ namespace Android.App
         public void GetMemoryInfo(MemoryInfo outInfo) { outInfo.AvailMem = 1L << 31; outInfo.TotalMem = 1L << 32; }
         public static void GetMyMemoryState(RunningAppProcessInfo outState) => outState.Importance = Importance.Foreground;
         public IList<RunningAppProcessInfo> RunningAppProcesses => new List<RunningAppProcessInfo> { new RunningAppProcessInfo { Pid = Process.MyPid(), Importance = Importance.Foreground } };
+
+        public IList<AppTask> AppTasks => HostActivities.Running.Count == 0 ? new List<AppTask>() : new List<AppTask> { new AppTask() };
+        public static ActivityManager FromContext(Context context) => (ActivityManager)context.GetSystemService(Context.ActivityService);
+
+        /// <summary>The app's one task on the host.</summary>
+        public class AppTask : Java.Lang.Object
+        {
+            public void FinishAndRemoveTask() { foreach (var a in HostActivities.Running.ToArray()) a.Finish(); }
+            public void MoveToFront() { }
+        }
 
         public class MemoryInfo : Java.Lang.Object { public long AvailMem; public long TotalMem; public long Threshold; public bool LowMemory; }
         public class RunningAppProcessInfo : Java.Lang.Object { public int Pid; public string ProcessName; public Importance Importance; }

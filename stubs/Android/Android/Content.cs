@@ -48,6 +48,7 @@ namespace Android.Content
         static readonly PM.PackageManager packageManager = new PM.PackageManager();
         public virtual PM.ApplicationInfo ApplicationInfo => packageManager.GetApplicationInfo(PackageName, 0);
         public virtual Android.OS.Looper MainLooper => Android.OS.Looper.MainLooper;
+        public virtual Java.Lang.ClassLoader ClassLoader => new Java.Lang.ClassLoader();
 
         public virtual Java.IO.File FilesDir => Dir("files");
         public virtual Java.IO.File CacheDir => Dir("cache");

@@ -146,6 +146,10 @@ namespace Android.Graphics.Drawables
         public LayerDrawable(Drawable[] layers) { this.layers = new List<Drawable>(layers ?? Array.Empty<Drawable>()); }
         public int NumberOfLayers => layers.Count;
         public Drawable GetDrawable(int index) => layers[index];
+        readonly Dictionary<int, int> ids = new();
+        public void SetId(int index, int id) => ids[id] = index;
+        public Drawable FindDrawableByLayerId(int id) => ids.TryGetValue(id, out var i) ? layers[i] : null;
+        public bool SetDrawableByLayerId(int id, Drawable drawable) { if (!ids.TryGetValue(id, out var i)) return false; layers[i] = drawable; return true; }
         public override void Draw(Canvas canvas) { foreach (var l in layers) l?.Draw(canvas); }
     }
 

@@ -170,6 +170,11 @@ namespace Android.Content
         public IntentFilter(string action) { AddAction(action); }
         public void AddAction(string action) => actions.Add(action);
         public void AddCategory(string category) => categories.Add(category);
+        readonly List<string> schemes = new();
+        readonly List<(string Host, string Port)> authorities = new();
+        public void AddDataScheme(string scheme) => schemes.Add(scheme);
+        public void AddDataAuthority(string host, string port) => authorities.Add((host, port));
+        public void AddDataType(string type) { }
         public bool HasAction(string action) => actions.Contains(action);
         public int CountActions() => actions.Count;
         public IntentFilterPriority Priority { get; set; }
@@ -225,6 +230,14 @@ namespace Android.Content
         public Java.Lang.Integer GetAsInteger(string key) => values.TryGetValue(key, out var v) && v != null ? new Java.Lang.Integer(Convert.ToInt32(v)) : null;
         public Java.Lang.Long GetAsLong(string key) => values.TryGetValue(key, out var v) && v != null ? new Java.Lang.Long(Convert.ToInt64(v)) : null;
         public ICollection<string> KeySet() => values.Keys;
+        public void Clear() => values.Clear();
+        public void Remove(string key) => values.Remove(key);
+        public Java.Lang.Boolean GetAsBoolean(string key) => values.TryGetValue(key, out var v) && v != null ? new Java.Lang.Boolean(Convert.ToBoolean(v)) : null;
+        public Java.Lang.Double GetAsDouble(string key) => values.TryGetValue(key, out var v) && v != null ? new Java.Lang.Double(Convert.ToDouble(v)) : null;
+        public Java.Lang.Float GetAsFloat(string key) => values.TryGetValue(key, out var v) && v != null ? new Java.Lang.Float(Convert.ToSingle(v)) : null;
+        public Java.Lang.Integer GetAsShort(string key) => GetAsInteger(key);
+        public Java.Lang.Integer GetAsByte(string key) => GetAsInteger(key);
+        public byte[] GetAsByteArray(string key) => values.TryGetValue(key, out var v) ? v as byte[] : null;
         public int Size() => values.Count;
         internal IReadOnlyDictionary<string, object> Values => values;
     }
@@ -264,6 +277,10 @@ namespace Android.Content
         }
 
         public ContentProviderClient AcquireContentProviderClient(Android.Net.Uri uri) { var p = Find(uri); return p == null ? null : new ContentProviderClient(p); }
+        public ContentProviderClient AcquireUnstableContentProviderClient(string name) => AcquireContentProviderClient(name);
+        public ContentProviderClient AcquireUnstableContentProviderClient(Android.Net.Uri uri) => AcquireContentProviderClient(uri);
+        public Android.OS.ParcelFileDescriptor OpenFileDescriptor(Android.Net.Uri uri, string mode)
+            => uri?.Scheme == "file" && System.IO.File.Exists(uri.Path) ? new Android.OS.ParcelFileDescriptor(uri.Path) : throw new Java.IO.FileNotFoundException(uri?.ToString());
         public ContentProviderClient AcquireContentProviderClient(string name) { lock (Providers) return Providers.TryGetValue(name, out var p) ? new ContentProviderClient(p) : null; }
         public void TakePersistableUriPermission(Android.Net.Uri uri, ActivityFlags modeFlags) { }
     }
@@ -387,6 +404,12 @@ namespace Android.OS
         public int DataPosition() => read;
         public void SetDataPosition(int pos) => read = pos;
         public int DataSize() => values.Count;
+        public void Unmarshall(byte[] data, int offset, int length)
+        {
+            values.Clear(); read = 0;
+            var list = System.Text.Json.JsonSerializer.Deserialize<List<string>>(System.Text.Encoding.UTF8.GetString(data, offset, length));
+            if (list != null) values.AddRange(list);
+        }
         public byte[] Marshall() => System.Text.Encoding.UTF8.GetBytes(System.Text.Json.JsonSerializer.Serialize(values.ConvertAll(v => v?.ToString())));
     }
 }

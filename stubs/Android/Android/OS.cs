@@ -6,7 +6,7 @@ using Android.Runtime;
 namespace Android.OS
 {
     [Register("android/os/Bundle", DoNotGenerateAcw = true)]
-    public sealed class Bundle : Java.Lang.Object
+    public sealed class Bundle : Java.Lang.Object, IParcelable
     {
         readonly Dictionary<string, object> values = new();
 
@@ -21,6 +21,10 @@ namespace Android.OS
         public void Clear() => values.Clear();
         public void PutAll(Bundle other) { if (other != null) foreach (var kv in other.values) values[kv.Key] = kv.Value; }
         public Java.Lang.Object Get(string key) => values.TryGetValue(key, out var v) ? v as Java.Lang.Object : null;
+        public Java.Lang.ClassLoader ClassLoader { get; private set; }
+        public void SetClassLoader(Java.Lang.ClassLoader loader) => ClassLoader = loader;
+        public void PutSparseParcelableArray(string key, Android.Util.SparseArray value) => values[key] = value;
+        public Android.Util.SparseArray GetSparseParcelableArray(string key) => Read<Android.Util.SparseArray>(key, null);
 
         T Read<T>(string key, T fallback) => values.TryGetValue(key, out var v) && v is T t ? t : fallback;
 
@@ -256,5 +260,16 @@ namespace Android.OS
             System.IO.Directory.CreateDirectory(path);
             return new Java.IO.File(path);
         }
+    }
+}
+
+namespace Android.OS
+{
+    public sealed class ParcelFileDescriptor : Java.Lang.Object
+    {
+        internal ParcelFileDescriptor(string path) { FileDescriptor = new Java.IO.FileDescriptor(path); }
+        public Java.IO.FileDescriptor FileDescriptor { get; }
+        public long StatSize => new System.IO.FileInfo(FileDescriptor.Path).Length;
+        public void Close() { }
     }
 }

@@ -12,7 +12,7 @@ namespace Android.Content.PM
     public enum LaunchMode { Multiple = 0, SingleTop = 1, SingleTask = 2, SingleInstance = 3 }
     public enum DocumentLaunchMode { None = 0, IntoExisting = 1, Always = 2, Never = 3 }
     [Flags] public enum ForegroundService { TypeNone = 0, TypeDataSync = 1, TypeMediaPlayback = 2, TypeLocation = 8, TypeShortService = 2048 }
-    [Flags] public enum PackageInfoFlags { Activities = 1, Receivers = 2, Services = 4, MetaData = 128, Signatures = 64 }
+    [Flags] public enum PackageInfoFlags { Activities = 1, Receivers = 2, Services = 4, MetaData = 128, Signatures = 64, MatchAll = 131072, MatchDefaultOnly = 65536 }
     [Flags] public enum ApplicationInfoFlags { Debuggable = 2, System = 1 }
     public enum ComponentEnabledState { Default = 0, Enabled = 1, Disabled = 2 }
     [Flags] public enum ComponentEnableOption { DontKillApp = 1 }
@@ -31,6 +31,7 @@ namespace Android.Content.PM
         public int TargetSdkVersion = 33;
         public int MinSdkVersion = 24;
         public string SourceDir;
+        public int Theme;
     }
 
     public class PackageInfo : Java.Lang.Object
@@ -66,6 +67,7 @@ namespace Android.Content.PM
         public ApplicationInfo GetApplicationInfo(string packageName, int flags) => new ApplicationInfo { PackageName = packageName, Name = packageName, DataDir = Context.HostDataDirectory };
         public Intent GetLaunchIntentForPackage(string packageName) => packageName == Context.HostPackageName ? new Intent(Intent.ActionMain).AddCategory(Intent.CategoryLauncher).SetPackage(packageName) : null;
         public bool HasSystemFeature(string name) => false;
+        public ActivityInfo GetActivityInfo(ComponentName component, PackageInfoFlags flags) => new ActivityInfo { Name = component.ClassName, PackageName = component.PackageName };
         public ResolveInfo ResolveActivity(Intent intent, PackageInfoFlags flags) => null;
         public IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags) => new List<ResolveInfo>();
         public void SetComponentEnabledSetting(ComponentName componentName, ComponentEnabledState newState, ComponentEnableOption flags) { lock (componentStates) componentStates[componentName.FlattenToString()] = newState; }

@@ -143,6 +143,7 @@ namespace Android.Text
     {
         public SpannedString(Java.Lang.ICharSequence source) : base(source) { }
         public SpannedString(string source) : base(source) { }
+        public static SpannedString ValueOf(Java.Lang.ICharSequence source) => source as SpannedString ?? new SpannedString(source);
     }
 
     public class SpannableStringBuilder : SpannableStringInternal, IEditable, Java.Lang.IAppendable
@@ -246,6 +247,7 @@ namespace Android.Text
         public float GetLineRight(int line) => GetLineWidth(line);
         public float GetPrimaryHorizontal(int offset) { var l = GetLineForOffset(offset); return Paint.MeasureText(Text.ToString(), Lines[l].Start, Math.Min(offset, Text.Length())); }
         public int GetEllipsisCount(int line) => 0;
+        public int GetEllipsisStart(int line) => 0;
         public virtual void Draw(Canvas canvas) { }
         public static float GetDesiredWidth(Java.Lang.ICharSequence source, TextPaint paint) => paint.MeasureText(source?.ToString());
         public static float GetDesiredWidth(string source, TextPaint paint) => paint.MeasureText(source);
@@ -274,6 +276,7 @@ namespace Android.Text
             public Builder SetBreakStrategy(int breakStrategy) => this;
             public Builder SetHyphenationFrequency(int hyphenationFrequency) => this;
             public Builder SetTextDirection(TextDirectionHeuristic textDir) => this;
+            public Builder SetUseLineSpacingFromFallbacks(bool useLineSpacingFromFallbacks) => this;
             public StaticLayout Build() => new StaticLayout(text, paint, width, align, mult, add, true);
         }
     }
@@ -465,9 +468,25 @@ namespace Android.Text.Method
         public static IMovementMethod Instance { get; } = new ScrollingMovementMethod();
     }
 
+    /// <summary>Cursor moves in editable text; each answers whether it moved.</summary>
     public class ArrowKeyMovementMethod : BaseMovementMethod
     {
         public static IMovementMethod Instance { get; } = new ArrowKeyMovementMethod();
+        public virtual void Initialize(Android.Widget.TextView widget, ISpannable text) { }
+        public virtual void OnTakeFocus(Android.Widget.TextView view, ISpannable text, Android.Views.FocusSearchDirection dir) { }
+        protected virtual bool HandleMovementKey(Android.Widget.TextView widget, ISpannable buffer, Android.Views.Keycode keyCode, int movementMetaState, Android.Views.KeyEvent e) => keyCode switch
+        {
+            Android.Views.Keycode.DpadLeft => Left(widget, buffer),
+            Android.Views.Keycode.DpadRight => Right(widget, buffer),
+            Android.Views.Keycode.DpadUp => Up(widget, buffer),
+            Android.Views.Keycode.DpadDown => Down(widget, buffer),
+            _ => false,
+        };
+        protected virtual bool Left(Android.Widget.TextView widget, ISpannable buffer) => widget is Android.Widget.EditText e && e.SelectionStart > 0 && Move(e, e.SelectionStart - 1);
+        protected virtual bool Right(Android.Widget.TextView widget, ISpannable buffer) => widget is Android.Widget.EditText e && e.SelectionEnd < e.Length() && Move(e, e.SelectionEnd + 1);
+        protected virtual bool Up(Android.Widget.TextView widget, ISpannable buffer) => widget is Android.Widget.EditText e && e.SelectionStart > 0 && Move(e, 0);
+        protected virtual bool Down(Android.Widget.TextView widget, ISpannable buffer) => widget is Android.Widget.EditText e && e.SelectionEnd < e.Length() && Move(e, e.Length());
+        static bool Move(Android.Widget.EditText e, int to) { e.SetSelection(to); return true; }
     }
 
     /// <summary>A tap on a ClickableSpan runs its OnClick.</summary>

@@ -80,6 +80,10 @@ namespace Android.Views
         public bool IsCanceled => false;
         public bool IsShiftPressed => false;
         public bool IsCtrlPressed => false;
+        public MetaKeyStates MetaState { get; set; }
+        public bool HasNoModifiers() => MetaState == 0;
+        public static bool MetaStateHasNoModifiers(MetaKeyStates metaState) => metaState == 0;
+        public static bool MetaStateHasNoModifiers(int metaState) => metaState == 0;
         public long EventTime { get; } = Android.OS.SystemClock.UptimeMillis();
     }
 
@@ -246,6 +250,7 @@ namespace Android.Content
         public void AddItem(Item item) => items.Add(item);
         public static ClipData NewPlainText(string label, string text) => new ClipData(label, new[] { ClipDescription.MimetypeTextPlain }, new Item(text));
         public static ClipData NewPlainText(string label, Java.Lang.ICharSequence text) => NewPlainText(label, text?.ToString());
+        public static ClipData NewIntent(string label, Intent intent) => new ClipData(label, new[] { "text/vnd.android.intent" }, new Item(intent));
         public static ClipData NewUri(ContentResolver resolver, string label, Android.Net.Uri uri) => new ClipData(label, new[] { "text/uri-list" }, new Item(uri));
 
         public class Item : Java.Lang.Object
@@ -277,6 +282,8 @@ namespace Android.Views
         public bool IsLongpressEnabled { get; set; } = true;
         public IOnDoubleTapListener DoubleTapListener { get; private set; }
         public void SetOnDoubleTapListener(IOnDoubleTapListener l) => DoubleTapListener = l;
+
+        public bool OnGenericMotionEvent(MotionEvent e) => false;
 
         public bool OnTouchEvent(MotionEvent e)
         {

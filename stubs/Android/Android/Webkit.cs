@@ -53,6 +53,11 @@ namespace Android.Webkit
     public class WebResourceResponse : Java.Lang.Object
     {
         public WebResourceResponse(string mimeType, string encoding, System.IO.Stream data) { MimeType = mimeType; Encoding = encoding; Data = data; }
+        public WebResourceResponse(string mimeType, string encoding, int statusCode, string reasonPhrase, IDictionary<string, string> responseHeaders, System.IO.Stream data) : this(mimeType, encoding, data) { StatusCode = statusCode; ReasonPhrase = reasonPhrase; ResponseHeaders = responseHeaders; }
+        public int StatusCode { get; private set; } = 200;
+        public string ReasonPhrase { get; private set; } = "OK";
+        public IDictionary<string, string> ResponseHeaders { get; set; }
+        public void SetStatusCodeAndReasonPhrase(int statusCode, string reasonPhrase) { StatusCode = statusCode; ReasonPhrase = reasonPhrase; }
         public string MimeType { get; set; }
         public string Encoding { get; set; }
         public System.IO.Stream Data { get; set; }

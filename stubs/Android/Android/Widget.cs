@@ -13,6 +13,7 @@ namespace Android.Widget
         public FrameLayout(Context context) : base(context) { }
         public FrameLayout(Context context, Util.IAttributeSet attrs) : base(context, attrs) { }
         public FrameLayout(Context context, Util.IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        public FrameLayout(Context context, Util.IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { }
         protected FrameLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public new class LayoutParams : MarginLayoutParams
@@ -46,6 +47,16 @@ namespace Android.Widget
         public TextView(Context context) : base(context) { }
         public TextView(Context context, Util.IAttributeSet attrs) : base(context, attrs) { }
         public TextView(Context context, Util.IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        public TextView(Context context, Util.IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { }
+        public PaintFlags PaintFlags { get => Paint.Flags; set => Paint.Flags = value; }
+        public int TotalPaddingTop => PaddingTop;
+        public int TotalPaddingBottom => PaddingBottom;
+        public int TotalPaddingLeft => PaddingLeft + (compound[0] != null ? compound[0].Bounds.Width() + CompoundDrawablePadding : 0);
+        public bool AllCaps { get; private set; }
+        public void SetAllCaps(bool allCaps) => AllCaps = allCaps;
+        public string Error { get; private set; }
+        public void SetError(string error) => Error = error;
+        public void SetError(string error, Drawable icon) => Error = error;
         protected TextView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public event EventHandler<TextChangedEventArgs> TextChanged;
@@ -313,6 +324,7 @@ namespace Android.Widget
         public virtual void SetImageBitmap(Bitmap bm) => SetImageDrawable(bm == null ? null : new BitmapDrawable(Resources, bm));
         public virtual void SetImageURI(Android.Net.Uri uri) => SetImageDrawable(uri?.Scheme == "file" ? Drawable.CreateFromPath(uri.Path) : null);
         public void SetColorFilter(ColorFilter cf) => ColorFilter = cf;
+        public void SetImageAlpha(int alpha) => ImageAlpha = alpha;
         public void SetColorFilter(Color color, PorterDuff.Mode mode) => ColorFilter = new PorterDuffColorFilter(color, mode);
         public void SetColorFilter(Color color) => SetColorFilter(color, PorterDuff.Mode.SrcAtop);
         public void ClearColorFilter() => ColorFilter = null;
@@ -345,6 +357,8 @@ namespace Android.Widget
         public LinearLayout(Context context) : base(context) { }
         public LinearLayout(Context context, Util.IAttributeSet attrs) : base(context, attrs) { }
         public LinearLayout(Context context, Util.IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        public LinearLayout(Context context, Util.IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { }
+        public const int Horizontal = 0, Vertical = 1;
         protected LinearLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public Orientation Orientation { get; set; }
@@ -429,6 +443,7 @@ namespace Android.Widget
         internal virtual void OnProgressRefresh(int value, bool fromUser) { }
         public bool Indeterminate { get; set; }
         public ColorStateList ProgressTintList { get; set; }
+        public ColorStateList ProgressBackgroundTintList { get; set; }
         public ColorStateList IndeterminateTintList { get; set; }
         public Drawable ProgressDrawable { get; set; }
     }
@@ -598,6 +613,7 @@ namespace Android.Widget
         public PopupWindow(int width, int height) { Width = width; Height = height; }
 
         public event EventHandler DismissEvent;
+        public event EventHandler<View.TouchEventArgs> TouchIntercepted;
         public View ContentView { get; set; }
         public int Width { get; set; }
         public int Height { get; set; }

@@ -229,8 +229,10 @@ namespace Android.Views
         public int WindowAnimations { get; set; }
         public float ScreenBrightness { get; set; } = -1;
         public WindowManagerTypes Type { get; set; }
+        public LayoutInDisplayCutoutMode LayoutInDisplayCutoutMode { get; set; }
     }
 
+    public enum LayoutInDisplayCutoutMode { Default = 0, ShortEdges = 1, Never = 2, Always = 3 }
     public enum WindowManagerTypes { Application = 2, ApplicationPanel = 1000, ApplicationOverlay = 2038 }
 
     /// <summary>An activity's or dialog's window: its decor view, content and flags.</summary>

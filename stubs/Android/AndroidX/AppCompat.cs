@@ -310,6 +310,7 @@ namespace AndroidX.AppCompat.Widget
         public void SetSubtitle(int resId) => Subtitle = Context.GetString(resId);
         public Color TitleTextColor { get; private set; }
         public void SetTitleTextColor(Color color) => TitleTextColor = color;
+        public void SetTitleTextColor(int color) => TitleTextColor = new Color(color);
         public void SetTitleTextColor(Android.Content.Res.ColorStateList color) => TitleTextColor = new Color(color.DefaultColor);
         public void SetSubtitleTextColor(Color color) { }
         public void SetTitleTextAppearance(Context context, int resId) { }

@@ -170,6 +170,7 @@ namespace AndroidX.Core.View
         public ViewPropertyAnimatorCompat TranslationY(float value) { animator.TranslationY(value); return this; }
         public ViewPropertyAnimatorCompat ScaleX(float value) { animator.ScaleX(value); return this; }
         public ViewPropertyAnimatorCompat ScaleY(float value) { animator.ScaleY(value); return this; }
+        public ViewPropertyAnimatorCompat Rotation(float value) { animator.Rotation(value); return this; }
         public ViewPropertyAnimatorCompat SetDuration(long value) { animator.SetDuration(value); return this; }
         public ViewPropertyAnimatorCompat SetStartDelay(long value) { animator.SetStartDelay(value); return this; }
         public ViewPropertyAnimatorCompat SetInterpolator(Android.Views.Animations.IInterpolator value) { animator.SetInterpolator(value); return this; }
@@ -323,6 +324,7 @@ namespace AndroidX.Core.App
             public Builder(Context context) { Context = context; }
             public Builder(Context context, string channelId) : this(context) { n.ChannelId = channelId; }
             public Context Context { get; }
+            public Context MContext => Context;
             public Builder SetContentTitle(string title) { n.Title = title; return this; }
             public Builder SetContentTitle(Java.Lang.ICharSequence title) { n.Title = title?.ToString(); return this; }
             public Builder SetContentText(string text) { n.Text = text; return this; }
@@ -412,5 +414,26 @@ namespace Java.Util.Concurrent
         public static TimeUnit Hours { get; } = new TimeUnit(3600000);
         public static TimeUnit Days { get; } = new TimeUnit(86400000);
         public long ToMillis(long duration) => duration * ms;
+    }
+}
+
+namespace Java.Util.Concurrent
+{
+    public interface IFuture : IJavaObject
+    {
+        Java.Lang.Object Get();
+        bool IsDone { get; }
+        bool IsCancelled { get; }
+        bool Cancel(bool mayInterruptIfRunning);
+    }
+
+    internal sealed class CompletedFuture : Java.Lang.Object, IFuture
+    {
+        readonly Java.Lang.Object value;
+        public CompletedFuture(Java.Lang.Object value) { this.value = value; }
+        public Java.Lang.Object Get() => value;
+        public bool IsDone => true;
+        public bool IsCancelled => false;
+        public bool Cancel(bool mayInterruptIfRunning) => false;
     }
 }

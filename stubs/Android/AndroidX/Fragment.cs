@@ -390,7 +390,7 @@ namespace AndroidX.Fragment.App
         protected override void OnStop() { SupportFragmentManager.DispatchState(FragmentState.ViewCreated); base.OnStop(); }
         protected override void OnDestroy() { SupportFragmentManager.DispatchState(FragmentState.None); base.OnDestroy(); }
 
-        internal void StartActivityFromFragment(Fragment fragment, Intent intent, int requestCode)
+        public void StartActivityFromFragment(Fragment fragment, Intent intent, int requestCode)
         {
             fragmentRequests.Add((requestCode, fragment));
             StartActivityForResult(intent, requestCode);

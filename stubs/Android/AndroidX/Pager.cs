@@ -230,6 +230,7 @@ namespace AndroidX.Fragment.App
 
     public abstract class FragmentStatePagerAdapter : PagerAdapter
     {
+        public const int BehaviorSetUserVisibleHint = 0, BehaviorResumeOnlyCurrentFragment = 1;
         readonly FragmentManager manager;
         readonly List<Fragment> fragments = new();
         FragmentTransaction tx;
@@ -374,15 +375,17 @@ namespace AndroidX.CoordinatorLayout.Widget
         {
             protected Behavior() { }
             protected Behavior(Context context, Android.Util.IAttributeSet attrs) { }
-            public virtual bool OnStartNestedScroll(CoordinatorLayout coordinatorLayout, View child, View directTargetChild, View target, int axes, int type) => false;
-            public virtual void OnNestedPreScroll(CoordinatorLayout coordinatorLayout, View child, View target, int dx, int dy, int[] consumed, int type) { }
-            public virtual void OnNestedScroll(CoordinatorLayout coordinatorLayout, View child, View target, int dxConsumed, int dyConsumed, int dxUnconsumed, int dyUnconsumed, int type, int[] consumed) { }
-            public virtual void OnStopNestedScroll(CoordinatorLayout coordinatorLayout, View child, View target, int type) { }
-            public virtual bool LayoutDependsOn(CoordinatorLayout parent, View child, View dependency) => false;
-            public virtual bool OnDependentViewChanged(CoordinatorLayout parent, View child, View dependency) => false;
-            public virtual bool OnLayoutChild(CoordinatorLayout parent, View child, int layoutDirection) => false;
-            public virtual bool OnInterceptTouchEvent(CoordinatorLayout parent, View child, MotionEvent ev) => false;
-            public virtual bool OnTouchEvent(CoordinatorLayout parent, View child, MotionEvent ev) => false;
+            protected Behavior(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+            public virtual bool OnStartNestedScroll(CoordinatorLayout coordinatorLayout, Java.Lang.Object child, View directTargetChild, View target, int axes, int type) => OnStartNestedScroll(coordinatorLayout, child, directTargetChild, target, axes);
+            public virtual bool OnStartNestedScroll(CoordinatorLayout coordinatorLayout, Java.Lang.Object child, View directTargetChild, View target, int axes) => false;
+            public virtual void OnNestedPreScroll(CoordinatorLayout coordinatorLayout, Java.Lang.Object child, View target, int dx, int dy, int[] consumed, int type) { }
+            public virtual void OnNestedScroll(CoordinatorLayout coordinatorLayout, Java.Lang.Object child, View target, int dxConsumed, int dyConsumed, int dxUnconsumed, int dyUnconsumed, int type, int[] consumed) { }
+            public virtual void OnStopNestedScroll(CoordinatorLayout coordinatorLayout, Java.Lang.Object child, View target, int type) { }
+            public virtual bool LayoutDependsOn(CoordinatorLayout parent, Java.Lang.Object child, View dependency) => false;
+            public virtual bool OnDependentViewChanged(CoordinatorLayout parent, Java.Lang.Object child, View dependency) => false;
+            public virtual bool OnLayoutChild(CoordinatorLayout parent, Java.Lang.Object child, int layoutDirection) => false;
+            public virtual bool OnInterceptTouchEvent(CoordinatorLayout parent, Java.Lang.Object child, MotionEvent ev) => false;
+            public virtual bool OnTouchEvent(CoordinatorLayout parent, Java.Lang.Object child, MotionEvent ev) => false;
         }
     }
 }
@@ -425,7 +428,7 @@ namespace AndroidX.Transitions
     public class AutoTransition : TransitionSet { }
     public class ChangeBounds : Transition { }
     public class Fade : Transition { public Fade() { } public Fade(int fadingMode) { } public const int In = 1, Out = 2; }
-    public class Slide : Transition { public Slide() { } public Slide(int slideEdge) { } }
+    public class Slide : Transition { public Slide() { } public Slide(int slideEdge) { SlideEdge = slideEdge; } public int SlideEdge { get; set; } = 80; }
     public class TransitionSet : Transition
     {
         readonly List<Transition> transitions = new();
@@ -551,11 +554,13 @@ namespace AndroidX.Work
         readonly Dictionary<string, object> values = new();
         public string GetString(string key) => values.TryGetValue(key, out var v) ? v as string : null;
         public int GetInt(string key, int defaultValue) => values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
+        public bool GetBoolean(string key, bool defaultValue) => values.TryGetValue(key, out var v) && v is bool b ? b : defaultValue;
         public class Builder : Java.Lang.Object
         {
             readonly Data data = new();
             public Builder PutString(string key, string value) { data.values[key] = value; return this; }
             public Builder PutInt(string key, int value) { data.values[key] = value; return this; }
+            public Builder PutBoolean(string key, bool value) { data.values[key] = value; return this; }
             public Data Build() => data;
         }
     }
@@ -563,6 +568,7 @@ namespace AndroidX.Work
     public abstract class ListenableWorker : Java.Lang.Object
     {
         protected ListenableWorker(Context context, WorkerParameters workerParams) { ApplicationContext = context; Parameters = workerParams; }
+        protected ListenableWorker(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
         public Context ApplicationContext { get; }
         public WorkerParameters Parameters { get; }
         public Java.Util.UUID Id => Parameters.Id;
@@ -587,6 +593,7 @@ namespace AndroidX.Work
     public abstract class Worker : ListenableWorker
     {
         protected Worker(Context context, WorkerParameters workerParams) : base(context, workerParams) { }
+        protected Worker(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
         public abstract Result DoWork();
     }
 
@@ -661,6 +668,15 @@ namespace AndroidX.Work
     }
 
     public interface IOperation : IJavaObject { }
+
+    public sealed class WorkInfo : Java.Lang.Object
+    {
+        public WorkInfo(Java.Util.UUID id, State state, ICollection<string> tags) { Id = id; CurrentState = state; Tags = tags; }
+        public Java.Util.UUID Id { get; }
+        public State CurrentState { get; }
+        public ICollection<string> Tags { get; }
+        public enum State { Enqueued, Running, Succeeded, Failed, Blocked, Cancelled }
+    }
     sealed class DoneOperation : Java.Lang.Object, IOperation { }
 
     /// <summary>Keeps enqueued work (unique names and tags); the host runner runs what is due.</summary>
@@ -693,6 +709,14 @@ namespace AndroidX.Work
         public IOperation CancelAllWorkByTag(string tag) { lock (Enqueued) Enqueued.RemoveAll(e => e.Request.Tags.Contains(tag)); return new DoneOperation(); }
         public IOperation CancelUniqueWork(string uniqueWorkName) { lock (Enqueued) Enqueued.RemoveAll(e => e.UniqueName == uniqueWorkName); return new DoneOperation(); }
         public IOperation CancelWorkById(Java.Util.UUID id) { lock (Enqueued) Enqueued.RemoveAll(e => e.Request.Id.Equals(id)); return new DoneOperation(); }
+        /// <summary>The enqueued work with the tag, as work infos (answered at once).</summary>
+        public Java.Util.Concurrent.IFuture GetWorkInfosByTag(string tag)
+        {
+            var list = new Android.Runtime.JavaList();
+            lock (Enqueued) foreach (var e in Enqueued) if (e.Request.Tags.Contains(tag)) list.Add(new WorkInfo(e.Request.Id, WorkInfo.State.Enqueued, e.Request.Tags));
+            return new Java.Util.Concurrent.CompletedFuture(list);
+        }
+
         public IOperation CancelAllWork() { lock (Enqueued) Enqueued.Clear(); return new DoneOperation(); }
     }
 }

@@ -121,6 +121,15 @@ namespace AndroidX.RecyclerView.Widget
         public ViewHolder FindContainingViewHolder(View view) { while (view != null && view.Parent != this) view = view.Parent as View; return view == null ? null : GetChildViewHolder(view); }
         public int GetChildAdapterPosition(View child) => GetChildViewHolder(child)?.AdapterPosition ?? NoPosition;
         public int GetChildLayoutPosition(View child) => GetChildAdapterPosition(child);
+        public void GetDecoratedBoundsWithMargins(View view, Rect outBounds)
+        {
+            var r = new Rect();
+            var h = GetChildViewHolder(view);
+            foreach (var d in decorations) { var o = new Rect(); d.GetItemOffsets(o, view, this, new State { ItemCount = adapter?.ItemCount ?? 0 }); r.Set(r.Left + o.Left, r.Top + o.Top, r.Right + o.Right, r.Bottom + o.Bottom); }
+            var m = view.LayoutParameters as MarginLayoutParams;
+            outBounds.Set(view.Left - r.Left - (m?.LeftMargin ?? 0), view.Top - r.Top - (m?.TopMargin ?? 0), view.Right + r.Right + (m?.RightMargin ?? 0), view.Bottom + r.Bottom + (m?.BottomMargin ?? 0));
+        }
+
         public View FindChildViewUnder(float x, float y)
         {
             for (int i = ChildCount - 1; i >= 0; i--)
@@ -225,6 +234,8 @@ namespace AndroidX.RecyclerView.Widget
 
         public abstract class AdapterDataObserver : Java.Lang.Object
         {
+            protected AdapterDataObserver() { }
+            protected AdapterDataObserver(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
             public virtual void OnChanged() { }
             public virtual void OnItemRangeChanged(int positionStart, int itemCount) { }
             public virtual void OnItemRangeChanged(int positionStart, int itemCount, Java.Lang.Object payload) => OnItemRangeChanged(positionStart, itemCount);
@@ -235,6 +246,8 @@ namespace AndroidX.RecyclerView.Widget
 
         public abstract class LayoutManager : Java.Lang.Object
         {
+            protected LayoutManager() { }
+            protected LayoutManager(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
             internal RecyclerView RecyclerView;
             public int ChildCount => RecyclerView?.ChildCount ?? 0;
             public View GetChildAt(int index) => RecyclerView?.GetChildAt(index);
@@ -260,6 +273,8 @@ namespace AndroidX.RecyclerView.Widget
 
         public abstract class ItemDecoration : Java.Lang.Object
         {
+            protected ItemDecoration() { }
+            protected ItemDecoration(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
             public virtual void GetItemOffsets(Rect outRect, View view, RecyclerView parent, State state) => outRect.Set(0, 0, 0, 0);
             public virtual void OnDraw(Canvas c, RecyclerView parent, State state) { }
             public virtual void OnDrawOver(Canvas c, RecyclerView parent, State state) { }
@@ -267,12 +282,16 @@ namespace AndroidX.RecyclerView.Widget
 
         public abstract class OnScrollListener : Java.Lang.Object
         {
+            protected OnScrollListener() { }
+            protected OnScrollListener(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
             public virtual void OnScrolled(RecyclerView recyclerView, int dx, int dy) { }
             public virtual void OnScrollStateChanged(RecyclerView recyclerView, int newState) { }
         }
 
         public abstract class ItemAnimator : Java.Lang.Object
         {
+            protected ItemAnimator() { }
+            protected ItemAnimator(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
             public long AddDuration { get; set; } = 120;
             public long RemoveDuration { get; set; } = 120;
             public long MoveDuration { get; set; } = 250;

@@ -60,6 +60,20 @@ namespace Java.Lang
         public static implicit operator Object(double value) => new Double(value);
         public static implicit operator Object(float value) => new Float(value);
         public static explicit operator string(Object value) => value?.ToString();
+        public static implicit operator Object(int[] value) => value == null ? null : new ArrayObject(value);
+        public static implicit operator Object(long[] value) => value == null ? null : new ArrayObject(value);
+        public static implicit operator Object(string[] value) => value == null ? null : new ArrayObject(value);
+        public static implicit operator Object(bool[] value) => value == null ? null : new ArrayObject(value);
+        public static implicit operator Object(byte[] value) => value == null ? null : new ArrayObject(value);
+        public static implicit operator Object(float[] value) => value == null ? null : new ArrayObject(value);
+        public static implicit operator Object(double[] value) => value == null ? null : new ArrayObject(value);
+        public static explicit operator int[](Object value) => (int[])((ArrayObject)value)?.Array;
+        public static explicit operator long[](Object value) => (long[])((ArrayObject)value)?.Array;
+        public static explicit operator string[](Object value) => (string[])((ArrayObject)value)?.Array;
+        public static explicit operator bool[](Object value) => (bool[])((ArrayObject)value)?.Array;
+        public static explicit operator byte[](Object value) => (byte[])((ArrayObject)value)?.Array;
+        public static explicit operator float[](Object value) => (float[])((ArrayObject)value)?.Array;
+        public static explicit operator double[](Object value) => (double[])((ArrayObject)value)?.Array;
         public static explicit operator int(Object value) => Convert.ToInt32(((IValue)value).Value);
         public static explicit operator long(Object value) => Convert.ToInt64(((IValue)value).Value);
         public static explicit operator bool(Object value) => Convert.ToBoolean(((IValue)value).Value);
@@ -68,6 +82,13 @@ namespace Java.Lang
     }
 
     internal interface IValue { object Value { get; } }
+
+    /// <summary>A Java array held as a Java object.</summary>
+    internal sealed class ArrayObject : Object
+    {
+        public ArrayObject(System.Array array) { Array = array; }
+        public System.Array Array { get; }
+    }
 
     public interface ICharSequence : IJavaObject, System.Collections.Generic.IEnumerable<char>
     {
@@ -100,6 +121,14 @@ namespace Java.Lang
         public string SimpleName => Type?.Name;
         public string CanonicalName => Type?.FullName;
         public static Class FromType(Type type) => new Class(type);
+        public static Class ForName(string className)
+        {
+            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+                if (asm.GetType(className.Replace('$', '+')) is Type t) return new Class(t);
+            throw new ClassNotFoundException(className);
+        }
+        public bool IsAssignableFrom(Class c) => Type != null && c?.Type != null && Type.IsAssignableFrom(c.Type);
+        public bool IsInstance(Object o) => o != null && Type.IsInstanceOfType(o);
         public override string ToString() => "class " + Name;
         public override bool Equals(object obj) => obj is Class c && c.Type == Type;
         public override int GetHashCode() => Type?.GetHashCode() ?? 0;
@@ -228,6 +257,33 @@ namespace Java.Util
     public abstract class EnumSet : Java.Lang.Object
     {
         protected EnumSet(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        protected EnumSet() { }
+
+        public static EnumSet Of(Java.Lang.Enum e, params Java.Lang.Enum[] rest)
+        {
+            var s = new ListEnumSet();
+            s.Items.Add(e);
+            s.Items.AddRange(rest);
+            return s;
+        }
+
+        public abstract System.Collections.Generic.IReadOnlyList<Java.Lang.Enum> Elements { get; }
+
+        sealed class ListEnumSet : EnumSet
+        {
+            public readonly System.Collections.Generic.List<Java.Lang.Enum> Items = new();
+            public override System.Collections.Generic.IReadOnlyList<Java.Lang.Enum> Elements => Items;
+        }
+    }
+}
+
+namespace Java.Interop
+{
+    public static class JavaObjectExtensions
+    {
+        /// <summary>Every Java object is a managed object here, so the cast is a managed cast.</summary>
+        public static TResult JavaCast<TResult>(this Android.Runtime.IJavaObject instance) where TResult : class, Android.Runtime.IJavaObject
+            => Android.Runtime.Extensions.JavaCast<TResult>(instance);
     }
 }
 
@@ -250,6 +306,11 @@ namespace Java.Lang
         public IllegalStateException(string message) : base(message) { }
     }
 
+    public class ClassNotFoundException : Exception
+    {
+        public ClassNotFoundException(string message) : base(message) { }
+    }
+
     public class IllegalArgumentException : RuntimeException
     {
         public IllegalArgumentException() { }
@@ -270,6 +331,7 @@ namespace Java.IO
 
         public string Path { get; }
         public string AbsolutePath => System.IO.Path.GetFullPath(Path);
+        public string CanonicalPath => System.IO.Path.GetFullPath(Path);
         public string Name => System.IO.Path.GetFileName(Path);
         public string Parent => System.IO.Path.GetDirectoryName(Path);
         public File ParentFile => Parent == null ? null : new File(Parent);

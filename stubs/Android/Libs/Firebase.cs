@@ -166,6 +166,16 @@ namespace Firebase.Messaging
         public long SentTime { get; init; }
         public Notification GetNotification() => notificationValue;
 
+        /// <summary>The message as the launcher intent the system would build (data as string extras).</summary>
+        public Intent ToIntent()
+        {
+            var i = new Intent();
+            foreach (var kv in Data) i.PutExtra(kv.Key, kv.Value);
+            if (From != null) i.PutExtra("from", From);
+            if (MessageId != null) i.PutExtra("google.message_id", MessageId);
+            return i;
+        }
+
         public sealed class Notification : Java.Lang.Object
         {
             public string Title { get; init; }
@@ -173,6 +183,7 @@ namespace Firebase.Messaging
             public string Icon { get; init; }
             public string ClickAction { get; init; }
             public Android.Net.Uri ImageUrl { get; init; }
+            public string ChannelId { get; init; }
         }
     }
 }

@@ -122,6 +122,13 @@ namespace Google.Android.Material.Tabs
             viewPager.PageSelected += (s, e) => { if (pager == viewPager && e.Position != SelectedTabPosition) SelectTab(GetTabAt(e.Position)); };
         }
 
+        /// <summary>The view of one tab; a click selects it.</summary>
+        public sealed class TabView : LinearLayout
+        {
+            internal TabView(Context context, Tab tab) : base(context) { Tab = tab; Clickable = true; Click += (s, e) => tab.Select(); }
+            public Tab Tab { get; }
+        }
+
         public sealed class Tab : Java.Lang.Object
         {
             readonly TabLayout parent;
@@ -135,6 +142,8 @@ namespace Google.Android.Material.Tabs
             public string ContentDescription { get; private set; }
             public bool IsSelected => parent.SelectedTabPosition == Position && Position >= 0;
             public TabLayout Parent => parent;
+            TabView view;
+            public TabView View => view ??= new TabView(parent.Context, this);
             public Tab SetText(string text) { Text = text; return this; }
             public Tab SetText(int resId) { Text = parent.Context.GetString(resId); return this; }
             public Tab SetText(Java.Lang.ICharSequence text) { Text = text?.ToString(); return this; }
