@@ -95,6 +95,7 @@ namespace Android.Content
         public Intent SetPackage(string packageName) { Package = packageName; return this; }
         public Intent SetComponent(ComponentName component) { Component = component; return this; }
         public Intent SetClass(Context packageContext, Type type) { ComponentType = type; Component = new ComponentName(packageContext?.PackageName ?? Context.HostPackageName, type.FullName); return this; }
+        public Intent SetClass(Context packageContext, Java.Lang.Class cls) => SetClass(packageContext, cls.Type);
         public Intent SetClassName(Context packageContext, string className) { Component = new ComponentName(packageContext.PackageName, className); return this; }
         public Intent SetClassName(string packageName, string className) { Component = new ComponentName(packageName, className); return this; }
         public Intent AddCategory(string category) { if (!categories.Contains(category)) categories.Add(category); return this; }
@@ -235,8 +236,8 @@ namespace Android.Content
         public Java.Lang.Boolean GetAsBoolean(string key) => values.TryGetValue(key, out var v) && v != null ? new Java.Lang.Boolean(Convert.ToBoolean(v)) : null;
         public Java.Lang.Double GetAsDouble(string key) => values.TryGetValue(key, out var v) && v != null ? new Java.Lang.Double(Convert.ToDouble(v)) : null;
         public Java.Lang.Float GetAsFloat(string key) => values.TryGetValue(key, out var v) && v != null ? new Java.Lang.Float(Convert.ToSingle(v)) : null;
-        public Java.Lang.Integer GetAsShort(string key) => GetAsInteger(key);
-        public Java.Lang.Integer GetAsByte(string key) => GetAsInteger(key);
+        public Java.Lang.Short GetAsShort(string key) => values.TryGetValue(key, out var v) && v != null ? new Java.Lang.Short(Convert.ToInt16(v)) : null;
+        public Java.Lang.Byte GetAsByte(string key) => values.TryGetValue(key, out var v) && v != null ? new Java.Lang.Byte(Convert.ToSByte(v)) : null;
         public byte[] GetAsByteArray(string key) => values.TryGetValue(key, out var v) ? v as byte[] : null;
         public int Size() => values.Count;
         internal IReadOnlyDictionary<string, object> Values => values;

@@ -11,6 +11,7 @@ namespace Android.OS
         readonly Dictionary<string, object> values = new();
 
         public Bundle() { }
+        public Bundle(int capacity) { }
         public Bundle(Bundle other) { if (other != null) foreach (var kv in other.values) values[kv.Key] = kv.Value; }
 
         public ICollection<string> KeySet() => values.Keys;

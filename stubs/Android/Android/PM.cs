@@ -46,7 +46,7 @@ namespace Android.Content.PM
     }
 
     public class ResolveInfo : Java.Lang.Object { public ActivityInfo ActivityInfo; }
-    public class ActivityInfo : PackageItemInfo { }
+    public class ActivityInfo : PackageItemInfo { public int Theme; public int ThemeResource => Theme; }
 
     /// <summary>Answers for the app the host runs (its version comes from the host's settings).</summary>
     public class PackageManager : Java.Lang.Object

@@ -297,6 +297,8 @@ namespace Android.Text
             return new Metrics { Width = (int)MathF.Ceiling(paint.MeasureText(text)), Ascent = m.Ascent, Descent = m.Descent, Top = m.Top, Bottom = m.Bottom };
         }
 
+        public static BoringLayout Make(string source, TextPaint paint, int outerwidth, Alignment align, float spacingMult, float spacingAdd, Metrics metrics, bool includePad)
+            => new BoringLayout(new Java.Lang.String(source ?? ""), paint, outerwidth, align, spacingMult, spacingAdd);
         public static BoringLayout Make(Java.Lang.ICharSequence source, TextPaint paint, int outerwidth, Alignment align, float spacingMult, float spacingAdd, Metrics metrics, bool includePad)
             => new BoringLayout(source, paint, outerwidth, align, spacingMult, spacingAdd);
 

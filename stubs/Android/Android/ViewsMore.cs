@@ -338,6 +338,8 @@ namespace Android.Views
 
         public class SimpleOnGestureListener : Java.Lang.Object, IOnGestureListener, IOnDoubleTapListener
         {
+            public SimpleOnGestureListener() { }
+            protected SimpleOnGestureListener(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
             public virtual bool OnDown(MotionEvent e) => false;
             public virtual bool OnFling(MotionEvent e1, MotionEvent e2, float velocityX, float velocityY) => false;
             public virtual void OnLongPress(MotionEvent e) { }
@@ -370,6 +372,8 @@ namespace Android.Views
 
         public class SimpleOnScaleGestureListener : Java.Lang.Object, IOnScaleGestureListener
         {
+            public SimpleOnScaleGestureListener() { }
+            protected SimpleOnScaleGestureListener(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
             public virtual bool OnScale(ScaleGestureDetector detector) => false;
             public virtual bool OnScaleBegin(ScaleGestureDetector detector) => true;
             public virtual void OnScaleEnd(ScaleGestureDetector detector) { }

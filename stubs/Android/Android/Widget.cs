@@ -502,6 +502,7 @@ namespace Android.Widget
     {
         public RadioGroup(Context context) : base(context) { }
         public RadioGroup(Context context, Util.IAttributeSet attrs) : base(context, attrs) { }
+        protected RadioGroup(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
         public event EventHandler<CheckedChangeEventArgs> CheckedChange;
         public int CheckedRadioButtonId { get; private set; } = -1;
         public void Check(int id)
@@ -519,6 +520,7 @@ namespace Android.Widget
     {
         public TableLayout(Context context) : base(context) { Orientation = Orientation.Vertical; }
         public TableLayout(Context context, Util.IAttributeSet attrs) : base(context, attrs) { Orientation = Orientation.Vertical; }
+        protected TableLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
         public bool StretchAllColumns { get; set; }
         public bool ShrinkAllColumns { get; set; }
         public void SetColumnStretchable(int columnIndex, bool isStretchable) { }
@@ -528,6 +530,7 @@ namespace Android.Widget
     {
         public TableRow(Context context) : base(context) { }
         public TableRow(Context context, Util.IAttributeSet attrs) : base(context, attrs) { }
+        protected TableRow(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
     }
 
     public class GridLayout : ViewGroup

@@ -23,6 +23,7 @@ namespace Android.Views
         protected LayoutInflater(Context context) { Context = context; }
         public Context Context { get; }
         public static LayoutInflater From(Context context) => new LayoutInflater(context);
+        public static LayoutInflater FromContext(Context context) => From(context);
         public LayoutInflater CloneInContext(Context newContext) => new LayoutInflater(newContext);
 
         public View Inflate(int resource, ViewGroup root) => Inflate(resource, root, root != null);

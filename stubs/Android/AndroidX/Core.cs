@@ -65,7 +65,7 @@ namespace AndroidX.Core.Graphics
         {
             float inv = 1 - ratio;
             return Color.Argb((int)(Color.GetAlphaComponent(color1) * inv + Color.GetAlphaComponent(color2) * ratio), (int)(Color.GetRedComponent(color1) * inv + Color.GetRedComponent(color2) * ratio),
-                (int)(Color.GetGreenComponent(color1) * inv + Color.GetGreenComponent(color2) * ratio), (int)(Color.GetBlueComponent(color1) * inv + Color.GetBlueComponent(color2) * ratio));
+                (int)(Color.GetGreenComponent(color1) * inv + Color.GetGreenComponent(color2) * ratio), (int)(Color.GetBlueComponent(color1) * inv + Color.GetBlueComponent(color2) * ratio)).ToArgb();
         }
         public static double CalculateLuminance(int color)
         {
@@ -369,6 +369,8 @@ namespace AndroidX.Core.App
         public class BigTextStyle : Style
         {
             string text, title, summary;
+            public BigTextStyle() { }
+            public BigTextStyle(Builder builder) { builder.SetStyle(this); }
             public BigTextStyle BigText(string cs) { text = cs; return this; }
             public BigTextStyle BigText(Java.Lang.ICharSequence cs) { text = cs?.ToString(); return this; }
             public BigTextStyle SetBigContentTitle(string t) { title = t; return this; }

@@ -176,6 +176,7 @@ namespace Java.Lang
         public Integer(int value) { this.value = value; }
         public override object Value => value;
         public static Integer ValueOf(int i) => new Integer(i);
+        public static implicit operator int(Integer value) => value.value;
         public int CompareTo(Object o) => value.CompareTo(((Number)o).IntValue());
     }
 
@@ -185,13 +186,31 @@ namespace Java.Lang
         public Long(long value) { this.value = value; }
         public override object Value => value;
         public static Long ValueOf(long l) => new Long(l);
+        public static implicit operator long(Long value) => value.value;
         public int CompareTo(Object o) => value.CompareTo(((Number)o).LongValue());
+    }
+
+    public sealed class Short : Number
+    {
+        readonly short value;
+        public Short(short value) { this.value = value; }
+        public override object Value => value;
+        public static implicit operator short(Short value) => value.value;
+    }
+
+    public sealed class Byte : Number
+    {
+        readonly sbyte value;
+        public Byte(sbyte value) { this.value = value; }
+        public override object Value => value;
+        public static implicit operator sbyte(Byte value) => value.value;
     }
 
     public sealed class Float : Number
     {
         readonly float value;
         public Float(float value) { this.value = value; }
+        public static implicit operator float(Float value) => value.value;
         public override object Value => value;
     }
 
@@ -199,6 +218,7 @@ namespace Java.Lang
     {
         readonly double value;
         public Double(double value) { this.value = value; }
+        public static implicit operator double(Double value) => value.value;
         public override object Value => value;
     }
 
@@ -208,6 +228,7 @@ namespace Java.Lang
         public Boolean(bool value) { this.value = value; }
         object IValue.Value => value;
         public bool BooleanValue() => value;
+        public static implicit operator bool(Boolean value) => value.value;
         public static Boolean ValueOf(bool b) => new Boolean(b);
         public int CompareTo(Object o) => value.CompareTo(((Boolean)o).value);
         public override string ToString() => value ? "true" : "false";
