@@ -6,7 +6,7 @@ using Android.Runtime;
 namespace Android.OS
 {
     [Register("android/os/Bundle", DoNotGenerateAcw = true)]
-    public sealed class Bundle : Java.Lang.Object, IParcelable
+    public sealed class Bundle : BaseBundle, IParcelable
     {
         readonly Dictionary<string, object> values = new();
 
@@ -15,7 +15,7 @@ namespace Android.OS
         public Bundle(Bundle other) { if (other != null) foreach (var kv in other.values) values[kv.Key] = kv.Value; }
 
         public ICollection<string> KeySet() => values.Keys;
-        public bool ContainsKey(string key) => values.ContainsKey(key);
+        public override bool ContainsKey(string key) => values.ContainsKey(key);
         public bool IsEmpty => values.Count == 0;
         public int Size() => values.Count;
         public void Remove(string key) => values.Remove(key);

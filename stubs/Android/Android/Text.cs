@@ -462,6 +462,7 @@ namespace Android.Text.Method
 
     public class BaseMovementMethod : Java.Lang.Object, IMovementMethod
     {
+        public virtual bool CanSelectArbitrarily() => false;
         public virtual bool OnTouchEvent(Android.Widget.TextView widget, ISpannable text, Android.Views.MotionEvent e) => false;
     }
 

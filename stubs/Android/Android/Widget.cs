@@ -539,6 +539,30 @@ namespace Android.Widget
         public GridLayout(Context context, Util.IAttributeSet attrs) : base(context, attrs) { }
         public int ColumnCount { get; set; }
         public int RowCount { get; set; }
+
+        public new class LayoutParams : MarginLayoutParams
+        {
+            public LayoutParams() : base(WrapContent, WrapContent) { }
+            public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
+            public LayoutParams(Spec rowSpec, Spec columnSpec) : base(WrapContent, WrapContent) { RowSpec = rowSpec; ColumnSpec = columnSpec; }
+            public Spec RowSpec { get; set; }
+            public Spec ColumnSpec { get; set; }
+            public void SetGravity(GravityFlags gravity) => Gravity = gravity;
+            public GravityFlags Gravity { get; set; }
+        }
+
+        public sealed class Spec : Java.Lang.Object
+        {
+            internal Spec(int start, int size, float weight) { Start = start; Size = size; Weight = weight; }
+            public int Start { get; }
+            public int Size { get; }
+            public float Weight { get; }
+        }
+
+        public static Spec InvokeSpec(int start) => new Spec(start, 1, 0);
+        public static Spec InvokeSpec(int start, int size) => new Spec(start, size, 0);
+        public static Spec InvokeSpec(int start, float weight) => new Spec(start, 1, weight);
+        public static Spec InvokeSpec(int start, int size, float weight) => new Spec(start, size, weight);
     }
 
     public class Space : View

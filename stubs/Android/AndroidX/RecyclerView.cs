@@ -10,7 +10,7 @@ using Android.Views;
 
 namespace AndroidX.RecyclerView.Widget
 {
-    public class RecyclerView : ViewGroup
+    public partial class RecyclerView : ViewGroup
     {
         public const int NoPosition = -1;
         public const int Horizontal = 0;
