@@ -27,9 +27,6 @@ namespace Android.Animation
         public virtual Animator SetDuration(long duration) { Duration = duration; return this; }
         public virtual void SetInterpolator(ITimeInterpolator value) => Interpolator = value;
         public virtual void SetTarget(Java.Lang.Object target) { }
-        public void AddListener(IAnimatorListener listener) => listeners.Add(listener);
-        public void RemoveListener(IAnimatorListener listener) => listeners.Remove(listener);
-        public void RemoveAllListeners() => listeners.Clear();
 
         public virtual void Start()
         {
@@ -88,7 +85,6 @@ namespace Android.Animation
 
         public static ValueAnimator OfFloat(params float[] values) => new ValueAnimator { floats = values };
         public static ValueAnimator OfInt(params int[] values) => new ValueAnimator { ints = values };
-        public static ValueAnimator OfArgb(params int[] values) => new ValueAnimator { ints = values };
 
         public void SetFloatValues(params float[] values) { floats = values; ints = null; }
         public void SetIntValues(params int[] values) { ints = values; floats = null; }
@@ -97,8 +93,6 @@ namespace Android.Animation
         public int RepeatCount { get; set; }
         public ValueAnimatorRepeatMode RepeatMode { get; set; }
         public new ValueAnimator SetDuration(long duration) { Duration = duration; return this; }
-        public void AddUpdateListener(IAnimatorUpdateListener l) => updateListeners.Add(l);
-        public void RemoveAllUpdateListeners() => updateListeners.Clear();
 
         protected void SetFraction(float fraction)
         {
@@ -155,8 +149,6 @@ namespace Android.Animation
     public sealed class AnimatorSet : Animator
     {
         readonly List<Animator> children = new();
-        public void PlayTogether(params Animator[] items) => children.AddRange(items);
-        public void PlaySequentially(params Animator[] items) => children.AddRange(items);
         public new AnimatorSet SetDuration(long duration) { Duration = duration; foreach (var c in children) c.Duration = duration; return this; }
         protected override void OnStarted() { foreach (var c in children) c.Start(); }
         protected override void OnEnded() { foreach (var c in children) c.End(); }
@@ -186,13 +178,11 @@ namespace Android.Views.Animations
         public long Duration { get; set; }
         public long StartOffset { get; set; }
         public bool FillAfter { get; set; }
-        public bool FillBefore { get; set; } = true;
         public int RepeatCount { get; set; }
         public RepeatMode RepeatMode { get; set; }
         public IInterpolator Interpolator { get; set; }
         public bool HasStarted { get; private set; }
         public bool HasEnded { get; private set; }
-        public void SetAnimationListener(IAnimationListener l) => listener = l;
 
         public void Start()
         {
@@ -243,7 +233,6 @@ namespace Android.Views.Animations
     {
         readonly List<Animation> animations = new();
         public AnimationSet(bool shareInterpolator) { }
-        public void AddAnimation(Animation a) { animations.Add(a); Duration = Math.Max(Duration, a.Duration + a.StartOffset); }
     }
 
     public static class AnimationUtils

@@ -18,15 +18,11 @@ namespace Android.App
 
         /// <summary>The running application (set when the host creates it).</summary>
         public static Context Context { get; set; }
-        public static Handler SynchronizationContext => new Handler(Looper.MainLooper);
 
         readonly List<IActivityLifecycleCallbacks> lifecycleCallbacks = new();
-        public IReadOnlyList<IActivityLifecycleCallbacks> ActivityLifecycleCallbacks => lifecycleCallbacks;
         public void RegisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback) => lifecycleCallbacks.Add(callback);
-        public void UnregisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback) => lifecycleCallbacks.Remove(callback);
 
         public virtual void OnCreate() { Context ??= this; }
-        public virtual void OnTerminate() { }
         public virtual void OnLowMemory() { }
         public virtual void OnTrimMemory(TrimMemory level) { }
         public virtual void OnConfigurationChanged(Content.Res.Configuration newConfig) { }
@@ -62,12 +58,9 @@ namespace Android.App
         public View CurrentFocus => Window.CurrentFocus;
         public bool IsFinishing { get; private set; }
         public bool IsDestroyed { get; internal set; }
-        public bool IsChangingConfigurations => false;
         public virtual string Title { get; set; }
         public virtual Java.Lang.ICharSequence TitleFormatted { get => Title == null ? null : new Java.Lang.String(Title); set => Title = value?.ToString(); }
-        public virtual Content.PM.ScreenOrientation RequestedOrientation { get; set; }
         public ComponentName ComponentName => new ComponentName(this, GetType());
-        public ComponentName CallingActivity { get; internal set; }
         public virtual ActionBar ActionBar => null;
         public virtual Intent ParentActivityIntent => null;
         public int TaskId => 1;
@@ -106,15 +99,12 @@ namespace Android.App
         public virtual bool OnCreateOptionsMenu(IMenu menu) => true;
         public virtual bool OnPrepareOptionsMenu(IMenu menu) => true;
         public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
-        public virtual bool OnMenuOpened(int featureId, IMenu menu) => true;
         public virtual bool OnNavigateUp() { Finish(); return true; }
         public virtual bool OnKeyDown(Keycode keyCode, KeyEvent e) { if (keyCode == Keycode.Back) { OnBackPressed(); return true; } return false; }
         public virtual bool OnKeyUp(Keycode keyCode, KeyEvent e) => false;
         public virtual bool OnTouchEvent(MotionEvent e) => false;
         public virtual bool DispatchTouchEvent(MotionEvent ev) => Window.DecorView.DispatchTouchEvent(ev) || OnTouchEvent(ev);
         public virtual bool DispatchKeyEvent(KeyEvent e) => (CurrentFocus?.DispatchKeyEvent(e) ?? false) || (e.Action == KeyEventActions.Down ? OnKeyDown(e.KeyCode, e) : OnKeyUp(e.KeyCode, e));
-        public virtual void OnActionModeStarted(ActionMode mode) { }
-        public virtual void OnActionModeFinished(ActionMode mode) { }
 
         public virtual void SetContentView(int layoutResID) => Window.SetContentView(layoutResID);
         public virtual void SetContentView(View view) => Window.SetContentView(view);
@@ -124,7 +114,6 @@ namespace Android.App
         public View FindViewById(int id) => Window.FindViewById<View>(id);
 
         public virtual void Finish() { IsFinishing = true; HostActivities.Finished(this); }
-        public void FinishAffinity() => Finish();
         public void FinishAndRemoveTask() => Finish();
         public void Recreate() => HostActivities.Recreate(this);
         public bool MoveTaskToBack(bool nonRoot) => true;
@@ -142,9 +131,6 @@ namespace Android.App
         public virtual void RequestPermissions(string[] permissions, int requestCode) => new Handler(Looper.MainLooper).Post(() =>
             OnRequestPermissionsResult(requestCode, permissions, Array.ConvertAll(permissions, p => CheckSelfPermission(p))));
         public virtual bool ShouldShowRequestPermissionRationale(string permission) => false;
-        public void SetFinishOnTouchOutside(bool finish) { }
-        public void SetShowWhenLocked(bool showWhenLocked) { }
-        public void SetTurnScreenOn(bool turnScreenOn) { }
     }
 
     /// <summary>The activities the host has made, and what they asked of it.</summary>
@@ -168,7 +154,6 @@ namespace Android.App
         public virtual void OnCreate() { }
         public virtual StartCommandResult OnStartCommand(Intent intent, StartCommandFlags flags, int startId) => StartCommandResult.Sticky;
         public abstract IBinder OnBind(Intent intent);
-        public virtual bool OnUnbind(Intent intent) => false;
         public virtual void OnDestroy() { }
         public virtual void OnTaskRemoved(Intent rootIntent) { }
         public virtual void OnLowMemory() { }
@@ -176,7 +161,6 @@ namespace Android.App
         public bool Stopped { get; private set; }
         public void StopSelf() => Stopped = true;
         public void StopSelf(int startId) => Stopped = true;
-        public bool StopSelfResult(int startId) { Stopped = true; return true; }
         public Notification ForegroundNotification { get; private set; }
         public void StartForeground(int id, Notification notification) => ForegroundNotification = notification;
         public void StartForeground(int id, Notification notification, Content.PM.ForegroundService type) => ForegroundNotification = notification;
@@ -213,14 +197,9 @@ namespace Android.App
         public bool ExcludeFromRecents { get; set; }
         public bool ResizeableActivity { get; set; }
         public bool HardwareAccelerated { get; set; }
-        public bool AlwaysRetainTaskState { get; set; }
-        public bool ClearTaskOnLaunch { get; set; }
-        public bool FinishOnTaskLaunch { get; set; }
-        public string TaskAffinity { get; set; }
         public Type ParentActivity { get; set; }
         public Content.PM.LaunchMode LaunchMode { get; set; }
         public Content.PM.ScreenOrientation ScreenOrientation { get; set; }
-        public Content.PM.ConfigChanges ConfigurationChanges { get; set; }
         public SoftInput WindowSoftInputMode { get; set; }
         public Content.PM.DocumentLaunchMode DocumentLaunchMode { get; set; }
     }
@@ -235,7 +214,6 @@ namespace Android.App
         public string Permission { get; set; }
         public string Process { get; set; }
         public bool DirectBootAware { get; set; }
-        public Content.PM.ForegroundService ForegroundServiceType { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Assembly)]
@@ -246,18 +224,12 @@ namespace Android.App
         public string Icon { get; set; }
         public string RoundIcon { get; set; }
         public string Theme { get; set; }
-        public bool AllowBackup { get; set; }
         public Type BackupAgent { get; set; }
         public bool Debuggable { get; set; }
-        public bool LargeHeap { get; set; }
-        public bool SupportsRtl { get; set; }
         public bool HardwareAccelerated { get; set; }
         public bool ExtractNativeLibs { get; set; }
         public bool ResizeableActivity { get; set; }
-        public bool UsesCleartextTraffic { get; set; }
         public string NetworkSecurityConfig { get; set; }
-        public string FullBackupContent { get; set; }
-        public bool RestoreAnyVersion { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Assembly, AllowMultiple = true)]
@@ -276,20 +248,12 @@ namespace Android.App
         public string[] Actions { get; }
         public string[] Categories { get; set; }
         public string DataScheme { get; set; }
-        public string DataHost { get; set; }
-        public string DataPath { get; set; }
-        public string DataPathPrefix { get; set; }
         public string DataPathPattern { get; set; }
-        public string[] DataPathPatterns { get; set; }
-        public string[] DataPathPrefixes { get; set; }
-        public string[] DataPaths { get; set; }
-        public string DataMimeType { get; set; }
         public string[] DataSchemes { get; set; }
         public string[] DataHosts { get; set; }
         public string[] DataMimeTypes { get; set; }
         public int Priority { get; set; }
         public string Label { get; set; }
-        public bool AutoVerify { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
@@ -298,7 +262,6 @@ namespace Android.App
         public UsesPermissionAttribute() { }
         public UsesPermissionAttribute(string name) { Name = name; }
         public string Name { get; set; }
-        public int MaxSdkVersion { get; set; }
     }
 }
 

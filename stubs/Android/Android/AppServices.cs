@@ -48,7 +48,6 @@ namespace Android.App
         public Intent Intent { get; private set; }
         public PendingIntentFlags Flags { get; }
         public bool Canceled { get; private set; }
-        public string CreatorPackage => Context?.PackageName;
 
         static PendingIntent Get(Context context, PendingIntentKind kind, int requestCode, Intent intent, PendingIntentFlags flags)
         {
@@ -71,8 +70,6 @@ namespace Android.App
         public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => Get(context, PendingIntentKind.Activity, requestCode, intent, flags);
         public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags, Bundle options) => GetActivity(context, requestCode, intent, flags);
         public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => Get(context, PendingIntentKind.Broadcast, requestCode, intent, flags);
-        public static PendingIntent GetService(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => Get(context, PendingIntentKind.Service, requestCode, intent, flags);
-        public static PendingIntent GetForegroundService(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => Get(context, PendingIntentKind.ForegroundService, requestCode, intent, flags);
 
         public void Cancel() { Canceled = true; lock (all) all.Remove(this); }
 
@@ -97,9 +94,6 @@ namespace Android.App
     /// <summary>Keeps the alarms set; the host runner fires those that are due.</summary>
     public class AlarmManager : Java.Lang.Object
     {
-        public const long IntervalDay = 86400000L;
-        public const long IntervalHour = 3600000L;
-        public const long IntervalFifteenMinutes = 900000L;
         public static readonly List<Alarm> Alarms = new();
 
         public sealed class Alarm
@@ -109,14 +103,9 @@ namespace Android.App
 
         void Put(Alarm a) { lock (Alarms) { Alarms.RemoveAll(x => x.Operation == a.Operation); Alarms.Add(a); } }
         public void Set(AlarmType type, long triggerAtMillis, PendingIntent operation) => Put(new Alarm { Type = type, TriggerAtMillis = triggerAtMillis, Operation = operation });
-        public void SetExact(AlarmType type, long triggerAtMillis, PendingIntent operation) => Put(new Alarm { Type = type, TriggerAtMillis = triggerAtMillis, Operation = operation, Exact = true });
-        public void SetAndAllowWhileIdle(AlarmType type, long triggerAtMillis, PendingIntent operation) => Put(new Alarm { Type = type, TriggerAtMillis = triggerAtMillis, Operation = operation, AllowWhileIdle = true });
         public void SetExactAndAllowWhileIdle(AlarmType type, long triggerAtMillis, PendingIntent operation) => Put(new Alarm { Type = type, TriggerAtMillis = triggerAtMillis, Operation = operation, Exact = true, AllowWhileIdle = true });
         public void SetRepeating(AlarmType type, long triggerAtMillis, long intervalMillis, PendingIntent operation) => Put(new Alarm { Type = type, TriggerAtMillis = triggerAtMillis, IntervalMillis = intervalMillis, Operation = operation });
-        public void SetInexactRepeating(AlarmType type, long triggerAtMillis, long intervalMillis, PendingIntent operation) => SetRepeating(type, triggerAtMillis, intervalMillis, operation);
-        public void SetAlarmClock(AlarmClockInfo info, PendingIntent operation) => Put(new Alarm { Type = AlarmType.RtcWakeup, TriggerAtMillis = info.TriggerTime, Operation = operation, Exact = true });
         public void Cancel(PendingIntent operation) { lock (Alarms) Alarms.RemoveAll(x => x.Operation == operation || (x.Operation != null && operation != null && x.Operation.Intent.FilterEquals(operation.Intent))); }
-        public bool CanScheduleExactAlarms() => true;
 
         public sealed class AlarmClockInfo : Java.Lang.Object
         {
@@ -178,17 +167,12 @@ namespace Android.App
         public string Description { get; set; }
         public string Group { get; set; }
         public NotificationVisibility LockscreenVisibility { get; set; }
-        public Graphics.Color LightColor { get; set; }
         public bool ShowBadge { get; private set; } = true;
         public bool ShouldVibrate { get; private set; }
         public bool ShouldShowLights { get; private set; }
         public Android.Net.Uri Sound { get; private set; }
         public void SetShowBadge(bool showBadge) => ShowBadge = showBadge;
-        public void EnableVibration(bool vibration) => ShouldVibrate = vibration;
-        public void EnableLights(bool lights) => ShouldShowLights = lights;
         public void SetSound(Android.Net.Uri sound, Android.Media.AudioAttributes audioAttributes) => Sound = sound;
-        public void SetVibrationPattern(long[] pattern) { }
-        public void SetBypassDnd(bool bypassDnd) { }
     }
 
     public class NotificationChannelGroup : Java.Lang.Object
@@ -213,8 +197,6 @@ namespace Android.App
         public void Cancel(string tag, int id) { lock (Posted) Posted.Remove((tag, id)); }
         public void CancelAll() { lock (Posted) Posted.Clear(); }
         public void CreateNotificationChannel(NotificationChannel channel) { lock (Channels) Channels[channel.Id] = channel; }
-        public void CreateNotificationChannels(IList<NotificationChannel> channels) { foreach (var c in channels) CreateNotificationChannel(c); }
-        public void CreateNotificationChannelGroup(NotificationChannelGroup group) { lock (ChannelGroups) ChannelGroups[group.Id] = group; }
         public void DeleteNotificationChannel(string channelId) { lock (Channels) Channels.Remove(channelId); }
         public NotificationChannel GetNotificationChannel(string channelId) { lock (Channels) return Channels.TryGetValue(channelId, out var c) ? c : null; }
         public IList<NotificationChannel> NotificationChannels { get { lock (Channels) return new List<NotificationChannel>(Channels.Values); } }
@@ -233,11 +215,6 @@ namespace Android.App
 
     public class ActivityManager : Java.Lang.Object
     {
-        public bool IsLowRamDevice => false;
-        public int MemoryClass => 256;
-        public int LargeMemoryClass => 512;
-        public void GetMemoryInfo(MemoryInfo outInfo) { outInfo.AvailMem = 1L << 31; outInfo.TotalMem = 1L << 32; }
-        public static void GetMyMemoryState(RunningAppProcessInfo outState) => outState.Importance = Importance.Foreground;
         public IList<RunningAppProcessInfo> RunningAppProcesses => new List<RunningAppProcessInfo> { new RunningAppProcessInfo { Pid = Process.MyPid(), Importance = Importance.Foreground } };
 
         public IList<AppTask> AppTasks => HostActivities.Running.Count == 0 ? new List<AppTask>() : new List<AppTask> { new AppTask() };
@@ -247,7 +224,6 @@ namespace Android.App
         public class AppTask : Java.Lang.Object
         {
             public void FinishAndRemoveTask() { foreach (var a in HostActivities.Running.ToArray()) a.Finish(); }
-            public void MoveToFront() { }
         }
 
         public class MemoryInfo : Java.Lang.Object { public long AvailMem; public long TotalMem; public long Threshold; public bool LowMemory; }
@@ -273,7 +249,6 @@ namespace Android.App
         public bool IsShowing { get; private set; }
         public bool Cancelable { get; private set; } = true;
         public bool CanceledOnTouchOutside { get; private set; } = true;
-        public Activity OwnerActivity { get; set; }
         public View CurrentFocus => Window.CurrentFocus;
         public LayoutInflater LayoutInflater => LayoutInflater.From(Context);
 
@@ -293,7 +268,6 @@ namespace Android.App
         public void SetCanceledOnTouchOutside(bool cancel) => CanceledOnTouchOutside = cancel;
         public void SetOnCancelListener(IDialogInterfaceOnCancelListener l) => cancelListener = l;
         public void SetOnDismissListener(IDialogInterfaceOnDismissListener l) => dismissListener = l;
-        public void SetOnShowListener(IDialogInterfaceOnShowListener l) => showListener = l;
         public void SetOnKeyListener(IDialogInterfaceOnKeyListener l) => keyListener = l;
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnStart() { }
@@ -349,7 +323,6 @@ namespace Android.App
     public class ClipboardManager : Java.Lang.Object
     {
         public ClipData PrimaryClip { get; set; }
-        public bool HasPrimaryClip => PrimaryClip != null;
         public string Text { get => PrimaryClip?.GetItemAt(0).Text; set => PrimaryClip = ClipData.NewPlainText("", value); }
     }
 }
@@ -387,12 +360,10 @@ namespace Android.Util
         public static int Info(string tag, string msg) => Write("I", tag, msg);
         public static int Warn(string tag, string msg) => Write("W", tag, msg);
         public static int Error(string tag, string msg) => Write("E", tag, msg);
-        public static int Wtf(string tag, string msg) => Write("A", tag, msg);
         public static int Info(string tag, string format, params object[] args) => Write("I", tag, string.Format(format, args));
         public static int Debug(string tag, string format, params object[] args) => Write("D", tag, string.Format(format, args));
         public static int Warn(string tag, string format, params object[] args) => Write("W", tag, string.Format(format, args));
         public static int Error(string tag, string format, params object[] args) => Write("E", tag, string.Format(format, args));
-        public static bool IsLoggable(string tag, LogPriority level) => true;
     }
 
     public enum LogPriority { Verbose = 2, Debug = 3, Info = 4, Warn = 5, Error = 6, Assert = 7 }
@@ -404,8 +375,6 @@ namespace Android.Media
     {
         public class Builder : Java.Lang.Object
         {
-            public Builder SetUsage(AudioUsageKind usage) => this;
-            public Builder SetContentType(AudioContentType contentType) => this;
             public AudioAttributes Build() => new AudioAttributes();
         }
     }
@@ -415,7 +384,6 @@ namespace Android.Media
 
     public static class RingtoneManager
     {
-        public static Android.Net.Uri GetDefaultUri(RingtoneType type) => Android.Net.Uri.Parse("content://settings/system/notification_sound");
     }
 
     [Flags] public enum RingtoneType { Ringtone = 1, Notification = 2, Alarm = 4, All = 7 }

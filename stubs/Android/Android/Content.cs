@@ -19,13 +19,8 @@ namespace Android.Content
         public const string NotificationService = "notification";
         public const string AlarmService = "alarm";
         public const string ClipboardService = "clipboard";
-        public const string ConnectivityService = "connectivity";
         public const string ActivityService = "activity";
-        public const string VibratorService = "vibrator";
         public const string LayoutInflaterService = "layout_inflater";
-        public const string AudioService = "audio";
-        public const string PowerService = "power";
-        public const string JobSchedulerService = "jobscheduler";
 
         protected Context() { }
         protected Context(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
@@ -53,12 +48,7 @@ namespace Android.Content
         public virtual Java.IO.File FilesDir => Dir("files");
         public virtual Java.IO.File CacheDir => Dir("cache");
         public virtual Java.IO.File DataDir => Dir("");
-        public virtual Java.IO.File NoBackupFilesDir => Dir("no_backup");
         public virtual Java.IO.File GetExternalFilesDir(string type) => Dir(Path.Combine("external-files", type ?? ""));
-        public virtual Java.IO.File ExternalCacheDir => Dir("external-cache");
-        public virtual Java.IO.File GetDatabasePath(string name) => new Java.IO.File(Dir("databases"), name);
-        public virtual Java.IO.File GetDir(string name, FileCreationMode mode) => Dir("app_" + name);
-        public virtual bool DeleteFile(string name) => new Java.IO.File(FilesDir, name).Delete();
 
         static Java.IO.File Dir(string name)
         {
@@ -142,8 +132,6 @@ namespace Android.Content
         }
 
         public virtual PM.Permission CheckSelfPermission(string permission) => PM.Permission.Granted;
-        public virtual PM.Permission CheckCallingOrSelfPermission(string permission) => PM.Permission.Granted;
-        public virtual Stream OpenFileInput(string name) => File.OpenRead(new Java.IO.File(FilesDir, name).Path);
         public virtual Stream OpenFileOutput(string name, FileCreationMode mode)
             => new FileStream(new Java.IO.File(FilesDir, name).Path, (mode & FileCreationMode.Append) != 0 ? FileMode.Append : FileMode.Create);
         public virtual Context CreateConfigurationContext(Res.Configuration overrideConfiguration) => this;

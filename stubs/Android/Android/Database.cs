@@ -38,7 +38,6 @@ namespace Android.Database
         readonly string[] columns;
         readonly List<object[]> rows = new();
         public MatrixCursor(string[] columnNames) { columns = columnNames; }
-        public void AddRow(object[] columnValues) => rows.Add(columnValues);
         public int Count => rows.Count;
         public int Position { get; private set; } = -1;
         public bool IsClosed { get; private set; }

@@ -50,14 +50,12 @@ namespace Android.Graphics.Drawables
         public virtual void SetTint(int tintColor) => SetTintList(ColorStateList.ValueOf(new Color(tintColor)));
         public virtual void SetTintList(ColorStateList tint) { TintList = tint; InvalidateSelf(); }
         public virtual void SetTintMode(PorterDuff.Mode tintMode) => TintMode = tintMode;
-        public bool SetLevel(int level) { if (Level == level) return false; Level = level; return OnLevelChange(level); }
         protected virtual bool OnLevelChange(int level) => false;
         public virtual bool SetState(int[] stateSet) { if (stateSet == state) return false; state = stateSet ?? Array.Empty<int>(); return OnStateChange(state); }
         protected virtual bool OnStateChange(int[] state) => false;
         public virtual bool SetVisible(bool visible, bool restart) { var c = IsVisible != visible; IsVisible = visible; return c; }
         public virtual Drawable Mutate() => this;
         public void InvalidateSelf() => Callback?.InvalidateDrawable(this);
-        public virtual void JumpToCurrentState() { }
 
         public static Drawable CreateFromStream(System.IO.Stream @is, string srcName)
         {
@@ -104,7 +102,6 @@ namespace Android.Graphics.Drawables
         public override int IntrinsicWidth => Bitmap?.Width ?? -1;
         public override int IntrinsicHeight => Bitmap?.Height ?? -1;
         public Shader.TileMode TileModeX { get; set; }
-        public Shader.TileMode TileModeY { get; set; }
         public Android.Views.GravityFlags Gravity { get; set; }
         public override void Draw(Canvas canvas) { if (Bitmap != null) canvas.DrawBitmap(Bitmap, null, Bounds, Paint); }
     }
@@ -121,8 +118,6 @@ namespace Android.Graphics.Drawables
         public ColorStateList ColorList { get; private set; }
         public int[] GetColors() => colorsArray;
         public void SetColors(int[] colors) => colorsArray = colors;
-        public void SetShape(ShapeType shape) => Shape = shape;
-        public void SetCornerRadii(float[] radii) => CornerRadii = radii;
         public void SetColor(int argb) => ColorList = ColorStateList.ValueOf(new Color(argb));
         public void SetColor(ColorStateList colorStateList) => ColorList = colorStateList;
         public int StrokeWidth { get; private set; }
@@ -144,7 +139,6 @@ namespace Android.Graphics.Drawables
     {
         readonly List<Drawable> layers;
         public LayerDrawable(Drawable[] layers) { this.layers = new List<Drawable>(layers ?? Array.Empty<Drawable>()); }
-        public int NumberOfLayers => layers.Count;
         public Drawable GetDrawable(int index) => layers[index];
         readonly Dictionary<int, int> ids = new();
         public void SetId(int index, int id) => ids[id] = index;
@@ -202,8 +196,6 @@ namespace Android.Graphics.Drawables
         public Paint Paint { get; } = new Paint();
         public int IntrinsicWidthValue { get; set; } = -1;
         public int IntrinsicHeightValue { get; set; } = -1;
-        public void SetIntrinsicWidth(int width) => IntrinsicWidthValue = width;
-        public void SetIntrinsicHeight(int height) => IntrinsicHeightValue = height;
         public override int IntrinsicWidth => IntrinsicWidthValue;
         public override int IntrinsicHeight => IntrinsicHeightValue;
         public override void Draw(Canvas canvas) => Shape?.Draw(canvas, Paint);
@@ -217,7 +209,6 @@ namespace Android.Graphics.Drawables
         public Bitmap Bitmap { get; private set; }
         public static Icon CreateWithResource(Content.Context context, int resId) => new Icon { ResId = resId };
         public static Icon CreateWithResource(string resPackage, int resId) => new Icon { ResId = resId };
-        public static Icon CreateWithBitmap(Bitmap bits) => new Icon { Bitmap = bits };
     }
 }
 

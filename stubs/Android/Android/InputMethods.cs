@@ -14,12 +14,10 @@ namespace Android.Views.InputMethods
     {
         public static InputMethodManager FromContext(Android.Content.Context context) => (InputMethodManager)context.GetSystemService(Android.Content.Context.InputMethodService);
         public View ShownFor { get; private set; }
-        public bool IsAcceptingText => ShownFor != null;
         public bool IsActive() => ShownFor != null;
         public bool IsActive(View view) => ShownFor == view;
         public bool ShowSoftInput(View view, ShowFlags flags) { ShownFor = view; return true; }
         public bool HideSoftInputFromWindow(IBinder windowToken, HideSoftInputFlags flags) { var was = ShownFor != null; ShownFor = null; return was; }
-        public void ToggleSoftInput(ShowFlags showFlags, HideSoftInputFlags hideFlags) { }
         public void RestartInput(View view) { }
     }
 

@@ -27,21 +27,14 @@ namespace Android.Content
         public const string ActionInsert = "android.intent.action.INSERT";
         public const string ActionInsertOrEdit = "android.intent.action.INSERT_OR_EDIT";
         public const string ActionSend = "android.intent.action.SEND";
-        public const string ActionSendto = "android.intent.action.SENDTO";
         public const string ActionGetContent = "android.intent.action.GET_CONTENT";
-        public const string ActionOpenDocument = "android.intent.action.OPEN_DOCUMENT";
         public const string ActionChooser = "android.intent.action.CHOOSER";
         public const string ActionBootCompleted = "android.intent.action.BOOT_COMPLETED";
         public const string ActionMyPackageReplaced = "android.intent.action.MY_PACKAGE_REPLACED";
         public const string ActionTimezoneChanged = "android.intent.action.TIMEZONE_CHANGED";
-        public const string ActionTimeChanged = "android.intent.action.TIME_SET";
         public const string ActionTimeSet = "android.intent.action.TIME_SET";
         public const string ActionDateChanged = "android.intent.action.DATE_CHANGED";
-        public const string ActionLocaleChanged = "android.intent.action.LOCALE_CHANGED";
         public const string ActionProviderChanged = "android.intent.action.PROVIDER_CHANGED";
-        public const string ActionScreenOn = "android.intent.action.SCREEN_ON";
-        public const string ActionScreenOff = "android.intent.action.SCREEN_OFF";
-        public const string ActionUserPresent = "android.intent.action.USER_PRESENT";
         public const string CategoryDefault = "android.intent.category.DEFAULT";
         public const string CategoryLauncher = "android.intent.category.LAUNCHER";
         public const string CategoryHome = "android.intent.category.HOME";
@@ -50,11 +43,8 @@ namespace Android.Content
         public const string ExtraText = "android.intent.extra.TEXT";
         public const string ExtraSubject = "android.intent.extra.SUBJECT";
         public const string ExtraTitle = "android.intent.extra.TITLE";
-        public const string ExtraEmail = "android.intent.extra.EMAIL";
-        public const string ExtraStream = "android.intent.extra.STREAM";
         public const string ExtraIntent = "android.intent.extra.INTENT";
         public const string ExtraAllowMultiple = "android.intent.extra.ALLOW_MULTIPLE";
-        public const string ExtraMimeTypes = "android.intent.extra.MIME_TYPES";
 
         readonly List<string> categories = new();
         Bundle extras;
@@ -81,7 +71,6 @@ namespace Android.Content
         public ClipData ClipData { get; set; }
         public ICollection<string> Categories => categories;
         public Bundle Extras => extras == null ? null : new Bundle(extras);
-        public string DataString => Data?.ToString();
 
         /// <summary>The managed type of the component this intent names, if it names one.</summary>
         public Type ComponentType { get; private set; }
@@ -89,7 +78,6 @@ namespace Android.Content
         public Intent SetAction(string action) { Action = action; return this; }
         public Intent SetData(Android.Net.Uri data) { Data = data; Type = null; return this; }
         public Intent SetType(string type) { Type = type; Data = null; return this; }
-        public Intent SetDataAndType(Android.Net.Uri data, string type) { Data = data; Type = type; return this; }
         public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
         public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
         public Intent SetPackage(string packageName) { Package = packageName; return this; }
@@ -99,9 +87,7 @@ namespace Android.Content
         public Intent SetClassName(Context packageContext, string className) { Component = new ComponentName(packageContext.PackageName, className); return this; }
         public Intent SetClassName(string packageName, string className) { Component = new ComponentName(packageName, className); return this; }
         public Intent AddCategory(string category) { if (!categories.Contains(category)) categories.Add(category); return this; }
-        public bool HasCategory(string category) => categories.Contains(category);
         public bool HasExtra(string name) => extras != null && extras.ContainsKey(name);
-        public void RemoveExtra(string name) => extras?.Remove(name);
 
         Bundle E => extras ??= new Bundle();
         public Intent PutExtra(string name, string value) { E.PutString(name, value); return this; }
@@ -119,20 +105,15 @@ namespace Android.Content
         public Intent PutExtra(string name, IParcelable value) { E.PutParcelable(name, value); return this; }
         public Intent PutExtras(Bundle extras) { E.PutAll(extras); return this; }
         public Intent PutExtras(Intent src) { if (src.extras != null) E.PutAll(src.extras); return this; }
-        public Intent PutStringArrayListExtra(string name, IList<string> value) { E.PutStringArrayList(name, value); return this; }
 
         public string GetStringExtra(string name) => extras?.GetString(name);
         public int GetIntExtra(string name, int defaultValue) => extras == null ? defaultValue : extras.GetInt(name, defaultValue);
         public long GetLongExtra(string name, long defaultValue) => extras == null ? defaultValue : extras.GetLong(name, defaultValue);
         public bool GetBooleanExtra(string name, bool defaultValue) => extras == null ? defaultValue : extras.GetBoolean(name, defaultValue);
-        public double GetDoubleExtra(string name, double defaultValue) => extras == null ? defaultValue : extras.GetDouble(name, defaultValue);
         public byte[] GetByteArrayExtra(string name) => extras?.GetByteArray(name);
-        public string[] GetStringArrayExtra(string name) => extras?.GetStringArray(name);
         public int[] GetIntArrayExtra(string name) => extras?.GetIntArray(name);
-        public long[] GetLongArrayExtra(string name) => extras?.GetLongArray(name);
         public Bundle GetBundleExtra(string name) => extras?.GetBundle(name);
         public Java.Lang.Object GetParcelableExtra(string name) => extras?.GetParcelable(name);
-        public IList<string> GetStringArrayListExtra(string name) => extras?.GetStringArrayList(name);
 
         public static Intent CreateChooser(Intent target, string title) => new Intent(ActionChooser).PutExtra(ExtraIntent, target).PutExtra(ExtraTitle, title);
         public static Intent CreateChooser(Intent target, Java.Lang.ICharSequence title) => CreateChooser(target, title?.ToString());
@@ -175,9 +156,6 @@ namespace Android.Content
         readonly List<(string Host, string Port)> authorities = new();
         public void AddDataScheme(string scheme) => schemes.Add(scheme);
         public void AddDataAuthority(string host, string port) => authorities.Add((host, port));
-        public void AddDataType(string type) { }
-        public bool HasAction(string action) => actions.Contains(action);
-        public int CountActions() => actions.Count;
         public IntentFilterPriority Priority { get; set; }
     }
 
@@ -191,7 +169,6 @@ namespace Android.Content
         public ComponentName(Context pkg, string cls) : this(pkg?.PackageName ?? Context.HostPackageName, cls) { }
         public string PackageName { get; }
         public string ClassName { get; }
-        public string ShortClassName => ClassName;
         public string FlattenToString() => PackageName + "/" + ClassName;
         public override bool Equals(object obj) => obj is ComponentName c && c.PackageName == PackageName && c.ClassName == ClassName;
         public override int GetHashCode() => HashCode.Combine(PackageName, ClassName);
@@ -204,7 +181,6 @@ namespace Android.Content
         protected BroadcastReceiver() { }
         protected BroadcastReceiver(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
         public abstract void OnReceive(Context context, Intent intent);
-        public PendingResult GoAsync() => new PendingResult();
         public int ResultCode { get; set; }
 
         public sealed class PendingResult : Java.Lang.Object
@@ -283,7 +259,6 @@ namespace Android.Content
         public Android.OS.ParcelFileDescriptor OpenFileDescriptor(Android.Net.Uri uri, string mode)
             => uri?.Scheme == "file" && System.IO.File.Exists(uri.Path) ? new Android.OS.ParcelFileDescriptor(uri.Path) : throw new Java.IO.FileNotFoundException(uri?.ToString());
         public ContentProviderClient AcquireContentProviderClient(string name) { lock (Providers) return Providers.TryGetValue(name, out var p) ? new ContentProviderClient(p) : null; }
-        public void TakePersistableUriPermission(Android.Net.Uri uri, ActivityFlags modeFlags) { }
     }
 
     public sealed class ContentProviderClient : Java.Lang.Object
@@ -396,15 +371,8 @@ namespace Android.OS
         public void Recycle() { values.Clear(); read = 0; }
         public void WriteValue(object v) => values.Add(v);
         public object ReadValue() => read < values.Count ? values[read++] : null;
-        public void WriteString(string v) => values.Add(v);
         public string ReadString() => ReadValue() as string;
-        public void WriteInt(int v) => values.Add(v);
-        public int ReadInt() => ReadValue() is int i ? i : 0;
-        public void WriteLong(long v) => values.Add(v);
-        public long ReadLong() => ReadValue() is long l ? l : 0;
-        public int DataPosition() => read;
         public void SetDataPosition(int pos) => read = pos;
-        public int DataSize() => values.Count;
         public void Unmarshall(byte[] data, int offset, int length)
         {
             values.Clear(); read = 0;

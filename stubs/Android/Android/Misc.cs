@@ -91,16 +91,10 @@ namespace Android.Provider
     /// <summary>System settings of the host: none are set, so lookups answer null.</summary>
     public static class Settings
     {
-        public const string ActionApplicationDetailsSettings = "android.settings.APPLICATION_DETAILS_SETTINGS";
-        public const string ActionAppNotificationSettings = "android.settings.APP_NOTIFICATION_SETTINGS";
-        public const string ActionRequestScheduleExactAlarm = "android.settings.REQUEST_SCHEDULE_EXACT_ALARM";
-        public const string ExtraAppPackage = "android.provider.extra.APP_PACKAGE";
-        public const string ExtraChannelId = "android.provider.extra.CHANNEL_ID";
         public static readonly Dictionary<string, string> Values = new();
 
         public static class System
         {
-            public const string TimeFormat12_24 = "time_12_24";
             public static string GetString(ContentResolver resolver, string name) { lock (Values) return Values.TryGetValue("system/" + name, out var v) ? v : null; }
         }
 
@@ -113,7 +107,6 @@ namespace Android.Provider
 
         public static class Secure
         {
-            public const string AndroidId = "android_id";
             public static string GetString(ContentResolver resolver, string name) { lock (Values) return Values.TryGetValue("secure/" + name, out var v) ? v : null; }
         }
     }
@@ -157,12 +150,10 @@ namespace Android.Appwidget
         public void UpdateAppWidget(int appWidgetId, Android.Widget.RemoteViews views) { lock (Widgets) Views[appWidgetId] = views; }
         public void UpdateAppWidget(int[] appWidgetIds, Android.Widget.RemoteViews views) { foreach (var id in appWidgetIds) UpdateAppWidget(id, views); }
         public void UpdateAppWidget(ComponentName provider, Android.Widget.RemoteViews views) => UpdateAppWidget(GetAppWidgetIds(provider), views);
-        public void PartiallyUpdateAppWidget(int appWidgetId, Android.Widget.RemoteViews views) => UpdateAppWidget(appWidgetId, views);
         public void NotifyAppWidgetViewDataChanged(int appWidgetId, int viewId) { lock (Widgets) DataChanged.Add((appWidgetId, viewId)); }
         public void NotifyAppWidgetViewDataChanged(int[] appWidgetIds, int viewId) { foreach (var id in appWidgetIds) NotifyAppWidgetViewDataChanged(id, viewId); }
         public Bundle GetAppWidgetOptions(int appWidgetId) { lock (Widgets) return Options.TryGetValue(appWidgetId, out var b) ? b : new Bundle(); }
         public AppWidgetProviderInfo GetAppWidgetInfo(int appWidgetId) { lock (Widgets) return Widgets.TryGetValue(appWidgetId, out var p) ? new AppWidgetProviderInfo { Provider = p } : null; }
-        public bool IsRequestPinAppWidgetSupported => false;
     }
 
     public class AppWidgetProvider : BroadcastReceiver
@@ -210,7 +201,6 @@ namespace Android.App.Backup
     public class BackupAgentHelper : BackupAgent
     {
         readonly Dictionary<string, Java.Lang.Object> helpers = new();
-        public void AddHelper(string keyPrefix, Java.Lang.Object helper) => helpers[keyPrefix] = helper;
     }
 
     public class SharedPreferencesBackupHelper : Java.Lang.Object
@@ -272,7 +262,6 @@ namespace Android.Util
         public void Delete(int key) => items.Remove(key);
         public void Clear() => items.Clear();
         public int KeyAt(int index) => items.Keys[index];
-        public Java.Lang.Object ValueAt(int index) => items.Values[index];
         public int IndexOfKey(int key) => items.IndexOfKey(key);
     }
 }

@@ -14,10 +14,6 @@ namespace Android.Graphics.Drawables
         int current, generation;
         public bool IsRunning { get; private set; }
         public bool OneShot { get; set; }
-        public int NumberOfFrames => frames.Count;
-        public void AddFrame(Drawable frame, int duration) => frames.Add((frame, duration));
-        public Drawable GetFrame(int index) => frames[index].Frame;
-        public int GetDuration(int index) => frames[index].Duration;
         public override Drawable Current => frames.Count == 0 ? null : frames[current].Frame;
 
         public void Start()
@@ -117,11 +113,8 @@ namespace Android.OS
         readonly System.IO.DriveInfo drive;
         public StatFs(string path) { drive = new System.IO.DriveInfo(System.IO.Path.GetPathRoot(System.IO.Path.GetFullPath(path)) ?? "/"); }
         public long AvailableBytes => drive.AvailableFreeSpace;
-        public long FreeBytes => drive.TotalFreeSpace;
         public long TotalBytes => drive.TotalSize;
         public long BlockSizeLong => 4096;
-        public long AvailableBlocksLong => AvailableBytes / BlockSizeLong;
-        public long BlockCountLong => TotalBytes / BlockSizeLong;
     }
 }
 
@@ -133,17 +126,12 @@ namespace Android.Media
     public class ExifInterface : Java.Lang.Object
     {
         public const string TagOrientation = "Orientation";
-        public const string TagDatetime = "DateTime";
-        public const string TagImageWidth = "ImageWidth";
-        public const string TagImageLength = "ImageLength";
         readonly Dictionary<string, string> tags = new();
         public ExifInterface(string filename) { if (!System.IO.File.Exists(filename)) throw new Java.IO.FileNotFoundException(filename); }
         public ExifInterface(Java.IO.FileDescriptor fileDescriptor) { }
         public ExifInterface(System.IO.Stream inputStream) { }
         public string GetAttribute(string tag) => tags.TryGetValue(tag, out var v) ? v : null;
         public int GetAttributeInt(string tag, int defaultValue) => int.TryParse(GetAttribute(tag), out var v) ? v : defaultValue;
-        public void SetAttribute(string tag, string value) => tags[tag] = value;
-        public void SaveAttributes() { }
     }
 }
 
@@ -215,7 +203,6 @@ namespace Java.Nio.Channels
             return done;
         }
 
-        public long TransferTo(long position, long count, IWritableByteChannel target) => target is FileChannel f ? f.TransferFrom(this, 0, count) : 0;
         protected override void ImplCloseChannel() => stream.Dispose();
     }
 }
@@ -242,7 +229,6 @@ namespace AndroidX.RecyclerView.Widget
         public DividerItemDecoration(Context context, int orientation) { Orientation = orientation; }
         public int Orientation { get; set; }
         public Android.Graphics.Drawables.Drawable Drawable { get; private set; }
-        public void SetDrawable(Android.Graphics.Drawables.Drawable drawable) => Drawable = drawable;
         public override void GetItemOffsets(Rect outRect, View view, RecyclerView parent, RecyclerView.State state)
         {
             if (Drawable == null) { outRect.Set(0, 0, 0, 0); return; }

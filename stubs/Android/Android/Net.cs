@@ -8,7 +8,6 @@ namespace Android.Net
     public abstract class Uri : Java.Lang.Object
     {
         public static Uri Parse(string uriString) => new StringUri(uriString);
-        public static Uri FromFile(Java.IO.File file) => new StringUri(new System.Uri(file.AbsolutePath).AbsoluteUri);
 
         public abstract string Scheme { get; }
         public abstract string Host { get; }
@@ -40,7 +39,6 @@ namespace Android.Net
             public Builder Path(string p) { path = p; return this; }
             public Builder AppendPath(string segment) { path = path.TrimEnd('/') + "/" + System.Uri.EscapeDataString(segment); return this; }
             public Builder AppendQueryParameter(string key, string value) { query.Add(System.Uri.EscapeDataString(key) + "=" + System.Uri.EscapeDataString(value ?? "")); return this; }
-            public Builder ClearQuery() { query.Clear(); return this; }
             public Builder Fragment(string f) { fragment = f; return this; }
             public Uri Build() => Parse((scheme != null ? scheme + ":" : "") + (authority != null ? "//" + authority : "") + path + (query.Count > 0 ? "?" + string.Join("&", query) : "") + (fragment != null ? "#" + fragment : ""));
         }

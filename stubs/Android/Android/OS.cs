@@ -56,10 +56,6 @@ namespace Android.OS
         public Bundle GetBundle(string key) => Read<Bundle>(key, null);
         public void PutParcelable(string key, IParcelable value) => values[key] = value;
         public Java.Lang.Object GetParcelable(string key) => Read<Java.Lang.Object>(key, null);
-        public void PutSerializable(string key, Java.IO.ISerializable value) => values[key] = value;
-        public Java.IO.ISerializable GetSerializable(string key) => Read<Java.IO.ISerializable>(key, null);
-        public void PutCharSequence(string key, Java.Lang.ICharSequence value) => values[key] = value?.ToString();
-        public string GetCharSequence(string key) => Read<string>(key, null);
     }
 
     public interface IParcelable : IJavaObject { }
@@ -159,16 +155,11 @@ namespace Android.OS
         public bool Post(Java.Lang.IRunnable r) { Looper.Enqueue(this, r.Run, 0, r); return true; }
         public bool PostDelayed(Action action, long delayMillis) { Looper.Enqueue(this, action, delayMillis); return true; }
         public bool PostDelayed(Java.Lang.IRunnable r, long delayMillis) { Looper.Enqueue(this, r.Run, delayMillis, r); return true; }
-        public bool PostAtFrontOfQueue(Action action) => Post(action);
         public void RemoveCallbacks(Action action) => Looper.Remove(this, (w, t) => w == action);
         public void RemoveCallbacks(Java.Lang.IRunnable r) => Looper.Remove(this, (w, t) => t == r);
-        public void RemoveCallbacksAndMessages(Java.Lang.Object token) => Looper.Remove(this, (w, t) => token == null || t == token);
 
         public bool SendMessage(Message msg) => SendMessageDelayed(msg, 0);
         public bool SendMessageDelayed(Message msg, long delayMillis) { msg.Target = this; Looper.Enqueue(this, () => DispatchMessage(msg), delayMillis, msg); return true; }
-        public bool SendEmptyMessage(int what) => SendMessage(new Message { What = what });
-        public bool SendEmptyMessageDelayed(int what, long delayMillis) => SendMessageDelayed(new Message { What = what }, delayMillis);
-        public void RemoveMessages(int what) => Looper.Remove(this, (w, t) => t is Message m && m.What == what);
         public Message ObtainMessage(int what) => new Message { What = what, Target = this };
         public Message ObtainMessage(int what, Java.Lang.Object obj) => new Message { What = what, Obj = obj, Target = this };
 
@@ -185,13 +176,10 @@ namespace Android.OS
     public sealed class Message : Java.Lang.Object
     {
         public int What { get; set; }
-        public int Arg1 { get; set; }
-        public int Arg2 { get; set; }
         public Java.Lang.Object Obj { get; set; }
         public Bundle Data { get; set; }
         public Handler Target { get; set; }
         public static Message Obtain() => new Message();
-        public void SendToTarget() => Target?.SendMessage(this);
     }
 
     public static class SystemClock
@@ -212,8 +200,6 @@ namespace Android.OS
     public static class Build
     {
         public static string Model { get; set; } = "Host";
-        public static string Manufacturer { get; set; } = "Host";
-        public static string Brand { get; set; } = "host";
         public static string Device { get; set; } = "host";
         public static string Product { get; set; } = "host";
 
@@ -228,8 +214,6 @@ namespace Android.OS
     public static class Process
     {
         public static int MyPid() => System.Environment.ProcessId;
-        public static int MyUid() => 10000;
-        public static int MyTid() => System.Environment.CurrentManagedThreadId;
         public static void KillProcess(int pid) { if (pid == MyPid()) System.Environment.Exit(0); }
     }
 
@@ -247,12 +231,7 @@ namespace Android.OS
     public static class Environment
     {
         public const string DirectoryPictures = "Pictures";
-        public const string DirectoryDownloads = "Download";
-        public const string DirectoryDocuments = "Documents";
-        public static string ExternalStorageState => "mounted";
-        public const string MediaMounted = "mounted";
 
-        public static Java.IO.File ExternalStorageDirectory => Dir("external");
         public static Java.IO.File GetExternalStoragePublicDirectory(string type) => Dir(System.IO.Path.Combine("external", type ?? ""));
 
         static Java.IO.File Dir(string name)
@@ -270,7 +249,6 @@ namespace Android.OS
     {
         internal ParcelFileDescriptor(string path) { FileDescriptor = new Java.IO.FileDescriptor(path); }
         public Java.IO.FileDescriptor FileDescriptor { get; }
-        public long StatSize => new System.IO.FileInfo(FileDescriptor.Path).Length;
         public void Close() { }
     }
 }

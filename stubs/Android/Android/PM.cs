@@ -28,8 +28,6 @@ namespace Android.Content.PM
     {
         public ApplicationInfoFlags Flags;
         public string DataDir;
-        public int TargetSdkVersion = 33;
-        public int MinSdkVersion = 24;
         public string SourceDir;
         public int Theme;
     }
@@ -40,7 +38,6 @@ namespace Android.Content.PM
         public string VersionName;
         public int VersionCode;
         public long LongVersionCode;
-        public long FirstInstallTime;
         public long LastUpdateTime;
         public ApplicationInfo ApplicationInfo;
     }
@@ -51,7 +48,6 @@ namespace Android.Content.PM
     /// <summary>Answers for the app the host runs (its version comes from the host's settings).</summary>
     public class PackageManager : Java.Lang.Object
     {
-        public const string FeatureCamera = "android.hardware.camera";
         public static string HostVersionName { get; set; } = "1.0";
         public static int HostVersionCode { get; set; } = 1;
         readonly Dictionary<string, ComponentEnabledState> componentStates = new();
@@ -65,13 +61,8 @@ namespace Android.Content.PM
 
         public ApplicationInfo GetApplicationInfo(string packageName, PackageInfoFlags flags) => GetApplicationInfo(packageName, (int)flags);
         public ApplicationInfo GetApplicationInfo(string packageName, int flags) => new ApplicationInfo { PackageName = packageName, Name = packageName, DataDir = Context.HostDataDirectory };
-        public Intent GetLaunchIntentForPackage(string packageName) => packageName == Context.HostPackageName ? new Intent(Intent.ActionMain).AddCategory(Intent.CategoryLauncher).SetPackage(packageName) : null;
-        public bool HasSystemFeature(string name) => false;
         public ActivityInfo GetActivityInfo(ComponentName component, PackageInfoFlags flags) => new ActivityInfo { Name = component.ClassName, PackageName = component.PackageName };
-        public ResolveInfo ResolveActivity(Intent intent, PackageInfoFlags flags) => null;
         public IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags) => new List<ResolveInfo>();
-        public void SetComponentEnabledSetting(ComponentName componentName, ComponentEnabledState newState, ComponentEnableOption flags) { lock (componentStates) componentStates[componentName.FlattenToString()] = newState; }
-        public ComponentEnabledState GetComponentEnabledSetting(ComponentName componentName) { lock (componentStates) return componentStates.TryGetValue(componentName.FlattenToString(), out var s) ? s : ComponentEnabledState.Default; }
 
         public class NameNotFoundException : Android.Util.AndroidException
         {

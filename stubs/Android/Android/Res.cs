@@ -49,7 +49,6 @@ namespace Android.Content.Res
         public Java.Lang.ICharSequence GetTextFormatted(int id) => new Java.Lang.String(GetString(id));
         public string[] GetStringArray(int id) => Value<string[]>(id);
         public int[] GetIntArray(int id) => Value<int[]>(id);
-        public TypedArray ObtainTypedArray(int id) => new TypedArray(this, Value<object[]>(id));
 
         /// <summary>Plural strings are stored as a dictionary by quantity word ("one", "other").</summary>
         public string GetQuantityString(int id, int quantity)
@@ -101,7 +100,6 @@ namespace Android.Content.Res
         }
 
         public string GetResourceName(int id) { lock (ResourceTable.Names) return ResourceTable.Names.TryGetValue(id, out var n) ? n : throw new NotFoundException($"Resource ID #0x{id:x}"); }
-        public string GetResourceEntryName(int id) { var n = GetResourceName(id); return n.Substring(n.LastIndexOf('/') + 1); }
 
         public int GetIdentifier(string name, string defType, string defPackage)
         {
@@ -111,7 +109,6 @@ namespace Android.Content.Res
             return 0;
         }
 
-        public System.IO.Stream OpenRawResource(int id) => Value(id) is string path ? global::System.IO.File.OpenRead(path) : throw new NotFoundException($"Resource ID #0x{id:x}");
         public Theme NewTheme() => new Theme(this);
 
         public class NotFoundException : Java.Lang.RuntimeException
@@ -179,10 +176,8 @@ namespace Android.Content.Res
         internal TypedArray(Resources resources, object[] values) { this.resources = resources; this.values = values ?? Array.Empty<object>(); }
 
         public int Length() => values.Length;
-        public int IndexCount => values.Length;
         public bool HasValue(int index) => index < values.Length && values[index] != null;
         object At(int i) => i < values.Length ? values[i] : null;
-        public int GetResourceId(int index, int defValue) => At(index) is ResourceReference r ? r.Id : At(index) is int i ? i : defValue;
         public string GetString(int index) => At(index) is ResourceReference r ? resources.GetString(r.Id) : At(index)?.ToString();
         public string GetText(int index) => GetString(index);
         public bool GetBoolean(int index, bool defValue) => At(index) is ResourceReference r ? resources.GetBoolean(r.Id) : At(index) is bool b ? b : defValue;
@@ -194,7 +189,6 @@ namespace Android.Content.Res
         public float GetDimension(int index, float defValue) => At(index) switch { ResourceReference r => resources.GetDimension(r.Id), Dimension d => TypedValue.ApplyDimension(d.Unit, d.Value, resources.DisplayMetrics), _ => defValue };
         public int GetDimensionPixelSize(int index, int defValue) => HasValue(index) ? (int)(GetDimension(index, defValue) + 0.5f) : defValue;
         public int GetDimensionPixelOffset(int index, int defValue) => HasValue(index) ? (int)GetDimension(index, defValue) : defValue;
-        public int GetLayoutDimension(int index, int defValue) => GetDimensionPixelSize(index, defValue);
         public Drawable GetDrawable(int index) => At(index) switch { ResourceReference r => resources.GetDrawable(r.Id), Color c => new ColorDrawable(c), _ => null };
         public void Recycle() { }
     }
@@ -261,8 +255,6 @@ namespace Android.Content.Res
         public int DensityDpi { get; set; } = 420;
         public Java.Util.Locale Locale { get; set; } = Java.Util.Locale.Default;
         public Android.OS.LocaleList Locales => new Android.OS.LocaleList(Locale);
-        public void SetLocale(Java.Util.Locale locale) => Locale = locale;
-        public bool IsNightModeActive => (UiMode & UiMode.NightMask) == UiMode.NightYes;
     }
 }
 
@@ -293,7 +285,6 @@ namespace Android.Util
         };
 
         public float GetDimension(DisplayMetrics metrics) => DimensionValue is { } d ? ApplyDimension(d.Unit, d.Value, metrics) : Float;
-        public static int ComplexToDimensionPixelSize(int data, DisplayMetrics metrics) => data;
 
         internal void Set(object v, bool resolveRefs)
         {

@@ -25,7 +25,6 @@ namespace Android.Runtime
         public string Signature { get; set; }
         public string Connector { get; set; }
         public bool DoNotGenerateAcw { get; set; }
-        public int ApiSince { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue | AttributeTargets.Property)]
@@ -140,20 +139,16 @@ namespace Android.Runtime
         public static string GetString(IntPtr value, JniHandleOwnership transfer) => HandleTable.Take(value, transfer) as string;
 
         public static IntPtr ToLocalJniHandle(IJavaObject value) => value == null ? IntPtr.Zero : value.Handle;
-        public static IntPtr ToJniHandle(IJavaObject value) => value == null ? IntPtr.Zero : value.Handle;
         public static void DeleteLocalRef(IntPtr handle) => HandleTable.Delete(handle);
         public static void DeleteGlobalRef(IntPtr handle) => HandleTable.Delete(handle);
         public static IntPtr NewGlobalRef(IntPtr handle) => handle;
-        public static IntPtr NewLocalRef(IntPtr handle) => handle;
 
         public static IntPtr GetObjectClass(IntPtr handle) => IntPtr.Zero;
-        public static IntPtr FindClass(string className) => IntPtr.Zero;
         public static string GetClassNameFromInstance(IntPtr handle) => HandleTable.Get(handle)?.GetType().FullName;
         public static bool IsInstanceOf(IntPtr handle, IntPtr klass) => handle != IntPtr.Zero;
 
         public static IntPtr GetMethodID(IntPtr klass, string name, string signature) => IntPtr.Zero;
         public static IntPtr GetStaticMethodID(IntPtr klass, string name, string signature) => IntPtr.Zero;
-        public static IntPtr GetFieldID(IntPtr klass, string name, string signature) => IntPtr.Zero;
         public static IntPtr GetStaticFieldID(IntPtr klass, string name, string signature) => IntPtr.Zero;
         public static IntPtr GetStaticObjectField(IntPtr klass, IntPtr field) => IntPtr.Zero;
 
@@ -175,7 +170,6 @@ namespace Android.Runtime
         public static void CallNonvirtualVoidMethod(IntPtr obj, IntPtr klass, IntPtr method, JValue* args) { }
         public static bool CallNonvirtualBooleanMethod(IntPtr obj, IntPtr klass, IntPtr method) => false;
         public static bool CallNonvirtualBooleanMethod(IntPtr obj, IntPtr klass, IntPtr method, JValue* args) => false;
-        public static int CallNonvirtualIntMethod(IntPtr obj, IntPtr klass, IntPtr method) => 0;
         public static IntPtr CallNonvirtualObjectMethod(IntPtr obj, IntPtr klass, IntPtr method) => IntPtr.Zero;
         public static IntPtr CallNonvirtualObjectMethod(IntPtr obj, IntPtr klass, IntPtr method, JValue* args) => IntPtr.Zero;
 
@@ -218,6 +212,5 @@ namespace Android.Runtime
                 Array.Copy(s, destination, Math.Min(s.Length, destination.Length));
         }
 
-        public static int GetArrayLength(IntPtr array) => (HandleTable.Get(array) as Array)?.Length ?? 0;
     }
 }

@@ -199,8 +199,6 @@ namespace Android.Text
         public TextPaint(Paint p) : base(p) { }
         public float Density { get; set; } = 1;
         public int LinkColor { get; set; }
-        public Color BgColor { get; set; }
-        public int[] DrawableState { get; set; }
         public void Set(TextPaint tp) => base.Set(tp);
     }
 
@@ -237,16 +235,10 @@ namespace Android.Text
         public int GetLineStart(int line) => Lines[line].Start;
         public int GetLineEnd(int line) => Lines[line].End;
         public int GetLineTop(int line) => line * LineHeight;
-        public int GetLineBottom(int line) => (line + 1) * LineHeight;
-        public int GetLineBaseline(int line) => GetLineTop(line) - Paint.GetFontMetricsInt().Ascent;
         public int GetLineForVertical(int vertical) => Math.Clamp(vertical / Math.Max(1, LineHeight), 0, Math.Max(0, LineCount - 1));
         public int GetLineForOffset(int offset) { for (int i = 0; i < Lines.Count; i++) if (offset < Lines[i].End) return i; return Math.Max(0, Lines.Count - 1); }
         public int GetOffsetForHorizontal(int line, float horiz) => Math.Clamp(Lines[line].Start + (int)(horiz / Math.Max(0.01f, Paint.MeasureText("x"))), Lines[line].Start, Lines[line].End);
         public float GetLineWidth(int line) => Paint.MeasureText(Text.ToString(), Lines[line].Start, Lines[line].End);
-        public float GetLineLeft(int line) => 0;
-        public float GetLineRight(int line) => GetLineWidth(line);
-        public float GetPrimaryHorizontal(int offset) { var l = GetLineForOffset(offset); return Paint.MeasureText(Text.ToString(), Lines[l].Start, Math.Min(offset, Text.Length())); }
-        public int GetEllipsisCount(int line) => 0;
         public int GetEllipsisStart(int line) => 0;
         public virtual void Draw(Canvas canvas) { }
         public static float GetDesiredWidth(Java.Lang.ICharSequence source, TextPaint paint) => paint.MeasureText(source?.ToString());
@@ -270,12 +262,8 @@ namespace Android.Text
             public static Builder Obtain(string source, int start, int end, TextPaint paint, int width) => Obtain(new Java.Lang.String(source ?? ""), start, end, paint, width);
             public Builder SetAlignment(Alignment alignment) { align = alignment; return this; }
             public Builder SetLineSpacing(float spacingAdd, float spacingMult) { add = spacingAdd; mult = spacingMult; return this; }
-            public Builder SetIncludePad(bool includePad) => this;
             public Builder SetMaxLines(int maxLines) => this;
             public Builder SetEllipsize(TextUtils.TruncateAt ellipsize) => this;
-            public Builder SetBreakStrategy(int breakStrategy) => this;
-            public Builder SetHyphenationFrequency(int hyphenationFrequency) => this;
-            public Builder SetTextDirection(TextDirectionHeuristic textDir) => this;
             public Builder SetUseLineSpacingFromFallbacks(bool useLineSpacingFromFallbacks) => this;
             public StaticLayout Build() => new StaticLayout(text, paint, width, align, mult, add, true);
         }
@@ -327,7 +315,6 @@ namespace Android.Text
             public static TruncateAt Start { get; } = new TruncateAt("START");
             public static TruncateAt Middle { get; } = new TruncateAt("MIDDLE");
             public static TruncateAt End { get; } = new TruncateAt("END");
-            public static TruncateAt Marquee { get; } = new TruncateAt("MARQUEE");
         }
     }
 
@@ -343,8 +330,6 @@ namespace Android.Text
             s = System.Text.RegularExpressions.Regex.Replace(s, "<[^>]*>", "");
             return new SpannedString(System.Net.WebUtility.HtmlDecode(s));
         }
-        public static string ToHtml(ISpanned text, ToHtmlOptions option) => System.Net.WebUtility.HtmlEncode(text?.ToString() ?? "").Replace("\n", "<br>");
-        public static string EscapeHtml(Java.Lang.ICharSequence text) => System.Net.WebUtility.HtmlEncode(text?.ToString() ?? "");
     }
 
     public enum ToHtmlOptions { ParagraphLinesConsecutive = 0, ParagraphLinesIndividual = 1 }

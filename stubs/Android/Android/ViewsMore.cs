@@ -44,20 +44,13 @@ namespace Android.Views
 
         public MotionEventActions Action { get; set; }
         public MotionEventActions ActionMasked => Action & MotionEventActions.Mask;
-        public int ActionIndex => 0;
         public long DownTime { get; private set; }
         public long EventTime { get; private set; }
-        public int PointerCount => 1;
         public float GetX() => x;
         public float GetY() => y;
         public float GetX(int pointerIndex) => x;
         public float GetY(int pointerIndex) => y;
-        public float RawX => rawX;
-        public float RawY => rawY;
-        public int GetPointerId(int pointerIndex) => 0;
-        public int FindPointerIndex(int pointerId) => pointerId == 0 ? 0 : -1;
         public void SetLocation(float x, float y) { this.x = x; this.y = y; }
-        public void OffsetLocation(float deltaX, float deltaY) { x += deltaX; y += deltaY; }
         public void Recycle() { }
     }
 
@@ -78,10 +71,7 @@ namespace Android.Views
         public Keycode KeyCode { get; }
         public int RepeatCount { get; set; }
         public bool IsCanceled => false;
-        public bool IsShiftPressed => false;
-        public bool IsCtrlPressed => false;
         public MetaKeyStates MetaState { get; set; }
-        public bool HasNoModifiers() => MetaState == 0;
         public static bool MetaStateHasNoModifiers(MetaKeyStates metaState) => metaState == 0;
         public static bool MetaStateHasNoModifiers(int metaState) => metaState == 0;
         public long EventTime { get; } = Android.OS.SystemClock.UptimeMillis();
@@ -113,11 +103,6 @@ namespace Android.Views
         readonly List<IOnPreDrawListener> preDrawListeners = new();
 
         public bool IsAlive => true;
-        public void AddOnGlobalLayoutListener(IOnGlobalLayoutListener l) => globalLayoutListeners.Add(l);
-        public void RemoveOnGlobalLayoutListener(IOnGlobalLayoutListener l) => globalLayoutListeners.Remove(l);
-        public void RemoveGlobalOnLayoutListener(IOnGlobalLayoutListener l) => globalLayoutListeners.Remove(l);
-        public void AddOnPreDrawListener(IOnPreDrawListener l) => preDrawListeners.Add(l);
-        public void RemoveOnPreDrawListener(IOnPreDrawListener l) => preDrawListeners.Remove(l);
 
         /// <summary>Raised by the host runner after a layout pass.</summary>
         public void DispatchOnGlobalLayout()
@@ -177,14 +162,11 @@ namespace Android.Views
         }
 
         public ViewPropertyAnimator Alpha(float value) => Add(() => view.Alpha = value);
-        public ViewPropertyAnimator AlphaBy(float value) => Add(() => view.Alpha += value);
         public ViewPropertyAnimator ScaleX(float value) => Add(() => view.ScaleX = value);
         public ViewPropertyAnimator ScaleY(float value) => Add(() => view.ScaleY = value);
         public ViewPropertyAnimator TranslationX(float value) => Add(() => view.TranslationX = value);
         public ViewPropertyAnimator TranslationY(float value) => Add(() => view.TranslationY = value);
         public ViewPropertyAnimator TranslationZ(float value) => Add(() => view.TranslationZ = value);
-        public ViewPropertyAnimator TranslationXBy(float value) => Add(() => view.TranslationX += value);
-        public ViewPropertyAnimator TranslationYBy(float value) => Add(() => view.TranslationY += value);
         public ViewPropertyAnimator X(float value) => Add(() => view.X = value);
         public ViewPropertyAnimator Y(float value) => Add(() => view.Y = value);
         public ViewPropertyAnimator Rotation(float value) => Add(() => view.Rotation = value);
@@ -210,14 +192,12 @@ namespace Android.Views
         public int SystemWindowInsetTop { get; }
         public int SystemWindowInsetRight { get; }
         public int SystemWindowInsetBottom { get; }
-        public WindowInsets ConsumeSystemWindowInsets() => new WindowInsets();
     }
 
     public abstract class ViewOutlineProvider : Java.Lang.Object
     {
         public static ViewOutlineProvider Background { get; } = new BoundsProvider();
         public static ViewOutlineProvider Bounds { get; } = new BoundsProvider();
-        public static ViewOutlineProvider PaddedBounds { get; } = new BoundsProvider();
         public abstract void GetOutline(View view, Graphics.Outline outline);
         sealed class BoundsProvider : ViewOutlineProvider
         {
@@ -234,9 +214,6 @@ namespace Android.Content
         public string Label { get; }
         public string[] MimeTypes { get; }
         public const string MimetypeTextPlain = "text/plain";
-        public bool HasMimeType(string mimeType) => Array.IndexOf(MimeTypes, mimeType) >= 0;
-        public int MimeTypeCount => MimeTypes.Length;
-        public string GetMimeType(int index) => MimeTypes[index];
     }
 
     public class ClipData : Java.Lang.Object
@@ -247,11 +224,9 @@ namespace Android.Content
         public ClipDescription Description { get; }
         public int ItemCount => items.Count;
         public Item GetItemAt(int index) => items[index];
-        public void AddItem(Item item) => items.Add(item);
         public static ClipData NewPlainText(string label, string text) => new ClipData(label, new[] { ClipDescription.MimetypeTextPlain }, new Item(text));
         public static ClipData NewPlainText(string label, Java.Lang.ICharSequence text) => NewPlainText(label, text?.ToString());
         public static ClipData NewIntent(string label, Intent intent) => new ClipData(label, new[] { "text/vnd.android.intent" }, new Item(intent));
-        public static ClipData NewUri(ContentResolver resolver, string label, Android.Net.Uri uri) => new ClipData(label, new[] { "text/uri-list" }, new Item(uri));
 
         public class Item : Java.Lang.Object
         {
@@ -261,7 +236,6 @@ namespace Android.Content
             public string Text { get; }
             public Android.Net.Uri Uri { get; }
             public Intent Intent { get; }
-            public string CoerceToText(Context context) => Text ?? Uri?.ToString();
         }
     }
 }
@@ -281,7 +255,6 @@ namespace Android.Views
         public GestureDetector(IOnGestureListener listener) { this.listener = listener; }
         public bool IsLongpressEnabled { get; set; } = true;
         public IOnDoubleTapListener DoubleTapListener { get; private set; }
-        public void SetOnDoubleTapListener(IOnDoubleTapListener l) => DoubleTapListener = l;
 
         public bool OnGenericMotionEvent(MotionEvent e) => false;
 

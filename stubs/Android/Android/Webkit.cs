@@ -26,18 +26,14 @@ namespace Android.Webkit
         public WebViewClient WebViewClient { get; private set; }
         public WebChromeClient WebChromeClient { get; private set; }
         public void SetWebViewClient(WebViewClient client) => WebViewClient = client;
-        public void SetWebChromeClient(WebChromeClient client) => WebChromeClient = client;
         public string Title { get; private set; }
         public int Progress { get; private set; }
         public bool CanGoBack() => false;
         public void GoBack() { }
         public void Reload() { }
-        public void StopLoading() { }
         public void Destroy() { }
         public void ClearCache(bool includeDiskFiles) { }
-        public void ClearHistory() { }
         public void EvaluateJavascript(string script, IValueCallback resultCallback) => resultCallback?.OnReceiveValue(null);
-        public void AddJavascriptInterface(Java.Lang.Object @object, string name) { }
         public static void SetWebContentsDebuggingEnabled(bool enabled) { }
     }
 
@@ -57,7 +53,6 @@ namespace Android.Webkit
         public int StatusCode { get; private set; } = 200;
         public string ReasonPhrase { get; private set; } = "OK";
         public IDictionary<string, string> ResponseHeaders { get; set; }
-        public void SetStatusCodeAndReasonPhrase(int statusCode, string reasonPhrase) { StatusCode = statusCode; ReasonPhrase = reasonPhrase; }
         public string MimeType { get; set; }
         public string Encoding { get; set; }
         public System.IO.Stream Data { get; set; }
@@ -79,7 +74,6 @@ namespace Android.Webkit
     public class WebViewClient : Java.Lang.Object
     {
         public virtual bool ShouldOverrideUrlLoading(WebView view, string url) => false;
-        public virtual void OnPageStarted(WebView view, string url, Android.Graphics.Bitmap favicon) { }
         public virtual void OnPageFinished(WebView view, string url) { }
         public virtual void OnReceivedError(WebView view, IWebResourceRequest request, WebResourceError error) { }
         public virtual void OnReceivedSslError(WebView view, SslErrorHandler handler, Android.Net.Http.SslError error) => handler.Cancel();
@@ -104,24 +98,14 @@ namespace Android.Webkit
     public class WebChromeClient : Java.Lang.Object
     {
         public virtual void OnProgressChanged(WebView view, int newProgress) { }
-        public virtual void OnReceivedTitle(WebView view, string title) { }
     }
 
     public class WebSettings : Java.Lang.Object
     {
         public bool JavaScriptEnabled { get; set; }
-        public bool DomStorageEnabled { get; set; }
         public bool LoadWithOverviewMode { get; set; }
-        public bool UseWideViewPort { get; set; }
-        public bool BuiltInZoomControls { get; set; }
-        public bool DisplayZoomControls { get; set; }
-        public bool AllowFileAccess { get; set; }
         public bool SupportZoom { get; set; }
-        public string UserAgentString { get; set; } = "Mozilla/5.0 (Linux; Android 13) AppleWebKit/537.36";
         public CacheModes CacheMode { get; set; }
-        public int TextZoom { get; set; } = 100;
-        public MixedContentHandling MixedContentMode { get; set; }
-        public void SetSupportZoom(bool support) => SupportZoom = support;
     }
 
     public enum CacheModes { Default = -1, Normal = 0, CacheElseNetwork = 1, NoCache = 2, CacheOnly = 3 }
@@ -131,11 +115,6 @@ namespace Android.Webkit
     {
         public static CookieManager Instance { get; } = new CookieManager();
         readonly Dictionary<string, string> cookies = new();
-        public void SetCookie(string url, string value) => cookies[url] = value;
-        public string GetCookie(string url) => cookies.TryGetValue(url, out var v) ? v : null;
-        public void RemoveAllCookies(IValueCallback callback) => cookies.Clear();
-        public void Flush() { }
-        public void SetAcceptCookie(bool accept) { }
     }
 
     public interface IValueCallback : IJavaObject { void OnReceiveValue(Java.Lang.Object value); }

@@ -87,14 +87,10 @@ namespace Android.Widget
 
         public void Append(string value) => SetText(new Java.Lang.String(Text + value), BufferType.Normal);
         public int Length() => text.Length();
-        public void AddTextChangedListener(ITextWatcher watcher) => watchers.Add(watcher);
-        public void RemoveTextChangedListener(ITextWatcher watcher) => watchers.Remove(watcher);
-        public IInputFilter[] GetFilters() => filters;
         public void SetFilters(IInputFilter[] value) => filters = value ?? System.Array.Empty<IInputFilter>();
 
         public virtual string Hint { get => HintFormatted?.ToString(); set => HintFormatted = value == null ? null : new Java.Lang.String(value); }
         public virtual Java.Lang.ICharSequence HintFormatted { get; set; }
-        public void SetHint(int resid) => Hint = Context.GetString(resid);
         public ColorStateList TextColors { get; private set; } = ColorStateList.ValueOf(Color.Black);
         public int CurrentTextColor => TextColors.DefaultColor;
         public void SetTextColor(Color color) => TextColors = ColorStateList.ValueOf(color);
@@ -103,7 +99,6 @@ namespace Android.Widget
         public void SetHintTextColor(Color color) => HintTextColors = ColorStateList.ValueOf(color);
         public void SetHintTextColor(ColorStateList colors) => HintTextColors = colors;
         public ColorStateList LinkTextColors { get; private set; }
-        public void SetLinkTextColor(Color color) => LinkTextColors = ColorStateList.ValueOf(color);
         public TextPaint Paint { get; } = new TextPaint { TextSize = 14 * 2.625f };
         public float TextSize { get => Paint.TextSize; set => SetTextSize(Util.ComplexUnitType.Sp, value); }
         public void SetTextSize(Util.ComplexUnitType unit, float size) { Paint.TextSize = Util.TypedValue.ApplyDimension(unit, size, Resources?.DisplayMetrics ?? new Util.DisplayMetrics()); layout = null; RequestLayout(); }
@@ -117,12 +112,8 @@ namespace Android.Widget
         public int MaxLines { get; set; } = int.MaxValue;
         public void SetMaxLines(int maxLines) => MaxLines = maxLines;
         public int MinLines { get; set; }
-        public void SetMinLines(int minLines) => MinLines = minLines;
-        public void SetLines(int lines) { MinLines = MaxLines = lines; }
         public int MaxWidth { get; set; } = int.MaxValue;
-        public void SetMaxWidth(int maxPixels) => MaxWidth = maxPixels;
         public int MaxEms { get; set; }
-        public void SetMaxEms(int maxEms) => MaxEms = maxEms;
         public void SetSingleLine() => SetSingleLine(true);
         public void SetSingleLine(bool singleLine) { IsSingleLine = singleLine; if (singleLine) MaxLines = 1; }
         public bool IsSingleLine { get; private set; }
@@ -133,25 +124,17 @@ namespace Android.Widget
         public void SetLineSpacing(float add, float mult) { LineSpacingExtra = add; LineSpacingMultiplier = mult; layout = null; }
         public int LineHeight => (int)MathF.Round(Paint.FontSpacing * LineSpacingMultiplier + LineSpacingExtra);
         public bool IncludeFontPadding { get; set; } = true;
-        public void SetIncludeFontPadding(bool includepad) => IncludeFontPadding = includepad;
         public Text.Method.IMovementMethod MovementMethod { get; set; }
-        public Text.Method.ITransformationMethod TransformationMethod { get; set; }
-        public Text.Util.MatchOptions AutoLinkMask { get; set; }
         public bool LinksClickable { get; set; } = true;
         public bool TextIsSelectable { get; private set; }
         public void SetTextIsSelectable(bool selectable) => TextIsSelectable = selectable;
-        public bool IsTextSelectable => TextIsSelectable;
         public InputTypes InputType { get; set; } = InputTypes.ClassText;
         public Views.InputMethods.ImeAction ImeOptions { get; set; }
-        public void SetRawInputType(InputTypes type) => InputType = type;
         public bool CursorVisible { get; set; } = true;
-        public void SetCursorVisible(bool visible) => CursorVisible = visible;
         public bool HorizontallyScrolling { get; private set; }
-        public void SetHorizontallyScrolling(bool whether) => HorizontallyScrolling = whether;
         public int CompoundDrawablePadding { get; set; }
         public ColorStateList CompoundDrawableTintList { get; set; }
         public Drawable[] GetCompoundDrawables() => (Drawable[])compound.Clone();
-        public Drawable[] GetCompoundDrawablesRelative() => (Drawable[])compound.Clone();
         public void SetCompoundDrawables(Drawable left, Drawable top, Drawable right, Drawable bottom) => compound = new[] { left, top, right, bottom };
         public void SetCompoundDrawablesRelative(Drawable start, Drawable top, Drawable end, Drawable bottom) => compound = new[] { start, top, end, bottom };
         public void SetCompoundDrawablesWithIntrinsicBounds(Drawable left, Drawable top, Drawable right, Drawable bottom) => SetCompoundDrawables(WithBounds(left), WithBounds(top), WithBounds(right), WithBounds(bottom));
@@ -202,7 +185,6 @@ namespace Android.Widget
         public EditText(Context context, Util.IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { Focusable = FocusableInTouchMode = true; }
         protected EditText(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
-        public IEditable EditableText => TextFormatted as IEditable;
         public int SelectionStart { get; private set; }
         public int SelectionEnd { get; private set; }
         public void SetSelection(int index) => SetSelection(index, index);
@@ -211,8 +193,6 @@ namespace Android.Widget
             if (start < 0 || stop > Length()) throw new Java.Lang.IndexOutOfBoundsException($"setSpan ({start} ... {stop}) ends beyond length {Length()}");
             SelectionStart = start; SelectionEnd = stop;
         }
-        public void SelectAll() => SetSelection(0, Length());
-        public void ExtendSelection(int index) => SelectionEnd = index;
     }
 
     public class AutoCompleteTextView : EditText
@@ -243,7 +223,6 @@ namespace Android.Widget
         public ColorStateList ButtonTintList { get; set; }
         public void SetButtonDrawable(Drawable drawable) => ButtonDrawable = drawable;
         public void SetButtonDrawable(int resId) => ButtonDrawable = resId == 0 ? null : Context.GetDrawable(resId);
-        public void SetOnCheckedChangeListener(IOnCheckedChangeListener l) => listener = l;
 
         public virtual bool Checked
         {
@@ -296,8 +275,6 @@ namespace Android.Widget
         protected Switch(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
         public ColorStateList ThumbTintList { get; set; }
         public ColorStateList TrackTintList { get; set; }
-        public string TextOn { get; set; }
-        public string TextOff { get; set; }
     }
 
     public class ImageView : View
@@ -311,7 +288,6 @@ namespace Android.Widget
         public int ImageResource { get; private set; }
         public ColorStateList ImageTintList { get; set; }
         public PorterDuff.Mode ImageTintMode { get; set; }
-        public ScaleType GetScaleType() => scaleType;
         public void SetScaleType(ScaleType type) => scaleType = type;
         ScaleType scaleType = ScaleType.FitCenter;
         public bool AdjustViewBounds { get; set; }
@@ -322,7 +298,6 @@ namespace Android.Widget
         public virtual void SetImageDrawable(Drawable drawable) { Drawable = drawable; ImageResource = 0; }
         public virtual void SetImageResource(int resId) { Drawable = resId == 0 ? null : Context.GetDrawable(resId); ImageResource = resId; }
         public virtual void SetImageBitmap(Bitmap bm) => SetImageDrawable(bm == null ? null : new BitmapDrawable(Resources, bm));
-        public virtual void SetImageURI(Android.Net.Uri uri) => SetImageDrawable(uri?.Scheme == "file" ? Drawable.CreateFromPath(uri.Path) : null);
         public void SetColorFilter(ColorFilter cf) => ColorFilter = cf;
         public void SetImageAlpha(int alpha) => ImageAlpha = alpha;
         public void SetColorFilter(Color color, PorterDuff.Mode mode) => ColorFilter = new PorterDuffColorFilter(color, mode);
@@ -337,9 +312,6 @@ namespace Android.Widget
             public static ScaleType CenterCrop { get; } = new ScaleType("CENTER_CROP");
             public static ScaleType CenterInside { get; } = new ScaleType("CENTER_INSIDE");
             public static ScaleType FitCenter { get; } = new ScaleType("FIT_CENTER");
-            public static ScaleType FitEnd { get; } = new ScaleType("FIT_END");
-            public static ScaleType FitStart { get; } = new ScaleType("FIT_START");
-            public static ScaleType FitXy { get; } = new ScaleType("FIT_XY");
             public static ScaleType Matrix { get; } = new ScaleType("MATRIX");
             public override string ToString() => Name;
         }
@@ -364,9 +336,6 @@ namespace Android.Widget
         public Orientation Orientation { get; set; }
         public GravityFlags Gravity { get; set; }
         public void SetGravity(GravityFlags gravity) => Gravity = gravity;
-        public float WeightSum { get; set; } = -1;
-        public bool BaselineAligned { get; set; } = true;
-        public Drawable DividerDrawable { get; set; }
         public ShowDividers ShowDividers { get; set; }
 
         public new class LayoutParams : MarginLayoutParams
@@ -396,8 +365,6 @@ namespace Android.Widget
             public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
             public void AddRule(LayoutRules verb) => rules[verb] = -1;
             public void AddRule(LayoutRules verb, int subject) => rules[verb] = subject;
-            public void RemoveRule(LayoutRules verb) => rules.Remove(verb);
-            public int[] GetRules() { var r = new int[22]; foreach (var kv in rules) r[(int)kv.Key] = kv.Value; return r; }
         }
     }
 
@@ -441,11 +408,9 @@ namespace Android.Widget
         public virtual int Progress { get => progress; set => SetProgress(value, false); }
         public virtual void SetProgress(int value, bool animate) { value = Math.Clamp(value, Min, Max); if (value == progress) return; progress = value; OnProgressRefresh(value, false); }
         internal virtual void OnProgressRefresh(int value, bool fromUser) { }
-        public bool Indeterminate { get; set; }
         public ColorStateList ProgressTintList { get; set; }
         public ColorStateList ProgressBackgroundTintList { get; set; }
         public ColorStateList IndeterminateTintList { get; set; }
-        public Drawable ProgressDrawable { get; set; }
     }
 
     public abstract class AbsSeekBar : ProgressBar
@@ -453,7 +418,6 @@ namespace Android.Widget
         protected AbsSeekBar(Context context) : base(context) { }
         protected AbsSeekBar(Context context, Util.IAttributeSet attrs) : base(context, attrs) { }
         protected AbsSeekBar(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-        public Drawable Thumb { get; set; }
         public ColorStateList ThumbTintList { get; set; }
     }
 
@@ -466,7 +430,6 @@ namespace Android.Widget
         public event EventHandler<ProgressChangedEventArgs> ProgressChanged;
         public event EventHandler<StartTrackingTouchEventArgs> StartTrackingTouch;
         public event EventHandler<StopTrackingTouchEventArgs> StopTrackingTouch;
-        public void SetOnSeekBarChangeListener(IOnSeekBarChangeListener l) => listener = l;
         internal override void OnProgressRefresh(int value, bool fromUser)
         {
             listener?.OnProgressChanged(this, value, fromUser);
@@ -521,9 +484,6 @@ namespace Android.Widget
         public TableLayout(Context context) : base(context) { Orientation = Orientation.Vertical; }
         public TableLayout(Context context, Util.IAttributeSet attrs) : base(context, attrs) { Orientation = Orientation.Vertical; }
         protected TableLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-        public bool StretchAllColumns { get; set; }
-        public bool ShrinkAllColumns { get; set; }
-        public void SetColumnStretchable(int columnIndex, bool isStretchable) { }
     }
 
     public class TableRow : LinearLayout
@@ -538,7 +498,6 @@ namespace Android.Widget
         public GridLayout(Context context) : base(context) { }
         public GridLayout(Context context, Util.IAttributeSet attrs) : base(context, attrs) { }
         public int ColumnCount { get; set; }
-        public int RowCount { get; set; }
 
         public new class LayoutParams : MarginLayoutParams
         {
@@ -590,8 +549,6 @@ namespace Android.Widget
         public int Year { get; private set; } = DateTime.Today.Year;
         public int Month { get; private set; } = DateTime.Today.Month - 1;
         public int DayOfMonth { get; private set; } = DateTime.Today.Day;
-        public long MinDate { get; set; }
-        public long MaxDate { get; set; } = long.MaxValue;
         public DateTime DateTime { get => new DateTime(Year, Month + 1, DayOfMonth); set => UpdateDate(value.Year, value.Month - 1, value.Day); }
         public void UpdateDate(int year, int month, int dayOfMonth)
         {
@@ -645,9 +602,6 @@ namespace Android.Widget
         public int Width { get; set; }
         public int Height { get; set; }
         public bool Focusable { get; set; }
-        public bool Touchable { get; set; } = true;
-        public bool OutsideTouchable { get; set; }
-        public bool ClippingEnabled { get; set; } = true;
         public Drawable BackgroundDrawable { get; set; }
         public void SetBackgroundDrawable(Drawable background) => BackgroundDrawable = background;
         public float Elevation { get; set; }
@@ -655,7 +609,6 @@ namespace Android.Widget
         public bool IsShowing { get; private set; }
         public View Anchor { get; private set; }
         public void SetOnDismissListener(IOnDismissListener l) => dismissListener = l;
-        public void SetTouchInterceptor(View.IOnTouchListener l) { }
 
         void Show(View anchor)
         {
@@ -707,11 +660,6 @@ namespace Android.Widget
         public void SetRemoteAdapter(int viewId, Intent intent) => Add("setRemoteAdapter", viewId, intent);
         public void SetEmptyView(int viewId, int emptyViewId) => Add("setEmptyView", viewId, emptyViewId);
         public void SetInt(int viewId, string methodName, int value) => Add(methodName, viewId, value);
-        public void SetBoolean(int viewId, string methodName, bool value) => Add(methodName, viewId, value);
-        public void SetString(int viewId, string methodName, string value) => Add(methodName, viewId, value);
-        public void SetFloat(int viewId, string methodName, float value) => Add(methodName, viewId, value);
-        public void SetColorStateList(int viewId, string methodName, ColorStateList value) => Add(methodName, viewId, value);
-        public void SetViewPadding(int viewId, int left, int top, int right, int bottom) => Add("setPadding", viewId, new[] { left, top, right, bottom });
         public void AddView(int viewId, RemoteViews nestedView) => Add("addView", viewId, nestedView);
         public void RemoveAllViews(int viewId) => Add("removeAllViews", viewId, null);
         public void SetContentDescription(int viewId, string contentDescription) => Add("setContentDescription", viewId, contentDescription);

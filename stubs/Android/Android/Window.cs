@@ -24,7 +24,6 @@ namespace Android.Views
         public Context Context { get; }
         public static LayoutInflater From(Context context) => new LayoutInflater(context);
         public static LayoutInflater FromContext(Context context) => From(context);
-        public LayoutInflater CloneInContext(Context newContext) => new LayoutInflater(newContext);
 
         public View Inflate(int resource, ViewGroup root) => Inflate(resource, root, root != null);
 
@@ -197,7 +196,6 @@ namespace Android.Views
 
     public sealed class Display : Java.Lang.Object
     {
-        public int DisplayId => 0;
         public void GetMetrics(Util.DisplayMetrics outMetrics) => outMetrics.SetTo(new Util.DisplayMetrics());
         public void GetRealMetrics(Util.DisplayMetrics outMetrics) => GetMetrics(outMetrics);
         public void GetSize(Graphics.Point outSize) { var m = new Util.DisplayMetrics(); outSize.Set(m.WidthPixels, m.HeightPixels); }
@@ -228,7 +226,6 @@ namespace Android.Views
         public int X { get; set; }
         public int Y { get; set; }
         public int WindowAnimations { get; set; }
-        public float ScreenBrightness { get; set; } = -1;
         public WindowManagerTypes Type { get; set; }
         public LayoutInDisplayCutoutMode LayoutInDisplayCutoutMode { get; set; }
     }
@@ -268,24 +265,19 @@ namespace Android.Views
         public void SetStatusBarColor(Graphics.Color color) => StatusBarColor = color;
         public void SetNavigationBarColor(Graphics.Color color) => NavigationBarColor = color;
         public void SetBackgroundDrawable(Graphics.Drawables.Drawable drawable) => BackgroundDrawable = drawable;
-        public void SetBackgroundDrawableResource(int resId) => BackgroundDrawable = Context.GetDrawable(resId);
         public void SetLayout(int width, int height) { Attributes.Width = width; Attributes.Height = height; }
         public void SetGravity(GravityFlags gravity) => Attributes.Gravity = gravity;
         public void SetSoftInputMode(SoftInput mode) => Attributes.SoftInputMode = mode;
         public void AddFlags(WindowManagerFlags flags) => Attributes.Flags |= flags;
         public void ClearFlags(WindowManagerFlags flags) => Attributes.Flags &= ~flags;
         public void SetFlags(WindowManagerFlags flags, WindowManagerFlags mask) => Attributes.Flags = (Attributes.Flags & ~mask) | (flags & mask);
-        public void SetDimAmount(float amount) => Attributes.DimAmount = amount;
-        public void SetWindowAnimations(int resId) => Attributes.WindowAnimations = resId;
         public void SetDecorFitsSystemWindows(bool decorFitsSystemWindows) { }
-        public bool RequestFeature(WindowFeatures featureId) => true;
         public InsetsController InsetsController { get; } = new InsetsController();
     }
 
     public sealed class InsetsController : Java.Lang.Object
     {
         public int SystemBarsAppearance { get; private set; }
-        public void SetSystemBarsAppearance(int appearance, int mask) => SystemBarsAppearance = (SystemBarsAppearance & ~mask) | (appearance & mask);
     }
 
     public enum WindowFeatures { NoTitle = 1, ActionBar = 8, ActionBarOverlay = 9, ContentTransitions = 12 }

@@ -67,8 +67,6 @@ namespace AndroidX.AppCompat.App
     public abstract class AppCompatDelegate : Java.Lang.Object
     {
         public const int ModeNightFollowSystem = -1, ModeNightNo = 1, ModeNightYes = 2, ModeNightAutoBattery = 3, ModeNightUnspecified = -100;
-        public static int DefaultNightMode { get; set; } = ModeNightFollowSystem;
-        public static bool CompatVectorFromResourcesEnabled { get; set; }
     }
 
     public class AppCompatActivity : AndroidX.Fragment.App.FragmentActivity
@@ -176,7 +174,6 @@ namespace AndroidX.AppCompat.App
             public Builder SetIcon(Drawable icon) => this;
             public Builder SetView(Android.Views.View view) { dialog.SetView(view); return this; }
             public Builder SetView(int layoutResId) { dialog.SetView(LayoutInflater.From(Context).Inflate(layoutResId, null)); return this; }
-            public Builder SetCustomTitle(Android.Views.View customTitleView) => this;
             public Builder SetCancelable(bool cancelable) { dialog.SetCancelable(cancelable); return this; }
             public Builder SetOnCancelListener(IDialogInterfaceOnCancelListener l) { dialog.SetOnCancelListener(l); return this; }
             public Builder SetOnDismissListener(IDialogInterfaceOnDismissListener l) { dialog.SetOnDismissListener(l); return this; }
@@ -275,7 +272,6 @@ namespace AndroidX.AppCompat.View.Menu
     public class MenuBuilder : Android.Views.HostMenu
     {
         public MenuBuilder(Context context) : base(context) { }
-        public void SetOptionalIconsVisible(bool visible) { }
     }
 }
 
@@ -313,21 +309,11 @@ namespace AndroidX.AppCompat.Widget
         public void SetTitleTextColor(int color) => TitleTextColor = new Color(color);
         public void SetTitleTextColor(Android.Content.Res.ColorStateList color) => TitleTextColor = new Color(color.DefaultColor);
         public void SetSubtitleTextColor(Color color) { }
-        public void SetTitleTextAppearance(Context context, int resId) { }
         public Drawable NavigationIcon { get; set; }
-        public void SetNavigationIcon(int resId) => NavigationIcon = resId == 0 ? null : Context.GetDrawable(resId);
-        public string NavigationContentDescription { get; set; }
         public Drawable OverflowIcon { get; set; }
-        public Drawable Logo { get; set; }
         public IMenu Menu { get; }
         public int ContentInsetStart { get; private set; }
-        public int ContentInsetStartWithNavigation { get; set; }
-        public void SetContentInsetsAbsolute(int contentInsetLeft, int contentInsetRight) => ContentInsetStart = contentInsetLeft;
-        public void SetContentInsetsRelative(int contentInsetStart, int contentInsetEnd) => ContentInsetStart = contentInsetStart;
         public void InflateMenu(int resId) => new MenuInflater(Context).Inflate(resId, Menu);
-        public void SetOnMenuItemClickListener(IOnMenuItemClickListener listener) => menuItemClickListener = listener;
-        public void SetNavigationOnClickListener(Android.Views.View.IOnClickListener listener) => NavigationClick += (s, e) => listener.OnClick(this);
-        public void DismissPopupMenus() { }
 
         /// <summary>A tap on the navigation button.</summary>
         public void PerformNavigationClick() => NavigationClick?.Invoke(this, new NavigationClickEventArgs(this));
@@ -375,7 +361,6 @@ namespace AndroidX.AppCompat.Widget
         public AppCompatButton(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
         public AppCompatButton(Context context, Android.Util.IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
         protected AppCompatButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-        public Android.Content.Res.ColorStateList SupportBackgroundTintList { get; set; }
     }
 
     public class AppCompatImageView : ImageView
@@ -398,7 +383,6 @@ namespace AndroidX.AppCompat.Widget
         public AppCompatCheckBox(Context context) : base(context) { }
         public AppCompatCheckBox(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
         protected AppCompatCheckBox(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-        public Android.Content.Res.ColorStateList SupportButtonTintList { get; set; }
     }
 
     public class AppCompatRadioButton : RadioButton

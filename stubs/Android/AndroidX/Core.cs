@@ -17,12 +17,10 @@ namespace AndroidX.Core.Content
     {
         public static Drawable GetDrawable(Context context, int id) => context.GetDrawable(id);
         public static Color GetColor(Context context, int id) => context.GetColor(id);
-        public static int GetColorInt(Context context, int id) => context.GetColor(id).ToArgb();
         public static ColorStateList GetColorStateList(Context context, int id) => context.GetColorStateList(id);
         public static Android.Content.PM.Permission CheckSelfPermission(Context context, string permission) => context.CheckSelfPermission(permission);
         public static Java.Util.Concurrent.IExecutor GetMainExecutor(Context context) => new Java.Util.Concurrent.HandlerExecutor(new Handler(Looper.MainLooper));
         public static void StartForegroundService(Context context, Intent intent) => context.StartForegroundService(intent);
-        public static Java.IO.File[] GetExternalFilesDirs(Context context, string type) => new[] { context.GetExternalFilesDir(type) };
         public static Java.Lang.Object GetSystemService(Context context, Java.Lang.Class serviceClass) => context.GetSystemService(serviceClass);
     }
 
@@ -52,7 +50,6 @@ namespace AndroidX.Core.Content.Resources
         public static Color GetColor(Android.Content.Res.Resources res, int id, Android.Content.Res.Resources.Theme theme) => res.GetColor(id, theme);
         public static ColorStateList GetColorStateList(Android.Content.Res.Resources res, int id, Android.Content.Res.Resources.Theme theme) => res.GetColorStateList(id, theme);
         public static float GetFloat(Android.Content.Res.Resources res, int id) => res.GetFraction(id, 1, 1);
-        public static Typeface GetFont(Context context, int id) => Typeface.Default;
     }
 }
 
@@ -72,7 +69,6 @@ namespace AndroidX.Core.Graphics
             static double Lin(int c) { var v = c / 255.0; return v < 0.03928 ? v / 12.92 : Math.Pow((v + 0.055) / 1.055, 2.4); }
             return 0.2126 * Lin(Color.GetRedComponent(color)) + 0.7152 * Lin(Color.GetGreenComponent(color)) + 0.0722 * Lin(Color.GetBlueComponent(color));
         }
-        public static int CompositeColors(int foreground, int background) => BlendARGB(background, foreground, Color.GetAlphaComponent(foreground) / 255f) | unchecked((int)0xFF000000);
     }
 
     public sealed class Insets : Java.Lang.Object
@@ -128,15 +124,12 @@ namespace AndroidX.Core.View
     {
         readonly Dictionary<int, AndroidX.Core.Graphics.Insets> insets = new();
         WindowInsetsCompat() { }
-        public static WindowInsetsCompat Consumed { get; } = new WindowInsetsCompat();
         public AndroidX.Core.Graphics.Insets GetInsets(int typeMask) { var r = AndroidX.Core.Graphics.Insets.None; foreach (var kv in insets) if ((kv.Key & typeMask) != 0) r = kv.Value; return r; }
         public bool IsVisible(int typeMask) => typeMask != Type.Ime();
         public int SystemWindowInsetLeft => GetInsets(Type.SystemBars()).Left;
         public int SystemWindowInsetTop => GetInsets(Type.SystemBars()).Top;
         public int SystemWindowInsetRight => GetInsets(Type.SystemBars()).Right;
         public int SystemWindowInsetBottom => GetInsets(Type.SystemBars()).Bottom;
-        public WindowInsets ToWindowInsets() => new WindowInsets(SystemWindowInsetLeft, SystemWindowInsetTop, SystemWindowInsetRight, SystemWindowInsetBottom);
-        public static WindowInsetsCompat ToWindowInsetsCompat(WindowInsets insets) => new Builder().SetInsets(Type.SystemBars(), AndroidX.Core.Graphics.Insets.Of(insets.SystemWindowInsetLeft, insets.SystemWindowInsetTop, insets.SystemWindowInsetRight, insets.SystemWindowInsetBottom)).Build();
 
         public sealed class Builder : Java.Lang.Object
         {
@@ -150,12 +143,8 @@ namespace AndroidX.Core.View
 
         public static class Type
         {
-            public static int StatusBars() => 1;
-            public static int NavigationBars() => 2;
             public static int Ime() => 8;
             public static int SystemBars() => 7;
-            public static int DisplayCutout() => 128;
-            public static int SystemGestures() => 16;
         }
     }
 
@@ -192,16 +181,11 @@ namespace AndroidX.Core.View
         public static ViewPropertyAnimatorCompat Animate(Android.Views.View view) => new ViewPropertyAnimatorCompat(view);
         public static void SetTranslationZ(Android.Views.View view, float translationZ) => view.TranslationZ = translationZ;
         public static float GetTranslationZ(Android.Views.View view) => view.TranslationZ;
-        public static void SetElevation(Android.Views.View view, float elevation) => view.Elevation = elevation;
-        public static float GetElevation(Android.Views.View view) => view.Elevation;
-        public static void SetBackgroundTintList(Android.Views.View view, ColorStateList tintList) => view.BackgroundTintList = tintList;
         public static void RequestApplyInsets(Android.Views.View view) => view.RequestApplyInsets();
         public static void SetOnApplyWindowInsetsListener(Android.Views.View view, IOnApplyWindowInsetsListener listener) { insetListeners.Remove(view); if (listener != null) insetListeners.Add(view, listener); }
         public static bool IsAttachedToWindow(Android.Views.View view) => view.IsAttachedToWindow;
         public static bool IsLaidOut(Android.Views.View view) => view.IsLaidOut;
         public static int GenerateViewId() => Android.Views.View.GenerateViewId();
-        public static void PostOnAnimation(Android.Views.View view, Action action) => view.Post(action);
-        public static void SetNestedScrollingEnabled(Android.Views.View view, bool enabled) { }
         public static bool StartDragAndDrop(Android.Views.View v, ClipData data, Android.Views.View.DragShadowBuilder shadowBuilder, Java.Lang.Object localState, int flags) => v.StartDragAndDrop(data, shadowBuilder, localState, flags);
         public static void UpdateDragShadow(Android.Views.View v, Android.Views.View.DragShadowBuilder shadowBuilder) => v.UpdateDragShadow(shadowBuilder);
 
@@ -213,20 +197,16 @@ namespace AndroidX.Core.View
     public static class WindowCompat
     {
         public static void SetDecorFitsSystemWindows(Window window, bool decorFitsSystemWindows) => window.SetDecorFitsSystemWindows(decorFitsSystemWindows);
-        public static WindowInsetsControllerCompat GetInsetsController(Window window, Android.Views.View view) => new WindowInsetsControllerCompat();
     }
 
     public sealed class WindowInsetsControllerCompat : Java.Lang.Object
     {
-        public bool AppearanceLightStatusBars { get; set; }
-        public bool AppearanceLightNavigationBars { get; set; }
         public void Show(int types) { }
         public void Hide(int types) { }
     }
 
     public static class MenuItemCompat
     {
-        public static void SetIconTintList(IMenuItem item, ColorStateList tint) { }
         public static void SetContentDescription(IMenuItem item, string contentDescription) { }
     }
 
@@ -260,15 +240,10 @@ namespace AndroidX.Core.Widget
     public static class TextViewCompat
     {
         public static void SetTextAppearance(TextView textView, int resId) => textView.SetTextAppearance(resId);
-        public static void SetCompoundDrawableTintList(TextView textView, ColorStateList tint) => textView.CompoundDrawableTintList = tint;
-        public static void SetAutoSizeTextTypeWithDefaults(TextView textView, int autoSizeTextType) { }
-        public static void SetAutoSizeTextTypeUniformWithConfiguration(TextView textView, int min, int max, int step, int unit) { }
     }
 
     public static class ImageViewCompat
     {
-        public static void SetImageTintList(ImageView view, ColorStateList tintList) => view.ImageTintList = tintList;
-        public static ColorStateList GetImageTintList(ImageView view) => view.ImageTintList;
     }
 }
 
@@ -277,24 +252,19 @@ namespace AndroidX.Core.App
     public abstract class SharedElementCallback : Java.Lang.Object
     {
         public virtual void OnMapSharedElements(IList<string> names, IDictionary<string, Android.Views.View> sharedElements) { }
-        public virtual void OnSharedElementStart(IList<string> sharedElementNames, IList<Android.Views.View> sharedElements, IList<Android.Views.View> sharedElementSnapshots) { }
-        public virtual void OnSharedElementEnd(IList<string> sharedElementNames, IList<Android.Views.View> sharedElements, IList<Android.Views.View> sharedElementSnapshots) { }
     }
 
     public static class ActivityCompat
     {
         public static void RequestPermissions(Android.App.Activity activity, string[] permissions, int requestCode) => activity.RequestPermissions(permissions, requestCode);
         public static bool ShouldShowRequestPermissionRationale(Android.App.Activity activity, string permission) => activity.ShouldShowRequestPermissionRationale(permission);
-        public static void FinishAfterTransition(Android.App.Activity activity) => activity.Finish();
         public static void StartPostponedEnterTransition(Android.App.Activity activity) { }
         public static void PostponeEnterTransition(Android.App.Activity activity) { }
-        public static void SetExitSharedElementCallback(Android.App.Activity activity, SharedElementCallback callback) { }
         public static void SetEnterSharedElementCallback(Android.App.Activity activity, SharedElementCallback callback) { }
     }
 
     public static class ActivityOptionsCompat
     {
-        public static Bundle MakeSceneTransitionAnimation(Android.App.Activity activity, Android.Views.View sharedElement, string sharedElementName) => new Bundle();
     }
 
     public class NotificationManagerCompat : Java.Lang.Object
@@ -329,15 +299,10 @@ namespace AndroidX.Core.App
             public Builder SetContentTitle(Java.Lang.ICharSequence title) { n.Title = title?.ToString(); return this; }
             public Builder SetContentText(string text) { n.Text = text; return this; }
             public Builder SetContentText(Java.Lang.ICharSequence text) { n.Text = text?.ToString(); return this; }
-            public Builder SetSubText(string text) { n.SubText = text; return this; }
-            public Builder SetTicker(string text) { n.Ticker = text; return this; }
             public Builder SetSmallIcon(int icon) { n.SmallIconResource = icon; return this; }
             public Builder SetLargeIcon(Bitmap icon) { n.LargeIcon = icon; return this; }
             public Builder SetContentIntent(PendingIntent intent) { n.ContentIntent = intent; return this; }
-            public Builder SetDeleteIntent(PendingIntent intent) { n.DeleteIntent = intent; return this; }
             public Builder SetAutoCancel(bool autoCancel) => Flag(NotificationFlags.AutoCancel, autoCancel);
-            public Builder SetOngoing(bool ongoing) => Flag(NotificationFlags.OngoingEvent, ongoing);
-            public Builder SetOnlyAlertOnce(bool onlyAlertOnce) => Flag(NotificationFlags.OnlyAlertOnce, onlyAlertOnce);
             Builder Flag(NotificationFlags f, bool on) { n.Flags = on ? n.Flags | f : n.Flags & ~f; return this; }
             public Builder SetPriority(int priority) { n.Priority = (NotificationPriority)priority; return this; }
             public Builder SetVisibility(int visibility) { n.Visibility = (NotificationVisibility)visibility; return this; }
@@ -345,22 +310,12 @@ namespace AndroidX.Core.App
             public Builder SetWhen(long when) { n.When = when; return this; }
             public Builder SetShowWhen(bool show) => this;
             public Builder SetColor(int argb) { n.Color = new Color(argb); return this; }
-            public Builder SetNumber(int number) { n.Number = number; return this; }
-            public Builder SetGroup(string groupKey) { n.Group = groupKey; return this; }
-            public Builder SetGroupSummary(bool isGroupSummary) => Flag(NotificationFlags.GroupSummary, isGroupSummary);
-            public Builder SetCategory(string category) { n.Category = category; return this; }
-            public Builder SetChannelId(string channelId) { n.ChannelId = channelId; return this; }
             public Builder SetSound(Android.Net.Uri sound) => this;
-            public Builder SetVibrate(long[] pattern) => this;
-            public Builder SetLights(int argb, int onMs, int offMs) => this;
             public Builder SetProgress(int max, int progress, bool indeterminate) => this;
             public Builder SetCustomContentView(Android.Widget.RemoteViews contentView) { n.ContentView = contentView; return this; }
-            public Builder SetCustomBigContentView(Android.Widget.RemoteViews contentView) => this;
             public Builder SetContent(Android.Widget.RemoteViews views) { n.ContentView = views; return this; }
             public Builder SetStyle(Style style) { style?.Apply(n); return this; }
             public Builder AddAction(int icon, string title, PendingIntent intent) { n.Actions.Add(new Notification.Action(icon, title, intent)); return this; }
-            public Builder SetExtras(Bundle extras) { n.Extras.PutAll(extras); return this; }
-            public Builder SetForegroundServiceBehavior(int behavior) => this;
             public Notification Build() => n;
         }
 

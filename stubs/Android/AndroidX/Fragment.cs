@@ -41,34 +41,21 @@ namespace AndroidX.Fragment.App
         public bool IsAdded => State >= FragmentState.Attached && !IsRemoving;
         public bool IsDetached { get; internal set; }
         public bool IsRemoving { get; internal set; }
-        public bool IsResumed => State == FragmentState.Resumed;
         public bool IsHidden { get; internal set; }
         public bool IsVisible => IsAdded && !IsHidden && View != null && View.IsAttachedToWindow && View.Visibility == ViewStates.Visible;
         public bool IsStateSaved => false;
-        public bool IsInLayout => false;
         public bool HasOptionsMenu { get; private set; }
         public bool MenuVisibility { get; private set; } = true;
-        public bool RetainInstance { get; set; }
-        public bool UserVisibleHint { get; set; } = true;
         public Fragment TargetFragment { get; private set; }
         public int TargetRequestCode { get; private set; }
         public Java.Lang.Object EnterTransition { get; set; }
-        public Java.Lang.Object ExitTransition { get; set; }
-        public Java.Lang.Object ReenterTransition { get; set; }
-        public Java.Lang.Object ReturnTransition { get; set; }
-        public Java.Lang.Object SharedElementEnterTransition { get; set; }
-        public Java.Lang.Object SharedElementReturnTransition { get; set; }
         public SavedState InitialSavedState { get; private set; }
         public LayoutInflater LayoutInflater => LayoutInflater.From(RequireContext());
 
         public Context RequireContext() => Context ?? throw new Java.Lang.IllegalStateException($"Fragment {this} not attached to a context.");
         public FragmentActivity RequireActivity() => Activity ?? throw new Java.Lang.IllegalStateException($"Fragment {this} not attached to an activity.");
-        public View RequireView() => View ?? throw new Java.Lang.IllegalStateException($"Fragment {this} did not return a View from onCreateView() or this was called before onCreateView().");
-        public Bundle RequireArguments() => Arguments ?? throw new Java.Lang.IllegalStateException($"Fragment {this} does not have any arguments.");
-        public Fragment RequireParentFragment() => ParentFragment ?? throw new Java.Lang.IllegalStateException($"Fragment {this} is not a child Fragment.");
         public string GetString(int resId) => Resources.GetString(resId);
         public string GetString(int resId, params Java.Lang.Object[] formatArgs) => Resources.GetString(resId, formatArgs);
-        public void SetHasOptionsMenu(bool hasMenu) => HasOptionsMenu = hasMenu;
         public virtual void SetMenuVisibility(bool menuVisible) => MenuVisibility = menuVisible;
         public void SetTargetFragment(Fragment fragment, int requestCode) { TargetFragment = fragment; TargetRequestCode = requestCode; }
         public void SetInitialSavedState(SavedState state) => InitialSavedState = state;
@@ -78,7 +65,6 @@ namespace AndroidX.Fragment.App
         public void RequestPermissions(string[] permissions, int requestCode) => RequireActivity().RequestPermissions(permissions, requestCode);
         public void PostponeEnterTransition() { }
         public void StartPostponedEnterTransition() { }
-        public void RegisterForContextMenu(View view) { }
 
         public virtual void OnAttach(Context context) { }
         public virtual void OnCreate(Bundle savedInstanceState) { }
@@ -102,9 +88,7 @@ namespace AndroidX.Fragment.App
         public virtual void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater) { }
         public virtual void OnPrepareOptionsMenu(IMenu menu) { }
         public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
-        public virtual void OnDestroyOptionsMenu() { }
         public virtual Android.Views.Animations.Animation OnCreateAnimation(int transit, bool enter, int nextAnim) => null;
-        public virtual Android.Animation.Animator OnCreateAnimator(int transit, bool enter, int nextAnim) => null;
         public virtual LayoutInflater OnGetLayoutInflater(Bundle savedInstanceState) => LayoutInflater.From(RequireContext());
         public virtual void OnAttachFragment(Fragment childFragment) { }
 
@@ -141,7 +125,6 @@ namespace AndroidX.Fragment.App
         public Fragment FindFragmentByTag(string tag) => added.FindLast(f => f.Tag == tag && tag != null);
         public Fragment FindFragmentById(int id) => added.FindLast(f => f.Id == id);
         public void AddFragmentOnAttachListener(IFragmentOnAttachListener listener) => attachListeners.Add(listener);
-        public void RemoveFragmentOnAttachListener(IFragmentOnAttachListener listener) => attachListeners.Remove(listener);
         public Fragment.SavedState SaveFragmentInstanceState(Fragment f) { var b = new Bundle(); f.OnSaveInstanceState(b); return new Fragment.SavedState(b); }
         public void PutFragment(Bundle bundle, string key, Fragment fragment) => bundle.PutString(key, fragment.Tag);
         public Fragment GetFragment(Bundle bundle, string key) => FindFragmentByTag(bundle.GetString(key));
@@ -358,9 +341,6 @@ namespace AndroidX.Fragment.App
         public FragmentTransaction AddToBackStack(string name) { AddedToBackStack = true; BackStackName = name; return this; }
         public FragmentTransaction SetCustomAnimations(int enter, int exit) => this;
         public FragmentTransaction SetCustomAnimations(int enter, int exit, int popEnter, int popExit) => this;
-        public FragmentTransaction SetTransition(int transit) => this;
-        public FragmentTransaction SetReorderingAllowed(bool reorderingAllowed) => this;
-        public FragmentTransaction AddSharedElement(View sharedElement, string name) => this;
         public FragmentTransaction RunOnCommit(Action runnable) { OnCommit.Add(runnable); return this; }
         public FragmentTransaction RunOnCommit(Java.Lang.IRunnable runnable) { OnCommit.Add(runnable.Run); return this; }
         public bool IsEmpty => Ops.Count == 0;
@@ -420,7 +400,6 @@ namespace AndroidX.Fragment.App
         public int Style { get; private set; }
         public int Theme { get; private set; }
         public void SetStyle(int style, int theme) { Style = style; Theme = theme; }
-        public Android.App.Dialog RequireDialog() => Dialog ?? throw new Java.Lang.IllegalStateException($"DialogFragment {this} does not have a Dialog.");
 
         public virtual Android.App.Dialog OnCreateDialog(Bundle savedInstanceState) => new Android.App.Dialog(RequireContext(), Theme);
         public virtual void OnCancel(IDialogInterface dialog) { }
@@ -430,8 +409,6 @@ namespace AndroidX.Fragment.App
         public virtual int Show(FragmentTransaction transaction, string tag) => transaction.Add(this, tag).Commit();
         public virtual void ShowNow(FragmentManager manager, string tag) => manager.BeginTransaction().Add(this, tag).CommitNow();
         public virtual void Dismiss() => DismissInternal(false);
-        public virtual void DismissAllowingStateLoss() => DismissInternal(true);
-        public virtual void DismissNow() { Dialog?.Dismiss(); ParentFragmentManager?.BeginTransaction().Remove(this).CommitNow(); }
 
         void DismissInternal(bool allowStateLoss)
         {

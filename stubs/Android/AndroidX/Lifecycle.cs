@@ -112,7 +112,6 @@ namespace AndroidX.Activity
         public void AddCallback(OnBackPressedCallback callback) { callback.Dispatcher = this; callbacks.Add(callback); }
         public void AddCallback(ILifecycleOwner owner, OnBackPressedCallback callback) => AddCallback(callback);
         internal void Remove(OnBackPressedCallback callback) => callbacks.Remove(callback);
-        public bool HasEnabledCallbacks => callbacks.Exists(c => c.Enabled);
 
         /// <summary>The last added enabled callback handles back; without one the activity does.</summary>
         public void OnBackPressed()

@@ -24,7 +24,6 @@ namespace AndroidX.ViewPager.Widget
         public virtual int GetItemPosition(Java.Lang.Object @object) => PositionUnchanged;
         public virtual Java.Lang.ICharSequence GetPageTitleFormatted(int position) => null;
         public string GetPageTitle(int position) => GetPageTitleFormatted(position)?.ToString();
-        public virtual float GetPageWidth(int position) => 1f;
         public virtual IParcelable SaveState() => null;
         public virtual void RestoreState(IParcelable state, Java.Lang.ClassLoader loader) { }
         public void RegisterDataSetObserver(Android.Database.DataSetObserver observer) => observers.Add(observer);
@@ -50,7 +49,6 @@ namespace AndroidX.ViewPager.Widget
         public event EventHandler<PageScrolledEventArgs> PageScrolled;
         public event EventHandler<PageScrollStateChangedEventArgs> PageScrollStateChanged;
         public int OffscreenPageLimit { get; set; } = 1;
-        public int PageMargin { get; set; }
 
         public PagerAdapter Adapter
         {
@@ -66,7 +64,6 @@ namespace AndroidX.ViewPager.Widget
         }
 
         readonly List<IOnAdapterChangeListener> adapterChangeListeners = new();
-        public void AddOnAdapterChangeListener(IOnAdapterChangeListener l) => adapterChangeListeners.Add(l);
 
         public int CurrentItem { get => current; set => SetCurrentItem(value, false); }
 
@@ -85,8 +82,6 @@ namespace AndroidX.ViewPager.Widget
         }
 
         public void AddOnPageChangeListener(IOnPageChangeListener l) => listeners.Add(l);
-        public void RemoveOnPageChangeListener(IOnPageChangeListener l) => listeners.Remove(l);
-        public void ClearOnPageChangeListeners() => listeners.Clear();
 
         void DestroyAll()
         {
@@ -168,7 +163,6 @@ namespace Android.Database
     public abstract class DataSetObserver : Java.Lang.Object
     {
         public virtual void OnChanged() { }
-        public virtual void OnInvalidated() { }
     }
 }
 
@@ -289,7 +283,6 @@ namespace AndroidX.ViewPager2.Widget
         public AndroidX.RecyclerView.Widget.RecyclerView.Adapter Adapter { get => recycler.GetAdapter(); set { recycler.SetAdapter(value); current = 0; } }
         public int Orientation { get; set; }
         public int OffscreenPageLimit { get; set; } = -1;
-        public bool UserInputEnabled { get; set; } = true;
         public int CurrentItem { get => current; set => SetCurrentItem(value, true); }
 
         public void SetCurrentItem(int item, bool smoothScroll)
@@ -302,8 +295,6 @@ namespace AndroidX.ViewPager2.Widget
             foreach (var c in callbacks.ToArray()) c.OnPageSelected(item);
         }
 
-        public void RegisterOnPageChangeCallback(OnPageChangeCallback callback) => callbacks.Add(callback);
-        public void UnregisterOnPageChangeCallback(OnPageChangeCallback callback) => callbacks.Remove(callback);
 
         public abstract class OnPageChangeCallback : Java.Lang.Object
         {
@@ -332,7 +323,6 @@ namespace AndroidX.ViewPager2.Adapter
 
         public abstract Fragment CreateFragment(int position);
         public override long GetItemId(int position) => position;
-        public virtual bool ContainsItem(long itemId) => itemId >= 0 && itemId < ItemCount;
 
         public override AndroidX.RecyclerView.Widget.RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
             => new FragmentViewHolder(new Android.Widget.FrameLayout(parent.Context) { Id = View.GenerateViewId() });
@@ -359,7 +349,6 @@ namespace AndroidX.CoordinatorLayout.Widget
         public CoordinatorLayout(Context context) : base(context) { }
         public CoordinatorLayout(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
         protected CoordinatorLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-        public Android.Graphics.Drawables.Drawable StatusBarBackground { get; set; }
 
         public new class LayoutParams : MarginLayoutParams
         {
@@ -367,8 +356,6 @@ namespace AndroidX.CoordinatorLayout.Widget
             public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
             public Behavior Behavior { get; set; }
             public GravityFlags Gravity { get; set; }
-            public int AnchorId { get; set; } = -1;
-            public GravityFlags AnchorGravity { get; set; }
         }
 
         public abstract class Behavior : Java.Lang.Object
@@ -378,12 +365,6 @@ namespace AndroidX.CoordinatorLayout.Widget
             protected Behavior(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
             public virtual bool OnStartNestedScroll(CoordinatorLayout coordinatorLayout, Java.Lang.Object child, View directTargetChild, View target, int axes, int type) => OnStartNestedScroll(coordinatorLayout, child, directTargetChild, target, axes);
             public virtual bool OnStartNestedScroll(CoordinatorLayout coordinatorLayout, Java.Lang.Object child, View directTargetChild, View target, int axes) => false;
-            public virtual void OnNestedPreScroll(CoordinatorLayout coordinatorLayout, Java.Lang.Object child, View target, int dx, int dy, int[] consumed, int type) { }
-            public virtual void OnNestedScroll(CoordinatorLayout coordinatorLayout, Java.Lang.Object child, View target, int dxConsumed, int dyConsumed, int dxUnconsumed, int dyUnconsumed, int type, int[] consumed) { }
-            public virtual void OnStopNestedScroll(CoordinatorLayout coordinatorLayout, Java.Lang.Object child, View target, int type) { }
-            public virtual bool LayoutDependsOn(CoordinatorLayout parent, Java.Lang.Object child, View dependency) => false;
-            public virtual bool OnDependentViewChanged(CoordinatorLayout parent, Java.Lang.Object child, View dependency) => false;
-            public virtual bool OnLayoutChild(CoordinatorLayout parent, Java.Lang.Object child, int layoutDirection) => false;
             public virtual bool OnInterceptTouchEvent(CoordinatorLayout parent, Java.Lang.Object child, MotionEvent ev) => false;
             public virtual bool OnTouchEvent(CoordinatorLayout parent, Java.Lang.Object child, MotionEvent ev) => false;
         }
@@ -421,8 +402,6 @@ namespace AndroidX.Transitions
         public long Duration { get; private set; } = -1;
         public Transition SetDuration(long duration) { Duration = duration; return this; }
         public Transition SetInterpolator(Android.Animation.ITimeInterpolator interpolator) => this;
-        public Transition AddTarget(View target) => this;
-        public Transition ExcludeTarget(View target, bool exclude) => this;
     }
 
     public class AutoTransition : TransitionSet { }
@@ -432,8 +411,6 @@ namespace AndroidX.Transitions
     public class TransitionSet : Transition
     {
         readonly List<Transition> transitions = new();
-        public TransitionSet AddTransition(Transition transition) { transitions.Add(transition); return this; }
-        public TransitionSet SetOrdering(int ordering) => this;
     }
 
     public static class TransitionManager
@@ -454,11 +431,7 @@ namespace AndroidX.Browser.CustomTabs
         public class Builder : Java.Lang.Object
         {
             readonly Intent intent = new Intent(Intent.ActionView);
-            public Builder SetToolbarColor(int color) { intent.PutExtra("android.support.customtabs.extra.TOOLBAR_COLOR", color); return this; }
             public Builder SetShowTitle(bool showTitle) => this;
-            public Builder SetUrlBarHidingEnabled(bool enabled) => this;
-            public Builder SetShareState(int shareState) => this;
-            public Builder SetDefaultColorSchemeParams(Java.Lang.Object @params) => this;
             public CustomTabsIntent Build() => new CustomTabsIntent(intent);
         }
     }
@@ -488,7 +461,6 @@ namespace AndroidX.Biometric
 
         /// <summary>Without biometric hardware the prompt fails at once with ErrorHwNotPresent.</summary>
         public void Authenticate(PromptInfo info) => new Handler(Looper.MainLooper).Post(() => callback.OnAuthenticationError(ErrorHwNotPresent, new Java.Lang.String("No biometric hardware")));
-        public void CancelAuthentication() { }
 
         public abstract class AuthenticationCallback : Java.Lang.Object
         {
@@ -509,8 +481,6 @@ namespace AndroidX.Biometric
                 public Builder SetSubtitle(string subtitle) => this;
                 public Builder SetDescription(string description) => this;
                 public Builder SetNegativeButtonText(string negativeButtonText) => this;
-                public Builder SetAllowedAuthenticators(int allowedAuthenticators) => this;
-                public Builder SetConfirmationRequired(bool confirmationRequired) => this;
                 public PromptInfo Build() => info;
             }
         }
@@ -583,7 +553,6 @@ namespace AndroidX.Work
             public static Result InvokeSuccess() => new Success();
             public static Result InvokeSuccess(Data outputData) => new Success();
             public static Result InvokeFailure() => new Failure();
-            public static Result InvokeRetry() => new Retry();
             public sealed class Success : Result { }
             public sealed class Failure : Result { }
             public sealed class Retry : Result { }
@@ -613,7 +582,6 @@ namespace AndroidX.Work
             public Builder AddTag(string tag) { Request.Tags.Add(tag); return this; }
             public Builder SetInitialDelay(TimeSpan delay) { Request.InitialDelay = delay; return this; }
             public Builder SetInitialDelay(long duration, Java.Util.Concurrent.TimeUnit unit) { Request.InitialDelay = TimeSpan.FromMilliseconds(unit.ToMillis(duration)); return this; }
-            public Builder SetConstraints(Constraints constraints) { Request.Constraints = constraints; return this; }
             public Builder SetInputData(Data data) { Request.InputData = data; return this; }
             public WorkRequest Build() => Request;
         }
@@ -635,7 +603,6 @@ namespace AndroidX.Work
     {
         PeriodicWorkRequest(Type workerType, TimeSpan interval) : base(workerType) { RepeatInterval = interval; }
         public TimeSpan RepeatInterval { get; }
-        public const long MinPeriodicIntervalMillis = 900000L;
 
         public new sealed class Builder : WorkRequest.Builder
         {
@@ -651,9 +618,6 @@ namespace AndroidX.Work
         public class Builder : Java.Lang.Object
         {
             readonly Constraints c = new();
-            public Builder SetRequiredNetworkType(NetworkType networkType) { c.RequiredNetworkType = networkType; return this; }
-            public Builder SetRequiresCharging(bool requiresCharging) => this;
-            public Builder SetRequiresBatteryNotLow(bool requiresBatteryNotLow) => this;
             public Constraints Build() => c;
         }
     }
@@ -664,7 +628,6 @@ namespace AndroidX.Work
         public string Name { get; }
         public static NetworkType NotRequired { get; } = new("NOT_REQUIRED");
         public static NetworkType Connected { get; } = new("CONNECTED");
-        public static NetworkType Unmetered { get; } = new("UNMETERED");
     }
 
     public interface IOperation : IJavaObject { }
@@ -707,8 +670,6 @@ namespace AndroidX.Work
         public IOperation EnqueueUniqueWork(string uniqueWorkName, ExistingWorkPolicy policy, WorkRequest work) => Add(uniqueWorkName, work, policy.Kind == ExistingWorkPolicyKind.Keep);
         public IOperation EnqueueUniquePeriodicWork(string uniqueWorkName, ExistingPeriodicWorkPolicy policy, PeriodicWorkRequest work) => Add(uniqueWorkName, work, policy.Kind == ExistingWorkPolicyKind.Keep);
         public IOperation CancelAllWorkByTag(string tag) { lock (Enqueued) Enqueued.RemoveAll(e => e.Request.Tags.Contains(tag)); return new DoneOperation(); }
-        public IOperation CancelUniqueWork(string uniqueWorkName) { lock (Enqueued) Enqueued.RemoveAll(e => e.UniqueName == uniqueWorkName); return new DoneOperation(); }
-        public IOperation CancelWorkById(Java.Util.UUID id) { lock (Enqueued) Enqueued.RemoveAll(e => e.Request.Id.Equals(id)); return new DoneOperation(); }
         /// <summary>The enqueued work with the tag, as work infos (answered at once).</summary>
         public Java.Util.Concurrent.IFuture GetWorkInfosByTag(string tag)
         {
@@ -717,7 +678,6 @@ namespace AndroidX.Work
             return new Java.Util.Concurrent.CompletedFuture(list);
         }
 
-        public IOperation CancelAllWork() { lock (Enqueued) Enqueued.Clear(); return new DoneOperation(); }
     }
 }
 
@@ -728,7 +688,6 @@ namespace Java.Util
         readonly Guid value;
         UUID(Guid value) { this.value = value; }
         public static UUID RandomUUID() => new UUID(Guid.NewGuid());
-        public static UUID FromString(string name) => new UUID(Guid.Parse(name));
         public override string ToString() => value.ToString();
         public override bool Equals(object obj) => obj is UUID u && u.value == value;
         public override int GetHashCode() => value.GetHashCode();

@@ -34,12 +34,9 @@ namespace AndroidX.RecyclerView.Widget
         public event EventHandler<ScrollEventArgs> ScrollEvent;
 
         public bool HasFixedSize { get; set; }
-        public void SetHasFixedSize(bool hasFixedSize) => HasFixedSize = hasFixedSize;
         public ItemAnimator Animator { get; private set; } = new DefaultItemAnimator();
         public void SetItemAnimator(ItemAnimator animator) => Animator = animator;
-        public ItemAnimator GetItemAnimator() => Animator;
         public int ScrollState { get; private set; }
-        public bool NestedScrollingEnabledValue { get; set; } = true;
 
         public Adapter GetAdapter() => adapter;
         public void SetAdapter(Adapter value)
@@ -49,20 +46,14 @@ namespace AndroidX.RecyclerView.Widget
             if (adapter != null) { adapter.RegisterAdapterDataObserver(observer); adapter.OnAttachedToRecyclerView(this); }
             Rebuild();
         }
-        public void SwapAdapter(Adapter value, bool removeAndRecycleExistingViews) => SetAdapter(value);
 
         public LayoutManager GetLayoutManager() => layoutManager;
         public void SetLayoutManager(LayoutManager value) { layoutManager = value; if (value != null) value.RecyclerView = this; }
 
         public void AddItemDecoration(ItemDecoration decor) => decorations.Add(decor);
         public void AddItemDecoration(ItemDecoration decor, int index) => decorations.Insert(index, decor);
-        public void RemoveItemDecoration(ItemDecoration decor) => decorations.Remove(decor);
-        public int ItemDecorationCount => decorations.Count;
-        public ItemDecoration GetItemDecorationAt(int index) => decorations[index];
-        public void InvalidateItemDecorations() { }
         public void AddOnScrollListener(OnScrollListener listener) => scrollListeners.Add(listener);
         public void RemoveOnScrollListener(OnScrollListener listener) => scrollListeners.Remove(listener);
-        public void ClearOnScrollListeners() => scrollListeners.Clear();
 
         internal IReadOnlyList<ViewHolder> Holders => holders;
 
@@ -115,12 +106,8 @@ namespace AndroidX.RecyclerView.Widget
         internal int PositionOf(ViewHolder h) => holders.IndexOf(h);
 
         public ViewHolder FindViewHolderForAdapterPosition(int position) => position >= 0 && position < holders.Count ? holders[position] : null;
-        public ViewHolder FindViewHolderForLayoutPosition(int position) => FindViewHolderForAdapterPosition(position);
-        public ViewHolder FindViewHolderForItemId(long id) => holders.Find(h => h.ItemId == id);
         public ViewHolder GetChildViewHolder(View child) => holders.Find(h => h.ItemView == child);
-        public ViewHolder FindContainingViewHolder(View view) { while (view != null && view.Parent != this) view = view.Parent as View; return view == null ? null : GetChildViewHolder(view); }
         public int GetChildAdapterPosition(View child) => GetChildViewHolder(child)?.AdapterPosition ?? NoPosition;
-        public int GetChildLayoutPosition(View child) => GetChildAdapterPosition(child);
         public void GetDecoratedBoundsWithMargins(View view, Rect outBounds)
         {
             var r = new Rect();
@@ -143,12 +130,8 @@ namespace AndroidX.RecyclerView.Widget
         public virtual void ScrollToPosition(int position) => layoutManager?.ScrollToPosition(position);
         public virtual void SmoothScrollToPosition(int position) => ScrollToPosition(position);
         public virtual void SmoothScrollBy(int dx, int dy) => ScrollBy(dx, dy);
-        public void StopScroll() { }
         public int ComputeVerticalScrollRange() { int h = 0; foreach (var x in holders) h += x.ItemView.Height; return h; }
         public int ComputeVerticalScrollOffset() => ScrollY;
-        public int ComputeVerticalScrollExtent() => Height;
-        public int ComputeHorizontalScrollRange() { int w = 0; foreach (var x in holders) w += x.ItemView.Width; return w; }
-        public int ComputeHorizontalScrollOffset() => ScrollX;
 
         protected override void OnScrollChanged(int l, int t, int oldl, int oldt)
         {
@@ -192,13 +175,9 @@ namespace AndroidX.RecyclerView.Widget
             public virtual int GetItemViewType(int position) => 0;
             public virtual long GetItemId(int position) => NoId;
             public bool HasStableIds { get; set; }
-            public void SetHasStableIds(bool hasStableIds) => HasStableIds = hasStableIds;
             public virtual void OnViewRecycled(Java.Lang.Object holder) { }
-            public virtual void OnViewAttachedToWindow(Java.Lang.Object holder) { }
-            public virtual void OnViewDetachedFromWindow(Java.Lang.Object holder) { }
             public virtual void OnAttachedToRecyclerView(RecyclerView recyclerView) { }
             public virtual void OnDetachedFromRecyclerView(RecyclerView recyclerView) { }
-            public bool HasObservers => observers.Count > 0;
             public void RegisterAdapterDataObserver(AdapterDataObserver observer) => observers.Add(observer);
             public void UnregisterAdapterDataObserver(AdapterDataObserver observer) => observers.Remove(observer);
 
@@ -223,13 +202,9 @@ namespace AndroidX.RecyclerView.Widget
             internal RecyclerView Owner;
             public int AdapterPosition => Owner?.PositionOf(this) ?? NoPosition;
             public int BindingAdapterPosition => AdapterPosition;
-            public int AbsoluteAdapterPosition => AdapterPosition;
-            public int LayoutPosition => AdapterPosition;
-            public int OldPosition => NoPosition;
             public int ItemViewType { get; internal set; }
             public long ItemId { get; internal set; } = NoId;
             public bool IsRecyclable { get; private set; } = true;
-            public void SetIsRecyclable(bool recyclable) => IsRecyclable = recyclable;
         }
 
         public abstract class AdapterDataObserver : Java.Lang.Object
@@ -257,9 +232,6 @@ namespace AndroidX.RecyclerView.Widget
             public virtual void ScrollToPosition(int position) { }
             public virtual bool CanScrollVertically() => false;
             public virtual bool CanScrollHorizontally() => false;
-            public virtual void OnLayoutChildren(Recycler recycler, State state) { }
-            public virtual bool SupportsPredictiveItemAnimations() => false;
-            public bool AutoMeasureEnabled { get; set; } = true;
         }
 
         public sealed class Recycler : Java.Lang.Object { }
@@ -267,8 +239,6 @@ namespace AndroidX.RecyclerView.Widget
         public class State : Java.Lang.Object
         {
             public int ItemCount { get; internal set; }
-            public bool IsPreLayout => false;
-            public bool WillRunPredictiveAnimations() => false;
         }
 
         public abstract class ItemDecoration : Java.Lang.Object
@@ -292,10 +262,6 @@ namespace AndroidX.RecyclerView.Widget
         {
             protected ItemAnimator() { }
             protected ItemAnimator(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-            public long AddDuration { get; set; } = 120;
-            public long RemoveDuration { get; set; } = 120;
-            public long MoveDuration { get; set; } = 250;
-            public long ChangeDuration { get; set; } = 250;
             public bool IsRunning => false;
         }
 
@@ -321,14 +287,11 @@ namespace AndroidX.RecyclerView.Widget
     {
         public const int Horizontal = 0;
         public const int Vertical = 1;
-        public const int InvalidOffset = int.MinValue;
 
         public LinearLayoutManager(Context context) : this(context, Vertical, false) { }
         public LinearLayoutManager(Context context, int orientation, bool reverseLayout) { Orientation = orientation; ReverseLayout = reverseLayout; }
         public int Orientation { get; set; }
         public bool ReverseLayout { get; set; }
-        public bool StackFromEnd { get; set; }
-        public int InitialPrefetchItemCount { get; set; }
         public int ScrollTargetPosition { get; private set; } = RecyclerView.NoPosition;
         public override bool CanScrollVertically() => Orientation == Vertical;
         public override bool CanScrollHorizontally() => Orientation == Horizontal;
@@ -378,7 +341,6 @@ namespace AndroidX.RecyclerView.Widget
         public GridLayoutManager(Context context, int spanCount, int orientation, bool reverseLayout) : base(context, orientation, reverseLayout) { SpanCount = spanCount; }
         public int SpanCount { get; set; }
         public SpanSizeLookup SpanSizeLookupValue { get; private set; }
-        public void SetSpanSizeLookup(SpanSizeLookup spanSizeLookup) => SpanSizeLookupValue = spanSizeLookup;
         public abstract class SpanSizeLookup : Java.Lang.Object { public abstract int GetSpanSize(int position); }
     }
 
@@ -477,7 +439,6 @@ namespace AndroidX.RecyclerView.Widget
         public RecyclerView AttachedTo { get; private set; }
         public void AttachToRecyclerView(RecyclerView recyclerView) => AttachedTo = recyclerView;
         public void StartDrag(RecyclerView.ViewHolder viewHolder) => CallbackValue.OnSelectedChanged(viewHolder, ActionStateDrag);
-        public void StartSwipe(RecyclerView.ViewHolder viewHolder) => CallbackValue.OnSelectedChanged(viewHolder, ActionStateSwipe);
 
         public abstract class Callback : Java.Lang.Object
         {
@@ -491,12 +452,7 @@ namespace AndroidX.RecyclerView.Widget
             public virtual void OnSelectedChanged(RecyclerView.ViewHolder viewHolder, int actionState) { }
             public virtual void ClearView(RecyclerView recyclerView, RecyclerView.ViewHolder viewHolder) { }
             public virtual void OnChildDraw(Canvas c, RecyclerView recyclerView, RecyclerView.ViewHolder viewHolder, float dX, float dY, int actionState, bool isCurrentlyActive) { }
-            public virtual void OnChildDrawOver(Canvas c, RecyclerView recyclerView, RecyclerView.ViewHolder viewHolder, float dX, float dY, int actionState, bool isCurrentlyActive) { }
             public virtual void OnMoved(RecyclerView recyclerView, RecyclerView.ViewHolder viewHolder, int fromPos, RecyclerView.ViewHolder target, int toPos, int x, int y) { }
-            public virtual bool CanDropOver(RecyclerView recyclerView, RecyclerView.ViewHolder current, RecyclerView.ViewHolder target) => true;
-            public virtual float GetSwipeThreshold(RecyclerView.ViewHolder viewHolder) => 0.5f;
-            public virtual float GetMoveThreshold(RecyclerView.ViewHolder viewHolder) => 0.5f;
-            public virtual long GetAnimationDuration(RecyclerView recyclerView, int animationType, float animateDx, float animateDy) => 250;
         }
 
         public abstract class SimpleCallback : Callback

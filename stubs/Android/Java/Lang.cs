@@ -51,7 +51,6 @@ namespace Java.Lang
 
         protected virtual void Dispose(bool disposing) { }
 
-        public virtual int GetHashCode_() => base.GetHashCode();
 
         public static implicit operator Object(string value) => value == null ? null : new String(value);
         public static implicit operator Object(int value) => new Integer(value);
@@ -118,8 +117,6 @@ namespace Java.Lang
         public Class(Type type) { Type = type; }
         public Type Type { get; }
         public string Name => Type?.FullName;
-        public string SimpleName => Type?.Name;
-        public string CanonicalName => Type?.FullName;
         public static Class FromType(Type type) => new Class(type);
         public static Class ForName(string className)
         {
@@ -128,7 +125,6 @@ namespace Java.Lang
             throw new ClassNotFoundException(className);
         }
         public bool IsAssignableFrom(Class c) => Type != null && c?.Type != null && Type.IsAssignableFrom(c.Type);
-        public bool IsInstance(Object o) => o != null && Type.IsInstanceOfType(o);
         public override string ToString() => "class " + Name;
         public override bool Equals(object obj) => obj is Class c && c.Type == Type;
         public override int GetHashCode() => Type?.GetHashCode() ?? 0;
@@ -163,8 +159,6 @@ namespace Java.Lang
         public abstract object Value { get; }
         public int IntValue() => Convert.ToInt32(Value);
         public long LongValue() => Convert.ToInt64(Value);
-        public float FloatValue() => Convert.ToSingle(Value);
-        public double DoubleValue() => Convert.ToDouble(Value);
         public override string ToString() => Convert.ToString(Value, System.Globalization.CultureInfo.InvariantCulture);
         public override bool Equals(object obj) => obj is Number n && n.GetType() == GetType() && Equals(n.Value, Value);
         public override int GetHashCode() => Value.GetHashCode();
@@ -227,7 +221,6 @@ namespace Java.Lang
         readonly bool value;
         public Boolean(bool value) { this.value = value; }
         object IValue.Value => value;
-        public bool BooleanValue() => value;
         public static implicit operator bool(Boolean value) => value.value;
         public static Boolean ValueOf(bool b) => new Boolean(b);
         public int CompareTo(Object o) => value.CompareTo(((Boolean)o).value);
@@ -249,10 +242,7 @@ namespace Java.Lang
         public IntPtr Handle => handle;
         public JniObjectReference PeerReference => new JniObjectReference(handle);
         public virtual JniPeerMembers JniPeerMembers => null;
-        public virtual string LocalizedMessage => Message;
-        public Throwable Cause => InnerException as Throwable;
         public static Throwable FromException(System.Exception e) => e as Throwable ?? new Throwable(e?.Message);
-        public void PrintStackTrace() => Console.Error.WriteLine(ToString());
         public void Dispose() { }
     }
 
@@ -355,12 +345,9 @@ namespace Java.IO
         public string CanonicalPath => System.IO.Path.GetFullPath(Path);
         public string Name => System.IO.Path.GetFileName(Path);
         public string Parent => System.IO.Path.GetDirectoryName(Path);
-        public File ParentFile => Parent == null ? null : new File(Parent);
         public bool Exists() => System.IO.File.Exists(Path) || System.IO.Directory.Exists(Path);
         public bool IsDirectory => System.IO.Directory.Exists(Path);
-        public bool IsFile => System.IO.File.Exists(Path);
         public long Length() => System.IO.File.Exists(Path) ? new System.IO.FileInfo(Path).Length : 0;
-        public bool Mkdirs() { System.IO.Directory.CreateDirectory(Path); return true; }
 
         public bool Delete()
         {
@@ -369,7 +356,6 @@ namespace Java.IO
             return false;
         }
 
-        public File[] ListFiles() => IsDirectory ? System.Array.ConvertAll(System.IO.Directory.GetFileSystemEntries(Path), p => new File(p)) : null;
         public override string ToString() => Path;
     }
 }

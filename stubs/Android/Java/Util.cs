@@ -14,12 +14,9 @@ namespace Java.Util
         public string Language { get; }
         public string Country { get; }
         public string Variant => "";
-        public string Script => "";
         public static Locale Default { get; set; } = FromCulture(CultureInfo.CurrentCulture);
-        public static Locale English { get; } = new Locale("en");
         public static Locale Japanese { get; } = new Locale("ja");
         public static Locale Japan { get; } = new Locale("ja", "JP");
-        public static Locale Us { get; } = new Locale("en", "US");
         public static Locale Root { get; } = new Locale("");
 
         public static Locale FromCulture(CultureInfo c)
@@ -28,10 +25,8 @@ namespace Java.Util
             return new Locale(parts[0], parts.Length > 1 ? parts[^1] : "");
         }
 
-        public static Locale ForLanguageTag(string tag) { var p = (tag ?? "").Split('-', '_'); return new Locale(p[0], p.Length > 1 ? p[^1] : ""); }
         public string ToLanguageTag() => Country.Length > 0 ? Language + "-" + Country : Language.Length > 0 ? Language : "und";
         public string DisplayName => ToCulture().DisplayName;
-        public string DisplayLanguage => ToCulture().DisplayName;
         public CultureInfo ToCulture() { try { return CultureInfo.GetCultureInfo(ToLanguageTag() == "und" ? "" : ToLanguageTag()); } catch (CultureNotFoundException) { return CultureInfo.InvariantCulture; } }
         public override string ToString() => Country.Length > 0 ? Language + "_" + Country : Language;
         public override bool Equals(object obj) => obj is Locale l && l.Language == Language && l.Country == Country;
@@ -43,10 +38,7 @@ namespace Java.Util
         readonly TimeZoneInfo zone;
         TimeZone(TimeZoneInfo zone) { this.zone = zone; }
         public static TimeZone Default => new TimeZone(TimeZoneInfo.Local);
-        public static TimeZone GetTimeZone(string id) { try { return new TimeZone(TimeZoneInfo.FindSystemTimeZoneById(id)); } catch (TimeZoneNotFoundException) { return new TimeZone(TimeZoneInfo.Utc); } }
         public string ID => zone.Id;
-        public int RawOffset => (int)zone.BaseUtcOffset.TotalMilliseconds;
-        public int GetOffset(long date) => (int)zone.GetUtcOffset(DateTimeOffset.FromUnixTimeMilliseconds(date)).TotalMilliseconds;
     }
 
     public class Date : Java.Lang.Object
@@ -97,17 +89,13 @@ namespace Java.Util.Regex
         public bool Find() { match = match == null ? regex.Match(input) : match.NextMatch(); return match.Success; }
         public bool Find(int start) { match = regex.Match(input, start); return match.Success; }
         public bool Matches() { var m = regex.Match(input); match = m; return m.Success && m.Index == 0 && m.Length == input.Length; }
-        public bool LookingAt() { var m = regex.Match(input); match = m; return m.Success && m.Index == 0; }
         public string Group() => match?.Value;
         public string Group(int group) => match != null && match.Groups[group].Success ? match.Groups[group].Value : null;
         public string Group(string name) => match != null && match.Groups[name].Success ? match.Groups[name].Value : null;
-        public int GroupCount() => regex.GetGroupNumbers().Length - 1;
         public int Start() => match.Index;
         public int Start(int group) => match.Groups[group].Success ? match.Groups[group].Index : -1;
         public int End() => match.Index + match.Length;
         public int End(int group) => match.Groups[group].Success ? match.Groups[group].Index + match.Groups[group].Length : -1;
-        public string ReplaceAll(string replacement) => regex.Replace(input, replacement.Replace("$", "$$").Replace("$$$$", "$$"));
-        public string ReplaceFirst(string replacement) => regex.Replace(input, replacement, 1);
         public Matcher Reset() { match = null; return this; }
     }
 }
@@ -119,10 +107,8 @@ namespace Android.OS
         readonly Java.Util.Locale[] locales;
         public LocaleList(params Java.Util.Locale[] list) { locales = list ?? Array.Empty<Java.Util.Locale>(); }
         public static LocaleList Default => new LocaleList(Java.Util.Locale.Default);
-        public static LocaleList AdjustedDefault => Default;
         public Java.Util.Locale Get(int index) => index < locales.Length ? locales[index] : null;
         public int Size() => locales.Length;
         public bool IsEmpty => locales.Length == 0;
-        public string ToLanguageTags() => string.Join(",", Array.ConvertAll(locales, l => l.ToLanguageTag()));
     }
 }

@@ -12,9 +12,7 @@ namespace Android.Gms.Ads
         public AdView(Context context) : base(context) { }
         public AdView(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
         protected AdView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-        public string AdUnitId { get; set; }
         public void Pause() { }
-        public void Resume() { }
         public void Destroy() { }
     }
 
@@ -33,14 +31,10 @@ namespace Com.Airbnb.Lottie
         protected LottieAnimationView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
         public string ImageAssetsFolder { get; set; }
         public int RepeatCount { get; set; }
-        public float Speed { get; set; } = 1;
         public float Progress { get; set; }
         public bool IsAnimating { get; private set; }
         public string AnimationName { get; private set; }
         public void SetAnimation(string assetName) => AnimationName = assetName;
         public void SetAnimation(int rawRes) => AnimationName = rawRes.ToString();
-        public void PlayAnimation() => IsAnimating = true;
-        public void PauseAnimation() => IsAnimating = false;
-        public void CancelAnimation() => IsAnimating = false;
     }
 }

@@ -44,16 +44,12 @@ namespace Android.BillingClient.Api
         public string OriginalJson { get; }
         public string Signature { get; }
         public string Sku { get; init; }
-        public IList<string> Skus => Sku == null ? new List<string>() : new List<string> { Sku };
         public string OrderId { get; init; }
         public string PackageName { get; init; }
         public long PurchaseTime { get; init; }
         public string PurchaseToken { get; init; }
         public PurchaseState PurchaseState { get; init; }
         public bool IsAcknowledged { get; init; }
-        public bool IsAutoRenewing { get; init; }
-        public string DeveloperPayload { get; init; }
-        public int Quantity => 1;
     }
 
     public class PurchaseHistoryRecord : Java.Lang.Object
@@ -75,13 +71,6 @@ namespace Android.BillingClient.Api
         public string Title { get; init; }
         public string Description { get; init; }
         public string Price { get; init; }
-        public long PriceAmountMicros { get; init; }
-        public string PriceCurrencyCode { get; init; }
-        public string SubscriptionPeriod { get; init; }
-        public string FreeTrialPeriod { get; init; }
-        public string IntroductoryPrice { get; init; }
-        public string OriginalPrice { get; init; }
-        public long OriginalPriceAmountMicros { get; init; }
     }
 
     public sealed class SkuDetailsParams : Java.Lang.Object
@@ -108,7 +97,6 @@ namespace Android.BillingClient.Api
             public Builder SetSkuDetails(SkuDetails skuDetails) { p.SkuDetails = skuDetails; return this; }
             public Builder SetObfuscatedAccountId(string id) => this;
             public Builder SetObfuscatedProfileId(string id) => this;
-            public Builder SetSubscriptionUpdateParams(Java.Lang.Object @params) => this;
             public BillingFlowParams Build() => p;
         }
     }

@@ -21,8 +21,6 @@ namespace Android.Gms.Tasks
         public bool IsSuccessful => Exception == null;
         public bool IsCanceled => false;
         public Task AddOnCompleteListener(IOnCompleteListener listener) { new Handler(Looper.MainLooper).Post(() => listener.OnComplete(this)); return this; }
-        public Task AddOnSuccessListener(IOnSuccessListener listener) { if (IsSuccessful) new Handler(Looper.MainLooper).Post(() => listener.OnSuccess(Result)); return this; }
-        public Task AddOnFailureListener(IOnFailureListener listener) { if (!IsSuccessful) new Handler(Looper.MainLooper).Post(() => listener.OnFailure(Exception)); return this; }
     }
 
     public interface IOnCompleteListener : IJavaObject { void OnComplete(Task task); }
@@ -50,7 +48,6 @@ namespace Firebase
         FirebaseApp() { }
         public static FirebaseApp Instance { get; private set; }
         public static FirebaseApp InitializeApp(Context context) => Instance ??= new FirebaseApp();
-        public bool DataCollectionDefaultEnabled { get; set; }
     }
 }
 
@@ -68,9 +65,6 @@ namespace Firebase.Analytics
         public void LogEvent(string name, Bundle parameters) { lock (Events) Events.Add((name, parameters)); }
         public void SetUserProperty(string name, string value) { lock (UserProperties) UserProperties[name] = value; }
         public void SetUserId(string id) => UserId = id;
-        public void SetAnalyticsCollectionEnabled(bool enabled) => CollectionEnabled = enabled;
-        public void SetCurrentScreen(Android.App.Activity activity, string screenName, string screenClassOverride) { }
-        public void ResetAnalyticsData() { lock (Events) Events.Clear(); }
 
         public static class Event { public const string ScreenView = "screen_view", Login = "login", SignUp = "sign_up", Purchase = "purchase", SelectContent = "select_content"; }
         public static class Param { public const string ScreenName = "screen_name", ScreenClass = "screen_class", Method = "method", ItemId = "item_id", ContentType = "content_type", Value = "value", Currency = "currency"; }
@@ -84,7 +78,6 @@ namespace Firebase.Perf
         public static FirebasePerformance Instance { get; } = new FirebasePerformance();
         public bool PerformanceCollectionEnabled { get; set; } = true;
         public static Metrics.Trace StartTrace(string traceName) { var t = new Metrics.Trace(traceName); t.Start(); return t; }
-        public Metrics.Trace NewTrace(string traceName) => new Metrics.Trace(traceName);
     }
 }
 
@@ -103,9 +96,7 @@ namespace Firebase.Perf.Metrics
         public virtual void Stop() => watch.Stop();
         public void PutAttribute(string attribute, string value) => Attributes[attribute] = value;
         public string GetAttribute(string attribute) => Attributes.TryGetValue(attribute, out var v) ? v : null;
-        public void RemoveAttribute(string attribute) => Attributes.Remove(attribute);
         public void IncrementMetric(string metricName, long incrementBy) => Metrics[metricName] = GetLongMetric(metricName) + incrementBy;
-        public void PutMetric(string metricName, long value) => Metrics[metricName] = value;
         public long GetLongMetric(string metricName) => Metrics.TryGetValue(metricName, out var v) ? v : 0;
     }
 }
@@ -129,8 +120,6 @@ namespace Firebase.Crashlytics
         public void SetCustomKey(string key, int value) => SetCustomKey(key, value.ToString());
         public void SetCustomKey(string key, long value) => SetCustomKey(key, value.ToString());
         public void SetCrashlyticsCollectionEnabled(bool enabled) => CollectionEnabled = enabled;
-        public void SendUnsentReports() { }
-        public bool DidCrashOnPreviousExecution() => false;
     }
 }
 
@@ -141,9 +130,7 @@ namespace Firebase.Messaging
     {
         public static FirebaseMessaging Instance { get; } = new FirebaseMessaging();
         public readonly HashSet<string> Topics = new();
-        public bool AutoInitEnabled { get; set; } = true;
         public Android.Gms.Tasks.Task GetToken() => new Android.Gms.Tasks.Task(null, new Java.IO.IOException("SERVICE_NOT_AVAILABLE"));
-        public Android.Gms.Tasks.Task DeleteToken() => new Android.Gms.Tasks.Task(null, null);
         public Android.Gms.Tasks.Task SubscribeToTopic(string topic) { lock (Topics) Topics.Add(topic); return new Android.Gms.Tasks.Task(null, null); }
         public Android.Gms.Tasks.Task UnsubscribeFromTopic(string topic) { lock (Topics) Topics.Remove(topic); return new Android.Gms.Tasks.Task(null, null); }
     }
@@ -152,7 +139,6 @@ namespace Firebase.Messaging
     {
         public virtual void OnMessageReceived(RemoteMessage message) { }
         public virtual void OnNewToken(string token) { }
-        public virtual void OnDeletedMessages() { }
         public override IBinder OnBind(Intent intent) => null;
     }
 
@@ -211,7 +197,6 @@ namespace Firebase.InAppMessaging
         public static FirebaseInAppMessagingDisplayCallbacksInAppMessagingDismissType Auto { get; } = new("AUTO");
         public static FirebaseInAppMessagingDisplayCallbacksInAppMessagingDismissType Click { get; } = new("CLICK");
         public static FirebaseInAppMessagingDisplayCallbacksInAppMessagingDismissType Swipe { get; } = new("SWIPE");
-        public static FirebaseInAppMessagingDisplayCallbacksInAppMessagingDismissType UnknownDismissType { get; } = new("UNKNOWN_DISMISS_TYPE");
     }
 
     public sealed class FirebaseInAppMessagingDisplayCallbacksInAppMessagingErrorReason : Java.Lang.Enum
@@ -220,9 +205,6 @@ namespace Firebase.InAppMessaging
         readonly string name_;
         public override string Name() => name_;
         public static FirebaseInAppMessagingDisplayCallbacksInAppMessagingErrorReason UnspecifiedRenderError { get; } = new("UNSPECIFIED_RENDER_ERROR");
-        public static FirebaseInAppMessagingDisplayCallbacksInAppMessagingErrorReason ImageFetchError { get; } = new("IMAGE_FETCH_ERROR");
-        public static FirebaseInAppMessagingDisplayCallbacksInAppMessagingErrorReason ImageDisplayError { get; } = new("IMAGE_DISPLAY_ERROR");
-        public static FirebaseInAppMessagingDisplayCallbacksInAppMessagingErrorReason ImageUnsupportedFormat { get; } = new("IMAGE_UNSUPPORTED_FORMAT");
     }
 
     /// <summary>No campaigns reach the host, so the display component is kept and never called.</summary>
@@ -230,11 +212,6 @@ namespace Firebase.InAppMessaging
     {
         public static FirebaseInAppMessaging Instance { get; } = new FirebaseInAppMessaging();
         public IFirebaseInAppMessagingDisplay DisplayComponent { get; private set; }
-        public bool MessagesSuppressed { get; set; }
-        public bool AutomaticDataCollectionEnabled { get; set; } = true;
-        public void SetMessageDisplayComponent(IFirebaseInAppMessagingDisplay display) => DisplayComponent = display;
-        public void ClearDisplayListener() { }
-        public void TriggerEvent(string eventName) { }
     }
 }
 
@@ -247,7 +224,6 @@ namespace Firebase.InAppMessaging.Model
         public override string Name() => name_;
         public static MessageType Unsupported { get; } = new("UNSUPPORTED");
         public static MessageType Modal { get; } = new("MODAL");
-        public static MessageType ImageOnly { get; } = new("IMAGE_ONLY");
         public static MessageType Banner { get; } = new("BANNER");
         public static MessageType Card { get; } = new("CARD");
     }

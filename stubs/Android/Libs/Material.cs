@@ -20,13 +20,8 @@ namespace Google.Android.Material.AppBar
         public AppBarLayout(Context context, global::Android.Util.IAttributeSet attrs) : base(context, attrs) { Orientation = global::Android.Widget.Orientation.Vertical; }
         protected AppBarLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
         public bool Expanded { get; private set; } = true;
-        public int TotalScrollRange => 0;
-        public bool LiftOnScroll { get; set; }
-        public bool Lifted { get; set; }
         public void SetExpanded(bool expanded) => SetExpanded(expanded, false);
         public void SetExpanded(bool expanded, bool animate) { Expanded = expanded; foreach (var l in listeners.ToArray()) l.OnOffsetChanged(this, 0); }
-        public void AddOnOffsetChangedListener(IOnOffsetChangedListener listener) => listeners.Add(listener);
-        public void RemoveOnOffsetChangedListener(IOnOffsetChangedListener listener) => listeners.Remove(listener);
         public interface IOnOffsetChangedListener : IJavaObject { void OnOffsetChanged(AppBarLayout appBarLayout, int verticalOffset); }
 
         public new class LayoutParams : LinearLayout.LayoutParams
@@ -34,7 +29,6 @@ namespace Google.Android.Material.AppBar
             public const int ScrollFlagScroll = 1, ScrollFlagExitUntilCollapsed = 2, ScrollFlagEnterAlways = 4, ScrollFlagEnterAlwaysCollapsed = 8, ScrollFlagSnap = 16;
             public LayoutParams(int width, int height) : base(width, height) { }
             public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
-            public int ScrollFlags { get; set; }
         }
 
         public class ScrollingViewBehavior : CoordinatorLayout.Behavior { public ScrollingViewBehavior() { } public ScrollingViewBehavior(Context context, global::Android.Util.IAttributeSet attrs) { } }
@@ -45,7 +39,6 @@ namespace Google.Android.Material.AppBar
         public CollapsingToolbarLayout(Context context) : base(context) { }
         public CollapsingToolbarLayout(Context context, global::Android.Util.IAttributeSet attrs) : base(context, attrs) { }
         public string Title { get; set; }
-        public bool TitleEnabled { get; set; } = true;
     }
 }
 
@@ -67,17 +60,9 @@ namespace Google.Android.Material.Tabs
         public event EventHandler<TabUnselectedEventArgs> TabUnselected;
         public event EventHandler<TabReselectedEventArgs> TabReselected;
 
-        public int TabCount => tabs.Count;
         public int SelectedTabPosition { get; private set; } = -1;
-        public int TabMode { get; set; } = ModeFixed;
-        public int TabGravity { get; set; }
         public ColorStateList TabTextColors { get; set; }
-        public ColorStateList TabIconTint { get; set; }
-        public ColorStateList TabRippleColor { get; set; }
-        public bool TabIndicatorFullWidth { get; set; } = true;
         public void SetSelectedTabIndicatorColor(int color) { }
-        public void SetSelectedTabIndicatorHeight(int height) { }
-        public void SetSelectedTabIndicator(Drawable drawable) { }
         public void SetTabTextColors(int normalColor, int selectedColor) => TabTextColors = new ColorStateList(new[] { new[] { 16842913 }, Array.Empty<int>() }, new[] { selectedColor, normalColor });
 
         public Tab NewTab() => new Tab(this);
@@ -86,12 +71,8 @@ namespace Google.Android.Material.Tabs
         public void AddTab(Tab tab, bool setSelected) { tab.Position = tabs.Count; tabs.Add(tab); if (setSelected) SelectTab(tab); }
         public void AddTab(Tab tab, int position) { tabs.Insert(position, tab); Renumber(); if (tabs.Count == 1) SelectTab(tab); }
         public void RemoveTab(Tab tab) { tabs.Remove(tab); Renumber(); if (tab.IsSelected) SelectedTabPosition = -1; }
-        public void RemoveTabAt(int position) => RemoveTab(tabs[position]);
         public void RemoveAllTabs() { tabs.Clear(); SelectedTabPosition = -1; }
         void Renumber() { for (int i = 0; i < tabs.Count; i++) tabs[i].Position = i; }
-        public void AddOnTabSelectedListener(IOnTabSelectedListener listener) => listeners.Add(listener);
-        public void RemoveOnTabSelectedListener(IOnTabSelectedListener listener) => listeners.Remove(listener);
-        public void ClearOnTabSelectedListeners() => listeners.Clear();
 
         public void SelectTab(Tab tab)
         {
@@ -151,7 +132,6 @@ namespace Google.Android.Material.Tabs
             public Tab SetIcon(int resId) { Icon = resId == 0 ? null : parent.Context.GetDrawable(resId); return this; }
             public Tab SetCustomView(global::Android.Views.View view) { CustomView = view; return this; }
             public Tab SetCustomView(int layoutResId) { CustomView = LayoutInflater.From(parent.Context).Inflate(layoutResId, null); return this; }
-            public Tab SetTag(Java.Lang.Object tag) { Tag = tag; return this; }
             public Tab SetContentDescription(string description) { ContentDescription = description; return this; }
             public void Select() => parent.SelectTab(this);
         }
@@ -199,11 +179,6 @@ namespace Google.Android.Material.BottomSheet
         public int PeekHeight { get; set; } = PeekHeightAuto;
         public bool Hideable { get; set; }
         public bool SkipCollapsed { get; set; }
-        public bool Draggable { get; set; } = true;
-        public bool FitToContents { get; set; } = true;
-        public float HalfExpandedRatio { get; set; } = 0.5f;
-        public int ExpandedOffset { get; set; }
-        public bool SaveFlags { get; set; }
 
         public int State
         {
@@ -220,8 +195,6 @@ namespace Google.Android.Material.BottomSheet
         }
 
         public void AddBottomSheetCallback(BottomSheetCallback callback) => callbacks.Add(callback);
-        public void RemoveBottomSheetCallback(BottomSheetCallback callback) => callbacks.Remove(callback);
-        public void SetBottomSheetCallback(BottomSheetCallback callback) { callbacks.Clear(); if (callback != null) callbacks.Add(callback); }
 
         /// <summary>A drag reported by the host runner (slideOffset from -1 hidden to 1 expanded).</summary>
         public void DispatchSlide(float slideOffset) { foreach (var c in callbacks.ToArray()) c.OnSlide(sheet, slideOffset); }
@@ -238,7 +211,6 @@ namespace Google.Android.Material.BottomSheet
         public BottomSheetDialog(Context context) : base(context) { }
         public BottomSheetDialog(Context context, int theme) : base(context, theme) { }
         public BottomSheetBehavior Behavior { get; } = new BottomSheetBehavior { Hideable = true };
-        public bool DismissWithAnimation { get; set; }
     }
 
     public class BottomSheetDialogFragment : AndroidX.AppCompat.App.AppCompatDialogFragment
@@ -256,15 +228,10 @@ namespace Google.Android.Material.Button
         public MaterialButton(Context context, global::Android.Util.IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
         protected MaterialButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
         public Drawable Icon { get; set; }
-        public ColorStateList IconTint { get; set; }
-        public int IconSize { get; set; }
-        public int IconPadding { get; set; }
-        public int IconGravity { get; set; }
         public ColorStateList RippleColor { get; set; }
         public ColorStateList StrokeColor { get; set; }
         public int StrokeWidth { get; set; }
         public int CornerRadius { get; set; }
-        public bool Checkable { get; set; }
         public void SetIconResource(int iconResourceId) => Icon = iconResourceId == 0 ? null : Context.GetDrawable(iconResourceId);
     }
 
@@ -316,12 +283,10 @@ namespace Google.Android.Material.Snackbar
         public Snackbar SetActionTextColor(global::Android.Graphics.Color color) => this;
         public Snackbar SetActionTextColor(ColorStateList colors) => this;
         public Snackbar SetTextColor(global::Android.Graphics.Color color) => this;
-        public Snackbar SetBackgroundTint(int color) => this;
         public Snackbar SetAction(string text, Action<global::Android.Views.View> clickHandler) { ActionText = text; action = clickHandler; return this; }
         public Snackbar SetAction(int resId, Action<global::Android.Views.View> clickHandler) => SetAction(ParentView.Context.GetString(resId), clickHandler);
         public Snackbar SetAction(string text, global::Android.Views.View.IOnClickListener listener) => SetAction(text, v => listener.OnClick(v));
         public Snackbar AddCallback(BaseCallback callback) { callbacks.Add(callback); return this; }
-        public Snackbar RemoveCallback(BaseCallback callback) { callbacks.Remove(callback); return this; }
 
         public void Show()
         {
@@ -369,13 +334,6 @@ namespace Google.Android.Material.TextField
         public EditText EditText { get { for (int i = 0; i < ChildCount; i++) if (GetChildAt(i) is EditText e) return e; return null; } }
         public string Hint { get; set; }
         public string Error { get; set; }
-        public bool ErrorEnabled { get; set; }
-        public string HelperText { get; set; }
-        public bool HintEnabled { get; set; } = true;
-        public bool CounterEnabled { get; set; }
-        public int CounterMaxLength { get; set; }
-        public int EndIconMode { get; set; }
-        public ColorStateList BoxStrokeColorStateList { get; set; }
     }
 
     public class TextInputEditText : AndroidX.AppCompat.Widget.AppCompatEditText
@@ -394,12 +352,6 @@ namespace Google.Android.Material.Chip
         public Chip(Context context) : base(context) { }
         public Chip(Context context, global::Android.Util.IAttributeSet attrs) : base(context, attrs) { }
         protected Chip(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-        public Drawable ChipIcon { get; set; }
-        public ColorStateList ChipBackgroundColor { get; set; }
-        public ColorStateList ChipStrokeColor { get; set; }
-        public float ChipStrokeWidth { get; set; }
-        public bool CloseIconVisible { get; set; }
-        public bool CheckedIconVisible { get; set; }
         public event EventHandler CloseIconClick;
         public void PerformCloseIconClick() => CloseIconClick?.Invoke(this, EventArgs.Empty);
     }
@@ -409,8 +361,6 @@ namespace Google.Android.Material.Chip
         public ChipGroup(Context context) : base(context) { }
         public ChipGroup(Context context, global::Android.Util.IAttributeSet attrs) : base(context, attrs) { }
         public bool SingleSelection { get; set; }
-        public bool SelectionRequired { get; set; }
-        public int CheckedChipId { get { for (int i = 0; i < ChildCount; i++) if (GetChildAt(i) is Chip c && c.Checked) return c.Id; return -1; } }
         public void Check(int id) { for (int i = 0; i < ChildCount; i++) if (GetChildAt(i) is Chip c) c.Checked = c.Id == id || (!SingleSelection && c.Checked); }
         public void ClearCheck() { for (int i = 0; i < ChildCount; i++) if (GetChildAt(i) is Chip c) c.Checked = false; }
     }
@@ -431,7 +381,6 @@ namespace Google.Android.Material.Checkbox
     {
         public MaterialCheckBox(Context context) : base(context) { }
         public MaterialCheckBox(Context context, global::Android.Util.IAttributeSet attrs) : base(context, attrs) { }
-        public bool UseMaterialThemeColors { get; set; }
     }
 }
 
@@ -443,9 +392,6 @@ namespace Google.Android.Material.BottomNavigation
         public BottomNavigationView(Context context, global::Android.Util.IAttributeSet attrs) : base(context, attrs) { Menu = new HostMenu(context); }
         public IMenu Menu { get; }
         public int SelectedItemId { get; set; }
-        public ColorStateList ItemIconTintList { get; set; }
-        public ColorStateList ItemTextColor { get; set; }
-        public int LabelVisibilityMode { get; set; }
         public event EventHandler<ItemSelectedEventArgs> ItemSelected;
         public event EventHandler<ItemReselectedEventArgs> ItemReselected;
         public void InflateMenu(int resId) => new MenuInflater(Context).Inflate(resId, Menu);
@@ -471,7 +417,6 @@ namespace Google.Android.Material.DatePicker
     {
         public long? Selection { get; private set; }
         public event EventHandler<long> PositiveButtonClick;
-        public static long TodayInUtcMilliseconds() => DateTimeOffset.UtcNow.Date.Subtract(DateTime.UnixEpoch).Ticks / TimeSpan.TicksPerMillisecond;
         public void Select(long selection) { Selection = selection; PositiveButtonClick?.Invoke(this, selection); Dismiss(); }
 
         public sealed class Builder : Java.Lang.Object
@@ -490,8 +435,6 @@ namespace Google.Android.Material.Color
 {
     public static class DynamicColors
     {
-        public static void ApplyToActivitiesIfAvailable(global::Android.App.Application application) { }
-        public static bool IsDynamicColorAvailable => false;
     }
 
     public static class MaterialColors

@@ -27,7 +27,6 @@ namespace Org.Json
         public string OptString(string name) => OptString(name, "");
         public string OptString(string name, string fallback) => values.TryGetValue(name, out var v) && v != null ? Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture) : fallback;
         public string GetString(string name) => values.TryGetValue(name, out var v) ? Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture) : throw new JSONException("No value for " + name);
-        public int OptInt(string name, int fallback = 0) => values.TryGetValue(name, out var v) ? Convert.ToInt32(v, System.Globalization.CultureInfo.InvariantCulture) : fallback;
         public override string ToString() => MiniJson.Write(values);
     }
 
