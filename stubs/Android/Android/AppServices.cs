@@ -226,7 +226,6 @@ namespace Android.App
             public void FinishAndRemoveTask() { foreach (var a in HostActivities.Running.ToArray()) a.Finish(); }
         }
 
-        public class MemoryInfo : Java.Lang.Object { public long AvailMem; public long TotalMem; public long Threshold; public bool LowMemory; }
         public class RunningAppProcessInfo : Java.Lang.Object { public int Pid; public string ProcessName; public Importance Importance; }
         public enum Importance { Foreground = 100, Visible = 200, Service = 300, Cached = 400, Gone = 1000 }
     }
@@ -366,7 +365,6 @@ namespace Android.Util
         public static int Error(string tag, string format, params object[] args) => Write("E", tag, string.Format(format, args));
     }
 
-    public enum LogPriority { Verbose = 2, Debug = 3, Info = 4, Warn = 5, Error = 6, Assert = 7 }
 }
 
 namespace Android.Media
@@ -379,12 +377,4 @@ namespace Android.Media
         }
     }
 
-    public enum AudioUsageKind { Unknown = 0, Media = 1, Alarm = 4, Notification = 5 }
-    public enum AudioContentType { Unknown = 0, Speech = 1, Music = 2, Movie = 3, Sonification = 4 }
-
-    public static class RingtoneManager
-    {
-    }
-
-    [Flags] public enum RingtoneType { Ringtone = 1, Notification = 2, Alarm = 4, All = 7 }
 }

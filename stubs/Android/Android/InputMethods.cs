@@ -21,9 +21,4 @@ namespace Android.Views.InputMethods
         public void RestartInput(View view) { }
     }
 
-    public class EditorInfo : Java.Lang.Object
-    {
-        public ImeAction ImeOptions;
-        public Android.Text.InputTypes InputType;
-    }
 }

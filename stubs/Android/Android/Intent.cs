@@ -183,11 +183,6 @@ namespace Android.Content
         public abstract void OnReceive(Context context, Intent intent);
         public int ResultCode { get; set; }
 
-        public sealed class PendingResult : Java.Lang.Object
-        {
-            public bool Finished { get; private set; }
-            public void Finish() => Finished = true;
-        }
     }
 
     /// <summary>Content values: column name to value.</summary>
@@ -327,7 +322,6 @@ namespace Android.Content
     public interface IDialogInterfaceOnDismissListener : IJavaObject { void OnDismiss(IDialogInterface dialog); }
     public interface IDialogInterfaceOnShowListener : IJavaObject { void OnShow(IDialogInterface dialog); }
     public interface IDialogInterfaceOnKeyListener : IJavaObject { bool OnKey(IDialogInterface dialog, Android.Views.Keycode keyCode, Android.Views.KeyEvent e); }
-    public interface IDialogInterfaceOnMultiChoiceClickListener : IJavaObject { void OnClick(IDialogInterface dialog, int which, bool isChecked); }
 
     public static class DialogInterface
     {

@@ -8,14 +8,12 @@ namespace Android.Content.PM
 {
     public enum Permission { Granted = 0, Denied = -1 }
     public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1, User = 2, Behind = 3, Sensor = 4, Nosensor = 5, SensorLandscape = 6, SensorPortrait = 7, FullSensor = 10, Locked = 14, FullUser = 13, UserPortrait = 12 }
-    [Flags] public enum ConfigChanges { Mcc = 1, Mnc = 2, Locale = 4, Touchscreen = 8, Keyboard = 16, KeyboardHidden = 32, Navigation = 64, Orientation = 128, ScreenLayout = 256, UiMode = 512, ScreenSize = 1024, SmallestScreenSize = 2048, Density = 4096, LayoutDirection = 8192, FontScale = 1073741824 }
     public enum LaunchMode { Multiple = 0, SingleTop = 1, SingleTask = 2, SingleInstance = 3 }
     public enum DocumentLaunchMode { None = 0, IntoExisting = 1, Always = 2, Never = 3 }
     [Flags] public enum ForegroundService { TypeNone = 0, TypeDataSync = 1, TypeMediaPlayback = 2, TypeLocation = 8, TypeShortService = 2048 }
     [Flags] public enum PackageInfoFlags { Activities = 1, Receivers = 2, Services = 4, MetaData = 128, Signatures = 64, MatchAll = 131072, MatchDefaultOnly = 65536 }
     [Flags] public enum ApplicationInfoFlags { Debuggable = 2, System = 1 }
     public enum ComponentEnabledState { Default = 0, Enabled = 1, Disabled = 2 }
-    [Flags] public enum ComponentEnableOption { DontKillApp = 1 }
 
     public class PackageItemInfo : Java.Lang.Object
     {

@@ -57,22 +57,6 @@ namespace Android.Text
         Java.Lang.ICharSequence FilterFormatted(Java.Lang.ICharSequence source, int start, int end, ISpanned dest, int dstart, int dend);
     }
 
-    public static class InputFilter
-    {
-        public class LengthFilter : Java.Lang.Object, IInputFilter
-        {
-            public LengthFilter(int max) { Max = max; }
-            public int Max { get; }
-            public Java.Lang.ICharSequence FilterFormatted(Java.Lang.ICharSequence source, int start, int end, ISpanned dest, int dstart, int dend)
-            {
-                int keep = Max - (dest.Length() - (dend - dstart));
-                if (keep <= 0) return new Java.Lang.String("");
-                if (keep >= end - start) return null;
-                return new Java.Lang.String(source.ToString().Substring(start, keep));
-            }
-        }
-    }
-
     /// <summary>Text with spans: each span has a range and flags.</summary>
     public class SpannableStringInternal : Java.Lang.Object, ISpannable
     {
@@ -269,8 +253,6 @@ namespace Android.Text
         }
     }
 
-    public class TextDirectionHeuristic : Java.Lang.Object { }
-
     public class BoringLayout : Layout
     {
         BoringLayout(Java.Lang.ICharSequence source, TextPaint paint, int outerwidth, Alignment align, float spacingMult, float spacingAdd)
@@ -319,20 +301,6 @@ namespace Android.Text
     }
 
     [Flags] public enum FromHtmlOptions { ModeLegacy = 0, ModeCompact = 63 }
-
-    /// <summary>HTML to text: tags are dropped, entities decoded, &lt;br&gt; and &lt;p&gt; become line breaks.</summary>
-    public static class Html
-    {
-        public static ISpanned FromHtml(string source) => FromHtml(source, FromHtmlOptions.ModeLegacy);
-        public static ISpanned FromHtml(string source, FromHtmlOptions flags)
-        {
-            var s = System.Text.RegularExpressions.Regex.Replace(source ?? "", @"<\s*(br|/p)\s*/?>", "\n", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
-            s = System.Text.RegularExpressions.Regex.Replace(s, "<[^>]*>", "");
-            return new SpannedString(System.Net.WebUtility.HtmlDecode(s));
-        }
-    }
-
-    public enum ToHtmlOptions { ParagraphLinesConsecutive = 0, ParagraphLinesIndividual = 1 }
 
     public class TextChangedEventArgs : EventArgs
     {
@@ -417,9 +385,6 @@ namespace Android.Text.Style
         public int Size { get; }
         public bool Dip { get; }
     }
-
-    public class UnderlineSpan : CharacterStyle { }
-    public class StrikethroughSpan : CharacterStyle { }
 
     public abstract class ClickableSpan : CharacterStyle
     {

@@ -109,7 +109,6 @@ namespace Android.Webkit
     }
 
     public enum CacheModes { Default = -1, Normal = 0, CacheElseNetwork = 1, NoCache = 2, CacheOnly = 3 }
-    public enum MixedContentHandling { AlwaysAllow = 0, NeverAllow = 1, CompatibilityMode = 2 }
 
     public sealed class CookieManager : Java.Lang.Object
     {

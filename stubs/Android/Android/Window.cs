@@ -280,5 +280,4 @@ namespace Android.Views
         public int SystemBarsAppearance { get; private set; }
     }
 
-    public enum WindowFeatures { NoTitle = 1, ActionBar = 8, ActionBarOverlay = 9, ContentTransitions = 12 }
 }

@@ -62,13 +62,6 @@ namespace AndroidX.AppCompat.App
         public override void Hide() => toolbar.Visibility = ViewStates.Gone;
     }
 
-    public enum NightMode { FollowSystem = -1, No = 1, Yes = 2, AutoBattery = 3, Unspecified = -100 }
-
-    public abstract class AppCompatDelegate : Java.Lang.Object
-    {
-        public const int ModeNightFollowSystem = -1, ModeNightNo = 1, ModeNightYes = 2, ModeNightAutoBattery = 3, ModeNightUnspecified = -100;
-    }
-
     public class AppCompatActivity : AndroidX.Fragment.App.FragmentActivity
     {
         ActionBar actionBar;
@@ -284,6 +277,7 @@ namespace AndroidX.AppCompat.Content.Res
     }
 }
 
+
 namespace AndroidX.AppCompat.Widget
 {
     using Android.Graphics;
@@ -434,9 +428,4 @@ namespace AndroidX.AppCompat.Widget
         public class DismissEventArgs : EventArgs { public DismissEventArgs(PopupMenu menu) { Menu = menu; } public PopupMenu Menu { get; } }
     }
 
-    public static class TooltipCompat
-    {
-        public static void SetTooltipText(Android.Views.View view, Java.Lang.ICharSequence tooltipText) { }
-        public static void SetTooltipText(Android.Views.View view, string tooltipText) { }
-    }
 }

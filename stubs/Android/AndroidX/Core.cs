@@ -96,8 +96,11 @@ namespace AndroidX.Core.Graphics.Drawable
 
     public static class DrawableKt
     {
-        public static Bitmap ToBitmap(Android.Graphics.Drawables.Drawable drawable, int width, int height, Bitmap.Config config)
+        /// <summary>Draws the drawable into a new bitmap (its intrinsic size unless given).</summary>
+        public static Bitmap ToBitmap(this Android.Graphics.Drawables.Drawable drawable, int width = -1, int height = -1, Bitmap.Config config = null)
         {
+            if (width <= 0) width = Math.Max(1, drawable.IntrinsicWidth);
+            if (height <= 0) height = Math.Max(1, drawable.IntrinsicHeight);
             var b = Bitmap.CreateBitmap(width, height, config ?? Bitmap.Config.Argb8888);
             var old = drawable.CopyBounds();
             drawable.SetBounds(0, 0, width, height);
@@ -107,6 +110,7 @@ namespace AndroidX.Core.Graphics.Drawable
         }
     }
 }
+
 
 namespace AndroidX.Core.View
 {
@@ -194,22 +198,6 @@ namespace AndroidX.Core.View
             => insetListeners.TryGetValue(view, out var l) ? l.OnApplyWindowInsets(view, insets) : insets;
     }
 
-    public static class WindowCompat
-    {
-        public static void SetDecorFitsSystemWindows(Window window, bool decorFitsSystemWindows) => window.SetDecorFitsSystemWindows(decorFitsSystemWindows);
-    }
-
-    public sealed class WindowInsetsControllerCompat : Java.Lang.Object
-    {
-        public void Show(int types) { }
-        public void Hide(int types) { }
-    }
-
-    public static class MenuItemCompat
-    {
-        public static void SetContentDescription(IMenuItem item, string contentDescription) { }
-    }
-
     public class GestureDetectorCompat : Java.Lang.Object
     {
         readonly GestureDetector detector;
@@ -237,14 +225,6 @@ namespace AndroidX.Core.Widget
         public override bool CanScrollVertically(int direction) => direction < 0 ? ScrollY > 0 : ScrollY < Math.Max(0, (GetChildAt(0)?.Height ?? 0) - Height);
     }
 
-    public static class TextViewCompat
-    {
-        public static void SetTextAppearance(TextView textView, int resId) => textView.SetTextAppearance(resId);
-    }
-
-    public static class ImageViewCompat
-    {
-    }
 }
 
 namespace AndroidX.Core.App
@@ -252,19 +232,6 @@ namespace AndroidX.Core.App
     public abstract class SharedElementCallback : Java.Lang.Object
     {
         public virtual void OnMapSharedElements(IList<string> names, IDictionary<string, Android.Views.View> sharedElements) { }
-    }
-
-    public static class ActivityCompat
-    {
-        public static void RequestPermissions(Android.App.Activity activity, string[] permissions, int requestCode) => activity.RequestPermissions(permissions, requestCode);
-        public static bool ShouldShowRequestPermissionRationale(Android.App.Activity activity, string permission) => activity.ShouldShowRequestPermissionRationale(permission);
-        public static void StartPostponedEnterTransition(Android.App.Activity activity) { }
-        public static void PostponeEnterTransition(Android.App.Activity activity) { }
-        public static void SetEnterSharedElementCallback(Android.App.Activity activity, SharedElementCallback callback) { }
-    }
-
-    public static class ActivityOptionsCompat
-    {
     }
 
     public class NotificationManagerCompat : Java.Lang.Object

@@ -311,7 +311,6 @@ namespace AndroidX.Fragment.App
             public ViewGroup FindContainer(int id) => ParentFragment != null ? ParentFragment.View?.FindViewById(id) as ViewGroup : activityField?.FindViewById(id) as ViewGroup;
         }
 
-        public abstract class FragmentLifecycleCallbacks : Java.Lang.Object { }
     }
 
     public class FragmentTransaction : Java.Lang.Object
@@ -442,5 +441,4 @@ namespace AndroidX.Fragment.App
         public override void OnDestroyView() { base.OnDestroyView(); if (Dialog != null) { var d = Dialog; Dialog = null; d.SetOnDismissListener(null); d.Dismiss(); } }
     }
 
-    public abstract class FragmentFactory : Java.Lang.Object { }
 }

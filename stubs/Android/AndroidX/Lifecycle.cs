@@ -195,24 +195,4 @@ namespace AndroidX.Activity.Result.Contract
         public abstract Java.Lang.Object ParseResult(int resultCode, Intent intent);
     }
 
-    public static class ActivityResultContracts
-    {
-        public class StartActivityForResult : ActivityResultContract
-        {
-            public override Intent CreateIntent(Context context, Java.Lang.Object input) => (Intent)input;
-            public override Java.Lang.Object ParseResult(int resultCode, Intent intent) => new ActivityResult(resultCode, intent);
-        }
-
-        public class RequestPermission : ActivityResultContract
-        {
-            public override Intent CreateIntent(Context context, Java.Lang.Object input) => new Intent("androidx.activity.result.contract.action.REQUEST_PERMISSIONS").PutExtra("permission", input?.ToString());
-            public override Java.Lang.Object ParseResult(int resultCode, Intent intent) => new Java.Lang.Boolean(resultCode == (int)Android.App.Result.Ok);
-        }
-
-        public class GetContent : ActivityResultContract
-        {
-            public override Intent CreateIntent(Context context, Java.Lang.Object input) => new Intent(Intent.ActionGetContent).AddCategory(Intent.CategoryOpenable).SetType(input?.ToString());
-            public override Java.Lang.Object ParseResult(int resultCode, Intent intent) => resultCode == (int)Android.App.Result.Ok ? intent?.Data : null;
-        }
-    }
 }

@@ -141,13 +141,6 @@ namespace AndroidX.ViewPager.Widget
 
         public interface IOnAdapterChangeListener : IJavaObject { void OnAdapterChanged(ViewPager viewPager, PagerAdapter oldAdapter, PagerAdapter newAdapter); }
 
-        public class SimpleOnPageChangeListener : Java.Lang.Object, IOnPageChangeListener
-        {
-            public virtual void OnPageScrolled(int position, float positionOffset, int positionOffsetPixels) { }
-            public virtual void OnPageSelected(int position) { }
-            public virtual void OnPageScrollStateChanged(int state) { }
-        }
-
         public class PageSelectedEventArgs : EventArgs { public PageSelectedEventArgs(int position) { Position = position; } public int Position { get; } }
         public class PageScrolledEventArgs : EventArgs
         {
@@ -404,8 +397,6 @@ namespace AndroidX.Transitions
         public Transition SetInterpolator(Android.Animation.ITimeInterpolator interpolator) => this;
     }
 
-    public class AutoTransition : TransitionSet { }
-    public class ChangeBounds : Transition { }
     public class Fade : Transition { public Fade() { } public Fade(int fadingMode) { } public const int In = 1, Out = 2; }
     public class Slide : Transition { public Slide() { } public Slide(int slideEdge) { SlideEdge = slideEdge; } public int SlideEdge { get; set; } = 80; }
     public class TransitionSet : Transition
@@ -413,11 +404,6 @@ namespace AndroidX.Transitions
         readonly List<Transition> transitions = new();
     }
 
-    public static class TransitionManager
-    {
-        public static void BeginDelayedTransition(ViewGroup sceneRoot) { }
-        public static void BeginDelayedTransition(ViewGroup sceneRoot, Transition transition) { }
-    }
 }
 
 namespace AndroidX.Browser.CustomTabs
@@ -448,7 +434,6 @@ namespace AndroidX.Biometric
         public int CanAuthenticate() => BiometricErrorNoHardware;
         public int CanAuthenticate(int authenticators) => BiometricErrorNoHardware;
 
-        public static class Authenticators { public const int BiometricStrong = 15, BiometricWeak = 255, DeviceCredential = 32768; }
     }
 
     public class BiometricPrompt : Java.Lang.Object

@@ -265,20 +265,9 @@ namespace AndroidX.RecyclerView.Widget
             public bool IsRunning => false;
         }
 
-        public interface IOnItemTouchListener : IJavaObject
-        {
-            bool OnInterceptTouchEvent(RecyclerView rv, MotionEvent e);
-            void OnTouchEvent(RecyclerView rv, MotionEvent e);
-            void OnRequestDisallowInterceptTouchEvent(bool disallowIntercept);
-        }
     }
 
     public class DefaultItemAnimator : RecyclerView.ItemAnimator
-    {
-        public bool SupportsChangeAnimations { get; set; } = true;
-    }
-
-    public class SimpleItemAnimator : RecyclerView.ItemAnimator
     {
         public bool SupportsChangeAnimations { get; set; } = true;
     }
@@ -354,12 +343,6 @@ namespace AndroidX.RecyclerView.Widget
             public abstract bool AreItemsTheSame(int oldItemPosition, int newItemPosition);
             public abstract bool AreContentsTheSame(int oldItemPosition, int newItemPosition);
             public virtual Java.Lang.Object GetChangePayload(int oldItemPosition, int newItemPosition) => null;
-        }
-
-        public abstract class ItemCallback : Java.Lang.Object
-        {
-            public abstract bool AreItemsTheSame(Java.Lang.Object oldItem, Java.Lang.Object newItem);
-            public abstract bool AreContentsTheSame(Java.Lang.Object oldItem, Java.Lang.Object newItem);
         }
 
         public static DiffResult CalculateDiff(Callback cb) => CalculateDiff(cb, true);

@@ -7,9 +7,6 @@ namespace Java.Interop
 {
     public enum JniObjectReferenceType { Invalid = 0, Local = 1, Global = 2, WeakGlobal = 3 }
 
-    [Flags]
-    public enum JniObjectReferenceOptions { None = 0, Copy = 1, DisposeSourceReference = 2, CopyAndDispose = 3 }
-
     public struct JniObjectReference
     {
         public IntPtr Handle { get; }

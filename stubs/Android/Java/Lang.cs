@@ -106,10 +106,6 @@ namespace Java.Lang
         void Run();
     }
 
-    public interface ICloneable : IJavaObject { }
-
-    public interface IIterable : IJavaObject { }
-
     public interface IAppendable : IJavaObject { }
 
     public class Class : Object

@@ -16,10 +16,6 @@ namespace Android.Gms.Ads
         public void Destroy() { }
     }
 
-    public static class MobileAds
-    {
-        public static void Initialize(Context context) { }
-    }
 }
 
 namespace Com.Airbnb.Lottie

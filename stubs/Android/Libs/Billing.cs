@@ -158,7 +158,6 @@ namespace Android.BillingClient.Api
     public abstract class BillingClient : Java.Lang.Object
     {
         public static class SkuType { public const string Inapp = "inapp"; public const string Subs = "subs"; }
-        public static class FeatureType { public const string Subscriptions = "subscriptions"; public const string SubscriptionsUpdate = "subscriptionsUpdate"; }
 
         public static Builder NewBuilder(Context context) => new Builder(context);
 

@@ -24,8 +24,6 @@ namespace Android.Gms.Tasks
     }
 
     public interface IOnCompleteListener : IJavaObject { void OnComplete(Task task); }
-    public interface IOnSuccessListener : IJavaObject { void OnSuccess(Java.Lang.Object result); }
-    public interface IOnFailureListener : IJavaObject { void OnFailure(Java.Lang.Exception e); }
 }
 
 namespace Android.Gms.Extensions
@@ -67,7 +65,6 @@ namespace Firebase.Analytics
         public void SetUserId(string id) => UserId = id;
 
         public static class Event { public const string ScreenView = "screen_view", Login = "login", SignUp = "sign_up", Purchase = "purchase", SelectContent = "select_content"; }
-        public static class Param { public const string ScreenName = "screen_name", ScreenClass = "screen_class", Method = "method", ItemId = "item_id", ContentType = "content_type", Value = "value", Currency = "currency"; }
     }
 }
 

@@ -454,6 +454,7 @@ namespace Google.Android.Material.Color
     }
 }
 
+
 namespace Google.Android.Material.FloatingActionButton
 {
     public class FloatingActionButton : ImageButton
