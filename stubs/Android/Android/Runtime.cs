@@ -4,6 +4,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Java.Interop;
 
 namespace Android.Runtime
@@ -79,8 +80,19 @@ namespace Android.Runtime
         /// <summary>A peer stays reachable only through its owners.</summary>
         public static void RegisterPeer(IntPtr handle, object peer)
         {
-            lock (weak) weak[handle] = new WeakReference(peer);
+            lock (weak)
+            {
+                weak[handle] = new WeakReference(peer);
+                // Peers die without telling the table; entries of collected ones are dropped as it grows.
+                if (weak.Count >= pruneAt)
+                {
+                    foreach (var dead in weak.Where(kv => !kv.Value.IsAlive).Select(kv => kv.Key).ToList()) weak.Remove(dead);
+                    pruneAt = Math.Max(4096, weak.Count * 2);
+                }
+            }
         }
+
+        static int pruneAt = 4096;
 
         /// <summary>A value (string, array, collection) kept until its reference is deleted.</summary>
         public static IntPtr Add(object value)
