@@ -7,7 +7,7 @@ namespace Garvivik.Client;
 /// can write ClientObjectId.Schedule instead of naming the type. Adding an ID type means adding a
 /// matching line here.
 /// </summary>
-public static class ClientObjectId
+public static partial class ClientObjectId
 {
 	/// <summary>
 	/// These are expression-bodied getters, so the Default member is read again on every access
