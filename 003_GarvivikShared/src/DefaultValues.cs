@@ -1,4 +1,3 @@
-using Garvivik.Shared.Compatibility;
 using Garvivik.Shared.Media;
 
 namespace Garvivik.Shared

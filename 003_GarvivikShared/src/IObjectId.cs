@@ -12,6 +12,13 @@ namespace Garvivik.Shared
     }
 
     /// <summary>
+    /// Marks a typed id, whatever raw value it wraps.
+    /// </summary>
+    public interface IObjectId
+    {
+    }
+
+    /// <summary>
     /// Exposes the raw value behind a typed id.
     /// </summary>
     public interface IObjectId<out TValue> : IObjectId

@@ -1,4 +1,3 @@
-using Garvivik.Shared.Unborn.Master;
 
 namespace Garvivik.Shared.Requests
 {

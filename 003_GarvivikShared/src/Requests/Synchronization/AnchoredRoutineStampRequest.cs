@@ -1,5 +1,4 @@
 using Garvivik.Shared.Annotations;
-using Garvivik.Shared.Utilities.TypeHelpers;
 
 namespace Garvivik.Shared.Requests.Synchronization;
 

@@ -1,6 +1,4 @@
 using Garvivik.Shared.Annotations;
-using Garvivik.Shared.Entities.Commerce;
-using Garvivik.Shared.Utilities.TypeHelpers;
 
 namespace Garvivik.Shared.Requests.Synchronization;
 

@@ -1,6 +1,5 @@
 using Garvivik.Shared;
 using Garvivik.Shared.Media;
-using Garvivik.Shared.Types;
 
 namespace Garvivik.Shared.Responses.Synchronization
 {

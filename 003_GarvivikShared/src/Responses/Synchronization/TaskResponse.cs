@@ -1,6 +1,5 @@
 using Garvivik.Shared;
 using Garvivik.Shared.Media;
-using Garvivik.Shared.Types;
 using System;
 
 namespace Garvivik.Shared.Responses.Synchronization

@@ -1,5 +1,4 @@
 using Garvivik.Shared;
-using Garvivik.Shared.Types;
 
 namespace Garvivik.Shared.Responses.Synchronization
 {

@@ -1,4 +1,3 @@
-using Garvivik.Shared.Types;
 
 namespace Garvivik.Shared.Responses.Synchronization
 {
