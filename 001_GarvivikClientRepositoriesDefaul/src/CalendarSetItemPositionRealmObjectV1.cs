@@ -1,3 +1,4 @@
+using System;
 using PropertyChanged;
 using Realms;
 

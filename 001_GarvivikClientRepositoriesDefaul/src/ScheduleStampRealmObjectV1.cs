@@ -1,3 +1,4 @@
+using System;
 using Realms;
 
 namespace Garvivik.Client.Repositories.Defaults;
