@@ -1,9 +1,4 @@
-using Garvivik.Client.Utility;
-using Garvivik.Client.DataAccessObjects.Entities;
-using Garvivik.Client.DataSources;
 using Realms;
-using Garvivik.Client.DataAccessObjects.Repositories;
-using Garvivik.Client.DataAccessObjects.Repositories.Defaults;
 
 namespace Garvivik.Client.Repositories.Defaults
 {

@@ -1,4 +1,3 @@
-using Garvivik.Client.Messages.Datasync;
 using Realms;
 
 namespace Garvivik.Client.Repositories.Defaults;

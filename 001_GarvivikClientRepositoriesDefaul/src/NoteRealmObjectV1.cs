@@ -1,6 +1,5 @@
 using System;
 using Realms;
-using Realms.Schema;
 
 namespace Garvivik.Client.Repositories.Defaults;
 

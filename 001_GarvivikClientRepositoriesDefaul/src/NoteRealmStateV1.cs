@@ -1,7 +1,6 @@
 using System;
 using Realms;
 using PropertyChanged;
-using Garvivik.Shared.Extensions;
 using System.Linq.Expressions;
 
 namespace Garvivik.Client.Repositories.Defaults;

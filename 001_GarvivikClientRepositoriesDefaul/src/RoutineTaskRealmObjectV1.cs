@@ -1,5 +1,4 @@
 using System;
-using Garvivik.Shared.Protobuf.ClientData;
 using PropertyChanged;
 using Realms;
 

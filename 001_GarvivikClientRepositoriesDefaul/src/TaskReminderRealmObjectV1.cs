@@ -1,6 +1,5 @@
 using System;
 using Garvivik.Client.Data;
-using Garvivik.Shared.Types;
 using Realms;
 
 namespace Garvivik.Client.Repositories.Defaults;

@@ -1,4 +1,3 @@
-using Garvivik.Shared.Models.UserStampSetPositions;
 using MongoDB.Bson;
 using Realms;
 using System;

@@ -1,4 +1,3 @@
-using Garvivik.Shared.Models.UserTaskPreferences;
 using MongoDB.Bson;
 using Realms;
 using System;

@@ -26,7 +26,6 @@ using Garvivik.Client.Repositories;
 using Garvivik.Client.Themes;
 using Garvivik.Shared;
 using Garvivik.Shared.Linq;
-using Garvivik.Shared.Preferences;
 using Mio.Destructive;
 
 namespace Garvivik.Client

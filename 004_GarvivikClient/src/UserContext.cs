@@ -15,7 +15,6 @@ using Garvivik.Shared.Linq;
 using Garvivik.Shared.Responses.Commerce;
 using Garvivik.Shared.Responses.Synchronization;
 using Garvivik.Shared.Serialization;
-using Nito.AsyncEx.Tasks;
 using Realms;
 
 namespace Garvivik.Client
@@ -139,7 +138,7 @@ namespace Garvivik.Client
                     _isAdHidden = userIsAdHidden
                         .CombineLatest(
                             currentPlan,
-                            (x, plan) => x || plan.IsEnabled(PlanFeature.Unlimited))
+                            (x, plan) => x || plan.IsEnabled(PlanFeature.RemoveAds))
                         .ToReadOnlyReactiveProperty();
                 }
 
@@ -177,7 +176,7 @@ namespace Garvivik.Client
                         .CombineLatest(
                             currentPlan,
                             (x, y) => x
-                                      && (y.IsEnabled(PlanFeature.AppLock)
+                                      && (y.IsEnabled(PlanFeature.PasscodeLock)
                                           || PreferencesStorage.GetPreviousPlanForExpirationGuidance(GarvivikApplication.Current.PreferencesStorage) != null))
                         .ToReadOnlyReactiveProperty();
                 }

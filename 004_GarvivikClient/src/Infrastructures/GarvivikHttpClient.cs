@@ -11,7 +11,6 @@ using Garvivik.Shared.Responses;
 using Garvivik.Shared.Serialization;
 
 using System.IO;
-using Garvivik.Threading;
 
 namespace Garvivik.Client.Infrastructures
 {

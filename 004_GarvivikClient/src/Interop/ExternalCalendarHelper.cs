@@ -8,7 +8,6 @@ using Garvivik.Shared.Linq;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Extensions = Garvivik.Client.Infrastructures.Extensions;
 
 namespace Garvivik.Client.Interop
 {

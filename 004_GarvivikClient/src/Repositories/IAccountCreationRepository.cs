@@ -1,9 +1,6 @@
 using Garvivik.Shared;
 using Realms;
 using JetBrains.Annotations;
-using Garvivik.Client.Models.Common;
-using Garvivik.Client.Repositories.Models.Calendar;
-using Garvivik.Client.Repositories.Models.Login;
 
 namespace Garvivik.Client.Repositories
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Realms;
 using JetBrains.Annotations;
-using Garvivik.Client.Models.Common;
 
 namespace Garvivik.Client.Repositories
 {

@@ -1,4 +1,3 @@
-using Garvivik.Client.Logics.Domains.Settings;
 using Garvivik.Shared;
 
 namespace Garvivik.Client.Repositories

@@ -4,11 +4,7 @@ using Garvivik.Client.Logics.Procedures.Attachment;
 using JetBrains.Annotations;
 using Garvivik.Shared;
 using Mio;
-using Garvivik.Exceptions;
-using Garvivik.Client.PlatformServices;
-using Garvivik.Client.DependencyResolver;
 using Garvivik.Client.Logics.Procedures.Debug;
-using Garvivik.Client.Models.Calendar;
 
 namespace Garvivik.Client.Repositories
 {

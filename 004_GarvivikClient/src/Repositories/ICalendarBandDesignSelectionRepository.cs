@@ -1,7 +1,6 @@
 using Garvivik.Shared;
 using Realms;
 using JetBrains.Annotations;
-using Garvivik.Client.Models.Calendar;
 
 namespace Garvivik.Client.Repositories
 {

@@ -1,8 +1,5 @@
 using System.Linq;
 using System.Collections.Generic;
-using Garvivik.Client.Models.Calendar;
-using Garvivik.Client.Repositories.Models.Calendar;
-using Garvivik.Client.Utils;
 using Garvivik.Shared;
 using Realms;
 using JetBrains.Annotations;

@@ -4,7 +4,6 @@ using Garvivik.Client.Logics;
 using Garvivik.Shared;
 using Realms;
 using JetBrains.Annotations;
-using Garvivik.Client.Repositories.Models.Calendar;
 
 namespace Garvivik.Client.Repositories
 {

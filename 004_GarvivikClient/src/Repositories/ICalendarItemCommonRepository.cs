@@ -1,7 +1,6 @@
 using System;
 using Garvivik.Client.Logics.Domains.Calendar;
 using Garvivik.Client.Logics.Procedures.Attachment;
-using Garvivik.Client.Repositories.Models.Calendar;
 using Garvivik.Shared;
 using Realms;
 using JetBrains.Annotations;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Immutable;
 using Garvivik.Client.Logics.Domains.Stamp;
-using Garvivik.Client.Models.Calendar;
-using Garvivik.Client.Repositories.Models.Calendar;
 using Garvivik.Shared;
 using Realms;
 using JetBrains.Annotations;

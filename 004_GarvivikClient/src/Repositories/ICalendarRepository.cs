@@ -4,7 +4,6 @@ using Garvivik.Shared;
 using Garvivik.Shared.Media;
 using Realms;
 using JetBrains.Annotations;
-using Garvivik.Client.Models.Calendar;
 
 namespace Garvivik.Client.Repositories
 {

@@ -1,6 +1,5 @@
 using System;
 using Garvivik.Client.Diagnostics;
-using Garvivik.Client.Repositories.Impl;
 
 namespace Garvivik.Client.Repositories
 {

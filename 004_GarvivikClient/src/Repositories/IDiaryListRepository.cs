@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Garvivik.Client.Data;
-using Garvivik.Client.Models;
 using Garvivik.Shared;
 using JetBrains.Annotations;
 

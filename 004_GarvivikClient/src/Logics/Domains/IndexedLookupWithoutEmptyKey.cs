@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using JetBrains.Annotations;
 using Garvivik.Shared.Linq;
-using Garvivik.Shared.Logics.Domain;
 
 namespace Garvivik.Client.Logics.Domains
 {

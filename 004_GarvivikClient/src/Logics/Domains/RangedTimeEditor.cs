@@ -1,5 +1,4 @@
 using Garvivik.Client.Reactive;
-using Garvivik.Client.View;
 using Garvivik.Shared;
 using Garvivik.Shared.Disposables;
 using Nito.AsyncEx;

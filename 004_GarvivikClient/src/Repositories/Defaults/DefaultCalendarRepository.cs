@@ -1,10 +1,7 @@
 using Garvivik.Client.Data;
-using Garvivik.Client.Repositories.Internal;
-using Garvivik.Client.UtilSources;
 using Garvivik.Shared;
 using System.Collections.Generic;
 using System.Linq;
-using static Garvivik.Client.Repositories.Internal.IDbRepositoryModels;
 
 namespace Garvivik.Client.Repositories.Defaults
 {

@@ -1,26 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Garvivik.Client.Repositories.RealmEntities.EntityExtensions.NoteFolder;
-using Garvivik.Client.Repositories.RealmEntities.EntityExtensions.Project;
-using Garvivik.Client.Repositories.RealmEntities.EntityExtensions.ProjectFolder;
-using Garvivik.Client.Repositories.RealmEntities.EntityExtensions.ProjectGlobalLabelDefinition;
-using Garvivik.Client.Repositories.RealmEntities.EntityExtensions.Routine;
-using Garvivik.Client.Repositories.RealmEntities.EntityExtensions.RoutineReminder;
-using Garvivik.Client.Repositories.RealmEntities.EntityExtensions.RoutineSchedule;
-using Garvivik.Client.Repositories.RealmEntities.EntityExtensions.RoutineStamp;
-using Garvivik.Client.Repositories.RealmEntities.EntityExtensions.RoutineTask;
-using Garvivik.Client.Repositories.RealmEntities.EntityExtensions.RoutineTaskStatus;
-using Garvivik.Client.Repositories.RealmEntities.EntityExtensions.Schedule;
-using Garvivik.Client.Repositories.RealmEntities.EntityExtensions.ScheduleFamilyLabel;
-using Garvivik.Client.Repositories.RealmEntities.EntityExtensions.ScheduleReminder;
-using Garvivik.Client.Repositories.RealmEntities.EntityExtensions.ScheduleStamp;
-using Garvivik.Client.Repositories.RealmEntities.EntityExtensions.ScheduleTemplate;
-using Garvivik.Client.Repositories.RealmEntities.EntityExtensions.ScheduleTemplateLabel;
-using Garvivik.Client.Repositories.RealmEntities.EntityExtensions.ScheduleTemplatePosition;
-using Garvivik.Client.Repositories.RealmEntities.EntityExtensions.ScheduleTemplateReminder;
 using Garvivik.Shared;
-using Garvivik.Shared.ErrorHandling;
 
 namespace Garvivik.Client.Repositories.Defaults {
   internal abstract partial class DefaultDbRepositoryBase {

@@ -4,7 +4,6 @@ using Garvivik.Client.Repositories;
 using Garvivik.Shared;
 using Garvivik.Shared.Linq;
 using Garvivik.Shared.Media;
-using Garvivik.Shared.Repositories;
 using Garvivik.Shared.Serialization;
 using Realms;
 using System;
@@ -13,7 +12,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using RoutineData = Garvivik.Client.Repositories.RoutineData;
 using RoutineReminderData = Garvivik.Client.Repositories.RoutineReminderData;
-using RoutineReminderListItemData = Garvivik.Client.Repositories.RoutineReminderListItemData;
 using RoutineScheduleData = Garvivik.Client.Repositories.RoutineScheduleData;
 
 namespace Garvivik.Client.Repositories.Defaults
@@ -69,7 +67,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 realmObj.ClientUpdatedAt = data.ClientUpdatedAt.Pipe(RealmConvert.JstClientDateTimeToDateTimeOffset);
                 realmObj.ClientDeletedAt = data.ClientDeletedAt?.Pipe(RealmConvert.JstClientDateTimeToDateTimeOffset);
                 // Every update sets Operating, even when no field value changed.
-                realmObj.SynchronizationState = (int)SynchronizationState.Operating;
+                realmObj.SynchronizationState = (int)SynchronizationState.Modified;
             }
         }
         protected void DeleteRoutine(ClientRoutineId id, JstClientDateTime updatedAt)
@@ -88,7 +86,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
             realmObj.ClientUpdatedAt = jstClientDateTimeOffset;
             realmObj.ClientDeletedAt = jstClientDateTimeOffset;
-            realmObj.SynchronizationState = (int)SynchronizationState.Operating;
+            realmObj.SynchronizationState = (int)SynchronizationState.Modified;
         }
         /// <summary>
         /// With nullIfDeleted false, soft-deleted rows are returned too. A missing row always gives
@@ -144,7 +142,7 @@ namespace Garvivik.Client.Repositories.Defaults
             // so the caller's object carries the stored id afterwards.
             if (data.RoutineReminderId == default)
                 data.RoutineReminderId = new ClientRoutineReminderId(IssueAndGetId());
-            // New reminders have no server id yet and start in SynchronizationState.None.
+            // New reminders have no server id yet and start in SynchronizationState.NotAdded.
             Realm.Add(new RoutineReminderRealmObjectV1
             {
                 RoutineReminderId = data.RoutineReminderId.UnsafeGetValue(),
@@ -156,7 +154,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 ClientCreatedAt = data.ClientCreatedAt.Pipe(RealmConvert.JstClientDateTimeToDateTimeOffset),
                 ClientUpdatedAt = data.ClientUpdatedAt.Pipe(RealmConvert.JstClientDateTimeToDateTimeOffset),
                 ClientDeletedAt = data.ClientDeletedAt?.Pipe(RealmConvert.JstClientDateTimeToDateTimeOffset),
-                SynchronizationState = (int)SynchronizationState.None,
+                SynchronizationState = (int)SynchronizationState.NotAdded,
             });
             // This returns the id actually stored, including one issued just above.
             return data.RoutineReminderId;
@@ -193,7 +191,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 realmObj.ClientUpdatedAt = data.ClientUpdatedAt.Pipe(RealmConvert.JstClientDateTimeToDateTimeOffset);
                 realmObj.ClientDeletedAt = data.ClientDeletedAt?.Pipe(RealmConvert.JstClientDateTimeToDateTimeOffset);
                 // Marked Operating so the change is picked up for syncing.
-                realmObj.SynchronizationState = (int)SynchronizationState.Operating;
+                realmObj.SynchronizationState = (int)SynchronizationState.Modified;
             }
         }
         protected void DeleteRoutineReminder(ClientRoutineReminderId id, JstClientDateTime updatedAt)
@@ -211,7 +209,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
             realmObj.ClientUpdatedAt = jstClientDateTimeOffset;
             realmObj.ClientDeletedAt = jstClientDateTimeOffset;
-            realmObj.SynchronizationState = (int)SynchronizationState.Operating;
+            realmObj.SynchronizationState = (int)SynchronizationState.Modified;
         }
 
         private static Expression<Func<RoutineReminderRealmObjectV1, bool>> RoutineReminderDeletedAtCheck =>
@@ -276,7 +274,7 @@ namespace Garvivik.Client.Repositories.Defaults
             // row is not added yet, any match is another schedule.
             if (data.AttachmentFileSetId != null && (GetRoutineScheduleDataByAttachmentFileSetIdOrNull(data.AttachmentFileSetId.Value, true)?.RoutineId).Select(x => x != default).GetValueOrDefault())
                 throw new InvalidOperationException($"Unique constraint violation: {nameof(data.AttachmentFileSetId)}");
-            // ServerRoutineId starts null, and the row starts in SynchronizationState.None until
+            // ServerRoutineId starts null, and the row starts in SynchronizationState.NotAdded until
             // synced.
             var routineScheduleData = new RoutineScheduleRealmObjectV1
             {
@@ -293,7 +291,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 ClientCreatedAt = data.ClientCreatedAt.Pipe(RealmConvert.JstClientDateTimeToDateTimeOffset),
                 ClientUpdatedAt = data.ClientUpdatedAt.Pipe(RealmConvert.JstClientDateTimeToDateTimeOffset),
                 ClientDeletedAt = data.ClientDeletedAt?.Pipe(RealmConvert.JstClientDateTimeToDateTimeOffset),
-                SynchronizationState = (int)SynchronizationState.None,
+                SynchronizationState = (int)SynchronizationState.NotAdded,
             };
             Realm.Add(routineScheduleData);
         }
@@ -344,7 +342,7 @@ namespace Garvivik.Client.Repositories.Defaults
                     throw new InvalidOperationException($"Unique constraint violation: {nameof(data.AttachmentFileSetId)}");
                 // Update marks the row Operating, while inserts start at None. Keep this last so
                 // that a row whose uniqueness check failed is not marked.
-                realmObj.SynchronizationState = (int)SynchronizationState.Operating;
+                realmObj.SynchronizationState = (int)SynchronizationState.Modified;
             }
         }
 

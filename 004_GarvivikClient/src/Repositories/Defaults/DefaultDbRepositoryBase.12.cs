@@ -1,5 +1,4 @@
 using JetBrains.Annotations;
-using Garvivik.Client.Repositories.RealmCache;
 using Garvivik.Shared;
 using Garvivik.Shared.Linq;
 using System;

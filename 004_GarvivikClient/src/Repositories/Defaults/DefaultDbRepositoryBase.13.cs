@@ -1,7 +1,6 @@
 using Realms;
 using System;
 using System.Collections.Generic;
-using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Linq.Expressions;
 using JetBrains.Annotations;
@@ -67,7 +66,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 ClientCreatedAt = data.ClientCreatedAt.JstClientDateTimeToDateTimeOffset(), 
                 ClientUpdatedAt = data.ClientUpdatedAt.JstClientDateTimeToDateTimeOffset(), 
                 ClientDeletedAt = data.ClientDeletedAt?.JstClientDateTimeToDateTimeOffset(), 
-                SynchronizationState = (int)LocalStorageSynchronizationState.NotSynchronizedYet,
+                SynchronizationState = (int)SynchronizationState.NotAdded,
             });
             // Returns the id that was actually stored, which may be a newly issued one.
             return data.UserAttachmentFilePreferenceId;
@@ -124,7 +123,7 @@ namespace Garvivik.Client.Repositories.Defaults
             // An update marks the row Synchronized, unlike InsertData, which marks it
             // NotSynchronizedYet. When insertIfNotExists falls through to InsertData, the new row
             // therefore stays NotSynchronizedYet.
-            current.SynchronizationState = (int)LocalStorageSynchronizationState.Synchronized;
+            current.SynchronizationState = (int)SynchronizationState.Synchronized;
         }
         #endregion Update Operations
 
@@ -223,7 +222,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 ClientCreatedAt = data.ClientCreatedAt.JstClientDateTimeToDateTimeOffset(),
                 ClientUpdatedAt = data.ClientUpdatedAt.JstClientDateTimeToDateTimeOffset(),
                 ClientDeletedAt = data.ClientDeletedAt?.JstClientDateTimeToDateTimeOffset(),
-                SynchronizationState = (int)LocalStorageSynchronizationState.NotSynchronizedYet,
+                SynchronizationState = (int)SynchronizationState.NotAdded,
             });
         }
         #endregion Insert Operations
@@ -272,7 +271,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
             // Every successful update marks the row Synchronized. This includes updates where
             // nothing actually changed.
-            current.SynchronizationState = (int)LocalStorageSynchronizationState.Synchronized;
+            current.SynchronizationState = (int)SynchronizationState.Synchronized;
         }
         #endregion Update Operations
 
@@ -326,7 +325,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 ClientCreatedAt = data.ClientCreatedAt.JstClientDateTimeToDateTimeOffset(), 
                 ClientUpdatedAt = data.ClientUpdatedAt.JstClientDateTimeToDateTimeOffset(), 
                 ClientDeletedAt = data.ClientDeletedAt?.JstClientDateTimeToDateTimeOffset(), 
-                SynchronizationState = (int)LocalStorageSynchronizationState.NotSynchronizedYet,
+                SynchronizationState = (int)SynchronizationState.NotAdded,
             });
             // Returns the id actually stored, which may have been issued just above.
             return data.UserClientWidgetCountMetricsId;

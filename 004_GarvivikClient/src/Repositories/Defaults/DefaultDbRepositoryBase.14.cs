@@ -120,7 +120,7 @@ namespace Garvivik.Client.Repositories.Defaults {
                     ClientCreatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientCreatedAt),
                     ClientUpdatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientUpdatedAt),
                     ClientDeletedAt = data.ClientDeletedAt.HasValue ? RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientDeletedAt.Value) : null,
-                    SynchronizationState = (int)UserPreferenceSynchronizationState.Inserted,
+                    SynchronizationState = (int)SynchronizationState.NotAdded,
                 });
         }
 
@@ -159,7 +159,7 @@ namespace Garvivik.Client.Repositories.Defaults {
             stored.ClientDeletedAt = data.ClientDeletedAt.HasValue ? RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientDeletedAt.Value) : null;
             // Marks the row as changed locally so it can be told apart from rows inserted with
             // state Inserted.
-            stored.SynchronizationState = (int)UserPreferenceSynchronizationState.Updated;
+            stored.SynchronizationState = (int)SynchronizationState.Modified;
         }
 
         /// <param name="nullIfDeleted">True の場合、id で指定されたデータが存在しても、それが論理削除済みであった場合は null を返す。false の場合、id で指定されたデータが存在しなければ null を返す。</param>
@@ -238,7 +238,7 @@ namespace Garvivik.Client.Repositories.Defaults {
                     ClientCreatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientCreatedAt),
                     ClientUpdatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientUpdatedAt),
                     ClientDeletedAt = data.ClientDeletedAt.HasValue ? RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientDeletedAt.Value) : null,
-                    SynchronizationState = (int)UserReadOnlyCalendarPreferenceSynchronizationState.Inserted,
+                    SynchronizationState = (int)SynchronizationState.NotAdded,
                 });
 
             return data.UserReadOnlyCalendarPreferenceId;
@@ -276,7 +276,7 @@ namespace Garvivik.Client.Repositories.Defaults {
 
             // Set only after the uniqueness check passes. On a throw the state is not moved to
             // Updated.
-            stored.SynchronizationState = (int)UserReadOnlyCalendarPreferenceSynchronizationState.Updated;
+            stored.SynchronizationState = (int)SynchronizationState.Modified;
         }
 
         private static Expression<Func<UserReadOnlyCalendarPreferenceRealmObjectV1, bool>> UserReadOnlyCalendarPreferenceDeletedAtCheck =>

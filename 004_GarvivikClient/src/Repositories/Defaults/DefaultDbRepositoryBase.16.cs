@@ -237,7 +237,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 ClientCreatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientCreatedAt),
                 ClientUpdatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientUpdatedAt),
                 ClientDeletedAt = data.ClientDeletedAt.HasValue ? RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientDeletedAt.Value) : default(DateTimeOffset?),
-                SynchronizationState = (int)SynchronizationState.Insert,
+                SynchronizationState = (int)SynchronizationState.NotAdded,
             };
             // A false update flag makes this a plain add, so an existing primary key is not
             // silently overwritten.
@@ -282,7 +282,7 @@ namespace Garvivik.Client.Repositories.Defaults
             // The state is marked Update only after the uniqueness check passes, so a later sync
             // step picks this row up as changed. It is set even when the row was still pending as
             // Insert.
-            realmObject.SynchronizationState = (int)SynchronizationState.Update;
+            realmObject.SynchronizationState = (int)SynchronizationState.Modified;
         }
     }
 }

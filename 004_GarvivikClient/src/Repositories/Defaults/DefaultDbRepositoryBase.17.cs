@@ -1,6 +1,4 @@
 using Garvivik.Client.Diagnostics;
-using Garvivik.Client.Repositories.Imports;
-using Garvivik.Client.Repositories.Migrations;
 using Garvivik.Shared;
 using Garvivik.Shared.Linq;
 using System;
@@ -9,8 +7,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using Realms;
 using JetBrains.Annotations;
-using Garvivik.Shared.Batches;
-using IClock = Garvivik.Client.Clocks.IClock;
+using IClock = Garvivik.Client.IClock;
 
 namespace Garvivik.Client.Repositories.Defaults
 {

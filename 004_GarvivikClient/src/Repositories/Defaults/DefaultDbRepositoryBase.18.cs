@@ -3,7 +3,6 @@ using Garvivik.Client.Diagnostics;
 using Garvivik.Shared;
 using Garvivik.Shared.Linq;
 using Garvivik.Shared.Media;
-using Garvivik.Shared.Models;
 using Realms;
 using System;
 using System.Collections.Generic;
@@ -150,7 +149,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 ClientCreatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientCreatedAt),
                 ClientUpdatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientUpdatedAt),
                 ClientDeletedAt = data.ClientDeletedAt.HasValue ? RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientDeletedAt.Value) : default(DateTimeOffset?),
-                SynchronizationState = SynchronizationState.NotSynchronized,
+                SynchronizationState = SynchronizationState.Modified,
             }, false);
             // Returns the id now held in data, which is the freshly issued one when the caller
             // passed default.
@@ -203,7 +202,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
             // Reached only when the check passes; marking the row ShouldSynchronize queues the
             // edit for upload, so a failed update leaves this state unchanged.
-            obj.SynchronizationState = SynchronizationState.ShouldSynchronize;
+            obj.SynchronizationState = SynchronizationState.Modified;
         }
 
         /// <summary>

@@ -1,6 +1,3 @@
-using Garvivik.Client.Concern;
-using Garvivik.Client.Repositories.Defaults.Queries;
-using Garvivik.Client.Repositories.Defaults.Threads;
 using Garvivik.Shared;
 using Realms;
 using System;
@@ -31,7 +28,7 @@ namespace Garvivik.Client.Repositories.Defaults
         /// </summary>
         IReadOnlyList<AnomalyRoutineReminderRealmObjectV1> IInboundSyncRepositoryImpl.GetNotSynchronizedAnomalyRoutineReminderRealmObjects()
         {
-            return Realm.All<AnomalyRoutineReminderRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Sync).AsEnumerable().ToArray();
+            return Realm.All<AnomalyRoutineReminderRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Synchronized).AsEnumerable().ToArray();
         }
 
         IReadOnlyList<AnomalyRoutineReminderRealmObjectV1> IInboundSyncRepositoryImpl.GetAllAnomalyRoutineReminderRealmObjects()
@@ -41,7 +38,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         IReadOnlyList<AnomalyRoutineStampRealmObjectV1> IInboundSyncRepositoryImpl.GetNotSynchronizedAnomalyRoutineStampRealmObjects()
         {
-            return Realm.All<AnomalyRoutineStampRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Sync).AsEnumerable().ToArray();
+            return Realm.All<AnomalyRoutineStampRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Synchronized).AsEnumerable().ToArray();
         }
 
         IReadOnlyList<AnomalyRoutineStampRealmObjectV1> IInboundSyncRepositoryImpl.GetAllAnomalyRoutineStampRealmObjects()
@@ -51,7 +48,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         IReadOnlyList<AnomalyScheduleRealmObjectV1> IInboundSyncRepositoryImpl.GetNotSynchronizedAnomalyScheduleRealmObjects()
         {
-            return Realm.All<AnomalyScheduleRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Sync).AsEnumerable().ToArray();
+            return Realm.All<AnomalyScheduleRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Synchronized).AsEnumerable().ToArray();
         }
 
         IReadOnlyList<AnomalyScheduleRealmObjectV1> IInboundSyncRepositoryImpl.GetAllAnomalyScheduleRealmObjects()
@@ -61,7 +58,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         IReadOnlyList<AnomalyTaskRealmObjectV1> IInboundSyncRepositoryImpl.GetNotSynchronizedAnomalyTaskRealmObjects()
         {
-            return Realm.All<AnomalyTaskRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Sync).AsEnumerable().ToArray();
+            return Realm.All<AnomalyTaskRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Synchronized).AsEnumerable().ToArray();
         }
 
         IReadOnlyList<AnomalyTaskRealmObjectV1> IInboundSyncRepositoryImpl.GetAllAnomalyTaskRealmObjects()
@@ -99,7 +96,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         IReadOnlyList<AttachmentFileRealmObjectV1> IInboundSyncRepositoryImpl.GetNotSynchronizedAttachmentFileRealmObjects()
         {
-            return Realm.All<AttachmentFileRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Sync).AsEnumerable().ToArray();
+            return Realm.All<AttachmentFileRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Synchronized).AsEnumerable().ToArray();
         }
 
         IReadOnlyList<AttachmentFileRealmObjectV1> IInboundSyncRepositoryImpl.GetAllAttachmentFileRealmObjects()
@@ -128,7 +125,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         IReadOnlyList<AttachmentFileSetRealmObjectV1> IInboundSyncRepositoryImpl.GetNotSynchronizedAttachmentFileSetRealmObjects()
         {
-            return Realm.All<AttachmentFileSetRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Sync).AsEnumerable().ToArray();
+            return Realm.All<AttachmentFileSetRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Synchronized).AsEnumerable().ToArray();
         }
 
         IReadOnlyList<AttachmentFileSetRealmObjectV1> IInboundSyncRepositoryImpl.GetAllAttachmentFileSetRealmObjects()
@@ -157,7 +154,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         IReadOnlyList<CalendarRealmObjectV1> IInboundSyncRepositoryImpl.GetNotSynchronizedCalendarRealmObjects()
         {
-            return Realm.All<CalendarRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Sync).AsEnumerable().ToArray();
+            return Realm.All<CalendarRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Synchronized).AsEnumerable().ToArray();
         }
 
         IReadOnlyList<CalendarRealmObjectV1> IInboundSyncRepositoryImpl.GetAllCalendarRealmObjects()
@@ -186,7 +183,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         IReadOnlyList<CalendarLabelDefinitionRealmObjectV1> IInboundSyncRepositoryImpl.GetNotSynchronizedCalendarLabelDefinitionRealmObjects()
         {
-            return Realm.All<CalendarLabelDefinitionRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Sync).AsEnumerable().ToArray();
+            return Realm.All<CalendarLabelDefinitionRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Synchronized).AsEnumerable().ToArray();
         }
 
         IReadOnlyList<CalendarLabelDefinitionRealmObjectV1> IInboundSyncRepositoryImpl.GetAllCalendarLabelDefinitionRealmObjects()
@@ -215,7 +212,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         IReadOnlyList<CalendarSetRealmObjectV1> IInboundSyncRepositoryImpl.GetNotSynchronizedCalendarSetRealmObjects()
         {
-            return Realm.All<CalendarSetRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Sync).AsEnumerable().ToArray();
+            return Realm.All<CalendarSetRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Synchronized).AsEnumerable().ToArray();
         }
 
         IReadOnlyList<CalendarSetRealmObjectV1> IInboundSyncRepositoryImpl.GetAllCalendarSetRealmObjects()
@@ -225,7 +222,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         IReadOnlyList<CalendarSetItemRealmObjectV1> IInboundSyncRepositoryImpl.GetNotSynchronizedCalendarSetItemRealmObjects()
         {
-            return Realm.All<CalendarSetItemRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Sync).AsEnumerable().ToArray();
+            return Realm.All<CalendarSetItemRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Synchronized).AsEnumerable().ToArray();
         }
 
         IReadOnlyList<CalendarSetItemRealmObjectV1> IInboundSyncRepositoryImpl.GetAllCalendarSetItemRealmObjects()
@@ -235,7 +232,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         IReadOnlyList<CalendarSetItemPositionRealmObjectV1> IInboundSyncRepositoryImpl.GetNotSynchronizedCalendarSetItemPositionRealmObjects()
         {
-            return Realm.All<CalendarSetItemPositionRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Sync).AsEnumerable().ToArray();
+            return Realm.All<CalendarSetItemPositionRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Synchronized).AsEnumerable().ToArray();
         }
 
         IReadOnlyList<CalendarSetItemPositionRealmObjectV1> IInboundSyncRepositoryImpl.GetAllCalendarSetItemPositionRealmObjects()
@@ -245,7 +242,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         IReadOnlyList<DailyReminderPreferenceRealmObjectV1> IInboundSyncRepositoryImpl.GetNotSynchronizedDailyReminderPreferenceRealmObjects()
         {
-            return Realm.All<DailyReminderPreferenceRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Sync).AsEnumerable().ToArray();
+            return Realm.All<DailyReminderPreferenceRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Synchronized).AsEnumerable().ToArray();
         }
 
         IReadOnlyList<DailyReminderPreferenceRealmObjectV1> IInboundSyncRepositoryImpl.GetAllDailyReminderPreferenceRealmObjects()
@@ -255,7 +252,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         IReadOnlyList<DiaryRealmObjectV1> IInboundSyncRepositoryImpl.GetNotSynchronizedDiaryRealmObjects()
         {
-            return Realm.All<DiaryRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Sync).AsEnumerable().ToArray();
+            return Realm.All<DiaryRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Synchronized).AsEnumerable().ToArray();
         }
 
         IReadOnlyList<DiaryRealmObjectV1> IInboundSyncRepositoryImpl.GetAllDiaryRealmObjects()
@@ -284,7 +281,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         IReadOnlyList<DiarybookRealmObjectV1> IInboundSyncRepositoryImpl.GetNotSynchronizedDiarybookRealmObjects()
         {
-            return Realm.All<DiarybookRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Sync).AsEnumerable().ToArray();
+            return Realm.All<DiarybookRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Synchronized).AsEnumerable().ToArray();
         }
 
         IReadOnlyList<DiarybookRealmObjectV1> IInboundSyncRepositoryImpl.GetAllDiarybookRealmObjects()
@@ -313,7 +310,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         IReadOnlyList<ExternalCalendarRealmObjectV1> IInboundSyncRepositoryImpl.GetNotSynchronizedExternalCalendarRealmObjects()
         {
-            return Realm.All<ExternalCalendarRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Sync).AsEnumerable().ToArray();
+            return Realm.All<ExternalCalendarRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Synchronized).AsEnumerable().ToArray();
         }
 
         IReadOnlyList<ExternalCalendarRealmObjectV1> IInboundSyncRepositoryImpl.GetAllExternalCalendarRealmObjects()
@@ -323,7 +320,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         IReadOnlyList<NoteRealmObjectV1> IInboundSyncRepositoryImpl.GetNotSynchronizedNoteRealmObjects()
         {
-            return Realm.All<NoteRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Sync).AsEnumerable().ToArray();
+            return Realm.All<NoteRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Synchronized).AsEnumerable().ToArray();
         }
 
         IReadOnlyList<NoteRealmObjectV1> IInboundSyncRepositoryImpl.GetAllNoteRealmObjects()
@@ -352,7 +349,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         IReadOnlyList<NotebookRealmObjectV1> IInboundSyncRepositoryImpl.GetNotSynchronizedNotebookRealmObjects()
         {
-            return Realm.All<NotebookRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Sync).AsEnumerable().ToArray();
+            return Realm.All<NotebookRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Synchronized).AsEnumerable().ToArray();
         }
 
         IReadOnlyList<NotebookRealmObjectV1> IInboundSyncRepositoryImpl.GetAllNotebookRealmObjects()

@@ -91,7 +91,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 ClientUpdatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientUpdatedAt),
                 ClientDeletedAt = data.ClientDeletedAt is {} v1 ? RealmConvert.JstClientDateTimeToDateTimeOffset(v1) : null,
                 
-                SynchronizationState = (int) SynchronizationState.Created,
+                SynchronizationState = (int) SynchronizationState.NotAdded,
             });
 
             // Returns the id actually stored, which is the issued one when data arrived with a
@@ -131,7 +131,7 @@ namespace Garvivik.Client.Repositories.Defaults
             
             // The state is set to Updated on every write, even for a row still marked Created, so
             // the sync layer sees Updated after any edit.
-            realmObject.SynchronizationState = (int) SynchronizationState.Updated;
+            realmObject.SynchronizationState = (int) SynchronizationState.Modified;
         }
 
         /// <summary>
@@ -155,7 +155,7 @@ namespace Garvivik.Client.Repositories.Defaults
             realmObject.ClientUpdatedAt = clientUpdatedAt;
             realmObject.ClientDeletedAt = clientUpdatedAt;
             
-            realmObject.SynchronizationState = (int) SynchronizationState.Updated;
+            realmObject.SynchronizationState = (int) SynchronizationState.Modified;
         }
 
         /// <summary>
@@ -248,7 +248,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 ClientUpdatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientUpdatedAt),
                 ClientDeletedAt = data.ClientDeletedAt is { } v1 ? RealmConvert.JstClientDateTimeToDateTimeOffset(v1) : null,
                 
-                SynchronizationState = (int) SynchronizationState.Created,
+                SynchronizationState = (int) SynchronizationState.NotAdded,
             });
         }
         
@@ -280,7 +280,7 @@ namespace Garvivik.Client.Repositories.Defaults
             realmObject.ClientDeletedAt =
                 data.ClientDeletedAt is {} v2 ? RealmConvert.JstClientDateTimeToDateTimeOffset(v2) : null;
             
-            realmObject.SynchronizationState = (int) SynchronizationState.Updated;
+            realmObject.SynchronizationState = (int) SynchronizationState.Modified;
         }
 
         protected AnomalyRoutineStampData? GetAnomalyRoutineStampDataOrNull(
@@ -329,7 +329,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 ClientUpdatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientUpdatedAt),
                 ClientDeletedAt = data.ClientDeletedAt is { } v4 ? RealmConvert.JstClientDateTimeToDateTimeOffset(v4) : null,
 
-                SynchronizationState = (int) SynchronizationState.Created,
+                SynchronizationState = (int) SynchronizationState.NotAdded,
             });
         }
 
@@ -364,7 +364,7 @@ namespace Garvivik.Client.Repositories.Defaults
             realmObject.ClientUpdatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientUpdatedAt);
             realmObject.ClientDeletedAt = data.ClientDeletedAt is { } v4 ? RealmConvert.JstClientDateTimeToDateTimeOffset(v4) : null;
             
-            realmObject.SynchronizationState = (int) SynchronizationState.Updated;
+            realmObject.SynchronizationState = (int) SynchronizationState.Modified;
         }
         
         protected AnomalyScheduleData? GetAnomalyScheduleDataOrNull(

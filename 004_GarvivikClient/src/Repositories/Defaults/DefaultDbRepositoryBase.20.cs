@@ -6,7 +6,6 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Reflection;
 using Garvivik.Client.Repositories;
-using Garvivik.Client.Repositories.Datas;
 using Garvivik.Shared;
 using Mio.Immutable;
 using Realms;

@@ -89,7 +89,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 ClientCreatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientCreatedAt),
                 ClientUpdatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientUpdatedAt),
                 ClientDeletedAt = data.ClientDeletedAt.HasValue ? RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientDeletedAt.Value) : (DateTimeOffset?) null,
-                SynchronizationState = (int) SynchronizationState.NotUploaded_Added,
+                SynchronizationState = (int) SynchronizationState.NotAdded,
             });
             return data.CalendarId;
         }
@@ -121,7 +121,7 @@ namespace Garvivik.Client.Repositories.Defaults
             row.ClientDeletedAt = data.ClientDeletedAt.HasValue ? RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientDeletedAt.Value) : (DateTimeOffset?) null;
             // Any update, even one that only sets ClientDeletedAt, leaves the row as
             // NotUploaded_Updated so the sync step picks it up.
-            row.SynchronizationState = (int) SynchronizationState.NotUploaded_Updated;
+            row.SynchronizationState = (int) SynchronizationState.Modified;
         }
 
         #pragma warning disable format
@@ -169,7 +169,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 ClientCreatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientCreatedAt),
                 ClientUpdatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientUpdatedAt),
                 ClientDeletedAt = data.ClientDeletedAt.HasValue ? RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientDeletedAt.Value) : (DateTimeOffset?) null,
-                SynchronizationState = (int) SynchronizationState.NotUploaded_Added,
+                SynchronizationState = (int) SynchronizationState.NotAdded,
             });
             return data.CalendarLabelDefinitionId;
         }
@@ -196,7 +196,7 @@ namespace Garvivik.Client.Repositories.Defaults
             row.ClientCreatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientCreatedAt);
             row.ClientUpdatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientUpdatedAt);
             row.ClientDeletedAt = data.ClientDeletedAt.HasValue ? RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientDeletedAt.Value) : (DateTimeOffset?) null;
-            row.SynchronizationState = (int) SynchronizationState.NotUploaded_Updated;
+            row.SynchronizationState = (int) SynchronizationState.Modified;
         }
 
         protected void DeleteCalendarLabelDefinition(ClientCalendarLabelDefinitionId id, JstClientDateTime updatedAt)
@@ -217,7 +217,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 // The row is kept and only marked deleted; readers hide it through the
                 // ClientDeletedAt null checks, and it is marked as updated so the deletion is
                 // uploaded.
-                row.SynchronizationState = (int)SynchronizationState.NotUploaded_Updated;
+                row.SynchronizationState = (int)SynchronizationState.Modified;
             }
         }
 
@@ -308,7 +308,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 ClientCreatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientCreatedAt),
                 ClientUpdatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientUpdatedAt),
                 ClientDeletedAt = data.ClientDeletedAt.HasValue ? RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientDeletedAt.Value) : (DateTimeOffset?) null,
-                SynchronizationState = (int) SynchronizationState.NotUploaded_Added,
+                SynchronizationState = (int) SynchronizationState.NotAdded,
             });
             return data.CalendarSetId;
         }

@@ -45,7 +45,7 @@ namespace Garvivik.Client.Repositories.Defaults
             obj.ClientDeletedAt   = data.ClientDeletedAt.HasValue ? RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientDeletedAt.Value) : default(DateTimeOffset?);
             // A set that was only ever stored locally is flagged Modified here as well, so every
             // successful update leaves the record marked for sync.
-            obj.SynchronizationState = (int)RealmSynchronizationState.Modified;
+            obj.SynchronizationState = (int)SynchronizationState.Modified;
         }
 
         #endregion
@@ -143,7 +143,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 ClientCreatedAt          = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientCreatedAt),
                 ClientUpdatedAt          = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientUpdatedAt),
                 ClientDeletedAt          = data.ClientDeletedAt.HasValue ? RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientDeletedAt.Value) : default(DateTimeOffset?),
-                SynchronizationState     = (int)RealmSynchronizationState.Inserted
+                SynchronizationState     = (int)SynchronizationState.NotAdded
             };
 
             // The record is added to the current Realm. The write transaction is owned by the
@@ -207,7 +207,7 @@ namespace Garvivik.Client.Repositories.Defaults
             // CalendarSetItemRealmObjectV1::SynchronizationState のC#側実装がインクリメントする形にしても、
             // データの変更が行われてもインクリメントされないという問題がある
             // それをさける目的で、ここで明示的に synchronizationState == 2(UPDATED状態) を代入するようにする
-            obj.SynchronizationState     = (int)RealmSynchronizationState.Modified;
+            obj.SynchronizationState     = (int)SynchronizationState.Modified;
         }
 
         #endregion
@@ -234,7 +234,7 @@ namespace Garvivik.Client.Repositories.Defaults
             // CalendarSetItemRealmObjectV1::SynchronizationState のC#側実装がインクリメントする形にしても、
             // データの変更が行われてもインクリメントされないという問題がある
             // それをさける目的で、ここで明示的に synchronizationState == 2(UPDATED状態) を代入するようにする
-            obj.SynchronizationState     = (int)RealmSynchronizationState.Modified;
+            obj.SynchronizationState     = (int)SynchronizationState.Modified;
         }
 
         #endregion
@@ -365,7 +365,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 ClientCreatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientCreatedAt),
                 ClientUpdatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientUpdatedAt),
                 ClientDeletedAt = data.ClientDeletedAt.HasValue ? RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientDeletedAt.Value) : default(DateTimeOffset?),
-                SynchronizationState = (int)RealmSynchronizationState.Inserted
+                SynchronizationState = (int)SynchronizationState.NotAdded
             };
 
             // The record is added to the current Realm without opening a write transaction here,
@@ -425,7 +425,7 @@ namespace Garvivik.Client.Repositories.Defaults
             // CalendarSetItemPositionRealmObjectV1::State のC#側実装がインクリメントする形にしても、
             // データの変更が行われてもインクリメントされないという問題がある
             // それをさける目的で、ここで明示的に synchronizationState == 2(UPDATE状態) を代入するようにする
-            obj.SynchronizationState = (int)RealmSynchronizationState.Modified;
+            obj.SynchronizationState = (int)SynchronizationState.Modified;
         }
 
         #endregion

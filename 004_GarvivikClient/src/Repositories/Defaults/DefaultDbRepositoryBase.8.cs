@@ -8,7 +8,6 @@ using Garvivik.Client.Diagnostics;
 using Garvivik.Shared;
 using Garvivik.Shared.Disposables;
 using Garvivik.Shared.Linq;
-using Garvivik.Shared.Diagnostics;
 
 namespace Garvivik.Client.Repositories.Defaults
 {
@@ -142,7 +141,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 ClientCreatedAt = data.ClientCreatedAt.JstClientDateTimeToDateTimeOffset(),
                 ClientUpdatedAt = data.ClientUpdatedAt.JstClientDateTimeToDateTimeOffset(),
                 ClientDeletedAt = data.ClientDeletedAt?.JstClientDateTimeToDateTimeOffset(),
-                SynchronizationState = (int) SynchronizationState.NewLocalRecord,
+                SynchronizationState = (int) SynchronizationState.NotAdded,
             });
             return data.NotebookId;
         }
@@ -178,7 +177,7 @@ namespace Garvivik.Client.Repositories.Defaults
             real.ClientUpdatedAt = data.ClientUpdatedAt.JstClientDateTimeToDateTimeOffset();
             real.ClientDeletedAt = data.ClientDeletedAt?.JstClientDateTimeToDateTimeOffset();
             // Every update sets the state to ModifiedLocalRecord, whatever the state was before.
-            real.SynchronizationState = (int) SynchronizationState.ModifiedLocalRecord;
+            real.SynchronizationState = (int) SynchronizationState.Modified;
         }
 
         /// <summary>
@@ -203,7 +202,7 @@ namespace Garvivik.Client.Repositories.Defaults
             var dt = updatedAt.JstClientDateTimeToDateTimeOffset();
             data.ClientUpdatedAt = dt;
             data.ClientDeletedAt = dt;
-            data.SynchronizationState = (int) SynchronizationState.ModifiedLocalRecord;
+            data.SynchronizationState = (int) SynchronizationState.Modified;
         }
 
         /// <summary>
@@ -298,7 +297,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 ClientCreatedAt = data.ClientCreatedAt.JstClientDateTimeToDateTimeOffset(),
                 ClientUpdatedAt = data.ClientUpdatedAt.JstClientDateTimeToDateTimeOffset(),
                 ClientDeletedAt = data.ClientDeletedAt?.JstClientDateTimeToDateTimeOffset(),
-                SynchronizationState = (int) SynchronizationState.NewLocalRecord,
+                SynchronizationState = (int) SynchronizationState.NotAdded,
             });
             return data.NoteFolderId;
         }
@@ -331,7 +330,7 @@ namespace Garvivik.Client.Repositories.Defaults
             real.ClientCreatedAt = data.ClientCreatedAt.JstClientDateTimeToDateTimeOffset();
             real.ClientUpdatedAt = data.ClientUpdatedAt.JstClientDateTimeToDateTimeOffset();
             real.ClientDeletedAt = data.ClientDeletedAt?.JstClientDateTimeToDateTimeOffset();
-            real.SynchronizationState = (int) SynchronizationState.ModifiedLocalRecord;
+            real.SynchronizationState = (int) SynchronizationState.Modified;
         }
 
         /// <summary>
@@ -396,7 +395,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 ClientCreatedAt = data.ClientCreatedAt.JstClientDateTimeToDateTimeOffset(),
                 ClientUpdatedAt = data.ClientUpdatedAt.JstClientDateTimeToDateTimeOffset(),
                 ClientDeletedAt = data.ClientDeletedAt?.JstClientDateTimeToDateTimeOffset(),
-                SynchronizationState = (int) SynchronizationState.NewLocalRecord,
+                SynchronizationState = (int) SynchronizationState.NotAdded,
             });
             return data.ProjectId;
         }
@@ -432,7 +431,7 @@ namespace Garvivik.Client.Repositories.Defaults
             real.ClientCreatedAt = data.ClientCreatedAt.JstClientDateTimeToDateTimeOffset();
             real.ClientUpdatedAt = data.ClientUpdatedAt.JstClientDateTimeToDateTimeOffset();
             real.ClientDeletedAt = data.ClientDeletedAt?.JstClientDateTimeToDateTimeOffset();
-            real.SynchronizationState = (int) SynchronizationState.ModifiedLocalRecord; 
+            real.SynchronizationState = (int) SynchronizationState.Modified; 
         }
         
         /// <summary>
@@ -456,7 +455,7 @@ namespace Garvivik.Client.Repositories.Defaults
             var dt = updatedAt.JstClientDateTimeToDateTimeOffset();
             data.ClientUpdatedAt = dt;
             data.ClientDeletedAt = dt;
-            data.SynchronizationState = (int) SynchronizationState.ModifiedLocalRecord;
+            data.SynchronizationState = (int) SynchronizationState.Modified;
         }
 
         /// <summary>

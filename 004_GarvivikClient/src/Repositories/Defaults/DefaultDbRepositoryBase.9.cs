@@ -4,7 +4,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using JetBrains.Annotations;
 using Garvivik.Client.Diagnostics;
-using Garvivik.Client.Repositories.Generics;
 using Garvivik.Shared;
 using Garvivik.Shared.Linq;
 using Realms;
@@ -94,7 +93,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 ClientCreatedAt = data.ClientCreatedAt.JstClientDateTimeToDateTimeOffset(),
                 ClientUpdatedAt = data.ClientUpdatedAt.JstClientDateTimeToDateTimeOffset(),
                 ClientDeletedAt = data.ClientDeletedAt?.JstClientDateTimeToDateTimeOffset(),
-                SynchronizationState = (int) SynchronizationState.Inserted
+                SynchronizationState = (int) SynchronizationState.NotAdded
             }, update: false);
 
             return data.ProjectFolderId;
@@ -177,7 +176,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 ClientCreatedAt = data.ClientCreatedAt.JstClientDateTimeToDateTimeOffset(),
                 ClientUpdatedAt = data.ClientUpdatedAt.JstClientDateTimeToDateTimeOffset(),
                 ClientDeletedAt = data.ClientDeletedAt?.JstClientDateTimeToDateTimeOffset(),
-                SynchronizationState = (int) SynchronizationState.Inserted
+                SynchronizationState = (int) SynchronizationState.NotAdded
             }, update: false);
 
             return data.ProjectGlobalLabelDefinitionId;
@@ -341,7 +340,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 ClientCreatedAt = data.ClientCreatedAt.JstClientDateTimeToDateTimeOffset(),
                 ClientUpdatedAt = data.ClientUpdatedAt.JstClientDateTimeToDateTimeOffset(),
                 ClientDeletedAt = data.ClientDeletedAt is {} cdelat ? RealmConvert.JstClientDateTimeToDateTimeOffset(cdelat) : (DateTimeOffset?)default,
-                SynchronizationState = (int) SynchronizationState.Inserted
+                SynchronizationState = (int) SynchronizationState.NotAdded
             }, update: false);
 
             return data.RoutineId;

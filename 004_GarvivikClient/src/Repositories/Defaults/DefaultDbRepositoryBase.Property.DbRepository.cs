@@ -6,7 +6,6 @@ using System.Reactive.Subjects;
 using JetBrains.Annotations;
 using Garvivik.Client.Diagnostics;
 using Garvivik.Shared;
-using Garvivik.Shared.Data;
 using Garvivik.Shared.Linq;
 using Realms;
 
@@ -95,7 +94,7 @@ namespace Garvivik.Client.Repositories.Defaults
                     ClientCreatedAt = data.ClientCreatedAt.JstClientDateTimeToDateTimeOffset(),
                     ClientUpdatedAt = data.ClientUpdatedAt.JstClientDateTimeToDateTimeOffset(),
                     ClientDeletedAt = data.ClientDeletedAt?.JstClientDateTimeToDateTimeOffset(),
-                    SynchronizationState = (int)DbSynchronizationState.NotPostYet,
+                    SynchronizationState = (int)SynchronizationState.NotAdded,
                 });
                 // The returned id is the one stored, either the caller's or the one issued above.
                 return data.UserDefaultScheduleReminderPreferenceId;
@@ -138,7 +137,7 @@ namespace Garvivik.Client.Repositories.Defaults
                     target.ClientDeletedAt = data.ClientDeletedAt?.JstClientDateTimeToDateTimeOffset();
                     // Any update of an existing row marks it NeedsPatch, even if it was still
                     // NotPostYet.
-                    target.SynchronizationState = (int)DbSynchronizationState.NeedsPatch;
+                    target.SynchronizationState = (int)SynchronizationState.Modified;
                 }
             }
         }
@@ -166,7 +165,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 target.ClientDeletedAt = target.ClientUpdatedAt = time;
                 // The record stays in Realm as a soft delete; NeedsPatch marks the change for the
                 // next push to the server instead of removing the row.
-                target.SynchronizationState = (int)DbSynchronizationState.NeedsPatch;
+                target.SynchronizationState = (int)SynchronizationState.Modified;
             }
         }
 
@@ -259,7 +258,7 @@ namespace Garvivik.Client.Repositories.Defaults
                     ClientCreatedAt = data.ClientCreatedAt.JstClientDateTimeToDateTimeOffset(),
                     ClientUpdatedAt = data.ClientUpdatedAt.JstClientDateTimeToDateTimeOffset(),
                     ClientDeletedAt = data.ClientDeletedAt?.JstClientDateTimeToDateTimeOffset(),
-                    SynchronizationState = (int)DbSynchronizationState.NotPostYet,
+                    SynchronizationState = (int)SynchronizationState.NotAdded,
                 });
                 // The returned id is the one stored, either the caller's or the one issued above.
                 return data.UserExternalScheduleHistoryId;
@@ -301,7 +300,7 @@ namespace Garvivik.Client.Repositories.Defaults
                     target.ClientDeletedAt = data.ClientDeletedAt?.JstClientDateTimeToDateTimeOffset();
                     // Any update of an existing row marks it NeedsPatch, whatever its earlier
                     // state.
-                    target.SynchronizationState = (int)DbSynchronizationState.NeedsPatch;
+                    target.SynchronizationState = (int)SynchronizationState.Modified;
                 }
             }
         }
@@ -325,7 +324,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 // Deletion and update times are set to the same instant.
                 target.ClientDeletedAt = target.ClientUpdatedAt = time;
                 // The record is kept and flagged NeedsPatch so the server learns of the deletion.
-                target.SynchronizationState = (int)DbSynchronizationState.NeedsPatch;
+                target.SynchronizationState = (int)SynchronizationState.Modified;
             }
         }
 

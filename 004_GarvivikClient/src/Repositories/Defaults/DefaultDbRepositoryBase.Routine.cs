@@ -41,7 +41,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 ClientCreatedAt = data.ClientCreatedAt.JstClientDateTimeToDateTimeOffset(),
                 ClientUpdatedAt = data.ClientUpdatedAt.JstClientDateTimeToDateTimeOffset(),
                 ClientDeletedAt = data.ClientDeletedAt?.JstClientDateTimeToDateTimeOffset(),
-                SynchronizationState = (int)SynchronizationState.Inserted
+                SynchronizationState = (int)SynchronizationState.NotAdded
             });
         }
 
@@ -73,7 +73,7 @@ namespace Garvivik.Client.Repositories.Defaults
             obj.ClientCreatedAt = data.ClientCreatedAt.JstClientDateTimeToDateTimeOffset();
             obj.ClientUpdatedAt = data.ClientUpdatedAt.JstClientDateTimeToDateTimeOffset();
             obj.ClientDeletedAt = data.ClientDeletedAt?.JstClientDateTimeToDateTimeOffset();
-            obj.SynchronizationState = (int)SynchronizationState.Updated;
+            obj.SynchronizationState = (int)SynchronizationState.Modified;
         }
 
         protected void DeleteRoutineStamp(ClientRoutineId id, JstClientDateTime updatedAt)
@@ -89,7 +89,7 @@ namespace Garvivik.Client.Repositories.Defaults
             // Deletion is soft: the row stays, with the update and delete times set to the same
             // instant, and it is marked Updated so the removal is sent on the next sync.
             obj.ClientDeletedAt = updatedAt_;
-            obj.SynchronizationState = (int)SynchronizationState.Updated;
+            obj.SynchronizationState = (int)SynchronizationState.Modified;
         }
 
         protected RoutineStampData? GetRoutineStampDataOrNull(ClientRoutineId id, bool nullIfDeleted = true)
@@ -178,7 +178,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 ClientCreatedAt = data.ClientCreatedAt.JstClientDateTimeToDateTimeOffset(),
                 ClientUpdatedAt = data.ClientUpdatedAt.JstClientDateTimeToDateTimeOffset(),
                 ClientDeletedAt = data.ClientDeletedAt?.JstClientDateTimeToDateTimeOffset(),
-                SynchronizationState = (int)SynchronizationState.Inserted
+                SynchronizationState = (int)SynchronizationState.NotAdded
             });
             return data.RoutineTaskStatusId;
         }
@@ -221,7 +221,7 @@ namespace Garvivik.Client.Repositories.Defaults
             if ((GetRoutineTaskStatusDataByRoutineIdAndRepeatOrderOrNull(data.RoutineId, data.RepeatOrder, true)?.RoutineTaskStatusId).Select(x => x != data.RoutineTaskStatusId) == true)
                 throw new InvalidOperationException("Unique constraint violation: RoutineId, RepeatOrder");
 
-            obj.SynchronizationState = (int)SynchronizationState.Updated;
+            obj.SynchronizationState = (int)SynchronizationState.Modified;
         }
 
         protected void InsertData([NotNull] RoutineTaskData data)
@@ -247,7 +247,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 ClientCreatedAt = data.ClientCreatedAt.JstClientDateTimeToDateTimeOffset(),
                 ClientUpdatedAt = data.ClientUpdatedAt.JstClientDateTimeToDateTimeOffset(),
                 ClientDeletedAt = data.ClientDeletedAt?.JstClientDateTimeToDateTimeOffset(),
-                SynchronizationState = (int)SynchronizationState.Inserted
+                SynchronizationState = (int)SynchronizationState.NotAdded
             });
         }
 
@@ -288,7 +288,7 @@ namespace Garvivik.Client.Repositories.Defaults
             if (data.AttachmentFileSetId != null && (GetRoutineTaskDataByAttachmentFileSetIdOrNull(data.AttachmentFileSetId.Value)?.RoutineId).Select(x => x != data.RoutineId) == true)
                 throw new InvalidOperationException("Unique constraint violation: AttachmentFileSetId");
 
-            obj.SynchronizationState = (int)SynchronizationState.Updated;
+            obj.SynchronizationState = (int)SynchronizationState.Modified;
         }
 
         protected RoutineTaskData? GetRoutineTaskDataOrNull(ClientRoutineId id, bool nullIfDeleted = true)

@@ -102,7 +102,7 @@ namespace Garvivik.Client.Repositories.Defaults
                     ClientCreatedAt = data.ClientCreatedAt.JstClientDateTimeToDateTimeOffset(),
                     ClientUpdatedAt = data.ClientUpdatedAt.JstClientDateTimeToDateTimeOffset(),
                     ClientDeletedAt = data.ClientDeletedAt?.JstClientDateTimeToDateTimeOffset(),
-                    SynchronizationState = (int) SynchronizationState.Inserted
+                    SynchronizationState = (int) SynchronizationState.NotAdded
                 });
 
                 return data.ScheduleReminderId;
@@ -140,7 +140,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
                 // Every update marks the row Updated, even if it was still Inserted and never
                 // synchronized; Inserted is set only by InsertData.
-                entity.SynchronizationState = (int) SynchronizationState.Updated;
+                entity.SynchronizationState = (int) SynchronizationState.Modified;
             }
         }
 
@@ -161,7 +161,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 sr.ClientDeletedAt = updatedAt_;
                 // A soft delete keeps the row and marks it Updated rather than removing it, so the
                 // deletion is still there to be sent on the next synchronization.
-                sr.SynchronizationState = (int) SynchronizationState.Updated;
+                sr.SynchronizationState = (int) SynchronizationState.Modified;
             }
         }
 
@@ -236,7 +236,7 @@ namespace Garvivik.Client.Repositories.Defaults
                     ClientCreatedAt = data.ClientCreatedAt.JstClientDateTimeToDateTimeOffset(),
                     ClientUpdatedAt = data.ClientUpdatedAt.JstClientDateTimeToDateTimeOffset(),
                     ClientDeletedAt = data.ClientDeletedAt?.JstClientDateTimeToDateTimeOffset(),
-                    SynchronizationState = (int) SynchronizationState.Inserted
+                    SynchronizationState = (int) SynchronizationState.NotAdded
                 });
             }
         }
@@ -270,7 +270,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 entity.ClientUpdatedAt = data.ClientUpdatedAt.JstClientDateTimeToDateTimeOffset();
                 entity.ClientDeletedAt = data.ClientDeletedAt?.JstClientDateTimeToDateTimeOffset();
 
-                entity.SynchronizationState = (int) SynchronizationState.Updated;
+                entity.SynchronizationState = (int) SynchronizationState.Modified;
             }
         }
 
@@ -285,7 +285,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 var updatedAt_ = updatedAt.JstClientDateTimeToDateTimeOffset();
                 sr.ClientUpdatedAt = updatedAt_;
                 sr.ClientDeletedAt = updatedAt_;
-                sr.SynchronizationState = (int) SynchronizationState.Updated;
+                sr.SynchronizationState = (int) SynchronizationState.Modified;
             }
         }
         
@@ -329,7 +329,7 @@ namespace Garvivik.Client.Repositories.Defaults
                     ClientCreatedAt = data.ClientCreatedAt.JstClientDateTimeToDateTimeOffset(),
                     ClientUpdatedAt = data.ClientUpdatedAt.JstClientDateTimeToDateTimeOffset(),
                     ClientDeletedAt = data.ClientDeletedAt?.JstClientDateTimeToDateTimeOffset(),
-                    SynchronizationState = (int) SynchronizationState.Inserted
+                    SynchronizationState = (int) SynchronizationState.NotAdded
                 });
 
                 return data.ScheduleTemplateId;

@@ -62,7 +62,7 @@ namespace Garvivik.Client.Repositories.Defaults
 					ClientCreatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientCreatedAt),
 					ClientUpdatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientUpdatedAt),
 					ClientDeletedAt = data.ClientDeletedAt.HasValue ? (DateTimeOffset?)RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientDeletedAt.Value) : null,
-					SynchronizationState = (int)SynchronizationState.Inserted
+					SynchronizationState = (int)SynchronizationState.NotAdded
 				});
 
 				return data.ScheduleTemplateReminderId;
@@ -97,7 +97,7 @@ namespace Garvivik.Client.Repositories.Defaults
 				entity.ClientDeletedAt = data.ClientDeletedAt.HasValue ? (DateTimeOffset?)RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientDeletedAt.Value) : null;
 				// State is set to Updated even when the row is still marked Inserted and has never
 				// been uploaded.
-				entity.SynchronizationState = (int)SynchronizationState.Updated;
+				entity.SynchronizationState = (int)SynchronizationState.Modified;
 			}
 		}
 
@@ -119,7 +119,7 @@ namespace Garvivik.Client.Repositories.Defaults
 				var dateTimeOffset = RealmConvert.JstClientDateTimeToDateTimeOffset(updatedAt);
 				entity.ClientUpdatedAt = dateTimeOffset;
 				entity.ClientDeletedAt = dateTimeOffset;
-				entity.SynchronizationState = (int)SynchronizationState.Updated;
+				entity.SynchronizationState = (int)SynchronizationState.Modified;
 			}
 		}
 
@@ -165,7 +165,7 @@ namespace Garvivik.Client.Repositories.Defaults
 					ClientCreatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientCreatedAt),
 					ClientUpdatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientUpdatedAt),
 					ClientDeletedAt = data.ClientDeletedAt.HasValue ? (DateTimeOffset?)RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientDeletedAt.Value) : null,
-					SynchronizationState = (int)SynchronizationState.Inserted
+					SynchronizationState = (int)SynchronizationState.NotAdded
 				});
 
 				return data.StandaloneStampId;
@@ -200,7 +200,7 @@ namespace Garvivik.Client.Repositories.Defaults
 				entity.ClientCreatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientCreatedAt);
 				entity.ClientUpdatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientUpdatedAt);
 				entity.ClientDeletedAt = data.ClientDeletedAt.HasValue ? (DateTimeOffset?)RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientDeletedAt.Value) : null;
-				entity.SynchronizationState = (int)SynchronizationState.Updated;
+				entity.SynchronizationState = (int)SynchronizationState.Modified;
 			}
 		}
 
@@ -220,7 +220,7 @@ namespace Garvivik.Client.Repositories.Defaults
 				var dateTimeOffset = RealmConvert.JstClientDateTimeToDateTimeOffset(updatedAt);
 				entity.ClientUpdatedAt = dateTimeOffset;
 				entity.ClientDeletedAt = dateTimeOffset;
-				entity.SynchronizationState = (int)SynchronizationState.Updated;
+				entity.SynchronizationState = (int)SynchronizationState.Modified;
 			}
 		}
 
@@ -306,7 +306,7 @@ namespace Garvivik.Client.Repositories.Defaults
 					ClientCreatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientCreatedAt),
 					ClientUpdatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientUpdatedAt),
 					ClientDeletedAt = data.ClientDeletedAt.HasValue ? (DateTimeOffset?)RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientDeletedAt.Value) : null,
-					SynchronizationState = (int)SynchronizationState.Inserted
+					SynchronizationState = (int)SynchronizationState.NotAdded
 				});
 
 				return data.TaskId;

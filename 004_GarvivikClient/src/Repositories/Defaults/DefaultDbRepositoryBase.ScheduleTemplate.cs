@@ -50,7 +50,7 @@ namespace Garvivik.Client.Repositories.Defaults
             realmObject.ClientDeletedAt = data.ClientDeletedAt.Select(x => RealmConvert.JstClientDateTimeToDateTimeOffset(x));
             // Every update marks the row as not synchronized, including a row still in the Created
             // state. Only the insert methods set Created.
-            realmObject.SynchronizationState = (int)SynchronizationState.NotSynchronized;
+            realmObject.SynchronizationState = (int)SynchronizationState.Modified;
         }
 
         protected void DeleteScheduleTemplate(ClientScheduleTemplateId id, JstClientDateTime updatedAt)
@@ -70,7 +70,7 @@ namespace Garvivik.Client.Repositories.Defaults
             // as the latest change.
             realmObject.ClientUpdatedAt = updatedAtOffset;
             realmObject.ClientDeletedAt = updatedAtOffset;
-            realmObject.SynchronizationState = (int)SynchronizationState.NotSynchronized;
+            realmObject.SynchronizationState = (int)SynchronizationState.Modified;
         }
 
         protected ScheduleTemplateData? GetScheduleTemplateDataOrNull(ClientScheduleTemplateId id, bool nullIfDeleted = true)
@@ -166,7 +166,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 ClientCreatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientCreatedAt),
                 ClientUpdatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientUpdatedAt),
                 ClientDeletedAt = data.ClientDeletedAt.Select(x => RealmConvert.JstClientDateTimeToDateTimeOffset(x)),
-                SynchronizationState = (int)SynchronizationState.Created,
+                SynchronizationState = (int)SynchronizationState.NotAdded,
             };
             // With update set to false, Realm refuses to add a row whose primary key already
             // exists instead of overwriting it.
@@ -217,7 +217,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
             // The state changes only once the uniqueness check has passed. A rejected update does
             // not reach this line.
-            realmObject.SynchronizationState = (int)SynchronizationState.NotSynchronized;
+            realmObject.SynchronizationState = (int)SynchronizationState.Modified;
         }
 
         protected void DeleteScheduleTemplateLabel(ClientScheduleTemplateLabelId id, JstClientDateTime updatedAt)
@@ -235,7 +235,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
             realmObject.ClientUpdatedAt = updatedAtOffset;
             realmObject.ClientDeletedAt = updatedAtOffset;
-            realmObject.SynchronizationState = (int)SynchronizationState.NotSynchronized;
+            realmObject.SynchronizationState = (int)SynchronizationState.Modified;
         }
 
         private static Expression<Func<ScheduleTemplateLabelRealmObjectV1, bool>> ScheduleTemplateLabelDeletedAtCheck =>
@@ -305,7 +305,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 ClientCreatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientCreatedAt),
                 ClientUpdatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientUpdatedAt),
                 ClientDeletedAt = data.ClientDeletedAt.Select(x => RealmConvert.JstClientDateTimeToDateTimeOffset(x)),
-                SynchronizationState = (int)SynchronizationState.Created,
+                SynchronizationState = (int)SynchronizationState.NotAdded,
             };
             Realm.Add(realmObject, update: false);
         }
@@ -332,7 +332,7 @@ namespace Garvivik.Client.Repositories.Defaults
             realmObject.ClientCreatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientCreatedAt);
             realmObject.ClientUpdatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientUpdatedAt);
             realmObject.ClientDeletedAt = data.ClientDeletedAt.Select(x => RealmConvert.JstClientDateTimeToDateTimeOffset(x));
-            realmObject.SynchronizationState = (int)SynchronizationState.NotSynchronized;
+            realmObject.SynchronizationState = (int)SynchronizationState.Modified;
         }
 
         protected void DeleteScheduleTemplatePosition(ClientScheduleTemplateId id, JstClientDateTime updatedAt)
@@ -350,7 +350,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
             realmObject.ClientUpdatedAt = updatedAtOffset;
             realmObject.ClientDeletedAt = updatedAtOffset;
-            realmObject.SynchronizationState = (int)SynchronizationState.NotSynchronized;
+            realmObject.SynchronizationState = (int)SynchronizationState.Modified;
         }
 
         protected ScheduleTemplatePositionData? GetScheduleTemplatePositionDataOrNull(ClientScheduleTemplateId id, bool nullIfDeleted = true)

@@ -82,7 +82,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
                 // Every successful update marks the row for later synchronization, even when no
                 // field actually changed.
-                taskRealmObjectV1.SynchronizationState = (int)SynchronizationState.NotSynchronized;
+                taskRealmObjectV1.SynchronizationState = (int)SynchronizationState.Modified;
             }
         }
 
@@ -106,7 +106,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 // value after a soft delete.
                 taskRealmObjectV1.ClientUpdatedAt = updatedAtOffset;
                 taskRealmObjectV1.ClientDeletedAt = updatedAtOffset;
-                taskRealmObjectV1.SynchronizationState = (int)SynchronizationState.NotSynchronized;
+                taskRealmObjectV1.SynchronizationState = (int)SynchronizationState.Modified;
             }
         }
 

@@ -55,7 +55,7 @@ namespace Garvivik.Client.Repositories.Defaults
                     ClientUpdatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientUpdatedAt),
                     ClientDeletedAt = data.ClientDeletedAt.HasValue ?
                         RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientDeletedAt.Value) : (DateTimeOffset?) null,
-                    SynchronizationState = (int)SynchronizationState.Creating,
+                    SynchronizationState = (int)SynchronizationState.NotAdded,
                 });
                 // The returned id is the one stored, including any id issued above.
                 return data.TaskFamilyLabelId;
@@ -107,7 +107,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 }
 
                 // Any successful update flags the label for synchronization again.
-                taskFamilyLabelRealmObjectV1.SynchronizationState = (int)SynchronizationState.NotSynchronized;
+                taskFamilyLabelRealmObjectV1.SynchronizationState = (int)SynchronizationState.Modified;
             }
         }
 
@@ -130,7 +130,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 // The deletion time is also recorded as the update time.
                 taskFamilyLabelRealmObjectV1.ClientUpdatedAt = updatedAtOffset;
                 taskFamilyLabelRealmObjectV1.ClientDeletedAt = updatedAtOffset;
-                taskFamilyLabelRealmObjectV1.SynchronizationState = (int)SynchronizationState.NotSynchronized;
+                taskFamilyLabelRealmObjectV1.SynchronizationState = (int)SynchronizationState.Modified;
             }
         }
 

@@ -1,6 +1,5 @@
 namespace Garvivik.Client.Repositories.Defaults {
     using System.Linq.Expressions;
-    using Garvivik.Mio.Reactive;
     using Garvivik.Shared;
     using Realms;
 

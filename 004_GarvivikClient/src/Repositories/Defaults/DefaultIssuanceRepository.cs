@@ -1,4 +1,3 @@
-using Garvivik.Client.Repositories.Datas;
 using Garvivik.Shared;
 using Realms;
 

@@ -1,10 +1,8 @@
 using System;
 using System.Linq;
 using System.Linq.Expressions;
-using Garvivik.Client.Utils;
 using Garvivik.Shared;
 using JetBrains.Annotations;
-using static Garvivik.Client.Repositories.RealmTypeAliases;
 
 namespace Garvivik.Client.Repositories.Defaults
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Garvivik.Client.ExtensionsAndHelpers;
 using Garvivik.Shared;
 using Realms;
 

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Garvivik.Client.ExtensionsAndHelpers;
 using Garvivik.Shared;
 using Garvivik.Shared.Linq;
-using Garvivik.Shared.Unguaranteed;
 
 namespace Garvivik.Client.Repositories.Defaults
 {

@@ -1,5 +1,4 @@
 using System.Linq.Expressions;
-using Garvivik.Client.ExtensionsAndHelpers;
 using Garvivik.Shared;
 using Realms;
 

@@ -2,7 +2,6 @@ namespace Garvivik.Client.Repositories.Defaults {
     using System.Collections.Generic;
     using System.Linq;
     using System.Linq.Expressions;
-    using Garvivik.Mio.Reactive;
     using Garvivik.Shared;
     using Realms;
 

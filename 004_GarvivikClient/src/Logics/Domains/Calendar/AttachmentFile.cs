@@ -1,5 +1,4 @@
 using Garvivik.Shared;
-using Garvivik.Client.Logics.Helpers;
 using Garvivik.Client.Logics.Procedures.Attachment;
 using Garvivik.Client.Repositories;
 

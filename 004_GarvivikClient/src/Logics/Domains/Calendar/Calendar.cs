@@ -1,9 +1,6 @@
 using Garvivik.Client.Diagnostics;
-using Garvivik.Client.Logics.Helpers;
-using Garvivik.Client.Models.Referenced.Calendar;
 using Garvivik.Client.Reactive;
 using Garvivik.Client.Reactive.Linq;
-using Garvivik.Client.Repositories.KVS.Calendar;
 using Garvivik.Shared;
 using Garvivik.Shared.Collections.Generic;
 using Garvivik.Shared.Linq;

@@ -1,8 +1,6 @@
 using System;
 using Garvivik.Shared;
 using Garvivik.Shared.Media;
-using Garvivik.Client.Logics.Domains.Calendar.Extensions;
-using Garvivik.Client.Logics.Domains.Notes;
 using Garvivik.Client.Repositories;
 
 namespace Garvivik.Client.Logics.Domains.Calendar

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
-using Garvivik.Client.Logics.Data.RoutineItems;
 using Garvivik.Client.Logics.Procedures.ToDo;
 using Garvivik.Shared;
 using Garvivik.Shared.Linq;

@@ -764,7 +764,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 // 1 year back otherwise; the latest is 10 years ahead.
                 this._minDateForSearch = this.Today.CombineLatest(GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan, (today, plan) =>
                     {
-                        var years = plan.IsEnabled(PlanFeature.LargeHistory) ? 50 : 1;
+                        var years = plan.IsEnabled(PlanFeature.SearchRange) ? 50 : 1;
                         return today.AddYears(-years);
                     })
                     .ToReadOnlyReactiveProperty()

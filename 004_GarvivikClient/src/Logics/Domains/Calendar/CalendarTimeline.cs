@@ -6,7 +6,6 @@ using System.Reactive.Subjects;
 using Garvivik.Client.Data;
 using Garvivik.Shared;
 using Garvivik.Shared.Collections.Generic;
-using Garvivik.Shared.Extensions.System;
 using Garvivik.Shared.Linq;
 using Garvivik.Shared.Media;
 using ScheduleItem = System.ValueTuple<Garvivik.Client.Logics.Domains.Calendar.ScheduleTermBase, object, string>;

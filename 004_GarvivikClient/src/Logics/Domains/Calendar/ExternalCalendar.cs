@@ -4,8 +4,6 @@ using Garvivik.Client.Logics.Domains.Stamp;
 using Garvivik.Client.Logics.Domains.ToDo;
 using Garvivik.Client.Logics.Procedures.Attachment;
 using Garvivik.Client.Repositories;
-using Garvivik.Client.Utils;
-using Garvivik.Exceptions;
 using Garvivik.Shared;
 using Garvivik.Shared.Media;
 using Mio;
@@ -165,6 +163,13 @@ namespace Garvivik.Client.Logics.Domains.Calendar
     public interface IStampSchedule : IGarvivikSchedule, ISchedule, ICalendarItem
     {
         Stamp.Stamp Stamp { get; }
+    }
+
+    /// <summary>
+    /// A schedule read from an external calendar.
+    /// </summary>
+    public interface IExternalSchedule : ISchedule, IExternalItem
+    {
     }
 
     public interface IGarvivikSchedule : ISchedule, ICalendarItem

@@ -1,11 +1,7 @@
 using JetBrains.Annotations;
 using Garvivik.Client.Diagnostics;
-using Garvivik.Client.Logics.Procedures.Sync.ApiDataValidation;
 using Garvivik.Client.Logics.Procedures.Sync;
-using Garvivik.Client.Models.Calendar;
 using Garvivik.Client.Repositories;
-using Garvivik.Client.Utils;
-using Garvivik.Exceptions;
 using Garvivik.Shared;
 using Mio;
 using Realms;

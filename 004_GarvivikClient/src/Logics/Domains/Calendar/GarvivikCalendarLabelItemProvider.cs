@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Garvivik.Client.Diagnostics;
-using Garvivik.Client.Linq;
 using Garvivik.Client.Repositories;
 using Garvivik.Shared;
 using Garvivik.Shared.Collections.Generic;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Garvivik.Client.Diagnostics;
-using Garvivik.Client.Logics.Linq;
 using Garvivik.Client.Repositories;
 using Garvivik.Shared;
 

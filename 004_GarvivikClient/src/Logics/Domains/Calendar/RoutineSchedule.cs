@@ -6,7 +6,6 @@ using JetBrains.Annotations;
 using Garvivik.Client.Logics.Procedures.Attachment;
 using Garvivik.Client.Repositories;
 using Garvivik.Shared;
-using Garvivik.Shared.Extensions;
 using Garvivik.Shared.Logics;
 using Garvivik.Shared.Media;
 

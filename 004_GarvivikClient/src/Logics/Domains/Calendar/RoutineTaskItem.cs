@@ -6,7 +6,6 @@ using JetBrains.Annotations;
 using Garvivik.Client.Logics.Domains.ToDo;
 using Garvivik.Client.Logics.Procedures.Attachment;
 using Garvivik.Client.Repositories;
-using Garvivik.Client.Repositories.Databases;
 using Garvivik.Shared;
 using Garvivik.Shared.Linq;
 using Garvivik.Shared.Logics;

@@ -93,6 +93,18 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             [NotNull]
             ScheduleDisplayTexts DisplayTexts { get; }
         }
+        /// <summary>
+        /// Parameters for creating a new item.
+        /// </summary>
+        public interface ICreationParameters : IParameters, ICreationContext
+        {
+        }
+        /// <summary>
+        /// Parameters for copying an existing item into a new one.
+        /// </summary>
+        public interface ICopyingParameters : ICreationParameters, IEditingParameters
+        {
+        }
         #endregion
 
         #region Condition

@@ -1,7 +1,5 @@
 using JetBrains.Annotations;
-using Garvivik.Client.DependencyInjection;
 using Garvivik.Client.Repositories;
-using Garvivik.Client.Structures;
 using System.Collections.Generic;
 
 namespace Garvivik.Client.Logics.Domains.Calendar

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Garvivik.Client.Infrastructures.PreferencesStorage;
 using Garvivik.Client.Repositories;
 using Garvivik.Client.Stamps;
 using Garvivik.Shared;

@@ -3,14 +3,12 @@ using System.Collections.Generic;
 using System.Collections.Immutable;
 using System.Linq;
 using Garvivik.Client.Diagnostics;
-using Garvivik.Client.Logics.Domains.RoutineAnomaly;
 using Garvivik.Client.Logics.Domains.ToDo;
 using Garvivik.Client.Logics.Procedures.Attachment;
 using Garvivik.Client.Repositories;
 using Garvivik.Shared;
 using Garvivik.Shared.Linq;
 using Garvivik.Shared.Media;
-using Garvivik.Shared.Validation;
 using JetBrains.Annotations;
 
 namespace Garvivik.Client.Logics.Domains.Calendar

@@ -1,6 +1,5 @@
 using Garvivik.Client.Packaging;
 using Garvivik.Client.Repositories;
-using Garvivik.Client.Resources;
 using JetBrains.Annotations;
 using Garvivik.Client.Logics.Domains.Stamp;
 using Garvivik.Client.Logics.Domains.Theme;
@@ -8,7 +7,6 @@ using Garvivik.Client.Logics.Procedures.Miscellaneous;
 using Mio;
 using static Mio.PathUtils;
 using System.Threading.Tasks;
-using Garvivik.Client.Models.Shop;
 using Kist;
 
 namespace Garvivik.Client.Logics.Domains.Shop

@@ -1,17 +1,12 @@
 using System;
-using Garvivik.Client.Logics.Procedures.BillingIntegration;
 using Garvivik.Client.Logics.Procedures.Miscellaneous;
 using Garvivik.Client.Packaging;
 using Garvivik.Client.Repositories;
-using Garvivik.Exceptions;
 using Garvivik.Shared;
 using JetBrains.Annotations;
-using Garvivik.Client.Resources;
 using Garvivik.Client.Logics.Domains.Stamp;
 using Garvivik.Client.Logics.Domains.Theme;
 using Mio;
-using Garvivik.Client.Models.Shop;
-using Garvivik.Client.Models.Stamp;
 using Kist;
 
 namespace Garvivik.Client.Logics.Domains.Shop

@@ -5,7 +5,6 @@ using Garvivik.Client.Infrastructures;
 using Garvivik.Client.Infrastructures.Tracking;
 using Garvivik.Client.Reactive;
 using Garvivik.Shared;
-using Garvivik.Shared.Optionals;
 using Garvivik.Shared.Responses.Commerce;
 using Mio;
 using Mio.Destructive;

@@ -5,7 +5,6 @@ using Garvivik.Client.Reactive;
 using Garvivik.Client.Repositories;
 using Garvivik.Client.Themes;
 using Garvivik.Shared;
-using Garvivik.Shared.Logging;
 using Garvivik.Shared.Responses;
 using Garvivik.Shared.Responses.Commerce;
 using Mio;

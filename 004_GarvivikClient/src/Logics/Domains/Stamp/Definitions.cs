@@ -1,8 +1,6 @@
 using JetBrains.Annotations;
 using Kist;
-using Garvivik.Client.Models.Stamp;
 using Garvivik.Client.Repositories;
-using Garvivik.Exceptions;
 using Garvivik.Shared;
 using Mio;
 

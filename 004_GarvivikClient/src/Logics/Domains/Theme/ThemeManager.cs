@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Garvivik.Client.Reactive;
 using Garvivik.Shared;
-using Garvivik.Shared.Diagnostics;
 using Mio;
 
 namespace Garvivik.Client.Logics.Domains.Theme

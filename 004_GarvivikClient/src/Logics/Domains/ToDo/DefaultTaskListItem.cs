@@ -2,9 +2,7 @@ using System.Collections.Generic;
 using System.Collections.Immutable;
 using System.Linq;
 using Garvivik.Client.Repositories;
-using Garvivik.Client.Resources.Texts;
 using Garvivik.Shared;
-using Garvivik.Shared.Diagnostics;
 
 namespace Garvivik.Client.Logics.Domains.ToDo
 {

@@ -35,7 +35,7 @@ namespace Garvivik.Client.Logics.Domains.ToDo
         {
             // Creating a labeled task needs the plan to enable global labels; without it no task
             // is made and null is returned, so callers must handle null.
-            if (!GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.ProjectGlobalLabel))
+            if (!GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.ProjectLabels))
             {
                 return null;
             }

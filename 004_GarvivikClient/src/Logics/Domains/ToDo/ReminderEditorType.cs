@@ -1,9 +1,6 @@
 using System.Collections.Immutable;
 using Garvivik.Client.Logics.Domains.Stamp;
 using Garvivik.Client.Logics.Procedures.Attachment;
-using Garvivik.Client.Resources;
-using Garvivik.Client.Utils;
-using Garvivik.Exceptions;
 using Garvivik.Shared;
 
 namespace Garvivik.Client.Logics.Domains.ToDo

@@ -28,7 +28,7 @@ namespace Garvivik.Client.Logics.Domains.ToDo
 		{
 			// When the plan lacks subtask creation, nothing is created or added and callers
 			// receive null.
-			if (!GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.SubtaskCreation)) return null;
+			if (!GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.Subtasks)) return null;
 
 			var task = CreateTask(default, default, _parentTaskId, default, title, isStarred);
 			Items.Add(Unit.Default, task);

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Immutable;
 using Garvivik.Client.Logics.Procedures.Attachment;
-using Garvivik.Client.Resources;
-using Garvivik.Client.Utils.Validation;
-using Garvivik.Exceptions;
 using Garvivik.Shared;
 using Garvivik.Client.Logics.Domains.Stamp;
 using Garvivik.Client.Repositories;

@@ -2051,6 +2051,20 @@ namespace Garvivik.Client.Logics.Domains.ToDo
             TaskDisplayTexts DisplayTexts { get; }
         }
 
+        /// <summary>
+        /// Parameters for creating a new task.
+        /// </summary>
+        public interface ICreationParameters : IParameters
+        {
+        }
+
+        /// <summary>
+        /// Parameters for copying an existing task into a new one.
+        /// </summary>
+        public interface ICopyingParameters : IEditingParameters
+        {
+        }
+
         private static class Messages
         {
             public static string CannotChangeOnSameTimeAttention => "同時に編集できない条件となっています。編集項目を減らしてお試しください。";

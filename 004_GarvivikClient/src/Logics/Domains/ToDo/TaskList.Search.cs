@@ -157,7 +157,7 @@ namespace Garvivik.Client.Logics.Domains.ToDo
                 JstClientDateTime? lastOupUpperBound;
                 // Without the full-search plan feature, the lower bound is one year before today's
                 // date; with it, the bound is null, meaning no limit.
-                if (!GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.SearchAllTasks))
+                if (!GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.SearchRange))
                 {
                     lastOupUpperBound = GarvivikApplication.Current.Clock.Now().ClientDateTime.AddYears(-1).GetDate();
                 }

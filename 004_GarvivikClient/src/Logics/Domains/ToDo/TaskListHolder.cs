@@ -5,18 +5,11 @@ using Garvivik.Client.Logics.Domains.Calendar;
 using Garvivik.Client.Logics.Domains.Stamp;
 using Garvivik.Client.Logics.Procedures.Attachment;
 using Garvivik.Client.Repositories;
-using Garvivik.Client.Resources;
-using Garvivik.Client.Utils;
-using Garvivik.Exceptions;
 using Garvivik.Shared;
 using Garvivik.Shared.Media;
 using Mio;
 using JetBrains.Annotations;
 using Mio.Shared;
-using Garvivik.Client.Models.Calendar;
-using Garvivik.Client.Models.Common;
-using Garvivik.Client.Network.Data.Calendar;
-using Garvivik.Client.Repositories.Models.Calendar;
 
 namespace Garvivik.Client.Logics.Domains.ToDo
 {

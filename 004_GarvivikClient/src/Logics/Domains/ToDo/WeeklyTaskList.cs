@@ -6,10 +6,8 @@ using Garvivik.Client;
 using Garvivik.Client.Logics.Domains.Calendar;
 using Garvivik.Client.Logics.Procedures.ToDo;
 using Garvivik.Client.Repositories;
-using Garvivik.Client.Resources.Texts;
 using Garvivik.Shared;
 using Garvivik.Shared.Collections.Generic;
-using Garvivik.Shared.Diagnostics;
 using Garvivik.Shared.Linq;
 using TaskHelper = Garvivik.Client.Logics.Procedures.ToDo.TaskHelper;
 

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using JetBrains.Annotations;
-using JetBrains.Diagnostics;
 using Garvivik.Client.Logics.Domains.Calendar;
 using Garvivik.Client.Repositories;
 using Garvivik.Shared;
@@ -133,7 +131,7 @@ namespace Garvivik.Client.Logics.Procedures.Attachment
         public CreateOrUpdateOrDeleteResult CreateOrUpdateOrDelete(
             [CanBeNull] ClientAttachmentFileSetId? originalAttachmentFileSetId,
             AttachmentTargetType targetType,
-            [NotNull] IReadOnlyList<Shared.IAttachmentFile> attachmentFiles,
+            [NotNull] IReadOnlyList<IAttachmentFile> attachmentFiles,
             JstClientDateTime now,
             [NotNull] IAttachmentFileRepository repo
         )
@@ -238,7 +236,7 @@ namespace Garvivik.Client.Logics.Procedures.Attachment
         public ClientAttachmentFileSetId? CloneAndUpdate(
             [CanBeNull] ClientAttachmentFileSetId? originalAttachmentFileSetId,
             AttachmentTargetType targetType,
-            [NotNull] IReadOnlyList<Shared.IAttachmentFile> attachmentFiles,
+            [NotNull] IReadOnlyList<IAttachmentFile> attachmentFiles,
             JstClientDateTime now,
             [NotNull] IAttachmentFileRepository repo
         )
@@ -324,7 +322,7 @@ namespace Garvivik.Client.Logics.Procedures.Attachment
         public CreateOrAppendResult CreateOrAppend(
             [CanBeNull] ClientAttachmentFileSetId? id,
             AttachmentTargetType targetType,
-            IReadOnlyList<Shared.IAttachmentFile> attachmentFiles,
+            IReadOnlyList<IAttachmentFile> attachmentFiles,
             JstClientDateTime now,
             [NotNull] IAttachmentFileRepository repo
         )
@@ -420,20 +418,20 @@ namespace Garvivik.Client.Logics.Procedures.Attachment
 
         [PublicAPI]
         public bool IsDirty([NotNull, ItemNotNull] IReadOnlyList<AttachmentFileListItem> sourceAttachmentFiles,
-            [NotNull, ItemNotNull] IReadOnlyList<Shared.IAttachmentFile> destinationAttachmentFiles)
+            [NotNull, ItemNotNull] IReadOnlyList<IAttachmentFile> destinationAttachmentFiles)
         {
             return IsDirty(sourceAttachmentFiles.ConvertAll(x => x.AttachmentFileId), destinationAttachmentFiles);
         }
 
         public bool IsDirty(
             [NotNull, ItemNotNull] IReadOnlyList<Domains.Calendar.AttachmentFile> sourceAttachmentFiles,
-            [NotNull, ItemNotNull] IReadOnlyList<Shared.IAttachmentFile> destinationAttachmentFiles
+            [NotNull, ItemNotNull] IReadOnlyList<IAttachmentFile> destinationAttachmentFiles
         )
         {
             return IsDirty(sourceAttachmentFiles.ConvertAll(x => x.Id), destinationAttachmentFiles);
         }
 
-        private bool IsDirty([NotNull] IReadOnlyCollection<ClientAttachmentFileId> sourceAttachmentFileIds, [NotNull] IReadOnlyCollection<Shared.IAttachmentFile> destinationAttachmentFiles)
+        private bool IsDirty([NotNull] IReadOnlyCollection<ClientAttachmentFileId> sourceAttachmentFileIds, [NotNull] IReadOnlyCollection<IAttachmentFile> destinationAttachmentFiles)
         {
             // An empty destination is dirty only when the source has files; both empty means
             // nothing changed.
@@ -462,7 +460,7 @@ namespace Garvivik.Client.Logics.Procedures.Attachment
             return sourceAttachmentFileIds.Any(sourceAttachmentFileId => !attachmentFileIds.Contains(sourceAttachmentFileId));
         }
 
-        private CreateResult Create(AttachmentTargetType targetType, IReadOnlyList<Shared.IAttachmentFile> attachmentFiles, JstClientDateTime now,
+        private CreateResult Create(AttachmentTargetType targetType, IReadOnlyList<IAttachmentFile> attachmentFiles, JstClientDateTime now,
             IAttachmentFileRepository repo)
         {
             var attachmentFileSet = new AttachmentFileSetData
@@ -519,7 +517,7 @@ namespace Garvivik.Client.Logics.Procedures.Attachment
         /// * 指定にないファイルは同じ名前のものがあったとしても削除対象とする。
         /// </summary>
         private IReadOnlyList<AttachmentFileData> Update(ClientAttachmentFileSetId id,
-            [NotNull] IEnumerable<Shared.IAttachmentFile> newAttachmentFiles, [NotNull] AttachmentFileDataBundle existingBundle, JstClientDateTime now,
+            [NotNull] IEnumerable<IAttachmentFile> newAttachmentFiles, [NotNull] AttachmentFileDataBundle existingBundle, JstClientDateTime now,
             [NotNull] IAttachmentFileRepository repo
         )
         {

@@ -1,13 +1,10 @@
 using Garvivik.Client.Repositories;
 using Garvivik.Shared;
 using JetBrains.Annotations;
-using Garvivik.Client.DependencyResolver;
-using Garvivik.Client.Logics.Procedures.Miscellaneous.Exif;
 using Mio.IO;
 using static Mio.PathUtils;
 using System.Threading.Tasks;
 using Kist;
-using Garvivik.Client.Repositories.Models.Calendar;
 
 namespace Garvivik.Client.Logics.Procedures.Attachment
 {

@@ -5,7 +5,6 @@ using Garvivik.Client.Repositories;
 using Garvivik.Shared;
 using Garvivik.Shared.Linq;
 using Garvivik.Shared.Media;
-using Garvivik.Shared.PoorMansMapper;
 
 namespace Garvivik.Client.Logics.Procedures.Calendar
 {

@@ -74,6 +74,14 @@ namespace Garvivik.Client.Logics.Procedures.Common
         /// A singleton with a private constructor: callers can compare against Instance by
         /// reference.
         /// </summary>
+        /// <summary>
+        /// What the announcement asks the app to do: <see cref="None"/>, <see cref="ShowAlert"/>
+        /// or <see cref="OpenInAppWeb"/>.
+        /// </summary>
+        public interface IPayload
+        {
+        }
+
         public class None : IPayload
         {
             private None() { }

@@ -56,7 +56,7 @@ namespace Garvivik.Client.Logics.Procedures.Common
 
         public void DisablePasscodeIfNotEligible(bool force)
         {
-            if (IsPasscodeSet() && !GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.DiaryPasscodeLock))
+            if (IsPasscodeSet() && !GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.PasscodeLock))
             {
                 // Unless forced, the lock stays on while a previous-plan record for expiry
                 // guidance still exists.

@@ -1,6 +1,5 @@
 using Mio;
 using JetBrains.Annotations;
-using Garvivik.Client.PlatformServices;
 
 namespace Garvivik.Client.Logics.Procedures.Debug
 {

@@ -26,7 +26,7 @@ namespace Garvivik.Client.Logics.Procedures.Diary
                 UserDate? fetchSincePredicate;
                 // Plans without full diary access only search entries from the past year. For
                 // example, a search on 2024-05-10 covers entries from 2023-05-10 onward.
-                if (!GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.FullyUsableDiaryAndAttachment))
+                if (!GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.SearchRange))
                 {
                     fetchSincePredicate = GarvivikApplication.Current.Clock.Now().UserDate.AddYears(-1);
                 }

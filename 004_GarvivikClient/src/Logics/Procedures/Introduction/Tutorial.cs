@@ -1,6 +1,5 @@
 using Kist;
 using System.Collections.Immutable;
-using Garvivik.Client.Logics.Domains.Settings;
 using Garvivik.Client.Repositories;
 
 namespace Garvivik.Client.Logics.Procedures.Introduction

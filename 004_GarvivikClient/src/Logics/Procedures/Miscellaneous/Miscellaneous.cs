@@ -5,7 +5,6 @@ using Garvivik.Client.Diagnostics;
 using Garvivik.Client.Infrastructures;
 using Garvivik.Client.Repositories;
 using Garvivik.Shared;
-using Garvivik.Shared.Requests._Base;
 using Garvivik.Shared.Requests.Commerce;
 using Nito.AsyncEx;
 

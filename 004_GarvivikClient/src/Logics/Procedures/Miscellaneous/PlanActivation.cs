@@ -1,8 +1,5 @@
 using Garvivik.Client.Logics.Procedures.Sync;
-using Garvivik.Client.Logics.ReadStates;
 using Garvivik.Client.Repositories;
-using Garvivik.Client.Value;
-using Garvivik.Client.ViewModels;
 using Garvivik.Shared;
 using Garvivik.Shared.Requests.Commerce;
 using Garvivik.Shared.Responses.Commerce;
@@ -30,7 +27,7 @@ namespace Garvivik.Client.Logics.Procedures.Miscellaneous
                 GarvivikApplication.Current.UserContext.PlanStatus.Refresh();
                 // The rate-limit flag is removed from projects only when the new plan enables
                 // DelayReminder.
-                if (GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.DelayReminder))
+                if (GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.NumberOfProjects))
                 {
                     UnRestrictAllProjects();
                 }

@@ -126,7 +126,7 @@ namespace Garvivik.Client.Logics.Procedures.Miscellaneous
             // Users whose plan enables schedule templates have no limit; free users may create new
             // ones only while they have fewer than 2.
             if (GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(
-                PlanFeature.ScheduleTemplates))
+                PlanFeature.NumberOfScheduleTemplates))
             {
                 return true;
             }
@@ -145,7 +145,7 @@ namespace Garvivik.Client.Logics.Procedures.Miscellaneous
             // Free users may delete only the first 2 templates by index, e.g. index 0 or 1 passes
             // and index 2 fails.
             if (GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(
-                PlanFeature.ScheduleTemplates))
+                PlanFeature.NumberOfScheduleTemplates))
             {
                 return true;
             }

@@ -3,8 +3,6 @@ using Garvivik.Client.Diagnostics;
 using Garvivik.Client.Infrastructures;
 using Garvivik.Client.Repositories;
 using Garvivik.Shared;
-using Garvivik.Shared.Requests._Base;
-using Garvivik.Shared.Requests.Preferences;
 
 namespace Garvivik.Client.Logics.Procedures.Miscellaneous
 {

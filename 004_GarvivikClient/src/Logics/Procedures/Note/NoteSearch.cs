@@ -33,7 +33,7 @@ namespace Garvivik.Client.Logics.Procedures.Note
 				JstClientDateTime? rangeStart;
 				// Without the range-search feature, results are limited to notes from the start of
 				// the day one year ago onward.
-				if (!GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.NoteRangeSearch))
+				if (!GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.SearchRange))
 				{
 					var now = GarvivikApplication.Current.Clock.Now().ClientDateTime;
 					now = now.AddYears(-1);

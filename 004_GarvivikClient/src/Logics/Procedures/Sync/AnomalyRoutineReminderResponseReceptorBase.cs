@@ -3,7 +3,6 @@
 using JetBrains.Annotations;
 using Garvivik.Client.Repositories;
 using Garvivik.Shared;
-using Garvivik.Shared.Collections.Immutable;
 using Garvivik.Shared.Responses.Synchronization;
 
 // ReSharper disable once CheckNamespace

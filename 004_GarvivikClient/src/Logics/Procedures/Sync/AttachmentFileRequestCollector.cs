@@ -4,8 +4,6 @@ using JetBrains.Annotations;
 using Garvivik.Client.Repositories;
 using Garvivik.Client.Repositories.Defaults;
 using Garvivik.Shared;
-using Garvivik.Shared.Logics.Validators;
-using Garvivik.Shared.Preferences;
 using Garvivik.Shared.Requests.Synchronization;
 using Realms;
 

@@ -108,14 +108,14 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 // Insert and update both end by storing the server id and marking the row
                 // Unchanged so it is not sent back to the server.
                 this.Repository.UpdateCalendarSetItemPositionServerIdAndSynchronizationState(updateData.CalendarSetItemPositionId,
-                    response.CalendarSetItemPositionId, SynchronizationState.Unchanged);
+                    response.CalendarSetItemPositionId, SynchronizationState.Synchronized);
             }
             else
             {
                 // 更新として操作
                 this.Repository.Update(updateData);
                 this.Repository.UpdateCalendarSetItemPositionServerIdAndSynchronizationState(updateData.CalendarSetItemPositionId,
-                    response.CalendarSetItemPositionId, SynchronizationState.Unchanged);
+                    response.CalendarSetItemPositionId, SynchronizationState.Synchronized);
             }
 
             // Runs after the row is stored, with the original data still available for comparison.

@@ -109,14 +109,14 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 // Insert and update both end by storing the server id and marking the row
                 // Unchanged so it is not sent back to the server.
                 this.Repository.UpdateCalendarSetItemServerIdAndSynchronizationState(updateData.CalendarSetItemId,
-                    response.CalendarSetItemId, SynchronizationState.Unchanged);
+                    response.CalendarSetItemId, SynchronizationState.Synchronized);
             }
             else
             {
                 // 更新として操作
                 this.Repository.Update(updateData);
                 this.Repository.UpdateCalendarSetItemServerIdAndSynchronizationState(updateData.CalendarSetItemId,
-                    response.CalendarSetItemId, SynchronizationState.Unchanged);
+                    response.CalendarSetItemId, SynchronizationState.Synchronized);
             }
 
             // Runs after the row is stored, with the original data still available for comparison.

@@ -79,14 +79,14 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 // Insert and update both end by storing the server id and marking the row
                 // Unchanged so it is not sent back to the server.
                 this.Repository.UpdateDailyReminderPreferenceServerIdAndSynchronizationState(updateData.DailyReminderPreferenceId,
-                    response.DailyReminderPreferenceId, SynchronizationState.Unchanged);
+                    response.DailyReminderPreferenceId, SynchronizationState.Synchronized);
             }
             else
             {
                 // 更新として操作
                 this.Repository.Update(updateData);
                 this.Repository.UpdateDailyReminderPreferenceServerIdAndSynchronizationState(updateData.DailyReminderPreferenceId,
-                    response.DailyReminderPreferenceId, SynchronizationState.Unchanged);
+                    response.DailyReminderPreferenceId, SynchronizationState.Synchronized);
             }
 
             this.PostProcess(updateData, response, originalData);

@@ -67,14 +67,14 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 // Insert and update both end by storing the server id and marking the row
                 // Unchanged so it is not sent back to the server.
                 this.Repository.UpdateExternalCalendarServerIdAndSynchronizationState(updateData.ExternalCalendarId,
-                    response.ExternalCalendarId, SynchronizationState.Unchanged);
+                    response.ExternalCalendarId, SynchronizationState.Synchronized);
             }
             else
             {
                 // 更新として操作
                 this.Repository.Update(updateData);
                 this.Repository.UpdateExternalCalendarServerIdAndSynchronizationState(updateData.ExternalCalendarId,
-                    response.ExternalCalendarId, SynchronizationState.Unchanged);
+                    response.ExternalCalendarId, SynchronizationState.Synchronized);
             }
 
             this.PostProcess(updateData, response, originalData);

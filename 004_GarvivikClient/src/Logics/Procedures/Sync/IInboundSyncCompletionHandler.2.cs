@@ -1,10 +1,7 @@
 using JetBrains.Annotations;
 using Kist;
 using Garvivik.Client.Logics.Domains.Calendar;
-using Garvivik.Client.Logics.Procedures.Notification;
-using Garvivik.Client.Logics.Procedures.Shortcuts;
 using Garvivik.Client.Repositories;
-using Garvivik.Client.Repositories.Models.Calendar;
 
 namespace Garvivik.Client.Logics.Procedures.Sync
 {

@@ -125,7 +125,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
             }
 
             // Set directly on the Realm object, so the caller must be inside a write transaction.
-            target.SynchronizationState = (int)SynchronizationState.Completed;
+            target.SynchronizationState = (int)SynchronizationState.Synchronized;
         }
 
         [CanBeNull]

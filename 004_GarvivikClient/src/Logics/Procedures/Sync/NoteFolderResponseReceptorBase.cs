@@ -53,12 +53,12 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 Repository.Insert(updated);
                 // Runs after Insert so the row's local ID is known before the server ID and full
                 // sync state are recorded.
-                Repository.UpdateNoteFolderServerIdAndSynchronizationState(updated.NoteFolderId, response.NoteFolderId, SynchronizationState.All);
+                Repository.UpdateNoteFolderServerIdAndSynchronizationState(updated.NoteFolderId, response.NoteFolderId, SynchronizationState.Synchronized);
             }
             else
             {
                 Repository.Update(updated);
-                Repository.UpdateNoteFolderServerIdAndSynchronizationState(updated.NoteFolderId, response.NoteFolderId, SynchronizationState.All);
+                Repository.UpdateNoteFolderServerIdAndSynchronizationState(updated.NoteFolderId, response.NoteFolderId, SynchronizationState.Synchronized);
             }
 
             PostProcess(updated, response, original);

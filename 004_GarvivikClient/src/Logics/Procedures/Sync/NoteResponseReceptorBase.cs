@@ -96,12 +96,12 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 Repository.Insert(updated);
                 // Runs after Insert because the new row's local NoteId is used to record the
                 // server ID and mark the note fully synchronized.
-                Repository.UpdateNoteServerIdAndSynchronizationState(updated.NoteId, response.NoteId, SynchronizationState.All);
+                Repository.UpdateNoteServerIdAndSynchronizationState(updated.NoteId, response.NoteId, SynchronizationState.Synchronized);
             }
             else
             {
                 Repository.Update(updated);
-                Repository.UpdateNoteServerIdAndSynchronizationState(updated.NoteId, response.NoteId, SynchronizationState.All);
+                Repository.UpdateNoteServerIdAndSynchronizationState(updated.NoteId, response.NoteId, SynchronizationState.Synchronized);
             }
 
             PostProcess(updated, response, original);

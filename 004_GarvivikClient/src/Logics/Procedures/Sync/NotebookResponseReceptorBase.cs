@@ -67,12 +67,12 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 Repository.Insert(updated);
                 // Called after Insert so the local NotebookId of the new row exists before the
                 // server ID and full sync state are written.
-                Repository.UpdateNotebookServerIdAndSynchronizationState(updated.NotebookId, response.NotebookId, SynchronizationState.All);
+                Repository.UpdateNotebookServerIdAndSynchronizationState(updated.NotebookId, response.NotebookId, SynchronizationState.Synchronized);
             }
             else
             {
                 Repository.Update(updated);
-                Repository.UpdateNotebookServerIdAndSynchronizationState(updated.NotebookId, response.NotebookId, SynchronizationState.All);
+                Repository.UpdateNotebookServerIdAndSynchronizationState(updated.NotebookId, response.NotebookId, SynchronizationState.Synchronized);
             }
 
             PostProcess(updated, response, original);

@@ -7,12 +7,8 @@ using Kist;
 using Garvivik.Client.Logics.Domains.Calendar;
 using Garvivik.Client.Logics.Procedures.Debug;
 using Garvivik.Client.Repositories;
-using Garvivik.Client.Repositories.Models.Calendar;
-using Garvivik.Client.Repositories.Models.Common;
 using Garvivik.Shared;
 using Realms;
-using GarvivikApiException = Garvivik.Exceptions.GarvivikApiException;
-using GarvivikString = Garvivik.Shared.GarvivikString;
 
 namespace Garvivik.Client.Logics.Procedures.Sync
 {

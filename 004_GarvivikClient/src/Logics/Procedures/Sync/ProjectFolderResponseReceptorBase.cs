@@ -52,12 +52,12 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 Repository.Insert(updated);
                 // Runs after Insert so the row's local ID is known before the server ID and full
                 // sync state are recorded.
-                Repository.UpdateProjectFolderServerIdAndSynchronizationState(updated.ProjectFolderId, response.ProjectFolderId, SynchronizationState.All);
+                Repository.UpdateProjectFolderServerIdAndSynchronizationState(updated.ProjectFolderId, response.ProjectFolderId, SynchronizationState.Synchronized);
             }
             else
             {
                 Repository.Update(updated);
-                Repository.UpdateProjectFolderServerIdAndSynchronizationState(updated.ProjectFolderId, response.ProjectFolderId, SynchronizationState.All);
+                Repository.UpdateProjectFolderServerIdAndSynchronizationState(updated.ProjectFolderId, response.ProjectFolderId, SynchronizationState.Synchronized);
             }
 
             PostProcess(updated, response, original);

@@ -56,12 +56,12 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 Repository.Insert(updated);
                 // Runs after Insert so the new row's local ID exists before the server ID and full
                 // sync state are written.
-                Repository.UpdateProjectGlobalLabelDefinitionServerIdAndSynchronizationState(updated.ProjectGlobalLabelDefinitionId, response.ProjectGlobalLabelDefinitionId, SynchronizationState.All);
+                Repository.UpdateProjectGlobalLabelDefinitionServerIdAndSynchronizationState(updated.ProjectGlobalLabelDefinitionId, response.ProjectGlobalLabelDefinitionId, SynchronizationState.Synchronized);
             }
             else
             {
                 Repository.Update(updated);
-                Repository.UpdateProjectGlobalLabelDefinitionServerIdAndSynchronizationState(updated.ProjectGlobalLabelDefinitionId, response.ProjectGlobalLabelDefinitionId, SynchronizationState.All);
+                Repository.UpdateProjectGlobalLabelDefinitionServerIdAndSynchronizationState(updated.ProjectGlobalLabelDefinitionId, response.ProjectGlobalLabelDefinitionId, SynchronizationState.Synchronized);
             }
 
             PostProcess(updated, response, original);

@@ -1,6 +1,5 @@
 using Garvivik.Client.Logics.Procedures;
 using Garvivik.Client.Repositories;
-using Garvivik.Client.Repositories.Core;
 using Garvivik.Client.Repositories.Defaults;
 using Garvivik.Shared;
 using Garvivik.Shared.Responses.Synchronization;
@@ -70,7 +69,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
 
                 // Stores the server ID and marks the project AllShared once its root is set.
                 Repository.UpdateProjectServerIdAndSynchronizationState(updatedData.ProjectId, response.ProjectId,
-                    SynchronizationState.AllShared);
+                    SynchronizationState.Synchronized);
             }
         }
     }

@@ -81,12 +81,12 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 Repository.Insert(updated);
                 // Runs after Insert so the new row's local ProjectId exists before the server ID
                 // and full sync state are written.
-                Repository.UpdateProjectServerIdAndSynchronizationState(updated.ProjectId, response.ProjectId, SynchronizationState.All);
+                Repository.UpdateProjectServerIdAndSynchronizationState(updated.ProjectId, response.ProjectId, SynchronizationState.Synchronized);
             }
             else
             {
                 Repository.Update(updated);
-                Repository.UpdateProjectServerIdAndSynchronizationState(updated.ProjectId, response.ProjectId, SynchronizationState.All);
+                Repository.UpdateProjectServerIdAndSynchronizationState(updated.ProjectId, response.ProjectId, SynchronizationState.Synchronized);
             }
 
             PostProcess(updated, response, original);

@@ -70,12 +70,12 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 Repository.Insert(updated);
                 // Runs after Insert so the new row's local RoutineId exists before the server ID
                 // and full sync state are recorded.
-                Repository.UpdateRoutineServerIdAndSynchronizationState(updated.RoutineId, response.RoutineId, SynchronizationState.All);
+                Repository.UpdateRoutineServerIdAndSynchronizationState(updated.RoutineId, response.RoutineId, SynchronizationState.Synchronized);
             }
             else
             {
                 Repository.Update(updated);
-                Repository.UpdateRoutineServerIdAndSynchronizationState(updated.RoutineId, response.RoutineId, SynchronizationState.All);
+                Repository.UpdateRoutineServerIdAndSynchronizationState(updated.RoutineId, response.RoutineId, SynchronizationState.Synchronized);
             }
 
             PostProcess(updated, response, original);

@@ -5,7 +5,6 @@ using Garvivik.Client.Repositories;
 using Garvivik.Client.Repositories.Defaults;
 using Garvivik.Shared;
 using Garvivik.Shared.Collections.Generic;
-using Garvivik.Shared.Infrastructure;
 using Garvivik.Shared.Requests.Synchronization;
 
 namespace Garvivik.Client.Logics.Procedures.Sync

@@ -1,7 +1,5 @@
 using Garvivik.Client.Logics.Procedures;
 using Garvivik.Client.Repositories;
-using Garvivik.Client.Repositories.Core;
-using Garvivik.Client.Repositories.Entities;
 using Garvivik.Shared;
 using Garvivik.Shared.Responses.Synchronization;
 using Nito.AsyncEx.Synchronous;

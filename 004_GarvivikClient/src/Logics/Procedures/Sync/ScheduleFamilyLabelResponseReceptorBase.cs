@@ -2,13 +2,8 @@ using System.Linq;
 
 using JetBrains.Annotations;
 
-using Garvivik.App;
 using Garvivik.Client.Repositories;
-using Garvivik.Client.Repositories.QueryModel;
 using Garvivik.Shared;
-using Garvivik.Shared.Extensions;
-using Garvivik.Shared.QueryModel.Filters;
-using Garvivik.Shared.Resources;
 using Garvivik.Shared.Responses.Synchronization;
 
 namespace Garvivik.Client.Logics.Procedures.Sync
@@ -123,12 +118,12 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 // synchronized. The order matters, because the row must exist before its state is
                 // set.
                 Repository.Insert(data);
-                Repository.UpdateScheduleFamilyLabelServerIdAndSynchronizationState(data.ScheduleFamilyLabelId, response.ScheduleFamilyLabelId, SynchronizationState.All);
+                Repository.UpdateScheduleFamilyLabelServerIdAndSynchronizationState(data.ScheduleFamilyLabelId, response.ScheduleFamilyLabelId, SynchronizationState.Synchronized);
             }
             else
             {
                 Repository.Update(data);
-                Repository.UpdateScheduleFamilyLabelServerIdAndSynchronizationState(data.ScheduleFamilyLabelId, response.ScheduleFamilyLabelId, SynchronizationState.All);
+                Repository.UpdateScheduleFamilyLabelServerIdAndSynchronizationState(data.ScheduleFamilyLabelId, response.ScheduleFamilyLabelId, SynchronizationState.Synchronized);
             }
 
             PostProcess(data, response, originalData);

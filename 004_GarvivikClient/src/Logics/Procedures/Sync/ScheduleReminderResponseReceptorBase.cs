@@ -2,13 +2,8 @@ using System.Linq;
 
 using JetBrains.Annotations;
 
-using Garvivik.App;
 using Garvivik.Client.Repositories;
-using Garvivik.Client.Repositories.QueryModel;
 using Garvivik.Shared;
-using Garvivik.Shared.Extensions;
-using Garvivik.Shared.QueryModel.Filters;
-using Garvivik.Shared.Resources;
 using Garvivik.Shared.Responses.Synchronization;
 
 namespace Garvivik.Client.Logics.Procedures.Sync
@@ -88,12 +83,12 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 // Unlike schedules and labels, reminders have no secondary unique key to clear
                 // before the write.
                 Repository.Insert(data);
-                Repository.UpdateScheduleReminderServerIdAndSynchronizationState(data.ScheduleReminderId, response.ScheduleReminderId, SynchronizationState.All);
+                Repository.UpdateScheduleReminderServerIdAndSynchronizationState(data.ScheduleReminderId, response.ScheduleReminderId, SynchronizationState.Synchronized);
             }
             else
             {
                 Repository.Update(data);
-                Repository.UpdateScheduleReminderServerIdAndSynchronizationState(data.ScheduleReminderId, response.ScheduleReminderId, SynchronizationState.All);
+                Repository.UpdateScheduleReminderServerIdAndSynchronizationState(data.ScheduleReminderId, response.ScheduleReminderId, SynchronizationState.Synchronized);
             }
 
             PostProcess(data, response, originalData);

@@ -3,13 +3,8 @@ using System.Linq;
 
 using JetBrains.Annotations;
 
-using Garvivik.App;
 using Garvivik.Client.Repositories;
-using Garvivik.Client.Repositories.QueryModel;
 using Garvivik.Shared;
-using Garvivik.Shared.Extensions;
-using Garvivik.Shared.QueryModel.Filters;
-using Garvivik.Shared.Resources;
 using Garvivik.Shared.Responses.Synchronization;
 
 namespace Garvivik.Client.Logics.Procedures.Sync
@@ -129,12 +124,12 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 // The server ID and the fully synchronized state are written after the row exists,
                 // so the state update always targets a stored record.
                 Repository.Insert(data);
-                Repository.UpdateScheduleServerIdAndSynchronizationState(data.ScheduleId, response.ScheduleId, SynchronizationState.All);
+                Repository.UpdateScheduleServerIdAndSynchronizationState(data.ScheduleId, response.ScheduleId, SynchronizationState.Synchronized);
             }
             else
             {
                 Repository.Update(data);
-                Repository.UpdateScheduleServerIdAndSynchronizationState(data.ScheduleId, response.ScheduleId, SynchronizationState.All);
+                Repository.UpdateScheduleServerIdAndSynchronizationState(data.ScheduleId, response.ScheduleId, SynchronizationState.Synchronized);
             }
 
             // Post-processing runs only after a successful write and receives the original row,

@@ -2,13 +2,8 @@ using System.Linq;
 
 using JetBrains.Annotations;
 
-using Garvivik.App;
 using Garvivik.Client.Repositories;
-using Garvivik.Client.Repositories.QueryModel;
 using Garvivik.Shared;
-using Garvivik.Shared.Extensions;
-using Garvivik.Shared.QueryModel.Filters;
-using Garvivik.Shared.Resources;
 using Garvivik.Shared.Responses.Synchronization;
 
 namespace Garvivik.Client.Logics.Procedures.Sync
@@ -101,12 +96,12 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 Repository.Insert(data);
                 // The schedule ID serves as both the local and the server key of the sticker row
                 // when the synchronized state is written.
-                Repository.UpdateScheduleStampServerIdAndSynchronizationState(data.ScheduleId, response.ScheduleId, SynchronizationState.All);
+                Repository.UpdateScheduleStampServerIdAndSynchronizationState(data.ScheduleId, response.ScheduleId, SynchronizationState.Synchronized);
             }
             else
             {
                 Repository.Update(data);
-                Repository.UpdateScheduleStampServerIdAndSynchronizationState(data.ScheduleId, response.ScheduleId, SynchronizationState.All);
+                Repository.UpdateScheduleStampServerIdAndSynchronizationState(data.ScheduleId, response.ScheduleId, SynchronizationState.Synchronized);
             }
 
             PostProcess(data, response, originalData);

@@ -110,7 +110,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 Repository.UpdateScheduleTemplateLabelServerIdAndSynchronizationState(
                     updatedData.ScheduleTemplateLabelId,
                     response.ScheduleTemplateLabelId,
-                    SynchronizationState.ReceivedResponse | SynchronizationState.AppliedResponse | SynchronizationState.Finished);
+                    SynchronizationState.Synchronized);
             }
             else // データの更新。
             {
@@ -122,7 +122,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 Repository.UpdateScheduleTemplateLabelServerIdAndSynchronizationState(
                     updatedData.ScheduleTemplateLabelId,
                     response.ScheduleTemplateLabelId,
-                    SynchronizationState.ReceivedResponse | SynchronizationState.AppliedResponse | SynchronizationState.Finished);
+                    SynchronizationState.Synchronized);
             }
 
             // 更新データの更新後処理。

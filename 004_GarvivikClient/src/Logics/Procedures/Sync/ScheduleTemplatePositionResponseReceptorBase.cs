@@ -84,7 +84,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 Repository.UpdateScheduleTemplatePositionServerIdAndSynchronizationState(
                     updatedData.ScheduleTemplateId,
                     response.ScheduleTemplateId,
-                    SynchronizationState.ReceivedResponse | SynchronizationState.AppliedResponse | SynchronizationState.Finished);
+                    SynchronizationState.Synchronized);
             }
             else // データの更新。
             {
@@ -94,7 +94,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 Repository.UpdateScheduleTemplatePositionServerIdAndSynchronizationState(
                     updatedData.ScheduleTemplateId,
                     response.ScheduleTemplateId,
-                    SynchronizationState.ReceivedResponse | SynchronizationState.AppliedResponse | SynchronizationState.Finished);
+                    SynchronizationState.Synchronized);
             }
 
             // 更新データの更新後処理。

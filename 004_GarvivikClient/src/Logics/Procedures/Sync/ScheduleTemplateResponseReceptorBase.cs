@@ -2,13 +2,8 @@ using System.Linq;
 
 using JetBrains.Annotations;
 
-using Garvivik.App;
 using Garvivik.Client.Repositories;
-using Garvivik.Client.Repositories.QueryModel;
 using Garvivik.Shared;
-using Garvivik.Shared.Extensions;
-using Garvivik.Shared.QueryModel.Filters;
-using Garvivik.Shared.Resources;
 using Garvivik.Shared.Responses.Synchronization;
 
 namespace Garvivik.Client.Logics.Procedures.Sync
@@ -93,12 +88,12 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 // Templates have no secondary unique key, so the write goes ahead without clearing
                 // conflicting rows first.
                 Repository.Insert(data);
-                Repository.UpdateScheduleTemplateServerIdAndSynchronizationState(data.ScheduleTemplateId, response.ScheduleTemplateId, SynchronizationState.All);
+                Repository.UpdateScheduleTemplateServerIdAndSynchronizationState(data.ScheduleTemplateId, response.ScheduleTemplateId, SynchronizationState.Synchronized);
             }
             else
             {
                 Repository.Update(data);
-                Repository.UpdateScheduleTemplateServerIdAndSynchronizationState(data.ScheduleTemplateId, response.ScheduleTemplateId, SynchronizationState.All);
+                Repository.UpdateScheduleTemplateServerIdAndSynchronizationState(data.ScheduleTemplateId, response.ScheduleTemplateId, SynchronizationState.Synchronized);
             }
 
             PostProcess(data, response, originalData);

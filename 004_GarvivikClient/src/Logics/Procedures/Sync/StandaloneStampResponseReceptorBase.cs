@@ -77,7 +77,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 Repository.UpdateStandaloneStampServerIdAndSynchronizationState(
                     updatedData.StandaloneStampId,
                     response.StandaloneStampId,
-                    SynchronizationState.ReceivedResponse | SynchronizationState.AppliedResponse | SynchronizationState.Finished);
+                    SynchronizationState.Synchronized);
             }
             else // データの更新。
             {
@@ -87,7 +87,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 Repository.UpdateStandaloneStampServerIdAndSynchronizationState(
                     updatedData.StandaloneStampId,
                     response.StandaloneStampId,
-                    SynchronizationState.ReceivedResponse | SynchronizationState.AppliedResponse | SynchronizationState.Finished);
+                    SynchronizationState.Synchronized);
             }
 
             // 更新データの更新後処理。

@@ -89,7 +89,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 updatedData.RootTaskId = updatedData.TaskId;
                 Repository.Update(updatedData);
                 // Stores the server id again and marks the task synced after the extra update.
-                Repository.UpdateTaskServerIdAndSynchronizationState(updatedData.TaskId, response.TaskId, SynchronizationState.Completed);
+                Repository.UpdateTaskServerIdAndSynchronizationState(updatedData.TaskId, response.TaskId, SynchronizationState.Synchronized);
             }
         }
     }

@@ -146,7 +146,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 Repository.UpdateTaskServerIdAndSynchronizationState(
                     updatedData.TaskId,
                     response.TaskId,
-                    SynchronizationState.ReceivedResponse | SynchronizationState.AppliedResponse | SynchronizationState.Finished);
+                    SynchronizationState.Synchronized);
 
             }
             else // データの更新。
@@ -157,7 +157,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 Repository.UpdateTaskServerIdAndSynchronizationState(
                     updatedData.TaskId,
                     response.TaskId,
-                    SynchronizationState.ReceivedResponse | SynchronizationState.AppliedResponse | SynchronizationState.Finished);
+                    SynchronizationState.Synchronized);
             }
 
             // 更新データの更新後処理。

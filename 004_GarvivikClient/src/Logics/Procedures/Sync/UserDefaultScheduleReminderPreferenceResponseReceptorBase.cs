@@ -54,12 +54,12 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 Repository.Insert(updatedDataOrNull);
                 // The local id is passed next to the server id from the response, so the record is
                 // linked to its server id and marked Clear in one step after it is written.
-                Repository.UpdateUserDefaultScheduleReminderPreferenceServerIdAndSynchronizationState(updatedDataOrNull.UserDefaultScheduleReminderPreferenceId, response.UserDefaultScheduleReminderPreferenceId, SynchronizationState.Clear);
+                Repository.UpdateUserDefaultScheduleReminderPreferenceServerIdAndSynchronizationState(updatedDataOrNull.UserDefaultScheduleReminderPreferenceId, response.UserDefaultScheduleReminderPreferenceId, SynchronizationState.Synchronized);
             }
             else
             {
                 Repository.Update(updatedDataOrNull);
-                Repository.UpdateUserDefaultScheduleReminderPreferenceServerIdAndSynchronizationState(updatedDataOrNull.UserDefaultScheduleReminderPreferenceId, response.UserDefaultScheduleReminderPreferenceId, SynchronizationState.Clear);
+                Repository.UpdateUserDefaultScheduleReminderPreferenceServerIdAndSynchronizationState(updatedDataOrNull.UserDefaultScheduleReminderPreferenceId, response.UserDefaultScheduleReminderPreferenceId, SynchronizationState.Synchronized);
             }
 
             // 後処理

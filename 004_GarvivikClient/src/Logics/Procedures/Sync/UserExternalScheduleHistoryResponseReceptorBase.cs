@@ -64,12 +64,12 @@ namespace Garvivik.Client.Logics.Procedures.Sync
             {
                 Repository.Insert(updatedDataOrNull);
                 // Marking Clear after the write records that the local row now matches the server.
-                Repository.UpdateUserExternalScheduleHistoryServerIdAndSynchronizationState(updatedDataOrNull.UserExternalScheduleHistoryId, response.UserExternalScheduleHistoryId, SynchronizationState.Clear);
+                Repository.UpdateUserExternalScheduleHistoryServerIdAndSynchronizationState(updatedDataOrNull.UserExternalScheduleHistoryId, response.UserExternalScheduleHistoryId, SynchronizationState.Synchronized);
             }
             else
             {
                 Repository.Update(updatedDataOrNull);
-                Repository.UpdateUserExternalScheduleHistoryServerIdAndSynchronizationState(updatedDataOrNull.UserExternalScheduleHistoryId, response.UserExternalScheduleHistoryId, SynchronizationState.Clear);
+                Repository.UpdateUserExternalScheduleHistoryServerIdAndSynchronizationState(updatedDataOrNull.UserExternalScheduleHistoryId, response.UserExternalScheduleHistoryId, SynchronizationState.Synchronized);
             }
 
             // 後処理

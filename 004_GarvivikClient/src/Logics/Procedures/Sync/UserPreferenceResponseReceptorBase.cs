@@ -64,12 +64,12 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 Repository.Insert(updatedDataOrNull);
                 // Only the sync state is updated here, because this record has no separate server
                 // id to store.
-                Repository.UpdateUserPreferenceSynchronizationState(updatedDataOrNull.UserId, SynchronizationState.Clear);
+                Repository.UpdateUserPreferenceSynchronizationState(updatedDataOrNull.UserId, SynchronizationState.Synchronized);
             }
             else
             {
                 Repository.Update(updatedDataOrNull);
-                Repository.UpdateUserPreferenceSynchronizationState(updatedDataOrNull.UserId, SynchronizationState.Clear);
+                Repository.UpdateUserPreferenceSynchronizationState(updatedDataOrNull.UserId, SynchronizationState.Synchronized);
             }
 
             // 後処理

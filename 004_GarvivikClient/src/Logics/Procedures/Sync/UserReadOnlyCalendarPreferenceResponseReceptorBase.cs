@@ -59,12 +59,12 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 // The insert runs after the duplicate is deleted, so the two records never exist
                 // side by side.
                 Repository.Insert(updatedDataOrNull);
-                Repository.UpdateUserReadOnlyCalendarPreferenceServerIdAndSynchronizationState(updatedDataOrNull.UserReadOnlyCalendarPreferenceId, response.UserReadOnlyCalendarPreferenceId, SynchronizationState.Clear);
+                Repository.UpdateUserReadOnlyCalendarPreferenceServerIdAndSynchronizationState(updatedDataOrNull.UserReadOnlyCalendarPreferenceId, response.UserReadOnlyCalendarPreferenceId, SynchronizationState.Synchronized);
             }
             else
             {
                 Repository.Update(updatedDataOrNull);
-                Repository.UpdateUserReadOnlyCalendarPreferenceServerIdAndSynchronizationState(updatedDataOrNull.UserReadOnlyCalendarPreferenceId, response.UserReadOnlyCalendarPreferenceId, SynchronizationState.Clear);
+                Repository.UpdateUserReadOnlyCalendarPreferenceServerIdAndSynchronizationState(updatedDataOrNull.UserReadOnlyCalendarPreferenceId, response.UserReadOnlyCalendarPreferenceId, SynchronizationState.Synchronized);
             }
 
             // 後処理

@@ -69,12 +69,12 @@ namespace Garvivik.Client.Logics.Procedures.Sync
             if (originalData == null)
             {
                 Repository.Insert(updatedDataOrNull);
-                Repository.UpdateUserRoutineFamilyPreferenceServerIdAndSynchronizationState(updatedDataOrNull.UserRoutineFamilyPreferenceId, response.UserRoutineFamilyPreferenceId, SynchronizationState.Clear);
+                Repository.UpdateUserRoutineFamilyPreferenceServerIdAndSynchronizationState(updatedDataOrNull.UserRoutineFamilyPreferenceId, response.UserRoutineFamilyPreferenceId, SynchronizationState.Synchronized);
             }
             else
             {
                 Repository.Update(updatedDataOrNull);
-                Repository.UpdateUserRoutineFamilyPreferenceServerIdAndSynchronizationState(updatedDataOrNull.UserRoutineFamilyPreferenceId, response.UserRoutineFamilyPreferenceId, SynchronizationState.Clear);
+                Repository.UpdateUserRoutineFamilyPreferenceServerIdAndSynchronizationState(updatedDataOrNull.UserRoutineFamilyPreferenceId, response.UserRoutineFamilyPreferenceId, SynchronizationState.Synchronized);
             }
 
             // 後処理

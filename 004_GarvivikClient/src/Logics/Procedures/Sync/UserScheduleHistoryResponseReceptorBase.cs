@@ -73,12 +73,12 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 Repository.Insert(updatedDataOrNull);
                 // The server id is stored and the state set to Clear only after the row is
                 // written.
-                Repository.UpdateUserScheduleHistoryServerIdAndSynchronizationState(updatedDataOrNull.UserScheduleHistoryId, response.UserScheduleHistoryId, SynchronizationState.Clear);
+                Repository.UpdateUserScheduleHistoryServerIdAndSynchronizationState(updatedDataOrNull.UserScheduleHistoryId, response.UserScheduleHistoryId, SynchronizationState.Synchronized);
             }
             else
             {
                 Repository.Update(updatedDataOrNull);
-                Repository.UpdateUserScheduleHistoryServerIdAndSynchronizationState(updatedDataOrNull.UserScheduleHistoryId, response.UserScheduleHistoryId, SynchronizationState.Clear);
+                Repository.UpdateUserScheduleHistoryServerIdAndSynchronizationState(updatedDataOrNull.UserScheduleHistoryId, response.UserScheduleHistoryId, SynchronizationState.Synchronized);
             }
 
             // 後処理

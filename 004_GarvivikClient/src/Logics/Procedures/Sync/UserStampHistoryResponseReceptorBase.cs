@@ -58,12 +58,12 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 Repository.Insert(updatedData);
                 // Marking the row Ready along with the server id records it as matching the
                 // server.
-                Repository.UpdateUserStampHistoryServerIdAndSynchronizationState(updatedData.UserStampHistoryId, response.UserStampHistoryId, SynchronizationState.Ready);
+                Repository.UpdateUserStampHistoryServerIdAndSynchronizationState(updatedData.UserStampHistoryId, response.UserStampHistoryId, SynchronizationState.Synchronized);
             }
             else
             {
                 Repository.Update(updatedData);
-                Repository.UpdateUserStampHistoryServerIdAndSynchronizationState(updatedData.UserStampHistoryId, response.UserStampHistoryId, SynchronizationState.Ready);
+                Repository.UpdateUserStampHistoryServerIdAndSynchronizationState(updatedData.UserStampHistoryId, response.UserStampHistoryId, SynchronizationState.Synchronized);
             }
             PostProcess(updatedData, response, originalData);
             return updatedData;

@@ -61,12 +61,12 @@ namespace Garvivik.Client.Logics.Procedures.Sync
             {
                 Repository.Insert(updatedData);
                 // Setting Ready with the server id marks the stored row as synchronized.
-                Repository.UpdateUserStampSetPositionServerIdAndSynchronizationState(updatedData.UserStampSetPositionId, response.UserStampSetPositionId, SynchronizationState.Ready);
+                Repository.UpdateUserStampSetPositionServerIdAndSynchronizationState(updatedData.UserStampSetPositionId, response.UserStampSetPositionId, SynchronizationState.Synchronized);
             }
             else
             {
                 Repository.Update(updatedData);
-                Repository.UpdateUserStampSetPositionServerIdAndSynchronizationState(updatedData.UserStampSetPositionId, response.UserStampSetPositionId, SynchronizationState.Ready);
+                Repository.UpdateUserStampSetPositionServerIdAndSynchronizationState(updatedData.UserStampSetPositionId, response.UserStampSetPositionId, SynchronizationState.Synchronized);
             }
             PostProcess(updatedData, response, originalData);
             return updatedData;

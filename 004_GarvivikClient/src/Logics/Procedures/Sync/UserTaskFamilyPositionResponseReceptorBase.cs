@@ -86,12 +86,12 @@ namespace Garvivik.Client.Logics.Procedures.Sync
             {
                 Repository.Insert(updatedData);
                 // The row is marked Ready together with its server id once it is written.
-                Repository.UpdateUserTaskFamilyPositionServerIdAndSynchronizationState(updatedData.UserTaskFamilyPositionId, response.UserTaskFamilyPositionId, SynchronizationState.Ready);
+                Repository.UpdateUserTaskFamilyPositionServerIdAndSynchronizationState(updatedData.UserTaskFamilyPositionId, response.UserTaskFamilyPositionId, SynchronizationState.Synchronized);
             }
             else
             {
                 Repository.Update(updatedData);
-                Repository.UpdateUserTaskFamilyPositionServerIdAndSynchronizationState(updatedData.UserTaskFamilyPositionId, response.UserTaskFamilyPositionId, SynchronizationState.Ready);
+                Repository.UpdateUserTaskFamilyPositionServerIdAndSynchronizationState(updatedData.UserTaskFamilyPositionId, response.UserTaskFamilyPositionId, SynchronizationState.Synchronized);
             }
             PostProcess(updatedData, response, originalData);
             return updatedData;

@@ -70,12 +70,12 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 Repository.Insert(updatedData);
                 // Writing the server id and Ready after Insert ties the new local row to the
                 // server record.
-                Repository.UpdateUserTaskPreferenceServerIdAndSynchronizationState(updatedData.UserTaskPreferenceId, response.UserTaskPreferenceId, SynchronizationState.Ready);
+                Repository.UpdateUserTaskPreferenceServerIdAndSynchronizationState(updatedData.UserTaskPreferenceId, response.UserTaskPreferenceId, SynchronizationState.Synchronized);
             }
             else
             {
                 Repository.Update(updatedData);
-                Repository.UpdateUserTaskPreferenceServerIdAndSynchronizationState(updatedData.UserTaskPreferenceId, response.UserTaskPreferenceId, SynchronizationState.Ready);
+                Repository.UpdateUserTaskPreferenceServerIdAndSynchronizationState(updatedData.UserTaskPreferenceId, response.UserTaskPreferenceId, SynchronizationState.Synchronized);
             }
             PostProcess(updatedData, response, originalData);
             return updatedData;

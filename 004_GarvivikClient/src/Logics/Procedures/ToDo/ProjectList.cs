@@ -319,7 +319,7 @@ namespace Garvivik.Client.Logics.Procedures.ToDo
         {
             // Plans with the unlimited feature skip the limit; otherwise the count must stay below
             // the maximum, so at the maximum no new project is allowed.
-            if (GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.UnlimitedProjectLabel)) return true;
+            if (GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.ProjectLabels)) return true;
             return UserLimitations.MaxProjectCount > currentNormalProjectCount;
         }
 

@@ -35,7 +35,7 @@ namespace Garvivik.Client.Logics.Procedures.ToDo
         /// </summary>
         public bool CanCreateNew(int currentNormalProjectCount)
         {
-            if (GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.ManyProjects))
+            if (GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.NumberOfProjects))
             {
                 return true;
             }

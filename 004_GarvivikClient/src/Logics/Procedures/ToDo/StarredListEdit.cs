@@ -1,6 +1,5 @@
 using Garvivik.Client.Repositories;
 using Garvivik.Shared;
-using Garvivik.Shared.Preferences;
 
 namespace Garvivik.Client.Logics.Procedures.ToDo
 {

@@ -223,7 +223,7 @@ namespace Garvivik.Client.Logics.Procedures.User
                 ClientCreatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(response.ClientCreatedAt),
                 ClientUpdatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(response.ClientUpdatedAt),
                 ClientDeletedAt = null,
-                SynchronizationState = (int)SynchronizationState.Unused
+                SynchronizationState = (int)SynchronizationState.NotAdded
             });
 
             // Settings carry over from the old preference when it exists; each field falls back to
@@ -241,7 +241,7 @@ namespace Garvivik.Client.Logics.Procedures.User
                 ClientCreatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(response.ClientCreatedAt),
                 ClientUpdatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(response.ClientUpdatedAt),
                 ClientDeletedAt = null,
-                SynchronizationState = (int)SynchronizationState.Unused
+                SynchronizationState = (int)SynchronizationState.NotAdded
             });
         }
     }
