@@ -14,7 +14,7 @@ namespace Garvivik.Shared.Logics
         {
         }
 
-        protected override IEnumerable<(UserDate? date, RepeatCount count)> EnumerateDatesCore(IRoutineFinishSettings finishSettings)
+        protected override IEnumerable<(UserDate? Date, RepeatCount Count)> EnumerateDatesCore(IRoutineFinishSettings finishSettings)
         {
             var count = new RepeatCount(1);
             while (true)

@@ -33,7 +33,7 @@ namespace Garvivik.Shared.Logics
             _dayOfWeek = TypedRepeatSettings.DayOfWeek.ToDayOfWeek();
         }
 
-        protected override IEnumerable<(UserDate? date, RepeatCount count)> EnumerateDatesCore(IRoutineFinishSettings finishSettings)
+        protected override IEnumerable<(UserDate? Date, RepeatCount Count)> EnumerateDatesCore(IRoutineFinishSettings finishSettings)
         {
             if (!StartMonth.HasValue) yield break;
             var sm = StartMonth.Value;

@@ -18,6 +18,7 @@ namespace Garvivik.Shared.Logics
 
         protected RepeatSettingsBase(int repeatInterval)
         {
+            // Zero is allowed and means no gap, that is, repeat every period.
             if (repeatInterval < 0)
             {
                 throw new ArgumentOutOfRangeException(nameof(repeatInterval));

@@ -5,6 +5,9 @@ using System.Linq;
 
 namespace Garvivik.Shared.Logics
 {
+    /// <summary>
+    /// Produces the dates of a repeat set up by WeeklyRepeatSettings.
+    /// </summary>
     public class WeeklyRoutineDateProvider : RoutineDateProviderBase<WeeklyRepeatSettings>
     {
         UserDate? _mondayInFirstWeek = null;

@@ -2,6 +2,9 @@ using System.Collections.Generic;
 
 namespace Garvivik.Shared.Logics
 {
+    /// <summary>
+    /// Produces the dates of a repeat set up by YearlyRepeatSettings.
+    /// </summary>
     public class YearlyRoutineDateProvider : RoutineDateProviderBase<YearlyRepeatSettings>
     {
         bool _isStartMonthCalculated = false;

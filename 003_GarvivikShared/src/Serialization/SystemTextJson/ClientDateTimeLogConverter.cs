@@ -15,4 +15,9 @@ public class ClientDateTimeLogConverter : JsonConverter<JstClientDateTime>
         // Log converters only write, so any attempt to read through one fails here.
         throw new NotSupportedException();
     }
+
+    public override void Write(Utf8JsonWriter writer, JstClientDateTime value, JsonSerializerOptions options)
+    {
+        writer.WriteStringValue(value.ToString(Serializer.LogFormats.JstDateTime));
+    }
 }

@@ -13,6 +13,24 @@ public partial class DeserializeStringEnumConverterFactory : JsonConverterFactor
     /// </summary>
     private static readonly ConcurrentDictionary<JsonSerializerOptions, JsonSerializerOptions> _optionsCache = new();
 
+    public override bool CanConvert(Type typeToConvert) => typeToConvert.IsEnum;
+
+    public override JsonConverter CreateConverter(Type typeToConvert, JsonSerializerOptions options)
+        => (JsonConverter)Activator.CreateInstance(typeof(Converter<>).MakeGenericType(typeToConvert));
+
+    /// <summary>
+    /// The caller's options less this factory, so enums fall back to the default handling.
+    /// </summary>
+    private static JsonSerializerOptions RemoveThisConverterFactory(JsonSerializerOptions options)
+        => _optionsCache.GetOrAdd(options, o =>
+        {
+            var derived = new JsonSerializerOptions(o);
+            for (var i = derived.Converters.Count - 1; i >= 0; i--)
+                if (derived.Converters[i] is DeserializeStringEnumConverterFactory)
+                    derived.Converters.RemoveAt(i);
+            return derived;
+        });
+
     private class Converter<T> : JsonConverter<T> where T : struct, Enum
     {
         public override T Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)

@@ -15,4 +15,10 @@ public class DeviceNameLogConverter : JsonConverter<DeviceName>
         // Reading through a log converter is never supported.
         throw new NotSupportedException();
     }
+
+    public override void Write(Utf8JsonWriter writer, DeviceName value, JsonSerializerOptions options)
+    {
+        // Only the model name is written; the name the user gave the device stays out of logs.
+        writer.WriteStringValue(value.ToString());
+    }
 }

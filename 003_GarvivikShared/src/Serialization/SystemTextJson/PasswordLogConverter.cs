@@ -14,4 +14,10 @@ public class PasswordLogConverter : JsonConverter<Password>
         // Reading through a log converter is never supported.
         throw new NotSupportedException();
     }
+
+    public override void Write(Utf8JsonWriter writer, Password value, JsonSerializerOptions options)
+    {
+        // Only a hash of the password is written, never the password itself.
+        writer.WriteStringValue(value.ToString());
+    }
 }

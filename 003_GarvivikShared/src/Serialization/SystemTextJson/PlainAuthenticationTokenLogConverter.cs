@@ -15,4 +15,10 @@ public class PlainAuthenticationTokenLogConverter : JsonConverter<PlainAuthentic
         // Reading through a log converter is never supported.
         throw new NotSupportedException();
     }
+
+    public override void Write(Utf8JsonWriter writer, PlainAuthenticationToken value, JsonSerializerOptions options)
+    {
+        // Only a hash of the token is written, never the token itself.
+        writer.WriteStringValue(value.ToString());
+    }
 }

@@ -15,4 +15,9 @@ public class ServerDateTimeLogConverter : JsonConverter<JstServerDateTime>
         // Log converters only write, so any attempt to read through one fails here.
         throw new NotSupportedException();
     }
+
+    public override void Write(Utf8JsonWriter writer, JstServerDateTime value, JsonSerializerOptions options)
+    {
+        writer.WriteStringValue(value.ToString(Serializer.LogFormats.JstDateTime));
+    }
 }

@@ -15,4 +15,9 @@ public class UserDateLogConverter : JsonConverter<UserDate>
         // Reading through a log converter is never supported.
         throw new NotSupportedException();
     }
+
+    public override void Write(Utf8JsonWriter writer, UserDate value, JsonSerializerOptions options)
+    {
+        writer.WriteStringValue(value.ToString(Serializer.LogFormats.Date));
+    }
 }

@@ -13,5 +13,10 @@ namespace Garvivik.Shared.Serialization.SystemTextJson
         {
             throw new NotSupportedException();
         }
+
+        public override void Write(Utf8JsonWriter writer, UserDateTime value, JsonSerializerOptions options)
+        {
+            writer.WriteStringValue(value.ToString(Serializer.LogFormats.UserDateTime));
+        }
     }
 }

@@ -15,4 +15,9 @@ public class UserTimeLogConverter : JsonConverter<UserTime>
         // Reading through a log converter is never supported.
         throw new NotSupportedException();
     }
+
+    public override void Write(Utf8JsonWriter writer, UserTime value, JsonSerializerOptions options)
+    {
+        writer.WriteStringValue(value.ToString());
+    }
 }

@@ -1,9 +1,0 @@
-namespace Garvivik.Shared.Logics
-{
-    /// <summary>
-    /// Produces dates for MonthlyDayOfWeekRepeatSettings repeats.
-    /// </summary>
-    public class MonthlyDayOfWeekRoutineDateProvider : RoutineDateProviderBase<MonthlyDayOfWeekRepeatSettings>
-	{
-	}
-}

@@ -1,5 +1,0 @@
-namespace Garvivik.Shared.Logics;
-
-public partial class MonthlyDayRoutineDateProvider : RoutineDateProviderBase<MonthlyDayRepeatSettings>
-{
-}
