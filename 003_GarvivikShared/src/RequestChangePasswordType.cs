@@ -10,5 +10,10 @@ namespace Garvivik.Shared
     {
         Notification = 0,
         Alert = 1,
+
+        /// <summary>
+        /// The fallback when a directive names a type this version does not know.
+        /// </summary>
+        Prohibited = 2,
     }
 }

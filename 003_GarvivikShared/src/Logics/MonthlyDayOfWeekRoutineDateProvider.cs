@@ -75,7 +75,7 @@ namespace Garvivik.Shared.Logics
 
         private UserDate? GetDateInMonth(UserMonth targetMonth)
         {
-            var wd = new UserDate(targetMonth.Year, targetMonth.Month, 1).DayOfWeek;
+            var wd = new UserDate(targetMonth.Year, targetMonth.Month, (byte)1).DayOfWeek;
             // Day of the first matching weekday: with the 1st a Wednesday and Monday wanted, 1 - 3
             // + 1 = -1, plus 7 gives the 6th.
             var date = (int)this._dayOfWeek - (int)wd + 1;

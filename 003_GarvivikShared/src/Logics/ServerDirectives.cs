@@ -112,9 +112,9 @@ namespace Garvivik.Shared.Logics
 
         public static GenericNotificationServerDirectiveDefinition Parse(string[] args)
         {
-            // An unknown level is treated as Error. Two arguments are required, and the message is
+            // An unknown level is treated as Critical. Two arguments are required, and the message is
             // Base64-encoded UTF-8.
-            var level = Enum.TryParse(args[0], out NotificationLevel x) ? x : NotificationLevel.Error;
+            var level = Enum.TryParse(args[0], out NotificationLevel x) ? x : NotificationLevel.Critical;
             var message = Encoding.UTF8.GetString(Convert.FromBase64String(args[1]));
             return new GenericNotificationServerDirectiveDefinition(level, message);
         }

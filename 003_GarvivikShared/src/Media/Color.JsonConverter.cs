@@ -8,7 +8,7 @@ namespace Garvivik.Shared.Media
         /// <summary>
         /// Reads and writes Color as a "#AARRGGBB" string.
         /// </summary>
-        private class ColorJsonConverter : JsonConverter
+        internal class ColorJsonConverter : JsonConverter
         {
             #region Converter
 

@@ -36,6 +36,36 @@ namespace Garvivik.Shared.Media
 
         #endregion
 
+        #region Constructors
+
+        /// <summary>
+        /// Takes the packed ARGB value as it is, alpha in the top byte.
+        /// </summary>
+        public Color(UIntColor value)
+        {
+            Value = value;
+        }
+
+        /// <summary>
+        /// The same packing held in an int, as stored records keep it.
+        /// </summary>
+        public Color(int value) : this(unchecked((UIntColor)value))
+        {
+        }
+
+        public Color(byte r, byte g, byte b, byte a) : this(((UIntColor)a << 0x18) | ((UIntColor)r << 0x10) | ((UIntColor)g << 8) | b)
+        {
+        }
+
+        /// <summary>
+        /// Without an alpha the color is fully opaque.
+        /// </summary>
+        public Color(byte r, byte g, byte b) : this(r, g, b, 0xFF)
+        {
+        }
+
+        #endregion
+
         #region Methods
 
         /// <summary>
@@ -48,6 +78,11 @@ namespace Garvivik.Shared.Media
             // Keeps R, G and B and replaces only the alpha byte.
             return new Color(R, G, B, value);
         }
+
+        /// <summary>
+        /// The packed ARGB value as an int, the inverse of the int constructor.
+        /// </summary>
+        public int ToInt32() => unchecked((int)Value);
 
         public override string ToString()
         {

@@ -157,5 +157,10 @@ namespace Garvivik.Shared.Media
             new Color(0x9017C9),
             new Color(0xE015DE),
         };
+
+        /// <summary>
+        /// A color id is the index of its color in the standard palette.
+        /// </summary>
+        public static Color ToColor(this int colorId) => StandardColors[colorId];
     }
 }
