@@ -30,6 +30,39 @@ namespace JetBrains.Annotations
 
 
    /// <summary>
+   /// Indicates that the value of the marked element could be <c>null</c> sometimes, so a check
+   /// for <c>null</c> is needed before use.
+   /// </summary>
+   [AttributeUsage(AttributeTargets.Method | AttributeTargets.Parameter | AttributeTargets.Property |
+      AttributeTargets.Delegate | AttributeTargets.Field | AttributeTargets.Event | AttributeTargets.Class |
+      AttributeTargets.Interface | AttributeTargets.GenericParameter)]
+   public sealed class CanBeNullAttribute : Attribute
+   {
+   }
+
+
+   /// <summary>
+   /// An entity marked with this attribute is expected to be a collection, an array or a task
+   /// whose items or result may be <c>null</c>.
+   /// </summary>
+   [AttributeUsage(AttributeTargets.Method | AttributeTargets.Parameter | AttributeTargets.Property |
+      AttributeTargets.Delegate | AttributeTargets.Field)]
+   public sealed class ItemCanBeNullAttribute : Attribute
+   {
+   }
+
+
+   /// <summary>
+   /// Marks a publicly available API that stays in use even where nothing in the code base
+   /// calls it.
+   /// </summary>
+   [AttributeUsage(AttributeTargets.All, Inherited = false)]
+   public sealed class PublicAPIAttribute : Attribute
+   {
+   }
+
+
+   /// <summary>
    /// Marks a parameter that receives the name of one of the caller's parameters.
    /// </summary>
    [AttributeUsage(AttributeTargets.Parameter)]
