@@ -1,10 +1,12 @@
 using System;
+using System.Linq;
 using Garvivik.Shared;
 using Garvivik.Shared.Media;
 using Garvivik.Shared.Requests;
 using Garvivik.Shared.Requests.Synchronization;
 using Garvivik.Shared.Responses.Synchronization;
 using Garvivik.Shared.Serialization;
+using Garvivik.Shared.Serialization.Lz4;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -63,26 +65,36 @@ namespace Garvivik.Tests.Shared
             Assert.Throws<JsonSerializationException>(() => Serializer.Deserialize<ScheduleResponse>("{\"ClientCreatedAt\":null}"));
         }
 
+        /// <summary>
+        /// A sync pack is a SyncRequest as JSON wrapped by Lz4Helper; a property that was not
+        /// sent must stay apart from one sent as null, or the server would clear values.
+        /// </summary>
         [Fact]
-        public void RequestPropertiesKeepUnsentApartFromNull()
+        public void SyncPackKeepsUnsentApartFromNull()
         {
-            var sent = new UserClientRequest
+            var schedule = new ScheduleRequest
             {
-                UserClientId = new UserClientId(3),
-                OS = new RequestProperty<string>(null),
-                AppVersion = new RequestProperty<string>("4.0.1"),
+                ScheduleId = new ScheduleId(11),
+                StartsAt = new RequestProperty<UserDateTime>(new UserDateTime(2026, 12, 24, 18)),
+                Color = new RequestProperty<Color?>(KnownColors.White),
+                AttachmentFileSetId = new RequestProperty<AttachmentFileSetId?>(null),
+                ClientUpdatedAt = new JstClientDateTime(2026, 12, 13),
             };
+            var pack = Lz4Helper.Compress(Serializer.Serialize(new SyncRequest { Schedules = new[] { schedule } }));
 
-            var json = Serializer.Serialize(sent);
-            var tree = JObject.Parse(json);
-            Assert.False(tree.ContainsKey("DeviceName"));
-            Assert.Equal(JTokenType.Null, tree["OS"].Type);
+            var json = Lz4Helper.DecompressToString(pack);
+            var sent = (JObject)JObject.Parse(json)["Schedules"][0];
+            Assert.False(sent.ContainsKey("Title"));
+            Assert.Equal(JTokenType.Null, sent["AttachmentFileSetId"].Type);
 
-            var back = Serializer.Deserialize<UserClientRequest>(json);
-            Assert.False(back.DeviceName.HasValue);
-            Assert.True(back.OS.HasValue);
-            Assert.Null(back.OS.Value);
-            Assert.Equal("4.0.1", back.AppVersion.Value);
+            var back = Serializer.Deserialize<SyncRequest>(json).Schedules.Single();
+            Assert.Equal(schedule.ScheduleId, back.ScheduleId);
+            Assert.False(back.Title.HasValue);
+            Assert.True(back.AttachmentFileSetId.HasValue);
+            Assert.Null(back.AttachmentFileSetId.Value);
+            Assert.Equal(schedule.StartsAt, back.StartsAt);
+            Assert.Equal(schedule.Color, back.Color);
+            Assert.Equal(schedule.ClientUpdatedAt, back.ClientUpdatedAt);
         }
 
         [Fact]
