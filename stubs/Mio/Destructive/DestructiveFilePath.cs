@@ -1,0 +1,51 @@
+// Stand-in for Mio.Destructive.DestructiveFilePath of the Mio path library (not served here): a
+// file path with the members that write, move or delete the file.
+using System;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Mio.Destructive
+{
+    public class DestructiveFilePath : FilePath
+    {
+        public DestructiveFilePath(string path) : base(path)
+        {
+        }
+
+        public new DestructiveDirectoryPath Parent => base.Parent.AsDestructive();
+
+        /// <summary>Deletes the file; a missing file is not an error.</summary>
+        public void Delete() => File.Delete(FullName);
+
+        /// <summary>Replaces the file's content with bytes, creating the directory when missing.</summary>
+        public async Task WriteAsync(byte[] bytes, CancellationToken cancellationToken = default)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(FullName));
+            await File.WriteAllBytesAsync(FullName, bytes, cancellationToken).ConfigureAwait(false);
+        }
+
+        /// <summary>Replaces the file's content with bytes, creating the directory when missing.</summary>
+        public void Write(byte[] bytes)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(FullName));
+            File.WriteAllBytes(FullName, bytes);
+        }
+
+        /// <summary>The whole content of the file.</summary>
+        public Task<byte[]> ReadContentsAsync(CancellationToken cancellationToken = default)
+            => File.ReadAllBytesAsync(FullName, cancellationToken);
+
+        /// <summary>Opens the file for writing, created or emptied.</summary>
+        public FileStream OpenWrite(FileShare share, int bufferSize, FileOptions options)
+            => new FileStream(FullName, FileMode.Create, FileAccess.Write, share, bufferSize, options);
+
+        /// <summary>Moves the file to destination (replacing it).</summary>
+        public DestructiveFilePath MoveTo(DestructiveFilePath destination)
+        {
+            if (destination == null) throw new ArgumentNullException(nameof(destination));
+            File.Move(FullName, destination.FullName, true);
+            return destination;
+        }
+    }
+}
