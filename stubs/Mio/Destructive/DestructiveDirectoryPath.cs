@@ -41,25 +41,5 @@ namespace Mio.Destructive
                 Directory.Delete(directory, true);
             }
         }
-
-        /// <summary>Like DeleteEntries, but an entry that cannot be deleted is skipped.</summary>
-        public void DeleteEntriesSafely()
-        {
-            if (!Directory.Exists(FullName)) return;
-            foreach (var entry in Directory.EnumerateFileSystemEntries(FullName))
-            {
-                try
-                {
-                    if (Directory.Exists(entry)) Directory.Delete(entry, true);
-                    else File.Delete(entry);
-                }
-                catch (IOException)
-                {
-                }
-                catch (UnauthorizedAccessException)
-                {
-                }
-            }
-        }
     }
 }

@@ -13,8 +13,6 @@ namespace Mio.Destructive
         {
         }
 
-        public new DestructiveDirectoryPath Parent => base.Parent.AsDestructive();
-
         /// <summary>Deletes the file; a missing file is not an error.</summary>
         public void Delete() => File.Delete(FullName);
 
@@ -36,8 +34,15 @@ namespace Mio.Destructive
         public Task<byte[]> ReadContentsAsync(CancellationToken cancellationToken = default)
             => File.ReadAllBytesAsync(FullName, cancellationToken);
 
-        /// <summary>Opens the file for writing, created or emptied.</summary>
+        /// <summary>Appends text to the file, creating it when missing.</summary>
+        public void Append(string text) => File.AppendAllText(FullName, text);
+
+        /// <summary>Opens the file for writing from its start, creating it when missing (an existing file is not emptied).</summary>
         public FileStream OpenWrite(FileShare share, int bufferSize, FileOptions options)
+            => new FileStream(FullName, FileMode.OpenOrCreate, FileAccess.Write, share, bufferSize, options);
+
+        /// <summary>Creates the file, or empties an existing one, and opens it for writing.</summary>
+        public FileStream Create(FileShare share, int bufferSize, FileOptions options)
             => new FileStream(FullName, FileMode.Create, FileAccess.Write, share, bufferSize, options);
 
         /// <summary>Moves the file to destination (replacing it).</summary>
