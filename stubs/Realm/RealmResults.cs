@@ -56,7 +56,7 @@ namespace Realms
         {
             var result = _snapshot != null
                 ? (IReadOnlyList<T>)_snapshot()
-                : new EnumerableQuery<T>(RealmQueryProvider.Bind(Expression)).ToList();
+                : RealmQueryCompiler.Run<IEnumerable<T>>(Expression).ToList();
             _lastResult = result;
             return result;
         }
@@ -69,8 +69,6 @@ namespace Realms
         private static readonly MethodInfo _createQuery = typeof(RealmQueryProvider)
             .GetMethod(nameof(CreateQueryOf), BindingFlags.NonPublic | BindingFlags.Static);
 
-        private static readonly IQueryProvider _linqToObjects = new EnumerableQuery<object>(Array.Empty<object>());
-
         public IQueryable<TElement> CreateQuery<TElement>(Expression expression) => new RealmResults<TElement>(expression);
 
         public IQueryable CreateQuery(Expression expression)
@@ -81,23 +79,10 @@ namespace Realms
             return (IQueryable)_createQuery.MakeGenericMethod(elementType).Invoke(null, new object[] { expression });
         }
 
-        public TResult Execute<TResult>(Expression expression) => _linqToObjects.Execute<TResult>(Bind(expression));
+        public TResult Execute<TResult>(Expression expression) => RealmQueryCompiler.Run<TResult>(expression);
 
-        public object Execute(Expression expression) => _linqToObjects.Execute(Bind(expression));
+        public object Execute(Expression expression) => RealmQueryCompiler.Run(expression);
 
         private static IQueryable CreateQueryOf<TElement>(Expression expression) => new RealmResults<TElement>(expression);
-
-        /// <summary>Replaces each query root by the current objects of its class.</summary>
-        internal static Expression Bind(Expression expression) => new RootBinder().Visit(expression);
-
-        private sealed class RootBinder : ExpressionVisitor
-        {
-            protected override Expression VisitConstant(ConstantExpression node)
-            {
-                return node.Value is IRealmQueryRoot root
-                    ? Expression.Constant(root.CurrentObjects(), node.Type)
-                    : node;
-            }
-        }
     }
 }
