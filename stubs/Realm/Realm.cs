@@ -37,13 +37,6 @@ namespace Realms
             return _store.GetTable<T>().Find(primaryKey);
         }
 
-        /// <summary>The object with this primary key, or null.</summary>
-        public T Find<T>(string primaryKey) where T : RealmObject
-        {
-            ThrowIfDisposed();
-            return _store.GetTable<T>().Find(primaryKey);
-        }
-
         /// <summary>
         /// Stores the object (inside a write transaction). Without update an existing primary key
         /// throws; with update the stored object takes the new values and is returned.
