@@ -38,7 +38,7 @@ namespace Garvivik.Shared.Logics
         this._dayOfWeek = this.TypedRepeatSettings.DayOfWeek.ToDayOfWeek();
         }
 
-        protected override IEnumerable<(UserDate? date, RepeatCount count)> EnumerateDatesCore(IRoutineFinishSettings finishSettings)
+        protected override IEnumerable<(UserDate? Date, RepeatCount Count)> EnumerateDatesCore(IRoutineFinishSettings finishSettings)
         {
             if (!StartMonth.HasValue) yield break;
             var sm = StartMonth.Value;
@@ -75,7 +75,7 @@ namespace Garvivik.Shared.Logics
 
         private UserDate? GetDateInMonth(UserMonth targetMonth)
         {
-            var wd = new UserDate(targetMonth.Year, targetMonth.Month, 1).DayOfWeek;
+            var wd = new UserDate(targetMonth.Year, targetMonth.Month, (byte)1).DayOfWeek;
             // Day of the first matching weekday: with the 1st a Wednesday and Monday wanted, 1 - 3
             // + 1 = -1, plus 7 gives the 6th.
             var date = (int)this._dayOfWeek - (int)wd + 1;
