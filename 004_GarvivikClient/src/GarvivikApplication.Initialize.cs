@@ -224,13 +224,13 @@ namespace Garvivik.Client
                     await RunSafelyAsync(() => outboundSynchronizer.ClosePreviousSessionIfNeededAsync(cancellationToken)).ConfigureAwait(false);
                     if (cancellationToken.IsCancellationRequested) return;
 
-                    await RunSafelyAsync(() => inboundSynchronizer.RunAsync(InboundSyncType.Differential, true, cancellationToken)).ConfigureAwait(false);
+                    await RunSafelyAsync(() => inboundSynchronizer.RunAsync(InboundSyncType.Startup, true, cancellationToken)).ConfigureAwait(false);
                     if (cancellationToken.IsCancellationRequested) return;
 
                     IOutboundSynchronizationResult outboundResult = null;
                     await RunSafelyAsync(async () =>
                     {
-                        outboundResult = await outboundSynchronizer.RunAsync(OutboundSyncType.Differential, false, cancellationToken);
+                        outboundResult = await outboundSynchronizer.RunAsync(OutboundSyncType.Startup, false, cancellationToken);
                     }).ConfigureAwait(false);
                     if (cancellationToken.IsCancellationRequested) return;
 
@@ -384,7 +384,7 @@ namespace Garvivik.Client
                                 LogInfo("Outbound 同期による全取得を行います。");
 
                                 IOutboundSynchronizationResult outboundSyncResult = await new OutboundSynchronizer(authenticationProvider)
-                                    .RunAsync(OutboundSyncType.Full, false)
+                                    .RunAsync(OutboundSyncType.BeforeStartup, false)
                                     .ConfigureAwait(false);
                                 if (outboundSyncResult.IsSucceeded)
                                 {

@@ -1,5 +1,6 @@
 using System.Collections.Immutable;
 using Garvivik.Client.Logics.Domains.Calendar;
+using Garvivik.Shared;
 
 namespace Garvivik.Client.Logics
 {

@@ -11,8 +11,8 @@ namespace Garvivik.Client.Repositories
     {
         IReadOnlyList<CalendarLabelDataBundle> GetCalendarLabelDefinitions(ClientCalendarSetId calendarSetId);
         IReadOnlyList<CalendarLabelDataBundle> GetCalendarLabelDefinitions(IEnumerable<CalendarData> calendars, ClientCalendarSetId calendarSetId);
-        IReadOnlyList<(ExternalCalendarData, CalendarSetItemData)> GetExternalCalendars(ClientCalendarSetId calendarSetId, ExternalCalendarType externalCalendarType);
-        IReadOnlyList<(ProjectData, CalendarSetItemData)> GetProjects(ClientCalendarSetId calendarSetId);
+        IReadOnlyList<(ExternalCalendarData Data, CalendarSetItemData ItemData)> GetExternalCalendars(ClientCalendarSetId calendarSetId, ExternalCalendarType externalCalendarType);
+        IReadOnlyList<(ProjectData Data, CalendarSetItemData ItemData)> GetProjects(ClientCalendarSetId calendarSetId);
         /// <summary>
         /// The item id is one of four id kinds and must match itemType.
         /// </summary>

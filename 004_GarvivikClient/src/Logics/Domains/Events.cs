@@ -1,6 +1,7 @@
 using System.Collections.Immutable;
 using Garvivik.Client.Logics.Domains.Stamp;
 using Garvivik.Client.Logics.Procedures.Attachment;
+using Garvivik.Shared;
 
 namespace Garvivik.Client.Logics.Domains
 {

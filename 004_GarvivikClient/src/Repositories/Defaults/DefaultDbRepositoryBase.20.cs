@@ -7,7 +7,6 @@ using System.Reactive.Subjects;
 using System.Reflection;
 using Garvivik.Client.Repositories;
 using Garvivik.Shared;
-using Mio.Immutable;
 using Realms;
 
 namespace Garvivik.Client.Repositories.Defaults

@@ -8,20 +8,6 @@ namespace Garvivik.Client.Repositories.Defaults
 {
     internal abstract partial class DefaultDbRepositoryBase
     {
-        #region OrderBy method
-
-        /// <summary>
-        /// Picks the two-parameter overloads, without a comparer, for building the order
-        /// expression.
-        /// </summary>
-        private static readonly MethodInfo _queryableOrderBy =
-            typeof(Queryable).GetMethods().Single(m => m.Name == nameof(Queryable.OrderBy) && m.GetParameters().Length == 2);
-
-        private static readonly MethodInfo _queryableOrderByDescending =
-            typeof(Queryable).GetMethods().Single(m => m.Name == nameof(Queryable.OrderByDescending) && m.GetParameters().Length == 2);
-
-        #endregion
-
         #region Deleted At Check
 
         //-------------------------------------

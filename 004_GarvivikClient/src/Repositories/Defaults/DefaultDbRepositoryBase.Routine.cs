@@ -8,7 +8,6 @@ using Garvivik.Shared.Linq;
 using Garvivik.Shared.Media;
 using Realms;
 using JetBrains.Annotations;
-using static Garvivik.Client.Repositories.Defaults.DefaultDbRepositoryBase.OrderMode;
 
 namespace Garvivik.Client.Repositories.Defaults
 {
@@ -115,7 +114,7 @@ namespace Garvivik.Client.Repositories.Defaults
         protected IEnumerable<RoutineTaskData> EnumerateRoutineTaskData(
             Expression<Func<RoutineTaskRealmObjectV1, bool>>? filter = null,
             Expression<Func<RoutineTaskRealmObjectV1, object>>? orderBy = null,
-            OrderMode orderMode = Ascending,
+            OrderMode orderMode = OrderMode.Ascending,
             bool ignoreDeleted = true)
         {
             using var pb = ProfilerSession?.Profile(nameof(EnumerateRoutineTaskData), ProfilerCategory.RealmRawAccess);
@@ -129,7 +128,7 @@ namespace Garvivik.Client.Repositories.Defaults
             ClientProjectId projectId,
             Expression<Func<RoutineTaskRealmObjectV1, bool>>? filter = null,
             Expression<Func<RoutineTaskRealmObjectV1, object>>? orderBy = null,
-            OrderMode orderMode = Ascending)
+            OrderMode orderMode = OrderMode.Ascending)
         {
             using var pb = ProfilerSession?.Profile(nameof(EnumerateRoutineTaskDataByProjectId), ProfilerCategory.RealmRawAccess);
             pb?.SetDescription($"{nameof(projectId)}={projectId}, filter={filter?.Body.Describe()}, orderBy={orderBy?.Body.Describe()}");

@@ -17,7 +17,7 @@ namespace Garvivik.Client.Repositories.Defaults {
         }
 
         /// <inheritdoc />
-        TRealmObject? IInboundSyncRepository.FindRealmObjectOrNull<TRealmObject>(long primaryId) {
+        TRealmObject IInboundSyncRepository.FindRealmObjectOrNull<TRealmObject>(long primaryId) {
             // The explicit interface member forwards to the base lookup, so callers reach it only
             // through IInboundSyncRepository. It returns null when no record of that type has the
             // given primary key.

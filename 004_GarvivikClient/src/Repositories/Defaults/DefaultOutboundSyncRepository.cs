@@ -1396,7 +1396,7 @@ namespace Garvivik.Client.Repositories.Defaults
         /// projectLabelDefinitionId can be null, so the lookup can match a label that has no
         /// project label definition.
         /// </summary>
-        TaskFamilyLabelData? IOutboundSyncRepositoryImpl.GetTaskFamilyLabelDataByTaskFamilyTypeAndTaskFamilyIdAndLabelTypeAndProjectLabelDefinitionIdOrNull(TaskFamilyType taskFamilyType, AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId> taskFamilyId, ProjectLabelType labelType, ClientProjectGlobalLabelDefinitionId? projectLabelDefinitionId, bool ignoreDeleted)
+        TaskFamilyLabelData? IOutboundSyncRepositoryImpl.GetTaskFamilyLabelDataByTaskFamilyTypeAndTaskFamilyIdAndLabelTypeAndProjectLabelDefinitionIdOrNull(TaskFamilyType taskFamilyType, AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId> taskFamilyId, ProjectLabelType labelType, ClientProjectGlobalLabelDefinitionId projectLabelDefinitionId, bool ignoreDeleted)
         {
             return GetTaskFamilyLabelDataByTaskFamilyTypeAndTaskFamilyIdAndLabelTypeAndProjectLabelDefinitionIdOrNull(taskFamilyType, taskFamilyId, labelType, projectLabelDefinitionId, ignoreDeleted);
         }

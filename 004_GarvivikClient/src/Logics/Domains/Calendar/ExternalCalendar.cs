@@ -162,7 +162,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
     public interface IStampSchedule : IGarvivikSchedule, ISchedule, ICalendarItem
     {
-        Stamp.Stamp Stamp { get; }
+        Stamp Stamp { get; }
     }
 
     /// <summary>

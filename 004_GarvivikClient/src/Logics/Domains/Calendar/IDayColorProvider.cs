@@ -1,4 +1,5 @@
 using Garvivik.Shared.Media;
+using Garvivik.Shared;
 
 namespace Garvivik.Client.Logics.Domains.Calendar
 {

@@ -7,6 +7,14 @@ using Garvivik.Shared;
 namespace Garvivik.Client.Logics.Domains.Calendar
 {
     /// <summary>
+    /// How a schedule edit is saved: <see cref="SimpleScheduleSave"/> or
+    /// <see cref="SelectableScheduleSave"/>.
+    /// </summary>
+    public interface IScheduleSave
+    {
+    }
+
+    /// <summary>
     /// Runs one save action off the calling thread. Any exception is logged and turned into a
     /// failed result instead of being thrown.
     /// </summary>

@@ -7,6 +7,7 @@ using Garvivik.Client.Diagnostics;
 using Garvivik.Client.Logics.Domains.Stamp;
 using Garvivik.Client.Logics.Procedures.Attachment;
 using Garvivik.Client.Repositories;
+using Garvivik.Shared;
 
 namespace Garvivik.Client.Logics.Domains.Calendar
 {

@@ -5,7 +5,6 @@ using Garvivik.Client.Logics.Domains.Stamp;
 using Garvivik.Client.Logics.Domains.Theme;
 using Garvivik.Client.Logics.Procedures.Miscellaneous;
 using Mio;
-using static Mio.PathUtils;
 using System.Threading.Tasks;
 using Kist;
 

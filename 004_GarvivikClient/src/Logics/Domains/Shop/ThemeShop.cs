@@ -112,7 +112,7 @@ namespace Garvivik.Client.Logics.Domains.Shop {
 
             var client = new ThemeShopClient();
 
-            var bundle = await client.GetItemsOrNullAsync(BaseDirectory.Value, ThemeShopType.Sales);
+            var bundle = await client.GetItemsOrNullAsync(BaseDirectory.Value, ThemeShopType.Default);
             // A null bundle means the shop could not be fetched; the cleared lists stay empty.
             if (bundle == null) {
                 _state.Value = ThemeShopState.Offline;

@@ -44,7 +44,7 @@ namespace Garvivik.Client.Logics.Domains.Shop
 
     public class ThemeShopClient
     {
-        public async Task<ThemeShopItemsBundle?> GetItemsOrNullAsync(DirectoryPath baseDirectory, ThemeShopType shopType = ThemeShopType.Normal)
+        public async Task<ThemeShopItemsBundle?> GetItemsOrNullAsync(DirectoryPath baseDirectory, ThemeShopType shopType = ThemeShopType.Default)
         {
             var commerce = new GarvivikApiClient(GarvivikApplication.Current.UserContext).Commerce;
             try

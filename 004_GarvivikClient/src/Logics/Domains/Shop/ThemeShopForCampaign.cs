@@ -38,7 +38,7 @@ namespace Garvivik.Client.Logics.Domains.Shop
             _items.Value = Array.Empty<ThemeShopFreeItem>();
 
             var shopClient = new ThemeShopClient();
-            var optionalItems = await shopClient.GetItemsOrNullAsync(BaseDirectory.Value, ThemeShopType.Campaign);
+            var optionalItems = await shopClient.GetItemsOrNullAsync(BaseDirectory.Value, ThemeShopType.Default);
             if (optionalItems == null)
             {
                 _state.Value = ThemeShopState.Offline;

@@ -20,6 +20,13 @@ namespace Garvivik.Client.Logics.Domains.ToDo
 
         public abstract IEqualityComparer<TKey> KeyComparer { get; }
 
+        /// <summary>
+        /// The listed items grouped by key; null until Initialize.
+        /// </summary>
+        public IndexedLookupBase<TKey, ITaskListItem> Items { get; private set; }
+
+        protected abstract IndexedLookupBase<TKey, ITaskListItem> GetInitialData();
+
         public void Initialize()
         {
             Items = GetInitialData();

@@ -9,7 +9,6 @@ using Garvivik.Shared;
 using Garvivik.Shared.Media;
 using Mio;
 using JetBrains.Annotations;
-using Mio.Shared;
 
 namespace Garvivik.Client.Logics.Domains.ToDo
 {

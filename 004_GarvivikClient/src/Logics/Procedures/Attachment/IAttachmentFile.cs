@@ -1,8 +1,6 @@
 using Garvivik.Client.Repositories;
 using Garvivik.Shared;
 using JetBrains.Annotations;
-using Mio.IO;
-using static Mio.PathUtils;
 using System.Threading.Tasks;
 using Kist;
 

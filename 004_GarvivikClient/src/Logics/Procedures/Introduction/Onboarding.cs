@@ -71,7 +71,7 @@ namespace Garvivik.Client.Logics.Procedures.Introduction
                 var response = await api.Commerce.GetAvailableThemeShopsAsync(new GetAvailableThemeShopsRequest())
                     .ConfigureAwait(false);
 
-                return response.AvailableShops.Contains(ThemeShopType.PresentShop);
+                return response.AvailableShops.Contains(ThemeShopType.FirstRunPresent);
             }
             catch (Exception e)
             {

@@ -34,7 +34,7 @@ namespace Garvivik.Client.Logics.Procedures.Miscellaneous
 					await GarvivikApplication.Current.CreateUserClientEdit().RenewIfNeeded().ConfigureAwait(false);
 					// The inbound sync ignores the usual range limit, so data outside the normal
 					// sync range is also fetched.
-					await new InboundSynchronizer().RunAsync(InboundSyncType.Normal, ignoresRangeConstraint: true).ConfigureAwait(false);	//抽出足りない分追加
+					await new InboundSynchronizer().RunAsync(InboundSyncType.Manual, ignoresRangeConstraint: true).ConfigureAwait(false);	//抽出足りない分追加
 				}
 
 				var client = new GarvivikApiClient(userContext);

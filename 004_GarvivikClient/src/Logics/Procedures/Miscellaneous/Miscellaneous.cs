@@ -26,7 +26,7 @@ namespace Garvivik.Client.Logics.Procedures.Miscellaneous
                 var response = await api.Commerce.GetAvailableThemeShopsAsync(new GetAvailableThemeShopsRequest());
 
                 // True only when the server lists the present shop among the available shops.
-                return LogicResult.Success(response.AvailableShops.Contains(ThemeShopType.PresentShop));
+                return LogicResult.Success(response.AvailableShops.Contains(ThemeShopType.FirstRunPresent));
             }
             catch (Exception e)
             {

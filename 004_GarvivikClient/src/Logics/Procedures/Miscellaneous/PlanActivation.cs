@@ -33,7 +33,7 @@ namespace Garvivik.Client.Logics.Procedures.Miscellaneous
                 }
 
                 // A forced outbound sync pushes the project changes and plan state to the server.
-                var result = await new OutboundSynchronizer(null).RunAsync(OutboundSyncType.OnPlanActivation, forced: true);
+                var result = await new OutboundSynchronizer(null).RunAsync(OutboundSyncType.PurchasePlan, forced: true);
                 await result.UpdateStatesAsync(OutboundResultCategory.PreferenceStorage | OutboundResultCategory.UserContext);
                 // Calendar data is rebuilt after the sync so it matches the new plan.
                 await GarvivikApplication.Current.Calendar.ResetAllAsync();

@@ -125,7 +125,7 @@ namespace Garvivik.Client.Logics.Procedures.Miscellaneous
                 var synchronizer = new OutboundSynchronizer(null);
                 // The outbound sync runs after RestrictProjects, so the restricted flags just
                 // written locally are pushed to the server before the calendar is recalculated.
-                var result = await synchronizer.RunAsync(Shared.OutboundSyncType.SpecFeatureChangingForPassthrough, isUserOperation: true);
+                var result = await synchronizer.RunAsync(Shared.OutboundSyncType.DowngradePremiumToBasic, isUserOperation: true);
                 await result.UpdateStatesAsync(OutboundResultCategory.PreferenceStorage | OutboundResultCategory.UserContext);
 
                 // 再計算を実行

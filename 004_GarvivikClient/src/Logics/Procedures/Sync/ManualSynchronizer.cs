@@ -14,7 +14,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
         /// <summary>
         /// Flags combine: a full scan, marked as manual. Only full scan is handled here.
         /// </summary>
-        const InboundSyncType inboundSyncType = InboundSyncType.FullScan|InboundSyncType.Manual;
+        const InboundSyncType inboundSyncType = InboundSyncType.Manual;
         public Task<bool> RunAsync(CancellationToken cancellationToken) {
             return Task.Run(async () => {
                 try {

@@ -4,7 +4,6 @@ using Garvivik.Client.Repositories.Defaults;
 using Garvivik.Shared;
 using Garvivik.Shared.Requests.Synchronization;
 using JetBrains.Annotations;
-using Mio.Collections;
 
 namespace Garvivik.Client.Logics.Procedures.Sync
 {

@@ -97,7 +97,7 @@ namespace Garvivik.Client.Logics.Procedures.User
                 var authenticationProvider = new AdHocUserAuthenticationProvider(userId.Value, userClientId.Value, response.UserClient.ClientAuthenticationToken);
                 // Pending local changes are pushed with the new client's token; a failure is
                 // turned into an exception so the catch block cleans up.
-                IOutboundSynchronizationResult result = await new OutboundSynchronizer(authenticationProvider).RunAsync(OutboundSyncType.AppNew);
+                IOutboundSynchronizationResult result = await new OutboundSynchronizer(authenticationProvider).RunAsync(OutboundSyncType.CreateUser);
                 if (!result.IsSucceeded)
                 {
                     throw new InvalidOperationException("Outbound 同期に失敗しました。", result.Exception);
@@ -172,7 +172,7 @@ namespace Garvivik.Client.Logics.Procedures.User
 
                 // サーバに未送信の更新を行う
                 var authenticationProvider = new AdHocUserAuthenticationProvider(userId.Value, userClientId.Value, res.UserClient.ClientAuthenticationToken);
-                IOutboundSynchronizationResult result = await new OutboundSynchronizer(authenticationProvider).RunAsync(OutboundSyncType.AppStart);
+                IOutboundSynchronizationResult result = await new OutboundSynchronizer(authenticationProvider).RunAsync(OutboundSyncType.Login);
                 if (!result.IsSucceeded)
                 {
                     throw new InvalidOperationException("Outbound 同期に失敗しました。", result.Exception);
