@@ -33,9 +33,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientAnomalyRoutineId left, ClientAnomalyRoutineId right)
@@ -99,9 +102,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientAnomalyRoutineReminderId left, ClientAnomalyRoutineReminderId right)
@@ -165,9 +171,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientAttachmentFileId left, ClientAttachmentFileId right)
@@ -231,9 +240,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientAttachmentFileSetId left, ClientAttachmentFileSetId right)
@@ -297,9 +309,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientCalendarId left, ClientCalendarId right)
@@ -363,9 +378,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientCalendarLabelDefinitionId left, ClientCalendarLabelDefinitionId right)
@@ -429,9 +447,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientCalendarSetId left, ClientCalendarSetId right)
@@ -495,9 +516,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientCalendarSetItemId left, ClientCalendarSetItemId right)
@@ -561,9 +585,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientCalendarSetItemPositionId left, ClientCalendarSetItemPositionId right)
@@ -627,9 +654,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientDailyReminderPreferenceId left, ClientDailyReminderPreferenceId right)
@@ -693,9 +723,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientDiaryId left, ClientDiaryId right)
@@ -759,9 +792,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientDiarybookId left, ClientDiarybookId right)
@@ -825,9 +861,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientExternalCalendarId left, ClientExternalCalendarId right)
@@ -891,9 +930,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientNoteFolderId left, ClientNoteFolderId right)
@@ -957,9 +999,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientNoteId left, ClientNoteId right)
@@ -1023,9 +1068,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientNotebookId left, ClientNotebookId right)
@@ -1089,9 +1137,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientProjectFolderId left, ClientProjectFolderId right)
@@ -1155,9 +1206,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientProjectGlobalLabelDefinitionId left, ClientProjectGlobalLabelDefinitionId right)
@@ -1221,9 +1275,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientProjectId left, ClientProjectId right)
@@ -1287,9 +1344,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientRoutineId left, ClientRoutineId right)
@@ -1353,9 +1413,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientRoutineReminderId left, ClientRoutineReminderId right)
@@ -1419,9 +1482,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientRoutineTaskStatusId left, ClientRoutineTaskStatusId right)
@@ -1485,9 +1551,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientScheduleFamilyLabelId left, ClientScheduleFamilyLabelId right)
@@ -1551,9 +1620,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientScheduleId left, ClientScheduleId right)
@@ -1617,9 +1689,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientScheduleReminderId left, ClientScheduleReminderId right)
@@ -1683,9 +1758,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientScheduleTemplateId left, ClientScheduleTemplateId right)
@@ -1749,9 +1827,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientScheduleTemplateLabelId left, ClientScheduleTemplateLabelId right)
@@ -1815,9 +1896,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientScheduleTemplateReminderId left, ClientScheduleTemplateReminderId right)
@@ -1881,9 +1965,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientStandaloneStampId left, ClientStandaloneStampId right)
@@ -1947,9 +2034,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientTaskFamilyLabelId left, ClientTaskFamilyLabelId right)
@@ -2013,9 +2103,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientTaskId left, ClientTaskId right)
@@ -2079,9 +2172,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientTaskReminderId left, ClientTaskReminderId right)
@@ -2145,9 +2241,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientUserAttachmentFilePreferenceId left, ClientUserAttachmentFilePreferenceId right)
@@ -2211,9 +2310,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientUserClientWidgetCountMetricsId left, ClientUserClientWidgetCountMetricsId right)
@@ -2277,9 +2379,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientUserDefaultAllDayReminderPreferenceId left, ClientUserDefaultAllDayReminderPreferenceId right)
@@ -2343,9 +2448,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientUserDefaultCalendarLabelDefinitionPreferenceId left, ClientUserDefaultCalendarLabelDefinitionPreferenceId right)
@@ -2409,9 +2517,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientUserDefaultScheduleReminderPreferenceId left, ClientUserDefaultScheduleReminderPreferenceId right)
@@ -2475,9 +2586,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientUserExternalScheduleHistoryId left, ClientUserExternalScheduleHistoryId right)
@@ -2541,9 +2655,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientUserPlanStatusId left, ClientUserPlanStatusId right)
@@ -2607,9 +2724,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientUserReadOnlyCalendarPreferenceId left, ClientUserReadOnlyCalendarPreferenceId right)
@@ -2673,9 +2793,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientUserRoutineFamilyPreferenceId left, ClientUserRoutineFamilyPreferenceId right)
@@ -2739,9 +2862,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientUserScheduleHistoryId left, ClientUserScheduleHistoryId right)
@@ -2805,9 +2931,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientUserSpecialObjectReferenceId left, ClientUserSpecialObjectReferenceId right)
@@ -2871,9 +3000,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientUserStampHistoryId left, ClientUserStampHistoryId right)
@@ -2937,9 +3069,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientUserStampSetPositionId left, ClientUserStampSetPositionId right)
@@ -3003,9 +3138,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientUserStampSetStatusId left, ClientUserStampSetStatusId right)
@@ -3069,9 +3207,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientUserTaskFamilyPositionId left, ClientUserTaskFamilyPositionId right)
@@ -3135,9 +3276,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientUserTaskPreferenceId left, ClientUserTaskPreferenceId right)
@@ -3201,9 +3345,12 @@ namespace Garvivik.Client
         {
             return id._value;
         }
-        long IObjectId<long>.UnsafeGetValue()
+        /// <summary>
+        /// The same value, read from the id itself.
+        /// </summary>
+        public long UnsafeGetValue()
         {
-            return UnsafeGetValue(this);
+            return _value;
         }
 
         public static bool operator ==(ClientUserThemeStatusId left, ClientUserThemeStatusId right)

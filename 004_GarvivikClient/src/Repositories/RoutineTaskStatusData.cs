@@ -16,7 +16,7 @@ namespace Garvivik.Client.Repositories
         [NotNull] public Garvivik.Shared.TaskStatus Status { get; set; }
         [NotNull] public Garvivik.Shared.JstClientDateTime StatusChangedAt { get; set; }
 
-        public override string ToString() => $"{nameof(RoutineTaskStatus)}({string.Join(", ", RoutineTaskStatusId)})";
+        public override string ToString() => $"RoutineTaskStatus({string.Join(", ", RoutineTaskStatusId)})";
 
         /// <summary>
         /// MemberwiseClone copies fields one level deep, so reference-typed values stay shared

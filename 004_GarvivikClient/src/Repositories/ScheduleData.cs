@@ -32,7 +32,7 @@ namespace Garvivik.Client.Repositories
         /// Only ScheduleId is printed, so two schedules with the same id print identically even if
         /// their other fields differ.
         /// </summary>
-        public override string ToString() => $"{nameof(Schedule)}({string.Join(", ", ScheduleId)})";
+        public override string ToString() => $"Schedule({string.Join(", ", ScheduleId)})";
 
         /// <summary>
         /// The copy shares any reference-typed members, such as the Title string, with the

@@ -19,7 +19,7 @@ namespace Garvivik.Client.Repositories
         [NotNull] public ClientCalendarLabelDefinitionId CalendarLabelDefinitionId { get; set; }
         [NotNull] public bool IsActive { get; set; }
 
-        public override string ToString() => $"{nameof(ScheduleFamilyLabel)}({string.Join(", ", ScheduleFamilyLabelId)})";
+        public override string ToString() => $"ScheduleFamilyLabel({string.Join(", ", ScheduleFamilyLabelId)})";
 
         public ScheduleFamilyLabelData ShallowClone() => (ScheduleFamilyLabelData)MemberwiseClone();
     }

@@ -16,7 +16,7 @@ namespace Garvivik.Client.Repositories
         /// <summary>
         /// Only the reminder id is printed, not the schedule it belongs to.
         /// </summary>
-        public override string ToString() => $"{nameof(ScheduleReminder)}({string.Join(", ", ScheduleReminderId)})";
+        public override string ToString() => $"ScheduleReminder({string.Join(", ", ScheduleReminderId)})";
 
         public ScheduleReminderData ShallowClone() => (ScheduleReminderData)MemberwiseClone();
     }

@@ -20,7 +20,7 @@ namespace Garvivik.Client.Repositories
         [NotNull] public float PositionY { get; set; }
         [NotNull] public JstClientDateTime PlacedAt { get; set; }
 
-        public override string ToString() => $"{nameof(ScheduleStamp)}({string.Join(", ", ScheduleId)})";
+        public override string ToString() => $"ScheduleStamp({string.Join(", ", ScheduleId)})";
 
         public ScheduleStampData ShallowClone() => (ScheduleStampData)MemberwiseClone();
     }

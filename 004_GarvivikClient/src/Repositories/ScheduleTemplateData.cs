@@ -29,7 +29,7 @@ namespace Garvivik.Client.Repositories
         public string Comment { get; set; }
         public string Location { get; set; }
 
-        public override string ToString() => $"{nameof(ScheduleTemplate)}({string.Join(", ", ScheduleTemplateId)})";
+        public override string ToString() => $"ScheduleTemplate({string.Join(", ", ScheduleTemplateId)})";
 
         public ScheduleTemplateData ShallowClone() => (ScheduleTemplateData)MemberwiseClone();
     }

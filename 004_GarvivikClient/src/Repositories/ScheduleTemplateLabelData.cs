@@ -13,7 +13,7 @@ namespace Garvivik.Client.Repositories
         [NotNull] public ClientCalendarLabelDefinitionId CalendarLabelDefinitionId { get; set; }
         [NotNull] public bool IsActive { get; set; }
 
-        public override string ToString() => $"{nameof(ScheduleTemplateLabel)}({string.Join(", ", ScheduleTemplateLabelId)})";
+        public override string ToString() => $"ScheduleTemplateLabel({string.Join(", ", ScheduleTemplateLabelId)})";
 
         public ScheduleTemplateLabelData ShallowClone() => (ScheduleTemplateLabelData)MemberwiseClone();
     }

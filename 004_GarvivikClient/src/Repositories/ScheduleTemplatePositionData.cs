@@ -14,7 +14,7 @@ namespace Garvivik.Client.Repositories
         /// </summary>
         [NotNull] public int Position { get; set; }
 
-        public override string ToString() => $"{nameof(ScheduleTemplatePosition)}({string.Join(", ", ScheduleTemplateId)})";
+        public override string ToString() => $"ScheduleTemplatePosition({string.Join(", ", ScheduleTemplateId)})";
 
         public ScheduleTemplatePositionData ShallowClone() => (ScheduleTemplatePositionData)MemberwiseClone();
     }

@@ -13,7 +13,7 @@ namespace Garvivik.Client.Repositories
         [NotNull] public ClientScheduleTemplateId ScheduleTemplateId { get; set; }
         [NotNull] public MarginMinutes MarginMinutes { get; set; }
 
-        public override string ToString() => $"{nameof(ScheduleTemplateReminder)}({string.Join(", ", ScheduleTemplateReminderId)})";
+        public override string ToString() => $"ScheduleTemplateReminder({string.Join(", ", ScheduleTemplateReminderId)})";
 
         public ScheduleTemplateReminderData ShallowClone() => (ScheduleTemplateReminderData)MemberwiseClone();
     }

@@ -19,7 +19,7 @@ namespace Garvivik.Client.Repositories
         [NotNull] public float PositionY { get; set; }
         [NotNull] public JstClientDateTime PlacedAt { get; set; }
 
-        public override string ToString() => $"{nameof(StandaloneStamp)}({string.Join(", ", StandaloneStampId)})";
+        public override string ToString() => $"StandaloneStamp({string.Join(", ", StandaloneStampId)})";
 
         public StandaloneStampData ShallowClone() => (StandaloneStampData)MemberwiseClone();
     }

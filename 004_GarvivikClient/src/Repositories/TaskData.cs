@@ -42,7 +42,7 @@ namespace Garvivik.Client.Repositories
         /// nameof(Task) resolves to whatever Task type is in scope here; only the name text is
         /// printed.
         /// </summary>
-        public override string ToString() => $"{nameof(Task)}({string.Join(", ", TaskId)})";
+        public override string ToString() => $"Task({string.Join(", ", TaskId)})";
 
         public TaskData ShallowClone() => (TaskData)MemberwiseClone();
     }

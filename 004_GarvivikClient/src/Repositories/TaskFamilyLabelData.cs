@@ -19,7 +19,7 @@ namespace Garvivik.Client.Repositories
         [NotNull] public ClientProjectGlobalLabelDefinitionId ProjectLabelDefinitionId { get; set; }
         [NotNull] public bool IsActive { get; set; }
 
-        public override string ToString() => $"{nameof(TaskFamilyLabel)}({string.Join(", ", TaskFamilyLabelId)})";
+        public override string ToString() => $"TaskFamilyLabel({string.Join(", ", TaskFamilyLabelId)})";
 
         public TaskFamilyLabelData ShallowClone() => (TaskFamilyLabelData)MemberwiseClone();
     }

@@ -14,7 +14,7 @@ namespace Garvivik.Client.Repositories
         [NotNull] public TaskReminderType TaskReminderType { get; set; }
         [NotNull] public MarginMinutes MarginMinutes { get; set; }
 
-        public override string ToString() => $"{nameof(TaskReminder)}({string.Join(", ", TaskReminderId)})";
+        public override string ToString() => $"TaskReminder({string.Join(", ", TaskReminderId)})";
 
         public TaskReminderData ShallowClone() => (TaskReminderData)MemberwiseClone();
     }

@@ -13,7 +13,7 @@ namespace Garvivik.Client.Repositories
         [NotNull] public ClientAttachmentFileId AttachmentFileId { get; set; }
         [NotNull] public string AdditionalInformationKey { get; set; }
 
-        public override string ToString() => $"{nameof(UserAttachmentFilePreference)}({string.Join(", ", UserAttachmentFilePreferenceId)})";
+        public override string ToString() => $"UserAttachmentFilePreference({string.Join(", ", UserAttachmentFilePreferenceId)})";
 
         public UserAttachmentFilePreferenceData ShallowClone() => (UserAttachmentFilePreferenceData)MemberwiseClone();
     }

@@ -41,6 +41,6 @@ namespace Garvivik.Client.Repositories
         /// <summary>
         /// Prints only UserClientId, which may be unset, so the label may show an empty id.
         /// </summary>
-        public override string ToString() => $"{nameof(UserClient)}({string.Join(", ", UserClientId)})";
+        public override string ToString() => $"UserClient({string.Join(", ", UserClientId)})";
     }
 }

@@ -15,6 +15,6 @@ namespace Garvivik.Client.Repositories
         [NotNull] public RegistrationType RegistrationType { get; set; }
         [NotNull] public bool IsAdHidden { get; set; }
 
-        public override string ToString() => $"{nameof(User)}({string.Join(", ", UserId)})";
+        public override string ToString() => $"User({string.Join(", ", UserId)})";
     }
 }

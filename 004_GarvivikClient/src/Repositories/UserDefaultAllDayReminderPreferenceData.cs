@@ -12,7 +12,7 @@ namespace Garvivik.Client.Repositories
         [NotNull] public UserId UserId { get; set; }
         [NotNull] public MarginMinutes MarginMinutes { get; set; }
 
-        public override string ToString() => $"{nameof(UserDefaultAllDayReminderPreference)}({string.Join(", ", UserDefaultAllDayReminderPreferenceId)})";
+        public override string ToString() => $"UserDefaultAllDayReminderPreference({string.Join(", ", UserDefaultAllDayReminderPreferenceId)})";
 
         public UserDefaultAllDayReminderPreferenceData ShallowClone() => (UserDefaultAllDayReminderPreferenceData)MemberwiseClone();
     }

@@ -14,7 +14,7 @@ namespace Garvivik.Client.Repositories
         [NotNull] public ClientCalendarLabelDefinitionId CalendarLabelDefinitionId { get; set; }
         [NotNull] public bool IsActive { get; set; }
 
-        public override string ToString() => $"{nameof(UserDefaultCalendarLabelDefinitionPreference)}({string.Join(", ", UserDefaultCalendarLabelDefinitionPreferenceId)})";
+        public override string ToString() => $"UserDefaultCalendarLabelDefinitionPreference({string.Join(", ", UserDefaultCalendarLabelDefinitionPreferenceId)})";
 
         public UserDefaultCalendarLabelDefinitionPreferenceData ShallowClone() => (UserDefaultCalendarLabelDefinitionPreferenceData)MemberwiseClone();
     }

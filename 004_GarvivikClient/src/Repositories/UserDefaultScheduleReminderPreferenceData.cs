@@ -12,7 +12,7 @@ namespace Garvivik.Client.Repositories
         [NotNull] public UserId UserId { get; set; }
         [NotNull] public MarginMinutes MarginMinutes { get; set; }
 
-        public override string ToString() => $"{nameof(UserDefaultScheduleReminderPreference)}({string.Join(", ", UserDefaultScheduleReminderPreferenceId)})";
+        public override string ToString() => $"UserDefaultScheduleReminderPreference({string.Join(", ", UserDefaultScheduleReminderPreferenceId)})";
 
         public UserDefaultScheduleReminderPreferenceData ShallowClone() => (UserDefaultScheduleReminderPreferenceData)MemberwiseClone();
     }

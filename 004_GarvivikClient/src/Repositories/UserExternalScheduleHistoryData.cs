@@ -15,7 +15,7 @@ namespace Garvivik.Client.Repositories
         [NotNull] public ClientExternalCalendarId ExternalCalendarId { get; set; }
         [NotNull] public string ScheduleIdentifier { get; set; }
 
-        public override string ToString() => $"{nameof(UserExternalScheduleHistory)}({string.Join(", ", UserExternalScheduleHistoryId)})";
+        public override string ToString() => $"UserExternalScheduleHistory({string.Join(", ", UserExternalScheduleHistoryId)})";
 
         public UserExternalScheduleHistoryData ShallowClone() => (UserExternalScheduleHistoryData)MemberwiseClone();
     }

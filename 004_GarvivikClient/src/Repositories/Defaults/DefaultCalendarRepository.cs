@@ -20,7 +20,7 @@ namespace Garvivik.Client.Repositories.Defaults
         /// returns.
         /// </summary>
         public IReadOnlyList<CalendarLabelDataBundle> GetCalendarLabelDefinitions(ClientCalendarSetId calendarSetId)
-            => GetCalendarLabelDefinitions(EnumerateCalendarData(OrderMode: OrderMode.Ascending, TrackChanges: true), calendarSetId);
+            => GetCalendarLabelDefinitions(EnumerateCalendarData(orderMode: OrderMode.Ascending, TrackChanges: true), calendarSetId);
 
         /// <summary>
         /// Produces one bundle per label, ordered by calendar and then by label. The item data is
@@ -29,7 +29,7 @@ namespace Garvivik.Client.Repositories.Defaults
         /// </summary>
         public IReadOnlyList<CalendarLabelDataBundle> GetCalendarLabelDefinitions(IEnumerable<CalendarData> calendars, ClientCalendarSetId calendarSetId)
             => calendars
-                .SelectMany(x => EnumerateCalendarLabelDefinitionDataByCalendarId(x.CalendarId, OrderMode: OrderMode.Ascending))
+                .SelectMany(x => EnumerateCalendarLabelDefinitionDataByCalendarId(x.CalendarId, orderMode: OrderMode.Ascending))
                 .Select(x => new CalendarLabelDataBundle(x,
                     GetCalendarSetItemDataByCalendarSetIdAndItemTypeAndItemIdOrNull(calendarSetId, CalendarSetItemType.Label, new CalendarSetItemId(x.CalendarLabelDefinitionId)),
                     GetCalendarSetItemPositionDataByCalendarSetIdAndItemTypeAndItemId(calendarSetId, CalendarSetItemType.Label, new CalendarSetItemId(x.CalendarLabelDefinitionId))))
@@ -40,7 +40,7 @@ namespace Garvivik.Client.Repositories.Defaults
         /// it; ItemData is then null.
         /// </summary>
         public IReadOnlyList<(ExternalCalendarData Data, CalendarSetItemData ItemData)> GetExternalCalendars(ClientCalendarSetId calendarSetId, ExternalCalendarType externalCalendarType)
-            => EnumerateExternalCalendarDataByCalendarType(externalCalendarType, OrderMode: OrderMode.Ascending)
+            => EnumerateExternalCalendarDataByCalendarType(externalCalendarType, orderMode: OrderMode.Ascending)
                 .Select(x => (x, GetCalendarSetItemDataByCalendarSetIdAndItemTypeAndItemIdOrNull(calendarSetId, CalendarSetItemType.External, new CalendarSetItemId(x.ExternalCalendarId))))
                 .ToArray();
 
@@ -49,7 +49,7 @@ namespace Garvivik.Client.Repositories.Defaults
         /// null ItemData.
         /// </summary>
         public IReadOnlyList<(ProjectData Data, CalendarSetItemData ItemData)> GetProjects(ClientCalendarSetId calendarSetId)
-            => EnumerateProjectData(OrderMode: OrderMode.Ascending, TrackChanges: true)
+            => EnumerateProjectData(orderMode: OrderMode.Ascending, TrackChanges: true)
                 .Select(x => (x, GetCalendarSetItemDataByCalendarSetIdAndItemTypeAndItemIdOrNull(calendarSetId, CalendarSetItemType.Project, new CalendarSetItemId(x.ProjectId))))
                 .ToArray();
 
@@ -67,7 +67,7 @@ namespace Garvivik.Client.Repositories.Defaults
             return EnumerateCalendarSetItemPositionData(
                     x => x.CalendarSetId == rawId
                     && x.ItemType == (int)itemType,
-                    OrderMode: OrderMode.Ascending)
+                    orderMode: OrderMode.Ascending)
                 .ToArray();
         }
 
@@ -81,13 +81,13 @@ namespace Garvivik.Client.Repositories.Defaults
             return EnumerateCalendarSetItemData(
                     x => x.CalendarSetId == rawCalendarSetId
                     && x.ItemType == (int)CalendarSetItemType.ReadOnlyCalendar,
-                    OrderMode: OrderMode.Ascending)
+                    orderMode: OrderMode.Ascending)
                 .ToArray();
         }
 
-        public IReadOnlyList<CalendarData> GetCalendars() => EnumerateCalendarData(OrderMode: OrderMode.Ascending, TrackChanges: true).ToArray();
+        public IReadOnlyList<CalendarData> GetCalendars() => EnumerateCalendarData(orderMode: OrderMode.Ascending, TrackChanges: true).ToArray();
 
-        public ProjectLabelDataBundle GetProjectLabels() => new ProjectLabelDataBundle(EnumerateProjectGlobalLabelDefinitionData(OrderMode: OrderMode.Ascending, TrackChanges: true).ToArray());
+        public ProjectLabelDataBundle GetProjectLabels() => new ProjectLabelDataBundle(EnumerateProjectGlobalLabelDefinitionData(orderMode: OrderMode.Ascending, TrackChanges: true).ToArray());
 
         /// <summary>
         /// Newest first by LastUsedAt, so the most recently used stamp comes first.
@@ -106,7 +106,7 @@ namespace Garvivik.Client.Repositories.Defaults
         public IReadOnlyList<ClientScheduleTemplateId> GetScheduleTemplateIdsByLabelDefinitionId(ClientCalendarLabelDefinitionId id)
         {
             var rawId = ClientCalendarLabelDefinitionId.UnsafeGetValue(id);
-            return EnumerateScheduleTemplateLabelData(x => x.CalendarLabelDefinitionId == rawId && x.IsActive, OrderMode: OrderMode.Ascending)
+            return EnumerateScheduleTemplateLabelData(x => x.CalendarLabelDefinitionId == rawId && x.IsActive, orderMode: OrderMode.Ascending)
                 .Select(x => x.ScheduleTemplateId)
                 .ToArray();
         }
@@ -118,7 +118,7 @@ namespace Garvivik.Client.Repositories.Defaults
         public IReadOnlyList<ClientScheduleTemplateLabelId> GetScheduleTemplateLabelIds(ClientScheduleTemplateId id)
         {
             var rawId = ClientScheduleTemplateId.UnsafeGetValue(id);
-            return EnumerateScheduleTemplateLabelData(x => x.ScheduleTemplateId == rawId, OrderMode: OrderMode.Ascending)
+            return EnumerateScheduleTemplateLabelData(x => x.ScheduleTemplateId == rawId, orderMode: OrderMode.Ascending)
                 .Select(x => x.ScheduleTemplateLabelId)
                 .ToArray();
         }
@@ -129,7 +129,7 @@ namespace Garvivik.Client.Repositories.Defaults
         public IReadOnlyList<ClientScheduleTemplateReminderId> GetScheduleTemplateReminderIds(ClientScheduleTemplateId id)
         {
             var rawId = ClientScheduleTemplateId.UnsafeGetValue(id);
-            return EnumerateScheduleTemplateReminderData(x => x.ScheduleTemplateId == rawId, OrderMode: OrderMode.Ascending)
+            return EnumerateScheduleTemplateReminderData(x => x.ScheduleTemplateId == rawId, orderMode: OrderMode.Ascending)
                 .Select(x => x.ScheduleTemplateReminderId)
                 .ToArray();
         }

@@ -17,7 +17,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         public ScheduleData? GetScheduleOrNull(ClientScheduleId id)
         {
-            return GetScheduleDataOrNull(id, onlyActive: true);
+            return GetScheduleDataOrNull(id, nullIfDeleted: true);
         }
 
         public ScheduleFamilyLabelData? GetLabelOrNull(ClientScheduleId scheduleId, ClientCalendarLabelDefinitionId labelDefinitionId)
@@ -27,7 +27,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         public ScheduleStampData? GetScheduleStampOrNull(ClientScheduleId id)
         {
-            return GetScheduleStampDataOrNull(id, onlyActive: true);
+            return GetScheduleStampDataOrNull(id, nullIfDeleted: true);
         }
 
         public UserScheduleHistoryData? GetHistoryByScheduleIdOrNull(ClientScheduleId scheduleId)
@@ -47,7 +47,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
             // An item is kept when its span overlaps the range at all, so a schedule that starts
             // before the range and ends inside it is still returned.
-            return (from x in EnumerateScheduleData(x => x.StartsAt <= toDt && x.EndsAt >= fromDt, onlyActive: true) select x).ToArray();
+            return (from x in EnumerateScheduleData(x => x.StartsAt <= toDt && x.EndsAt >= fromDt, ignoreDeleted: true) select x).ToArray();
         }
 
         public IReadOnlyList<ScheduleFamilyLabelData> GetLabels(ClientScheduleId id)
@@ -62,7 +62,7 @@ namespace Garvivik.Client.Repositories.Defaults
         /// </summary>
         public CalendarLabelDefinitionData? ForceGetLabelDefinitionOrNull(ClientCalendarLabelDefinitionId id)
         {
-            return GetCalendarLabelDefinitionDataOrNull(id, onlyActive: false);
+            return GetCalendarLabelDefinitionDataOrNull(id, nullIfDeleted: false);
         }
 
         public IReadOnlyList<ScheduleReminderData> GetReminders(ClientScheduleId id)
@@ -73,7 +73,7 @@ namespace Garvivik.Client.Repositories.Defaults
         public IReadOnlyList<UserScheduleHistoryData> GetHistories()
         {
             // Newest first, ordered by the client-side update time rather than any server value.
-            return (from x in EnumerateUserScheduleHistoryData(order: x => x.ClientUpdatedAt, orderMode: OrderMode.Descending) select x).ToArray();
+            return (from x in EnumerateUserScheduleHistoryData(orderMode: x => x.ClientUpdatedAt, orderMode: OrderMode.Descending) select x).ToArray();
         }
 
         public void Insert(UserScheduleHistoryData data)
@@ -83,22 +83,22 @@ namespace Garvivik.Client.Repositories.Defaults
 
         public void Update(ScheduleData data)
         {
-            UpdateData(data, omitClientUpdatedAt: false);
+            UpdateData(data);
         }
 
         public void Update(ScheduleFamilyLabelData data)
         {
-            UpdateData(data, omitClientUpdatedAt: false);
+            UpdateData(data);
         }
 
         public void Update(ScheduleStampData data)
         {
-            UpdateData(data, omitClientUpdatedAt: false);
+            UpdateData(data);
         }
 
         public void Update(UserScheduleHistoryData data)
         {
-            UpdateData(data, omitClientUpdatedAt: false);
+            UpdateData(data);
         }
 
         /// <summary>

@@ -17,7 +17,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         public StandaloneStampData? GetStandaloneStampOrNull(ClientStandaloneStampId id)
         {
-            return GetStandaloneStampDataOrNull(id, onlyActive: true);
+            return GetStandaloneStampDataOrNull(id, nullIfDeleted: true);
         }
 
         public IReadOnlyList<StandaloneStampData> GetStandaloneStamps(UserDate from, UserDate to)
@@ -29,12 +29,12 @@ namespace Garvivik.Client.Repositories.Defaults
 
             // Unlike schedules, a stamp has one origin date, so it matches only when that date
             // falls inside the range.
-            return (from x in EnumerateStandaloneStampData(x => x.OriginDate >= fromDt && x.OriginDate <= toDt, onlyActive: true) select x).ToArray();
+            return (from x in EnumerateStandaloneStampData(x => x.OriginDate >= fromDt && x.OriginDate <= toDt, ignoreDeleted: true) select x).ToArray();
         }
 
         public void Update(StandaloneStampData data)
         {
-            UpdateData(data, omitClientUpdatedAt: false);
+            UpdateData(data);
         }
 
         public void DeleteStamp(ClientStandaloneStampId id, JstClientDateTime now)

@@ -17,17 +17,17 @@ namespace Garvivik.Client.Repositories.Defaults
 
         public TaskData? GetTaskOrNull(ClientTaskId id)
         {
-            return GetTaskDataOrNull(id, onlyActive: true);
+            return GetTaskDataOrNull(id, nullIfDeleted: true);
         }
 
         public ProjectData? GetProjectOrNull(ClientProjectId id)
         {
-            return GetProjectDataOrNull(id, onlyActive: true);
+            return GetProjectDataOrNull(id, nullIfDeleted: true);
         }
 
         public UserTaskPreferenceData? GetPreferenceOrNull(ClientTaskId id)
         {
-            return GetUserTaskPreferenceDataByTaskIdOrNull(id, onlyActive: true);
+            return GetUserTaskPreferenceDataByTaskIdOrNull(id, ignoreDeleted: true);
         }
 
         public TaskFamilyLabelData? GetLabelOrNull(ClientTaskId id, ClientProjectGlobalLabelDefinitionId labelDefinitionId)
@@ -47,7 +47,7 @@ namespace Garvivik.Client.Repositories.Defaults
             var rawProjectId = ClientProjectId.UnsafeGetValue(projectId);
             // Takes the highest position in the project, and returns 0 when the project has no
             // positions yet.
-            return (from x in EnumerateUserTaskFamilyPositionData(x => x.ProjectId == rawProjectId, order: x => x.Position, orderMode: OrderMode.Descending) select x).FirstOrDefault()?.Position ?? 0;
+            return (from x in EnumerateUserTaskFamilyPositionData(x => x.ProjectId == rawProjectId, orderMode: x => x.Position, orderMode: OrderMode.Descending) select x).FirstOrDefault()?.Position ?? 0;
         }
 
         public IReadOnlyList<TaskData> GetTasks(UserDate from, UserDate to)
@@ -60,7 +60,7 @@ namespace Garvivik.Client.Repositories.Defaults
             return (from x in EnumerateTaskData(x => (x.StartsAt != null || x.EndsAt != null) &&
                 ((x.StartsAt != null && x.StartsAt <= toDt) || (x.StartsAt == null && x.EndsAt != null && x.EndsAt <= toDt)) &&
                 // 範囲外なら表示されないようにする
-                ((x.EndsAt != null && x.EndsAt >= fromDt) || (x.EndsAt == null && x.StartsAt != null && x.StartsAt >= fromDt)), onlyActive: true) select x).ToArray();
+                ((x.EndsAt != null && x.EndsAt >= fromDt) || (x.EndsAt == null && x.StartsAt != null && x.StartsAt >= fromDt)), ignoreDeleted: true) select x).ToArray();
         }
 
         public IReadOnlyList<TaskFamilyLabelData> GetLabels(ClientTaskId id)
@@ -89,12 +89,12 @@ namespace Garvivik.Client.Repositories.Defaults
 
         public void Update(TaskFamilyLabelData data)
         {
-            UpdateData(data, omitClientUpdatedAt: false);
+            UpdateData(data);
         }
 
         public void Update(UserTaskPreferenceData data)
         {
-            UpdateData(data, omitClientUpdatedAt: false);
+            UpdateData(data);
         }
 
         public void Delete(ClientTaskId id, JstClientDateTime now)

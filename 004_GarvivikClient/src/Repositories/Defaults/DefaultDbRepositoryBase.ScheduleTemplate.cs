@@ -284,7 +284,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
             // Passing false for throwIfNotFound makes a missing pair come back as null rather than
             // an error.
-            var r = QuerySingleRealm(queryFilters, throwIfNotFound: false);
+            var r = QuerySingleRealm(queryFilters, throwIfNoResult: false);
             return r == null
                 ? null
                 : RealmObjectToDataExtensions.ToData(r);

@@ -107,7 +107,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
             // throwIfMultiple is false, so if several live rows share the pair, one of them is
             // returned instead of an error.
-            return this.QuerySingleRealm(query, throwIfMultiple: false)?.ToData();
+            return this.QuerySingleRealm(query)?.ToData();
         }
 
         protected ClientUserDefaultAllDayReminderPreferenceId InsertData([NotNull] UserDefaultAllDayReminderPreferenceData data)

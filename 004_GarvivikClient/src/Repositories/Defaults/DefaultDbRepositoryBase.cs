@@ -4,6 +4,7 @@ using System.Linq.Expressions;
 using JetBrains.Annotations;
 using Garvivik.Client.Diagnostics;
 using Garvivik.Shared;
+using Garvivik.Client.Data.Repositories.Defaults;
 using Realms;
 
 namespace Garvivik.Client.Repositories.Defaults

@@ -29,7 +29,7 @@ namespace Garvivik.Client.Repositories.Defaults
             int rawUserId = UserId.UnsafeGetValue(userId);
             // UserClientId 0 picks the entry for the user as a whole rather than for one client.
             // First throws when there is no such entry.
-            return EnumerateDailyReminderPreferenceData(x => x.UserId == rawUserId && x.UserClientId == 0, order: OrderMode.Ascending, isDefaultValueHack: true).First();
+            return EnumerateDailyReminderPreferenceData(x => x.UserId == rawUserId && x.UserClientId == 0, orderMode: OrderMode.Ascending, isDefaultValueHack: true).First();
         }
 
         public AttachmentFileSetData GetAttachmentFileSetOrNull(ClientAttachmentFileSetId id, bool nullIfDeleted) => GetAttachmentFileSetDataOrNull(id, nullIfDeleted);

@@ -13,17 +13,17 @@ namespace Garvivik.Client.Repositories.Defaults
         /// </summary>
         public NoteData GetById(ClientNoteId id)
         {
-            return this.GetNoteData(id, throwIfNotExists: true);
+            return this.GetNoteData(id, throwIfDeleted: true);
         }
 
         public NotebookData GetNotebookById(ClientNotebookId id)
         {
-            return this.GetNotebookData(id, throwIfNotExists: true);
+            return this.GetNotebookData(id, throwIfDeleted: true);
         }
 
         public void Update(NoteData data)
         {
-            this.UpdateData(data, throwIfNotChanged: false);
+            this.UpdateData(data);
         }
 
         /// <summary>

@@ -10,12 +10,12 @@ namespace Garvivik.Client.Repositories.Defaults
 
         public NoteData GetById(ClientNoteId id)
         {
-            return this.GetNoteData(id, throwIfNotExists: true);
+            return this.GetNoteData(id, throwIfDeleted: true);
         }
 
         public NotebookData GetNotebookById(ClientNotebookId id)
         {
-            return this.GetNotebookData(id, throwIfNotExists: true);
+            return this.GetNotebookData(id, throwIfDeleted: true);
         }
 
         /// <summary>
@@ -23,7 +23,7 @@ namespace Garvivik.Client.Repositories.Defaults
         /// </summary>
         public NoteData GetNoteById(ClientNoteId id)
         {
-            return this.GetNoteData(id, throwIfNotExists: true);
+            return this.GetNoteData(id, throwIfDeleted: true);
         }
 
         /// <summary>
@@ -36,7 +36,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         public void Update(NoteData data)
         {
-            this.UpdateData(data, throwIfNotChanged: false);
+            this.UpdateData(data);
         }
     }
 }

@@ -49,12 +49,12 @@ namespace Garvivik.Client.Repositories.Defaults
 
         public NotebookData? GetNotebookByIdOrNull(ClientNotebookId notebookId)
         {
-            return this.GetNotebookDataOrNull(notebookId, throwIfDeleted: true);
+            return this.GetNotebookDataOrNull(notebookId, nullIfDeleted: true);
         }
 
         public NoteData GetById(ClientNoteId id)
         {
-            return this.GetNoteData(id, throwIfNotExists: true);
+            return this.GetNoteData(id, throwIfDeleted: true);
         }
 
         /// <summary>
@@ -66,7 +66,7 @@ namespace Garvivik.Client.Repositories.Defaults
             var userAppPreference = this.EnumerateUserAppPreferenceData(null).First();
             userAppPreference.NoteSortType = sortType;
             userAppPreference.ClientUpdatedAt = updatedAt;
-            this.UpdateData(userAppPreference, throwIfNotChanged: false);
+            this.UpdateData(userAppPreference);
         }
 
         public void Delete(ClientNoteId id, JstClientDateTime updatedAt)

@@ -67,7 +67,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         public NoteData GetById(ClientNoteId id)
         {
-            return this.GetNoteData(id, throwIfNotExists: true);
+            return this.GetNoteData(id, throwIfDeleted: true);
         }
 
         public void Delete(ClientNoteId id, JstClientDateTime updatedAt)

@@ -12,7 +12,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         public NotebookData GetById(ClientNotebookId id)
         {
-            return this.GetNotebookData(id, throwIfNotExists: true);
+            return this.GetNotebookData(id, throwIfDeleted: true);
         }
 
         public IReadOnlyList<NoteData> GetNotesByNotebookId(ClientNotebookId id)
@@ -30,7 +30,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         public void Update(NotebookData data)
         {
-            this.UpdateData(data, throwIfNotChanged: false);
+            this.UpdateData(data);
         }
 
         public void Delete(ClientNotebookId id, JstClientDateTime updatedAt)
@@ -53,7 +53,7 @@ namespace Garvivik.Client.Repositories.Defaults
             {
                 noteData.NotebookId = toId;
                 noteData.ClientUpdatedAt = updatedAt;
-                this.UpdateData(noteData, throwIfNotChanged: false);
+                this.UpdateData(noteData);
             }
         }
     }

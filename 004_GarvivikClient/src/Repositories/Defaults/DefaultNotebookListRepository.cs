@@ -24,7 +24,7 @@ namespace Garvivik.Client.Repositories.Defaults
         {
             using var block = ProfilerSession?.Profile("GetById", ProfilerCategory.RealmUserDefined);
             block?.SetDescription($"{nameof(id)}={id}");
-            return this.GetNotebookData(id, throwIfNotExists: true);
+            return this.GetNotebookData(id, throwIfDeleted: true);
         }
 
         public int GetNoteCount(Client.ClientNotebookId id)

@@ -20,9 +20,9 @@ namespace Garvivik.Client.Repositories.Defaults
         /// </summary>
         public void UpdateNotebookId(ClientNoteId noteId, ClientNotebookId newNotebookId)
         {
-            var target = this.GetNoteData(noteId, throwIfNotExists: true);
+            var target = this.GetNoteData(noteId, throwIfDeleted: true);
             target.NotebookId = newNotebookId;
-            this.UpdateData(target, throwIfNotChanged: false);
+            this.UpdateData(target);
         }
     }
 }

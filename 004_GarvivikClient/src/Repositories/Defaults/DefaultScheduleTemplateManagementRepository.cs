@@ -18,8 +18,8 @@ namespace Garvivik.Client.Repositories.Defaults
         public ScheduleTemplateDataBundle GetTemplateById(ClientScheduleTemplateId id)
         {
             var rawId = ClientScheduleTemplateId.UnsafeGetValue(id);
-            var template = this.GetScheduleTemplateData(id, throwIfNotExists: true);
-            var position = this.GetScheduleTemplatePositionDataOrNull(id, throwIfDeleted: true);
+            var template = this.GetScheduleTemplateData(id, throwIfDeleted: true);
+            var position = this.GetScheduleTemplatePositionDataOrNull(id, nullIfDeleted: true);
             var labels = this.EnumerateScheduleTemplateLabelData(x => x.ScheduleTemplateId == rawId).ToArray();
             var reminders = this.EnumerateScheduleTemplateReminderData(x => x.ScheduleTemplateId == rawId).ToArray();
             return new ScheduleTemplateDataBundle(template, position, labels, reminders);
@@ -36,7 +36,7 @@ namespace Garvivik.Client.Repositories.Defaults
                     var id = x.ScheduleTemplateId;
                     var rawId = ClientScheduleTemplateId.UnsafeGetValue(id);
                     var position = this.GetScheduleTemplatePositionDataOrNull(
-                        id, throwIfDeleted: true);
+                        id, nullIfDeleted: true);
                     var labels = this.EnumerateScheduleTemplateLabelData(y => y.ScheduleTemplateId == rawId).ToArray();
                     var reminders = this.EnumerateScheduleTemplateReminderData(y => y.ScheduleTemplateId == rawId).ToArray();
                     return new ScheduleTemplateDataBundle(x, position, labels, reminders);
@@ -50,7 +50,7 @@ namespace Garvivik.Client.Repositories.Defaults
         /// </summary>
         public ScheduleTemplatePositionData? ForceGetPositionOrNull(ClientScheduleTemplateId id)
         {
-            return this.GetScheduleTemplatePositionDataOrNull(id, throwIfDeleted: false);
+            return this.GetScheduleTemplatePositionDataOrNull(id, nullIfDeleted: false);
         }
 
         /// <summary>
@@ -72,7 +72,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         public void Update(ScheduleTemplatePositionData data)
         {
-            this.UpdateData(data, throwIfNotChanged: false);
+            this.UpdateData(data);
         }
 
         public void Delete(ClientScheduleTemplateId id, JstClientDateTime now)

@@ -5,7 +5,6 @@ using Garvivik.Client.Repositories;
 using Garvivik.Shared;
 using Mio;
 using Realms;
-using Kist;
 
 namespace Garvivik.Client.Logics.Domains.Calendar
 {

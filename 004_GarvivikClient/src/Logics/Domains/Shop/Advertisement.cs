@@ -6,7 +6,6 @@ using Garvivik.Client.Logics.Domains.Theme;
 using Garvivik.Client.Logics.Procedures.Miscellaneous;
 using Mio;
 using System.Threading.Tasks;
-using Kist;
 
 namespace Garvivik.Client.Logics.Domains.Shop
 {

@@ -7,7 +7,6 @@ using JetBrains.Annotations;
 using Garvivik.Client.Logics.Domains.Stamp;
 using Garvivik.Client.Logics.Domains.Theme;
 using Mio;
-using Kist;
 
 namespace Garvivik.Client.Logics.Domains.Shop
 {

@@ -1,5 +1,4 @@
 using JetBrains.Annotations;
-using Kist;
 using Garvivik.Client.Repositories;
 using Garvivik.Shared;
 using Mio;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Collections.Immutable;
-using Kist;
 using Garvivik.Client.Logics.Domains.Calendar;
 using Garvivik.Client.Logics.Domains.Stamp;
 using Garvivik.Client.Logics.Procedures.Attachment;

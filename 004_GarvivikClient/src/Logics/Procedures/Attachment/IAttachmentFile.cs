@@ -2,7 +2,6 @@ using Garvivik.Client.Repositories;
 using Garvivik.Shared;
 using JetBrains.Annotations;
 using System.Threading.Tasks;
-using Kist;
 
 namespace Garvivik.Client.Logics.Procedures.Attachment
 {

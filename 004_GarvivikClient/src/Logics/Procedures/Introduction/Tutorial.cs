@@ -1,4 +1,3 @@
-using Kist;
 using System.Collections.Immutable;
 using Garvivik.Client.Repositories;
 

@@ -3,7 +3,6 @@ using JetBrains.Annotations;
 using Garvivik.Client.Logics.Procedures.Sync;
 using Garvivik.Client.Repositories;
 using Garvivik.Client.Logics.Domains.Shop;
-using Kist;
 
 namespace Garvivik.Client.Logics.Procedures.Miscellaneous
 {

@@ -119,14 +119,14 @@ namespace Garvivik.Client.Logics.Procedures.Sync
             // Soft-deleted rows are excluded, so a task deleted locally gets inserted again as a
             // new row. The project and attachment set ids go unused here, but overrides can use
             // them.
-            return Repository.GetAnomalyTaskDataOrNull(anomalyRoutineId, withDeleted: false);
+            return Repository.GetAnomalyTaskDataOrNull(anomalyRoutineId, nullIfDeleted: true);
         }
 
         protected virtual OperationResult<ClientAnomalyRoutineId> ResolveAnomalyRoutineIdOrNull(AnomalyTaskResponse response)
         {
             // The lookup excludes deleted rows, so a reply that points to a locally deleted
             // routine is rejected.
-            var resolvedIdOrNull = OutboundIdResolver.ResolveServerAnomalyRoutineIdOrNull(response.AnomalyRoutineId, Repository, withDeleted: false);
+            var resolvedIdOrNull = OutboundIdResolver.ResolveServerAnomalyRoutineIdOrNull(response.AnomalyRoutineId, Repository, nullIfDeleted: true);
             if (resolvedIdOrNull == null)
             {
                 return OperationResult.Failure<ClientAnomalyRoutineId>("ID resolving failed: AnomalyRoutineId");
@@ -144,7 +144,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 return OperationResult.Success<ClientProjectId?>(null);
             }
 
-            var resolvedIdOrNull = OutboundIdResolver.ResolveServerProjectIdOrNull(response.ProjectId.Value, Repository, withDeleted: false);
+            var resolvedIdOrNull = OutboundIdResolver.ResolveServerProjectIdOrNull(response.ProjectId.Value, Repository, nullIfDeleted: true);
             if (resolvedIdOrNull == null)
             {
                 return OperationResult.Failure<ClientProjectId?>("ID resolving failed: ProjectId");
@@ -162,7 +162,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 return OperationResult.Success<ClientAttachmentFileSetId?>(null);
             }
 
-            var resolvedIdOrNull = OutboundIdResolver.ResolveServerAttachmentFileSetIdOrNull(response.AttachmentFileSetId.Value, Repository, withDeleted: false);
+            var resolvedIdOrNull = OutboundIdResolver.ResolveServerAttachmentFileSetIdOrNull(response.AttachmentFileSetId.Value, Repository, nullIfDeleted: true);
             if (resolvedIdOrNull == null)
             {
                 return OperationResult.Failure<ClientAttachmentFileSetId?>("ID resolving failed: AttachmentFileSetId");

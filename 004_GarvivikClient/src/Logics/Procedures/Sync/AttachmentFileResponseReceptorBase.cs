@@ -92,7 +92,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
         {
             // The resolved set id is unused here but passed so overrides can use it. Soft-deleted
             // files are not matched.
-            return Repository.GetAttachmentFileDataOrNull(response.AttachmentFileId, withDeleted: false);
+            return Repository.GetAttachmentFileDataOrNull(response.AttachmentFileId, nullIfDeleted: true);
         }
 
         protected virtual OperationResult<ClientAttachmentFileSetId?> ResolveAttachmentFileSetIdOrNull(AttachmentFileResponse response)
@@ -103,7 +103,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 return OperationResult.Success<ClientAttachmentFileSetId?>(null);
             }
 
-            var resolvedIdOrNull = OutboundIdResolver.ResolveServerAttachmentFileSetIdOrNull(response.AttachmentFileSetId.Value, Repository, withDeleted: false);
+            var resolvedIdOrNull = OutboundIdResolver.ResolveServerAttachmentFileSetIdOrNull(response.AttachmentFileSetId.Value, Repository, nullIfDeleted: true);
             if (resolvedIdOrNull == null)
             {
                 return OperationResult.Failure<ClientAttachmentFileSetId?>("ID resolving failed: AttachmentFileSetId");

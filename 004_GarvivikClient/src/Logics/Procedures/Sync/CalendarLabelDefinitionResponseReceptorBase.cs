@@ -87,14 +87,14 @@ namespace Garvivik.Client.Logics.Procedures.Sync
             CalendarLabelDefinitionResponse response,
             ClientCalendarId calendarId)
         {
-            return Repository.GetCalendarLabelDefinitionDataOrNull(response.CalendarLabelDefinitionId, withDeleted: false);
+            return Repository.GetCalendarLabelDefinitionDataOrNull(response.CalendarLabelDefinitionId, nullIfDeleted: true);
         }
 
         protected virtual OperationResult<ClientCalendarId> ResolveCalendarIdOrNull(CalendarLabelDefinitionResponse response)
         {
             // Deleted calendars are excluded, so a label whose calendar was removed locally is
             // rejected.
-            var resolvedIdOrNull = OutboundIdResolver.ResolveServerCalendarIdOrNull(response.CalendarId, Repository, withDeleted: false);
+            var resolvedIdOrNull = OutboundIdResolver.ResolveServerCalendarIdOrNull(response.CalendarId, Repository, nullIfDeleted: true);
             if (resolvedIdOrNull == null)
             {
                 return OperationResult.Failure<ClientCalendarId>("ID resolving failed: CalendarId");

@@ -74,7 +74,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
             CalendarResponse response)
         {
             // Soft-deleted calendars are skipped, so a reply for one is inserted as a new row.
-            return Repository.GetCalendarDataOrNull(response.CalendarId, withDeleted: false);
+            return Repository.GetCalendarDataOrNull(response.CalendarId, ignoreDeleted: true);
         }
     }
 }

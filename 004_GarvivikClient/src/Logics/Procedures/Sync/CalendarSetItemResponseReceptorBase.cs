@@ -94,7 +94,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
             // 重複チェック
             var duplicated =
                 this.Repository.GetCalendarSetItemDataByCalendarSetIdAndItemTypeAndItemIdOrNull(
-                    calendarSetIdResult.Value, response.ItemType, itemIdResult.Value, includesDeleted: false);
+                    calendarSetIdResult.Value, response.ItemType, itemIdResult.Value, ignoreDeleted: true);
             // Only one live item per calendar set, item type and item id is kept; a different row
             // with the same key is removed, while the row being updated itself is kept.
             if (duplicated != null && duplicated.CalendarSetItemId != updateData.CalendarSetItemId)
@@ -142,7 +142,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
         {
             // Deleted calendar sets are not accepted as owners.
             var id = OutboundIdResolver.ResolveServerCalendarSetIdOrNull(
-                response.CalendarSetId, this.Repository, includesDeleted: false);
+                response.CalendarSetId, this.Repository, nullIfDeleted: true);
             if (!id.HasValue) return OperationResult.Failure<ClientCalendarSetId>("ID resolving failed: CalendarSetId");
 
             return OperationResult.Success(id.Value);

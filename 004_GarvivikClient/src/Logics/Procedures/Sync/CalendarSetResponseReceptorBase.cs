@@ -73,7 +73,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
         protected virtual CalendarSetData? GetOriginalDataOrNull(
             CalendarSetResponse response)
         {
-            return Repository.GetCalendarSetDataOrNull(response.CalendarSetId, withDeleted: false);
+            return Repository.GetCalendarSetDataOrNull(response.CalendarSetId, ignoreDeleted: true);
         }
     }
 }

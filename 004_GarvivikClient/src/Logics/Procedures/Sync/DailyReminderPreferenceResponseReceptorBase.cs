@@ -66,7 +66,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
             // pair is removed, while the row being updated itself is kept.
             var duplicated =
                 this.Repository.GetDailyReminderPreferenceDataByUserIdAndUserClientIdOrNull(
-                    this.UserId, response.UserClientId, includesDeleted: false);
+                    this.UserId, response.UserClientId, ignoreDeleted: true);
             if (duplicated != null && duplicated.DailyReminderPreferenceId != updateData.DailyReminderPreferenceId)
             {
                 this.Repository.PhysicalDeleteDailyReminderPreference(duplicated.DailyReminderPreferenceId);

@@ -90,7 +90,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 // 重複チェック
                 var duplicated =
                     this.Repository.GetDiaryDataByAttachmentFileSetIdOrNull(
-                        attachmentFileSetIdResult.Value.Value, includesDeleted: false);
+                        attachmentFileSetIdResult.Value.Value, ignoreDeleted: true);
                 // Another live diary that holds the same file set is removed, while the diary
                 // being updated itself is kept.
                 if (duplicated != null && duplicated.DiaryId != updateData.DiaryId)
@@ -135,7 +135,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
             [NotNull] DiaryResponse response)
         {
             var id = OutboundIdResolver.ResolveServerDiarybookIdOrNull(
-                response.DiarybookId, this.Repository, includesDeleted: false);
+                response.DiarybookId, this.Repository, nullIfDeleted: true);
             if (!id.HasValue) return OperationResult.Failure<ClientDiarybookId>("ID resolving failed: DiarybookId");
 
             return OperationResult.Success(id.Value);
@@ -149,7 +149,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
             if (!response.AttachmentFileSetId.HasValue) return OperationResult.Success<ClientAttachmentFileSetId?>(null);
 
             var id = OutboundIdResolver.ResolveServerAttachmentFileSetIdOrNull(
-                response.AttachmentFileSetId.Value, this.Repository, includesDeleted: false);
+                response.AttachmentFileSetId.Value, this.Repository, nullIfDeleted: true);
             if (!id.HasValue) return OperationResult.Failure<ClientAttachmentFileSetId?>("ID resolving failed: AttachmentFileSetId");
 
             return OperationResult.Success<ClientAttachmentFileSetId?>(id.Value);

@@ -1,5 +1,4 @@
 using JetBrains.Annotations;
-using Kist;
 using Garvivik.Client.Logics.Domains.Calendar;
 using Garvivik.Client.Repositories;
 

@@ -3,7 +3,6 @@ using System.Linq.Expressions;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using JetBrains.Annotations;
-using Kist;
 using Garvivik.Client.Logics.Domains.Calendar;
 using Garvivik.Client.Logics.Procedures.Debug;
 using Garvivik.Client.Repositories;
