@@ -13,7 +13,8 @@ namespace Garvivik.Client.Diagnostics
         /// プロファイリングブロックの付随情報を記録します。
         /// </summary>
         /// <param name="description">付随情報。</param>
-        void SetDescription(string description);
+        /// <returns>This block, so the call can be chained.</returns>
+        IProfilerBlock SetDescription(string description);
     }
 }
 #nullable restore

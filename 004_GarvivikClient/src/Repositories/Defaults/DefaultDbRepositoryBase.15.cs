@@ -69,7 +69,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 ClientCreatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientCreatedAt),
                 ClientUpdatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientUpdatedAt),
                 ClientDeletedAt = data.ClientDeletedAt.Select(x => RealmConvert.JstClientDateTimeToDateTimeOffset(x)),
-                SynchronizationState = SynchronizationState.NotAdded,
+                SynchronizationState = (int)SynchronizationState.NotAdded,
             };
 
             realm.Add(item);
@@ -115,7 +115,7 @@ namespace Garvivik.Client.Repositories.Defaults
             }
             // KeepToUpload is set only after the uniqueness check passes; on a throw the fields
             // above are already changed while the state is left as it was.
-            item.SynchronizationState = SynchronizationState.Modified;
+            item.SynchronizationState = (int)SynchronizationState.Modified;
         }
 
         #region クエリ
@@ -195,7 +195,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 ClientCreatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientCreatedAt),
                 ClientUpdatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientUpdatedAt),
                 ClientDeletedAt = data.ClientDeletedAt.Select(x => RealmConvert.JstClientDateTimeToDateTimeOffset(x)),
-                SynchronizationState = SynchronizationState.NotAdded,
+                SynchronizationState = (int)SynchronizationState.NotAdded,
             };
 
             realm.Add(item);
@@ -232,7 +232,7 @@ namespace Garvivik.Client.Repositories.Defaults
             item.ClientDeletedAt = data.ClientDeletedAt.Select(x => RealmConvert.JstClientDateTimeToDateTimeOffset(x));
             // Marked KeepToUpload and not NewToUpload, since the row already exists locally and
             // the change is sent as an update.
-            item.SynchronizationState = SynchronizationState.Modified;
+            item.SynchronizationState = (int)SynchronizationState.Modified;
         }
 
         protected void DeleteUserScheduleHistory(ClientUserScheduleHistoryId id, JstClientDateTime updatedAt)
@@ -253,7 +253,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 item.ClientDeletedAt = updatedAtDto;
                 // Rows are soft-deleted and kept with a KeepToUpload mark, so the deletion reaches
                 // the server instead of the row just vanishing here.
-                item.SynchronizationState = SynchronizationState.Modified;
+                item.SynchronizationState = (int)SynchronizationState.Modified;
             }
         }
 

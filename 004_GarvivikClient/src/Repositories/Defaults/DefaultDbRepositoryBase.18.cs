@@ -149,7 +149,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 ClientCreatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientCreatedAt),
                 ClientUpdatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientUpdatedAt),
                 ClientDeletedAt = data.ClientDeletedAt.HasValue ? RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientDeletedAt.Value) : default(DateTimeOffset?),
-                SynchronizationState = SynchronizationState.Modified,
+                SynchronizationState = (int)SynchronizationState.Modified,
             }, false);
             // Returns the id now held in data, which is the freshly issued one when the caller
             // passed default.
@@ -202,7 +202,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
             // Reached only when the check passes; marking the row ShouldSynchronize queues the
             // edit for upload, so a failed update leaves this state unchanged.
-            obj.SynchronizationState = SynchronizationState.Modified;
+            obj.SynchronizationState = (int)SynchronizationState.Modified;
         }
 
         /// <summary>
@@ -399,7 +399,7 @@ namespace Garvivik.Client.Repositories.Defaults
         /// rows are included.
         /// </summary>
         IReadOnlyList<AnomalyRoutineRealmObjectV1> IInboundSyncRepositoryImpl.GetNotSynchronizedAnomalyRoutineRealmObjects()
-            => Realm.All<AnomalyRoutineRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Synchronized).ToArray();
+            => Realm.All<AnomalyRoutineRealmObjectV1>().Where(x => x.SynchronizationState != (int)SynchronizationState.Synchronized).ToArray();
 
         #endregion
     }

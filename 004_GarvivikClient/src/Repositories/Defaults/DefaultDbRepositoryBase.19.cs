@@ -28,7 +28,7 @@ namespace Garvivik.Client.Repositories.Defaults
         /// </summary>
         IReadOnlyList<AnomalyRoutineReminderRealmObjectV1> IInboundSyncRepositoryImpl.GetNotSynchronizedAnomalyRoutineReminderRealmObjects()
         {
-            return Realm.All<AnomalyRoutineReminderRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Synchronized).AsEnumerable().ToArray();
+            return Realm.All<AnomalyRoutineReminderRealmObjectV1>().Where(x => x.SynchronizationState != (int)SynchronizationState.Synchronized).AsEnumerable().ToArray();
         }
 
         IReadOnlyList<AnomalyRoutineReminderRealmObjectV1> IInboundSyncRepositoryImpl.GetAllAnomalyRoutineReminderRealmObjects()
@@ -38,7 +38,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         IReadOnlyList<AnomalyRoutineStampRealmObjectV1> IInboundSyncRepositoryImpl.GetNotSynchronizedAnomalyRoutineStampRealmObjects()
         {
-            return Realm.All<AnomalyRoutineStampRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Synchronized).AsEnumerable().ToArray();
+            return Realm.All<AnomalyRoutineStampRealmObjectV1>().Where(x => x.SynchronizationState != (int)SynchronizationState.Synchronized).AsEnumerable().ToArray();
         }
 
         IReadOnlyList<AnomalyRoutineStampRealmObjectV1> IInboundSyncRepositoryImpl.GetAllAnomalyRoutineStampRealmObjects()
@@ -48,7 +48,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         IReadOnlyList<AnomalyScheduleRealmObjectV1> IInboundSyncRepositoryImpl.GetNotSynchronizedAnomalyScheduleRealmObjects()
         {
-            return Realm.All<AnomalyScheduleRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Synchronized).AsEnumerable().ToArray();
+            return Realm.All<AnomalyScheduleRealmObjectV1>().Where(x => x.SynchronizationState != (int)SynchronizationState.Synchronized).AsEnumerable().ToArray();
         }
 
         IReadOnlyList<AnomalyScheduleRealmObjectV1> IInboundSyncRepositoryImpl.GetAllAnomalyScheduleRealmObjects()
@@ -58,7 +58,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         IReadOnlyList<AnomalyTaskRealmObjectV1> IInboundSyncRepositoryImpl.GetNotSynchronizedAnomalyTaskRealmObjects()
         {
-            return Realm.All<AnomalyTaskRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Synchronized).AsEnumerable().ToArray();
+            return Realm.All<AnomalyTaskRealmObjectV1>().Where(x => x.SynchronizationState != (int)SynchronizationState.Synchronized).AsEnumerable().ToArray();
         }
 
         IReadOnlyList<AnomalyTaskRealmObjectV1> IInboundSyncRepositoryImpl.GetAllAnomalyTaskRealmObjects()
@@ -96,7 +96,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         IReadOnlyList<AttachmentFileRealmObjectV1> IInboundSyncRepositoryImpl.GetNotSynchronizedAttachmentFileRealmObjects()
         {
-            return Realm.All<AttachmentFileRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Synchronized).AsEnumerable().ToArray();
+            return Realm.All<AttachmentFileRealmObjectV1>().Where(x => x.SynchronizationState != (int)SynchronizationState.Synchronized).AsEnumerable().ToArray();
         }
 
         IReadOnlyList<AttachmentFileRealmObjectV1> IInboundSyncRepositoryImpl.GetAllAttachmentFileRealmObjects()
@@ -125,7 +125,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         IReadOnlyList<AttachmentFileSetRealmObjectV1> IInboundSyncRepositoryImpl.GetNotSynchronizedAttachmentFileSetRealmObjects()
         {
-            return Realm.All<AttachmentFileSetRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Synchronized).AsEnumerable().ToArray();
+            return Realm.All<AttachmentFileSetRealmObjectV1>().Where(x => x.SynchronizationState != (int)SynchronizationState.Synchronized).AsEnumerable().ToArray();
         }
 
         IReadOnlyList<AttachmentFileSetRealmObjectV1> IInboundSyncRepositoryImpl.GetAllAttachmentFileSetRealmObjects()
@@ -154,7 +154,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         IReadOnlyList<CalendarRealmObjectV1> IInboundSyncRepositoryImpl.GetNotSynchronizedCalendarRealmObjects()
         {
-            return Realm.All<CalendarRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Synchronized).AsEnumerable().ToArray();
+            return Realm.All<CalendarRealmObjectV1>().Where(x => x.SynchronizationState != (int)SynchronizationState.Synchronized).AsEnumerable().ToArray();
         }
 
         IReadOnlyList<CalendarRealmObjectV1> IInboundSyncRepositoryImpl.GetAllCalendarRealmObjects()
@@ -183,7 +183,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         IReadOnlyList<CalendarLabelDefinitionRealmObjectV1> IInboundSyncRepositoryImpl.GetNotSynchronizedCalendarLabelDefinitionRealmObjects()
         {
-            return Realm.All<CalendarLabelDefinitionRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Synchronized).AsEnumerable().ToArray();
+            return Realm.All<CalendarLabelDefinitionRealmObjectV1>().Where(x => x.SynchronizationState != (int)SynchronizationState.Synchronized).AsEnumerable().ToArray();
         }
 
         IReadOnlyList<CalendarLabelDefinitionRealmObjectV1> IInboundSyncRepositoryImpl.GetAllCalendarLabelDefinitionRealmObjects()
@@ -212,7 +212,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         IReadOnlyList<CalendarSetRealmObjectV1> IInboundSyncRepositoryImpl.GetNotSynchronizedCalendarSetRealmObjects()
         {
-            return Realm.All<CalendarSetRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Synchronized).AsEnumerable().ToArray();
+            return Realm.All<CalendarSetRealmObjectV1>().Where(x => x.SynchronizationState != (int)SynchronizationState.Synchronized).AsEnumerable().ToArray();
         }
 
         IReadOnlyList<CalendarSetRealmObjectV1> IInboundSyncRepositoryImpl.GetAllCalendarSetRealmObjects()
@@ -222,7 +222,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         IReadOnlyList<CalendarSetItemRealmObjectV1> IInboundSyncRepositoryImpl.GetNotSynchronizedCalendarSetItemRealmObjects()
         {
-            return Realm.All<CalendarSetItemRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Synchronized).AsEnumerable().ToArray();
+            return Realm.All<CalendarSetItemRealmObjectV1>().Where(x => x.SynchronizationState != (int)SynchronizationState.Synchronized).AsEnumerable().ToArray();
         }
 
         IReadOnlyList<CalendarSetItemRealmObjectV1> IInboundSyncRepositoryImpl.GetAllCalendarSetItemRealmObjects()
@@ -232,7 +232,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         IReadOnlyList<CalendarSetItemPositionRealmObjectV1> IInboundSyncRepositoryImpl.GetNotSynchronizedCalendarSetItemPositionRealmObjects()
         {
-            return Realm.All<CalendarSetItemPositionRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Synchronized).AsEnumerable().ToArray();
+            return Realm.All<CalendarSetItemPositionRealmObjectV1>().Where(x => x.SynchronizationState != (int)SynchronizationState.Synchronized).AsEnumerable().ToArray();
         }
 
         IReadOnlyList<CalendarSetItemPositionRealmObjectV1> IInboundSyncRepositoryImpl.GetAllCalendarSetItemPositionRealmObjects()
@@ -242,7 +242,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         IReadOnlyList<DailyReminderPreferenceRealmObjectV1> IInboundSyncRepositoryImpl.GetNotSynchronizedDailyReminderPreferenceRealmObjects()
         {
-            return Realm.All<DailyReminderPreferenceRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Synchronized).AsEnumerable().ToArray();
+            return Realm.All<DailyReminderPreferenceRealmObjectV1>().Where(x => x.SynchronizationState != (int)SynchronizationState.Synchronized).AsEnumerable().ToArray();
         }
 
         IReadOnlyList<DailyReminderPreferenceRealmObjectV1> IInboundSyncRepositoryImpl.GetAllDailyReminderPreferenceRealmObjects()
@@ -252,7 +252,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         IReadOnlyList<DiaryRealmObjectV1> IInboundSyncRepositoryImpl.GetNotSynchronizedDiaryRealmObjects()
         {
-            return Realm.All<DiaryRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Synchronized).AsEnumerable().ToArray();
+            return Realm.All<DiaryRealmObjectV1>().Where(x => x.SynchronizationState != (int)SynchronizationState.Synchronized).AsEnumerable().ToArray();
         }
 
         IReadOnlyList<DiaryRealmObjectV1> IInboundSyncRepositoryImpl.GetAllDiaryRealmObjects()
@@ -281,7 +281,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         IReadOnlyList<DiarybookRealmObjectV1> IInboundSyncRepositoryImpl.GetNotSynchronizedDiarybookRealmObjects()
         {
-            return Realm.All<DiarybookRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Synchronized).AsEnumerable().ToArray();
+            return Realm.All<DiarybookRealmObjectV1>().Where(x => x.SynchronizationState != (int)SynchronizationState.Synchronized).AsEnumerable().ToArray();
         }
 
         IReadOnlyList<DiarybookRealmObjectV1> IInboundSyncRepositoryImpl.GetAllDiarybookRealmObjects()
@@ -310,7 +310,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         IReadOnlyList<ExternalCalendarRealmObjectV1> IInboundSyncRepositoryImpl.GetNotSynchronizedExternalCalendarRealmObjects()
         {
-            return Realm.All<ExternalCalendarRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Synchronized).AsEnumerable().ToArray();
+            return Realm.All<ExternalCalendarRealmObjectV1>().Where(x => x.SynchronizationState != (int)SynchronizationState.Synchronized).AsEnumerable().ToArray();
         }
 
         IReadOnlyList<ExternalCalendarRealmObjectV1> IInboundSyncRepositoryImpl.GetAllExternalCalendarRealmObjects()
@@ -320,7 +320,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         IReadOnlyList<NoteRealmObjectV1> IInboundSyncRepositoryImpl.GetNotSynchronizedNoteRealmObjects()
         {
-            return Realm.All<NoteRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Synchronized).AsEnumerable().ToArray();
+            return Realm.All<NoteRealmObjectV1>().Where(x => x.SynchronizationState != (int)SynchronizationState.Synchronized).AsEnumerable().ToArray();
         }
 
         IReadOnlyList<NoteRealmObjectV1> IInboundSyncRepositoryImpl.GetAllNoteRealmObjects()
@@ -349,7 +349,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         IReadOnlyList<NotebookRealmObjectV1> IInboundSyncRepositoryImpl.GetNotSynchronizedNotebookRealmObjects()
         {
-            return Realm.All<NotebookRealmObjectV1>().Where(x => x.SynchronizationState != SynchronizationState.Synchronized).AsEnumerable().ToArray();
+            return Realm.All<NotebookRealmObjectV1>().Where(x => x.SynchronizationState != (int)SynchronizationState.Synchronized).AsEnumerable().ToArray();
         }
 
         IReadOnlyList<NotebookRealmObjectV1> IInboundSyncRepositoryImpl.GetAllNotebookRealmObjects()

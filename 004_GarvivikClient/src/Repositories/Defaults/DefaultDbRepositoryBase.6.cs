@@ -94,7 +94,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 ClientCreatedAt = data.ClientCreatedAt.JstClientDateTimeToDateTimeOffset(),
                 ClientUpdatedAt = data.ClientUpdatedAt.JstClientDateTimeToDateTimeOffset(),
                 ClientDeletedAt = data.ClientDeletedAt?.JstClientDateTimeToDateTimeOffset(),
-                SynchronizationState = SynchronizationState.NotAdded,
+                SynchronizationState = (int)SynchronizationState.NotAdded,
             });
             return data.DailyReminderPreferenceId;
         }
@@ -134,7 +134,7 @@ namespace Garvivik.Client.Repositories.Defaults
             }
             // Any successful update marks the row PendingModification, even one that was still
             // PendingInsertion.
-            realmObject.SynchronizationState = SynchronizationState.Modified;
+            realmObject.SynchronizationState = (int)SynchronizationState.Modified;
         }
 
         /// <summary>
@@ -218,7 +218,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 ClientCreatedAt = data.ClientCreatedAt.JstClientDateTimeToDateTimeOffset(),
                 ClientUpdatedAt = data.ClientUpdatedAt.JstClientDateTimeToDateTimeOffset(),
                 ClientDeletedAt = data.ClientDeletedAt?.JstClientDateTimeToDateTimeOffset(),
-                SynchronizationState = SynchronizationState.NotAdded,
+                SynchronizationState = (int)SynchronizationState.NotAdded,
             });
             return data.DiaryId;
         }
@@ -255,7 +255,7 @@ namespace Garvivik.Client.Repositories.Defaults
                     throw new InvalidOperationException("Unique constraint violation: AttachmentFileSetId");
                 }
             }
-            realmObject.SynchronizationState = SynchronizationState.Modified;
+            realmObject.SynchronizationState = (int)SynchronizationState.Modified;
         }
 
         protected void DeleteDiary(ClientDiaryId id, JstClientDateTime updatedAt)
@@ -279,7 +279,7 @@ namespace Garvivik.Client.Repositories.Defaults
             var dt = updatedAt.JstClientDateTimeToDateTimeOffset();
             obj.ClientUpdatedAt = dt;
             obj.ClientDeletedAt = dt;
-            obj.SynchronizationState = SynchronizationState.Modified;
+            obj.SynchronizationState = (int)SynchronizationState.Modified;
         }
 
         protected DiaryData? GetDiaryDataOrNull(ClientDiaryId id, bool nullIfDeleted = true)

@@ -97,7 +97,7 @@ namespace Garvivik.Client.Repositories.Defaults
             return results;
         }
 
-        private TRealm? QuerySingleRealm<TRealm>(Expression<Func<TRealm, bool>>?[] filters, bool throwIfNoResult)
+        private TRealm? QuerySingleRealm<TRealm>(Expression<Func<TRealm, bool>>?[] filters, bool throwIfNoResult = false)
             where TRealm : RealmObject
         {
             IQueryable<TRealm> collection = Realm.All<TRealm>();

@@ -61,7 +61,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
             // The state is set only after the uniqueness check passes, so a rejected update never
             // marks the record for synchronisation.
-            realmObject.SynchronizationState = SynchronizationState.Modified;
+            realmObject.SynchronizationState = (int)SynchronizationState.Modified;
         }
 
         /// <summary>
@@ -134,7 +134,7 @@ namespace Garvivik.Client.Repositories.Defaults
                     ClientDeletedAt = data.ClientDeletedAt.HasValue
                         ? RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientDeletedAt.Value)
                         : default(DateTimeOffset?),
-                    SynchronizationState = SynchronizationState.NotAdded
+                    SynchronizationState = (int)SynchronizationState.NotAdded
                 },
                 update: false
             );
@@ -173,7 +173,7 @@ namespace Garvivik.Client.Repositories.Defaults
             realmObject.ClientDeletedAt = data.ClientDeletedAt.HasValue
                 ? RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientDeletedAt.Value)
                 : default(DateTimeOffset?);
-            realmObject.SynchronizationState = SynchronizationState.Modified;
+            realmObject.SynchronizationState = (int)SynchronizationState.Modified;
         }
 
         protected void DeleteUserDefaultAllDayReminderPreference(ClientUserDefaultAllDayReminderPreferenceId id, JstClientDateTime updatedAt)
@@ -199,7 +199,7 @@ namespace Garvivik.Client.Repositories.Defaults
             realmObject.ClientDeletedAt = updatedAtRealm;
             // The row is kept and only flagged with LocalUpdateAvailable, so the deletion reaches
             // the server as an update carrying ClientDeletedAt.
-            realmObject.SynchronizationState = SynchronizationState.Modified;
+            realmObject.SynchronizationState = (int)SynchronizationState.Modified;
         }
 
         /// <summary>
@@ -288,7 +288,7 @@ namespace Garvivik.Client.Repositories.Defaults
                     ClientDeletedAt = data.ClientDeletedAt.HasValue
                         ? RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientDeletedAt.Value)
                         : default(DateTimeOffset?),
-                    SynchronizationState = SynchronizationState.NotAdded
+                    SynchronizationState = (int)SynchronizationState.NotAdded
                 },
                 update: false
             );
@@ -337,7 +337,7 @@ namespace Garvivik.Client.Repositories.Defaults
             }
 
             // The record is marked for synchronisation only after the uniqueness check passes.
-            realmObject.SynchronizationState = SynchronizationState.Modified;
+            realmObject.SynchronizationState = (int)SynchronizationState.Modified;
         }
 
         private static Expression<Func<UserDefaultCalendarLabelDefinitionPreferenceRealmObjectV1, bool>>

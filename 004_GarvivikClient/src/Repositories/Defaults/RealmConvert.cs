@@ -16,25 +16,25 @@ namespace Garvivik.Client.Repositories.Defaults
         /// Stored as midnight at offset zero, so the stored value never depends on the device time
         /// zone. For example 2024-03-05 becomes 2024-03-05T00:00:00+00:00.
         /// </summary>
-        public static DateTimeOffset UserDateToDateTimeOffset(UserDate userDate) =>
+        public static DateTimeOffset UserDateToDateTimeOffset(this UserDate userDate) =>
             new DateTimeOffset((int)userDate.Year, (int)userDate.Month, (int)userDate.Day, 0, 0, 0, TimeSpan.Zero);
 
         /// <summary>
         /// Adds the time of day to the midnight of the date; 09:30 on that date becomes
         /// 2024-03-05T09:30:00+00:00.
         /// </summary>
-        public static DateTimeOffset UserDateTimeToDateTimeOffset(UserDateTime userDateTime) =>
+        public static DateTimeOffset UserDateTimeToDateTimeOffset(this UserDateTime userDateTime) =>
             UserDateToDateTimeOffset(userDateTime.Date) + userDateTime.TimeOfDay.TimeSpan;
 
         /// <summary>
         /// Stored as a count of seconds; IntToUserTime reads it back.
         /// </summary>
-        public static int UserTimeToInt(UserTime userTime) => userTime.Seconds;
+        public static int UserTimeToInt(this UserTime userTime) => userTime.Seconds;
 
-        public static DateTimeOffset JstClientDateTimeToDateTimeOffset(JstClientDateTime clientDateTime) =>
+        public static DateTimeOffset JstClientDateTimeToDateTimeOffset(this JstClientDateTime clientDateTime) =>
              JstClientDateTime.ToDateTimeOffset(clientDateTime);
 
-        public static DateTimeOffset JstServerDateTimeToDateTimeOffset(JstServerDateTime serverDateTime) =>
+        public static DateTimeOffset JstServerDateTimeToDateTimeOffset(this JstServerDateTime serverDateTime) =>
              JstServerDateTime.ForClient.ToDateTimeOffset(serverDateTime);
 
         /// <summary>
@@ -58,17 +58,17 @@ namespace Garvivik.Client.Repositories.Defaults
         public static JstServerDateTime DateTimeOffsetToJstServerDateTime(DateTimeOffset dateTime) =>
              JstServerDateTime.ForClient.Create(dateTime);
 
-        public static int ColorToInt(Color color) => color.ToInt32();
+        public static int ColorToInt(this Color color) => color.ToInt32();
 
         public static Color IntToColor(int colorValue) => new Color(colorValue);
 
         public static RepeatOrder IntToRepeatOrder(int i) => new RepeatOrder(i);
 
-        public static int RepeatOrderToInt(RepeatOrder repeatOrder) => RepeatOrder.GetRawValue(repeatOrder);
+        public static int RepeatOrderToInt(this RepeatOrder repeatOrder) => RepeatOrder.GetRawValue(repeatOrder);
 
         public static MarginMinutes IntToMarginMinutes(int i) => new MarginMinutes(i);
 
-        public static int MarginMinutesToInt(MarginMinutes marginMinutes) => MarginMinutes.UnsafeGetValue(marginMinutes);
+        public static int MarginMinutesToInt(this MarginMinutes marginMinutes) => MarginMinutes.UnsafeGetValue(marginMinutes);
 
         public static string PlainAuthenticationTokenToString(PlainAuthenticationToken authenticationToken)
             => PlainAuthenticationToken.UnsafeGetValue(authenticationToken);
@@ -76,7 +76,7 @@ namespace Garvivik.Client.Repositories.Defaults
         public static PlainAuthenticationToken StringToPlainAuthenticationToken(string authenticationToken)
             => new PlainAuthenticationToken(authenticationToken);
 
-        public static long FileSizeToLong(FileSize fileSize) => FileSize.GetRawValue(fileSize);
+        public static long FileSizeToLong(this FileSize fileSize) => FileSize.GetRawValue(fileSize);
 
         public static FileSize LongToFileSize(long value) => new FileSize(value);
 
