@@ -112,7 +112,7 @@ namespace JetBrains.Annotations
    /// public bool TryParse(string s, out Person result)
    /// </code></example>
    /// </summary>
-   [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+   [AttributeUsage(AttributeTargets.Method | AttributeTargets.Constructor, AllowMultiple = true)]
    public sealed class ContractAnnotationAttribute : Attribute
    {
       /// <summary>
@@ -254,7 +254,7 @@ namespace JetBrains.Annotations
    /// Indicates that the marked method doesn't have side effects.
    /// This means that the method result has no use case unless it is used somewhere.
    /// </summary>
-   [AttributeUsage(AttributeTargets.Method)]
+   [AttributeUsage(AttributeTargets.Method | AttributeTargets.Constructor)]
    public sealed class PureAttribute : Attribute
    {
    }
