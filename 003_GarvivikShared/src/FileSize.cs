@@ -17,6 +17,8 @@ namespace Garvivik.Shared
 
         public static long GetRawValue(FileSize fileSize) => fileSize._value;
 
+        public long GetRawValue() => _value;
+
         public bool Equals(FileSize other) => _value == other._value;
 
         public int CompareTo(FileSize other) => _value.CompareTo(other._value);

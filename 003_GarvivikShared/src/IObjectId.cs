@@ -26,4 +26,15 @@ namespace Garvivik.Shared
     {
         TValue UnsafeGetValue();
     }
+
+    public static class ObjectIdExtensions
+    {
+        /// <summary>
+        /// The instance call form, id.UnsafeGetValue(), for any typed id; the ids themselves
+        /// carry only the static form and the explicit interface member.
+        /// </summary>
+        public static TValue UnsafeGetValue<TValue>(this IObjectId<TValue> id)
+            where TValue : struct, IComparable<TValue>, IEquatable<TValue>
+            => id.UnsafeGetValue();
+    }
 }
