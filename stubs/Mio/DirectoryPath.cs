@@ -14,16 +14,6 @@ namespace Mio
         {
         }
 
-        /// <summary>The containing directory, or null for a root.</summary>
-        public DirectoryPath Parent
-        {
-            get
-            {
-                var parent = Path.GetDirectoryName(FullName);
-                return parent == null ? null : new DirectoryPath(parent);
-            }
-        }
-
         public override bool Exists() => Directory.Exists(FullName);
 
         public DestructiveDirectoryPath AsDestructive() => new DestructiveDirectoryPath(FullName);

@@ -11,13 +11,6 @@ namespace Mio.Destructive
         {
         }
 
-        /// <summary>Creates the directory (and its parents) when missing; returns this path.</summary>
-        public new DestructiveDirectoryPath EnsureCreated()
-        {
-            base.EnsureCreated();
-            return this;
-        }
-
         /// <summary>Deletes the directory with everything in it; a missing directory is not an error.</summary>
         public void Delete()
         {
