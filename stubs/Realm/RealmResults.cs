@@ -50,7 +50,7 @@ namespace Realms
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
-        IQueryable IRealmQueryRoot.CurrentObjects() => _snapshot().AsQueryable();
+        IQueryable IRealmQueryRoot.CurrentObjects() => Run().AsQueryable();
 
         private IReadOnlyList<T> Run()
         {
