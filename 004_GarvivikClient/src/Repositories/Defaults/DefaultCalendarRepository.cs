@@ -31,8 +31,8 @@ namespace Garvivik.Client.Repositories.Defaults
             => calendars
                 .SelectMany(x => EnumerateCalendarLabelDefinitionDataByCalendarId(x.CalendarId, orderMode: OrderMode.Ascending))
                 .Select(x => new CalendarLabelDataBundle(x,
-                    GetCalendarSetItemDataByCalendarSetIdAndItemTypeAndItemIdOrNull(calendarSetId, CalendarSetItemType.Label, new CalendarSetItemId(x.CalendarLabelDefinitionId)),
-                    GetCalendarSetItemPositionDataByCalendarSetIdAndItemTypeAndItemId(calendarSetId, CalendarSetItemType.Label, new CalendarSetItemId(x.CalendarLabelDefinitionId))))
+                    GetCalendarSetItemDataByCalendarSetIdAndItemTypeAndItemIdOrNull(calendarSetId, CalendarSetItemType.CalendarLabel, new CalendarSetItemId(x.CalendarLabelDefinitionId)),
+                    GetCalendarSetItemPositionDataByCalendarSetIdAndItemTypeAndItemId(calendarSetId, CalendarSetItemType.CalendarLabel, new CalendarSetItemId(x.CalendarLabelDefinitionId))))
                 .ToArray();
 
         /// <summary>
@@ -41,7 +41,7 @@ namespace Garvivik.Client.Repositories.Defaults
         /// </summary>
         public IReadOnlyList<(ExternalCalendarData Data, CalendarSetItemData ItemData)> GetExternalCalendars(ClientCalendarSetId calendarSetId, ExternalCalendarType externalCalendarType)
             => EnumerateExternalCalendarDataByCalendarType(externalCalendarType, orderMode: OrderMode.Ascending)
-                .Select(x => (x, GetCalendarSetItemDataByCalendarSetIdAndItemTypeAndItemIdOrNull(calendarSetId, CalendarSetItemType.External, new CalendarSetItemId(x.ExternalCalendarId))))
+                .Select(x => (x, GetCalendarSetItemDataByCalendarSetIdAndItemTypeAndItemIdOrNull(calendarSetId, CalendarSetItemType.ExternalCalendar, new CalendarSetItemId(x.ExternalCalendarId))))
                 .ToArray();
 
         /// <summary>

@@ -53,15 +53,15 @@ namespace Garvivik.Client.Repositories.Defaults
         public ScheduleFamilyLabelData? GetLabelOrNull(ClientRoutineId routineId, ClientCalendarLabelDefinitionId labelDefinitionId)
         {
             // The routine id is wrapped as the routine branch of the shared family id, and
-            // ScheduleFamilyType.ROUTINE selects the matching family.
-            return GetScheduleFamilyLabelDataByScheduleFamilyTypeAndScheduleFamilyIdAndCalendarLabelDefinitionIdOrNull(ScheduleFamilyType.ROUTINE, new AnyOfObjectId<ClientScheduleId, ClientRoutineId, ClientAnomalyRoutineId>(routineId), labelDefinitionId, true);
+            // ScheduleFamilyType.Routine selects the matching family.
+            return GetScheduleFamilyLabelDataByScheduleFamilyTypeAndScheduleFamilyIdAndCalendarLabelDefinitionIdOrNull(ScheduleFamilyType.Routine, new AnyOfObjectId<ClientScheduleId, ClientRoutineId, ClientAnomalyRoutineId>(routineId), labelDefinitionId, true);
         }
 
         public ScheduleFamilyLabelData? GetLabelOrNull(ClientAnomalyRoutineId anomalyRoutineId, ClientCalendarLabelDefinitionId labelDefinitionId)
         {
-            // The same lookup for an exception, using ScheduleFamilyType.ANOMALY_ROUTINE with the
+            // The same lookup for an exception, using ScheduleFamilyType.Anomaly with the
             // exception id.
-            return GetScheduleFamilyLabelDataByScheduleFamilyTypeAndScheduleFamilyIdAndCalendarLabelDefinitionIdOrNull(ScheduleFamilyType.ANOMALY_ROUTINE, new AnyOfObjectId<ClientScheduleId, ClientRoutineId, ClientAnomalyRoutineId>(anomalyRoutineId), labelDefinitionId, true);
+            return GetScheduleFamilyLabelDataByScheduleFamilyTypeAndScheduleFamilyIdAndCalendarLabelDefinitionIdOrNull(ScheduleFamilyType.Anomaly, new AnyOfObjectId<ClientScheduleId, ClientRoutineId, ClientAnomalyRoutineId>(anomalyRoutineId), labelDefinitionId, true);
         }
 
         public CalendarLabelDefinitionData? ForceGetLabelDefinitionOrNull(ClientCalendarLabelDefinitionId id)
@@ -83,14 +83,14 @@ namespace Garvivik.Client.Repositories.Defaults
 
         public TaskFamilyLabelData? GetLabelOrNull(ClientRoutineId routineId, ClientProjectGlobalLabelDefinitionId labelDefinitionId)
         {
-            // Only global project labels (ProjectLabelType.GLOBAL) are looked up here.
-            return GetTaskFamilyLabelDataByTaskFamilyTypeAndTaskFamilyIdAndLabelTypeAndProjectLabelDefinitionIdOrNull(TaskFamilyType.ROUTINE, new AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId>(routineId), ProjectLabelType.GLOBAL, labelDefinitionId, true);
+            // Only global project labels (ProjectLabelType.Global) are looked up here.
+            return GetTaskFamilyLabelDataByTaskFamilyTypeAndTaskFamilyIdAndLabelTypeAndProjectLabelDefinitionIdOrNull(TaskFamilyType.Routine, new AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId>(routineId), ProjectLabelType.Global, labelDefinitionId, true);
         }
 
         public TaskFamilyLabelData? GetLabelOrNull(ClientAnomalyRoutineId anomalyRoutineId, ClientProjectGlobalLabelDefinitionId labelDefinitionId)
         {
-            // The same global label lookup for an exception, using TaskFamilyType.ANOMALY_ROUTINE.
-            return GetTaskFamilyLabelDataByTaskFamilyTypeAndTaskFamilyIdAndLabelTypeAndProjectLabelDefinitionIdOrNull(TaskFamilyType.ANOMALY_ROUTINE, new AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId>(anomalyRoutineId), ProjectLabelType.GLOBAL, labelDefinitionId, true);
+            // The same global label lookup for an exception, using TaskFamilyType.Anomaly.
+            return GetTaskFamilyLabelDataByTaskFamilyTypeAndTaskFamilyIdAndLabelTypeAndProjectLabelDefinitionIdOrNull(TaskFamilyType.Anomaly, new AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId>(anomalyRoutineId), ProjectLabelType.Global, labelDefinitionId, true);
         }
 
         public RoutineStampData? GetRoutineStampOrNull(ClientRoutineId id)

@@ -22,7 +22,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         public ScheduleFamilyLabelData? GetLabelOrNull(ClientScheduleId scheduleId, ClientCalendarLabelDefinitionId labelDefinitionId)
         {
-            return GetScheduleFamilyLabelDataByScheduleFamilyTypeAndScheduleFamilyIdAndCalendarLabelDefinitionIdOrNull(ScheduleFamilyType.Schedule, scheduleId, labelDefinitionId, onlyActive: true);
+            return GetScheduleFamilyLabelDataByScheduleFamilyTypeAndScheduleFamilyIdAndCalendarLabelDefinitionIdOrNull(ScheduleFamilyType.Normal, scheduleId, labelDefinitionId, onlyActive: true);
         }
 
         public ScheduleStampData? GetScheduleStampOrNull(ClientScheduleId id)
@@ -53,7 +53,7 @@ namespace Garvivik.Client.Repositories.Defaults
         public IReadOnlyList<ScheduleFamilyLabelData> GetLabels(ClientScheduleId id)
         {
             var rawScheduleId = ClientScheduleId.UnsafeGetValue(id);
-            return (from x in EnumerateScheduleFamilyLabelData(x => x.IsActive && x.ScheduleFamilyType == (int)ScheduleFamilyType.Schedule && x.ScheduleFamilyId == rawScheduleId) select x).ToArray();
+            return (from x in EnumerateScheduleFamilyLabelData(x => x.IsActive && x.ScheduleFamilyType == (int)ScheduleFamilyType.Normal && x.ScheduleFamilyId == rawScheduleId) select x).ToArray();
         }
 
         /// <summary>

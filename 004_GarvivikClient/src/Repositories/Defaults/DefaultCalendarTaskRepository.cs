@@ -34,12 +34,12 @@ namespace Garvivik.Client.Repositories.Defaults
         {
             // Only labels of the global type are matched; labels of other types are not found
             // through this call.
-            return GetTaskFamilyLabelDataByTaskFamilyTypeAndTaskFamilyIdAndLabelTypeAndProjectLabelDefinitionIdOrNull(TaskFamilyType.Task, id, ProjectLabelType.Global, labelDefinitionId, onlyActive: true);
+            return GetTaskFamilyLabelDataByTaskFamilyTypeAndTaskFamilyIdAndLabelTypeAndProjectLabelDefinitionIdOrNull(TaskFamilyType.Normal, id, ProjectLabelType.Global, labelDefinitionId, onlyActive: true);
         }
 
         public UserTaskFamilyPositionData? GetTaskFamilyPositionOrNull(ClientTaskId id)
         {
-            return GetUserTaskFamilyPositionDataByTaskFamilyTypeAndTaskFamilyIdOrNull(TaskFamilyType.Task, id, onlyActive: true);
+            return GetUserTaskFamilyPositionDataByTaskFamilyTypeAndTaskFamilyIdOrNull(TaskFamilyType.Normal, id, onlyActive: true);
         }
 
         public int GetLastTaskPosition(ClientProjectId projectId)
@@ -66,7 +66,7 @@ namespace Garvivik.Client.Repositories.Defaults
         public IReadOnlyList<TaskFamilyLabelData> GetLabels(ClientTaskId id)
         {
             var rawTaskId = ClientTaskId.UnsafeGetValue(id);
-            return (from x in EnumerateTaskFamilyLabelData(x => x.IsActive && x.TaskFamilyType == (int)TaskFamilyType.Task && x.LabelType == (int)ProjectLabelType.Global && x.TaskFamilyId == rawTaskId) select x).ToArray();
+            return (from x in EnumerateTaskFamilyLabelData(x => x.IsActive && x.TaskFamilyType == (int)TaskFamilyType.Normal && x.LabelType == (int)ProjectLabelType.Global && x.TaskFamilyId == rawTaskId) select x).ToArray();
         }
 
         public IReadOnlyList<TaskReminderData> GetStartReminders(ClientTaskId id)

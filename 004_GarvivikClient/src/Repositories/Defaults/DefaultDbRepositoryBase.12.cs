@@ -40,7 +40,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 ClientCreatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientCreatedAt),
                 ClientUpdatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientUpdatedAt),
                 ClientDeletedAt = data.ClientDeletedAt == null ? null : RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientDeletedAt.Value),
-                SynchronizationState = (int)TaskReminderData.SyncState.Inserted
+                SynchronizationState = (int)SynchronizationState.NotAdded
             });
 
             return data.TaskReminderId;
@@ -76,7 +76,7 @@ namespace Garvivik.Client.Repositories.Defaults
             realmObject.ClientDeletedAt = data.ClientDeletedAt == null ? null : RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientDeletedAt.Value);
             // Every update sets the state to Updated, even for a row still marked Inserted that
             // has not yet been sent.
-            realmObject.SynchronizationState = (int)TaskReminderData.SyncState.Updated;
+            realmObject.SynchronizationState = (int)SynchronizationState.Modified;
         }
 
         protected void DeleteTaskReminder(ClientTaskReminderId id, JstClientDateTime updatedAt)
@@ -94,7 +94,7 @@ namespace Garvivik.Client.Repositories.Defaults
             var updatedAt_ = RealmConvert.JstClientDateTimeToDateTimeOffset(updatedAt);
             realmObject.ClientUpdatedAt = updatedAt_;
             realmObject.ClientDeletedAt = updatedAt_;
-            realmObject.SynchronizationState = (int)TaskReminderData.SyncState.Updated;
+            realmObject.SynchronizationState = (int)SynchronizationState.Modified;
         }
 
         /// <summary>
@@ -339,7 +339,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 ClientCreatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientCreatedAt),
                 ClientUpdatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientUpdatedAt),
                 ClientDeletedAt = data.ClientDeletedAt == null ? null : RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientDeletedAt.Value),
-                SynchronizationState = (int)UserAppPreferenceData.SyncState.Inserted
+                SynchronizationState = (int)SynchronizationState.NotAdded
             });
         }
 
@@ -367,7 +367,7 @@ namespace Garvivik.Client.Repositories.Defaults
             realmObject.ClientCreatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientCreatedAt);
             realmObject.ClientUpdatedAt = RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientUpdatedAt);
             realmObject.ClientDeletedAt = data.ClientDeletedAt == null ? null : RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientDeletedAt.Value);
-            realmObject.SynchronizationState = (int)UserAppPreferenceData.SyncState.Updated;
+            realmObject.SynchronizationState = (int)SynchronizationState.Modified;
         }
 
         #endregion

@@ -50,7 +50,7 @@ namespace Garvivik.Client.Repositories.Defaults
                     ClientDeletedAt = data.ClientDeletedAt != null
                         ? RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientDeletedAt.Value)
                         : null as DateTimeOffset?,
-                    SynchronizationState = SynchronizationStateRealmObjectV1.Created
+                    SynchronizationState = (int)SynchronizationState.NotAdded
                 };
                 // Realm.Add needs an open write transaction, which the caller must supply.
                 Realm.Add(o);
@@ -104,7 +104,7 @@ namespace Garvivik.Client.Repositories.Defaults
                     throw new InvalidOperationException("Unique constraint violation: UserId, StampSetId");
                 // The Updated state is set last, so it is reached only when no exception was
                 // thrown above.
-                o.SynchronizationState = SynchronizationStateRealmObjectV1.Updated;
+                o.SynchronizationState = (int)SynchronizationState.Modified;
             }
         }
 
@@ -318,7 +318,7 @@ namespace Garvivik.Client.Repositories.Defaults
                     ClientDeletedAt = data.ClientDeletedAt != null
                         ? RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientDeletedAt.Value)
                         : null as DateTimeOffset?,
-                    SynchronizationState = SynchronizationStateRealmObjectV1.Created
+                    SynchronizationState = (int)SynchronizationState.NotAdded
                 };
                 Realm.Add(o);
 
@@ -370,7 +370,7 @@ namespace Garvivik.Client.Repositories.Defaults
                         "Unique constraint violation: UserId, TaskFamilyType, TaskFamilyId");
                 // Marking the row Updated queues it for the next server sync; it is reached only
                 // when the check above passed.
-                o.SynchronizationState = SynchronizationStateRealmObjectV1.Updated;
+                o.SynchronizationState = (int)SynchronizationState.Modified;
             }
         }
 

@@ -13,6 +13,12 @@ namespace Garvivik.Client.Repositories.Defaults
     {
         #region AnomalyRoutine
         
+        private static Expression<Func<AnomalyRoutineRealmObjectV1, bool>> AnomalyRoutineDeletedAtCheck =>
+            _anomalyRoutineDeletedAtCheck ?? (_anomalyRoutineDeletedAtCheck = x => x.ClientDeletedAt == null);
+
+        private static Expression<Func<AnomalyRoutineRealmObjectV1, long>> AnomalyRoutineIdSelector =>
+            _anomalyRoutineIdSelector ?? (_anomalyRoutineIdSelector = x => x.AnomalyRoutineId);
+
         protected IEnumerable<AnomalyRoutineData> EnumerateAnomalyRoutineData(
             Expression<Func<AnomalyRoutineRealmObjectV1, bool>>? filter = null, 
             Expression<Func<AnomalyRoutineRealmObjectV1, object>>? orderBy = null, 

@@ -10,9 +10,10 @@ namespace Garvivik.Client.Repositories.Defaults
             AnyOfObjectId<ClientProjectFolderId, ClientProjectId> id,
             ProjectAttributes                                     matchKey)
         {
-            // The Project flag chooses which kind of id to resolve; without it, the id is treated
-            // as a project folder id. Either result is wrapped back into the shared union type.
-            return matchKey.HasFlag(ProjectAttributes.Project)
+            // The Child flag (a project whose parent is a project) chooses which kind of id to
+            // resolve; without it, the id is treated as a project folder id. Either result is
+            // wrapped back into the shared union type.
+            return matchKey.HasFlag(ProjectAttributes.Child)
                 ? ((IInboundSyncRepositoryImpl)this).ResolveClientProjectIdOrNull(id.Cast(ClientObjectId.Project)).Select(x => new AnyOfObjectId<ProjectFolderId, ProjectId>(x))
                 : ((IInboundSyncRepositoryImpl)this).ResolveClientProjectFolderIdOrNull(id.Cast(ClientObjectId.ProjectFolder)).Select(x => new AnyOfObjectId<ProjectFolderId, ProjectId>(x));
         }

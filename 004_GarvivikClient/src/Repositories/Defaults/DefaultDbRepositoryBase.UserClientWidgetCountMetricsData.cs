@@ -98,7 +98,7 @@ namespace Garvivik.Client.Repositories.Defaults
                         x.WidgetKind == widgetKindForQuery,
                     UserClientWidgetCountMetricsDeletedAtCheck,
                 }
-                : new[]
+                : new Expression<Func<UserClientWidgetCountMetricsRealmObjectV1, bool>>[]
                 {
                     x =>
                         x.UserClientId == userClientIdForQuery &&

@@ -30,7 +30,7 @@ namespace Garvivik.Client.Repositories.Defaults
                     var rawTaskId = ClientTaskId.UnsafeGetValue(taskData.TaskId);
                     // The label set may be empty, and ToHashSet drops duplicate label ids.
                     var labelDefinitionIds = EnumerateTaskFamilyLabelData(x => 
-                            x.TaskFamilyType == (long) TaskFamilyType.Task
+                            x.TaskFamilyType == (long) TaskFamilyType.Normal
                             && x.TaskFamilyId == rawTaskId
                             && x.LabelType == (long) LabelType.ProjectGlobalLabelDefinition
                             && x.IsActive,
@@ -102,7 +102,7 @@ namespace Garvivik.Client.Repositories.Defaults
                             if (anomalyTask == null) return null;
                             if (!anomalyTask.IsActive) return null;
                             
-                            var anomalyPreference = GetUserRoutineFamilyPreferenceDataByRoutineFamilyTypeAndRoutineFamilyIdOrNull(RoutineFamilyType.AnomalyRoutine, new AnyOfObjectId<ClientRoutineId, ClientAnomalyRoutineId>(anomalyRoutine.AnomalyRoutineId));
+                            var anomalyPreference = GetUserRoutineFamilyPreferenceDataByRoutineFamilyTypeAndRoutineFamilyIdOrNull(RoutineFamilyType.Anomaly, new AnyOfObjectId<ClientRoutineId, ClientAnomalyRoutineId>(anomalyRoutine.AnomalyRoutineId));
 
                             // Labels are loaded only when the anomaly task carries ProjectHidden;
                             // otherwise the set stays null rather than empty.
@@ -111,7 +111,7 @@ namespace Garvivik.Client.Repositories.Defaults
                             {
                                 var rawAnomalyId = ClientAnomalyRoutineId.UnsafeGetValue(anomalyRoutine.AnomalyRoutineId);
                                 anomalyLabelDefinitionIds = EnumerateTaskFamilyLabelData(x => 
-                                        x.TaskFamilyType == (long) TaskFamilyType.AnomalyRoutine
+                                        x.TaskFamilyType == (long) TaskFamilyType.Anomaly
                                         && x.TaskFamilyId == rawAnomalyId
                                         && x.LabelType == (long) LabelType.ProjectGlobalLabelDefinition
                                         && x.IsActive,
@@ -173,7 +173,7 @@ namespace Garvivik.Client.Repositories.Defaults
                     
                 var subBundles = g.Select(anomalyBundle =>
                 {
-                    var anomalyPreference = GetUserRoutineFamilyPreferenceDataByRoutineFamilyTypeAndRoutineFamilyIdOrNull(RoutineFamilyType.AnomalyRoutine, new AnyOfObjectId<ClientRoutineId, ClientAnomalyRoutineId>(anomalyBundle.anomalyRtouine.AnomalyRoutineId));
+                    var anomalyPreference = GetUserRoutineFamilyPreferenceDataByRoutineFamilyTypeAndRoutineFamilyIdOrNull(RoutineFamilyType.Anomaly, new AnyOfObjectId<ClientRoutineId, ClientAnomalyRoutineId>(anomalyBundle.anomalyRtouine.AnomalyRoutineId));
                                     
                     HashSet<ClientProjectGlobalLabelDefinitionId>? anomalyLabelDefinitionIds = null;
                     // As above, label ids are fetched only for ProjectHidden anomaly tasks and are
@@ -182,7 +182,7 @@ namespace Garvivik.Client.Repositories.Defaults
                     {
                         var rawAnomalyId = ClientAnomalyRoutineId.UnsafeGetValue(anomalyBundle.anomalyRtouine.AnomalyRoutineId);
                         anomalyLabelDefinitionIds = EnumerateTaskFamilyLabelData(x => 
-                                x.TaskFamilyType == (long) TaskFamilyType.AnomalyRoutine
+                                x.TaskFamilyType == (long) TaskFamilyType.Anomaly
                                 && x.TaskFamilyId == rawAnomalyId
                                 && x.LabelType == (long) LabelType.ProjectGlobalLabelDefinition
                                 && x.IsActive,

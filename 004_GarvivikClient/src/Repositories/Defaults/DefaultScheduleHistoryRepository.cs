@@ -28,7 +28,7 @@ namespace Garvivik.Client.Repositories.Defaults
             var scheduleData = GetScheduleData(userScheduleHistoryData.ScheduleId, false);
             // Only the first matching schedule-family label is kept, so a schedule with several
             // labels yields the one that sorts first ascending, or null when none exists.
-            var scheduleFamilyLabelData = EnumerateScheduleFamilyLabelData(x => x.ScheduleFamilyType == (long)ScheduleFamilyType.Schedule && x.ScheduleFamilyId == rawScheduleFamilyId, null, OrderMode.Ascending).FirstOrDefault();
+            var scheduleFamilyLabelData = EnumerateScheduleFamilyLabelData(x => x.ScheduleFamilyType == (long)ScheduleFamilyType.Normal && x.ScheduleFamilyId == rawScheduleFamilyId, null, OrderMode.Ascending).FirstOrDefault();
             var scheduleReminderDatas = EnumerateScheduleReminderDataByScheduleId(scheduleData.ScheduleId, null, null, OrderMode.Ascending).ToArray();
             return new CalendarScheduleHistoryDataBundle(userScheduleHistoryData.UserScheduleHistoryId, userScheduleHistoryData.ClientUpdatedAt, scheduleData, scheduleFamilyLabelData, scheduleReminderDatas);
         }
@@ -50,7 +50,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 // Same assembly as GetHistory, repeated once per history row.
                 var rawScheduleFamilyId = ClientScheduleId.UnsafeGetValue(history.ScheduleId);
                 var scheduleData = GetScheduleData(history.ScheduleId, false);
-                var scheduleFamilyLabelData = EnumerateScheduleFamilyLabelData(x => x.ScheduleFamilyType == (long)ScheduleFamilyType.Schedule && x.ScheduleFamilyId == rawScheduleFamilyId, null, OrderMode.Ascending).FirstOrDefault();
+                var scheduleFamilyLabelData = EnumerateScheduleFamilyLabelData(x => x.ScheduleFamilyType == (long)ScheduleFamilyType.Normal && x.ScheduleFamilyId == rawScheduleFamilyId, null, OrderMode.Ascending).FirstOrDefault();
                 var scheduleReminderDatas = EnumerateScheduleReminderDataByScheduleId(scheduleData.ScheduleId, null, null, OrderMode.Ascending).ToArray();
                 return new CalendarScheduleHistoryDataBundle(history.UserScheduleHistoryId, history.ClientUpdatedAt, scheduleData, scheduleFamilyLabelData, scheduleReminderDatas);
             }).ToArray();

@@ -59,14 +59,14 @@ namespace Garvivik.Client.Repositories.Defaults
 			}
 
 			// Only active global labels whose definition still exists are kept, sorted by name.
-			var taskLabels = EnumerateTaskFamilyLabelData(x => x.TaskFamilyType == (int)TaskFamilyType.Task && x.TaskFamilyId == rawTaskId && x.LabelType == (int)ProjectLabelType.Global && x.IsActive)
+			var taskLabels = EnumerateTaskFamilyLabelData(x => x.TaskFamilyType == (int)TaskFamilyType.Normal && x.TaskFamilyId == rawTaskId && x.LabelType == (int)ProjectLabelType.Global && x.IsActive)
 				.Select(x => GetProjectGlobalLabelDefinitionDataOrNull(x.ProjectLabelDefinitionId))
 				.WhereNotNull()
 				.OrderBy(x => x.Name)
 				.Select(x => new TaskListLabelBundle(x))
 				.ToArray();
 			var preference = EnumerateUserTaskPreferenceData(x => x.TaskId == rawTaskId).FirstOrDefault();
-			var position = EnumerateUserTaskFamilyPositionData(x => x.TaskFamilyType == (int)TaskFamilyType.Task && x.TaskFamilyId == rawTaskId).FirstOrDefault();
+			var position = EnumerateUserTaskFamilyPositionData(x => x.TaskFamilyType == (int)TaskFamilyType.Normal && x.TaskFamilyId == rawTaskId).FirstOrDefault();
 			// Any row pointing at this task as parent counts. Deletion state of the children is
 			// not checked here.
 			var hasChildTasks = CountTaskData(x => x.ParentTaskId == rawTaskIdN) > 0;
@@ -132,14 +132,14 @@ namespace Garvivik.Client.Repositories.Defaults
 						return null;
 					}
 
-					var anomalyRoutineFamilyPreference = GetUserRoutineFamilyPreferenceDataByRoutineFamilyTypeAndRoutineFamilyIdOrNull(RoutineFamilyType.AnomalyRoutine, anomalyBundle.AnomalyRoutine.AnomalyRoutineId);
+					var anomalyRoutineFamilyPreference = GetUserRoutineFamilyPreferenceDataByRoutineFamilyTypeAndRoutineFamilyIdOrNull(RoutineFamilyType.Anomaly, anomalyBundle.AnomalyRoutine.AnomalyRoutineId);
 					var anomalyRawRoutineId = ClientAnomalyRoutineId.UnsafeGetValue(anomalyBundle.AnomalyRoutine.AnomalyRoutineId);
 
 					// Stays null, not empty, when the occurrence lacks the Label attribute.
 					// Callers can then tell "no own labels" from "own label set that is empty".
 					IReadOnlyList<TaskListLabelBundle> anomalyTaskLabels = null;
 					if (anomalyBundle.AnomalyTask.Attributes.HasFlag(AnomalyTaskAttributes.Label)) {
-						anomalyTaskLabels = EnumerateTaskFamilyLabelData(x => x.TaskFamilyType == (int)TaskFamilyType.AnomalyRoutine && x.TaskFamilyId == anomalyRawRoutineId && x.LabelType == (int)ProjectLabelType.Global && x.IsActive)
+						anomalyTaskLabels = EnumerateTaskFamilyLabelData(x => x.TaskFamilyType == (int)TaskFamilyType.Anomaly && x.TaskFamilyId == anomalyRawRoutineId && x.LabelType == (int)ProjectLabelType.Global && x.IsActive)
 							.Select(x => GetProjectGlobalLabelDefinitionDataOrNull(x.ProjectLabelDefinitionId))
 							.WhereNotNull()
 							.OrderBy(x => x.Name)
@@ -278,12 +278,12 @@ namespace Garvivik.Client.Repositories.Defaults
 						return null;
 					}
 
-					var anomalyRoutineFamilyPreference = GetUserRoutineFamilyPreferenceDataByRoutineFamilyTypeAndRoutineFamilyIdOrNull(RoutineFamilyType.AnomalyRoutine, anomalyBundle.AnomalyRoutine.AnomalyRoutineId);
+					var anomalyRoutineFamilyPreference = GetUserRoutineFamilyPreferenceDataByRoutineFamilyTypeAndRoutineFamilyIdOrNull(RoutineFamilyType.Anomaly, anomalyBundle.AnomalyRoutine.AnomalyRoutineId);
 					var anomalyRawRoutineId = ClientAnomalyRoutineId.UnsafeGetValue(anomalyBundle.AnomalyRoutine.AnomalyRoutineId);
 
 					IReadOnlyList<TaskListLabelBundle> anomalyTaskLabels = null;
 					if (anomalyBundle.AnomalyTask.Attributes.HasFlag(AnomalyTaskAttributes.Label)) {
-						anomalyTaskLabels = EnumerateTaskFamilyLabelData(x => x.TaskFamilyType == (int)TaskFamilyType.AnomalyRoutine && x.TaskFamilyId == anomalyRawRoutineId && x.LabelType == (int)ProjectLabelType.Global && x.IsActive)
+						anomalyTaskLabels = EnumerateTaskFamilyLabelData(x => x.TaskFamilyType == (int)TaskFamilyType.Anomaly && x.TaskFamilyId == anomalyRawRoutineId && x.LabelType == (int)ProjectLabelType.Global && x.IsActive)
 							.Select(x => GetProjectGlobalLabelDefinitionDataOrNull(x.ProjectLabelDefinitionId))
 							.WhereNotNull()
 							.OrderBy(x => x.Name)
@@ -511,7 +511,7 @@ namespace Garvivik.Client.Repositories.Defaults
 			var rawLabelDefinitionId = ClientProjectGlobalLabelDefinitionId.UnsafeGetValue(labelDefinitionId);
 			// Label rows store the task id as a raw family id and are cast back to a task id. Rows
 			// whose task no longer exists are skipped.
-			return EnumerateTaskFamilyLabelData(x => x.TaskFamilyType == (int)TaskFamilyType.Task && x.LabelType == (int)ProjectLabelType.Global && x.ProjectLabelDefinitionId == rawLabelDefinitionId && x.IsActive)
+			return EnumerateTaskFamilyLabelData(x => x.TaskFamilyType == (int)TaskFamilyType.Normal && x.LabelType == (int)ProjectLabelType.Global && x.ProjectLabelDefinitionId == rawLabelDefinitionId && x.IsActive)
 				.Select(x => GetTaskDataOrNull(x.TaskFamilyId.Cast(ClientObjectId.Task)))
 				.WhereNotNull()
 				.Where(x => fastFilter(x))
@@ -564,7 +564,7 @@ namespace Garvivik.Client.Repositories.Defaults
 								return true;
 							}
 
-							var anomalyLabel = GetTaskFamilyLabelDataByTaskFamilyTypeAndTaskFamilyIdAndLabelTypeAndProjectLabelDefinitionIdOrNull(TaskFamilyType.AnomalyRoutine, x.AnomalyRoutine.AnomalyRoutineId, ProjectLabelType.Global, labelDefinitionId);
+							var anomalyLabel = GetTaskFamilyLabelDataByTaskFamilyTypeAndTaskFamilyIdAndLabelTypeAndProjectLabelDefinitionIdOrNull(TaskFamilyType.Anomaly, x.AnomalyRoutine.AnomalyRoutineId, ProjectLabelType.Global, labelDefinitionId);
 							return anomalyLabel?.IsActive ?? false;
 						})
 						.ToArray();
@@ -576,7 +576,7 @@ namespace Garvivik.Client.Repositories.Defaults
 			// Occurrences labelled directly, whose routine was not listed above, become orphan
 			// entries grouped by routine. They must have the Label attribute for their own label
 			// to count.
-			var orphanRoutineTasks = EnumerateTaskFamilyLabelData(x => x.TaskFamilyType == (int)TaskFamilyType.AnomalyRoutine && x.LabelType == (int)ProjectLabelType.Global && x.ProjectLabelDefinitionId == rawLabelDefinitionId && x.IsActive)
+			var orphanRoutineTasks = EnumerateTaskFamilyLabelData(x => x.TaskFamilyType == (int)TaskFamilyType.Anomaly && x.LabelType == (int)ProjectLabelType.Global && x.ProjectLabelDefinitionId == rawLabelDefinitionId && x.IsActive)
 				.Select(x => {
 					var anomalyRoutineId = x.TaskFamilyId.Cast(ClientObjectId.AnomalyRoutine);
 					var anomalyRoutine = GetAnomalyRoutineDataOrNull(anomalyRoutineId);
@@ -657,7 +657,7 @@ namespace Garvivik.Client.Repositories.Defaults
 			var targetRoutineIds = routineBundles.Select(x => x.Routine.RoutineId).ToHashSet();
 			// Starred occurrences whose routine is not already listed, grouped so each routine
 			// yields one orphan entry.
-			var orphanRoutineTasks = EnumerateUserRoutineFamilyPreferenceData(x => x.RoutineFamilyType == (int)RoutineFamilyType.AnomalyRoutine && x.IsStarred == true)
+			var orphanRoutineTasks = EnumerateUserRoutineFamilyPreferenceData(x => x.RoutineFamilyType == (int)RoutineFamilyType.Anomaly && x.IsStarred == true)
 				.Select(x => {
 					var anomalyRoutineId = x.RoutineFamilyId.Cast(ClientObjectId.AnomalyRoutine);
 					var anomalyRoutine = GetAnomalyRoutineDataOrNull(anomalyRoutineId);
@@ -929,7 +929,7 @@ namespace Garvivik.Client.Repositories.Defaults
 			// Positions of plain tasks in the project. Tasks without a stored position are
 			// skipped.
 			var tasks = EnumerateTaskDataByProjectId(projectId)
-				.Select(x => GetUserTaskFamilyPositionDataByTaskFamilyTypeAndTaskFamilyIdOrNull(TaskFamilyType.Task, x.TaskId))
+				.Select(x => GetUserTaskFamilyPositionDataByTaskFamilyTypeAndTaskFamilyIdOrNull(TaskFamilyType.Normal, x.TaskId))
 				.WhereNotNull()
 				.ToArray();
 			var routineTasks = EnumerateRoutineTaskDataByProjectId(projectId)
@@ -977,7 +977,7 @@ namespace Garvivik.Client.Repositories.Defaults
 			var rawParentTaskId = ClientTaskId.UnsafeGetValue(parentTaskId);
 			// Only direct children are included, not deeper descendants.
 			return EnumerateTaskData(x => x.ParentTaskId == rawParentTaskId)
-				.Select(x => GetUserTaskFamilyPositionDataByTaskFamilyTypeAndTaskFamilyIdOrNull(TaskFamilyType.Task, x.TaskId))
+				.Select(x => GetUserTaskFamilyPositionDataByTaskFamilyTypeAndTaskFamilyIdOrNull(TaskFamilyType.Normal, x.TaskId))
 				.WhereNotNull()
 				.ToArray();
 		}

@@ -969,7 +969,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
                 // Only one label stays active per occurrence: every other family label of this
                 // anomaly is deactivated, then the chosen label is reactivated or inserted.
-                foreach (var otherLabel in updater.Repository.GetLabels(ScheduleFamilyType.AnomalyRoutine,
+                foreach (var otherLabel in updater.Repository.GetLabels(ScheduleFamilyType.Anomaly,
                              new AnyOfObjectId<ClientScheduleId, ClientRoutineId, ClientAnomalyRoutineId>(AnomalyRoutineId)))
                 {
                     var otherLabelId = otherLabel.CalendarLabelDefinitionId;
@@ -986,7 +986,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 {
                     newFamilyLabel = new ScheduleFamilyLabelData
                     {
-                        ScheduleFamilyType = ScheduleFamilyType.AnomalyRoutine,
+                        ScheduleFamilyType = ScheduleFamilyType.Anomaly,
                         ScheduleFamilyId = new AnyOfObjectId<ClientScheduleId, ClientRoutineId, ClientAnomalyRoutineId>(AnomalyRoutineId),
                         CalendarLabelDefinitionId = edited.LabelId!.Value,
                         IsActive = true,

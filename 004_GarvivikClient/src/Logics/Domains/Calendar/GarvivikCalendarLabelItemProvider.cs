@@ -103,7 +103,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             using (var repo = DbRepositories.CalendarWithTransaction())
             {
                 var sourceId = new AnyOfObjectId<ClientCalendarLabelDefinitionId, ClientExternalCalendarId, ClientProjectId, ReadOnlyCalendarId>(source.Id);
-                CalendarSetItemData item = repo.GetCalendarSetItem(calendarSetId, CalendarSetItemType.LocalCalendarLabelDefinition, sourceId);
+                CalendarSetItemData item = repo.GetCalendarSetItem(calendarSetId, CalendarSetItemType.CalendarLabel, sourceId);
                 // A missing row means the label still uses its defaults, so a row is created even
                 // when the settings equal those defaults.
                 if (item == null)
@@ -111,7 +111,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     repo.Insert(new CalendarSetItemData
                     {
                         CalendarSetId = calendarSetId,
-                        ItemType = CalendarSetItemType.LocalCalendarLabelDefinition,
+                        ItemType = CalendarSetItemType.CalendarLabel,
                         ItemId = sourceId,
                         IsVisible = settings.IsVisible,
                         Color = settings.Color,
@@ -133,7 +133,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 // without a null check.
                 if (settings.Position.HasValue)
                 {
-                    CalendarSetItemPositionData itemPos = repo.GetCalendarSetItemPosition(calendarSetId, CalendarSetItemType.LocalCalendarLabelDefinition, sourceId);
+                    CalendarSetItemPositionData itemPos = repo.GetCalendarSetItemPosition(calendarSetId, CalendarSetItemType.CalendarLabel, sourceId);
                     if (itemPos.Position != settings.Position.Value)
                     {
                         itemPos.Position = settings.Position.Value;

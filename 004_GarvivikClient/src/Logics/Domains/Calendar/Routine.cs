@@ -632,7 +632,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                         return null;
                     }
 
-                    var preferenceData = repo.GetPreferenceOrNull(RoutineFamilyType.AnomalyRoutine, new AnyOfObjectId<ClientRoutineId, ClientAnomalyRoutineId>(anomalyRoutineData.AnomalyRoutineId));
+                    var preferenceData = repo.GetPreferenceOrNull(RoutineFamilyType.Anomaly, new AnyOfObjectId<ClientRoutineId, ClientAnomalyRoutineId>(anomalyRoutineData.AnomalyRoutineId));
 
                     var taskStatusData = statusResolver(routine.RoutineId)?.GetValueOrDefault(anomalyRoutineData.RepeatOrder);
 
@@ -666,7 +666,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     return null;
                 }
 
-                var preferenceData = repo.GetPreferenceOrNull(RoutineFamilyType.AnomalyRoutine, new AnyOfObjectId<ClientRoutineId, ClientAnomalyRoutineId>(anomalyRoutineData.AnomalyRoutineId));
+                var preferenceData = repo.GetPreferenceOrNull(RoutineFamilyType.Anomaly, new AnyOfObjectId<ClientRoutineId, ClientAnomalyRoutineId>(anomalyRoutineData.AnomalyRoutineId));
 
                 var reminderData = anomalyScheduleData.Attributes.HasFlag(AnomalyScheduleAttributes.OverrideFamilyReminder) ? repo.GetReminders(anomalyRoutineData.AnomalyRoutineId, AnomalyRoutineReminderType.AnomalyRoutineSchedule) : null;
 

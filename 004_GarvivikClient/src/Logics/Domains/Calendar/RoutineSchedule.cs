@@ -281,7 +281,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             // date again.
             if (updateParameters.LabelId.RequireUpdate && newAnomalyScheduleData.Attributes.HasFlag(AnomalyScheduleAttributes.LabelIdCustomized))
             {
-                foreach (var label in updater.Repository.GetLabels(ScheduleFamilyType.AnomalySchedule, new AnyOfObjectId<ClientScheduleId, ClientRoutineId, ClientAnomalyRoutineId>(anomalyRoutineId)))
+                foreach (var label in updater.Repository.GetLabels(ScheduleFamilyType.Anomaly, new AnyOfObjectId<ClientScheduleId, ClientRoutineId, ClientAnomalyRoutineId>(anomalyRoutineId)))
                 {
                     label.IsActive = false;
                     label.ClientUpdatedAt = updater.Now;
@@ -374,7 +374,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             if (updateParameters.LabelId.RequireUpdate && !newAnomalyScheduleData.Attributes.HasFlag(AnomalyScheduleAttributes.LabelIdCustomized))
             {
                 var labelDefId = GetLabel().Id;
-                foreach (var label in updater.Repository.GetLabels(ScheduleFamilyType.AnomalySchedule, new AnyOfObjectId<ClientScheduleId, ClientRoutineId, ClientAnomalyRoutineId>(anomalyRoutineId)))
+                foreach (var label in updater.Repository.GetLabels(ScheduleFamilyType.Anomaly, new AnyOfObjectId<ClientScheduleId, ClientRoutineId, ClientAnomalyRoutineId>(anomalyRoutineId)))
                 {
                     // A label row that already points at the current label definition is left
                     // untouched here. It is reactivated or created just below, so it is never
@@ -390,7 +390,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 {
                     familyLabel = new ScheduleFamilyLabelData
                     {
-                        ScheduleFamilyType = ScheduleFamilyType.AnomalySchedule,
+                        ScheduleFamilyType = ScheduleFamilyType.Anomaly,
                         ScheduleFamilyId = new AnyOfObjectId<ClientScheduleId, ClientRoutineId, ClientAnomalyRoutineId>(anomalyRoutineId),
                         CalendarLabelDefinitionId = labelDefId,
                         IsActive = true,
@@ -663,7 +663,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
             var scheduleLabel = new ScheduleFamilyLabelData
             {
-                ScheduleFamilyType = ScheduleFamilyType.Schedule,
+                ScheduleFamilyType = ScheduleFamilyType.Normal,
                 ScheduleFamilyId = new AnyOfObjectId<ClientScheduleId, ClientRoutineId, ClientAnomalyRoutineId>(routine.RoutineId),
                 CalendarLabelDefinitionId = edited.LabelId.Value,
                 IsActive = true,
@@ -804,7 +804,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     {
                         newScheduleLabel = new ScheduleFamilyLabelData
                         {
-                            ScheduleFamilyType = ScheduleFamilyType.Schedule,
+                            ScheduleFamilyType = ScheduleFamilyType.Normal,
                             ScheduleFamilyId = new AnyOfObjectId<ClientScheduleId, ClientRoutineId, ClientAnomalyRoutineId>(routineId),
                             CalendarLabelDefinitionId = parameters.LabelId.Value,
                             IsActive = true,

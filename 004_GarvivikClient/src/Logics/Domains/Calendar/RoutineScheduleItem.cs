@@ -906,7 +906,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 // Labels on the anomaly other than the edited one are deactivated, so it carries
                 // only the new label.
                 foreach (var label in updater.Repository.GetLabels(
-                    ScheduleFamilyType.AnomalyRoutine,
+                    ScheduleFamilyType.Anomaly,
                     new AnyOfObjectId<ClientScheduleId, ClientRoutineId, ClientAnomalyRoutineId>(anomalyRoutineId)))
                 {
                     if (label.CalendarLabelDefinitionId != edited.LabelId)
@@ -925,7 +925,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 {
                     labelData = new ScheduleFamilyLabelData
                     {
-                        ScheduleFamilyType = ScheduleFamilyType.AnomalyRoutine,
+                        ScheduleFamilyType = ScheduleFamilyType.Anomaly,
                         ScheduleFamilyId =
                             new AnyOfObjectId<ClientScheduleId, ClientRoutineId, ClientAnomalyRoutineId>(anomalyRoutineId),
                         CalendarLabelDefinitionId = edited.LabelId.Value,

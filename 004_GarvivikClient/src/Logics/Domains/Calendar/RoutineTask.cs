@@ -401,7 +401,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar {
                             tfl = new TaskFamilyLabelData {
                                 TaskFamilyType = TaskFamilyType.Anomaly,
                                 TaskFamilyId = new AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId>(anomalyRoutineId),
-                                LabelType = ProjectLabelType.GlobalLabel,
+                                LabelType = ProjectLabelType.Global,
                                 ProjectLabelDefinitionId = labelId,
                                 IsActive = true,
                                 ClientCreatedAt = updater.Now,
@@ -618,7 +618,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar {
             foreach (var taskFamilyLabel in edited.LabelIds.Select(x => new TaskFamilyLabelData {
                 TaskFamilyType = TaskFamilyType.Routine,
                 TaskFamilyId = new AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId>(routine.RoutineId),
-                LabelType = ProjectLabelType.GlobalLabel,
+                LabelType = ProjectLabelType.Global,
                 ProjectLabelDefinitionId = x,
                 IsActive = true,
                 ClientCreatedAt = updater.Now,
@@ -753,7 +753,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar {
                         updater.Repository.Insert(new TaskFamilyLabelData {
                             TaskFamilyType = TaskFamilyType.Routine,
                             TaskFamilyId = new AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId>(routineId),
-                            LabelType = ProjectLabelType.GlobalLabel,
+                            LabelType = ProjectLabelType.Global,
                             ProjectLabelDefinitionId = newId,
                             IsActive = true,
                             ClientCreatedAt = updater.Now,

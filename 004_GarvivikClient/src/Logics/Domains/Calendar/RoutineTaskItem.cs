@@ -310,14 +310,14 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 // アノマリを作成する
                 anomalyRoutineId = RoutineTask.CreateAnomaly(RepeatOrder, updater);
 
-                var set = updater.Repository.GetPreferenceOrNull(RoutineFamilyType.AnomalyRoutine,
+                var set = updater.Repository.GetPreferenceOrNull(RoutineFamilyType.Anomaly,
                     new AnyOfObjectId<ClientRoutineId, ClientAnomalyRoutineId>(anomalyRoutineId));
                 if (set == null)
                 {
                     set = new UserRoutineFamilyPreferenceData
                     {
                         UserId = GarvivikApplication.Current.UserContext.UserId,
-                        RoutineFamilyType = RoutineFamilyType.AnomalyRoutine,
+                        RoutineFamilyType = RoutineFamilyType.Anomaly,
                         RoutineFamilyId = new AnyOfObjectId<ClientRoutineId, ClientAnomalyRoutineId>(anomalyRoutineId),
                         Color = null,
                         IsStarred = isStarred,
@@ -1183,14 +1183,14 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             // The star preference is written only when it changed.
             if (IsStarred != edited.IsStarred)
             {
-                var set = updater.Repository.GetPreferenceOrNull(RoutineFamilyType.AnomalyRoutine,
+                var set = updater.Repository.GetPreferenceOrNull(RoutineFamilyType.Anomaly,
                     new AnyOfObjectId<ClientRoutineId, ClientAnomalyRoutineId>(anomalyRoutineId));
                 if (set == null)
                 {
                     set = new UserRoutineFamilyPreferenceData
                     {
                         UserId = userId,
-                        RoutineFamilyType = RoutineFamilyType.AnomalyRoutine,
+                        RoutineFamilyType = RoutineFamilyType.Anomaly,
                         RoutineFamilyId = new AnyOfObjectId<ClientRoutineId, ClientAnomalyRoutineId>(anomalyRoutineId),
                         Color = null,
                         IsStarred = edited.IsStarred,
@@ -1217,7 +1217,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 attributes |= AnomalyTaskAttributes.Labels;
 
                 // ラベル割り当て情報の更新
-                var rels = updater.Repository.GetLabels(TaskFamilyType.AnomalyRoutine,
+                var rels = updater.Repository.GetLabels(TaskFamilyType.Anomaly,
                         new AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId>(anomalyRoutineId))
                     .ToDictionary(x => x.ProjectLabelDefinitionId);
                 // Active labels missing from the edit are deactivated rather than deleted.
@@ -1249,7 +1249,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     {
                         updater.Repository.Insert(new TaskFamilyLabelData
                         {
-                            TaskFamilyType = TaskFamilyType.AnomalyRoutine,
+                            TaskFamilyType = TaskFamilyType.Anomaly,
                             TaskFamilyId = new AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId>(
                                 anomalyRoutineId),
                             LabelType = ProjectLabelType.GlobalLabelDefinition,

@@ -408,7 +408,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     {
                         var newLabel = new ScheduleFamilyLabelData
                         {
-                            ScheduleFamilyType = ScheduleFamilyType.Schedule,
+                            ScheduleFamilyType = ScheduleFamilyType.Normal,
                             ScheduleFamilyId = Id,
                             CalendarLabelDefinitionId = edited.LabelId!.Value,
                             IsActive = true,
@@ -570,7 +570,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
             var label = new ScheduleFamilyLabelData
             {
-                ScheduleFamilyType = ScheduleFamilyType.Schedule,
+                ScheduleFamilyType = ScheduleFamilyType.Normal,
                 ScheduleFamilyId = schedule.ScheduleId,
                 CalendarLabelDefinitionId = edited.LabelId!.Value,
                 IsActive = true,

@@ -505,7 +505,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 var newLabel =
                     new TaskFamilyLabelData()
                     {
-                        TaskFamilyType = TaskFamilyType.Task,
+                        TaskFamilyType = TaskFamilyType.Normal,
                         TaskFamilyId = new TaskFamilyId(Id),
                         LabelType = ProjectLabelType.Folder,
                         ProjectLabelDefinitionId = toBeMerged,
@@ -728,7 +728,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
             var labels = edited.LabelIds.Select(x => new TaskFamilyLabelData()
             {
-                TaskFamilyType = TaskFamilyType.Task,
+                TaskFamilyType = TaskFamilyType.Normal,
                 TaskFamilyId = new TaskFamilyId(task.TaskId),
                 LabelType = ProjectLabelType.Folder,
                 ProjectLabelDefinitionId = x,
@@ -759,7 +759,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 UserId = userId,
                 ProjectId = edited.ProjectId,
                 Position = position,
-                TaskFamilyType = TaskFamilyType.Task,
+                TaskFamilyType = TaskFamilyType.Normal,
                 TaskFamilyId = new TaskFamilyId(task.TaskId),
                 ClientCreatedAt = updater.Now,
                 ClientUpdatedAt = updater.Now,

@@ -174,8 +174,8 @@ namespace Garvivik.Client.Logics.Domains.ToDo
             // An anomaly item matches the Routine row of its original routine, so all anomalies of
             // one routine share that routine's position.
             switch (item.Id.Type) {
-            case TaskFamilyType.Task:
-                return position.TaskFamilyType == TaskFamilyType.Task
+            case TaskFamilyType.Normal:
+                return position.TaskFamilyType == TaskFamilyType.Normal
                        && position.TaskFamilyId.Cast(ClientObjectId.Task) == item.Id.Value.Cast(ClientObjectId.Task);
 
             case TaskFamilyType.Routine:

@@ -145,7 +145,7 @@ namespace Garvivik.Client.Logics.Domains.ToDo
                     UserId = UserId,
                     ProjectId = task.ProjectId,
                     Position = taskListPosition + 1,
-                    TaskFamilyType = TaskFamilyType.Task,
+                    TaskFamilyType = TaskFamilyType.Normal,
                     TaskFamilyId = taskId,
                     ClientCreatedAt = clientNow,
                     ClientUpdatedAt = clientNow,
@@ -158,7 +158,7 @@ namespace Garvivik.Client.Logics.Domains.ToDo
                 {
                     taskLabel = new TaskFamilyLabelData
                     {
-                        TaskFamilyType = TaskFamilyType.Task,
+                        TaskFamilyType = TaskFamilyType.Normal,
                         TaskFamilyId = taskId,
                         LabelType = ProjectLabelType.ProjectGlobalLabelDefinition,
                         ProjectLabelDefinitionId = labelDefinitionId.Value,

@@ -29,7 +29,7 @@ namespace Garvivik.Client.Logics.Procedures.Calendar
             {
                 // Throws if two positions share one item id; the later lookups throw if the source
                 // or destination has no position.
-                var positions = repo.GetCalendarSetItemPositions(calendarSetId, CalendarSetItemType.CalendarLabelDefinition)
+                var positions = repo.GetCalendarSetItemPositions(calendarSetId, CalendarSetItemType.CalendarLabel)
                     .ToDictionary(x => x.ItemId.Cast(ClientObjectId.CalendarLabelDefinition), x => x);
 
                 var srcPos = positions[sourceId];

@@ -326,7 +326,7 @@ namespace Garvivik.Client.Logics.Procedures.Calendar
                         repo.Insert(new CalendarSetItemPositionData
                         {
                             CalendarSetId = calendarSetId,
-                            ItemType = CalendarSetItemType.CalendarLabelDefinition,
+                            ItemType = CalendarSetItemType.CalendarLabel,
                             ItemId = labelDefinitionId.Value,
                             Position = position + 1,
                             ClientCreatedAt = now,

@@ -38,7 +38,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 // Every lookup here passes nullIfDeleted as false, so entries deleted locally
                 // still resolve. References to them can then be mapped to local ids while outbound
                 // changes are being sent.
-                case CalendarSetItemType.CalendarLabelDefinition: return ResolveServerCalendarLabelDefinitionIdOrNull(serverId.Cast(ObjectId.CalendarLabelDefinition), repository, false).Select(x => new AnyOfObjectId<ClientCalendarLabelDefinitionId, ClientExternalCalendarId, ClientProjectId, ReadOnlyCalendarId>(x));
+                case CalendarSetItemType.CalendarLabel: return ResolveServerCalendarLabelDefinitionIdOrNull(serverId.Cast(ObjectId.CalendarLabelDefinition), repository, false).Select(x => new AnyOfObjectId<ClientCalendarLabelDefinitionId, ClientExternalCalendarId, ClientProjectId, ReadOnlyCalendarId>(x));
                 case CalendarSetItemType.ExternalCalendar: return ResolveServerExternalCalendarIdOrNull(serverId.Cast(ObjectId.ExternalCalendar), repository, false).Select(x => new AnyOfObjectId<ClientCalendarLabelDefinitionId, ClientExternalCalendarId, ClientProjectId, ReadOnlyCalendarId>(x));
                 case CalendarSetItemType.Project: return ResolveServerProjectIdOrNull(serverId.Cast(ObjectId.Project), repository, false).Select(x => new AnyOfObjectId<ClientCalendarLabelDefinitionId, ClientExternalCalendarId, ClientProjectId, ReadOnlyCalendarId>(x));
                 // Read-only calendars have no separate client id, so the server id is wrapped and
@@ -60,9 +60,9 @@ namespace Garvivik.Client.Logics.Procedures.Sync
             // repository table. Deleted entries are included because nullIfDeleted is false.
             switch (matchKey)
             {
-                case ScheduleFamilyType.Schedule: return ResolveServerScheduleIdOrNull(serverId.Cast(ObjectId.Schedule), repository, false).Select(x => new AnyOfObjectId<ClientScheduleId, ClientRoutineId, ClientAnomalyRoutineId>(x));
+                case ScheduleFamilyType.Normal: return ResolveServerScheduleIdOrNull(serverId.Cast(ObjectId.Schedule), repository, false).Select(x => new AnyOfObjectId<ClientScheduleId, ClientRoutineId, ClientAnomalyRoutineId>(x));
                 case ScheduleFamilyType.Routine: return ResolveServerRoutineIdOrNull(serverId.Cast(ObjectId.Routine), repository, false).Select(x => new AnyOfObjectId<ClientScheduleId, ClientRoutineId, ClientAnomalyRoutineId>(x));
-                case ScheduleFamilyType.AnomalyRoutine: return ResolveServerAnomalyRoutineIdOrNull(serverId.Cast(ObjectId.AnomalyRoutine), repository, false).Select(x => new AnyOfObjectId<ClientScheduleId, ClientRoutineId, ClientAnomalyRoutineId>(x));
+                case ScheduleFamilyType.Anomaly: return ResolveServerAnomalyRoutineIdOrNull(serverId.Cast(ObjectId.AnomalyRoutine), repository, false).Select(x => new AnyOfObjectId<ClientScheduleId, ClientRoutineId, ClientAnomalyRoutineId>(x));
                 // Only undefined enum values reach this branch; each defined kind has its own
                 // case.
                 default: throw new ArgumentOutOfRangeException(nameof(matchKey), matchKey, null);
@@ -78,9 +78,9 @@ namespace Garvivik.Client.Logics.Procedures.Sync
             // deleted entries included.
             switch (matchKey)
             {
-                case TaskFamilyType.Task: return ResolveServerTaskIdOrNull(serverId.Cast(ObjectId.Task), repository, false).Select(x => new AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId>(x));
+                case TaskFamilyType.Normal: return ResolveServerTaskIdOrNull(serverId.Cast(ObjectId.Task), repository, false).Select(x => new AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId>(x));
                 case TaskFamilyType.Routine: return ResolveServerRoutineIdOrNull(serverId.Cast(ObjectId.Routine), repository, false).Select(x => new AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId>(x));
-                case TaskFamilyType.AnomalyRoutine: return ResolveServerAnomalyRoutineIdOrNull(serverId.Cast(ObjectId.AnomalyRoutine), repository, false).Select(x => new AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId>(x));
+                case TaskFamilyType.Anomaly: return ResolveServerAnomalyRoutineIdOrNull(serverId.Cast(ObjectId.AnomalyRoutine), repository, false).Select(x => new AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId>(x));
                 // This kind, and NonSpecifiedRoutine below, has no mapping to a client id. Both
                 // throw NotSupportedException rather than returning null, so callers cannot
                 // mistake them for a missing local copy.
@@ -101,7 +101,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
             switch (matchKey)
             {
                 case RoutineFamilyType.Routine: return ResolveServerRoutineIdOrNull(serverId.Cast(ObjectId.Routine), repository, false).Select(x => new AnyOfObjectId<ClientRoutineId, ClientAnomalyRoutineId>(x));
-                case RoutineFamilyType.AnomalyRoutine: return ResolveServerAnomalyRoutineIdOrNull(serverId.Cast(ObjectId.AnomalyRoutine), repository, false).Select(x => new AnyOfObjectId<ClientRoutineId, ClientAnomalyRoutineId>(x));
+                case RoutineFamilyType.Anomaly: return ResolveServerAnomalyRoutineIdOrNull(serverId.Cast(ObjectId.AnomalyRoutine), repository, false).Select(x => new AnyOfObjectId<ClientRoutineId, ClientAnomalyRoutineId>(x));
                 // The future-compatibility kind and NonSpecified have no mapping to a client id.
                 // Both throw instead of returning null.
                 case RoutineFamilyType.OriginalRoutineFamilyForFutureCompatibility: throw new NotSupportedException("このバージョンでは対応していません。");
