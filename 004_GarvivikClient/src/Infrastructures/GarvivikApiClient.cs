@@ -43,7 +43,8 @@ namespace Garvivik.Client.Infrastructures
         GarvivikApiClient.ISmartPass
     {
 
-        public static string DefaultApiEndpoint { get; } = @"https://api-v4.service.example/";
+        // GARVIVIK_API_ENDPOINT points the client at another server (e.g. stubs/GarvivikApi on 127.0.0.1).
+        public static string DefaultApiEndpoint { get; } = Environment.GetEnvironmentVariable("GARVIVIK_API_ENDPOINT") ?? @"https://api-v4.service.example/";
 
         /// <summary>
         /// Static stream shared by every client instance. Subscribers receive directives from any

@@ -1,0 +1,153 @@
+// Stands in for the app's API server: the Commerce area. Catalogues (plans, ad removal, stamp
+// sets, themes, shops, banners) come from Data/commerce.json. There is no store here to verify a
+// purchase with, so every plan and purchase answer is unpaid: no request can make anything paid.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Garvivik.Shared;
+using Garvivik.Shared.Requests.Commerce;
+using Garvivik.Shared.Responses.Commerce;
+using Microsoft.AspNetCore.Builder;
+
+namespace GarvivikApi
+{
+    /// <summary>The shape of Data/commerce.json.</summary>
+    public class CommerceCatalogue
+    {
+        public GetBillingPlatformsResponse BillingPlatforms { get; set; }
+        public GetPlanCommoditiesResponse PlanCommodities { get; set; }
+        public GetContinuousPlanCommodityResponse ContinuousPlanCommodity { get; set; }
+        public GetAdRemovalCommoditiesResponse AdRemovalCommodities { get; set; }
+        public GetAvailableThemeShopsResponse AvailableThemeShops { get; set; }
+        /// <summary>Stamp shops by StampShopType name.</summary>
+        public Dictionary<string, GetStampSetCommoditiesResponse> StampShops { get; set; }
+        /// <summary>Theme shops by ThemeShopType name.</summary>
+        public Dictionary<string, GetThemeCommoditiesResponse> ThemeShops { get; set; }
+        public GetStampSetCommodityDetailsResponse[] StampSetDetails { get; set; }
+        public GetThemeCommodityDetailsResponse[] ThemeDetails { get; set; }
+        public GetBuiltinStampSetDetailsResponse[] BuiltinStampSets { get; set; }
+        public GetStampShopBannerResponse StampShopBanner { get; set; }
+        public GetThemeShopBannerResponse ThemeShopBanner { get; set; }
+        /// <summary>Path of the plan guidance page under the static assets endpoint.</summary>
+        public string PlanGuidanceLocation { get; set; }
+    }
+
+    public static class CommerceApi
+    {
+        public static void Map(WebApplication app, Store store, ShippedData data)
+        {
+            CommerceCatalogue Catalogue() => data.Read<CommerceCatalogue>("commerce.json") ?? new CommerceCatalogue();
+            ApiException NotFound() => new ApiException(404, "NotFound", "商品が見つかりません。");
+            ApiException Unverified() => ApiServer.BadRequest("PurchaseNotVerified", "購入を確認できませんでした。");
+
+            app.Post<GetBillingPlatformsRequest, GetBillingPlatformsResponse>(store, "Commerce/GetBillingPlatforms", call =>
+                Catalogue().BillingPlatforms ?? new GetBillingPlatformsResponse { Platforms = Array.Empty<GetBillingPlatformsResponse.PlatformEntry>() });
+            app.Post<GetPlanCommoditiesRequest, GetPlanCommoditiesResponse>(store, "Commerce/GetPlanCommodities", call =>
+                Catalogue().PlanCommodities ?? new GetPlanCommoditiesResponse { Commodities = Array.Empty<GetPlanCommoditiesResponse.CommodityEntry>() });
+            app.Post<GetContinuousPlanCommodityRequest, GetContinuousPlanCommodityResponse>(store, "Commerce/GetContinuousPlanCommodity", call =>
+                Catalogue().ContinuousPlanCommodity ?? throw NotFound());
+            app.Post<GetAdRemovalCommoditiesRequest, GetAdRemovalCommoditiesResponse>(store, "Commerce/GetAdRemovalCommodities", call =>
+                Catalogue().AdRemovalCommodities ?? new GetAdRemovalCommoditiesResponse { Commodities = Array.Empty<GetAdRemovalCommoditiesResponse.CommodityEntry>() });
+            app.Post<GetAvailableThemeShopsRequest, GetAvailableThemeShopsResponse>(store, "Commerce/GetAvailableThemeShops", call =>
+                Catalogue().AvailableThemeShops ?? new GetAvailableThemeShopsResponse { AvailableShops = new[] { ThemeShopType.Default } });
+
+            app.Post<GetStampSetCommoditiesRequest, GetStampSetCommoditiesResponse>(store, "Commerce/GetStampSetCommodities", call =>
+                Catalogue().StampShops?.GetValueOrDefault(call.Request.Type.ToString()) ?? throw NotFound());
+            app.Post<GetThemeCommoditiesRequest, GetThemeCommoditiesResponse>(store, "Commerce/GetThemeCommodities", call =>
+                Catalogue().ThemeShops?.GetValueOrDefault(call.Request.Type.ToString()) ?? throw NotFound());
+
+            app.Post<GetStampSetCommodityDetailsRequest, GetStampSetCommodityDetailsResponse>(store, "Commerce/GetStampSetCommodityDetails", call =>
+                Unowned(Catalogue().StampSetDetails?.FirstOrDefault(x => x.StampSetCommodityId.Equals(call.Request.StampSetCommodityId)) ?? throw NotFound()));
+            app.Post<GetStampSetCommodityDetailsBySKURequest, GetStampSetCommodityDetailsResponse>(store, "Commerce/GetStampSetCommodityDetailsBySKU", call =>
+                Unowned(Catalogue().StampSetDetails?.FirstOrDefault(x => x.StampSetCommoditySKUId.Equals(call.Request.StampSetCommoditySKUId)) ?? throw NotFound()));
+            app.Post<GetThemeCommodityDetailsRequest, GetThemeCommodityDetailsResponse>(store, "Commerce/GetThemeCommodityDetails", call =>
+                Unowned(Catalogue().ThemeDetails?.FirstOrDefault(x => x.ThemeCommodityId.Equals(call.Request.ThemeCommodityId)) ?? throw NotFound()));
+            app.Post<GetThemeCommodityDetailsBySKURequest, GetThemeCommodityDetailsResponse>(store, "Commerce/GetThemeCommodityDetailsBySKU", call =>
+                Unowned(Catalogue().ThemeDetails?.FirstOrDefault(x => x.ThemeCommoditySKUId.Equals(call.Request.ThemeCommoditySKUId)) ?? throw NotFound()));
+            app.Post<GetBuiltinStampSetDetailsRequest, GetBuiltinStampSetDetailsResponse>(store, "Commerce/GetBuiltinStampSetDetails", call =>
+                Catalogue().BuiltinStampSets?.FirstOrDefault(x => x.StampSetId.Equals(call.Request.StampSetId)) ?? throw NotFound());
+
+            app.Post<GetStampShopBannerRequest, GetStampShopBannerResponse>(store, "Commerce/GetStampShopBanner", call =>
+                Catalogue().StampShopBanner ?? new GetStampShopBannerResponse());
+            app.Post<GetThemeShopBannerRequest, GetThemeShopBannerResponse>(store, "Commerce/GetThemeShopBanner", call =>
+                Catalogue().ThemeShopBanner ?? new GetThemeShopBannerResponse());
+
+            // What the user holds: only the built-in stamp sets, which come with the app.
+            app.Post<GetCurrentPlansRequest, GetCurrentPlansResponse>(store, "Commerce/GetCurrentPlans", call =>
+            {
+                call.RequireClient();
+                return new GetCurrentPlansResponse { PlanStatuses = Array.Empty<PlanStatusResponse>() };
+            });
+            app.Post<GetStampSetStatusesRequest, GetStampSetStatusesResponse>(store, "Commerce/GetStampSetStatuses", call =>
+            {
+                var user = call.RequireUser();
+                return new GetStampSetStatusesResponse
+                {
+                    Statuses = Array.Empty<StampSetStatusResponse>(),
+                    BuiltinStampSetStatuses = (Catalogue().BuiltinStampSets ?? Array.Empty<GetBuiltinStampSetDetailsResponse>())
+                        .Select(x => new BuiltinStampSetStatusResponse
+                        {
+                            StampSetId = x.StampSetId, Name = x.Name, ActivatedAt = UserApi.JstServer(user.CreatedAt), Status = StampSetStatus.Activated,
+                        }).ToArray(),
+                };
+            });
+            app.Post<GetThemeStatusesRequest, GetThemeStatusesResponse>(store, "Commerce/GetThemeStatuses", call =>
+            {
+                call.RequireClient();
+                return new GetThemeStatusesResponse { Statuses = Array.Empty<ThemeStatusResponse>() };
+            });
+
+            app.Post<GoogleGetPlanGuidancePageRequest, GetPlanGuidancePageResponse>(store, "Commerce/Google/GetPlanGuidancePage", call =>
+                new GetPlanGuidancePageResponse { Location = Catalogue().PlanGuidanceLocation ?? "PlanGuidance/index.html", TrackingCategory = "default" });
+
+            app.Post<GooglePlanCommodityPurchasedRequest, GooglePlanCommodityPurchasedResponse>(store, "Commerce/Google/PlanCommodityPurchased", call =>
+            {
+                store.Record("UnverifiedPurchase", call.RequireClient().UserId, "Plan " + call.Request.PlanCommodityId);
+                throw Unverified();
+            });
+            app.Post<GoogleAdRemovalCommodityPurchasedRequest, GoogleAdRemovalCommodityPurchasedResponse>(store, "Commerce/Google/AdRemovalCommodityPurchased", call =>
+            {
+                store.Record("UnverifiedPurchase", call.RequireClient().UserId, "AdRemoval " + call.Request.AdRemovalCommodityId);
+                throw Unverified();
+            });
+            app.Post<GoogleStampSetCommodityPurchasedRequest, GoogleStampSetCommodityPurchasedResponse>(store, "Commerce/Google/StampSetCommodityPurchased", call =>
+            {
+                store.Record("UnverifiedPurchase", call.RequireClient().UserId, "StampSet " + call.Request.StampSetCommoditySKUId);
+                throw Unverified();
+            });
+            app.Post<GoogleThemeCommodityPurchasedRequest, GoogleThemeCommodityPurchasedResponse>(store, "Commerce/Google/ThemeCommodityPurchased", call =>
+            {
+                store.Record("UnverifiedPurchase", call.RequireClient().UserId, "Theme " + call.Request.ThemeCommoditySKUId);
+                throw Unverified();
+            });
+            app.Post<AppleChangePlanRequest, AppleChangePlanResponse>(store, "Commerce/Apple/ChangePlan", call =>
+            {
+                call.RequireClient();
+                throw Unverified();
+            });
+            // Nothing was ever bought here, so there is nothing to restore.
+            app.Post<GoogleRestorePurchasesRequest, GoogleRestorePurchasesResponse>(store, "Commerce/Google/RestorePurchases", call =>
+            {
+                call.RequireClient();
+                return new GoogleRestorePurchasesResponse
+                {
+                    PlanStatuses = Array.Empty<PlanStatusResponse>(),
+                    StampSetStatuses = Array.Empty<StampSetStatusResponse>(),
+                    ThemeStatuses = Array.Empty<ThemeStatusResponse>(),
+                };
+            });
+        }
+
+        private static GetStampSetCommodityDetailsResponse Unowned(GetStampSetCommodityDetailsResponse x)
+        {
+            x.Status = StampSetStatus.NotAvailable;
+            return x;
+        }
+
+        private static GetThemeCommodityDetailsResponse Unowned(GetThemeCommodityDetailsResponse x)
+        {
+            x.Status = ThemeStatus.NotAvailable;
+            return x;
+        }
+    }
+}
