@@ -86,8 +86,9 @@ namespace GarvivikApi
                 {
                     requests = DecodePacks(session.Packs.Values.ToList());
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    Console.Error.WriteLine($"Sync/InvokeInboundSync: unreadable request pack: {ex.Message}");
                     session.Status = InboundSyncStatus.InvalidRequest;
                     session.Closed = true;
                     return new InvokeInboundSyncResponse();
@@ -164,15 +165,8 @@ namespace GarvivikApi
 
         private static SyncRequest DecodePack(byte[] data)
         {
-            string json;
-            try
-            {
-                json = Lz4Helper.DecompressToString(data);
-            }
-            catch (Exception)
-            {
-                json = System.Text.Encoding.UTF8.GetString(data);
-            }
+            var text = System.Text.Encoding.UTF8.GetString(data).TrimStart('\uFEFF', ' ', '\t', '\r', '\n');
+            var json = text.StartsWith("{") ? text : Lz4Helper.DecompressToString(data);
             return Serializer.Deserialize<SyncRequest>(json) ?? throw new FormatException("空のパックです。");
         }
 
