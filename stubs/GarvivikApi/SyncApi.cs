@@ -252,7 +252,11 @@ namespace GarvivikApi
             var idObject = IdOf(request);
             var id = idObject == null ? client.UserId.ToString() : IdText(idObject);
             var existing = store.FindObject(kind, id);
-            if (existing != null && existing.UserId != client.UserId)
+            // An uploaded file belongs to its uploader before any client has synced it.
+            var owner = existing?.UserId ?? (kind == nameof(SyncResponse.AttachmentFiles)
+                ? store.Files.FirstOrDefault(x => x.AttachmentFileId == IdValue(idObject))?.UserId
+                : null);
+            if (owner != null && owner != client.UserId)
             {
                 Reject(rejected, request.GetType(), idObject);
                 return;
@@ -270,6 +274,9 @@ namespace GarvivikApi
                 return;
 
             Copy(request, target);
+            // The file's type is known here from its upload.
+            if (target is AttachmentFileResponse file && file.MimeType == null)
+                file.MimeType = store.Files.FirstOrDefault(x => x.AttachmentFileId == IdValue(file.AttachmentFileId))?.MimeType;
             store.PutObject(client.UserId, client.UserClientId, kind, id, Serializer.Serialize<object>(target));
         }
 
