@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using Garvivik.Shared;
 using Garvivik.Shared.Requests;
@@ -23,8 +24,19 @@ namespace GarvivikApi
         private static readonly byte[] _blankPng = Convert.FromBase64String(
             "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==");
 
-        /// <summary>An empty zip archive, sent where a theme package is missing.</summary>
-        private static readonly byte[] _emptyZip = { 0x50, 0x4B, 0x05, 0x06, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0 };
+        /// <summary>
+        /// A theme package holding only its metadata.json (type 2 = theme, metadata version 1, no images;
+        /// colours fall back to the default theme), sent where a theme package is missing.
+        /// </summary>
+        private static byte[] PlaceholderThemePackage(long id)
+        {
+            using var buffer = new MemoryStream();
+            using (var zip = new ZipArchive(buffer, ZipArchiveMode.Create))
+            using (var writer = new StreamWriter(zip.CreateEntry("metadata.json").Open()))
+                writer.Write("{\"Type\":2,\"MetadataVersion\":1,\"Version\":1,\"Name\":\"Theme " + id + "\",\"Description\":\"\",\"Copyright\":\"\"," +
+                    "\"ParentThemeId\":0,\"Palette\":{},\"Colors\":{},\"Dimensions\":{}}");
+            return buffer.ToArray();
+        }
 
         public static void Map(WebApplication app, Store store, ShippedData data)
         {
@@ -123,11 +135,11 @@ namespace GarvivikApi
                 }
             });
 
-            app.MapGet("/Asset/Packages/Theme/{id}", (string id) =>
-                Results.Bytes(data.Bytes(Path.Combine("Assets", "Themes", id + ".zip")) ?? _emptyZip, "application/zip"));
-            app.MapGet("/Asset/Stamps/{id}", (string id) =>
+            app.MapGet("/Asset/Packages/Theme/{id:long}", (long id) =>
+                Results.Bytes(data.Bytes(Path.Combine("Assets", "Themes", id + ".zip")) ?? PlaceholderThemePackage(id), "application/zip"));
+            app.MapGet("/Asset/Stamps/{id:long}", (long id) =>
                 Results.Bytes(data.Bytes(Path.Combine("Assets", "Stamps", id + ".png")) ?? _blankPng, "image/png"));
-            app.MapGet("/Asset/StampSetTab/{id}", (string id) =>
+            app.MapGet("/Asset/StampSetTab/{id:long}", (long id) =>
                 Results.Bytes(data.Bytes(Path.Combine("Assets", "StampSetTabs", id + ".png")) ?? _blankPng, "image/png"));
             app.MapGet("/Asset/Shop/{**path}", (string path) =>
             {
