@@ -100,16 +100,20 @@ namespace GarvivikApi
                 return new InvokeInboundSyncResponse();
             });
 
+            // A session the server no longer knows (e.g. opened before it restarted) reads as failed and closed.
+            InboundSession KnownOrLost(ApiCall<Guid> call) => inbound.ContainsKey(call.Request) ? Inbound(call)
+                : new InboundSession { UserClientId = call.RequireClient().UserClientId, Status = InboundSyncStatus.GenericError, Closed = true };
+
             app.Post<PollInboundSyncProgressRequest, PollInboundSyncProgressResponse>(store, "Sync/PollInboundSyncProgress", call =>
             {
-                var session = Inbound(Session(call, call.Request.SessionId));
+                var session = KnownOrLost(Session(call, call.Request.SessionId));
                 if (session.Closed) inbound.Remove(call.Request.SessionId);
                 return new PollInboundSyncProgressResponse { Status = session.Status, HasSessionClosed = session.Closed, RejectedObjectIds = session.Rejected };
             });
 
             app.Post<ForceCloseInboundSessionRequest, ForceCloseInboundSessionResponse>(store, "Sync/ForceCloseInboundSession", call =>
             {
-                var session = Inbound(Session(call, call.Request.SessionId));
+                var session = KnownOrLost(Session(call, call.Request.SessionId));
                 inbound.Remove(call.Request.SessionId);
                 return new ForceCloseInboundSessionResponse { LastStatus = session.Status };
             });
@@ -141,6 +145,7 @@ namespace GarvivikApi
 
             app.Post<CloseOutboundSessionRequest, CloseOutboundSessionResponse>(store, "Sync/CloseOutboundSession", call =>
             {
+                if (!outbound.ContainsKey(call.Request.SessionId)) return new CloseOutboundSessionResponse();
                 var session = Outbound(Session(call, call.Request.SessionId));
                 outbound.Remove(call.Request.SessionId);
                 // Only a client that stored everything moves its mark; otherwise it gets the same objects again.
