@@ -43,11 +43,13 @@ namespace GarvivikApi
             var inbound = new Dictionary<Guid, InboundSession>();
             var outbound = new Dictionary<Guid, OutboundSession>();
 
-            InboundSession Inbound(ApiCall<Guid> call) => inbound.TryGetValue(call.Request, out var s) && s.UserClientId == call.RequireClient().UserClientId
+            InboundSession Inbound<T>(ApiCall<T> call, Guid id) => inbound.TryGetValue(id, out var s) && s.UserClientId == call.RequireClient().UserClientId
                 ? s : throw ApiServer.BadRequest("InvalidSession", "同期セッションが見つかりません。");
-            OutboundSession Outbound(ApiCall<Guid> call) => outbound.TryGetValue(call.Request, out var s) && s.UserClientId == call.RequireClient().UserClientId
+            OutboundSession Outbound<T>(ApiCall<T> call, Guid id) => outbound.TryGetValue(id, out var s) && s.UserClientId == call.RequireClient().UserClientId
                 ? s : throw ApiServer.BadRequest("InvalidSession", "同期セッションが見つかりません。");
-            ApiCall<Guid> Session<T>(ApiCall<T> call, Guid id) => new ApiCall<Guid> { Request = id, Client = call.Client, Http = call.Http, Store = store };
+            // A session the server no longer knows (e.g. opened before it restarted) reads as failed and closed.
+            InboundSession KnownOrLost<T>(ApiCall<T> call, Guid id) => inbound.ContainsKey(id) ? Inbound(call, id)
+                : new InboundSession { UserClientId = call.RequireClient().UserClientId, Status = InboundSyncStatus.GenericError, Closed = true };
 
             app.Post<OpenInboundSessionRequest, OpenInboundSessionResponse>(store, "Sync/OpenInboundSession", call =>
             {
@@ -58,7 +60,7 @@ namespace GarvivikApi
 
             app.Post<DemandIdsRequest, DemandIdsResponse>(store, "Sync/DemandIds", call =>
             {
-                var session = Inbound(Session(call, call.Request.SessionId));
+                var session = Inbound(call, call.Request.SessionId);
                 if (session.Closed || call.Request.RequiredIdCount < 0)
                     throw ApiServer.BadRequest("InvalidRequest", "ID を発行できません。");
                 var count = call.Request.RequiredIdCount;
@@ -68,7 +70,7 @@ namespace GarvivikApi
 
             app.Post<SendRequestPackRequest, SendRequestPackResponse>(store, "Sync/SendRequestPack", call =>
             {
-                var session = Inbound(Session(call, call.Request.SessionId));
+                var session = Inbound(call, call.Request.SessionId);
                 if (session.Closed || session.Status >= InboundSyncStatus.InProgress)
                     throw ApiServer.BadRequest("InvalidSession", "同期セッションは受付を終えています。");
                 session.Packs[call.Request.Position] = call.Request.Data ?? Array.Empty<byte>();
@@ -78,7 +80,7 @@ namespace GarvivikApi
             app.Post<InvokeInboundSyncRequest, InvokeInboundSyncResponse>(store, "Sync/InvokeInboundSync", call =>
             {
                 var client = call.RequireClient();
-                var session = Inbound(Session(call, call.Request.SessionId));
+                var session = Inbound(call, call.Request.SessionId);
                 if (session.Closed) throw ApiServer.BadRequest("InvalidSession", "同期セッションは閉じられています。");
                 session.Status = InboundSyncStatus.InProgress;
                 SyncRequest[] requests;
@@ -100,20 +102,16 @@ namespace GarvivikApi
                 return new InvokeInboundSyncResponse();
             });
 
-            // A session the server no longer knows (e.g. opened before it restarted) reads as failed and closed.
-            InboundSession KnownOrLost(ApiCall<Guid> call) => inbound.ContainsKey(call.Request) ? Inbound(call)
-                : new InboundSession { UserClientId = call.RequireClient().UserClientId, Status = InboundSyncStatus.GenericError, Closed = true };
-
             app.Post<PollInboundSyncProgressRequest, PollInboundSyncProgressResponse>(store, "Sync/PollInboundSyncProgress", call =>
             {
-                var session = KnownOrLost(Session(call, call.Request.SessionId));
+                var session = KnownOrLost(call, call.Request.SessionId);
                 if (session.Closed) inbound.Remove(call.Request.SessionId);
                 return new PollInboundSyncProgressResponse { Status = session.Status, HasSessionClosed = session.Closed, RejectedObjectIds = session.Rejected };
             });
 
             app.Post<ForceCloseInboundSessionRequest, ForceCloseInboundSessionResponse>(store, "Sync/ForceCloseInboundSession", call =>
             {
-                var session = KnownOrLost(Session(call, call.Request.SessionId));
+                var session = KnownOrLost(call, call.Request.SessionId);
                 inbound.Remove(call.Request.SessionId);
                 return new ForceCloseInboundSessionResponse { LastStatus = session.Status };
             });
@@ -127,7 +125,7 @@ namespace GarvivikApi
 
             app.Post<QueryUpdatesRequest, QueryUpdatesResponse>(store, "Sync/QueryUpdates", call =>
             {
-                var session = Outbound(Session(call, call.Request.SessionId));
+                var session = Outbound(call, call.Request.SessionId);
                 var response = BuildResponse(store, call.RequireClient(), call.Request.ForceGetAll, call.Request.Options, out session.MaxSeq);
                 session.Packs = new List<byte[]> { Lz4Helper.Compress(Serializer.Serialize(response)) };
                 return new QueryUpdatesResponse { PackCount = session.Packs.Count };
@@ -135,7 +133,7 @@ namespace GarvivikApi
 
             app.Post<ReceiveResponsePackRequest, ReceiveResponsePackResponse>(store, "Sync/ReceiveResponsePack", call =>
             {
-                var session = Outbound(Session(call, call.Request.SessionId));
+                var session = Outbound(call, call.Request.SessionId);
                 var position = call.Request.Position;
                 // Positions count from 0; a client counting from 1 gets the same packs.
                 if (session.Packs == null || position < 0 || position > session.Packs.Count || (position == session.Packs.Count && position == 0))
@@ -146,7 +144,7 @@ namespace GarvivikApi
             app.Post<CloseOutboundSessionRequest, CloseOutboundSessionResponse>(store, "Sync/CloseOutboundSession", call =>
             {
                 if (!outbound.ContainsKey(call.Request.SessionId)) return new CloseOutboundSessionResponse();
-                var session = Outbound(Session(call, call.Request.SessionId));
+                var session = Outbound(call, call.Request.SessionId);
                 outbound.Remove(call.Request.SessionId);
                 // Only a client that stored everything moves its mark; otherwise it gets the same objects again.
                 if (call.Request.IsClientSucceeded && session.Packs != null)
