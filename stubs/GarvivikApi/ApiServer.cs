@@ -96,7 +96,7 @@ namespace GarvivikApi
                     body = await reader.ReadToEndAsync();
                 await RespondAsync(http, store, () =>
                 {
-                    var request = string.IsNullOrWhiteSpace(body) ? default : Serializer.Deserialize<TRequest>(body);
+                    var request = Serializer.Deserialize<TRequest>(string.IsNullOrWhiteSpace(body) ? "{}" : body);
                     return handler(NewCall(http, store, request));
                 });
             });
@@ -150,6 +150,11 @@ namespace GarvivikApi
             catch (Newtonsoft.Json.JsonException ex)
             {
                 (status, json) = (400, ErrorJson(http, "InvalidRequest", ex.Message));
+            }
+            catch (Exception ex)
+            {
+                Console.Error.WriteLine($"{http.Request.Path}: {ex}");
+                (status, json) = (500, ErrorJson(http, "InternalError", ex.Message));
             }
             http.Response.StatusCode = status;
             http.Response.ContentType = "application/json; charset=utf-8";
