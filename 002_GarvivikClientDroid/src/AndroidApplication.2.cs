@@ -28,7 +28,7 @@ namespace Garvivik.Client.Droid
     [MetaData("com.google.android.gms.ads.APPLICATION_ID", Value = "ca-app-pub-0000000000000000~0000000000")]
     // Ad Manager向けにアプリを設定する(Rubicon遅延ロードを使用しているため必要)
     [MetaData("com.google.android.gms.ads.AD_MANAGER_APP", Value = "true")]
-    public class AndroidApplication : Application, ILifecycleObserver
+    public partial class AndroidApplication : Application, ILifecycleObserver
     {
     }
 }

@@ -22,7 +22,7 @@ namespace Garvivik.Client.Droid
     [MetaData("firebase_crashlytics_collection_enabled", Value = "false")]
     [MetaData("com.google.android.gms.ads.APPLICATION_ID", Value = "ca-app-pub-0000000000000000~0000000000")]
     [MetaData("com.google.android.gms.ads.AD_MANAGER_APP", Value = "true")]
-    public class AndroidApplication : Application, ILifecycleObserver
+    public partial class AndroidApplication : Application, ILifecycleObserver
     {
     }
 }

@@ -120,7 +120,7 @@ namespace Garvivik.Client.Droid
             return sourcePath.Parent.ChildDirectory("SchemaLatestBackup").EnsureCreated().ChildFile($"schema_{schemaVersion}_latest.backup").AsDestructive();
         }
         
-        public class ApplicationUpdateException : Exception
+        public partial class ApplicationUpdateException : Exception
         {
             public ApplicationUpdateException(string message) : base(message) { }
             public ApplicationUpdateException(string message, Exception innerException) : base(message, innerException) { }
@@ -157,7 +157,7 @@ namespace Garvivik.Client.Droid
             public class Result : AnonymousResult { }
         }
         
-        public class OkOnlyAnnouncementDialog : OkOnlyDialog<OkOnlyAnnouncementDialog.Parameters>
+        public partial class OkOnlyAnnouncementDialog : OkOnlyDialog<OkOnlyAnnouncementDialog.Parameters>
         {
             public static OkOnlyAnnouncementDialog Create(ShowAlert payload)
             {
@@ -169,7 +169,7 @@ namespace Garvivik.Client.Droid
             /// Parameters that were stored with the old numbering.
             /// </summary>
             [MessagePackObject]
-            public class Parameters
+            public partial class Parameters
             {
                 [Key(0)]
                 public string PositiveButtonHref { get; set; }
@@ -178,7 +178,7 @@ namespace Garvivik.Client.Droid
             public class Result : AnonymousResult { }
         }
         
-        public class OkCancelAnnouncementDialog : OkCancelDialog<OkCancelAnnouncementDialog.Parameters>
+        public partial class OkCancelAnnouncementDialog : OkCancelDialog<OkCancelAnnouncementDialog.Parameters>
         {
             public static OkCancelAnnouncementDialog Create(ShowAlert payload)
             {
@@ -189,7 +189,7 @@ namespace Garvivik.Client.Droid
             /// Keys 0 and 1 fix the serialized order of the two hrefs, so keep them stable.
             /// </summary>
             [MessagePackObject]
-            public class Parameters
+            public partial class Parameters
             {
                 [Key(0)]
                 public string PositiveButtonHref { get; set; }
@@ -266,7 +266,7 @@ namespace Garvivik.Client.Droid
         /// directory. Every response type used by Load and Save must have an entry in
         /// _fileNamesByType, or the lookup throws KeyNotFoundException.
         /// </summary>
-        private class MasterCache : IMasterCache
+        private partial class MasterCache : IMasterCache
         {
             private readonly DirectoryPath _masterDirectory;
             private readonly IReadOnlyDictionary<Type, FilePath> _fileNamesByType;

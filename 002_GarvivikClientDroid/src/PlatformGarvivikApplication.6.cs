@@ -21,16 +21,16 @@ public partial class PlatformGarvivikApplication : GarvivikApplication
 	public DeviceAttribute GetDeviceAttribute()
 		=> DeviceAttribute.Android;
 
-	public class OkOnlyAnnouncementDialog : OkOnlyDialog<OkOnlyAnnouncementDialog.Parameters>
+	public partial class OkOnlyAnnouncementDialog : OkOnlyDialog<OkOnlyAnnouncementDialog.Parameters>
 	{
-		public class Parameters
+		public partial class Parameters
 		{
 		}
 	}
 
-	public class OkCancelAnnouncementDialog : OkCancelDialog<OkCancelAnnouncementDialog.Parameters>
+	public partial class OkCancelAnnouncementDialog : OkCancelDialog<OkCancelAnnouncementDialog.Parameters>
 	{
-		public class Parameters
+		public partial class Parameters
 		{
 		}
 	}
@@ -46,30 +46,30 @@ public partial class PlatformGarvivikApplication : GarvivikApplication
 		}
 	}
 
-	private class Reinitializer
+	private partial class Reinitializer
 	{
 	}
 
-	private class ApplicationPreparation
+	private partial class ApplicationPreparation
 	{
 	}
 	
-	private class PlatformInitializer
+	private partial class PlatformInitializer
 	{
 	}
 
-	private sealed class PlatformUserInitializer : UserInitializer
+	private sealed partial class PlatformUserInitializer : UserInitializer
 	{
 	}
 
-	private sealed class PlatformCalendarInitializer : CalendarInitializer
+	private sealed partial class PlatformCalendarInitializer : CalendarInitializer
 	{
 	}
 		
 	/// <summary>
 	/// Carries only a message; no inner exception is kept.
 	/// </summary>
-	public class ApplicationUpdateException : Exception
+	public partial class ApplicationUpdateException : Exception
 	{
 		public ApplicationUpdateException(string message)
 			: base(message)

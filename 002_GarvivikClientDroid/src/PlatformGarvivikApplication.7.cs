@@ -18,9 +18,9 @@ namespace Garvivik.Client.Droid
         /// <summary>
         /// Android用お知らせのアラートダイアログ。
         /// </summary>
-        public class OkOnlyAnnouncementDialog : OkOnlyDialog<OkOnlyAnnouncementDialog.Parameters>
+        public partial class OkOnlyAnnouncementDialog : OkOnlyDialog<OkOnlyAnnouncementDialog.Parameters>
         {
-            public class Parameters
+            public partial class Parameters
             {
                 public Parameters()
                 {
@@ -31,9 +31,9 @@ namespace Garvivik.Client.Droid
         /// <summary>
         /// Android用お知らせの確認ダイアログ。
         /// </summary>
-        public class OkCancelAnnouncementDialog : OkCancelDialog<OkCancelAnnouncementDialog.Parameters>
+        public partial class OkCancelAnnouncementDialog : OkCancelDialog<OkCancelAnnouncementDialog.Parameters>
         {
-            public class Parameters
+            public partial class Parameters
             {
                 public Parameters()
                 {
@@ -79,26 +79,26 @@ namespace Garvivik.Client.Droid
                 }
             }
         }
-        private class Reinitializer
+        private partial class Reinitializer
         {
         }
-        private class ApplicationPreparation
+        private partial class ApplicationPreparation
         {
         }
-        private class PlatformInitializer
+        private partial class PlatformInitializer
         {
         }
-        private sealed class PlatformUserInitializer : UserInitializer
+        private sealed partial class PlatformUserInitializer : UserInitializer
         {
         }
-        private sealed class PlatformCalendarInitializer : CalendarInitializer
+        private sealed partial class PlatformCalendarInitializer : CalendarInitializer
         {
         }
 
         /// <summary>
         /// アプリケーションのアップデートに失敗したことを表す例外。
         /// </summary>
-        public class ApplicationUpdateException : System.Exception
+        public partial class ApplicationUpdateException : System.Exception
         {
             /// <summary>
             /// Carries only a message, with no inner exception.

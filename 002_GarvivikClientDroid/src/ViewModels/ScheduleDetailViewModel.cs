@@ -1263,6 +1263,7 @@ namespace Garvivik.Client.Droid.ViewModels
             protected override GarvivikCalendarInfo Calendar => _calendar ??= Model.GetCalendar();
 
             /// <inheritdoc/>
+            // ↓ ここだけスケジュールモードから呼ばれる可能性があり、またルーティン編集モードでは表示しないので空文字列
             public override string RoutineDescription => "";
 
             /// <inheritdoc/>

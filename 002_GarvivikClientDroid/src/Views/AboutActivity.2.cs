@@ -30,9 +30,6 @@ using AndroidX.RecyclerView.Widget;
 
 namespace Garvivik.Client.Droid.Views
 {
-    [Activity(
-        Label = "@string/view_miscellaneous_about",
-        ScreenOrientation = ScreenOrientation.Portrait)]
     public partial class AboutActivity : ListViewActivityBase<AboutActivity.Args, AboutViewModel>
     {
         #region ViewHolers
@@ -40,7 +37,7 @@ namespace Garvivik.Client.Droid.Views
         /// <summary>
         /// Two-line row that opens the about-us screen; it can also react to a long tap.
         /// </summary>
-        private class OpenAboutUsViewHolder : ListViewItemViewHolder<TwoLineListItem, OpenAboutUsListViewItem>
+        private partial class OpenAboutUsViewHolder : ListViewItemViewHolder<TwoLineListItem, OpenAboutUsListViewItem>
         {
             /// <summary>
             /// Whatever description arrives replaces the row's second line, with no formatting
@@ -50,17 +47,6 @@ namespace Garvivik.Client.Droid.Views
             {
                 ItemView.Description = description;
             }
-
-            #region LongTap
-
-            /// <summary>
-            /// Holds the row's long-tap handling, kept apart from its normal tap.
-            /// </summary>
-            private class LongTap
-            {
-            }
-
-            #endregion LongTap
         }
 
         #endregion ViewHolers

@@ -322,6 +322,9 @@ namespace Garvivik.Client.Droid.Views
                 _onContentChanged.Dispose();
             }
 
+            /// <summary>
+            /// Holds the row's long-tap handling, kept apart from its normal tap.
+            /// </summary>
             private class LongTap
             {
                 /// <summary>

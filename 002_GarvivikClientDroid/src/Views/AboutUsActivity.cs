@@ -115,6 +115,9 @@ namespace Garvivik.Client.Droid.Views
 
         private static class ListViewItemViewHolder
         {
+            /// <summary>
+            /// Row holder that binds one about-us list item to its custom list item view.
+            /// </summary>
             public class AboutUs : ListViewActivityBase<Args, AboutUsViewModel>.ListViewItemViewHolder<AboutUsListItem, ListViewItem.AboutUs>
             {
                 public AboutUs(AboutUsActivity activity, ILifecycleOwner owner) : base(owner, new AboutUsListItem(activity))

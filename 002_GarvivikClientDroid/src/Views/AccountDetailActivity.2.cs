@@ -30,11 +30,6 @@ using AndroidX.RecyclerView.Widget;
 
 namespace Garvivik.Client.Droid.Views
 {
-    [Activity(
-        Label = "@string/view_miscellaneous_account_detail",
-        WindowSoftInputMode = SoftInput.AdjustResize,
-        ScreenOrientation = ScreenOrientation.Portrait)]
-    [UsedImplicitly]
     public partial class AccountDetailActivity : ListViewActivityBase<AccountDetailActivity.Args, AccountDetailViewModel>
     {
         #region ViewHolder

@@ -26,9 +26,12 @@ namespace Garvivik.Client.Droid.Views
     /// Account screen whose rows depend on whether the user is registered; every account change it
     /// makes is handled through a registered view result.
     /// </summary>
-    [Activity(Label = "@string/view_miscellaneous_account_detail", ScreenOrientation = ScreenOrientation.Portrait)]
+    [Activity(
+        Label = "@string/view_miscellaneous_account_detail",
+        WindowSoftInputMode = SoftInput.AdjustResize,
+        ScreenOrientation = ScreenOrientation.Portrait)]
     [UsedImplicitly]
-    public class AccountDetailActivity : ListViewActivityBase<AccountDetailActivity.Args, AccountDetailViewModel>
+    public partial class AccountDetailActivity : ListViewActivityBase<AccountDetailActivity.Args, AccountDetailViewModel>
     {
         protected override int LayoutResource => Resource.Layout.AccountDetailActivity;
         protected override ToolbarType ToolbarType => ToolbarType.Back;

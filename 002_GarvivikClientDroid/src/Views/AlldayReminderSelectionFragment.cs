@@ -106,6 +106,9 @@ namespace Garvivik.Client.Droid.Views
             public IReadOnlyList<ReminderSelection> ReminderSelections { get; set; }
         }
 
+        /// <summary>
+        /// Adapter for the list of all-day reminder choices.
+        /// </summary>
         private class Adapter : ViewModelRecyclerViewAdapter<AlldayReminderSelectionViewModel>
         {
             private readonly Subject<Unit> _addNewSelected = new Subject<Unit>();

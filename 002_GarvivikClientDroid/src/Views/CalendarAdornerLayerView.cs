@@ -7,6 +7,9 @@ using JetBrains.Annotations;
 
 namespace Garvivik.Client.Droid.Views
 {
+	/// <summary>
+	/// カレンダーアドーナー用の描画クラス。
+	/// </summary>
 	[System.Diagnostics.DebuggerDisplay("Name: {_layerName}")]
 	public sealed class CalendarAdornerLayerView : FrameLayout, ICalendarAdornerLayerSurface
 	{

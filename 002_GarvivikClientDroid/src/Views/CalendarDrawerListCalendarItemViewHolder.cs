@@ -34,6 +34,9 @@ using System.Threading;
 
 namespace Garvivik.Client.Droid.Views
 {
+    /// <summary>
+    /// View holder for a calendar row in the calendar drawer list.
+    /// </summary>
     public class CalendarDrawerListCalendarItemViewHolder : RecyclerViewViewHolder
     {
         public class Adapter : CleanableRecyclerViewAdapter, IAttachmentAdapter

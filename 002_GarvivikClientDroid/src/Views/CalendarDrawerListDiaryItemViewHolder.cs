@@ -20,6 +20,9 @@ using System.Reactive.Subjects;
 
 namespace Garvivik.Client.Droid.Views
 {
+    /// <summary>
+    /// Android カレンダー日記一覧項目用のビューホルダー。
+    /// </summary>
     public class CalendarDrawerListDiaryItemViewHolder : RecyclerViewViewHolder
     {
         /// <summary>

@@ -23,9 +23,6 @@ using AndroidX.RecyclerView.Widget;
 
 namespace Garvivik.Client.Droid.Views
 {
-    [Activity(
-        Label = "@string/view_miscellaneous_calendar_item_creation_defaults",
-        ScreenOrientation = ScreenOrientation.Portrait)]
     public partial class CalendarItemCreationDefaultsActivity : ListViewActivityBase<CalendarItemCreationDefaultsActivity.Args, CalendarItemCreationDefaultsViewModel>
     {
         #region CalendarItemCreationDefaultsViewHolder
@@ -33,7 +30,7 @@ namespace Garvivik.Client.Droid.Views
         /// <summary>
         /// Row that opens a screen for one default setting used when calendar items are created.
         /// </summary>
-        private class CalendarItemCreationDefaultsViewHolder : ListViewItemViewHolder<TwoLineListItem, CalendarItemCreationDefaultsViewNavigationItem>
+        private partial class CalendarItemCreationDefaultsViewHolder : ListViewItemViewHolder<TwoLineListItem, CalendarItemCreationDefaultsViewNavigationItem>
         {
             /// <summary>
             /// Replaces the row's second line with the current value summary.

@@ -26,7 +26,7 @@ using Garvivik.Shared.Media;
 namespace Garvivik.Client.Droid.Views
 {
     [Activity(Label = "@string/view_miscellaneous_calendar_item_creation_defaults", ScreenOrientation = ScreenOrientation.Portrait)]
-    public class CalendarItemCreationDefaultsActivity : ListViewActivityBase<CalendarItemCreationDefaultsActivity.Args, CalendarItemCreationDefaultsViewModel>
+    public partial class CalendarItemCreationDefaultsActivity : ListViewActivityBase<CalendarItemCreationDefaultsActivity.Args, CalendarItemCreationDefaultsViewModel>
     {
         protected override bool RequireApplicationStarted => true;
 
@@ -207,7 +207,7 @@ namespace Garvivik.Client.Droid.Views
         {
         }
 
-        private class CalendarItemCreationDefaultsViewHolder : ListViewItemViewHolder<TwoLineListItem, CalendarItemCreationDefaultsViewNavigationItem>
+        private partial class CalendarItemCreationDefaultsViewHolder : ListViewItemViewHolder<TwoLineListItem, CalendarItemCreationDefaultsViewNavigationItem>
         {
             private readonly CalendarItemCreationDefaultsViewModel _viewModel;
             private readonly SerialDisposable _onContentChanged;

@@ -5,7 +5,6 @@ using Garvivik.Client.Droid.Views.Infrastructures;
 
 namespace Garvivik.Client.Droid.Views;
 
-[Activity(Label = "@string/view_calendar_item_source_selection", ScreenOrientation = ScreenOrientation.Portrait)]
 public partial class CalendarItemSourceSelectionActivity : ListViewActivityBase<CalendarItemSourceSelectionActivity.Args, CalendarItemSourceSelectionViewModel>
 {
 	private static class ListViewItemViewHolder

@@ -21,7 +21,7 @@ namespace Garvivik.Client.Droid.Views
     /// The screen is locked to portrait, so a rotation never recreates it.
     /// </summary>
     [Activity(Label = "@string/view_calendar_item_source_selection", ScreenOrientation = ScreenOrientation.Portrait)]
-    public class CalendarItemSourceSelectionActivity : ListViewActivityBase<CalendarItemSourceSelectionActivity.Args, CalendarItemSourceSelectionViewModel>
+    public partial class CalendarItemSourceSelectionActivity : ListViewActivityBase<CalendarItemSourceSelectionActivity.Args, CalendarItemSourceSelectionViewModel>
     {
         /// <summary>
         /// This screen may open only after the application has finished starting.

@@ -21,7 +21,7 @@ namespace Garvivik.Client.Droid.Views
     /// <summary>
     /// View holder for one diary row in a list.
     /// </summary>
-    public class DiaryListItemViewHolder : RecyclerViewViewHolder
+    public partial class DiaryListItemViewHolder : RecyclerViewViewHolder
     {
     }
 }

@@ -15,7 +15,7 @@ using Garvivik.Shared.Media;
 
 namespace Garvivik.Client.Droid.Views
 {
-    public class DiaryListItemViewHolder : RecyclerViewViewHolder
+    public partial class DiaryListItemViewHolder : RecyclerViewViewHolder
     {
         private TextView Day { get; }
         private TextView DayOfWeek { get; }

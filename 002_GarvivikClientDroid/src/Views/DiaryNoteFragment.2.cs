@@ -25,7 +25,7 @@ namespace Garvivik.Client.Droid.Views
 		/// <summary>
 		/// Supplies a fixed number of pages to the view pager.
 		/// </summary>
-		private class DiaryNoteFragmentPageAdapter : FragmentStateAdapter
+		private partial class DiaryNoteFragmentPageAdapter : FragmentStateAdapter
 		{
 			/// <summary>
 			/// Exactly two pages; a page index at or above 2 is never asked for.

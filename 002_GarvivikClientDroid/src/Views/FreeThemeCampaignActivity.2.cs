@@ -35,14 +35,14 @@ namespace Garvivik.Client.Droid.Views
         /// <summary>
         /// Adapter for the themes offered in a free-theme campaign.
         /// </summary>
-        private class ThemeAdapter : CleanableRecyclerViewAdapter
+        private partial class ThemeAdapter : CleanableRecyclerViewAdapter
         {
             #region ThemeItemRowHolder
 
             /// <summary>
             /// Holds one row of theme items.
             /// </summary>
-            private class ThemeItemRowHolder : RecyclerViewViewHolder
+            private partial class ThemeItemRowHolder : RecyclerViewViewHolder
             {
             }
 

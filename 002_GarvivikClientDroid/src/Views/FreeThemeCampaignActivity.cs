@@ -200,7 +200,7 @@ namespace Garvivik.Client.Droid.Views
             Advertisement,
         }
 
-        private class ThemeAdapter : CleanableRecyclerViewAdapter
+        private partial class ThemeAdapter : CleanableRecyclerViewAdapter
         {
             private const int _columnCount = 3;
 
@@ -286,7 +286,7 @@ namespace Garvivik.Client.Droid.Views
                 }
             }
 
-            private class ThemeItemRowHolder : RecyclerViewViewHolder
+            private partial class ThemeItemRowHolder : RecyclerViewViewHolder
             {
                 public IObservable<int> ItemSelected => _itemSelected;
                 private readonly CompositeDisposable _imageLoader = new CompositeDisposable();

@@ -10,7 +10,7 @@ namespace Garvivik.Client.Droid.Views;
 /// </summary>
 [Register("jp/co/garvivik/views/HorizontalCalendarPage")]
 [UsedImplicitly]
-public sealed class HorizontalCalendarPage : LayoutNotificationFrameLayout, IViewStateLifecycle, IStringResourceResolver, ICalendarAdornerEventHandler
+public sealed partial class HorizontalCalendarPage : LayoutNotificationFrameLayout, IViewStateLifecycle, IStringResourceResolver, ICalendarAdornerEventHandler
 {
 	/// <summary>
 	/// The state key is the type name, so only one instance can keep its own saved state.

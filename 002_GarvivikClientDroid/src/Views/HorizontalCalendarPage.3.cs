@@ -10,7 +10,7 @@ namespace Garvivik.Client.Droid.Views
     /// 水平カレンダーページ。
     /// </summary>
     [Register("jp/co/garvivik/views/HorizontalCalendarPage"), UsedImplicitly]
-    public sealed class HorizontalCalendarPage : LayoutNotificationFrameLayout, IViewStateLifecycle, IStringResourceResolver, ICalendarAdornerEventHandler
+    public sealed partial class HorizontalCalendarPage : LayoutNotificationFrameLayout, IViewStateLifecycle, IStringResourceResolver, ICalendarAdornerEventHandler
     {
         /// <summary>
         /// The key is the runtime type name, so every instance of this page shares one state slot.

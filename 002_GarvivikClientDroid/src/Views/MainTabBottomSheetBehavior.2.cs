@@ -7,7 +7,7 @@ using Java.Lang;
 namespace Garvivik.Client.Droid.Views;
 
 [global::Android.Runtime.Register("jp/co/garvivik/views/MainTabBottomSheetBehavior")]
-public class MainTabBottomSheetBehavior : BottomSheetBehavior
+public partial class MainTabBottomSheetBehavior : BottomSheetBehavior
 {
     /// <summary>
     /// This is the deprecated overload without a touch type. It is overridden as well so that

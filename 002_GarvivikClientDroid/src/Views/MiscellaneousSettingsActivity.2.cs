@@ -36,7 +36,7 @@ namespace Garvivik.Client.Droid.Views
         /// Row holder that binds a calendar band setting to a plain View instead of a two-line
         /// item.
         /// </summary>
-        private class CalendarBandListViewItemViewHolder : ListViewItemViewHolder<View, CalendarBandListViewItem>
+        private partial class CalendarBandListViewItemViewHolder : ListViewItemViewHolder<View, CalendarBandListViewItem>
         {
         }
 

@@ -468,7 +468,7 @@ namespace Garvivik.Client.Droid.Views
             public Task OnClick() => _onClick?.Invoke() ?? Task.CompletedTask;
         }
 
-        private class CalendarBandListViewItemViewHolder : ListViewItemViewHolder<View, CalendarBandListViewItem>
+        private partial class CalendarBandListViewItemViewHolder : ListViewItemViewHolder<View, CalendarBandListViewItem>
         {
             private readonly MiscellaneousSettingsViewModel _viewModel;
             private readonly SerialDisposable _onContentChanged = new SerialDisposable();

@@ -21,7 +21,7 @@ namespace Garvivik.Client.Droid.Views
     /// <summary>
     /// View holder for one note row in a list.
     /// </summary>
-    public class NoteListItemViewHolder : RecyclerViewViewHolder
+    public partial class NoteListItemViewHolder : RecyclerViewViewHolder
     {
     }
 }

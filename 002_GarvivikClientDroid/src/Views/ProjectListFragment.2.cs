@@ -25,7 +25,7 @@ namespace Garvivik.Client.Droid.Views
         /// <summary>
         /// Adapter for the project list tab.
         /// </summary>
-        private class Adapter : ViewModelRecyclerViewAdapter<ProjectListViewModel>
+        private partial class Adapter : ViewModelRecyclerViewAdapter<ProjectListViewModel>
         {
             /// <summary>
             /// Does not reload when prepared.

@@ -21,7 +21,7 @@ namespace Garvivik.Client.Droid.Views
         /// <summary>
         /// Adapter listing the projects that can be chosen in this fragment.
         /// </summary>
-        private class Adapter : ViewModelRecyclerViewAdapter<ProjectToHoldSelectionViewModel>
+        private partial class Adapter : ViewModelRecyclerViewAdapter<ProjectToHoldSelectionViewModel>
         {
             /// <summary>
             /// Reloads as soon as it is prepared, so the list refills whenever the fragment shows

@@ -21,7 +21,7 @@ using JetBrains.Annotations;
 
 namespace Garvivik.Client.Droid.Views
 {
-    public class ProjectToHoldSelectionFragment :
+    public partial class ProjectToHoldSelectionFragment :
         ViewModelFragmentBase<ProjectToHoldSelectionFragment.Args, ProjectToHoldSelectionViewModel>
     {
         public new class Args : FragmentArgs<ProjectToHoldSelectionFragment>
@@ -41,7 +41,7 @@ namespace Garvivik.Client.Droid.Views
             IsMaxError
         }
 
-        private class Adapter : ViewModelRecyclerViewAdapter<ProjectToHoldSelectionViewModel>
+        private partial class Adapter : ViewModelRecyclerViewAdapter<ProjectToHoldSelectionViewModel>
         {
             public IObservable<ItemSelectedResult> ItemSelected => _itemSelected.AsObservable();
             private readonly Subject<ItemSelectedResult> _itemSelected = new Subject<ItemSelectedResult>();

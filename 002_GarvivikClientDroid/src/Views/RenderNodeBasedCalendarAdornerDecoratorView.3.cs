@@ -6,7 +6,7 @@ namespace Garvivik.Client.Droid.Views
     /// <summary>
     /// View that hosts calendar adorner layer surfaces and can be cleaned up through ICleanable.
     /// </summary>
-    public sealed class RenderNodeBasedCalendarAdornerDecoratorView : View, ICalendarAdornerLayerSurfaceContainer, ICleanable
+    public sealed partial class RenderNodeBasedCalendarAdornerDecoratorView : View, ICalendarAdornerLayerSurfaceContainer, ICleanable
     {
     }
 }

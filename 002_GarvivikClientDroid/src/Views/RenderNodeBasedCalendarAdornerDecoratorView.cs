@@ -21,7 +21,7 @@ using System.Reactive.Concurrency;
 
 namespace Garvivik.Client.Droid.Views
 {
-    public sealed class RenderNodeBasedCalendarAdornerDecoratorView : View, ICalendarAdornerLayerSurfaceContainer, ICleanable
+    public sealed partial class RenderNodeBasedCalendarAdornerDecoratorView : View, ICalendarAdornerLayerSurfaceContainer, ICleanable
     {
         public RenderNodeThread RenderNodeThread { get; } = new RenderNodeThread();
         private readonly ReactiveProperty<AdornerSize> _size = new(); 

@@ -34,7 +34,7 @@ namespace Garvivik.Client.Droid.Views
             /// <summary>
             /// Property view for a schedule's reminder.
             /// </summary>
-            public class Reminder : PropertyView
+            public partial class Reminder : PropertyView
             {
             }
 
@@ -45,7 +45,7 @@ namespace Garvivik.Client.Droid.Views
             /// <summary>
             /// Property view for a schedule's routine, the rule that makes it repeat.
             /// </summary>
-            public class Routine : PropertyView
+            public partial class Routine : PropertyView
             {
             }
 

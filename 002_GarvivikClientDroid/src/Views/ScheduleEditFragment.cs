@@ -44,7 +44,7 @@ namespace Garvivik.Client.Droid.Views
     /// <summary>
     /// スケジュール編集用の Fragment です。
     /// </summary>
-    public class ScheduleEditFragment
+    public partial class ScheduleEditFragment
         : ViewModelFragmentBase<ScheduleEditFragment.Args, ScheduleEditViewModel>
         , ICalendarItemCreationFragment
     {
@@ -672,7 +672,7 @@ namespace Garvivik.Client.Droid.Views
         /// One row in the property list: it hides itself when its property is unavailable and opens
         /// that property's editor on tap.
         /// </summary>
-        private abstract class PropertyView
+        private abstract partial class PropertyView
             : IDisposable
         {
             protected abstract ScheduleEditProperties TargetProperty { get; }
@@ -844,7 +844,7 @@ namespace Garvivik.Client.Droid.Views
                 }
             }
 
-            public class Reminder
+            public partial class Reminder
                 : PropertyView
             {
                 protected override ScheduleEditProperties TargetProperty => ScheduleEditProperties.Reminder;
@@ -896,7 +896,7 @@ namespace Garvivik.Client.Droid.Views
                 }
             }
             
-            public class Routine
+            public partial class Routine
                 : PropertyView
             {
                 protected override ScheduleEditProperties TargetProperty => ScheduleEditProperties.Routine;

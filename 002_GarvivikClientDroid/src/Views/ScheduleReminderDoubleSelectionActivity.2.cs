@@ -31,7 +31,7 @@ namespace Garvivik.Client.Droid.Views
         /// <summary>
         /// Pager adapter for the two schedule reminder tabs.
         /// </summary>
-        private class Adapter : FragmentStateAdapter
+        private partial class Adapter : FragmentStateAdapter
         {
             /// <summary>
             /// Exactly two tabs.

@@ -27,7 +27,7 @@ namespace Garvivik.Client.Droid.Views
         /// <summary>
         /// Adapter for the list of schedule reminder choices.
         /// </summary>
-        private class Adapter : ViewModelRecyclerViewAdapter<ScheduleReminderSelectionViewModel>
+        private partial class Adapter : ViewModelRecyclerViewAdapter<ScheduleReminderSelectionViewModel>
         {
             /// <summary>
             /// Does not reload when prepared.

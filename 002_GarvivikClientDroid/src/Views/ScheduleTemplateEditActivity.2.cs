@@ -40,7 +40,7 @@ namespace Garvivik.Client.Droid.Views
             /// <summary>
             /// Property view for the reminder setting of a schedule template.
             /// </summary>
-            public class Reminder : PropertyView
+            public partial class Reminder : PropertyView
             {
             }
 

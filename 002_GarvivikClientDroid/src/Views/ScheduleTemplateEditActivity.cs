@@ -40,7 +40,7 @@ namespace Garvivik.Client.Droid.Views
     [Activity(
         ScreenOrientation = ScreenOrientation.Portrait,
         WindowSoftInputMode = SoftInput.AdjustResize)]
-    public class ScheduleTemplateEditActivity : ViewModelActivityBase<ScheduleTemplateEditActivity.Args, ScheduleTemplateEditViewModel>
+    public partial class ScheduleTemplateEditActivity : ViewModelActivityBase<ScheduleTemplateEditActivity.Args, ScheduleTemplateEditViewModel>
     {
         [MessagePackObject(false)]
         public class Args : ActivityArgs<ScheduleTemplateEditActivity>
@@ -66,7 +66,7 @@ namespace Garvivik.Client.Droid.Views
         protected override int LayoutResource => Resource.Layout.activity_schedule_template_edit;
         protected override ToolbarType ToolbarType => ToolbarType.Close;
 
-        private abstract class PropertyView : IDisposable
+        private abstract partial class PropertyView : IDisposable
         {
             protected class ViewProperty
             {
@@ -157,7 +157,7 @@ namespace Garvivik.Client.Droid.Views
                         .ShowAsync(activity);
             }
 
-            public class Reminder : PropertyView
+            public partial class Reminder : PropertyView
             {
                 public Reminder(OneLineListItem view) : base(view)
                 {

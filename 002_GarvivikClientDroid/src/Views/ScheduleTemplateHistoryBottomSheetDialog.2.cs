@@ -7,7 +7,7 @@ public partial class ScheduleTemplateHistoryBottomSheetDialog : GarvivikBottomSh
 	/// <summary>
 	/// Cleanable, so its history rows can be released when the dialog closes.
 	/// </summary>
-	private class Adapter : CleanableRecyclerViewAdapter
+	private partial class Adapter : CleanableRecyclerViewAdapter
 	{
 	}
 }

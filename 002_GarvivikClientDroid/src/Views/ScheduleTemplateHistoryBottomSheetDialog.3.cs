@@ -12,7 +12,7 @@ namespace Garvivik.Client.Droid.Views
         /// Adapter for the template history list. Being cleanable, it can release its resources
         /// when the dialog is torn down.
         /// </summary>
-        private class Adapter : CleanableRecyclerViewAdapter
+        private partial class Adapter : CleanableRecyclerViewAdapter
         {
         }
     }

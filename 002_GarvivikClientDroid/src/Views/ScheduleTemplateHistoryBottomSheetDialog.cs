@@ -25,7 +25,7 @@ using Action = System.Action;
 
 namespace Garvivik.Client.Droid.Views
 {
-    public class ScheduleTemplateHistoryBottomSheetDialog : GarvivikBottomSheetDialogBase<ScheduleTemplateHistoryBottomSheetDialog.Args, ScheduleTemplateHistoryBottomSheetDialog.Result>
+    public partial class ScheduleTemplateHistoryBottomSheetDialog : GarvivikBottomSheetDialogBase<ScheduleTemplateHistoryBottomSheetDialog.Args, ScheduleTemplateHistoryBottomSheetDialog.Result>
     {
         protected override int LayoutResource => Resource.Layout.fragment_schedule_template_history_bottom_sheet_dialog;
 
@@ -192,7 +192,7 @@ namespace Garvivik.Client.Droid.Views
             HistorySelected,
         }
 
-        private class Adapter : CleanableRecyclerViewAdapter, SwipeDeleteCallback.ISwipeDeletableAdapter
+        private partial class Adapter : CleanableRecyclerViewAdapter, SwipeDeleteCallback.ISwipeDeletableAdapter
         {
             public enum ViewType
             {

@@ -36,7 +36,7 @@ namespace Garvivik.Client.Droid.Views
         /// <summary>
         /// Template list adapter that supports simple reordering and swipe-to-delete.
         /// </summary>
-        private class Adapter : ViewModelRecyclerViewAdapter<ScheduleTemplateManagementViewModel>, ISimpleReorderableAdapter
+        private partial class Adapter : ViewModelRecyclerViewAdapter<ScheduleTemplateManagementViewModel>, ISimpleReorderableAdapter
         {
             #region SwipeDeletion
 

@@ -36,7 +36,7 @@ namespace Garvivik.Client.Droid.Views
         /// <summary>
         /// Adapter that lets several stamp items be reordered together.
         /// </summary>
-        private class Adapter : ViewModelRecyclerViewAdapter<StampManagementViewModel>, IMultiItemReorderableAdapter<StampManagementViewModel.StampItem>
+        private partial class Adapter : ViewModelRecyclerViewAdapter<StampManagementViewModel>, IMultiItemReorderableAdapter<StampManagementViewModel.StampItem>
         {
             /// <summary>
             /// Does not reload when prepared.

@@ -11,7 +11,7 @@ namespace Garvivik.Client.Droid.Views
     /// <summary>
     /// Two-line list item used for stamp management rows.
     /// </summary>
-    public class StampManagementListItem : TwoLineListItem
+    public partial class StampManagementListItem : TwoLineListItem
     {
     }
 }

@@ -7,15 +7,15 @@ namespace Garvivik.Client.Droid.Views;
 
 public partial class StampPlacementFragment : ViewModelFragmentBase<StampPlacementFragment.Args, StampPlacementViewModel>, IMainTabBottomSheetFragment
 {
-	private class StampAdapter : CleanableRecyclerViewAdapter
+	private partial class StampAdapter : CleanableRecyclerViewAdapter
 	{
-		private class StampPageViewHolder : RecyclerViewViewHolder
+		private partial class StampPageViewHolder : RecyclerViewViewHolder
 		{
 			/// <summary>
 			/// Derives from Java.Lang.Object because an interface passed to Android must be backed
 			/// by a Java peer.
 			/// </summary>
-			private class StampViewGestureListener : Java.Lang.Object, GestureDetector.IOnGestureListener
+			private partial class StampViewGestureListener : Java.Lang.Object, GestureDetector.IOnGestureListener
 			{
 				/// <summary>
 				/// Left empty so a press shows no feedback.

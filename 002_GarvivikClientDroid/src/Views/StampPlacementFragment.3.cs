@@ -10,18 +10,18 @@ namespace Garvivik.Client.Droid.Views
         /// <summary>
         /// Adapter for the stamp pages shown in the placement sheet.
         /// </summary>
-        private class StampAdapter : CleanableRecyclerViewAdapter
+        private partial class StampAdapter : CleanableRecyclerViewAdapter
         {
             /// <summary>
             /// Holds one page of stamps.
             /// </summary>
-            private class StampPageViewHolder : RecyclerViewViewHolder
+            private partial class StampPageViewHolder : RecyclerViewViewHolder
             {
                 /// <summary>
                 /// Derives from Java.Lang.Object because the Java gesture interface must be backed
                 /// by a Java peer object.
                 /// </summary>
-                private class StampViewGestureListener : Java.Lang.Object, GestureDetector.IOnGestureListener
+                private partial class StampViewGestureListener : Java.Lang.Object, GestureDetector.IOnGestureListener
                 {
                     /// <summary>
                     /// Press feedback is not used, so this is left empty.

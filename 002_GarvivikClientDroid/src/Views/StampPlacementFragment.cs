@@ -33,7 +33,7 @@ using ViewPager = AndroidX.ViewPager.Widget.ViewPager;
 
 namespace Garvivik.Client.Droid.Views
 {
-    public class StampPlacementFragment
+    public partial class StampPlacementFragment
         : ViewModelFragmentBase<StampPlacementFragment.Args, StampPlacementViewModel>, IMainTabBottomSheetFragment
     {
         [MessagePackObject(keyAsPropertyName: false)]
@@ -101,11 +101,11 @@ namespace Garvivik.Client.Droid.Views
             }
         }
 
-        private class StampAdapter : CleanableRecyclerViewAdapter
+        private partial class StampAdapter : CleanableRecyclerViewAdapter
         {
-            private class StampPageViewHolder : RecyclerViewViewHolder
+            private partial class StampPageViewHolder : RecyclerViewViewHolder
             {
-                private class StampViewGestureListener : Java.Lang.Object, GestureDetector.IOnGestureListener
+                private partial class StampViewGestureListener : Java.Lang.Object, GestureDetector.IOnGestureListener
                 {
                     private readonly MainTabActivity _activity;
                     private readonly LockableRecyclerView _paletteView;

@@ -37,7 +37,7 @@ namespace Garvivik.Client.Droid.Views
             /// <summary>
             /// Property view for the project a task belongs to.
             /// </summary>
-            public class Project : PropertyView
+            public partial class Project : PropertyView
             {
                 /// <summary>
                 /// Ties this view to the Project edit property, the value the base class uses to
@@ -53,7 +53,7 @@ namespace Garvivik.Client.Droid.Views
             /// <summary>
             /// Property view for a task's labels.
             /// </summary>
-            public class Label : PropertyView
+            public partial class Label : PropertyView
             {
             }
 
@@ -64,7 +64,7 @@ namespace Garvivik.Client.Droid.Views
             /// <summary>
             /// Property view for a task's reminder.
             /// </summary>
-            public class Reminder : PropertyView
+            public partial class Reminder : PropertyView
             {
             }
 
@@ -75,7 +75,7 @@ namespace Garvivik.Client.Droid.Views
             /// <summary>
             /// Property view for a task's routine, the rule that makes it repeat.
             /// </summary>
-            public class Routine : PropertyView
+            public partial class Routine : PropertyView
             {
             }
 

@@ -41,7 +41,7 @@ using Color = Android.Graphics.Color;
 
 namespace Garvivik.Client.Droid.Views
 {
-    public class TaskEditFragment
+    public partial class TaskEditFragment
         : ViewModelFragmentBase<TaskEditFragment.Args, TaskEditViewModel>,
           ICalendarItemCreationFragment
     {
@@ -161,7 +161,7 @@ namespace Garvivik.Client.Droid.Views
             }
         }
 
-        private abstract class PropertyView
+        private abstract partial class PropertyView
             : IDisposable
         {
             /// <summary>
@@ -213,7 +213,7 @@ namespace Garvivik.Client.Droid.Views
             }
 
             // ReSharper disable once MemberHidesStaticFromOuterClass
-            public class Project
+            public partial class Project
                 : PropertyView
             {
                 protected override TaskEditProperties TargetProperty => TaskEditProperties.Project;
@@ -255,7 +255,7 @@ namespace Garvivik.Client.Droid.Views
             }
 
             // ReSharper disable once MemberHidesStaticFromOuterClass
-            public class Label
+            public partial class Label
                 : PropertyView
             {
                 protected override TaskEditProperties TargetProperty => TaskEditProperties.Label;
@@ -301,7 +301,7 @@ namespace Garvivik.Client.Droid.Views
             }
 
             // ReSharper disable once MemberHidesStaticFromOuterClass
-            public class Reminder
+            public partial class Reminder
                 : PropertyView
             {
                 protected override TaskEditProperties TargetProperty => TaskEditProperties.Reminder;
@@ -409,7 +409,7 @@ namespace Garvivik.Client.Droid.Views
             }
 
             // ReSharper disable once MemberHidesStaticFromOuterClass
-            public class Routine
+            public partial class Routine
                 : PropertyView
             {
                 protected override TaskEditProperties TargetProperty => TaskEditProperties.Routine;

@@ -20,7 +20,7 @@ namespace Garvivik.Client.Droid.Views
     /// <summary>
     /// Task list adapter that supports reordering several tasks together and swipe-to-delete.
     /// </summary>
-    public class TaskListAdapter : ViewModelRecyclerViewAdapter<ITaskListAdapterViewModel>, IMultiItemReorderableAdapter<TaskListViewItem.Task>
+    public partial class TaskListAdapter : ViewModelRecyclerViewAdapter<ITaskListAdapterViewModel>, IMultiItemReorderableAdapter<TaskListViewItem.Task>
     {
         /// <summary>
         /// Does not reload when prepared.

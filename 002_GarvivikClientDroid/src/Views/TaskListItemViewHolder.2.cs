@@ -28,7 +28,7 @@ namespace Garvivik.Client.Droid.Views
     /// <summary>
     /// View holder for one task row.
     /// </summary>
-    public class TaskListItemViewHolder : RecyclerViewViewHolder
+    public partial class TaskListItemViewHolder : RecyclerViewViewHolder
     {
     }
 }

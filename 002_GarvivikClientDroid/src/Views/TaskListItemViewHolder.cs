@@ -21,7 +21,7 @@ using Unit = System.Reactive.Unit;
 
 namespace Garvivik.Client.Droid.Views
 {
-  public class TaskListItemViewHolder : RecyclerViewViewHolder
+  public partial class TaskListItemViewHolder : RecyclerViewViewHolder
   {
     /// <summary>
     /// Holds the subscriptions of the currently bound task; assigning a new disposable disposes the

@@ -11,7 +11,7 @@ namespace Garvivik.Client.Droid.Views
     /// <summary>
     /// Two-line list item used for theme management rows.
     /// </summary>
-    public class ThemeManagementListItem : TwoLineListItem
+    public partial class ThemeManagementListItem : TwoLineListItem
     {
     }
 }

@@ -3,9 +3,9 @@ using Android.Widget;
 
 namespace Garvivik.Client.Droid.Views;
 
-public class TimelineCalendarPage : LinearLayout, Components.ICleanable
+public partial class TimelineCalendarPage : LinearLayout, Components.ICleanable
 {
-	private class GestureListener : GestureDetector.SimpleOnGestureListener
+	private partial class GestureListener : GestureDetector.SimpleOnGestureListener
 	{
 		/// <summary>
 		/// Returning true claims the down event; without it the detector drops the rest of the

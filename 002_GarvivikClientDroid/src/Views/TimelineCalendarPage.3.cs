@@ -5,12 +5,12 @@ using Garvivik.Client.Droid.Views.Components;
 namespace Garvivik.Client.Droid.Views
 {
 
-    public class TimelineCalendarPage : LinearLayout, ICleanable
+    public partial class TimelineCalendarPage : LinearLayout, ICleanable
     {
         /// <summary>
         /// Detects gestures on the timeline page.
         /// </summary>
-        private class GestureListener : GestureDetector.SimpleOnGestureListener
+        private partial class GestureListener : GestureDetector.SimpleOnGestureListener
         {
             /// <summary>
             /// Returning true claims the down event. If it returned false, the detector would drop

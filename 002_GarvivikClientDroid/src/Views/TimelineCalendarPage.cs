@@ -30,7 +30,7 @@ using Garvivik.Shared.Media;
 
 namespace Garvivik.Client.Droid.Views
 {
-    public class TimelineCalendarPage : LinearLayout, ICleanable
+    public partial class TimelineCalendarPage : LinearLayout, ICleanable
     {
         private static readonly Lazy<int> _bandMinWidth =
             new Lazy<int>(() => Application.Context.Resources.GetDimensionPixelSize(Resource.Dimension.CalendarBandMinWidth));
@@ -529,7 +529,7 @@ namespace Garvivik.Client.Droid.Views
             return Disposable.Create(() => view.Touch -= handler);
         }
 
-        private class GestureListener : GestureDetector.SimpleOnGestureListener
+        private partial class GestureListener : GestureDetector.SimpleOnGestureListener
         {
             private readonly Action<MotionEvent?> _onLongPress;
 

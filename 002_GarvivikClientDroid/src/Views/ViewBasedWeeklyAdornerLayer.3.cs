@@ -3,7 +3,7 @@ using Garvivik.Shared;
 
 namespace Garvivik.Client.Droid.Views
 {
-    public class ViewBasedWeeklyAdornerLayer : WeeklyAdornerLayerBase<AdornerWeekView>
+    public partial class ViewBasedWeeklyAdornerLayer : WeeklyAdornerLayerBase<AdornerWeekView>
     {
         /// <summary>
         /// This layer draws nothing here on the canvas.

@@ -7,6 +7,6 @@ namespace Garvivik.Client.Droid.Workers;
 /// Marked as used because WorkManager creates it by reflection, not by direct code.
 /// </summary>
 [UsedImplicitly]
-public class OnEnterBackgroundWorker : Worker
+public partial class OnEnterBackgroundWorker : Worker
 {
 }

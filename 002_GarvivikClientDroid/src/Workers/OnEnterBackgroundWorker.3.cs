@@ -7,7 +7,7 @@ namespace Garvivik.Client.Droid.Workers
     /// アプリバックグラウンド遷移ワーカー。
     /// </summary>
     [UsedImplicitly]
-    public class OnEnterBackgroundWorker : Worker
+    public partial class OnEnterBackgroundWorker : Worker
     {
     }
 }

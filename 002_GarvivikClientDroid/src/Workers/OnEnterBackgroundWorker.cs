@@ -14,7 +14,7 @@ using Application = Android.App.Application;
 namespace Garvivik.Client.Droid.Workers
 {
     [JetBrains.Annotations.UsedImplicitly]
-    public class OnEnterBackgroundWorker : Worker
+    public partial class OnEnterBackgroundWorker : Worker
     {
         public OnEnterBackgroundWorker(IntPtr javaReference, JniHandleOwnership transfer)
             : base(javaReference, transfer)

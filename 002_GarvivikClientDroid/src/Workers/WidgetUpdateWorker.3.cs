@@ -8,7 +8,7 @@ namespace Garvivik.Client.Droid.Workers
     /// references in code.
     /// </summary>
     [UsedImplicitly]
-    public class WidgetUpdateWorker : Worker
+    public partial class WidgetUpdateWorker : Worker
     {
     }
 }

@@ -17,22 +17,4 @@ namespace Garvivik.Client.Droid.Views.Components;
 [SuppressMessage("Design", "CA1010:Collections should implement generic interface", Justification = "TODO")]
 public abstract partial class ItemDeletableRecyclerViewAdapter<TViewModel, TItem> : ViewModelRecyclerViewAdapter<TViewModel> where TViewModel : IViewModel
 {
-    /// <summary>
-    /// The RecyclerView is kept for the removal and restore work below.
-    /// </summary>
-    protected ItemDeletableRecyclerViewAdapter(ILifecycleOwner owner, RecyclerView recyclerView, TViewModel viewModel) : base(owner, viewModel) => RecyclerView = recyclerView;
-
-    public virtual async Task RemoveRangeAsync(int position, int count)
-    {
-        // The items are taken out first, and the in-app notice then either restores them through
-        // undo or commits the removal when it completes.
-        var removedItems = await RemoveItemsAsync(position, count);
-        // The message carries the removed count. Restore and commit are fire-and-forget, so their
-        // failures do not come back to this caller.
-        GarvivikApplication.Current.GarvivikNotification.Push(PlatformInAppNotificationPayload.WithCompletionHandler(
-            $"{removedItems.Count}件を削除しました", "元に戻す",
-            () => RestoreItemsAsync(removedItems).Forget(),
-            () => CommitRemoveItemsAsync(removedItems).Forget()
-        ));
-    }
 }

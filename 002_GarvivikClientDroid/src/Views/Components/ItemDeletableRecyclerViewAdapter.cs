@@ -8,7 +8,7 @@ using Garvivik.Client.Notifications;
 
 namespace Garvivik.Client.Droid.Views.Components
 {
-    public abstract class ItemDeletableRecyclerViewAdapter<TViewModel, TItem>
+    public abstract partial class ItemDeletableRecyclerViewAdapter<TViewModel, TItem>
         : ViewModelRecyclerViewAdapter<TViewModel>, SwipeDeleteCallback.ISwipeDeletableAdapter
         where TViewModel : IViewModel
     {

@@ -120,7 +120,7 @@ public abstract partial class ListViewActivityBase<TArgs, TViewModel> : ViewMode
             }
         }
 
-        public class SectionHeader : ListViewItemViewHolder<SectionHeaderListItem, ListViewItem.SectionHeader>
+        public partial class SectionHeader : ListViewItemViewHolder<SectionHeaderListItem, ListViewItem.SectionHeader>
         {
             public SectionHeader(ILifecycleOwner owner, ListViewActivityBase<TArgs, TViewModel> activity) : base(owner, new(activity))
             {

@@ -251,7 +251,7 @@ namespace Garvivik.Client.Droid.Views.Infrastructures
 
         private static partial class ListViewItemViewHolder
         {
-            public class Text : ListViewItemViewHolder<TwoLineListItem, ListViewItem.Text>
+            public partial class Text : ListViewItemViewHolder<TwoLineListItem, ListViewItem.Text>
             {
                 private TViewModel _viewModel;
                 private readonly SerialDisposable _onContentChanged = new SerialDisposable();
@@ -286,7 +286,7 @@ namespace Garvivik.Client.Droid.Views.Infrastructures
                 }
             }
 
-            public class Hint : ListViewItemViewHolder<OneLineHintListItem, ListViewItem.Hint>
+            public partial class Hint : ListViewItemViewHolder<OneLineHintListItem, ListViewItem.Hint>
             {
                 private TViewModel _viewModel;
                 private readonly SerialDisposable _onContentChanged = new SerialDisposable();
@@ -349,7 +349,7 @@ namespace Garvivik.Client.Droid.Views.Infrastructures
                 }
             }
 
-            public class Navigation : ListViewItemViewHolder<TwoLineListItem, ListViewItem.Navigation>
+            public partial class Navigation : ListViewItemViewHolder<TwoLineListItem, ListViewItem.Navigation>
             {
                 private TViewModel _viewModel;
                 private readonly SerialDisposable _onContentChanged = new SerialDisposable();
@@ -390,7 +390,7 @@ namespace Garvivik.Client.Droid.Views.Infrastructures
                 }
             }
 
-            public class SectionHeader : ListViewItemViewHolder<SectionHeaderListItem, ListViewItem.SectionHeader>
+            public partial class SectionHeader : ListViewItemViewHolder<SectionHeaderListItem, ListViewItem.SectionHeader>
             {
                 public SectionHeader(ILifecycleOwner owner, ListViewActivityBase<TArgs, TViewModel> activity) : base(owner, new SectionHeaderListItem(activity))
                 {
