@@ -15,6 +15,9 @@ using Garvivik.Shared.Media;
 
 namespace Garvivik.Client.Droid.Views
 {
+    /// <summary>
+    /// View holder for one diary row in a list.
+    /// </summary>
     public partial class DiaryListItemViewHolder : RecyclerViewViewHolder
     {
         private TextView Day { get; }

@@ -200,6 +200,9 @@ namespace Garvivik.Client.Droid.Views
             Advertisement,
         }
 
+        /// <summary>
+        /// Adapter for the themes offered in a free-theme campaign.
+        /// </summary>
         private partial class ThemeAdapter : CleanableRecyclerViewAdapter
         {
             private const int _columnCount = 3;
@@ -286,6 +289,9 @@ namespace Garvivik.Client.Droid.Views
                 }
             }
 
+            /// <summary>
+            /// Holds one row of theme items.
+            /// </summary>
             private partial class ThemeItemRowHolder : RecyclerViewViewHolder
             {
                 public IObservable<int> ItemSelected => _itemSelected;

@@ -468,6 +468,10 @@ namespace Garvivik.Client.Droid.Views
             public Task OnClick() => _onClick?.Invoke() ?? Task.CompletedTask;
         }
 
+        /// <summary>
+        /// Row holder that binds a calendar band setting to a plain View instead of a two-line
+        /// item.
+        /// </summary>
         private partial class CalendarBandListViewItemViewHolder : ListViewItemViewHolder<View, CalendarBandListViewItem>
         {
             private readonly MiscellaneousSettingsViewModel _viewModel;

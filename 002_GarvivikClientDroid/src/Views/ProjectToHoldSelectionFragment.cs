@@ -41,6 +41,9 @@ namespace Garvivik.Client.Droid.Views
             IsMaxError
         }
 
+        /// <summary>
+        /// Adapter listing the projects that can be chosen in this fragment.
+        /// </summary>
         private partial class Adapter : ViewModelRecyclerViewAdapter<ProjectToHoldSelectionViewModel>
         {
             public IObservable<ItemSelectedResult> ItemSelected => _itemSelected.AsObservable();

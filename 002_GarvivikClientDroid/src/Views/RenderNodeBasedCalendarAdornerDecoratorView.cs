@@ -21,6 +21,9 @@ using System.Reactive.Concurrency;
 
 namespace Garvivik.Client.Droid.Views
 {
+    /// <summary>
+    /// View that hosts calendar adorner layer surfaces and can be cleaned up through ICleanable.
+    /// </summary>
     public sealed partial class RenderNodeBasedCalendarAdornerDecoratorView : View, ICalendarAdornerLayerSurfaceContainer, ICleanable
     {
         public RenderNodeThread RenderNodeThread { get; } = new RenderNodeThread();

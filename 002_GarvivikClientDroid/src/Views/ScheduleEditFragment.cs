@@ -844,6 +844,9 @@ namespace Garvivik.Client.Droid.Views
                 }
             }
 
+            /// <summary>
+            /// Property view for a schedule's reminder.
+            /// </summary>
             public partial class Reminder
                 : PropertyView
             {
@@ -896,6 +899,9 @@ namespace Garvivik.Client.Droid.Views
                 }
             }
             
+            /// <summary>
+            /// Property view for a schedule's routine, the rule that makes it repeat.
+            /// </summary>
             public partial class Routine
                 : PropertyView
             {

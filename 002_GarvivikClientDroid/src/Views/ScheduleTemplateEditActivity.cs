@@ -157,6 +157,9 @@ namespace Garvivik.Client.Droid.Views
                         .ShowAsync(activity);
             }
 
+            /// <summary>
+            /// Property view for the reminder setting of a schedule template.
+            /// </summary>
             public partial class Reminder : PropertyView
             {
                 public Reminder(OneLineListItem view) : base(view)

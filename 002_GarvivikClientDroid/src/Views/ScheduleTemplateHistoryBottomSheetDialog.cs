@@ -25,6 +25,9 @@ using Action = System.Action;
 
 namespace Garvivik.Client.Droid.Views
 {
+    /// <summary>
+    /// Android Scheduleテンプレート履歴一覧のダイアログ。
+    /// </summary>
     public partial class ScheduleTemplateHistoryBottomSheetDialog : GarvivikBottomSheetDialogBase<ScheduleTemplateHistoryBottomSheetDialog.Args, ScheduleTemplateHistoryBottomSheetDialog.Result>
     {
         protected override int LayoutResource => Resource.Layout.fragment_schedule_template_history_bottom_sheet_dialog;

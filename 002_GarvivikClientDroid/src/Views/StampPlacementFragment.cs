@@ -101,10 +101,20 @@ namespace Garvivik.Client.Droid.Views
             }
         }
 
+        /// <summary>
+        /// Adapter for the stamp pages shown in the placement sheet.
+        /// </summary>
         private partial class StampAdapter : CleanableRecyclerViewAdapter
         {
+            /// <summary>
+            /// Holds one page of stamps.
+            /// </summary>
             private partial class StampPageViewHolder : RecyclerViewViewHolder
             {
+                /// <summary>
+                /// Derives from Java.Lang.Object because the Java gesture interface must be backed
+                /// by a Java peer object.
+                /// </summary>
                 private partial class StampViewGestureListener : Java.Lang.Object, GestureDetector.IOnGestureListener
                 {
                     private readonly MainTabActivity _activity;

@@ -21,6 +21,9 @@ using Unit = System.Reactive.Unit;
 
 namespace Garvivik.Client.Droid.Views
 {
+  /// <summary>
+  /// View holder for one task row.
+  /// </summary>
   public partial class TaskListItemViewHolder : RecyclerViewViewHolder
   {
     /// <summary>

@@ -24,8 +24,6 @@ using Garvivik.Client.Droid.Views.Infrastructures;
 
 namespace Garvivik.Client.Droid.Views
 {
-    [Activity(ScreenOrientation = ScreenOrientation.Portrait)]
-    [UsedImplicitly]
     public partial class ThemeShopSearchActivity : ViewModelActivityBase<ThemeShopSearchActivity.Args, ThemeShopSearchViewModel>
     {
         #region SearchAdapter

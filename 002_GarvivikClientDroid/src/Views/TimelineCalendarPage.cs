@@ -529,6 +529,9 @@ namespace Garvivik.Client.Droid.Views
             return Disposable.Create(() => view.Touch -= handler);
         }
 
+        /// <summary>
+        /// Detects gestures on the timeline page.
+        /// </summary>
         private partial class GestureListener : GestureDetector.SimpleOnGestureListener
         {
             private readonly Action<MotionEvent?> _onLongPress;

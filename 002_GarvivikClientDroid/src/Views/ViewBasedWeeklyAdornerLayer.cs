@@ -145,6 +145,9 @@ namespace Garvivik.Client.Droid.Views
             view.Visibility = ViewStates.Visible;
         }
 
+        /// <summary>
+        /// Empty override; this layer draws nothing through the canvas itself.
+        /// </summary>
         protected override void OnDraw(Canvas canvas, UserTerm currentViewport)
         {
         }

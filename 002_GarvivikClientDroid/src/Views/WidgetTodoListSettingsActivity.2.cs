@@ -11,12 +11,6 @@ using Garvivik.Client.Droid.Views.Components;
 
 namespace Garvivik.Client.Droid.Views;
 
-[Activity(Label = "@string/view_widget_settings_common",
-    ScreenOrientation = ScreenOrientation.Portrait,
-    NoHistory = true,
-    // Widgetの設定画面を起動した時点で、最近使ったアプリ欄に背後のアプリマシマシで出るのを防ぐ
-    ExcludeFromRecents = true
-)]
 [SuppressMessage("Major Code Smell", "S101:Types should be named in PascalCase", Justification = "Resource ID")]
 public partial class WidgetTodoListSettingsActivity : WidgetSettingsBase<WidgetTodoListSettingsActivity, WidgetTodoListSettingsActivity.Args, WidgetTodoListSettingsViewModel, WidgetTodoListSettingsProvider>
 {

@@ -8,6 +8,7 @@ namespace Garvivik.Client.Droid.Views;
     Label = "@string/view_widget_settings_common",
     ScreenOrientation = ScreenOrientation.Portrait,
     NoHistory = true,
+    // Widgetの設定画面を起動した時点で、最近使ったアプリ欄に背後のアプリマシマシで出るのを防ぐ
     ExcludeFromRecents = true
 )]
 public partial class WidgetTodoListSettingsActivity : WidgetSettingsBase<WidgetTodoListSettingsActivity, WidgetTodoListSettingsActivity.Args, WidgetTodoListSettingsViewModel, WidgetTodoListSettingsProvider>

@@ -13,6 +13,10 @@ using Application = Android.App.Application;
 
 namespace Garvivik.Client.Droid.Workers
 {
+    /// <summary>
+    /// アプリバックグラウンド遷移ワーカー。
+    /// Marked as used because WorkManager creates it by reflection, not by direct code.
+    /// </summary>
     [JetBrains.Annotations.UsedImplicitly]
     public partial class OnEnterBackgroundWorker : Worker
     {

@@ -16,6 +16,9 @@ using Garvivik.Client.Reactive;
 
 namespace Garvivik.Client.Droid.Views.Infrastructures
 {
+    /// <summary>
+    /// 一覧画面 Activity Base
+    /// </summary>
     public abstract partial class ListViewActivityBase<TArgs, TViewModel> : ViewModelActivityBase<TArgs, TViewModel> where TArgs : ActivityArgs where TViewModel : IViewModel
     {
         /// <summary>
