@@ -1,4 +1,7 @@
+using System;
+using System.Threading.Tasks;
 using Android.App;
+using Android.Runtime;
 using AndroidX.Lifecycle;
 
 namespace Garvivik.Client.Droid
@@ -7,22 +10,44 @@ namespace Garvivik.Client.Droid
     /// Name fixes the Java class name recorded in the manifest. Crashlytics collection is off by
     /// default through metadata, and the ads metadata is read by the Google Mobile Ads SDK.
     /// </summary>
+    // The Name sets the Java class name written into the manifest, so any code or configuration
+    // that refers to the application by that name must change along with it.
     [Application(
-        Name = "jp.co.garvivik.GarvivikApplication",
-        ExtractNativeLibs = true,
-        Label = "@string/app_name",
+        Icon = "@mipmap/ic_launcher", RoundIcon = "@mipmap/ic_launcher_round", Name = "jp.co.garvivik.GarvivikApplication", Label = "@string/app_name", Theme = "@style/AppTheme.NoActionBar", 
+        // ネイティブライブラリのサイズを縮小するための指定
+        // 参考：https://developer.android.com/guide/topics/manifest/application-element?hl=ja#extractNativeLibs
+        ExtractNativeLibs = true, 
+        // ネットワークセキュリティ設定のXMLを配置するための情報
+        // 参考：https://developer.android.com/training/articles/security-config?hl=ja#manifest
         NetworkSecurityConfig = "@xml/network_security_config",
-        Icon = "@mipmap/ic_launcher",
-        RoundIcon = "@mipmap/ic_launcher_round",
-        Theme = "@style/AppTheme.NoActionBar",
+        // ハードウェアアクセラレーションの有効化
+        // アプリケーション要素で有効化すると全画面でハードウェアアクセラレーションが効く
+        // 参考：https://developer.android.com/guide/topics/graphics/hardware-accel?hl=ja#controlling
         HardwareAccelerated = true,
         ResizeableActivity = true)]
+    // 通知アイコン：Firebase Cloud Messaging で既定として使用されるイメージ
     [MetaData("com.google.firebase.messaging.default_notification_icon", Resource = "@drawable/notification_icon")]
+    // 通知色：Firebase Cloud Messaging で既定として使用される通知色
     [MetaData("com.google.firebase.messaging.default_notification_color", Resource = "@color/white")]
+    // Firebase Crashlytics の既定とする自動収集を無効化する
     [MetaData("firebase_crashlytics_collection_enabled", Value = "false")]
+    // 一貫ビューアビリティのためAdMobアプリID設定(本番)
     [MetaData("com.google.android.gms.ads.APPLICATION_ID", Value = "ca-app-pub-0000000000000000~0000000000")]
+    // Ad Manager向けにアプリを設定する(Rubicon遅延ロードを使用しているため必要)
     [MetaData("com.google.android.gms.ads.AD_MANAGER_APP", Value = "true")]
-    public partial class AndroidApplication : Application, ILifecycleObserver
+    public class AndroidApplication : Application, ILifecycleObserver
     {
+        public AndroidApplication(IntPtr javaReference, JniHandleOwnership transfer)
+            : base(javaReference, transfer)
+        {
+        }
+
+        public override void OnCreate()
+        {
+            base.OnCreate();
+            // BootstrapActivity reads GarvivikApplication.Current at once, so creation is awaited here.
+            PlatformGarvivikApplication.Register(PlatformGarvivikApplication.CreateForAndroidApplicationAsync(this, Task.CompletedTask, null).GetAwaiter().GetResult());
+            PlatformGarvivikApplication.Current.ObserveCurrentActivity(this);
+        }
     }
 }

@@ -120,7 +120,10 @@ namespace Garvivik.Client.Droid
             return sourcePath.Parent.ChildDirectory("SchemaLatestBackup").EnsureCreated().ChildFile($"schema_{schemaVersion}_latest.backup").AsDestructive();
         }
         
-        public partial class ApplicationUpdateException : Exception
+        /// <summary>
+        /// アプリケーションのアップデートに失敗したことを表す例外。
+        /// </summary>
+        public class ApplicationUpdateException : Exception
         {
             public ApplicationUpdateException(string message) : base(message) { }
             public ApplicationUpdateException(string message, Exception innerException) : base(message, innerException) { }
@@ -157,7 +160,10 @@ namespace Garvivik.Client.Droid
             public class Result : AnonymousResult { }
         }
         
-        public partial class OkOnlyAnnouncementDialog : OkOnlyDialog<OkOnlyAnnouncementDialog.Parameters>
+        /// <summary>
+        /// Android用お知らせのアラートダイアログ。
+        /// </summary>
+        public class OkOnlyAnnouncementDialog : OkOnlyDialog<OkOnlyAnnouncementDialog.Parameters>
         {
             public static OkOnlyAnnouncementDialog Create(ShowAlert payload)
             {
@@ -169,7 +175,7 @@ namespace Garvivik.Client.Droid
             /// Parameters that were stored with the old numbering.
             /// </summary>
             [MessagePackObject]
-            public partial class Parameters
+            public class Parameters
             {
                 [Key(0)]
                 public string PositiveButtonHref { get; set; }
@@ -178,7 +184,10 @@ namespace Garvivik.Client.Droid
             public class Result : AnonymousResult { }
         }
         
-        public partial class OkCancelAnnouncementDialog : OkCancelDialog<OkCancelAnnouncementDialog.Parameters>
+        /// <summary>
+        /// Android用お知らせの確認ダイアログ。
+        /// </summary>
+        public class OkCancelAnnouncementDialog : OkCancelDialog<OkCancelAnnouncementDialog.Parameters>
         {
             public static OkCancelAnnouncementDialog Create(ShowAlert payload)
             {
@@ -189,7 +198,7 @@ namespace Garvivik.Client.Droid
             /// Keys 0 and 1 fix the serialized order of the two hrefs, so keep them stable.
             /// </summary>
             [MessagePackObject]
-            public partial class Parameters
+            public class Parameters
             {
                 [Key(0)]
                 public string PositiveButtonHref { get; set; }

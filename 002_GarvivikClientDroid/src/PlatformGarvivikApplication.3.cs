@@ -16,7 +16,7 @@ namespace Garvivik.Client.Droid
     {
         #region クラス
 
-        private sealed partial class PlatformCalendarInitializer : CalendarInitializer
+        private sealed class PlatformCalendarInitializer : CalendarInitializer
         {
             protected override async Task OnBeforeInitialize(GarvivikApplication application, IProfilerSession session)
             {

@@ -15,31 +15,6 @@ namespace Garvivik.Client.Droid
 
     public partial class PlatformGarvivikApplication : GarvivikApplication
     {
-        /// <summary>
-        /// Android用お知らせのアラートダイアログ。
-        /// </summary>
-        public partial class OkOnlyAnnouncementDialog : OkOnlyDialog<OkOnlyAnnouncementDialog.Parameters>
-        {
-            public partial class Parameters
-            {
-                public Parameters()
-                {
-                }
-            }
-        }
-
-        /// <summary>
-        /// Android用お知らせの確認ダイアログ。
-        /// </summary>
-        public partial class OkCancelAnnouncementDialog : OkCancelDialog<OkCancelAnnouncementDialog.Parameters>
-        {
-            public partial class Parameters
-            {
-                public Parameters()
-                {
-                }
-            }
-        }
         private partial class MasterCache : IMasterCache
         {
             /// <summary>
@@ -77,34 +52,6 @@ namespace Garvivik.Client.Droid
                     // stored for null responses, so it must accept zero length.
                     return deserializer(bytes);
                 }
-            }
-        }
-        private partial class Reinitializer
-        {
-        }
-        private partial class ApplicationPreparation
-        {
-        }
-        private partial class PlatformInitializer
-        {
-        }
-        private sealed partial class PlatformUserInitializer : UserInitializer
-        {
-        }
-        private sealed partial class PlatformCalendarInitializer : CalendarInitializer
-        {
-        }
-
-        /// <summary>
-        /// アプリケーションのアップデートに失敗したことを表す例外。
-        /// </summary>
-        public partial class ApplicationUpdateException : System.Exception
-        {
-            /// <summary>
-            /// Carries only a message, with no inner exception.
-            /// </summary>
-            public ApplicationUpdateException(string message) : base(message)
-            {
             }
         }
 

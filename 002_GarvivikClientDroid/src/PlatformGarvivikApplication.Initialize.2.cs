@@ -151,7 +151,7 @@ namespace Garvivik.Client.Droid
         /// Serializes application restarts so that any number of concurrent requests share a single
         /// run and a single result.
         /// </summary>
-        private partial class Reinitializer
+        private class Reinitializer
         {
             private readonly object _lockObject = new object();
             private Task<bool>? _task;
@@ -254,7 +254,7 @@ namespace Garvivik.Client.Droid
         /// Holds a task that has to be registered with SetTask before PrepareAsync is called;
         /// calling in the wrong order throws instead of returning null.
         /// </summary>
-        private partial class ApplicationPreparation
+        private class ApplicationPreparation
         {
             private Task _task;
 
@@ -278,7 +278,7 @@ namespace Garvivik.Client.Droid
         /// Runs the platform-specific startup work at most once per instance; concurrent and later
         /// callers all receive the same task.
         /// </summary>
-        private partial class PlatformInitializer
+        private class PlatformInitializer
         {
             private readonly object _lockObject = new object();
             private Task? _task;
@@ -338,7 +338,7 @@ namespace Garvivik.Client.Droid
             }
         }
 
-        private sealed partial class PlatformUserInitializer : GarvivikApplication.UserInitializer
+        private sealed class PlatformUserInitializer : GarvivikApplication.UserInitializer
         {
             protected override async Task<IUserAuthenticationProvider?> GetAuthenticationProviderAsync(IUserAuthenticationProvider? authenticationProvider, GarvivikApplication application, IProfilerSession? session)
             {

@@ -29,7 +29,7 @@ namespace Garvivik.Client.Droid.Views
     /// Dialog whose rows can show a description, an icon, a highlight and a "create new" entry. It
     /// reports Accepted with the ticked indices, Canceled, or CreateNew with the tapped row.
     /// </summary>
-    public abstract partial class DescriptableMultipleChoiceItemsDialog<TParameter> : GarvivikDialogBase<DescriptableMultipleChoiceItemsDialog<TParameter>.Args,
+    public abstract class DescriptableMultipleChoiceItemsDialog<TParameter> : GarvivikDialogBase<DescriptableMultipleChoiceItemsDialog<TParameter>.Args,
         DescriptableMultipleChoiceItemsDialog<TParameter>.AnonymousResult>
     {
         /// <summary>
@@ -165,7 +165,7 @@ namespace Garvivik.Client.Droid.Views
         /// <summary>
         /// Tracks ticks by adapter position, so the indices line up with the order of Items.
         /// </summary>
-        private partial class Adapter : CleanableRecyclerViewAdapter
+        private class Adapter : CleanableRecyclerViewAdapter
         {
             private enum ViewType
             {
@@ -258,7 +258,7 @@ namespace Garvivik.Client.Droid.Views
                 }
             }
 
-            private partial class OneLineCheckableItemViewHolder : RecyclerViewViewHolder
+            private class OneLineCheckableItemViewHolder : RecyclerViewViewHolder
             {
                 public ImageView Icon { get; }
                 public TextView Title { get; }

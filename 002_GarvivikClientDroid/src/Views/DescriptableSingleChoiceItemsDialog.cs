@@ -23,7 +23,7 @@ namespace Garvivik.Client.Droid.Views
     /// Single-choice list where each option shows a main text and a description; the result reports
     /// the chosen index plus the caller's parameter.
     /// </summary>
-    public abstract partial class DescriptableSingleChoiceItemsDialog<TParameter> :
+    public abstract class DescriptableSingleChoiceItemsDialog<TParameter> :
         GarvivikDialogBase<DescriptableSingleChoiceItemsDialog<TParameter>.Args, DescriptableSingleChoiceItemsDialog<TParameter>.AnonymousResult>
     {
         private Adapter _adapter;
@@ -207,7 +207,7 @@ namespace Garvivik.Client.Droid.Views
         /// Holds the selection as a reactive property, so rows and the OK button both follow one
         /// source.
         /// </summary>
-        private partial class Adapter : CleanableRecyclerViewAdapter
+        private class Adapter : CleanableRecyclerViewAdapter
         {
             private readonly IReadOnlyList<DescriptableSingleChoiceItemsDialog.Item> _items;
             private readonly ReactiveProperty<int> _selectedIndex;
@@ -259,7 +259,7 @@ namespace Garvivik.Client.Droid.Views
                 return viewHolder;
             }
 
-            private partial class ViewHolder : RecyclerViewViewHolder
+            private class ViewHolder : RecyclerViewViewHolder
             {
                 public TextView MainText { get; }
                 public TextView Description { get; }

@@ -18,7 +18,7 @@ namespace Garvivik.Client.Droid.Views
     /// <summary>
     /// View holder for one diary row in a list.
     /// </summary>
-    public partial class DiaryListItemViewHolder : RecyclerViewViewHolder
+    public class DiaryListItemViewHolder : RecyclerViewViewHolder
     {
         private TextView Day { get; }
         private TextView DayOfWeek { get; }

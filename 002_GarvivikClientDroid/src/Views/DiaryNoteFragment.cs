@@ -27,7 +27,7 @@ namespace Garvivik.Client.Droid.Views
     /// Hosts two child lists in a ViewPager: the notebook list at page 0 and the diary list at page
     /// 1. Search, create and reselect actions go to whichever child is on screen.
     /// </summary>
-    public partial class DiaryNoteFragment : MainTabContentFragment<DiaryNoteFragment.Args, EmptyViewModel>
+    public class DiaryNoteFragment : MainTabContentFragment<DiaryNoteFragment.Args, EmptyViewModel>
     {
         [MessagePackObject]
         public class Args : FragmentArgs<DiaryNoteFragment>, IInitialContentFragmentArgs
@@ -221,7 +221,7 @@ namespace Garvivik.Client.Droid.Views
 
         #region DiaryNoteFragmentPageAdapter
 
-        private partial class DiaryNoteFragmentPageAdapter : FragmentReducedStatePagerAdapter
+        private class DiaryNoteFragmentPageAdapter : FragmentReducedStatePagerAdapter
         {
             private readonly Context _context;
             private readonly ViewPager _viewPager;

@@ -203,7 +203,7 @@ namespace Garvivik.Client.Droid.Views
         /// <summary>
         /// Adapter for the themes offered in a free-theme campaign.
         /// </summary>
-        private partial class ThemeAdapter : CleanableRecyclerViewAdapter
+        private class ThemeAdapter : CleanableRecyclerViewAdapter
         {
             private const int _columnCount = 3;
 
@@ -292,7 +292,7 @@ namespace Garvivik.Client.Droid.Views
             /// <summary>
             /// Holds one row of theme items.
             /// </summary>
-            private partial class ThemeItemRowHolder : RecyclerViewViewHolder
+            private class ThemeItemRowHolder : RecyclerViewViewHolder
             {
                 public IObservable<int> ItemSelected => _itemSelected;
                 private readonly CompositeDisposable _imageLoader = new CompositeDisposable();

@@ -39,7 +39,7 @@ namespace Garvivik.Client.Droid.Views
     /// </summary>
     [Register("jp/co/garvivik/views/HorizontalCalendarPage")]
     [UsedImplicitly]
-    public sealed partial class HorizontalCalendarPage : LayoutNotificationFrameLayout, IViewStateLifecycle,
+    public sealed class HorizontalCalendarPage : LayoutNotificationFrameLayout, IViewStateLifecycle,
         IStringResourceResolver, ICalendarAdornerEventHandler
     {
         private readonly AdornerBandParameters _bandParameter;

@@ -14,7 +14,7 @@ namespace Garvivik.Client.Droid.Views
     /// sheet does not drag or expand the sheet itself.
     /// </summary>
     [global::Android.Runtime.Register ("jp/co/garvivik/views/MainTabBottomSheetBehavior")]
-    public partial class MainTabBottomSheetBehavior : BottomSheetBehavior
+    public class MainTabBottomSheetBehavior : BottomSheetBehavior
     {
         public MainTabBottomSheetBehavior(Context context, IAttributeSet attrs) : base(context, attrs) { }
 

@@ -472,7 +472,7 @@ namespace Garvivik.Client.Droid.Views
         /// Row holder that binds a calendar band setting to a plain View instead of a two-line
         /// item.
         /// </summary>
-        private partial class CalendarBandListViewItemViewHolder : ListViewItemViewHolder<View, CalendarBandListViewItem>
+        private class CalendarBandListViewItemViewHolder : ListViewItemViewHolder<View, CalendarBandListViewItem>
         {
             private readonly MiscellaneousSettingsViewModel _viewModel;
             private readonly SerialDisposable _onContentChanged = new SerialDisposable();

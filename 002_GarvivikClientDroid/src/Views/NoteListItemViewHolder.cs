@@ -18,7 +18,7 @@ namespace Garvivik.Client.Droid.Views
     /// Row holder for a note list; a recycled holder can be rebound, so image loads are tied to
     /// cancellation.
     /// </summary>
-    public partial class NoteListItemViewHolder : RecyclerViewViewHolder
+    public class NoteListItemViewHolder : RecyclerViewViewHolder
     {
         public TextView Title { get; }
         public ClippingTextView Body { get; }

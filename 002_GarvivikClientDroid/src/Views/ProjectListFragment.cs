@@ -22,7 +22,7 @@ using Nito.AsyncEx;
 
 namespace Garvivik.Client.Droid.Views
 {
-    public partial class ProjectListFragment : MainTabContentFragment<ProjectListFragment.Args, ProjectListViewModel>
+    public class ProjectListFragment : MainTabContentFragment<ProjectListFragment.Args, ProjectListViewModel>
     {
         public static ProjectListFragment CreateInstance(Args args)
         {
@@ -282,7 +282,7 @@ namespace Garvivik.Client.Droid.Views
         /// Click events are exposed as observables so the adapter holds no reference to the
         /// fragment; the fragment decides navigation and plan checks.
         /// </summary>
-        private partial class Adapter : CleanableRecyclerViewAdapter
+        private class Adapter : CleanableRecyclerViewAdapter
         {
             private readonly Subject<Unit> _starredSelected = new Subject<Unit>();
             public IObservable<Unit> StarredSelected => _starredSelected;

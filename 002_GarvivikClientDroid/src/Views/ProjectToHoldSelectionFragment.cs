@@ -21,7 +21,7 @@ using JetBrains.Annotations;
 
 namespace Garvivik.Client.Droid.Views
 {
-    public partial class ProjectToHoldSelectionFragment :
+    public class ProjectToHoldSelectionFragment :
         ViewModelFragmentBase<ProjectToHoldSelectionFragment.Args, ProjectToHoldSelectionViewModel>
     {
         public new class Args : FragmentArgs<ProjectToHoldSelectionFragment>
@@ -44,7 +44,7 @@ namespace Garvivik.Client.Droid.Views
         /// <summary>
         /// Adapter listing the projects that can be chosen in this fragment.
         /// </summary>
-        private partial class Adapter : ViewModelRecyclerViewAdapter<ProjectToHoldSelectionViewModel>
+        private class Adapter : ViewModelRecyclerViewAdapter<ProjectToHoldSelectionViewModel>
         {
             public IObservable<ItemSelectedResult> ItemSelected => _itemSelected.AsObservable();
             private readonly Subject<ItemSelectedResult> _itemSelected = new Subject<ItemSelectedResult>();

@@ -24,7 +24,7 @@ namespace Garvivik.Client.Droid.Views
     /// <summary>
     /// View that hosts calendar adorner layer surfaces and can be cleaned up through ICleanable.
     /// </summary>
-    public sealed partial class RenderNodeBasedCalendarAdornerDecoratorView : View, ICalendarAdornerLayerSurfaceContainer, ICleanable
+    public sealed class RenderNodeBasedCalendarAdornerDecoratorView : View, ICalendarAdornerLayerSurfaceContainer, ICleanable
     {
         public RenderNodeThread RenderNodeThread { get; } = new RenderNodeThread();
         private readonly ReactiveProperty<AdornerSize> _size = new(); 

@@ -44,7 +44,7 @@ namespace Garvivik.Client.Droid.Views
     /// <summary>
     /// スケジュール編集用の Fragment です。
     /// </summary>
-    public partial class ScheduleEditFragment
+    public class ScheduleEditFragment
         : ViewModelFragmentBase<ScheduleEditFragment.Args, ScheduleEditViewModel>
         , ICalendarItemCreationFragment
     {
@@ -672,7 +672,7 @@ namespace Garvivik.Client.Droid.Views
         /// One row in the property list: it hides itself when its property is unavailable and opens
         /// that property's editor on tap.
         /// </summary>
-        private abstract partial class PropertyView
+        private abstract class PropertyView
             : IDisposable
         {
             protected abstract ScheduleEditProperties TargetProperty { get; }
@@ -847,7 +847,7 @@ namespace Garvivik.Client.Droid.Views
             /// <summary>
             /// Property view for a schedule's reminder.
             /// </summary>
-            public partial class Reminder
+            public class Reminder
                 : PropertyView
             {
                 protected override ScheduleEditProperties TargetProperty => ScheduleEditProperties.Reminder;
@@ -902,7 +902,7 @@ namespace Garvivik.Client.Droid.Views
             /// <summary>
             /// Property view for a schedule's routine, the rule that makes it repeat.
             /// </summary>
-            public partial class Routine
+            public class Routine
                 : PropertyView
             {
                 protected override ScheduleEditProperties TargetProperty => ScheduleEditProperties.Routine;

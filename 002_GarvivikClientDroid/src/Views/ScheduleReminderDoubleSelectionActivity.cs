@@ -19,7 +19,7 @@ namespace Garvivik.Client.Droid.Views
     [Android.App.Activity(
         Label = "@string/view_common_reminder",
         ScreenOrientation = Android.Content.PM.ScreenOrientation.Portrait)]
-    public partial class ScheduleReminderDoubleSelectionActivity : Infrastructures.ViewModelActivityBase<Args, EmptyViewModel>
+    public class ScheduleReminderDoubleSelectionActivity : Infrastructures.ViewModelActivityBase<Args, EmptyViewModel>
     {
         public class Args : Infrastructures.ActivityArgs<ScheduleReminderDoubleSelectionActivity>
         {
@@ -116,7 +116,7 @@ namespace Garvivik.Client.Droid.Views
         /// Two fixed tabs, start at 0 and end at 1; each tab title carries a count badge of its
         /// enabled reminders.
         /// </summary>
-        private partial class Adapter : FragmentPagerAdapter
+        private class Adapter : FragmentPagerAdapter
         {
             private const int _indexOfStart = 0;
             private const int _indexOfEnd = 1;

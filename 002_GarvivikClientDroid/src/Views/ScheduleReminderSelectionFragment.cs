@@ -23,7 +23,7 @@ namespace Garvivik.Client.Droid.Views
     /// Checkbox list of reminder margins; Updated fires after each toggle so a host can refresh its
     /// counts.
     /// </summary>
-    public partial class ScheduleReminderSelectionFragment : ViewModelFragmentBase<Args, ScheduleReminderSelectionViewModel>
+    public class ScheduleReminderSelectionFragment : ViewModelFragmentBase<Args, ScheduleReminderSelectionViewModel>
     {
         private Adapter _adapter;
 
@@ -79,7 +79,7 @@ namespace Garvivik.Client.Droid.Views
             public IReadOnlyList<ReminderSelection> ReminderSelections { get; set; }
         }
 
-        private partial class Adapter : ViewModelRecyclerViewAdapter<ScheduleReminderSelectionViewModel>
+        private class Adapter : ViewModelRecyclerViewAdapter<ScheduleReminderSelectionViewModel>
         {
             private readonly Subject<Unit> _clicked = new Subject<Unit>();
             public IObservable<Unit> Clicked => _clicked.AsObservable();

@@ -40,7 +40,7 @@ namespace Garvivik.Client.Droid.Views
     [Activity(
         ScreenOrientation = ScreenOrientation.Portrait,
         WindowSoftInputMode = SoftInput.AdjustResize)]
-    public partial class ScheduleTemplateEditActivity : ViewModelActivityBase<ScheduleTemplateEditActivity.Args, ScheduleTemplateEditViewModel>
+    public class ScheduleTemplateEditActivity : ViewModelActivityBase<ScheduleTemplateEditActivity.Args, ScheduleTemplateEditViewModel>
     {
         [MessagePackObject(false)]
         public class Args : ActivityArgs<ScheduleTemplateEditActivity>
@@ -66,7 +66,7 @@ namespace Garvivik.Client.Droid.Views
         protected override int LayoutResource => Resource.Layout.activity_schedule_template_edit;
         protected override ToolbarType ToolbarType => ToolbarType.Close;
 
-        private abstract partial class PropertyView : IDisposable
+        private abstract class PropertyView : IDisposable
         {
             protected class ViewProperty
             {
@@ -160,7 +160,7 @@ namespace Garvivik.Client.Droid.Views
             /// <summary>
             /// Property view for the reminder setting of a schedule template.
             /// </summary>
-            public partial class Reminder : PropertyView
+            public class Reminder : PropertyView
             {
                 public Reminder(OneLineListItem view) : base(view)
                 {

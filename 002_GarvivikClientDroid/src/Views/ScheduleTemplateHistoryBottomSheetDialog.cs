@@ -28,7 +28,7 @@ namespace Garvivik.Client.Droid.Views
     /// <summary>
     /// Android Scheduleテンプレート履歴一覧のダイアログ。
     /// </summary>
-    public partial class ScheduleTemplateHistoryBottomSheetDialog : GarvivikBottomSheetDialogBase<ScheduleTemplateHistoryBottomSheetDialog.Args, ScheduleTemplateHistoryBottomSheetDialog.Result>
+    public class ScheduleTemplateHistoryBottomSheetDialog : GarvivikBottomSheetDialogBase<ScheduleTemplateHistoryBottomSheetDialog.Args, ScheduleTemplateHistoryBottomSheetDialog.Result>
     {
         protected override int LayoutResource => Resource.Layout.fragment_schedule_template_history_bottom_sheet_dialog;
 
@@ -195,7 +195,7 @@ namespace Garvivik.Client.Droid.Views
             HistorySelected,
         }
 
-        private partial class Adapter : CleanableRecyclerViewAdapter, SwipeDeleteCallback.ISwipeDeletableAdapter
+        private class Adapter : CleanableRecyclerViewAdapter, SwipeDeleteCallback.ISwipeDeletableAdapter
         {
             public enum ViewType
             {

@@ -20,7 +20,7 @@ namespace Garvivik.Client.Droid.Views
 {
     [Activity(Label = "@string/view_miscellaneous_schedule_template_management", ScreenOrientation = ScreenOrientation.Portrait)]
     [UsedImplicitly]
-    public partial class ScheduleTemplateManagementActivity : ViewModelActivityBase<ScheduleTemplateManagementActivity.Args, ScheduleTemplateManagementViewModel>
+    public class ScheduleTemplateManagementActivity : ViewModelActivityBase<ScheduleTemplateManagementActivity.Args, ScheduleTemplateManagementViewModel>
     {
         private Adapter? _adapter;
 
@@ -203,7 +203,7 @@ namespace Garvivik.Client.Droid.Views
             }
         }
 
-        private partial class Adapter : ItemDeletableRecyclerViewAdapter<ScheduleTemplateManagementViewModel, ScheduleTemplateManagementViewModel.ListItem>, ISimpleReorderableAdapter
+        private class Adapter : ItemDeletableRecyclerViewAdapter<ScheduleTemplateManagementViewModel, ScheduleTemplateManagementViewModel.ListItem>, ISimpleReorderableAdapter
         {
             private ItemTouchHelper? _reorderHelper;
 

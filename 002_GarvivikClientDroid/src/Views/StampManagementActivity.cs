@@ -27,7 +27,7 @@ namespace Garvivik.Client.Droid.Views
 {
     [Activity(Label = "@string/view_miscellaneous_stamp_management", ScreenOrientation = ScreenOrientation.Portrait)]
     [UsedImplicitly]
-    public partial class StampManagementActivity
+    public class StampManagementActivity
         : ViewModelActivityBase<StampManagementActivity.Args, StampManagementViewModel>
     {
         public class Args : ActivityArgs<StampManagementActivity>
@@ -233,7 +233,7 @@ namespace Garvivik.Client.Droid.Views
             }
         }
 
-        private partial class Adapter
+        private class Adapter
             : ItemDeletableRecyclerViewAdapter<StampManagementViewModel, StampManagementViewModel.StampItem>,
                 IMultiItemReorderableAdapter<StampManagementViewModel.StampItem>
         {

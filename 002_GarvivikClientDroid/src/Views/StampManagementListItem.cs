@@ -14,7 +14,7 @@ namespace Garvivik.Client.Droid.Views
 	/// List row for an owned stamp; each Bind replaces the previous binding's subscriptions, so a
 	/// recycled row never shows another stamp's colour, text or thumbnail.
 	/// </summary>
-	public partial class StampManagementListItem : TwoLineListItem
+	public class StampManagementListItem : TwoLineListItem
 	{
 		private readonly SerialDisposable _listener = new SerialDisposable();
 

@@ -33,7 +33,7 @@ using ViewPager = AndroidX.ViewPager.Widget.ViewPager;
 
 namespace Garvivik.Client.Droid.Views
 {
-    public partial class StampPlacementFragment
+    public class StampPlacementFragment
         : ViewModelFragmentBase<StampPlacementFragment.Args, StampPlacementViewModel>, IMainTabBottomSheetFragment
     {
         [MessagePackObject(keyAsPropertyName: false)]
@@ -104,18 +104,18 @@ namespace Garvivik.Client.Droid.Views
         /// <summary>
         /// Adapter for the stamp pages shown in the placement sheet.
         /// </summary>
-        private partial class StampAdapter : CleanableRecyclerViewAdapter
+        private class StampAdapter : CleanableRecyclerViewAdapter
         {
             /// <summary>
             /// Holds one page of stamps.
             /// </summary>
-            private partial class StampPageViewHolder : RecyclerViewViewHolder
+            private class StampPageViewHolder : RecyclerViewViewHolder
             {
                 /// <summary>
                 /// Derives from Java.Lang.Object because the Java gesture interface must be backed
                 /// by a Java peer object.
                 /// </summary>
-                private partial class StampViewGestureListener : Java.Lang.Object, GestureDetector.IOnGestureListener
+                private class StampViewGestureListener : Java.Lang.Object, GestureDetector.IOnGestureListener
                 {
                     private readonly MainTabActivity _activity;
                     private readonly LockableRecyclerView _paletteView;

@@ -40,7 +40,7 @@ namespace Garvivik.Client.Droid.Views
 {
     [Activity(Label = "@string/view_miscellaneous_stamp_shop", ScreenOrientation = ScreenOrientation.Portrait)]
     [UsedImplicitly]
-    public partial class StampShopActivity : ViewModelActivityBase<StampShopActivity.Args, StampShopViewModel>
+    public class StampShopActivity : ViewModelActivityBase<StampShopActivity.Args, StampShopViewModel>
     {
         public new class Args : ActivityArgs<StampShopActivity>
         {

@@ -41,7 +41,7 @@ using Color = Android.Graphics.Color;
 
 namespace Garvivik.Client.Droid.Views
 {
-    public partial class TaskEditFragment
+    public class TaskEditFragment
         : ViewModelFragmentBase<TaskEditFragment.Args, TaskEditViewModel>,
           ICalendarItemCreationFragment
     {
@@ -161,7 +161,7 @@ namespace Garvivik.Client.Droid.Views
             }
         }
 
-        private abstract partial class PropertyView
+        private abstract class PropertyView
             : IDisposable
         {
             /// <summary>
@@ -213,7 +213,7 @@ namespace Garvivik.Client.Droid.Views
             }
 
             // ReSharper disable once MemberHidesStaticFromOuterClass
-            public partial class Project
+            public class Project
                 : PropertyView
             {
                 protected override TaskEditProperties TargetProperty => TaskEditProperties.Project;
@@ -255,7 +255,7 @@ namespace Garvivik.Client.Droid.Views
             }
 
             // ReSharper disable once MemberHidesStaticFromOuterClass
-            public partial class Label
+            public class Label
                 : PropertyView
             {
                 protected override TaskEditProperties TargetProperty => TaskEditProperties.Label;
@@ -301,7 +301,7 @@ namespace Garvivik.Client.Droid.Views
             }
 
             // ReSharper disable once MemberHidesStaticFromOuterClass
-            public partial class Reminder
+            public class Reminder
                 : PropertyView
             {
                 protected override TaskEditProperties TargetProperty => TaskEditProperties.Reminder;
@@ -409,7 +409,7 @@ namespace Garvivik.Client.Droid.Views
             }
 
             // ReSharper disable once MemberHidesStaticFromOuterClass
-            public partial class Routine
+            public class Routine
                 : PropertyView
             {
                 protected override TaskEditProperties TargetProperty => TaskEditProperties.Routine;

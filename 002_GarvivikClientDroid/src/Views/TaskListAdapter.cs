@@ -22,7 +22,7 @@ namespace Garvivik.Client.Droid.Views
     /// <summary>
     /// タスクの一覧を表示する <see cref="ItemDeletableRecyclerViewAdapter{TViewModel,TItem}"/>。
     /// </summary>
-    public partial class TaskListAdapter
+    public class TaskListAdapter
         : ItemDeletableRecyclerViewAdapter<ITaskListAdapterViewModel, Task>, IMultiItemReorderableAdapter<Task>
     {
         /// <summary>

@@ -24,7 +24,7 @@ namespace Garvivik.Client.Droid.Views
   /// <summary>
   /// View holder for one task row.
   /// </summary>
-  public partial class TaskListItemViewHolder : RecyclerViewViewHolder
+  public class TaskListItemViewHolder : RecyclerViewViewHolder
   {
     /// <summary>
     /// Holds the subscriptions of the currently bound task; assigning a new disposable disposes the

@@ -13,7 +13,7 @@ namespace Garvivik.Client.Droid.Views
 	/// List row for an owned theme; rebinding cancels the previous thumbnail load so a late result
 	/// cannot land on a recycled row.
 	/// </summary>
-	public partial class ThemeManagementListItem : TwoLineListItem
+	public class ThemeManagementListItem : TwoLineListItem
 	{
 		private readonly SerialDisposable _listener = new SerialDisposable();
 

@@ -30,7 +30,7 @@ using Garvivik.Shared.Media;
 
 namespace Garvivik.Client.Droid.Views
 {
-    public partial class TimelineCalendarPage : LinearLayout, ICleanable
+    public class TimelineCalendarPage : LinearLayout, ICleanable
     {
         private static readonly Lazy<int> _bandMinWidth =
             new Lazy<int>(() => Application.Context.Resources.GetDimensionPixelSize(Resource.Dimension.CalendarBandMinWidth));
@@ -532,7 +532,7 @@ namespace Garvivik.Client.Droid.Views
         /// <summary>
         /// Detects gestures on the timeline page.
         /// </summary>
-        private partial class GestureListener : GestureDetector.SimpleOnGestureListener
+        private class GestureListener : GestureDetector.SimpleOnGestureListener
         {
             private readonly Action<MotionEvent?> _onLongPress;
 

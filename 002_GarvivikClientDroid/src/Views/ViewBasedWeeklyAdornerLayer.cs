@@ -14,7 +14,7 @@ namespace Garvivik.Client.Droid.Views
     /// Shows event bands by giving each visible week its own pooled child view instead of drawing
     /// on the layer surface.
     /// </summary>
-    public partial class ViewBasedWeeklyAdornerLayer : WeeklyAdornerLayerBase<AdornerWeekView>
+    public class ViewBasedWeeklyAdornerLayer : WeeklyAdornerLayerBase<AdornerWeekView>
     {
         private readonly CalendarAdornerLayerView _layerView;
         private GenericAsyncPool<AdornerWeekView> _pool;

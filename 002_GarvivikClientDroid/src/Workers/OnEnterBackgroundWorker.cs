@@ -18,7 +18,7 @@ namespace Garvivik.Client.Droid.Workers
     /// Marked as used because WorkManager creates it by reflection, not by direct code.
     /// </summary>
     [JetBrains.Annotations.UsedImplicitly]
-    public partial class OnEnterBackgroundWorker : Worker
+    public class OnEnterBackgroundWorker : Worker
     {
         public OnEnterBackgroundWorker(IntPtr javaReference, JniHandleOwnership transfer)
             : base(javaReference, transfer)

@@ -23,7 +23,7 @@ namespace Garvivik.Client.Droid.Workers
     /// ウィジェット更新処理を定義するクラスです。
     /// </summary>
     [UsedImplicitly]
-    public partial class WidgetUpdateWorker : Worker
+    public class WidgetUpdateWorker : Worker
     {
         private static readonly TimeSpan _defaultUpdateInterval
             = TimeSpan.FromMinutes(30d);

@@ -254,7 +254,7 @@ namespace Garvivik.Client.Droid.Views.Infrastructures
 
         private static partial class ListViewItemViewHolder
         {
-            public partial class Text : ListViewItemViewHolder<TwoLineListItem, ListViewItem.Text>
+            public class Text : ListViewItemViewHolder<TwoLineListItem, ListViewItem.Text>
             {
                 private TViewModel _viewModel;
                 private readonly SerialDisposable _onContentChanged = new SerialDisposable();
@@ -289,7 +289,7 @@ namespace Garvivik.Client.Droid.Views.Infrastructures
                 }
             }
 
-            public partial class Hint : ListViewItemViewHolder<OneLineHintListItem, ListViewItem.Hint>
+            public class Hint : ListViewItemViewHolder<OneLineHintListItem, ListViewItem.Hint>
             {
                 private TViewModel _viewModel;
                 private readonly SerialDisposable _onContentChanged = new SerialDisposable();
@@ -352,7 +352,7 @@ namespace Garvivik.Client.Droid.Views.Infrastructures
                 }
             }
 
-            public partial class Navigation : ListViewItemViewHolder<TwoLineListItem, ListViewItem.Navigation>
+            public class Navigation : ListViewItemViewHolder<TwoLineListItem, ListViewItem.Navigation>
             {
                 private TViewModel _viewModel;
                 private readonly SerialDisposable _onContentChanged = new SerialDisposable();
@@ -393,7 +393,7 @@ namespace Garvivik.Client.Droid.Views.Infrastructures
                 }
             }
 
-            public partial class SectionHeader : ListViewItemViewHolder<SectionHeaderListItem, ListViewItem.SectionHeader>
+            public class SectionHeader : ListViewItemViewHolder<SectionHeaderListItem, ListViewItem.SectionHeader>
             {
                 public SectionHeader(ILifecycleOwner owner, ListViewActivityBase<TArgs, TViewModel> activity) : base(owner, new SectionHeaderListItem(activity))
                 {
