@@ -101,6 +101,16 @@ namespace Garvivik.Client.Droid.Views.Controls
         }
 
         /// <summary>
+        /// Payload put on the drag intent under IdKey; the drop target tells a moved stamp from a
+        /// new one by its type. The union keys are part of the serialized form.
+        /// </summary>
+        [Union(0, typeof(DraggingStampMovement))]
+        [Union(1, typeof(DraggingStampCreation))]
+        public interface IDraggingStamp
+        {
+        }
+
+        /// <summary>
         /// These are serialized with MessagePack into the drag intent. The parameterless
         /// constructor and Key(0) make up the wire shape, so renumbering keys breaks decoding.
         /// </summary>
