@@ -120,6 +120,9 @@ namespace Garvivik.Client.Droid
             return sourcePath.Parent.ChildDirectory("SchemaLatestBackup").EnsureCreated().ChildFile($"schema_{schemaVersion}_latest.backup").AsDestructive();
         }
         
+        /// <summary>
+        /// アプリケーションのアップデートに失敗したことを表す例外。
+        /// </summary>
         public class ApplicationUpdateException : Exception
         {
             public ApplicationUpdateException(string message) : base(message) { }
@@ -157,6 +160,9 @@ namespace Garvivik.Client.Droid
             public class Result : AnonymousResult { }
         }
         
+        /// <summary>
+        /// Android用お知らせのアラートダイアログ。
+        /// </summary>
         public class OkOnlyAnnouncementDialog : OkOnlyDialog<OkOnlyAnnouncementDialog.Parameters>
         {
             public static OkOnlyAnnouncementDialog Create(ShowAlert payload)
@@ -178,6 +184,9 @@ namespace Garvivik.Client.Droid
             public class Result : AnonymousResult { }
         }
         
+        /// <summary>
+        /// Android用お知らせの確認ダイアログ。
+        /// </summary>
         public class OkCancelAnnouncementDialog : OkCancelDialog<OkCancelAnnouncementDialog.Parameters>
         {
             public static OkCancelAnnouncementDialog Create(ShowAlert payload)
@@ -266,7 +275,7 @@ namespace Garvivik.Client.Droid
         /// directory. Every response type used by Load and Save must have an entry in
         /// _fileNamesByType, or the lookup throws KeyNotFoundException.
         /// </summary>
-        private class MasterCache : IMasterCache
+        private partial class MasterCache : IMasterCache
         {
             private readonly DirectoryPath _masterDirectory;
             private readonly IReadOnlyDictionary<Type, FilePath> _fileNamesByType;

@@ -15,31 +15,6 @@ namespace Garvivik.Client.Droid
 
     public partial class PlatformGarvivikApplication : GarvivikApplication
     {
-        /// <summary>
-        /// Android用お知らせのアラートダイアログ。
-        /// </summary>
-        public class OkOnlyAnnouncementDialog : OkOnlyDialog<OkOnlyAnnouncementDialog.Parameters>
-        {
-            public class Parameters
-            {
-                public Parameters()
-                {
-                }
-            }
-        }
-
-        /// <summary>
-        /// Android用お知らせの確認ダイアログ。
-        /// </summary>
-        public class OkCancelAnnouncementDialog : OkCancelDialog<OkCancelAnnouncementDialog.Parameters>
-        {
-            public class Parameters
-            {
-                public Parameters()
-                {
-                }
-            }
-        }
         private partial class MasterCache : IMasterCache
         {
             /// <summary>
@@ -77,34 +52,6 @@ namespace Garvivik.Client.Droid
                     // stored for null responses, so it must accept zero length.
                     return deserializer(bytes);
                 }
-            }
-        }
-        private class Reinitializer
-        {
-        }
-        private class ApplicationPreparation
-        {
-        }
-        private class PlatformInitializer
-        {
-        }
-        private sealed class PlatformUserInitializer : UserInitializer
-        {
-        }
-        private sealed class PlatformCalendarInitializer : CalendarInitializer
-        {
-        }
-
-        /// <summary>
-        /// アプリケーションのアップデートに失敗したことを表す例外。
-        /// </summary>
-        public class ApplicationUpdateException : System.Exception
-        {
-            /// <summary>
-            /// Carries only a message, with no inner exception.
-            /// </summary>
-            public ApplicationUpdateException(string message) : base(message)
-            {
             }
         }
 

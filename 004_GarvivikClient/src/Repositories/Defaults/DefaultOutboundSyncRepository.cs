@@ -1,10 +1,8 @@
 using System;
 using System.Linq;
 using System.Linq.Expressions;
-using Garvivik.Client.Utils;
 using Garvivik.Shared;
 using JetBrains.Annotations;
-using static Garvivik.Client.Repositories.RealmTypeAliases;
 
 namespace Garvivik.Client.Repositories.Defaults
 {
@@ -1398,7 +1396,7 @@ namespace Garvivik.Client.Repositories.Defaults
         /// projectLabelDefinitionId can be null, so the lookup can match a label that has no
         /// project label definition.
         /// </summary>
-        TaskFamilyLabelData? IOutboundSyncRepositoryImpl.GetTaskFamilyLabelDataByTaskFamilyTypeAndTaskFamilyIdAndLabelTypeAndProjectLabelDefinitionIdOrNull(TaskFamilyType taskFamilyType, AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId> taskFamilyId, ProjectLabelType labelType, ClientProjectGlobalLabelDefinitionId? projectLabelDefinitionId, bool ignoreDeleted)
+        TaskFamilyLabelData? IOutboundSyncRepositoryImpl.GetTaskFamilyLabelDataByTaskFamilyTypeAndTaskFamilyIdAndLabelTypeAndProjectLabelDefinitionIdOrNull(TaskFamilyType taskFamilyType, AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId> taskFamilyId, ProjectLabelType labelType, ClientProjectGlobalLabelDefinitionId projectLabelDefinitionId, bool ignoreDeleted)
         {
             return GetTaskFamilyLabelDataByTaskFamilyTypeAndTaskFamilyIdAndLabelTypeAndProjectLabelDefinitionIdOrNull(taskFamilyType, taskFamilyId, labelType, projectLabelDefinitionId, ignoreDeleted);
         }
