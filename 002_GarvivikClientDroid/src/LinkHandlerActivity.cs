@@ -7,7 +7,6 @@ using AndroidX.AppCompat.App;
 using Garvivik.Client.Droid.BroadcastReceivers;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views;
-using Garvivik.Client.Droid.Views.Dialogs;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Shared;
 

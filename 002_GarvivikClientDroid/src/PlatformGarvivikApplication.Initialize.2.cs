@@ -16,10 +16,8 @@ using Garvivik.Client.Logics;
 using Garvivik.Client.Repositories;
 using Garvivik.Client.Repositories.Defaults;
 using Garvivik.Client.Themes;
-using Garvivik.Client.UserContexts;
 using Garvivik.Shared;
 using Garvivik.Shared.Disposables;
-using Garvivik.Shared.Logging;
 using Garvivik.Shared.Responses;
 using IPreferencesStorage = Garvivik.Client.Infrastructures.IPreferencesStorage;
 

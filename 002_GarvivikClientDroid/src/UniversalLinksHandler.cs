@@ -6,7 +6,7 @@ using Android.App;
 using Android.Content;
 using JetBrains.Annotations;
 using Garvivik.Client.Droid.BroadcastReceivers;
-using Garvivik.Client.Droid.ViewModels.WebContentsViewModel;
+using static Garvivik.Client.Droid.ViewModels.WebContentsViewModel;
 using Garvivik.Client.Droid.Views;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Shared;

@@ -16,7 +16,6 @@ using Garvivik.Client.Reactive;
 using JetBrains.Annotations;
 using Android.Widget;
 using Android.OS;
-using Garvivik.Client.Services;
 using System.IO;
 using System.Reactive.Subjects;
 using Garvivik.Client.Droid.Views;

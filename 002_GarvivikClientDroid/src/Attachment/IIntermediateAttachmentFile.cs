@@ -2,7 +2,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Android.Graphics;
 using Garvivik.Client.Logics.Procedures.Attachment;
-using Garvivik.Client.Struct;
 using JetBrains.Annotations;
 using MessagePack;
 using Mio;

@@ -1,9 +1,7 @@
 using Android.Content;
 using Android.OS;
 using Garvivik.Client.Droid.Serialization;
-using Garvivik.Client.Droid.Views.BusinessDomains.EnvironmentalSettings.DataUsingAndStorage;
 using Garvivik.Client.Droid.Views.Infrastructures;
-using Garvivik.Client.Serialization.Droid.Converters;
 
 namespace Garvivik.Client.Droid.BroadcastReceivers
 {

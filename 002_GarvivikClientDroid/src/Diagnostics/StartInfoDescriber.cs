@@ -3,7 +3,6 @@ using Android.Content;
 using Android.OS;
 using JavaObject = Java.Lang.Object;
 using Garvivik.Client.Droid.BroadcastReceivers;
-using Garvivik.Client.Droid.Views.Schedule;
 
 namespace Garvivik.Client.Droid.Diagnostics
 {

@@ -2,7 +2,6 @@ using System;
 using Android.Content;
 using Xamarin.Google.Android.Play.Core.Review;
 using Task = System.Threading.Tasks.Task;
-using Garvivik.Client.Droid.Interop.Generic;
 using System.Threading.Tasks;
 using AndroidTask = Xamarin.Google.Android.Play.Core.Tasks.Task;
 using AndroidOnCompleteListener = Xamarin.Google.Android.Play.Core.Tasks.IOnCompleteListener;

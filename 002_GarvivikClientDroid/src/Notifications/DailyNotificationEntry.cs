@@ -7,7 +7,6 @@ using Android.Graphics;
 using Android.Text;
 using Android.Text.Style;
 using AndroidX.Core.App;
-using Garvivik.Client.Extensions;
 using JetBrains.Annotations;
 using MessagePack;
 using Java.Util;

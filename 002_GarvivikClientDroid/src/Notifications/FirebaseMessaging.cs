@@ -25,8 +25,6 @@ using AndroidX.Core.Content;
 using AndroidX.Lifecycle;
 using Firebase.Messaging;
 using Java.Interop;
-using Garvivik.Client.Common;
-using Garvivik.Client.Data.I18N;
 using Garvivik.Client.Droid.BroadcastReceivers;
 using Garvivik.Client.Droid.Services;
 using Garvivik.Client.Droid.Views.Infrastructures;

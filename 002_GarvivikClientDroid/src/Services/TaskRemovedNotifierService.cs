@@ -1,7 +1,6 @@
 using Android.App;
 using Android.Content;
 using Android.OS;
-using Garvivik.Client.Droid.ViewModels.Factories;
 
 namespace Garvivik.Client.Droid.Services;
 

@@ -4,7 +4,6 @@ using Garvivik.Client.Logics.Procedures.Sync;
 using Garvivik.Client.Droid.Diagnostics;
 using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Shared;
-using Garvivik.Shared.Redux;
 using MessagePack;
 using Mio.Destructive;
 using System;

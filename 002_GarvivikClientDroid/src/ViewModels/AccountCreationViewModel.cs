@@ -2,7 +2,6 @@ using Garvivik.Client.Logics;
 using Garvivik.Client.Logics.Procedures.Miscellaneous;
 using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Shared;
-using Garvivik.Shared.Redux;
 using MessagePack;
 using System.Reactive;
 using System.Threading.Tasks;

@@ -1,5 +1,4 @@
 using Garvivik.Client.Logics.Procedures.Miscellaneous;
-using Garvivik.Client.Logics.Shared;
 using Garvivik.Client.Reactive;
 
 namespace Garvivik.Client.Droid.ViewModels

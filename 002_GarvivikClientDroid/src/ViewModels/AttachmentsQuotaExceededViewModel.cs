@@ -1,10 +1,8 @@
 using Garvivik.Client.Infrastructures;
 using Garvivik.Client.Logics.Procedures.Attachment;
-using Garvivik.Client.Utilities;
 using Garvivik.Client.Droid.Diagnostics;
 using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Shared;
-using Garvivik.Shared.Redux;
 using MessagePack;
 using System;
 using System.Collections.Generic;

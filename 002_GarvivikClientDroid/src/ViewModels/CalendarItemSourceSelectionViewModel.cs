@@ -1,13 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Immutable;
-using Garvivik.Client.Commands;
-using Garvivik.Client.Logics.Accounts.Global;
-using Garvivik.Client.Logics.Diagnostics;
 using Garvivik.Client.Logics.Domains;
 using Garvivik.Client.Logics.Domains.Calendar;
-using Garvivik.Client.Logics.Models;
-using Garvivik.Client.Logics.Possessions;
 using Garvivik.Shared;
 using Garvivik.Shared.Collections;
 using Garvivik.Shared.Collections.Generic;

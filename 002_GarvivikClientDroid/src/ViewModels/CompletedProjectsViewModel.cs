@@ -1,5 +1,4 @@
 using Garvivik.Client.Logics.Procedures.ToDo;
-using Garvivik.Client.Logics.Shared.Observables;
 using Garvivik.Client.Reactive;
 using Garvivik.Shared;
 using Garvivik.Shared.Linq;

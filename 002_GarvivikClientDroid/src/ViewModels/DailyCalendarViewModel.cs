@@ -4,7 +4,6 @@ using Nito.AsyncEx;
 using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Client.Logics;
 using Garvivik.Shared;
-using Garvivik.Shared.Miscellaneous;
 namespace Garvivik.Client.Droid.ViewModels
 {
     public class DailyCalendarViewModel :

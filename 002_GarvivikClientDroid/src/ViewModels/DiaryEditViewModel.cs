@@ -1,5 +1,4 @@
 using Garvivik.Client.Droid.Diagnostics;
-using Garvivik.Client.Droid.Logics.Domains.Diary;
 using Garvivik.Client.Infrastructures;
 using Garvivik.Client.Logics.Procedures.Diary;
 using Garvivik.Shared;

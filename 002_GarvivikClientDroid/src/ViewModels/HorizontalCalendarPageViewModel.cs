@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using JetBrains.Annotations;
-using Garvivik.Client.Droid.Calendar;
 using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Client.Logics.Domains.Calendar;
 using Garvivik.Client.Reactive;

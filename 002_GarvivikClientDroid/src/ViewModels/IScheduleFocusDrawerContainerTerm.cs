@@ -1,10 +1,4 @@
 using Android.Content;
-using Garvivik.Client.Droid.Views.BusinessDomains.Billing;
-using Garvivik.Client.Droid.Views.BusinessDomains.CalendarSupporting;
-using Garvivik.Client.Droid.Views.BusinessDomains.CalendarSupporting.Drawers;
-using Garvivik.Client.Droid.Views.Schedule.Focus;
-using Garvivik.Client.Droid.Views.Schedule.Focus.Recyclers;
-using Garvivik.Client.Logics.Procedures.Calendar.AggregationByTerm;
 using Garvivik.Shared;
 using static Garvivik.Client.Droid.Views.BusinessDomains.Billing.ExclusiveFunctions.UnlimitedSchedule.PremiumDocumentFragment;
 

@@ -1,4 +1,3 @@
-using Garvivik.Client.Droid.Views.BusinessDomains.Billing;
 
 namespace Garvivik.Client.Droid.ViewModels
 {

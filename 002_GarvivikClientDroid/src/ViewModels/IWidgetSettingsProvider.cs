@@ -1,6 +1,5 @@
 using System.Text.Json;
 using Android.Content;
-using Garvivik.Client.Droid.Storages;
 using Garvivik.Shared;
 using Garvivik.Client.Droid.ViewModels;
 

@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Android.Content;
 using Garvivik.Client.Droid.Infrastructures;
-using Garvivik.Client.Infrastructures.PreferencesStorage;
+using static Garvivik.Client.Infrastructures.PreferencesStorage;
 using Garvivik.Client.Logics;
 using Garvivik.Client.Logics.Procedures.Miscellaneous;
 using Garvivik.Shared;

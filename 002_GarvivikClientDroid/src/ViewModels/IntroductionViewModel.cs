@@ -1,7 +1,6 @@
 using System.Collections.Immutable;
 using System.Threading.Tasks;
 using Garvivik.Client.Logics;
-using Garvivik.Client.Logics.Atoms;
 using AndroidX.Annotations;
 using static System.Reactive.Unit;
 

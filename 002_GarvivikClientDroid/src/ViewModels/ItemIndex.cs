@@ -2,10 +2,8 @@ using System;
 using System.Reactive.Disposables;
 
 using Garvivik.Client.Diagnostics;
-using Garvivik.Client.Logics.Calendar;
 using Garvivik.Client.Logics.Domains;
 using Garvivik.Client.Logics.Domains.Calendar;
-using Garvivik.Client.Logics.Possessions;
 using Garvivik.Client.Reactive;
 using Garvivik.Shared;
 

@@ -11,7 +11,6 @@ using Garvivik.Client.Logics.Procedures.Attachment;
 using Garvivik.Client.Logics.Procedures.Note;
 using Garvivik.Client.Reactive;
 using Garvivik.Client.Repositories;
-using Garvivik.Client.Settings;
 
 namespace Garvivik.Client.Droid.ViewModels
 {

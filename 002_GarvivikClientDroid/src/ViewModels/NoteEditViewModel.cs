@@ -10,7 +10,6 @@ using Garvivik.Client.Logics.Procedures.Note;
 using Garvivik.Client.Repositories;
 using Garvivik.Shared;
 using Garvivik.Shared.Collections.Generic;
-using Garvivik.Shared.Extensions;
 using Garvivik.Shared.Linq;
 using MessagePack;
 using Nito.AsyncEx;

@@ -12,7 +12,6 @@ using static Garvivik.Shared.PreventExceptionPropagation;
 using Newtonsoft.Json.Linq;
 using MessagePack;
 using System;
-using Garvivik.Shared.MatterModels;
 
 namespace Garvivik.Client.Droid.ViewModels
 {

@@ -1,8 +1,6 @@
 using System;
 
-using Garvivik.Client.Logics.Diagnostics;
 using Garvivik.Client.Logics.Domains.Calendar;
-using Garvivik.Client.Logics.Possessions;
 using Garvivik.Client.Reactive;
 using Garvivik.Shared;
 

@@ -6,8 +6,6 @@ using System.Reactive.Subjects;
 using System.Threading;
 
 using Garvivik.Client.Diagnostics;
-using Garvivik.Client.Logics.Accounts.Global;
-using Garvivik.Client.Logics.Models;
 using Garvivik.Client.Reactive;
 using Garvivik.Shared;
 

@@ -1,4 +1,3 @@
-using Garvivik.Client.Logics.Possessions;
 
 namespace Garvivik.Client.Droid.ViewModels;
 

@@ -1,5 +1,4 @@
 using Garvivik.Client.Logics.Domains.Calendar;
-using Garvivik.Client.Logics.Globalization;
 
 namespace Garvivik.Client.Droid.ViewModels;
 

@@ -1,7 +1,5 @@
 using Garvivik.Client.Logics;
 using Garvivik.Client.Logics.Domains.Calendar;
-using Garvivik.Client.Logics.Exceptions;
-using Garvivik.Client.Logics.Globalization;
 
 namespace Garvivik.Client.Droid.ViewModels;
 

@@ -1,5 +1,3 @@
-using Garvivik.Client.Droid.Views.BusinessDomains.Billing;
-using Garvivik.Client.Droid.Views.BusinessDomains.Billing.ExclusiveFunctions.UnlimitedSchedule;
 
 namespace Garvivik.Client.Droid.ViewModels
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Concurrent;
 
 using Garvivik.Client.Diagnostics;
-using Garvivik.Client.Droid.Drawing;
 using Garvivik.Client.Droid.Views.Components;
 
 namespace Garvivik.Client.Droid.ViewModels;

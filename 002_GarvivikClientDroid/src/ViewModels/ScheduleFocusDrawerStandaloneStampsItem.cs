@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using Garvivik.Client.Logics.Domains.Calendar;
-using Garvivik.Client.Logics.Possessions;
 using Garvivik.Shared;
 
 namespace Garvivik.Client.Droid.ViewModels;

@@ -1,5 +1,4 @@
 using Garvivik.Client.Logics.Domains.Calendar;
-using Garvivik.Client.Logics.Possessions;
 using Garvivik.Client.Reactive;
 using Garvivik.Shared;
 

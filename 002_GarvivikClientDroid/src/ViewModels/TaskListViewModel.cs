@@ -11,7 +11,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using AndroidX.Annotations;
 using JetBrains.Annotations;
-using Garvivik.Client.Data.ToDo;
 using Garvivik.Client.Droid.Diagnostics;
 using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Client.Droid.Reactive;

@@ -1,5 +1,4 @@
 using Android.Content;
-using Garvivik.Client.Serialization;
 using Garvivik.Shared;
 using Garvivik.Shared.Linq;
 using System.Linq;

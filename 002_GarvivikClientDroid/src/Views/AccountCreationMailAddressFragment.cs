@@ -9,7 +9,6 @@ using Java.Util.Regex;
 using Garvivik.Client.Droid.Reactive;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
-using Garvivik.Client.Logics.Data;
 using AndroidX.Transitions;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Infrastructures;

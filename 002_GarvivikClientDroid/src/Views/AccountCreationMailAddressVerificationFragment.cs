@@ -11,11 +11,9 @@ using AndroidX.AppCompat.Widget;
 using AndroidX.AppCompat.Widget.Helper;
 using JetBrains.Annotations;
 using Garvivik.Client.Droid.Infrastructures;
-using Garvivik.Client.Droid.Objects.Extensions;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
-using Garvivik.Client.ViewModels;
 using ReactiveUI;
 
 namespace Garvivik.Client.Droid.Views;

@@ -16,8 +16,6 @@ using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Droid.Workers;
-using Garvivik.Client.Logics.Constants;
-using Garvivik.Client.Logics.Models;
 using Garvivik.Shared;
 
 namespace Garvivik.Client.Droid.Views

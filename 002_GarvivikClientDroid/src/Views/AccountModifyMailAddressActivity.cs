@@ -4,7 +4,6 @@ using Android.Content.PM;
 using Android.Views;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Infrastructures;
-using Garvivik.Client.Logics.Infrastructures;
 using MessagePack;
 
 namespace Garvivik.Client.Droid.Views

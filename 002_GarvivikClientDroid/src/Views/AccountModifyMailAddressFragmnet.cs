@@ -4,9 +4,7 @@ using Android.OS;
 using Android.Widget;
 using JetBrains.Annotations;
 using Garvivik.Client.Droid.Infrastructures;
-using Garvivik.Client.Droid.Objects.Extensions;
 using Garvivik.Client.Droid.ViewModels;
-using Garvivik.Client.ViewModels;
 using ReactiveUI;
 using GoogleMaterial = Google.Android.Material;
 

@@ -5,10 +5,8 @@ using Android.Views;
 using Android.Widget;
 using JetBrains.Annotations;
 using Garvivik.Client.Droid.Infrastructures;
-using Garvivik.Client.Droid.Objects.Extensions;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Helpers;
-using Garvivik.Client.ViewModels;
 using ReactiveUI;
 
 namespace Garvivik.Client.Droid.Views;

@@ -5,10 +5,8 @@ using Android.OS;
 using Android.Widget;
 using JetBrains.Annotations;
 using Garvivik.Client.Droid.Infrastructures;
-using Garvivik.Client.Droid.Objects.Extensions;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Helpers;
-using Garvivik.Client.ViewModels;
 using ReactiveUI;
 using static Android.Views.View;
 

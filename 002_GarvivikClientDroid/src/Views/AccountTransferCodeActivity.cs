@@ -9,11 +9,9 @@ using Android.Views;
 using Android.Widget;
 using JetBrains.Annotations;
 using Garvivik.Client.Droid.Infrastructures;
-using Garvivik.Client.Droid.Objects.Extensions;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
-using Garvivik.Client.ViewModels;
 using Google.Android.Material.Dialog;
 using Google.Android.Material.TextField;
 using ReactiveUI;
@@ -24,11 +22,6 @@ namespace Garvivik.Client.Droid.Views;
 
 using Garvivik.Client.Logics.Domains;
 using Garvivik.Client.Logics.Procedures;
-using Garvivik.Client.Shaping.ViewModels;
-using Garvivik.Client.Shaping.ViewModels.Inputs;
-using Garvivik.Client.Tasks;
-using Garvivik.Client.ViewModels.Shapings;
-using Garvivik.Client.ViewModels.Validation;
 using Garvivik.Shared;
 
 /// <summary>

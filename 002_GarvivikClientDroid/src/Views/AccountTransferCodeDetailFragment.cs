@@ -4,10 +4,8 @@ using Android.Views;
 using AndroidX.AppCompat.Widget;
 using ReactiveUI;
 
-using Garvivik.Client.Droid.Objects.Extensions;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Infrastructures;
-using Garvivik.Client.ViewModels;
 using Garvivik.Client.Droid.Infrastructures;
 
 namespace Garvivik.Client.Droid.Views

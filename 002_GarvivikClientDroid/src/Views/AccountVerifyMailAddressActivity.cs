@@ -5,10 +5,8 @@ using Android.Content.PM;
 using Android.Views;
 using JetBrains.Annotations;
 using Garvivik.Client.Droid.Infrastructures;
-using Garvivik.Client.Droid.Objects.Extensions;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Infrastructures;
-using Garvivik.Client.ViewModels;
 using ReactiveUI;
 using static Android.Content.PM.ScreenOrientation;
 

@@ -4,11 +4,9 @@ using Android.OS;
 using AndroidX.Fragment.App;
 using JetBrains.Annotations;
 using Garvivik.Client.Droid.Infrastructures;
-using Garvivik.Client.Droid.Objects.Extensions;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
-using Garvivik.Client.ViewModels;
 using Google.Android.Material.Snackbar;
 
 namespace Garvivik.Client.Droid.Views;

@@ -4,10 +4,8 @@ using Android.OS;
 using Android.Widget;
 using JetBrains.Annotations;
 using Garvivik.Client.Droid.Infrastructures;
-using Garvivik.Client.Droid.Objects.Extensions;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Helpers;
-using Garvivik.Client.ViewModels;
 using ReactiveUI;
 
 namespace Garvivik.Client.Droid.Views;

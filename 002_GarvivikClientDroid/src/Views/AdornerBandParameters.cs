@@ -1,5 +1,4 @@
 using Garvivik.Client.Droid.Logics.Calendar.Adorner;
-using Garvivik.Client.Droid.Logics.Calendar.Animator;
 using Android.OS;
 using System;
 using System.Collections.Generic;
@@ -11,7 +10,6 @@ using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Shared;
 using Garvivik.Shared.Collections.Generic;
 using Garvivik.Shared.Media;
-using Garvivik.Shared.Properties;
 using Color = Garvivik.Shared.Media.Color;
 
 namespace Garvivik.Client.Droid.Views

@@ -13,7 +13,6 @@ using AndroidX.ViewPager.Widget;
 using Google.Android.Material.Tabs;
 using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Client.Droid.Reactive;
-using Garvivik.Client.Droid.Resources;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Components;
 using Garvivik.Client.Droid.Views.Helpers;

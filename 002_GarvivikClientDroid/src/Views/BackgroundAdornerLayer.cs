@@ -11,7 +11,6 @@ using Garvivik.Client.Reactive;
 using Garvivik.Shared;
 using Garvivik.Shared.Collections.Generic;
 using Garvivik.Shared.Media;
-using Garvivik.Shared.Properties;
 using Color = Android.Graphics.Color;
 
 namespace Garvivik.Client.Droid.Views

@@ -6,7 +6,6 @@ using Garvivik.Client.Droid.Logics.Calendar.Adorner;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Logics.Domains.Calendar;
 using Garvivik.Shared.Media;
-using Garvivik.Shared.Objects;
 using Color = Garvivik.Shared.Media.Color;
 
 namespace Garvivik.Client.Droid.Views

@@ -1,8 +1,6 @@
 using Android.Graphics;
 using Android.Views;
 using Garvivik.Client.Droid.Logics.Calendar.Adorner;
-using Garvivik.Client.Droid.Utilities;
-using Garvivik.Client.Droid.Utilities.Event;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Components;
 using Garvivik.Client.Droid.Views.Controls;

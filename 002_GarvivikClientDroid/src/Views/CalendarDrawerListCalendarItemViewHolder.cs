@@ -20,7 +20,7 @@ using AViewGroup = Android.Views.ViewGroup;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Droid.Views.Components;
 using Garvivik.Client.Droid.Views.Controls;
-using Garvivik.Client.Droid.Views.Controls.CalendarDrawer;
+using static Garvivik.Client.Droid.Views.Controls.CalendarDrawer;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Reactive;
 using Garvivik.Shared.Linq;

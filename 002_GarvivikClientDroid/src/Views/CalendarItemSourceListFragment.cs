@@ -9,7 +9,6 @@ using Android.Widget;
 using AndroidX.AppCompat.View;
 using AndroidX.Fragment.App;
 using AndroidX.RecyclerView.Widget;
-using Garvivik.Client.Droid.DataStore;
 using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Client.Droid.Interop;
 using Garvivik.Client.Droid.Reactive;

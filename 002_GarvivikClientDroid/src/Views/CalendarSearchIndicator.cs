@@ -6,7 +6,6 @@ using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Infrastructures;
-using Garvivik.Client.Logics.Applications;
 using Garvivik.Shared;
 using Nito.AsyncEx;
 using System;

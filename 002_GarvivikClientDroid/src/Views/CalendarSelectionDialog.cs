@@ -6,7 +6,6 @@ using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Logics.Domains.Calendar;
 using Garvivik.Shared;
 using Garvivik.Shared.Collections.Generic;
-using Garvivik.Shared.Extensions;
 using Garvivik.Shared.Linq;
 using MessagePack;
 using Android.App;

@@ -10,7 +10,6 @@ using Android.Widget;
 using AndroidX.Core.Content;
 using AndroidX.Preference;
 
-using Garvivik.Client.Droid.Sound;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Components;

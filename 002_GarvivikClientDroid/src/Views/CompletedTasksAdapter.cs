@@ -7,9 +7,7 @@ using Android.Graphics;
 using AndroidX.Core.Content;
 using AndroidX.Preference;
 
-using Garvivik.Client.Droid.Sound;
 using Garvivik.Client.Droid.ViewModels;
-using Garvivik.Client.Droid.Themes;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Components;
 

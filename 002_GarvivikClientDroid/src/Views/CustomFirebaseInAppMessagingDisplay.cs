@@ -3,7 +3,6 @@ using AndroidX.AppCompat.App;
 using AndroidX.Lifecycle;
 using Firebase.InAppMessaging;
 using Firebase.InAppMessaging.Model;
-using Garvivik.Client.Data.Infrastructures;
 using Garvivik.Client.Droid.Reactive;
 using Garvivik.Client.Droid.Views;
 using Garvivik.Client.Droid.Views.Infrastructures;

@@ -1,5 +1,4 @@
 using Android.Views;
-using Garvivik.Client.Domains;
 using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Helpers;

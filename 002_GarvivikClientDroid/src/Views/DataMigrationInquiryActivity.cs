@@ -10,7 +10,6 @@ using Garvivik.Client.Droid.Reactive;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
-using Garvivik.Shared.Communications;
 using MessagePack;
 using System.Threading.Tasks;
 using static Garvivik.Client.Droid.Views.Helpers.EventHandlerHelper;

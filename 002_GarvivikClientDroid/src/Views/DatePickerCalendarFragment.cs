@@ -4,7 +4,6 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Client.Droid.Reactive;
-using Garvivik.Client.Droid.Resources;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Controls;
 using Garvivik.Client.Droid.Views.Helpers;

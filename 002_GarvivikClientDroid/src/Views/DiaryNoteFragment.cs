@@ -1,7 +1,7 @@
 using System;
 using Android.Content;
 using Android.Views;
-using Garvivik.Client.Droid.BroadcastReceivers.OutsiderTransitToMainTab;
+using static Garvivik.Client.Droid.BroadcastReceivers.OutsiderTransitToMainTab;
 using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Client.Droid.Reactive;
 using Garvivik.Client.Droid.ViewModels;
@@ -9,7 +9,7 @@ using Garvivik.Client.Droid.Views.Components;
 using Garvivik.Client.Droid.Views.Controls;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
-using Garvivik.Client.Infrastructures.PreferencesStorage;
+using static Garvivik.Client.Infrastructures.PreferencesStorage;
 using Garvivik.Client.Infrastructures.Tracking;
 using Garvivik.Client.Infrastructures.Tracking.View;
 using MessagePack;

@@ -17,7 +17,6 @@ using JetBrains.Annotations;
 using Garvivik.Client.Data;
 using Garvivik.Client.Droid.Reactive;
 using Garvivik.Client.Droid.Serialization;
-using Garvivik.Client.Droid.Utilities;
 using Garvivik.Client.Droid.Views.Components;
 using Garvivik.Client.Droid.Views.Controls;
 using Garvivik.Client.Droid.Views.Helpers;

@@ -1,5 +1,3 @@
-using Garvivik.Client.Droid.Extensions;
-using Garvivik.Client.Droid.Presenters;
 
 namespace Garvivik.Client.Droid.Views
 {

@@ -6,14 +6,9 @@ using Android.Text.Style;
 using Android.Views;
 using Android.Widget;
 using Google.Android.Material.Button;
-using Garvivik.Client.Data.Logics.AppealEvents;
-using Garvivik.Client.Data.Logics.HiddenItems;
-using Garvivik.Client.Data.Reactive;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
-using Garvivik.Client.Droid.Views.Settings.Theme;
 using Garvivik.Client.Logics;
-using Garvivik.Client.Logics.AppealEvents;
 using Lottie.Drawables;
 
 namespace Garvivik.Client.Droid.Views;

@@ -20,7 +20,6 @@ using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Logics.Domains.Shop;
 using Garvivik.Shared.Disposables;
-using Garvivik.SharedResource;
 using AppResource = Garvivik.SharedResource.R;
 using AppPlatformApplication = Garvivik.Client.Droid.PlatformGarvivikApplication;
 

@@ -9,7 +9,6 @@ using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
-using Garvivik.Client.Logics.Infrastructures.Navigation;
 using MessagePack;
 
 namespace Garvivik.Client.Droid.Views

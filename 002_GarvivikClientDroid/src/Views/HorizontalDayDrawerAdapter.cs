@@ -5,16 +5,12 @@ using Android.Content;
 using Android.Widget;
 using AndroidX.CoordinatorLayout.Widget;
 using Google.Android.Material.BottomSheet;
-using Garvivik.Client.Data.Logics.MonthlySchedules;
-using Garvivik.Client.Data.Logics.UserItems;
-using Garvivik.Client.Data.Reactive;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Calendar;
 using Garvivik.Client.Droid.Views.Components;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Logics;
-using Garvivik.Client.Logics.Domains.Calendar.AppearanceTimings;
 using Garvivik.Shared;
 
 namespace Garvivik.Client.Droid.Views;

@@ -1,18 +1,12 @@
 using Android.Content;
 using Garvivik.Client.Droid.ViewModels;
-using Garvivik.Client.Droid.ViewModels.ScheduleCreation;
-using Garvivik.Client.Droid.Views.BusinessDomains.Billing.ExclusiveFunctions.DomesticLocalGovernmentInformation;
-using Garvivik.Client.Droid.Views.BusinessDomains.Billing.ExclusiveFunctions.UnlimitedSchedule;
 using Garvivik.Client.Droid.Views.Components;
-using Garvivik.Client.Droid.Views.Dialogs;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Shared;
 using System;
 using System.Threading.Tasks;
-using Garvivik.Client.Droid.ViewModels.Schedule.Planning;
-using Garvivik.Client.Droid.Views.BusinessDomains.ScheduleManagement.Planning.Attachment;
 using Garvivik.Client.Logics;
-using Garvivik.Client.Logics.Domains.Calendar.CalendarItemFocus;
+using static Garvivik.Client.Logics.Domains.Calendar.CalendarItemFocus;
 
 #nullable enable
 namespace Garvivik.Client.Droid.Views

@@ -1,8 +1,4 @@
 using System.Threading.Tasks;
-using Garvivik.Client.Droid.ViewModels.ScheduleCreation;
-using Garvivik.Client.Droid.ViewModels.ScheduleManagement.Planning;
-using Garvivik.Client.Droid.Views.BusinessDomains.ScheduleCreation;
-using Garvivik.Client.Droid.Views.BusinessDomains.ScheduleManagement.Planning;
 using Garvivik.Shared;
 
 #nullable enable

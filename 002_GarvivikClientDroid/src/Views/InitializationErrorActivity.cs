@@ -14,7 +14,6 @@ using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Infrastructures;
 using Garvivik.Client.Logics;
-using Garvivik.Client.Logics.Notifications;
 using Garvivik.Client.Notifications;
 using Garvivik.Shared;
 using MessagePack;

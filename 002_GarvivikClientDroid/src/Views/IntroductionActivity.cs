@@ -12,7 +12,6 @@ using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Infrastructures;
-using Garvivik.Client.Droid.Threading;
 using Garvivik.Client.Infrastructures.Tracking;
 using Com.Airbnb.Lottie;
 

@@ -17,15 +17,13 @@ using AndroidX.ViewPager.Widget;
 using Google.Android.Material.Snackbar;
 using Google.Android.Material.Tabs;
 using Garvivik.Client.Diagnostics;
-using Garvivik.Client.Droid.BroadcastReceivers.OutsiderTransitToMainTab;
+using static Garvivik.Client.Droid.BroadcastReceivers.OutsiderTransitToMainTab;
 using Garvivik.Client.Droid.Diagnostics;
-using Garvivik.Client.Droid.Dialogs;
 using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Controls;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
-using Garvivik.Client.Storages.Persistences.Internals;
 using Garvivik.Client.Notifications;
 
 namespace Garvivik.Client.Droid.Views

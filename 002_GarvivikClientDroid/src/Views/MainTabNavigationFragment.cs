@@ -6,7 +6,6 @@ using Android.OS;
 using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using MessagePack;
-using Garvivik.Client.Storages.Persistences.Internals;
 
 namespace Garvivik.Client.Droid.Views
 {

@@ -14,7 +14,6 @@ using Garvivik.Client.Droid.Reactive;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
-using Garvivik.Client.Infrastructures.Reactive;
 using Garvivik.Client.Infrastructures.Tracking;
 using Garvivik.Client.Logics.Domains;
 using Garvivik.Client.Logics.Procedures.Miscellaneous;

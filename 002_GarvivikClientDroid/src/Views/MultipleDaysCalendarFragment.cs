@@ -1,6 +1,5 @@
 using System.Reactive.Disposables;
 using Android.Views;
-using Garvivik.Client.Droid.Fragments;
 using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Helpers;

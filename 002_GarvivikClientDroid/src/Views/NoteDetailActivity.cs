@@ -18,8 +18,6 @@ using Garvivik.Client.Droid.Reactive;
 using Garvivik.Client.Droid.Views.Components;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
-using Garvivik.Client.Droid.Views.ObservableExtensions;
-using Garvivik.Client.Droid.Views.ProgressStateViews;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Logics.Procedures.Attachment;
 using MessagePack;

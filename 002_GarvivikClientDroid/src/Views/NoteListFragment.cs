@@ -16,7 +16,7 @@ using Garvivik.Client.Droid.Views.Components;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.ViewModels;
-using Garvivik.Client.Logics.Procedures.Note.NotebookEdit;
+using static Garvivik.Client.Logics.Procedures.Note.NotebookEdit;
 using Garvivik.Client.Notifications;
 using Garvivik.Shared;
 using MessagePack;

@@ -8,8 +8,6 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.AppCompat.Widget;
 using AndroidX.RecyclerView.Widget;
-using Garvivik.Client.Context;
-using Garvivik.Client.Droid.Context;
 using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Client.Droid.Reactive;
 using Garvivik.Client.Droid.Serialization;
@@ -18,7 +16,6 @@ using Garvivik.Client.Droid.Views.Controls;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Droid.ViewModels;
-using Garvivik.Client.Logics.Procedures.Search;
 using Garvivik.Client.Reactive;
 
 namespace Garvivik.Client.Droid.Views

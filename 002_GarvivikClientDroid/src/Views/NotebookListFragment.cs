@@ -5,7 +5,6 @@ using AndroidX.RecyclerView.Widget;
 using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Client.Droid.Reactive;
 using Garvivik.Client.Droid.Views.Components;
-using Garvivik.Client.Droid.Views.Components.Extensions;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Droid.ViewModels;

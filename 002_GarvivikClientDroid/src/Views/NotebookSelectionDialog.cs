@@ -1,6 +1,5 @@
 #nullable enable
 using Android.Content;
-using Garvivik.Client.Droid.Views.Components.Extensions;
 using Garvivik.Client.Logics;
 using Garvivik.Shared;
 using System.Collections.Generic;

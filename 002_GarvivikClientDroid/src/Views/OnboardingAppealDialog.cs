@@ -3,14 +3,10 @@ using Android.Graphics;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using Garvivik.Client.Data.Logics.AppealEvents;
-using Garvivik.Client.Data.Logics.HiddenItems;
-using Garvivik.Client.Data.Reactive;
 using Garvivik.Client.Droid.Views.Components;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Logics;
-using Garvivik.Client.Logics.AppealEvents;
 using Lottie.Drawables;
 
 namespace Garvivik.Client.Droid.Views;

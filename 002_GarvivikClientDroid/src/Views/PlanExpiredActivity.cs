@@ -19,7 +19,6 @@ using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Logics.Procedures.Miscellaneous;
 using Garvivik.Client.Reactive;
-using Garvivik.Client.ViewModels;
 using Garvivik.Shared;
 using Garvivik.Shared.Logics;
 using static Garvivik.Client.Droid.Views.PlanExpiredDetailFragment;

@@ -8,11 +8,9 @@ using Android.Widget;
 using AndroidX.Annotations;
 using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Client.Droid.Reactive;
-using Garvivik.Client.Droid.Validator;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
-using Garvivik.Client.Droid.Views.Reactions;
 using MessagePack;
 using Nito.AsyncEx;
 

@@ -22,7 +22,7 @@ using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Logics;
-using Garvivik.Client.Logics.Procedures.Miscellaneous.PlanGuidance;
+using static Garvivik.Client.Logics.Procedures.Miscellaneous.PlanGuidance;
 using Garvivik.Client.Infrastructures.Tracking.View;
 using Garvivik.Shared;
 using Garvivik.Shared.Media;

@@ -4,7 +4,6 @@ using Android.Content;
 using Android.OS;
 using Garvivik.Client.Droid.Views.Controls;
 using Garvivik.Client.Droid.Views.Infrastructures;
-using Garvivik.Client.Logics.Domains.Data;
 using MessagePack;
 
 namespace Garvivik.Client.Droid.Views

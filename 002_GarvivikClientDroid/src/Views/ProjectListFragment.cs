@@ -16,7 +16,7 @@ using Garvivik.Client.Droid.Views.Components;
 using Garvivik.Client.Droid.Views.Controls;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
-using Garvivik.Client.Logics.Procedures.ToDo.ProjectList;
+using static Garvivik.Client.Logics.Procedures.ToDo.ProjectList;
 using MessagePack;
 using Nito.AsyncEx;
 

@@ -13,7 +13,7 @@ using Garvivik.Client.Droid.Views.Controls;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Logics.Domains;
-using Garvivik.Client.Logics.Domains.RangedTimeEditor;
+using static Garvivik.Client.Logics.Domains.RangedTimeEditor;
 using Garvivik.Shared;
 using MessagePack;
 using EditorResult = Garvivik.Client.Logics.Domains.RangedTimeEditor.Result;

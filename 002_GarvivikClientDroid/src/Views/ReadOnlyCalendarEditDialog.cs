@@ -9,7 +9,6 @@ using JetBrains.Annotations;
 using Garvivik.Client.Droid.Reactive;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Shared;
-using Garvivik.Shared.Communications;
 using Garvivik.Shared.Media;
 using MessagePack;
 using static Garvivik.Client.Droid.Views.Helpers.EventHandlerHelper;

@@ -9,12 +9,10 @@ using AndroidX.Fragment.App;
 using Google.Android.Material.AppBar;
 using JetBrains.Annotations;
 using Garvivik.Client.Droid.Infrastructures;
-using Garvivik.Client.Droid.Objects.Extensions;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Logics.Domains;
-using Garvivik.Client.Models.Primitives;
 using Garvivik.Shared;
 using ReactiveUI;
 

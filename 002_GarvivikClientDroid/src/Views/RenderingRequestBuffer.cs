@@ -3,9 +3,7 @@ using System.Reactive.Subjects;
 using Android.Animation;
 using Android.Graphics;
 using Garvivik.Client.Droid.Reactive;
-using Garvivik.Client.Droid.Wrappers;
 using Garvivik.Client.Logics.Domains.Calendar;
-using Garvivik.Client.Media;
 using Garvivik.Client.Reactive.Linq;
 
 namespace Garvivik.Client.Droid.Views

@@ -18,7 +18,6 @@ using Garvivik.Client.Droid.Views.Controls;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using AndroidX.AppCompat.App;
-using Garvivik.Client.Droid.Views.Extensions;
 using Garvivik.Client.Logics;
 using Garvivik.Shared;
 using Garvivik.Shared.Logics;

@@ -29,7 +29,7 @@ using Garvivik.Client.Infrastructures;
 using Garvivik.Client.Logics;
 using Garvivik.Client.Logics.Domains;
 using Garvivik.Client.Logics.Domains.Calendar;
-using Garvivik.Client.Logics.Domains.DateTimeEditor;
+using static Garvivik.Client.Logics.Domains.DateTimeEditor;
 using Garvivik.Client.Logics.Procedures.Calendar;
 using Garvivik.Client.Logics.Procedures.Common;
 using Garvivik.Client.Logics.Procedures.Reminder;

@@ -27,7 +27,7 @@ using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Logics;
 using Garvivik.Client.Logics.Domains.Calendar;
-using Garvivik.Client.Logics.Domains.RangedTimeEditor;
+using static Garvivik.Client.Logics.Domains.RangedTimeEditor;
 using static Garvivik.Client.Logics.Procedures.Calendar.ScheduleTemplate;
 using Garvivik.Client.Logics.Procedures.Reminder;
 using Garvivik.Client.Reactive;

@@ -9,7 +9,6 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using Garvivik.Client.Data.Repositories;
-using Garvivik.Client.Droid.ExceptionExtensions;
 using Garvivik.Client.Droid.Reactive;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Components;

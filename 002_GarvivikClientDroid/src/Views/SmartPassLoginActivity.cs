@@ -4,7 +4,6 @@ using MessagePack;
 using Android.Content.PM;
 using Android.Views;
 using Java.Util.Concurrent;
-using Garvivik.Client.Droid.Extensions;
 using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Client.Droid.Views.Components;
 using Garvivik.Client.Droid.Views.Helpers;

@@ -22,7 +22,6 @@ using Garvivik.Client.Droid.Views.Controls;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Infrastructures;
 using Garvivik.Client.Logics;
-using Garvivik.Client.UserData;
 using Garvivik.Shared;
 using Garvivik.Shared.Responses;
 

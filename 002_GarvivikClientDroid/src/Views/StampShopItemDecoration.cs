@@ -1,7 +1,6 @@
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using AndroidX.RecyclerView.Widget;
-using Garvivik.Client.Droid.Resources;
 
 namespace Garvivik.Client.Droid.Views
 {

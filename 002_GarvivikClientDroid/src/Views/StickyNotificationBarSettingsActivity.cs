@@ -8,7 +8,6 @@ using Garvivik.Client.Droid.Notifications;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Reactive;
-using Garvivik.SharedResource;
 using MessagePack;
 using AppBuildVersionCodes = Android.OS.BuildVersionCodes;
 using AppBuild = Android.OS.Build;

@@ -10,7 +10,7 @@ using Android.Text.Style;
 using Android.Views;
 using Android.Widget;
 using Garvivik.Client.Droid.Reactive;
-using Garvivik.Client.Droid.ViewModels.TaskListViewItem;
+using static Garvivik.Client.Droid.ViewModels.TaskListViewItem;
 using Garvivik.Client.Droid.Views.Components;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;

@@ -10,7 +10,6 @@ using Android.Views;
 using Android.Webkit;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;
-using Garvivik.Client.Data.Stores;
 using Garvivik.Client.Droid.Attachment;
 using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Client.Droid.Reactive;

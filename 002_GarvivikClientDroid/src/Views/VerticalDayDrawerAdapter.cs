@@ -12,16 +12,12 @@ using AndroidX.CoordinatorLayout.Widget;
 using AndroidX.Core.View;
 using Google.Android.Material.BottomSheet;
 using Java.Lang;
-using Garvivik.Client.Data.Logics.MonthlySchedules;
-using Garvivik.Client.Data.Logics.UserItems;
-using Garvivik.Client.Data.Reactive;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Calendar;
 using Garvivik.Client.Droid.Views.Components;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Logics;
-using Garvivik.Client.Logics.Domains.Calendar.AppearanceTimings;
 using Garvivik.Shared;
 
 namespace Garvivik.Client.Droid.Views;

@@ -3,7 +3,6 @@ using Garvivik.Client.Droid.Logics.Calendar.Adorner;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Reactive;
 using Garvivik.Shared.Disposables;
-using Garvivik.Shared.Extensions;
 using Garvivik.Shared.Media;
 using System.Reactive.Disposables;
 using System.Reactive.Subjects;

@@ -6,7 +6,6 @@ using Android.Views;
 using System.Threading.Tasks;
 using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Shared;
-using Garvivik.Shared.Infrastructures;
 
 namespace Garvivik.Client.Droid.Views
 {

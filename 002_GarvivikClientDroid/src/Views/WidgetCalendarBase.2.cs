@@ -21,11 +21,8 @@ using Garvivik.Client.Droid.Views.Helpers; // DrawableExtensions, WidgetHelper, 
 using Garvivik.Shared; // UserDate, JstClientDateTime
 using Garvivik.Client.Droid.Workers; // WidgetUpdateWorker, IGarvivikWidgetUpdater
 using Garvivik.Client.Infrastructures; // PreferencesStorage, ViewModel
-using Garvivik.Shared.Infrastructures;
 using Garvivik.Client.Droid.Infrastructures;
 using Unit = System.ValueTuple;
-using Garvivik.Shared.Commons;
-using Garvivik.Shared.Entities;
 
 namespace Garvivik.Client.Droid.Views
 {

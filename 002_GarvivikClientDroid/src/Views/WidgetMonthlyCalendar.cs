@@ -3,7 +3,6 @@ using Android.Content;
 using Android.OS;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Helpers;
-using Garvivik.Client.Infrastructures.Extensions;
 using Garvivik.Shared;
 using LBApplication = GarvivikApplication;
 

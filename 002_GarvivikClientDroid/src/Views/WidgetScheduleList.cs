@@ -12,7 +12,6 @@ using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Shared;
 using Garvivik.Client.Infrastructures;
-using Garvivik.Client.Infrastructures.Extensions;
 using Garvivik.Client.Droid.Serialization;
 using Garvivik.Client.Droid.Workers;
 using System;

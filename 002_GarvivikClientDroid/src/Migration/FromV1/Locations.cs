@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Android.App;
-using Garvivik.Client.Logics.Database;
 using Mio;
 using Mio.Destructive;
 

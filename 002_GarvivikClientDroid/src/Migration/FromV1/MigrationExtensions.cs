@@ -1,8 +1,6 @@
 using System;
 using System.Reactive;
 using System.Reactive.Linq;
-using Garvivik.Client.Logics.Database;
-using Garvivik.Client.Logics.Services.Local;
 using Garvivik.Shared.Requests;
 
 namespace Garvivik.Client.Droid.Migration.FromV1

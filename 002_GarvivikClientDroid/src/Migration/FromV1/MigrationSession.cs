@@ -2,7 +2,6 @@ using System;
 using Android.App;
 using Android.Content;
 using Android.Content.Res;
-using Garvivik.Client.Logics.Database;
 using Garvivik.Shared.Requests;
 
 namespace Garvivik.Client.Droid.Migration.FromV1

@@ -1,7 +1,6 @@
 using MessagePack;
 using Garvivik.Client.Logics;
 using Garvivik.Client.Logics.Domains.Calendar;
-using Garvivik.Client.Logics.Domains.Diary;
 using Garvivik.Client.Logics.Domains.ToDo;
 using Garvivik.Shared;
 

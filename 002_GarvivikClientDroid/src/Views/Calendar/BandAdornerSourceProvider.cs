@@ -8,7 +8,6 @@ using Garvivik.Client.Logics.Domains.Calendar;
 using Garvivik.Client.Reactive;
 using Garvivik.Shared;
 using Garvivik.Shared.Disposables;
-using Garvivik.Shared.Exceptions;
 
 namespace Garvivik.Client.Droid.Views.Calendar
 {

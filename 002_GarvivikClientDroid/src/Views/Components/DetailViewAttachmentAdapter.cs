@@ -5,7 +5,6 @@ using System.Reactive.Subjects;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using Garvivik.Client.Droid.Reactive;
-using Garvivik.Client.Droid.ViewModels.Entries;
 using Garvivik.Client.Logics.Procedures.Attachment;
 
 namespace Garvivik.Client.Droid.Views.Components

@@ -6,7 +6,6 @@ using System.Reactive.Subjects;
 using System.Threading.Tasks;
 using AndroidX.RecyclerView.Widget;
 using Garvivik.Client.Droid.Infrastructures;
-using Garvivik.Client.Droid.Infrastructures.Threading;
 using Garvivik.Client.Droid.Reactive;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Notifications;

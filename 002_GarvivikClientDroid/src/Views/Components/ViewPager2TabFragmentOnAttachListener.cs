@@ -8,7 +8,6 @@ using System.Reactive;
 using System.Reactive.Disposables;
 using System.Reactive.Subjects;
 using Java;
-using Garvivik.Client.Droid.Extensions.ViewPager2;
 using Garvivik.Client.Droid.Reactive;
 
 namespace Garvivik.Client.Droid.Views.Components

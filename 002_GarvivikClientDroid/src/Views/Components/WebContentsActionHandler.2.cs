@@ -1,7 +1,6 @@
 using System.Threading.Tasks;
 
 using Garvivik.Client.Droid.Views.Infrastructures;
-using Garvivik.Client.Droid.Views.Infrastructures.Impl;
 using Garvivik.Client.Logics;
 using Garvivik.Shared;
 

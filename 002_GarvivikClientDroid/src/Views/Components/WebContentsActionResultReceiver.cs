@@ -1,7 +1,7 @@
 using Android.Content;
 using AndroidX.Fragment.App;
 using Garvivik.Client.Droid.Views.Infrastructures;
-using Garvivik.Client.Logics.WebContentsAction;
+using static Garvivik.Client.Logics.WebContentsAction;
 
 namespace Garvivik.Client.Droid.Views.Components
 {

@@ -1,7 +1,6 @@
 using Android.Content;
 using Android.Content.PM;
 using Android.Graphics;
-using Garvivik.Client.Droid.Views.Dialogs;
 using Garvivik.Client.Droid.Views.Infrastructures;
 
 namespace Garvivik.Client.Droid.Views.Components

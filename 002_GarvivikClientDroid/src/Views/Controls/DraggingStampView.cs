@@ -8,7 +8,6 @@ using JetBrains.Annotations;
 using Garvivik.Client.Droid.Logics.Calendar.Adorner;
 using Garvivik.Client.Droid.Serialization;
 using Garvivik.Client.Droid.Views.Helpers;
-using Garvivik.Client.Logics.Calendar.Renderer;
 using Garvivik.Client.Logics.Domains.Calendar;
 using Garvivik.Client.Stamps;
 using Garvivik.Shared;

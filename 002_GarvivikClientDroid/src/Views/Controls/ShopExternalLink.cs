@@ -13,7 +13,6 @@ using Garvivik.Client.Infrastructures;
 using Garvivik.Client.Infrastructures.Tracking;
 using Garvivik.Client.Infrastructures.Tracking.View;
 using Garvivik.Client.Logics.Domains.Shop;
-using Garvivik.Client.Media;
 using Garvivik.Client.Reactive;
 using Garvivik.Shared.Media;
 using Garvivik.Shared.Disposables;

@@ -6,7 +6,6 @@ using AndroidX.AppCompat.Widget;
 using AndroidX.Core.Content;
 using JetBrains.Annotations;
 using Garvivik.Client.Droid.Views.Helpers;
-using Garvivik.Client.Logics.Forms.Images;
 
 namespace Garvivik.Client.Droid.Views.Controls
 {

@@ -6,7 +6,6 @@ using Android.Views;
 using Android.Widget;
 using JetBrains.Annotations;
 using Garvivik.Client.Droid.Views.Helpers;
-using Garvivik.Client.Logics.Forms.Images;
 
 namespace Garvivik.Client.Droid.Views.Controls
 {

@@ -1,11 +1,10 @@
 using Android.Content;
 using Garvivik.Shared;
-using Garvivik.Client.Logics.Calendars;
 using Garvivik.Client.Logics.Domains;
-using Garvivik.Client.Droid.ViewModels.CalendarItemCreationViewModel;
-using Garvivik.Client.Droid.ViewModels.StampPlacementViewModel;
-using Garvivik.Client.Droid.ViewModels.ScheduleEditViewModel;
-using Garvivik.Client.Droid.ViewModels.TaskEditViewModel;
+using static Garvivik.Client.Droid.ViewModels.CalendarItemCreationViewModel;
+using static Garvivik.Client.Droid.ViewModels.StampPlacementViewModel;
+using static Garvivik.Client.Droid.ViewModels.ScheduleEditViewModel;
+using static Garvivik.Client.Droid.ViewModels.TaskEditViewModel;
 using System;
 using System.Threading.Tasks;
 

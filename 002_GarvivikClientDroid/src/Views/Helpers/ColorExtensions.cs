@@ -3,7 +3,6 @@ using Android.Content.Res;
 using Android.Graphics;
 using Android.Runtime;
 using AndroidX.Annotations;
-using Garvivik.Client.Logics.Calendars;
 using Garvivik.Shared;
 using System;
 using System.Collections.Immutable;

@@ -3,7 +3,6 @@ using Android.Graphics;
 using AndroidX.Core.Graphics;
 using Garvivik.Client.Logics.Domains.Calendar;
 using Garvivik.Client.Stamps;
-using Garvivik.Client.Droid.DataModels;
 using Mio;
 using Mio.Droid;
 

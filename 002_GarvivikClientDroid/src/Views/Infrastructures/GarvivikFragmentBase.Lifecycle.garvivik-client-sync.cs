@@ -5,7 +5,6 @@ using Garvivik.Client.Diagnostics;
 using Garvivik.Client.Droid.Diagnostics;
 using Garvivik.Client.Infrastructures;
 using Garvivik.Client.Reactive;
-using Garvivik.Client.Threading;
 using System;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;

@@ -7,7 +7,6 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using Garvivik.Client.Droid.Advertisement;
-using Garvivik.Client.Drawables;
 
 #nullable enable
 namespace Garvivik.Client.Droid.Views.Infrastructures

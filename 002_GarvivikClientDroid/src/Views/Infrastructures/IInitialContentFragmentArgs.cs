@@ -2,7 +2,6 @@ using System;
 using JetBrains.Annotations;
 using Garvivik.Client.Droid.Serialization;
 using Garvivik.Client.Droid.Views.Helpers;
-using Garvivik.Client.Droid.Views.Screens;
 using MessagePack;
 using Object = Java.Lang.Object;
 

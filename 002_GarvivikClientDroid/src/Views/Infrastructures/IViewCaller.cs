@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using Android.Content;
-using Garvivik.Client.Droid.Dialogs;
 
 namespace Garvivik.Client.Droid.Views.Infrastructures
 {
