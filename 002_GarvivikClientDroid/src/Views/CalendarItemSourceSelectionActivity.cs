@@ -28,8 +28,8 @@ namespace Garvivik.Client.Droid.Views
         /// Each row kind's view-type key is the hash of its view holder type, so these two values
         /// must differ for rows to bind to the right holder.
         /// </summary>
-        private readonly Int32 _calendarItemSourceListItemHash = typeof(ViewHolder.CalendarItemSourceListItem).GetHashCode();
-        private readonly Int32 _IconTextHash = typeof(ViewHolder.IconText).GetHashCode();
+        private readonly Int32 _calendarItemSourceListItemHash = typeof(ListViewItemViewHolder.CalendarItemSourceListItem).GetHashCode();
+        private readonly Int32 _IconTextHash = typeof(ListViewItemViewHolder.IconText).GetHashCode();
 
         private static class ListViewItem
         {
