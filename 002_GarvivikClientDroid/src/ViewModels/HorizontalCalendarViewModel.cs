@@ -17,7 +17,7 @@ using Garvivik.Client.Stamps;
 using Garvivik.Shared;
 using Garvivik.Shared.Disposables;
 using MessagePack;
-using static GarvivikApplication;
+using static Garvivik.Client.GarvivikApplication;
 
 namespace Garvivik.Client.Droid.ViewModels
 {

@@ -2,7 +2,7 @@ using System;
 using JetBrains.Annotations;
 using Garvivik.Shared;
 using MessagePack;
-using static GarvivikApplication;
+using static Garvivik.Client.GarvivikApplication;
 
 namespace Garvivik.Client.Droid.ViewModels
 {

@@ -4,7 +4,6 @@ using Android.App;
 using Garvivik.Client.Logics.Procedures.Common;
 using Garvivik.Client.Repositories;
 using Garvivik.Shared.Media;
-using static Garvivik.Client.Droid.Views.Constants;
 
 namespace Garvivik.Client.Droid.Views
 {
