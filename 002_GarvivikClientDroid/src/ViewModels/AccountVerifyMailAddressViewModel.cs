@@ -1,3 +1,4 @@
+using System;
 using Garvivik.Client.Logics.Procedures.Miscellaneous;
 using Garvivik.Client.Reactive;
 

@@ -1,9 +1,10 @@
 using Garvivik.Shared;
 using Garvivik.Shared.Linq;
-using Garvivik.Client.Logics.Shared.Observables;
 using Garvivik.Client.Logics.Procedures.ToDo;
 using Garvivik.Client.Reactive;
 using System.Reactive.Subjects;
+using System;
+using System.Collections.Generic;
 
 namespace Garvivik.Client.Droid.ViewModels
 {

@@ -3,6 +3,7 @@ using System;
 using System.Linq;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
+using Garvivik.Client.Droid.Views.Calendar;
 
 namespace Garvivik.Client.Droid.ViewModels
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
+using Garvivik.Client.Droid.Views.Calendar;
 using Garvivik.Client.Logics.Domains.Calendar;
 using Garvivik.Client.Reactive.Linq;
 using Garvivik.Shared;

@@ -12,23 +12,23 @@ namespace Garvivik.Client.Droid.ViewModels
 {
     public class DateTimePickerViewModel : MessagePackViewModelBase<DateTimePickerViewModel.SerializableData>
     {
-        private Logics.Domains.DateTimeEditor _editor;
+        private Garvivik.Client.Logics.Domains.DateTimeEditor _editor;
         
         public IReadOnlyReactiveProperty<UserDate> StartDate => _editor.StartDate;
         public IReadOnlyReactiveProperty<UserDate> EndDate => _editor.EndDate;
         public IReadOnlyReactiveProperty<bool> IsAllday => _editor.IsAllday;
-        public IReadOnlyReactiveProperty<Logics.Domains.DateTimeEditor.EditTarget> Target => _editor.Target;
+        public IReadOnlyReactiveProperty<Garvivik.Client.Logics.Domains.DateTimeEditor.EditTarget> Target => _editor.Target;
         public IReadOnlyReactiveProperty<string> StartHoursText => _editor.StartHoursText;
         public IReadOnlyReactiveProperty<string> StartMinutesText => _editor.StartMinutesText;
         public IReadOnlyReactiveProperty<string> EndHoursText => _editor.EndHoursText;
         public IReadOnlyReactiveProperty<string> EndMinutesText => _editor.EndMinutesText;
-        public IObservable<Logics.Domains.DateTimeEditor.Result> AutoCompleted => _editor.AutoCompleted;
+        public IObservable<Garvivik.Client.Logics.Domains.DateTimeEditor.Result> AutoCompleted => _editor.AutoCompleted;
 
         /// <summary>
         /// The calendar shows the end date only while the end time is being edited. In every other
         /// case it shows the start date.
         /// </summary>
-        public UserDate CalendarTargetDay => Target.Value == Logics.Domains.DateTimeEditor.EditTarget.EndTime ? EndDate.Value : StartDate.Value;
+        public UserDate CalendarTargetDay => Target.Value == Garvivik.Client.Logics.Domains.DateTimeEditor.EditTarget.EndTime ? EndDate.Value : StartDate.Value;
 
         public bool CanChooseUndefined { get; private set; }
 
@@ -94,8 +94,8 @@ namespace Garvivik.Client.Droid.ViewModels
             // as an undefined editor. Otherwise the saved start, end, all-day flag and target are
             // restored.
             _editor = data.IntermediateData == null
-                ? Logics.Domains.DateTimeEditor.CreateUndefined()
-                : Logics.Domains.DateTimeEditor.CreateDefined(data.IntermediateData.IsAllDay, data.IntermediateData.StartDate, data.IntermediateData.EndDate, data.IntermediateData.Target);
+                ? Garvivik.Client.Logics.Domains.DateTimeEditor.CreateUndefined()
+                : Garvivik.Client.Logics.Domains.DateTimeEditor.CreateDefined(data.IntermediateData.IsAllDay, data.IntermediateData.StartDate, data.IntermediateData.EndDate, data.IntermediateData.Target);
 
             CanChooseUndefined = data.CanChooseUndefined;
             return Task.CompletedTask;
@@ -121,7 +121,7 @@ namespace Garvivik.Client.Droid.ViewModels
             _editor.UpdateIsAllday(isAllDay);
         }
 
-        public void UpdateTarget(Logics.Domains.DateTimeEditor.EditTarget target)
+        public void UpdateTarget(Garvivik.Client.Logics.Domains.DateTimeEditor.EditTarget target)
         {
             _editor.UpdateTarget(target);
         }
@@ -130,7 +130,7 @@ namespace Garvivik.Client.Droid.ViewModels
         /// CompleteIfNeeded runs before reading, so the result includes time input that has not yet
         /// been completed.
         /// </summary>
-        public Logics.Domains.DateTimeEditor.Result GetEditorResult()
+        public Garvivik.Client.Logics.Domains.DateTimeEditor.Result GetEditorResult()
         {
             _editor.CompleteIfNeeded();
             return _editor.GetResult();
@@ -164,6 +164,6 @@ namespace Garvivik.Client.Droid.ViewModels
         [Key(2)]
         public bool IsAllDay { get; set; }
         [Key(3)]
-        public Logics.Domains.DateTimeEditor.EditTarget Target { get; set; }
+        public Garvivik.Client.Logics.Domains.DateTimeEditor.EditTarget Target { get; set; }
     }
 }

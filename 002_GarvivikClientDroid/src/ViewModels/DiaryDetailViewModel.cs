@@ -33,7 +33,7 @@ namespace Garvivik.Client.Droid.ViewModels
         public bool IdsToView { get; set; }
         public int ItemCount => _diaryData.Count;
         public int SelectedPosition { get; private set; }
-        private readonly Logics.Procedures.Diary.DiaryDetail _model = new Logics.Procedures.Diary.DiaryDetail();
+        private readonly Garvivik.Client.Logics.Procedures.Diary.DiaryDetail _model = new Garvivik.Client.Logics.Procedures.Diary.DiaryDetail();
         private readonly float _longTitleFontSize = ViewHelper.SpToPixels(13.3f);
         private readonly float _shortTitleFontSize = ViewHelper.SpToPixels(20f);
 

@@ -153,7 +153,7 @@ namespace Garvivik.Client.Droid.ViewModels
                 _intermediateData.AttachmentFiles.Where(x => !x.Equals(file)).ToArray();
         }
 
-        public Task<Logics.LogicResult> SaveAsync()
+        public Task<Garvivik.Client.Logics.LogicResult> SaveAsync()
         {
             if (_data == null)
             {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
+using Garvivik.Client.Droid.Views.Calendar;
 using Garvivik.Client.Logics.Domains.Calendar;
 using Garvivik.Shared;
 using Garvivik.Shared.Collections.Generic;

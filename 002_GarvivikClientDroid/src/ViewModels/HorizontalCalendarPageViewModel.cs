@@ -89,7 +89,7 @@ namespace Garvivik.Client.Droid.ViewModels
         /// Inclusive month span, e.g. first month January and last month March of the same year
         /// gives 3 pages.
         /// </summary>
-        public static int MonthCount => Logics.Domains.Calendar.Calendar.LastDate.ToMonth() - Logics.Domains.Calendar.Calendar.FirstDate.ToMonth() + 1;
+        public static int MonthCount => Garvivik.Client.Logics.Domains.Calendar.Calendar.LastDate.ToMonth() - Garvivik.Client.Logics.Domains.Calendar.Calendar.FirstDate.ToMonth() + 1;
 
         [Key(0)]
         public int PageIndex { get; set; }
@@ -109,10 +109,10 @@ namespace Garvivik.Client.Droid.ViewModels
         /// to 1.
         /// </summary>
         public static HorizontalCalendarPageInfo FromMonth(UserMonth month)
-            => new HorizontalCalendarPageInfo(month - Logics.Domains.Calendar.Calendar.FirstDate.ToMonth());
+            => new HorizontalCalendarPageInfo(month - Garvivik.Client.Logics.Domains.Calendar.Calendar.FirstDate.ToMonth());
 
         public UserMonth GetMonth()
-            => Logics.Domains.Calendar.Calendar.FirstDate.ToMonth().AddMonths(PageIndex);
+            => Garvivik.Client.Logics.Domains.Calendar.Calendar.FirstDate.ToMonth().AddMonths(PageIndex);
 
         /// <summary>
         /// Returns every week that touches the month, using the user's first weekday, so the first

@@ -1,4 +1,5 @@
 using JetBrains.Annotations;
+using Garvivik.Client.Droid.Views.Calendar;
 
 namespace Garvivik.Client.Droid.ViewModels
 {

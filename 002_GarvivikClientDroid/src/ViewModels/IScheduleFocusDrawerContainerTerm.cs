@@ -1,6 +1,5 @@
 using Android.Content;
 using Garvivik.Shared;
-using static Garvivik.Client.Droid.Views.BusinessDomains.Billing.ExclusiveFunctions.UnlimitedSchedule.PremiumDocumentFragment;
 
 namespace Garvivik.Client.Droid.ViewModels
 {

@@ -36,7 +36,7 @@ namespace Garvivik.Client.Droid.ViewModels
 
         public IReadOnlyReactiveProperty<AppealBannerTypeName> AppealBannerType => _appealBannerType;
 
-        private readonly Logics.Procedures.Miscellaneous.Miscellaneous _model = new Logics.Procedures.Miscellaneous.Miscellaneous();
+        private readonly Garvivik.Client.Logics.Procedures.Miscellaneous.Miscellaneous _model = new Garvivik.Client.Logics.Procedures.Miscellaneous.Miscellaneous();
         private readonly SerialDisposable _listeners;
         private readonly ReactiveProperty<bool> _shouldPromoteSettings = new ReactiveProperty<bool>();
         private readonly ReactiveProperty<ImmutableHashSet<MasterNotificationFeedCategory>> _updates = new ReactiveProperty<ImmutableHashSet<MasterNotificationFeedCategory>>();

@@ -1,5 +1,4 @@
 using Android.Content;
-using Android.Nfc;
 using Garvivik.Client.Diagnostics;
 using Garvivik.Client.Droid.Attachment;
 using Garvivik.Client.Droid.Diagnostics;

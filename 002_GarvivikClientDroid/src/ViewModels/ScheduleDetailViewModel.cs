@@ -388,7 +388,7 @@ namespace Garvivik.Client.Droid.ViewModels
                         return null;
                     }
 
-                    return Logics.Procedures.Reminder.ReminderHelper.ToScheduleDetailString(_model.Reminders, IsAllday);
+                    return Garvivik.Client.Logics.Procedures.Reminder.ReminderHelper.ToScheduleDetailString(_model.Reminders, IsAllday);
                 }
             }
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Garvivik.Client.Droid.Serialization;
 using Garvivik.Client.Logics.Domains.Shop;
 using Garvivik.Client.Reactive;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
+using Garvivik.Client.Droid.Views.Calendar;
 using Garvivik.Client.Reactive;
 using Garvivik.Shared;
 using Garvivik.Shared.Collections.Generic;

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Client.Droid.Workers;
 using Garvivik.Client.Reactive;

@@ -1,6 +1,8 @@
 using Android.Content;
 using Garvivik.Shared;
 using Garvivik.Shared.Linq;
+using System;
+using System.Collections.Generic;
 using System.Linq;
 
 namespace Garvivik.Client.Droid.ViewModels

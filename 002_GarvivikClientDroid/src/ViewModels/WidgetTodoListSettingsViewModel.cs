@@ -1,6 +1,7 @@
 using Android.Widget;
 using Garvivik.Client.Logics.Procedures.ToDo;
 using Garvivik.Client.Reactive;
+using System.Collections.Generic;
 using System.Collections.Immutable;
 
 namespace Garvivik.Client.Droid.ViewModels
