@@ -38,14 +38,14 @@ public class AboutViewModel : MessagePackViewModelBase<Unit>
         {
             VersionNumber = GarvivikApplication.Current.Version.VersionString;
             // A missing inquiry number is shown as an empty string.
-            InquiryId = GarvivikApplication.Current.PreferencesStorage.GetString(PreferencesStorage.Key.InquiryNumber) ?? "";
+            InquiryId = GarvivikApplication.Current.PreferencesStorage.GetString(PreferencesStorage.Key.InquiryId) ?? "";
         }, ProfilerSession);
     }
 
     public Task<OperationResult> RestorePurchasesAsync()
     {
         var restoration = new Restoration();
-        return restoration.RestoreAsync(RestorePurchasesReason.InquiryRequest);
+        return restoration.RestoreAsync(RestorePurchasesReason.UserRequested);
     }
 
     public void Restart()

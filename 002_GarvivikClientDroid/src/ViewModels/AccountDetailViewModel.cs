@@ -77,7 +77,7 @@ public class AccountDetailViewModel : MessagePackViewModelBase<Unit>
         return ProfilerHelper.Run(() =>
         {
             // Only full users have an account to show and a quota to track.
-            if (GarvivikApplication.Current.UserContext.RegistrationType.Value == RegistrationType.FullUser)
+            if (GarvivikApplication.Current.UserContext.RegistrationType.Value == RegistrationType.Registered)
             {
                 this.IsRegistered = true;
 

@@ -164,11 +164,11 @@ namespace Garvivik.Client.Droid.ViewModels
                     return list.Items[WeekItem.Overdue]
                         .Select(x => x.Id.Type switch
                         {
-                            TaskFamilyType.Task =>
+                            TaskFamilyType.Normal =>
                             TaskBase.GetOrNull(x.Id.Value.Cast(ClientObjectId.Task)) as ITermedTask,
                             TaskFamilyType.Routine =>
                             Routine.GetItemOrNull(x.Id.Value.Cast(ClientObjectId.Routine), x.Id.RepeatOrder) as ITermedTask,
-                            TaskFamilyType.AnomalyRoutine =>
+                            TaskFamilyType.Anomaly =>
                             Routine.GetItemOrNull(x.Id.Value.Cast(ClientObjectId.AnomalyRoutine)) as ITermedTask,
                             _ => null,
                         })

@@ -75,7 +75,7 @@ namespace Garvivik.Client.Droid.ViewModels
             // Only this flag is kept live; the calendar and reminder texts below are a snapshot
             // taken at prepare time.
             _isDefaultScheduleAllListener.Disposable = prefs.DefaultScheduleType
-                .Select(x => x == DefaultScheduleType.Allday)
+                .Select(x => x == DefaultScheduleType.AllDay)
                 .SubscribeWeakOnOriginalThread(x =>
                 {
                     _isDefaultScheduleAll.Value = x;
@@ -83,8 +83,8 @@ namespace Garvivik.Client.Droid.ViewModels
 
             (var color, var text) = prefs.DefaultCalendarType.Value switch
             {
-                CalendarType.Inbox => GetLabelText(),
-                CalendarType.ExternalCalendar => GetExternalCalendarText(),
+                CalendarType.Garvivik => GetLabelText(),
+                CalendarType.External => GetExternalCalendarText(),
                 _ => throw new System.ArgumentException("")
             };
 
@@ -186,8 +186,8 @@ namespace Garvivik.Client.Droid.ViewModels
         public bool IsDefaultCalendarItemSource(ICalendarItemSource source)
             => GarvivikApplication.Current.UserContext.UserPreference.DefaultCalendarType.Value switch
             {
-                CalendarType.Inbox => source is CalendarLabel label && label.Id == GarvivikApplication.Current.UserContext.DefaultCalendarLabelDefinitionPreference.Schedule,
-                CalendarType.ExternalCalendar => source is IWritableExternalCalendar cal && cal.Key == GarvivikApplication.Current.UserContext.UserPreference.DefaultExternalCalendarKey.Value,
+                CalendarType.Garvivik => source is CalendarLabel label && label.Id == GarvivikApplication.Current.UserContext.DefaultCalendarLabelDefinitionPreference.Schedule,
+                CalendarType.External => source is IWritableExternalCalendar cal && cal.Key == GarvivikApplication.Current.UserContext.UserPreference.DefaultExternalCalendarKey.Value,
                 _ => false
             };
 

@@ -92,11 +92,11 @@ namespace Garvivik.Client.Droid.ViewModels {
 
     public bool GetIsTutorialShown() {
       var shownViews = GarvivikApplication.Current.PreferencesStorage.GetHintShownOnViews();
-      return shownViews.HasFlag(ViewsToShowHint.CalendarItemCreation);
+      return shownViews.HasFlag(ViewsToShowHint.ScheduleCreation);
     }
 
     public void UpdateTutorialShown() {
-      GarvivikApplication.Current.PreferencesStorage.AddHintShownOnView(ViewsToShowHint.CalendarItemCreation);
+      GarvivikApplication.Current.PreferencesStorage.AddHintShownOnView(ViewsToShowHint.ScheduleCreation);
     }
 
     /// <summary>
@@ -162,7 +162,7 @@ namespace Garvivik.Client.Droid.ViewModels {
         /// Stamp is offered unless stamp availability is Disabled. Any other availability value
         /// includes it.
         /// </summary>
-        [IgnoreMember] public ImmutableHashSet<CalendarItemCreationType> AvailableItems => IsStampAvailable != CalendarItemCreation.StampAvailability.Disabled ? ImmutableHashSet.Create(CalendarItemCreationType.Schedule, CalendarItemCreationType.Task, CalendarItemCreationType.Stamp) : ImmutableHashSet.Create(CalendarItemCreationType.Schedule, CalendarItemCreationType.Task);
+        [IgnoreMember] public ImmutableHashSet<CalendarItemCreationType> AvailableItems => IsStampAvailable != CalendarItemCreation.StampAvailability.Unavailable ? ImmutableHashSet.Create(CalendarItemCreationType.Schedule, CalendarItemCreationType.Task, CalendarItemCreationType.Stamp) : ImmutableHashSet.Create(CalendarItemCreationType.Schedule, CalendarItemCreationType.Task);
 
         [UsedImplicitly]
         [Obsolete("シリアライザー専用です。", true)]
@@ -196,7 +196,7 @@ namespace Garvivik.Client.Droid.ViewModels {
         }
 
         private CalendarItemCreation GetCalendarItemCreation() {
-          return new CalendarItemCreation(CalendarItemCreation.CreationType.New, IsAllday, new EditorScheduleTerm(StartsAt, EndsAt), IsStampAvailable);
+          return new CalendarItemCreation(CalendarItemCreation.CreationType.Default, IsAllday, new EditorScheduleTerm(StartsAt, EndsAt), IsStampAvailable);
         }
       }
 
@@ -273,7 +273,7 @@ namespace Garvivik.Client.Droid.ViewModels {
         public void SaveLatestTypeIfPossible(CalendarItemCreationType type) {
           // The saved preference uses a standalone creation starting from the next hour, not the
           // stored parameters.
-          var creation = new CalendarItemCreation(CalendarItemCreation.CreationType.Standalone, false, EditorScheduleTerm.FromNextHour(), CalendarItemCreation.StampAvailability.None);
+          var creation = new CalendarItemCreation(CalendarItemCreation.CreationType.Default, false, EditorScheduleTerm.FromNextHour(), CalendarItemCreation.StampAvailability.Unavailable);
           CalendarItemCreationHelper.ToCalendarItemEditor(creation).Switch(type);
         }
       }
@@ -312,7 +312,7 @@ namespace Garvivik.Client.Droid.ViewModels {
 
         public void SaveLatestTypeIfPossible(CalendarItemCreationType type) {
           // Saving the latest type uses a neutral standalone creation, not the copied data.
-          var creation = new CalendarItemCreation(CalendarItemCreation.CreationType.Standalone, false, EditorScheduleTerm.FromNextHour(), CalendarItemCreation.StampAvailability.Disabled);
+          var creation = new CalendarItemCreation(CalendarItemCreation.CreationType.Default, false, EditorScheduleTerm.FromNextHour(), CalendarItemCreation.StampAvailability.Unavailable);
           CalendarItemCreationHelper.ToCalendarItemEditor(creation).Switch(type);
         }
       }
@@ -346,7 +346,7 @@ namespace Garvivik.Client.Droid.ViewModels {
         }
 
         public void SaveLatestTypeIfPossible(CalendarItemCreationType type) {
-          var creation = new CalendarItemCreation(CalendarItemCreation.CreationType.Standalone, false, EditorScheduleTerm.FromNextHour(), CalendarItemCreation.StampAvailability.Disabled);
+          var creation = new CalendarItemCreation(CalendarItemCreation.CreationType.Default, false, EditorScheduleTerm.FromNextHour(), CalendarItemCreation.StampAvailability.Unavailable);
           CalendarItemCreationHelper.ToCalendarItemEditor(creation).Switch(type);
         }
       }
@@ -427,7 +427,7 @@ namespace Garvivik.Client.Droid.ViewModels {
 
         private CalendarItemCreation GetCalendarItemCreation() {
           // Request-based creations never allow stamps.
-          return new CalendarItemCreation(CalendarItemCreation.CreationType.New, IsAllday, new EditorScheduleTerm(StartsAt, EndsAt), CalendarItemCreation.StampAvailability.Disabled);
+          return new CalendarItemCreation(CalendarItemCreation.CreationType.Default, IsAllday, new EditorScheduleTerm(StartsAt, EndsAt), CalendarItemCreation.StampAvailability.Unavailable);
         }
       }
     }

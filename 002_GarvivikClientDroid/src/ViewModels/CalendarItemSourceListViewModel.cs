@@ -91,7 +91,7 @@ namespace Garvivik.Client.Droid.ViewModels
             {
                 yield break;
             }
-            yield return (CalendarItemSourceCategoryType.OSCalendar, new CalendarItemSourceListViewModelItem.CommandDefinition(Resource.Drawable.ic_system_calendar_add_m, Resource.String.calendar_sync_settings_add_os_calendar));
+            yield return (CalendarItemSourceCategoryType.ExternalCalendar, new CalendarItemSourceListViewModelItem.CommandDefinition(Resource.Drawable.ic_system_calendar_add_m, Resource.String.calendar_sync_settings_add_os_calendar));
         }
 
         public Task DeleteAsync(ClientCalendarId calendarId, ClientCalendarLabelDefinitionId calendarLabelDefinitionId)

@@ -39,11 +39,11 @@ namespace Garvivik.Client.Droid.ViewModels
             public Garvivik.Shared.Media.Color Color => Value.Color;
 
             /// <summary>
-            /// Only labels can be deleted, and never those carrying the Default attribute.
+            /// Only labels can be deleted, and never those carrying the Inbox attribute.
             /// </summary>
             public bool CanDelete =>
                 Value is CalendarLabel cl &&
-                !cl.Attributes.HasFlag(Garvivik.Shared.CalendarLabelDefinitionAttributes.Default);
+                !cl.Attributes.HasFlag(Garvivik.Shared.CalendarLabelDefinitionAttributes.Inbox);
 
             public Source(ICalendarItemSource value, IComplexCalendarItemProvider provider) : base(value.Category)
             {

@@ -46,7 +46,7 @@ public partial class CalendarItemSourceSelectionViewModel : JsonViewModelBase<Ca
 	/// <summary>
 	/// ビューで参照するスケジュール項目区分の表示種類を取得もしくは設定します。
 	/// </summary>
-	private CalendarType CalendarType { get; set; } = CalendarType.Personal;
+	private CalendarType CalendarType { get; set; } = CalendarType.Garvivik;
 
 	/// <summary>
 	/// ビューで参照可能な表示種類を切り替える権限があるかどうかを取得もしくは設定します。
@@ -66,7 +66,7 @@ public partial class CalendarItemSourceSelectionViewModel : JsonViewModelBase<Ca
 		/// <summary>
 		/// ビューで参照するスケジュール項目区分の表示種類を取得もしくは設定します。
 		/// </summary>
-		public CalendarType CalendarType { get; set; } = CalendarType.Personal;
+		public CalendarType CalendarType { get; set; } = CalendarType.Garvivik;
 
 		/// <summary>
 		/// ビューで参照可能な表示種類を切り替える権限があるかどうかを取得もしくは設定します。

@@ -68,7 +68,7 @@ namespace Garvivik.Client.Droid.ViewModels
         public bool IsSearchRestricted()
         {
             return !GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value
-                .IsEnabled(PlanFeature.SearchCalendar);
+                .IsEnabled(PlanFeature.SearchRange);
         }
 
         protected override SerializableData GetSerializableData() => new SerializableData

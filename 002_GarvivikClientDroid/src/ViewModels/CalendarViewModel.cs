@@ -138,17 +138,17 @@ namespace Garvivik.Client.Droid.ViewModels
         {
             return GarvivikApplication.Current.UserContext.UserPreference.InitialCalendarType.Value switch
             {
-                InitialCalendarType.Monthly => CalendarPerspectiveType.Monthly,
-                InitialCalendarType.MonthlyScrollOpened => CalendarPerspectiveType.Monthly,
-                InitialCalendarType.Daily => CalendarPerspectiveType.Daily,
-                InitialCalendarType.Weekly => CalendarPerspectiveType.MultipleDays,
+                InitialCalendarType.Month => CalendarPerspectiveType.Monthly,
+                InitialCalendarType.MonthWithDrawer => CalendarPerspectiveType.Monthly,
+                InitialCalendarType.Day => CalendarPerspectiveType.Daily,
+                InitialCalendarType.Week => CalendarPerspectiveType.MultipleDays,
                 _ => throw new ArgumentOutOfRangeException(),
             };
         }
 
         public static bool GetInitialShowDrawer()
         {
-            return GarvivikApplication.Current.UserContext.UserPreference.InitialCalendarType.Value == InitialCalendarType.MonthlyScrollOpened;
+            return GarvivikApplication.Current.UserContext.UserPreference.InitialCalendarType.Value == InitialCalendarType.MonthWithDrawer;
         }
 
         /// <summary>

@@ -16,7 +16,7 @@ namespace Garvivik.Client.Droid.ViewModels
         /// <summary>
         /// The ID comes from preferences on every read, not from the saved error.
         /// </summary>
-        public string Title => "ID: " + GarvivikApplication.Current.PreferencesStorage.GetString(PreferencesStorage.Key.UserId);
+        public string Title => "ID: " + GarvivikApplication.Current.PreferencesStorage.GetString(PreferencesStorage.Key.InquiryId);
         /// <summary>
         /// Returns an empty string before preparation rather than throwing, so the view can bind
         /// early.

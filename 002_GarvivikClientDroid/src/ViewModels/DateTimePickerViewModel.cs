@@ -28,7 +28,7 @@ namespace Garvivik.Client.Droid.ViewModels
         /// The calendar shows the end date only while the end time is being edited. In every other
         /// case it shows the start date.
         /// </summary>
-        public UserDate CalendarTargetDay => Target.Value == Garvivik.Client.Logics.Domains.DateTimeEditor.EditTarget.EndTime ? EndDate.Value : StartDate.Value;
+        public UserDate CalendarTargetDay => Target.Value >= Garvivik.Client.Logics.Domains.DateTimeEditor.EditTarget.EndDate ? EndDate.Value : StartDate.Value;
 
         public bool CanChooseUndefined { get; private set; }
 

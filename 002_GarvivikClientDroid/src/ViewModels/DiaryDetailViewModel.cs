@@ -89,12 +89,12 @@ namespace Garvivik.Client.Droid.ViewModels
 
         public bool GetIsTutorialShown()
         {
-            return GarvivikApplication.Current.PreferencesStorage.GetHintShownOnViews().HasFlag(ViewsToShowHint.TimelineView);
+            return GarvivikApplication.Current.PreferencesStorage.GetHintShownOnViews().HasFlag(ViewsToShowHint.DiaryDetailOrEdit);
         }
 
         public void UpdateTutorialShown()
         {
-            GarvivikApplication.Current.PreferencesStorage.AddHintShownOnView(ViewsToShowHint.TimelineView);
+            GarvivikApplication.Current.PreferencesStorage.AddHintShownOnView(ViewsToShowHint.DiaryDetailOrEdit);
         }
 
         public ClientDiaryId GetTargetId(int position)

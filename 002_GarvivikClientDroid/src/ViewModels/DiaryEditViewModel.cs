@@ -69,12 +69,12 @@ namespace Garvivik.Client.Droid.ViewModels
 
         public bool GetIsTutorialShown()
         {
-            return GarvivikApplication.Current.PreferencesStorage.GetHintShownOnViews().HasFlag(ViewsToShowHint.DiaryEdit);
+            return GarvivikApplication.Current.PreferencesStorage.GetHintShownOnViews().HasFlag(ViewsToShowHint.DiaryDetailOrEdit);
         }
 
         public void UpdateTutorialShown()
         {
-            GarvivikApplication.Current.PreferencesStorage.AddHintShownOnView(ViewsToShowHint.DiaryEdit);
+            GarvivikApplication.Current.PreferencesStorage.AddHintShownOnView(ViewsToShowHint.DiaryDetailOrEdit);
         }
 
         public DiaryEditItemViewModel.IDiaryItem? GetItem(int position)

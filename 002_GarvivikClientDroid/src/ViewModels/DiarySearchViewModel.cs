@@ -89,7 +89,7 @@ namespace Garvivik.Client.Droid.ViewModels
             }
         }
 
-        public bool IsSearchRestricted() => !GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.Search);
+        public bool IsSearchRestricted() => !GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.SearchRange);
 
         public IReadOnlyList<ClientDiaryId> GetResultIds() => Result.Value.OfType<DiaryListViewItem.Diary>().Select(x => x.Id).ToArray();
 

@@ -166,9 +166,9 @@ namespace Garvivik.Client.Droid.ViewModels
                     return new StampEditParameters(new CalendarItemCreationViewModel.CreationArgs.StampCreate(stampId.Id.Cast(ClientObjectId.StandaloneStamp)), null);
                 case StampType.Schedule:
                     return new StampEditParameters(null, new ScheduleEditViewModel.EditorParameters.NormalScheduleEdit(stampId.Id.Cast(ClientObjectId.Schedule)));
-                case StampType.Routine:
+                case StampType.NormalRoutineItem:
                     return new StampEditParameters(null, new ScheduleEditViewModel.EditorParameters.RoutineScheduleEdit(stampId.Id.Cast(ClientObjectId.Routine), stampId.RepeatOrder));
-                case StampType.Anomaly:
+                case StampType.AnomalyRoutineItem:
                     return new StampEditParameters(null, new ScheduleEditViewModel.EditorParameters.AnomalyScheduleEdit(stampId.Id.Cast(ClientObjectId.AnomalyRoutine)));
                 default:
                     // Unknown stamp types give None rather than null, which keeps the NotNull

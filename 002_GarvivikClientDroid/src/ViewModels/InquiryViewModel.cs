@@ -20,7 +20,7 @@ namespace Garvivik.Client.Droid.ViewModels
         /// <summary>
         /// Read from preferences on every access, so it follows the current login ID.
         /// </summary>
-        public string Title => $"ID: {GarvivikApplication.Current.PreferencesStorage.GetString(Client.Infrastructures.PreferencesStorage.Key.LoginId)}";
+        public string Title => $"ID: {GarvivikApplication.Current.PreferencesStorage.GetString(Client.Infrastructures.PreferencesStorage.Key.InquiryId)}";
 
         /// <summary>
         /// Empty until prepared.

@@ -154,13 +154,13 @@ namespace Garvivik.Client.Droid.ViewModels
 
             // タスクの完了済の表示
             userPreference.TasksVisibility
-                            .Select(x => x.HasFlag(TasksVisibility.FinishedTask))
+                            .Select(x => x.HasFlag(TasksVisibility.Finished))
                             .SubscribeWeakOnOriginalThread(x => _showCompleteTaskInCalendar.Value = x)
                             .AddTo(listeners);
 
             // スタンプに予定名を表示
             userPreference.StampScheduleShowType
-                            .Select(x => x == StampScheduleShowType.Details)
+                            .Select(x => x == StampScheduleShowType.StampAndSchedule)
                             .SubscribeWeakOnOriginalThread(x => _showScheduleNameInStamp.Value = x)
                             .AddTo(listeners);
 
@@ -193,7 +193,7 @@ namespace Garvivik.Client.Droid.ViewModels
 
             // 生体認証のロック
             clientPreference.BiometricLockStatus
-                            .Select(x => x == BiometricLockStatus.Available)
+                            .Select(x => x == BiometricLockStatus.Enabled)
                             .SubscribeWeakOnOriginalThread(x => _useBiometrics.Value = x)
                             .AddTo(listeners);
 
@@ -206,7 +206,7 @@ namespace Garvivik.Client.Droid.ViewModels
             _stickyNotificationBarVisibility.Value = StickyNotificationBar.Instance.GetVisibility();
             // CurrentPlan is sampled once, so IsPasscodeFeatureAvailable does not follow a plan
             // change until the screen prepares again.
-            IsPasscodeFeatureAvailable = userContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.IndividualPasscode);
+            IsPasscodeFeatureAvailable = userContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.PasscodeLock);
             return Task.CompletedTask;
         }
 
@@ -248,7 +248,7 @@ namespace Garvivik.Client.Droid.ViewModels
             return Task.Run(() =>
             {
                 // The switch maps to just two show types: on to Details, off to NotShow.
-                _model.UpdateStampScheduleShowType(isShow ? StampScheduleShowType.Details : StampScheduleShowType.NotShow);
+                _model.UpdateStampScheduleShowType(isShow ? StampScheduleShowType.StampAndSchedule : StampScheduleShowType.StampOnly);
             });
         }
 

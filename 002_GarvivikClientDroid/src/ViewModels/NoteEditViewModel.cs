@@ -44,7 +44,7 @@ namespace Garvivik.Client.Droid.ViewModels
         public IReadOnlyList<IIntermediateAttachmentFile> AttachmentFiles => _intermediateData?.AttachmentFiles ?? Array.Empty<IIntermediateAttachmentFile>();
 
         public bool NotebookIsInbox => Notebook is { } notebook &&
-            notebook.Attributes.HasFlag(NotebookAttributes.IsInbox);
+            notebook.Attributes.HasFlag(NotebookAttributes.Inbox);
 
         public NoteEditViewModel(IViewStateLifecycle lifecycle) : base(lifecycle)
         {

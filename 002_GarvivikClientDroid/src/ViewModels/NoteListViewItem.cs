@@ -34,7 +34,7 @@ namespace Garvivik.Client.Droid.ViewModels
         {
             var sortType = GarvivikApplication.Current.UserContext.UserAppPreference.NoteSortType.Value;
             // Any sort type other than ModifiedAtDesc shows the creation date.
-            if (sortType == Shared.NoteSortType.ModifiedAtDesc)
+            if (sortType == Shared.NoteSortType.UpdatedAt)
             {
                 return _data.ModifiedAtString();
             }

@@ -109,7 +109,7 @@ namespace Garvivik.Client.Droid.ViewModels
 
         public bool IsSearchRestricted()
         {
-            return !GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(Shared.PlanFeature.Search);
+            return !GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(Shared.PlanFeature.SearchRange);
         }
 
         /// <summary>

@@ -55,7 +55,7 @@ namespace Garvivik.Client.Droid.ViewModels
             _model.Reset(data.State, data.Input, data.Passcode);
 
             // In this mode the screen closes itself as soon as the passcode becomes disabled.
-            if (_model.Mode == PasscodeInput.InputMode.DisableAndCertification)
+            if (_model.Mode == PasscodeInput.InputMode.Verify)
             {
                 // Runs before the subscription below, so a disable it causes does not reach
                 // ForceEscape through that subscription.
@@ -81,10 +81,10 @@ namespace Garvivik.Client.Droid.ViewModels
 
                     switch (x.state)
                     {
-                        case PasscodeInput.InputState.Enter:
+                        case PasscodeInput.InputState.Input:
                             _displayText.Value = (defaultTitle, context.GetString(Resources.PasscodeInputCurrent), false);
                             break;
-                        case PasscodeInput.InputState.Reenter:
+                        case PasscodeInput.InputState.VerifyInput:
                             _displayText.Value = (defaultTitle, context.GetString(Resources.PasscodeInputAgain), false);
                             break;
                         case PasscodeInput.InputState.Completed:

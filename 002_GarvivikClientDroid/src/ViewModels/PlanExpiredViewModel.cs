@@ -61,7 +61,7 @@ namespace Garvivik.Client.Droid.ViewModels
 
             // The stored plan-expiring record drives the whole screen. When it is absent or empty,
             // IsNoNeedShow is set and nothing else is prepared, so both plans stay at the default.
-            var prevPlanDetail = GarvivikApplication.Current.PreferencesStorage.GetString(PreferencesStorage.Key.PlanExpiring);
+            var prevPlanDetail = GarvivikApplication.Current.PreferencesStorage.GetString(PreferencesStorage.Key.PreviousPlanDetailForExpirationGuidance);
             if (string.IsNullOrEmpty(prevPlanDetail))
             {
                 IsNoNeedShow = true;

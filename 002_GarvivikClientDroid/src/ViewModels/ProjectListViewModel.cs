@@ -101,7 +101,7 @@ namespace Garvivik.Client.Droid.ViewModels
         }
         
         public bool CanCreateLabel()
-            => GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.CanUseLabel);
+            => GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.ProjectLabels);
 
         /// <summary>
         /// This uses whatever snapshot is current; before PrepareCoreAsync finishes, Default gives

@@ -145,7 +145,7 @@ namespace Garvivik.Client.Droid.ViewModels
             // The hint-shown preference is a flag set, so this screen's bit is tested separately
             // from the other screens' bits.
             return GarvivikApplication.Current.PreferencesStorage.GetHintShownOnViews()
-                .HasFlag(ViewsToShowHint.ScheduleDetail);
+                .HasFlag(ViewsToShowHint.ScheduleOrTaskDetail);
         }
 
         /// <summary>
@@ -155,7 +155,7 @@ namespace Garvivik.Client.Droid.ViewModels
         {
             // Adds this screen's flag to the stored set without clearing the flags of other
             // screens.
-            PreferencesStorage.AddHintShownOnView(GarvivikApplication.Current.PreferencesStorage, ViewsToShowHint.ScheduleDetail);
+            PreferencesStorage.AddHintShownOnView(GarvivikApplication.Current.PreferencesStorage, ViewsToShowHint.ScheduleOrTaskDetail);
         }
 
         /// <summary>
@@ -221,7 +221,7 @@ namespace Garvivik.Client.Droid.ViewModels
             /// 削除可能オプション。
             /// </summary>
             private static readonly DeleteCommand.Options _deleteCommandOptions =
-                new DeleteCommand.Options(RoutineApplicableScope.CurrentOnly, RoutineApplicableScope.AllFuture, RoutineApplicableScope.AllPast);
+                new DeleteCommand.Options(RoutineApplicableScope.Only, RoutineApplicableScope.After, RoutineApplicableScope.All);
 
             /// <summary>
             /// <see cref="AnomalyScheduleDataProvider"/> のインスタンスを初期化する。
@@ -519,7 +519,7 @@ namespace Garvivik.Client.Droid.ViewModels
             /// 繰り返し予定の削除可能オプション。
             /// </summary>
             private static readonly DeleteCommand.Options _routineDeleteCommandOptions =
-                new DeleteCommand.Options(RoutineApplicableScope.CurrentOnly, RoutineApplicableScope.AllFuture, RoutineApplicableScope.AllPast);
+                new DeleteCommand.Options(RoutineApplicableScope.Only, RoutineApplicableScope.After, RoutineApplicableScope.All);
 
             /// <summary>
             /// 指定した範囲の予定を削除する。
@@ -1119,7 +1119,7 @@ namespace Garvivik.Client.Droid.ViewModels
             /// 削除可能オプション。
             /// </summary>
             private static readonly DeleteCommand.Options _deleteCommandOptions =
-                new DeleteCommand.Options(RoutineApplicableScope.CurrentOnly, RoutineApplicableScope.AllFuture, RoutineApplicableScope.AllPast);
+                new DeleteCommand.Options(RoutineApplicableScope.Only, RoutineApplicableScope.After, RoutineApplicableScope.All);
 
             /// <summary>
             /// 必要になった際にのみ初期化する。

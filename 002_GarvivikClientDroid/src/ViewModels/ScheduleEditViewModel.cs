@@ -776,7 +776,7 @@ namespace Garvivik.Client.Droid.ViewModels
 				// the title or text field is focused depending on where the source had focus.
 				FocusOperation = from.HasTitleFocused
 					? CalendarItemCreationFocusOperation.TitleFocus
-					: CalendarItemCreationFocusOperation.TextFocus;
+					: CalendarItemCreationFocusOperation.TitleFocus;
 
 				_availableProperties.Value = _editor.AvailableProperties;
 
@@ -794,7 +794,7 @@ namespace Garvivik.Client.Droid.ViewModels
 		{
 			_availableProperties.Value = _editor.AvailableProperties;
 			// Attachments can be edited only while the editor reports the Attached property.
-			_canEditAttachmentFile.Value = _availableProperties.Value.HasFlag(ScheduleEditProperties.Attached);
+			_canEditAttachmentFile.Value = _availableProperties.Value.HasFlag(ScheduleEditProperties.AttachmentFile);
 			// When attachments are not available, an empty list is shown even if the editor holds
 			// files.
 			_attachmentFiles.Value = _canEditAttachmentFile.Value

@@ -417,7 +417,7 @@ namespace Garvivik.Client.Droid.ViewModels
                 {
                     foreach (var item in disabledItems)
                     {
-                        var stampItem = new StampItem(item, StampState.Deleted, _isReordering, _resolver);
+                        var stampItem = new StampItem(item, StampState.Hidden, _isReordering, _resolver);
                         stampItem.IsDeleted.Value = true;
                         _items.Insert(index, stampItem);
                         tempIdsToDelete.Add(index);
@@ -711,12 +711,12 @@ namespace Garvivik.Client.Droid.ViewModels
 
             _model.MoveTo(oldIndexes.First(), newIndexes.First());
 
-            // The direction follows the raw positions. Moving from 2 to 5 is Next, and from 5 to 2
-            // is Previous.
+            // The direction follows the raw positions. Moving from 2 to 5 is Down, and from 5 to 2
+            // is Up.
             return new MultiItemReorderingResult<StampItem>(toItem,
                 oldIndexes.First() <= newIndexes.First()
-                    ? ReorderingDirection.Next
-                    : ReorderingDirection.Previous);
+                    ? ReorderingDirection.Down
+                    : ReorderingDirection.Up);
         }
     }
 }

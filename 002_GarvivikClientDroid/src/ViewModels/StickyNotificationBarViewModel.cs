@@ -89,7 +89,7 @@ namespace Garvivik.Client.Droid.ViewModels
                 EndsAt = task.Term.EndsAt.Date == date ? task.Term.EndsAt.TimeOfDay : UserTime.OneDayExclusive;
                 Color = task.Color.ToAndroidColor();
                 // A finished task is shown as completed, any other as active.
-                Status = task.HasFinished ? TaskStatus.Completed : TaskStatus.Active;
+                Status = task.HasFinished ? TaskStatus.Finished : TaskStatus.Incompleted;
             }
         }
     }

@@ -296,7 +296,7 @@ namespace Garvivik.Client.Droid.ViewModels
             /// </summary>
             public bool HasFeature()
             {
-                return GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.CanUseSubtasks);
+                return GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.Subtasks);
             }
         }
 
@@ -690,7 +690,7 @@ namespace Garvivik.Client.Droid.ViewModels
 
                 // If the plan has no label feature and the task has labels, copy is hidden. A copy
                 // would carry labels the plan cannot use.
-                var canUseLabel = GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.CanUseLabel);
+                var canUseLabel = GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.ProjectLabels);
 
                 if (!canUseLabel && Model.GetLabels().Any())
                     return CopyCommand.Hidden;
@@ -977,7 +977,7 @@ namespace Garvivik.Client.Droid.ViewModels
                 if (isProjectRestricted)
                     return CopyCommand.Hidden;
 
-                var canUseLabel = GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.CanUseLabel);
+                var canUseLabel = GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.ProjectLabels);
 
                 if (!canUseLabel && Model.GetLabels().Any())
                     return CopyCommand.Hidden;
@@ -1131,7 +1131,7 @@ namespace Garvivik.Client.Droid.ViewModels
                 if (isProjectRestricted)
                     return CopyCommand.Hidden;
 
-                var canUseLabel = GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.CanUseLabel);
+                var canUseLabel = GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.ProjectLabels);
 
                 if (!canUseLabel && Model.GetLabels().Any())
                     return CopyCommand.Hidden;
@@ -1154,12 +1154,12 @@ namespace Garvivik.Client.Droid.ViewModels
 
         public bool GetIsTutorialShown()
         {
-            return GarvivikApplication.Current.PreferencesStorage.GetHintShownOnViews().HasFlag(ViewsToShowHint.TaskDetail);
+            return GarvivikApplication.Current.PreferencesStorage.GetHintShownOnViews().HasFlag(ViewsToShowHint.ScheduleOrTaskDetail);
         }
 
         public void UpdateTutorialShown()
         {
-            GarvivikApplication.Current.PreferencesStorage.AddHintShownOnView(ViewsToShowHint.TaskDetail);
+            GarvivikApplication.Current.PreferencesStorage.AddHintShownOnView(ViewsToShowHint.ScheduleOrTaskDetail);
         }
 
         /// <summary>

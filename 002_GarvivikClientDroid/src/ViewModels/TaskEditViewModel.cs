@@ -549,7 +549,7 @@ namespace Garvivik.Client.Droid.ViewModels
                     // The task editor comes from a full calendar item editor built for the given
                     // term, and only its Task part is kept.
                     var calendarItemCreation = new CalendarItemCreation(
-                        CalendarItemCreation.CreationType.Normal,
+                        CalendarItemCreation.CreationType.Default,
                         isAllday: IsAllday,
                         scheduleTerm: new EditorScheduleTerm(StartsAt, EndsAt),
                         stampAvailability: CalendarItemCreation.StampAvailability.Available);
@@ -1399,7 +1399,7 @@ namespace Garvivik.Client.Droid.ViewModels
             // Label changes depend only on the user's current plan enabling the project-label
             // feature, not on the editor's state.
             return GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value
-                .IsEnabled(PlanFeature.CalendarProjectLabel);
+                .IsEnabled(PlanFeature.ProjectLabels);
         }
 
         /// <summary>

@@ -808,9 +808,9 @@ namespace Garvivik.Client.Droid.ViewModels
 
             public LabelViewSource(TaskListViewModel viewModel, ClientProjectGlobalLabelDefinitionId labelDefinitionId) : base(viewModel, new LabeledTaskList(labelDefinitionId))
             {
-                // When the BasicPlan feature is not enabled, labels are read-only: the edit
+                // When the ProjectLabels feature is not enabled, labels are read-only: the edit
                 // command is hidden and quick creation reports LabelReadOnly.
-                var isPlanAvailable = GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.BasicPlan);
+                var isPlanAvailable = GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.ProjectLabels);
 
                 _labelDefinitionId = labelDefinitionId;
 
@@ -879,8 +879,8 @@ namespace Garvivik.Client.Droid.ViewModels
 
                 // Projects marked read-only get no edit command, and their quick creation reports
                 // ProjectRestricted. The inbox hides both finish and delete.
-                var hasEditRight = !project.Attributes.HasFlag(ProjectAttributes.ReadOnly);
-                _isInbox = project.Attributes.HasFlag(ProjectAttributes.IsInbox);
+                var hasEditRight = !project.Attributes.HasFlag(ProjectAttributes.Restricted);
+                _isInbox = project.Attributes.HasFlag(ProjectAttributes.Inbox);
 
                 TaskCreationAvailability = hasEditRight ? InstantTaskCreationAvailability.Available : InstantTaskCreationAvailability.ProjectRestricted;
 

@@ -96,7 +96,7 @@ namespace Garvivik.Client.Droid.ViewModels
         public bool IsSearchRestricted()
         {
             return !GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value
-                .IsEnabled(PlanFeature.SearchWithKeywords);
+                .IsEnabled(PlanFeature.SearchRange);
         }
 
         public Task ToggleStatusAsync(TaskListViewItem.Task item)

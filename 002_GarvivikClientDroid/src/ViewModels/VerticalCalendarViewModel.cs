@@ -263,7 +263,7 @@ namespace Garvivik.Client.Droid.ViewModels
                     return LogicResult.Success(moveOptions);
                 }
 
-                stamp.Move(date, position, RoutineApplicableScope.OnlyThisTime);
+                stamp.Move(date, position, RoutineApplicableScope.Only);
                 return LogicResult.Success(moveOptions);
             });
         }
@@ -295,7 +295,7 @@ namespace Garvivik.Client.Droid.ViewModels
                 return StampEditParameters.None;
             }
 
-            if (selectedStamp.Value.SelectionType != Stamp.SelectionType.Selected)
+            if (selectedStamp.Value.SelectionType != StampSelectionType.Select)
             {
                 return StampEditParameters.None;
             }
@@ -303,15 +303,15 @@ namespace Garvivik.Client.Droid.ViewModels
             var stampId = selectedStamp.Value.Stamp.GetId();
             switch (stampId.Type)
             {
-                case StampType.StandaloneStamp:
+                case StampType.Standalone:
                     // A standalone stamp opens the creation editor. The schedule-based types open
                     // the schedule editor, and the routine case also carries the repeat order.
                     return new StampEditParameters(new CalendarItemCreationViewModel.CreationArgs.StampCreate(stampId.Id.Cast(ClientObjectId.StandaloneStamp)), null);
                 case StampType.Schedule:
                     return new StampEditParameters(null, new ScheduleEditViewModel.EditorParameters.NormalScheduleEdit(stampId.Id.Cast(ClientObjectId.Schedule)));
-                case StampType.Routine:
+                case StampType.NormalRoutineItem:
                     return new StampEditParameters(null, new ScheduleEditViewModel.EditorParameters.RoutineScheduleEdit(stampId.Id.Cast(ClientObjectId.Routine), stampId.RepeatOrder));
-                case StampType.AnomalyRoutine:
+                case StampType.AnomalyRoutineItem:
                     return new StampEditParameters(null, new ScheduleEditViewModel.EditorParameters.AnomalyScheduleEdit(stampId.Id.Cast(ClientObjectId.AnomalyRoutine)));
                 default:
                     return StampEditParameters.None;
@@ -332,7 +332,7 @@ namespace Garvivik.Client.Droid.ViewModels
                 return LogicResult.Failure<StampDeleteParameters>();
             }
 
-            if (selectedStamp.Value.SelectionType != Stamp.SelectionType.Selected)
+            if (selectedStamp.Value.SelectionType != StampSelectionType.Select)
             {
                 return LogicResult.Failure<StampDeleteParameters>();
             }
@@ -343,7 +343,7 @@ namespace Garvivik.Client.Droid.ViewModels
             {
                 if (!stamp.RequireDeleteConfirmation && !stamp.DeleteOptions.RequireSelection)
                 {
-                    stamp.Delete(RoutineApplicableScope.OnlyThisTime);
+                    stamp.Delete(RoutineApplicableScope.Only);
                 }
                 return LogicResult.Success(new StampDeleteParameters(stamp.GetId(), stamp.OriginDate, stamp.RequireDeleteConfirmation, stamp.DeleteOptions));
             });

@@ -106,7 +106,7 @@ namespace Garvivik.Client.Droid.ViewModels
 			NeedRokuyo = GarvivikApplication.Current.UserContext.UserPreference.ShowRokuyo.Value;
 			
 			// Theme
-			if (!(theme is IPlatformGarvivikTheme platformTheme) || !(platformTheme.LoadImage(ThemeImageResourceName.HorizontalCalendarBackground) is Bitmap bg))
+			if (!(theme is IPlatformGarvivikTheme platformTheme) || !(platformTheme.LoadImage(ThemeImageResourceName.calendar_background) is Bitmap bg))
 			{
 				HasBackgroundImage = false;
 				
@@ -117,8 +117,8 @@ namespace Garvivik.Client.Droid.ViewModels
 
 			HasBackgroundImage = true;
 			BackgroundBitmap = bg;
-			BackgroundLeftBitmap = platformTheme.LoadImage(ThemeImageResourceName.HorizontalCalendarArrowLeft);
-			BackgroundRightBitmap = platformTheme.LoadImage(ThemeImageResourceName.HorizontalCalendarArrowRight);
+			BackgroundLeftBitmap = platformTheme.LoadImage(ThemeImageResourceName.calendar_foreground_left);
+			BackgroundRightBitmap = platformTheme.LoadImage(ThemeImageResourceName.calendar_foreground_right);
 
 			// With a background image, text and fill follow the navigation bar colors instead of
 			// the main colors.
@@ -137,7 +137,7 @@ namespace Garvivik.Client.Droid.ViewModels
 
 			// Requests the whole week range up front so day data for every week can start loading
 			// before the loop waits on it.
-			GarvivikApplication.Current.Calendar.ChangeViewport(CalendarRangeType.Week, new CalendarRange(FirstWeek, LastWeek), false);
+			GarvivikApplication.Current.Calendar.ChangeViewport(CalendarRangeType.Widget, new CalendarRange(FirstWeek, LastWeek), false);
 
 			for (var week = FirstWeek; week <= LastWeek; week = week.Add(1))
 			{

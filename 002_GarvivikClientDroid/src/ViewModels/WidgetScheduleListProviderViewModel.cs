@@ -34,7 +34,7 @@ namespace Garvivik.Client.Droid.ViewModels
             // end 14 days later, with the week starting on startDate's own weekday.
             var term = new CalendarRange(startDate.DayOfWeek, startDate, startDate.AddDays(7 * needWeeks));
             // The viewport is changed before GetDays so the calendar loads the days in this range.
-            GarvivikApplication.Current.Calendar.ChangeViewport(CalendarRangeType.Other, term);
+            GarvivikApplication.Current.Calendar.ChangeViewport(CalendarRangeType.WidgetListService, term);
             var dic = GarvivikApplication.Current.Calendar.GetDays(term.Term);
 
             // Days still loading are awaited until all report IsDataLoaded; if all are loaded

@@ -194,9 +194,9 @@ namespace Garvivik.Client.Droid.ViewModels
             {
                 return Type switch
                 {
-                    TaskFamilyType.Task => new TaskFamilyId(new ClientTaskId(Id)),
+                    TaskFamilyType.Normal => new TaskFamilyId(new ClientTaskId(Id)),
                     TaskFamilyType.Routine => new TaskFamilyId(new ClientRoutineId(Id), RepeatOrder),
-                    TaskFamilyType.AnomalyRoutine => new TaskFamilyId(new ClientAnomalyRoutineId(Id)),
+                    TaskFamilyType.Anomaly => new TaskFamilyId(new ClientAnomalyRoutineId(Id)),
                     _ => throw new System.InvalidOperationException("対応していません")
                 };
             }

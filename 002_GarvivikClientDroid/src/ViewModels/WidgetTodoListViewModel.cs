@@ -31,7 +31,7 @@ namespace Garvivik.Client.Droid.ViewModels
             {
                 switch (id.Type)
                 {
-                    case TaskFamilyType.Task:
+                    case TaskFamilyType.Normal:
                         // A missing plain task is skipped silently, but a missing routine item
                         // throws before the refresh request is made.
                         var task = TaskBase.GetOrNull(id.Value.Cast(ClientObjectId.Task));
@@ -45,7 +45,7 @@ namespace Garvivik.Client.Droid.ViewModels
                         else if (routineTask is AnomalyTask item1) item1.SetStar(!item1.IsStarred);
                         else throw new InvalidOperationException("存在しない例外タスクです");
                         break;
-                    case TaskFamilyType.AnomalyRoutine:
+                    case TaskFamilyType.Anomaly:
                         var anomalyTask = Routine.GetItemOrNull(id.Value.Cast(ClientObjectId.AnomalyRoutine));
                         if (anomalyTask is AnomalyTask item2) item2.SetStar(!item2.IsStarred);
                         else throw new InvalidOperationException("存在しない例外タスクです");
@@ -65,7 +65,7 @@ namespace Garvivik.Client.Droid.ViewModels
             {
                 switch (id.Type)
                 {
-                    case TaskFamilyType.Task:
+                    case TaskFamilyType.Normal:
                         var task = TaskBase.GetOrNull(id.Value.Cast(ClientObjectId.Task));
                         task?.SetStatus(!task.HasFinished);
                         break;
@@ -77,7 +77,7 @@ namespace Garvivik.Client.Droid.ViewModels
                         else if (routineTask is AnomalyTask item1) item1.SetStatus(!item1.HasFinished);
                         else throw new InvalidOperationException("存在しない例外タスクす");
                         break;
-                    case TaskFamilyType.AnomalyRoutine:
+                    case TaskFamilyType.Anomaly:
                         var anomalyTask = Routine.GetItemOrNull(id.Value.Cast(ClientObjectId.AnomalyRoutine));
                         if (anomalyTask is AnomalyTask item2) item2.SetStatus(!item2.HasFinished);
                         else throw new InvalidOperationException("存在しない例外タスクです");
