@@ -11,6 +11,11 @@ namespace Garvivik.Client.Droid.ViewModels
 		public static DrawerState Hidden = new DrawerState(default, DrawerVisibility.Hidden);
 		public UserDate? SelectedDate { get; }
 		public DrawerVisibility Visibility { get; }
+		public DrawerState(UserDate? selectedDate, DrawerVisibility visibility)
+		{
+			this.SelectedDate = selectedDate;
+			this.Visibility = visibility;
+		}
 		/// <summary>
 		/// Picking a date opens a hidden drawer. Clearing the date leaves the visibility as it was.
 		/// </summary>

@@ -31,6 +31,13 @@ public readonly partial struct DrawerUpdateDateOptions
 
 	private readonly bool _showIfHidden;
 
+	public DrawerUpdateDateOptions(bool animated, bool forceScroll, bool showIfHidden)
+	{
+		_animated = animated;
+		_forceScroll = forceScroll;
+		_showIfHidden = showIfHidden;
+	}
+
 	/// <summary>
 	/// 日付選択タブのスクロールによって日付が変更されたときに、ユーザーの視線を邪魔しないで日付を更新するためのオプションです。
 	/// このオプションを指定した場合は日付選択タブが非表示だったとしてもスクロール位置を解決し、

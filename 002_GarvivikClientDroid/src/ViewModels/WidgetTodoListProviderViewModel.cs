@@ -37,14 +37,14 @@ namespace Garvivik.Client.Droid.ViewModels
             {
                 var model = new ProjectList();
                 var pl = model.GetAll();
-                // Both font sizes follow the calendar band size: Hour 8, HalfDay 10, Day 12, Week
+                // Both font sizes follow the calendar band size: Small 8, Medium 10, Large 12, ExtraLarge
                 // 14; any other value falls back to 8.
                 var (listNameFontSize, taskNameFontSize) = GarvivikApplication.Current.UserContext.UserClientPreference.CalendarBandSize.Value switch
                 {
-                    CalendarBandSize.Hour => (8f, 8f),
-                    CalendarBandSize.HalfDay => (10f, 10f),
-                    CalendarBandSize.Day => (12f, 12f),
-                    CalendarBandSize.Week => (14f, 14f),
+                    CalendarBandSize.Small => (8f, 8f),
+                    CalendarBandSize.Medium => (10f, 10f),
+                    CalendarBandSize.Large => (12f, 12f),
+                    CalendarBandSize.ExtraLarge => (14f, 14f),
                     _ => (8f, 8f),
                 };
 
