@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reactive;
 using Garvivik.Client.Logics.Domains.Calendar;
+using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Reactive;
 using Garvivik.Shared;
 

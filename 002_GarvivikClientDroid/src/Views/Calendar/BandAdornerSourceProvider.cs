@@ -5,6 +5,7 @@ using System.Reactive.Linq;
 using System.Reactive.Disposables;
 using System.Reactive.Subjects;
 using Garvivik.Client.Logics.Domains.Calendar;
+using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Reactive;
 using Garvivik.Shared;
 using Garvivik.Shared.Disposables;

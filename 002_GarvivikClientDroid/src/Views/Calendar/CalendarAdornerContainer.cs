@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reactive;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
+using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Shared;
 
 namespace Garvivik.Client.Droid.Views.Calendar

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Shared;
 
 namespace Garvivik.Client.Droid.Views.Calendar

@@ -26,8 +26,7 @@ public abstract class CachedRecyclerViewUpdater<TItem>
         => new EquatableDiffUtilCallback(oldItems, newItems);
 
     /// <summary>
-    /// AreContentsTheSame is not overridden here, so items matched by identity always rely on the
-    /// DiffUtil.Callback default for contents.
+    /// Contents are compared with Equals.
     /// </summary>
     private sealed class EquatableDiffUtilCallback : DiffUtil.Callback
     {
@@ -51,5 +50,8 @@ public abstract class CachedRecyclerViewUpdater<TItem>
             => object.ReferenceEquals(_oldItems[oldItemPosition], _newItems[newItemPosition]) ||
                 (_oldItems[oldItemPosition] is IItemEquatable oldEquatable && oldEquatable.IsItemSame(_newItems[newItemPosition])) ||
                 (_newItems[newItemPosition] is IItemEquatable newEquatable && newEquatable.IsItemSame(_oldItems[oldItemPosition]));
+
+        public override bool AreContentsTheSame(int oldItemPosition, int newItemPosition)
+            => Equals(_oldItems[oldItemPosition], _newItems[newItemPosition]);
     }
 }

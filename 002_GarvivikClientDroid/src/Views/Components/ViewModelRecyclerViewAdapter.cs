@@ -33,8 +33,23 @@ namespace Garvivik.Client.Droid.Views.Components
             viewModel.Prepared
                 .Where(x => x == true)
                 .Where(_ => ReloadOnPrepared)
-                .SubscribeWeakWithLogging(_ => NotifyDataSetChanged())
+                .SubscribeWeakWithLogging(_ => Reload())
                 .AddTo(LifetimeCleanable);
+        }
+
+        private IViewModelRecyclerViewAdapterReloadOperation? _reloadOperation;
+
+        /// <summary>
+        /// After this, a reload on Prepared goes through the given operation instead of
+        /// NotifyDataSetChanged.
+        /// </summary>
+        public void InjectReloadOperation(IViewModelRecyclerViewAdapterReloadOperation reloadOperation)
+            => _reloadOperation = reloadOperation;
+
+        private void Reload()
+        {
+            if (_reloadOperation != null) _reloadOperation.Reload(this);
+            else NotifyDataSetChanged();
         }
     }
 }

@@ -54,7 +54,7 @@ namespace Garvivik.Client.Droid.Views.Controls
         /// <summary>
         /// セル文字の色。
         /// </summary>
-        private Color TextColor => Appearance == CalendarEventAppearance.Fill ? KnownColors.White : Color;
+        private Color TextColor => Appearance == CalendarEventAppearance.BackgroundColored ? KnownColors.White : Color;
 
         /// <summary>
         /// サイズ。
@@ -238,9 +238,9 @@ namespace Garvivik.Client.Droid.Views.Controls
             // Any size not listed, including x25, falls back to the x25 dimension.
             var resouceId = (size ?? GarvivikApplication.Current.UserContext.UserClientPreference.CalendarBandSize.Value) switch
             {
-                CalendarBandSize.x100 => Resource.Dimension.calendarAllBandHeight_x100,
-                CalendarBandSize.x50 => Resource.Dimension.calendarAllBandHeight_x50,
-                CalendarBandSize.x200 => Resource.Dimension.calendarAllBandHeight_x200,
+                CalendarBandSize.Large => Resource.Dimension.calendarAllBandHeight_x100,
+                CalendarBandSize.Medium => Resource.Dimension.calendarAllBandHeight_x50,
+                CalendarBandSize.ExtraLarge => Resource.Dimension.calendarAllBandHeight_x200,
                 _ => Resource.Dimension.calendarAllBandHeight_x25
             };
             return resources.GetDimensionPixelSize(resouceId);
@@ -266,14 +266,14 @@ namespace Garvivik.Client.Droid.Views.Controls
             {
                 TitleIconType.TaskChecked => Size switch
                 {
-                    CalendarBandSize.x25 => Resource.Drawable.ic_calendarTaskCheckedSmall,
-                    CalendarBandSize.x50 => Resource.Drawable.ic_calendarTaskCheckedMedium,
+                    CalendarBandSize.Small => Resource.Drawable.ic_calendarTaskCheckedSmall,
+                    CalendarBandSize.Medium => Resource.Drawable.ic_calendarTaskCheckedMedium,
                     _ => Resource.Drawable.ic_calendarTaskCheckedLarge
                 },
                 TitleIconType.TaskUnchecked => Size switch
                 {
-                    CalendarBandSize.x25 => Resource.Drawable.ic_calendarTaskUncheckedSmall,
-                    CalendarBandSize.x50 => Resource.Drawable.ic_calendarTaskUncheckedMedium,
+                    CalendarBandSize.Small => Resource.Drawable.ic_calendarTaskUncheckedSmall,
+                    CalendarBandSize.Medium => Resource.Drawable.ic_calendarTaskUncheckedMedium,
                     _ => Resource.Drawable.ic_calendarTaskUncheckedLarge
                 },
                 _ => 0
@@ -288,9 +288,9 @@ namespace Garvivik.Client.Droid.Views.Controls
             //大きさを変更
             _titleView.SetTextAppearance(Size switch
            {
-               CalendarBandSize.x100 => Resource.Style.CalendarItemCell_Title,
-               CalendarBandSize.x50 => Resource.Style.CalendarItemCell_Title_S,
-               CalendarBandSize.x200 => Resource.Style.CalendarItemCell_Title_L,
+               CalendarBandSize.Large => Resource.Style.CalendarItemCell_Title,
+               CalendarBandSize.Medium => Resource.Style.CalendarItemCell_Title_S,
+               CalendarBandSize.ExtraLarge => Resource.Style.CalendarItemCell_Title_L,
                _ => Resource.Style.CalendarItemCell_Title_XS
            });
             if (_typeface != null)
@@ -369,7 +369,7 @@ namespace Garvivik.Client.Droid.Views.Controls
 
             _contentView.SetBackgroundResource(Appearance switch
           {
-              CalendarEventAppearance.Mono => ShowUnderline ? Resource.Drawable.bg_calendarMonoUnderline : 0,
+              CalendarEventAppearance.TextColored => ShowUnderline ? Resource.Drawable.bg_calendarMonoUnderline : 0,
               _ => Resource.Drawable.bg_calendarTwoTone
           });
             _contentView.BackgroundTintList = Color.ToColorStateList();

@@ -18,6 +18,7 @@ using System.Net.Http;
 using Android.Content.Res;
 using System.Reactive.Subjects;
 using System.Reactive.Linq;
+using Color = Android.Graphics.Color;
 
 namespace Garvivik.Client.Droid.Views.Controls
 {

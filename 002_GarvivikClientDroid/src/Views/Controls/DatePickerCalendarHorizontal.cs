@@ -62,7 +62,7 @@ namespace Garvivik.Client.Droid.Views.Controls
                 // leading grey days maps to a date in the previous month.
                 var newDate = weeks[0].AddDays(dayOfMonth);
                 var validateResult = CanSelectDate(newDate);
-                if (validateResult == SelectDateValidateResult.Ok)
+                if (validateResult == SelectDateValidateResult.Valid)
                 {
                     SelectedDate = newDate;
                     Redraw(previousDate, newDate);

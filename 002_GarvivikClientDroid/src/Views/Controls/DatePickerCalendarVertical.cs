@@ -69,7 +69,7 @@ namespace Garvivik.Client.Droid.Views.Controls
                 // Failed validations are still published below, so listeners can react to a
                 // rejected tap. Only a successful one changes SelectedDate and the cells.
                 var result = CanSelectDate(selectedDate);
-                if (result == SelectDateValidateResult.Succeed)
+                if (result == SelectDateValidateResult.Valid)
                 {
                     SelectedDate = selectedDate;
                     // Redraw needs the old date to restyle the cell that loses its selection.

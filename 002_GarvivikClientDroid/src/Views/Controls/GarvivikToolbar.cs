@@ -62,7 +62,7 @@ namespace Garvivik.Client.Droid.Views.Controls
 
         public virtual void ApplyThemeBackground(IPlatformGarvivikTheme theme, AppBarLayout appBarLayout, ActionBarBackgroundKind actionBarBackground)
         {
-            bool hasImage = theme.LoadImage(ThemeImageResourceName.HeaderBackground) != null;
+            bool hasImage = theme.LoadImage(ThemeImageResourceName.background) != null;
             var color = new ColorDrawable(theme.NavigationBar.Background.ToAndroidColor());
             Drawable imageDrawable = GetActionBarBackgroundImage(theme, actionBarBackground);
             // The theme background colour sits under the navigation image layer, so it shows

@@ -13,6 +13,7 @@ using Garvivik.Shared.Media;
 using Garvivik.Shared;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
+using Color = Android.Graphics.Color;
 
 namespace Garvivik.Client.Droid.Views.Controls
 {

@@ -93,7 +93,7 @@ namespace Garvivik.Client.Droid.Views.Controls
             var isLightBackground =
                 !AdjustAppearanceByTheme ||
                 (garvivikTheme.NavigationBar.Background.IsHigh() &&
-                 garvivikTheme.LoadImage(ThemeImageResourceName.NavigationBarBackgroundImagePortrait) is null);
+                 garvivikTheme.LoadImage(ThemeImageResourceName.background) is null);
 
             _hintView.BackgroundTintList = (isLightBackground
                 ? Color.FromArgb(0xE5, 0xEF, 0xEF, 0xEF)

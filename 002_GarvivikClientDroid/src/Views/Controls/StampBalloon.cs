@@ -13,6 +13,7 @@ using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Shared.Media;
 using Path = Android.Graphics.Path;
+using Color = Android.Graphics.Color;
 
 namespace Garvivik.Client.Droid.Views.Controls
 {

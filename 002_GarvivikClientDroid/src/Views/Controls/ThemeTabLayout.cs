@@ -52,7 +52,7 @@ namespace Garvivik.Client.Droid.Views.Controls
                 .OfType<AppBarLayout>()
                 .Any();
 
-            bool hasImage = theme.LoadImage(ThemeImageResourceName.HeaderBackground) != null;
+            bool hasImage = theme.LoadImage(ThemeImageResourceName.background) != null;
 
             // Inside an app bar that has no header image, the tabs sit on the navigation bar
             // colour, so they use its foreground colour to stay readable; otherwise they use the

@@ -4,6 +4,7 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using JetBrains.Annotations;
+using Garvivik.Client.Droid.Views.Calendar.Adorner;
 
 namespace Garvivik.Client.Droid.Views.Controls
 {

@@ -249,7 +249,7 @@ namespace Garvivik.Client.Droid.Views.Helpers
                 case LogicResultDescription.NetworkError:
                     option.NetworkError.Invoke(source, caller);
                     break;
-                case LogicResultDescription.Critical:
+                case LogicResultDescription.CriticalError:
                     option.Critical.Invoke(source, caller);
                     break;
                 default:
@@ -274,7 +274,7 @@ namespace Garvivik.Client.Droid.Views.Helpers
                 case LogicResultDescription.NetworkError:
                     option.NetworkError.Invoke(source, caller);
                     break;
-                case LogicResultDescription.Critical:
+                case LogicResultDescription.CriticalError:
                     option.Critical.Invoke(source, caller);
                     break;
                 default:

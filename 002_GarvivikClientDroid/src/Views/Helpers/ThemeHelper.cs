@@ -139,9 +139,9 @@ namespace Garvivik.Client.Droid.Views.Helpers
         public static Drawable GetNavigationDrawable(this IPlatformGarvivikTheme theme)
         {
             return new NavigationDrawable(
-                background: theme.LoadImage(ThemeImageResourceName.NavigationBarBackgroundImage)
-                , foregroundLeft: theme.LoadImage(ThemeImageResourceName.NavigationBarLeftImage)
-                , foregroundRight: theme.LoadImage(ThemeImageResourceName.NavigationBarReferButtonImage)
+                background: theme.LoadImage(ThemeImageResourceName.background)
+                , foregroundLeft: theme.LoadImage(ThemeImageResourceName.navbar_foreground_left)
+                , foregroundRight: theme.LoadImage(ThemeImageResourceName.navbar_foreground_right)
                 , foregroundCenter: null
             );
         }
@@ -149,10 +149,10 @@ namespace Garvivik.Client.Droid.Views.Helpers
         public static Drawable GetCalendarNavigationDrawable(this IPlatformGarvivikTheme theme)
         {
             return new NavigationDrawable(
-                background: theme.LoadImage(ThemeImageResourceName.NavigationBarNoFontBackgroundImage)
-                , foregroundLeft: theme.LoadImage(ThemeImageResourceName.NavigationBarNoFontLeftImage)
-                , foregroundRight: theme.LoadImage(ThemeImageResourceName.NavigationBarNoFontReferButtonImage)
-                , foregroundCenter: theme.LoadImage(ThemeImageResourceName.NavigationBarNoFontImage)
+                background: theme.LoadImage(ThemeImageResourceName.calendar_background)
+                , foregroundLeft: theme.LoadImage(ThemeImageResourceName.calendar_foreground_left)
+                , foregroundRight: theme.LoadImage(ThemeImageResourceName.calendar_foreground_right)
+                , foregroundCenter: theme.LoadImage(ThemeImageResourceName.calendar_foreground_center)
             );
         }
 
@@ -167,29 +167,29 @@ namespace Garvivik.Client.Droid.Views.Helpers
                     case MainTabContentKind.Calendar:
                     {
                         return a
-                            ? ThemeImageResourceName.TabBarOn1Image
-                            : ThemeImageResourceName.TabBarOff1Image;
+                            ? ThemeImageResourceName.tab_calendar_on
+                            : ThemeImageResourceName.tab_calendar_off;
                     }
 
                     case MainTabContentKind.ToDo:
                     {
                         return a
-                            ? ThemeImageResourceName.TabBarOn2Image
-                            : ThemeImageResourceName.TabBarOff2Image;
+                            ? ThemeImageResourceName.tab_todo_on
+                            : ThemeImageResourceName.tab_todo_off;
                     }
 
                     case MainTabContentKind.DiaryNote:
                     {
                         return a
-                            ? ThemeImageResourceName.TabBarOn3Image
-                            : ThemeImageResourceName.TabBarOff3Image;
+                            ? ThemeImageResourceName.tab_note_on
+                            : ThemeImageResourceName.tab_note_off;
                     }
 
                     case MainTabContentKind.Miscellaneous:
                     {
                         return a
-                            ? ThemeImageResourceName.TabBarOn4Image
-                            : ThemeImageResourceName.TabBarOff4Image;
+                            ? ThemeImageResourceName.tab_other_on
+                            : ThemeImageResourceName.tab_other_off;
                     }
 
                     default:
@@ -236,7 +236,7 @@ namespace Garvivik.Client.Droid.Views.Helpers
 
         public static BitmapDrawable GetCenterButtonDrawable(this IPlatformGarvivikTheme theme, Context context)
         {
-            var bitmap = theme.LoadImage(ThemeImageResourceName.TabBarAddControlImage);
+            var bitmap = theme.LoadImage(ThemeImageResourceName.tab_create);
 
             return bitmap == null
                 ? null
@@ -248,7 +248,7 @@ namespace Garvivik.Client.Droid.Views.Helpers
 
         public static BitmapDrawable GetFooterDrawable(this IPlatformGarvivikTheme theme, Context context)
         {
-            var bitmap = theme.LoadImage(ThemeImageResourceName.BackgroundPatternImage);
+            var bitmap = theme.LoadImage(ThemeImageResourceName.footer_background);
             if (bitmap == null)
             {
                 return null;
@@ -268,7 +268,7 @@ namespace Garvivik.Client.Droid.Views.Helpers
         {
             // The image is loaded before the context is resolved, so a missing image returns null
             // without ever invoking the resolver.
-            var bitmap = theme.LoadImage(ThemeImageResourceName.BackgroundPatternImage);
+            var bitmap = theme.LoadImage(ThemeImageResourceName.footer_background);
             if (bitmap == null)
             {
                 return null;

@@ -584,11 +584,11 @@ namespace Garvivik.Client.Droid.Views.Infrastructures
             {
                 return level switch
                 {
-                    NotificationLevel.Security => KnownColors.Black,
-                    NotificationLevel.Normal => KnownColors.InfoLevel,
-                    NotificationLevel.Important => KnownColors.InfoLevel,
-                    NotificationLevel.HighPriority => KnownColors.CriticalLevel,
-                    NotificationLevel.ServiceTermination => KnownColors.CriticalLevel,
+                    NotificationLevel.Debug => KnownColors.Black,
+                    NotificationLevel.Info => KnownColors.InfoLevel,
+                    NotificationLevel.Suggestion => KnownColors.InfoLevel,
+                    NotificationLevel.Warning => KnownColors.CriticalLevel,
+                    NotificationLevel.Critical => KnownColors.CriticalLevel,
                     _ => throw new ArgumentOutOfRangeException(nameof(level), level, null),
                 };
             }
