@@ -1,5 +1,4 @@
 using AndroidX.RecyclerView.Widget;
-using AndroidX.RecyclerView.Widget.Helper;
 using Android.Graphics;
 using Android.Runtime;
 using Android.Util;

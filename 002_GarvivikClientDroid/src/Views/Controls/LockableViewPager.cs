@@ -20,6 +20,33 @@ namespace Garvivik.Client.Droid.Views.Controls;
 [UsedImplicitly]
 public sealed partial class LockableViewPager : ViewPager
 {
+    public enum ViewPagerLockType
+    {
+        /// <summary>
+        /// While paging is disabled the pager takes no touch, so a swipe never changes the page
+        /// and the gesture stays with the parent (a ScrollView scrolls).
+        /// </summary>
+        PreventTouch,
+    }
+
+    /// <summary>
+    /// False locks paging by swipe, in the way LockType names; the page can still be set from
+    /// code.
+    /// </summary>
+    public bool PagingEnabled { get; set; } = true;
+
+    public ViewPagerLockType LockType { get; set; } = ViewPagerLockType.PreventTouch;
+
+    public LockableViewPager(Context context, IAttributeSet attrs) : base(context, attrs)
+    {
+    }
+
+    private bool IsTouchLocked => !PagingEnabled && LockType == ViewPagerLockType.PreventTouch;
+
+    public override bool OnInterceptTouchEvent(MotionEvent ev) => !IsTouchLocked && base.OnInterceptTouchEvent(ev);
+
+    public override bool OnTouchEvent(MotionEvent e) => !IsTouchLocked && base.OnTouchEvent(e);
+
     private partial class PageChangeListener
         : Java.Lang.Object
         , IOnPageChangeListener
@@ -35,5 +62,7 @@ public sealed partial class LockableViewPager : ViewPager
         public void OnPageScrolled(int position, float positionOffset, int positionOffsetPixels)
         {
         }
+
+        public void OnPageSelected(int position) => Debug.WriteLine($"selected = {position}");
     }
 }

@@ -96,8 +96,8 @@ namespace Garvivik.Client.Droid.Views.Controls
                  garvivikTheme.LoadImage(ThemeImageResourceName.background) is null);
 
             _hintView.BackgroundTintList = (isLightBackground
-                ? Color.FromArgb(0xE5, 0xEF, 0xEF, 0xEF)
-                : Color.FromArgb(0xE5, 0xFF, 0xFF, 0xFF)).ToColorStateList();
+                ? Color.FromRgba(0xEF, 0xEF, 0xEF, 0xE5)
+                : Color.FromRgba(0xFF, 0xFF, 0xFF, 0xE5)).ToColorStateList();
 
             // On a dark bar or image the white box is lifted by 2dp so it stands out; on a light
             // bar it stays flat.

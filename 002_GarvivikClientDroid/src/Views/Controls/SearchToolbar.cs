@@ -9,6 +9,7 @@ using Android.Text;
 using Android.Util;
 using Android.Views;
 using Android.Views.InputMethods;
+using Android.Widget;
 using AndroidX.Annotations;
 using JetBrains.Annotations;
 using Java.Lang;

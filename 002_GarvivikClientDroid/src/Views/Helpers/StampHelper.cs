@@ -4,7 +4,6 @@ using AndroidX.Core.Graphics;
 using Garvivik.Client.Logics.Domains.Calendar;
 using Garvivik.Client.Stamps;
 using Mio;
-using Mio.Droid;
 
 namespace Garvivik.Client.Droid.Views.Helpers
 {

@@ -17,7 +17,6 @@ using AndroidX.Core.Content;
 using AndroidX.Core.Graphics;
 using AndroidX.Core.View;
 using AndroidX.Preference;
-using Com.Google.Android.Material.BottomNavigation;
 using Java.Lang;
 using Garvivik.Client.Droid.Packaging;
 using Garvivik.Client.Droid.Views.Infrastructures;

@@ -210,11 +210,11 @@ namespace Garvivik.Client.Droid.Views.Helpers
             // Stamp.
             var isEnabledDefaultStump = GarvivikApplication.Current.UserContext.UserPreference.DefaultScheduleType.Value == DefaultScheduleType.Stamp;
 
-            var creation = new Logics.Domains.CalendarItemCreation(
-                creationType: Logics.Domains.CalendarItemCreation.CreationType.NewEntity
+            var creation = new Garvivik.Client.Logics.Domains.CalendarItemCreation(
+                creationType: Garvivik.Client.Logics.Domains.CalendarItemCreation.CreationType.NewEntity
                 , isDefaultStamp: isEnabledDefaultStump
-                , term: Logics.Domains.Calendar.EditorScheduleTerm.FromNextHour()
-                , stampAvailability: Logics.Domains.CalendarItemCreation.StampAvailability.AllowedByDataEntity
+                , term: Garvivik.Client.Logics.Domains.Calendar.EditorScheduleTerm.FromNextHour()
+                , stampAvailability: Garvivik.Client.Logics.Domains.CalendarItemCreation.StampAvailability.AllowedByDataEntity
             );
 
             var args = new CalendarItemCreationViewModel.CreationArgs.Create(creationType, creation);

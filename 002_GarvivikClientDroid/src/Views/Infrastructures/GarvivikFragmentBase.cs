@@ -21,6 +21,7 @@ using Garvivik.Client.Droid.Diagnostics;
 using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Client.Infrastructures;
 using Garvivik.Client.Reactive;
+using Activity = Android.App.Activity;
 
 namespace Garvivik.Client.Droid.Views.Infrastructures
 {

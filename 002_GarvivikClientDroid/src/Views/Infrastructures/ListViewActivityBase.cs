@@ -328,7 +328,22 @@ namespace Garvivik.Client.Droid.Views.Infrastructures
             public partial class Switch : ListViewItemViewHolder<OneLineWithSwitchItem, ListViewItem.Switch>
             {
                 private TViewModel _viewModel;
-                private readonly SerialDisposable _onContentChanged;
+                private readonly SerialDisposable _onContentChanged = new SerialDisposable();
+
+                /// <summary>
+                /// A row tap goes to OnItemClick, whose toggle callback alone decides the new
+                /// state; the switch then follows IsChecked.
+                /// </summary>
+                public Switch(ILifecycleOwner owner, ListViewActivityBase<TArgs, TViewModel> activity) : base(owner, new OneLineWithSwitchItem(activity) { ClickToToggle = false })
+                {
+                    _viewModel = activity.ViewModel;
+
+                    EventHandlerHelper.ClickAsViewAction(
+                        ItemView,
+                        activity,
+                        () => activity.OnItemClick(AdapterPosition),
+                        ExecutingViewState.KeepCurrent);
+                }
 
                 protected override void Bind(ListViewItem.Switch item, ViewStates iconVisibility)
                 {
