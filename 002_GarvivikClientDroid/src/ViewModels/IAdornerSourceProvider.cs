@@ -4,6 +4,13 @@ using Garvivik.Client.Reactive;
 namespace Garvivik.Client.Droid.ViewModels
 {
     /// <summary>
+    /// Any adorner source provider, whatever its source type; the container disposes them all.
+    /// </summary>
+    public interface IAdornerSourceProvider : IDisposable
+    {
+    }
+
+    /// <summary>
     /// The source type is covariant, so a provider of a derived source can be used as a provider of
     /// its base type.
     /// </summary>

@@ -5,15 +5,7 @@ using Android.Content;
 using Android.Net;
 using static Garvivik.Client.Logics.WebContentsAction;
 using Garvivik.Shared;
-using AndroidResource = Garvivik.Client.Droid.Resources.AndroidResource;
-using Consts = Garvivik.Client.Droid.Resources.Consts;
 using Guid = System.Guid;
-using IProgressIndicatorBehavior = Garvivik.Client.Droid.IProgressIndicatorBehavior;
-using GarvivikActivity = Garvivik.Client.Droid.Views.Infrastructures.GarvivikActivity;
-using GarvivikStamp = Garvivik.Client.Logics.Entities.StampShop.GarvivikStamp;
-using StampShopDetailFragmentArgs = Garvivik.Client.Droid.Views.BusinessDomains.StampShop.StampShopDetailFragmentArgs;
-using SubscriptionFreeTrialFragment = Garvivik.Client.Droid.Views.BusinessDomains.Billing.ExclusiveFunctions.CommercePlanner.SubscriptionFreeTrialFragment;
-using ThemeShopDetailFragmentArgs = Garvivik.Client.Droid.Views.BusinessDomains.StampShop.ThemeShop.ThemeShopDetailFragmentArgs;
 
 namespace Garvivik.Client.Droid.Views.Components
 {

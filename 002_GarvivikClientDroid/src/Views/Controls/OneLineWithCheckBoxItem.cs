@@ -48,7 +48,7 @@ namespace Garvivik.Client.Droid.Views.Controls
 
         public OneLineWithCheckBoxItem(Context context, IAttributeSet attrs, [AttrRes] int defStyleAttr, [StyleRes] int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
         {
-            CheckBoxView = this.FindById<CheckBox>(Id.Checkbox);
+            CheckBoxView = this.FindById<CheckBox>(Android.Resource.Id.Checkbox);
 
             // Forwards the row click to the checkbox, so the checkbox's own click handling and
             // CheckedChange run as if it were tapped.

@@ -118,7 +118,7 @@ namespace Garvivik.Client.Droid.Views.Calendar.Adorner
         /// Returns the left edge and width of a column. An index outside 0 to 6 (or any index when
         /// the dictionary is empty) throws.
         /// </summary>
-        public (int, int) GetLeftAndWidth(int index)
+        public (int left, int width) GetLeftAndWidth(int index)
         {
             if (index < 0)
             {
