@@ -72,7 +72,7 @@ namespace Garvivik.Client.Droid.ViewModels
             if (string.IsNullOrWhiteSpace(queryString))
             {
                 _seaching.Value = false;
-                UIDispatcher.DispatchAndForget(() => _result.SetValueAndForceNotify(Array.Empty<DiaryListViewItem>()), posted: false);
+                UIDispatcher.DispatchAndForget(() => _result.SetValueAndForceNotify(Array.Empty<DiaryListViewItem>()), forceDispatch: false);
                 return;
             }
 
@@ -85,7 +85,7 @@ namespace Garvivik.Client.Droid.ViewModels
             if (QueryString.Value == queryString)
             {
                 _seaching.Value = false;
-                UIDispatcher.DispatchAndForget(() => _result.SetValueAndForceNotify(items), posted: false);
+                UIDispatcher.DispatchAndForget(() => _result.SetValueAndForceNotify(items), forceDispatch: false);
             }
         }
 

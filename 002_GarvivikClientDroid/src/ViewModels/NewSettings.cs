@@ -17,7 +17,7 @@ namespace Garvivik.Client.Droid.ViewModels
         /// </summary>
         public static readonly IReadOnlyDictionary<Key, AppVersion> IntroducedVersions = new Dictionary<Key, AppVersion>
         {
-            [Key.DrawerType] = new(6, 4, 0)
+            [Key.DrawerType] = new(DeviceTypes.Android, 6, 4, 0)
         };
     }
 }

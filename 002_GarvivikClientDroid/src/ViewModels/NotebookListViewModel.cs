@@ -58,12 +58,13 @@ namespace Garvivik.Client.Droid.ViewModels
             AddNew
         }
 
-        private readonly NotebookList _notebookList = new NotebookList();
+        private readonly NotebookList _notebookList;
         
         [NotNull] public IReadOnlyList<INotebookListItem> Items { get; private set; } = Array.Empty<INotebookListItem>();
 
         public NotebookListViewModel(IViewStateLifecycle lifecycle): base(lifecycle)
         {
+            _notebookList = new NotebookList(ProfilerSession);
         }
 
         public Task InitializeAsync() => PrepareAsync(new SerializableData());

@@ -7,8 +7,8 @@ using Garvivik.Client.Logics.Procedures.Common;
 using Garvivik.Client.Reactive;
 using Garvivik.Shared.Disposables;
 using MessagePack;
-using DomainResources = Garvivik.Client.Logics.Resource.Resources;
-using Resources = Garvivik.Client.Droid.Resource.Resources;
+using DomainResources = Garvivik.Client.Droid.Resource.String;
+using Resources = Garvivik.Client.Droid.Resource.String;
 
 namespace Garvivik.Client.Droid.ViewModels
 {

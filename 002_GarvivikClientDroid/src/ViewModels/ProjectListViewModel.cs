@@ -72,7 +72,7 @@ namespace Garvivik.Client.Droid.ViewModels
             return Task.Run(() =>
             {
                 var newColor = _projectEdit.GetNewColor();
-                var usedColors = new ColorSelection().GetProjectColors(newColor).Where(x => x.IsUsed).Select(x => x.Data).ToArray();
+                var usedColors = new ColorSelection().GetProjectColors(newColor, null).Where(x => x.IsUsed).Select(x => x.Data).ToArray();
                 return (newColor, usedColors);
             });
         }

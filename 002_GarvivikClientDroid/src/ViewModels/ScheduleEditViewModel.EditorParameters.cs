@@ -378,7 +378,7 @@ namespace Garvivik.Client.Droid.ViewModels
 
 				ScheduleEditor IInternalEditorParameters.CreateEditor(ScheduleDisplayTexts displayTexts) =>
 					ScheduleEditor.Create(
-						isAllDay: IsAllday,
+						isAllday: IsAllday,
 						term: new EditorScheduleTerm(StartsAt, EndsAt),
 						parameters: GetCreationParameters(displayTexts));
 
@@ -478,7 +478,7 @@ namespace Garvivik.Client.Droid.ViewModels
 					var term = new EditorScheduleTerm(SerializableData.IntermediateData.StartsAt, SerializableData.IntermediateData.EndsAt);
 
 					var editor = ScheduleEditor.Create(
-						isAllDay: SerializableData.IntermediateData.IsAllday,
+						isAllday: SerializableData.IntermediateData.IsAllday,
 						term: term,
 						parameters: GetCreationParameters(displayTexts));
 
@@ -742,7 +742,7 @@ namespace Garvivik.Client.Droid.ViewModels
 
 				ScheduleEditor IInternalEditorParameters.CreateEditor(ScheduleDisplayTexts displayTexts) =>
 					ScheduleEditor.Create(
-						isAllDay: IsAllday,
+						isAllday: IsAllday,
 						term: new EditorScheduleTerm(StartsAt, EndsAt),
 						name: Title,
 						location: Location,

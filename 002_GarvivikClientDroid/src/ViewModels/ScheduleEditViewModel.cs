@@ -687,7 +687,7 @@ namespace Garvivik.Client.Droid.ViewModels
 
 			return (
 				initialColor: process.InitialColor,
-				existsColors: process.GetUsedCalendarLabelColors().ToArray());
+				existsColors: (IReadOnlyList<Color>)process.GetUsedCalendarLabelColors().ToArray());
 		});
 
 		/// <summary>

@@ -11,6 +11,7 @@ using Garvivik.Shared.Linq;
 using Garvivik.Shared.Media;
 using MessagePack;
 using Nito.AsyncEx;
+using R = Garvivik.Client.Droid.Resource;
 
 
 namespace Garvivik.Client.Droid.ViewModels {
@@ -66,7 +67,7 @@ namespace Garvivik.Client.Droid.ViewModels {
 
                     UpdateItems(items, data.IsReordering);
                 },
-                key: ProfilerSession
+                session: ProfilerSession
             );
         }
 
@@ -353,7 +354,7 @@ namespace Garvivik.Client.Droid.ViewModels {
                     Data = data;
 
                     var labelInfo = data.GetLabelInfo();
-                    Color = labelInfo?.defColor;
+                    Color = labelInfo?.color;
 
                     HasReminder = data.Reminders.Any();
                 }

@@ -551,8 +551,8 @@ namespace Garvivik.Client.Droid.ViewModels
                     var calendarItemCreation = new CalendarItemCreation(
                         CalendarItemCreation.CreationType.Default,
                         isAllday: IsAllday,
-                        scheduleTerm: new EditorScheduleTerm(StartsAt, EndsAt),
-                        stampAvailability: CalendarItemCreation.StampAvailability.Available);
+                        term: new EditorScheduleTerm(StartsAt, EndsAt),
+                        isStampAvailable: CalendarItemCreation.StampAvailability.Available);
                     var editor = CalendarItemEditor.Create(calendarItemCreation, GetCreationParameters(displayTexts));
                     return editor.Task;
                 }
@@ -778,7 +778,7 @@ namespace Garvivik.Client.Droid.ViewModels
                 {
                     // The item must be a RoutineTaskItem for that repeat order. A missing item and
                     // an item of a different type both throw.
-                    var task = Routine.GetItemOrNull(Id, RepeatOrder) as RoutineTaskItem
+                    var task = Garvivik.Client.Logics.Domains.Calendar.Routine.GetItemOrNull(Id, RepeatOrder) as RoutineTaskItem
                                ?? throw new InvalidOperationException($"{Id} {RepeatOrder} のタスクが見つかりません。");
                     return TaskEditor.CopyFrom(task, GetCopyingParameters(CallFromCalendar, taskDisplayTexts));
                 }
@@ -885,7 +885,7 @@ namespace Garvivik.Client.Droid.ViewModels
                 {
                     // Only an AnomalyTask is accepted. Any other item type for the ID is treated
                     // as not found.
-                    var task = Routine.GetItemOrNull(Id) as AnomalyTask
+                    var task = Garvivik.Client.Logics.Domains.Calendar.Routine.GetItemOrNull(Id) as AnomalyTask
                                ?? throw new InvalidOperationException($"{Id} のタスクが見つかりません。");
                     return TaskEditor.CopyFrom(task, GetCopyingParameters(CallFromCalendar, taskDisplayTexts));
                 }
@@ -1287,7 +1287,7 @@ namespace Garvivik.Client.Droid.ViewModels
                 var selectedColor = projSelection.GetNewColor();
                 return (
                     selectedColor,
-                    new ColorSelection().GetProjectColors(selectedColor)
+                    new ColorSelection().GetProjectColors(selectedColor, null)
                         .Where(x => x.IsUsed)
                         .Select(x => x.Data)
                         .ToArray());

@@ -109,7 +109,7 @@ namespace Garvivik.Client.Droid.ViewModels
 			/// Only DefaultTaskListItem carries a separate root; any other item is treated as its
 			/// own root.
 			/// </summary>
-			public TaskFamilyId RootTaskId => (_item as DefaultTaskListItem)?.RootTaskId ?? _item.Id;
+			public TaskFamilyId RootTaskId => (_item as DefaultTaskListItem)?.RootTaskId is { } rootTaskId ? new TaskFamilyId(rootTaskId) : _item.Id;
 
 			public ReactiveProperty<bool> IsMoving
 			{

@@ -92,7 +92,7 @@ namespace Garvivik.Client.Droid.ViewModels
             catch (SaveStateBeforePreparedException e)
             {
                 // GetSerializableData is called before PrepareAsync, do nothing
-                Logger.Warn(Logger.StringifyException(e: e));
+                Logger.Warn(Logger.StringifyException(null, e));
                 return;
             }
             bundle.PutByteArray(_key, Serialize(data));
