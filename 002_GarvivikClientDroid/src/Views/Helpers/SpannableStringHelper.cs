@@ -11,7 +11,7 @@ namespace Garvivik.Client.Droid.Views.Helpers
         /// Each name gets its own colour span. When applyColorToSeparator is true, the separator in
         /// front of a name takes that name's colour; otherwise it stays uncoloured.
         /// </summary>
-        public static SpannableString JoinStringWithColor(this IEnumerable<(string Name, Color Color)> nameColorPairs, string separator, bool applyColorToSeparator)
+        public static SpannableString JoinStringWithColor(this IEnumerable<(string Name, Color Color)> nameColorPairs, string separator = ", ", bool applyColorToSeparator = false)
         {
             var builder = new SpannableStringBuilder();
             var start = 0;

@@ -253,7 +253,7 @@ namespace Garvivik.Client.Droid.Views.Helpers
         public static void StartActivityForResultIfAttached<TActivity>(
             this Fragment fragment,
             ActivityArgs<TActivity> args,
-            int requestCode)
+            int requestCode = 0)
             where TActivity : Activity
         {
             if (!fragment.IsAttached()) return;

@@ -18,5 +18,12 @@ namespace Garvivik.Client.Droid.Views.Infrastructures
         NoteEdit,
         DiaryEdit,
         StickyNotificationBarSettings,
+        /// <summary>
+        /// Transitions from the bulletin board, from quitting and from the app password screen;
+        /// the detail screens let them pass (ScheduleDetailActivity, TaskDetailActivity).
+        /// </summary>
+        Board,
+        Quit,
+        AppPassword,
     }
 }
