@@ -12,6 +12,7 @@ using Garvivik.Client.Droid.Views.Infrastructures;
 using AndroidX.Transitions;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Infrastructures;
+using Google.Android.Material.TextField;
 
 namespace Garvivik.Client.Droid.Views
 {

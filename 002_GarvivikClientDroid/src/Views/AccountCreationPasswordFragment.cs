@@ -11,6 +11,7 @@ using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Infrastructures;
 using Android.Views;
+using Google.Android.Material.TextField;
 
 namespace Garvivik.Client.Droid.Views
 {

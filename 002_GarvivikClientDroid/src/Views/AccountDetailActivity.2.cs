@@ -18,13 +18,11 @@ using JetBrains.Annotations;
 
 using Google.Android.Material.AppBar;
 
-using Garvivik.Client.Droid.Sound;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Components;
 using Garvivik.Client.Droid.Views.Controls;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
-using Garvivik.Client.Droid.Views.Renderer.ActivityDecoratings;
 
 using AndroidX.RecyclerView.Widget;
 

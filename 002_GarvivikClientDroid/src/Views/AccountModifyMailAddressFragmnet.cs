@@ -6,6 +6,7 @@ using JetBrains.Annotations;
 using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Client.Droid.ViewModels;
 using ReactiveUI;
+using Garvivik.Client.Droid.Views.Infrastructures;
 using GoogleMaterial = Google.Android.Material;
 
 namespace Garvivik.Client.Droid.Views;

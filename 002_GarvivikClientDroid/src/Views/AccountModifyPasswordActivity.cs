@@ -12,6 +12,7 @@ using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Logics;
 using Garvivik.Client.Reactive;
 using MessagePack;
+using Android.Views.InputMethods;
 
 namespace Garvivik.Client.Droid.Views
 {

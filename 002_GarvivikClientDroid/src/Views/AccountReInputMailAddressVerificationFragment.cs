@@ -8,6 +8,7 @@ using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Helpers;
 using ReactiveUI;
+using Garvivik.Client.Droid.Views.Infrastructures;
 using static Android.Views.View;
 
 namespace Garvivik.Client.Droid.Views;

@@ -11,7 +11,6 @@ using MessagePack;
 using System;
 using System.Reactive;
 using System.Reactive.Linq;
-using AndroidX = Garvivik.Client.Droid.DefineAlias.AndroidX;
 
 namespace Garvivik.Client.Droid.Views
 {
@@ -219,7 +218,7 @@ namespace Garvivik.Client.Droid.Views
             {
                 var value = ViewModel.SelectableDates[position];
                 var typedHolder = (ViewHolder)holder;
-                typedHolder.ItemView.Title = Logics.Procedures.Reminder.ReminderHelper.ToDateString(value.Date);
+                typedHolder.ItemView.Title = Garvivik.Client.Logics.Procedures.Reminder.ReminderHelper.ToDateString(value.Date);
                 typedHolder.ItemView.IconVisibility = Android.Views.ViewStates.Gone;
                 typedHolder.ItemView.Checked = value.IsSelected.Value;
                 // Assigning to the SerialDisposable disposes the previous row's subscription, so a

@@ -15,6 +15,7 @@ using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Logics;
 using Garvivik.Client.Logics.Procedures.Reminder;
+using Garvivik.Client.Droid.Views.Controls;
 
 namespace Garvivik.Client.Droid.Views
 {
@@ -127,7 +128,7 @@ namespace Garvivik.Client.Droid.Views
             /// </summary>
             public override int ItemCount => ViewModel.ReminderSelectionCount + 1;
 
-            private (ViewType, Logics.Procedures.Reminder.MutableReminderSelection) GetItemFromPosition(int position)
+            private (ViewType, Garvivik.Client.Logics.Procedures.Reminder.MutableReminderSelection) GetItemFromPosition(int position)
             {
                 // The last position is always the add-new row; for example with 3 selections
                 // ItemCount is 4 and position 3 is AddNew while 0 to 2 map to selections.

@@ -82,6 +82,7 @@ namespace Garvivik.Client.Droid.Views
         protected ICalendarAdornerViewModel ViewModel { get; set; }
         private readonly IScrollViewer _scrollViewer;
         private readonly ICalendarAdornerLayerSurfaceContainer _layerSurfaceContainer;
+        protected ICalendarAdornerLayerSurfaceContainer LayerSurfaceContainer => _layerSurfaceContainer;
         private IReadOnlyList<ICalendarAdornerLayer> _layers;
         protected IAdornerSizeProvider SizeProvider { get; }
         protected AdornerBandParameters BandParameters { get; }

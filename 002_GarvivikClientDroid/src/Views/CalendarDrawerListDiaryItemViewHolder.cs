@@ -183,7 +183,7 @@ namespace Garvivik.Client.Droid.Views
 
         private void UpdateAttachmentItems(IReadOnlyList<AttachmentFile> images)
         {
-            IReadOnlyList<Logics.Procedures.Attachment.AttachmentFileListItem> GetAttachmentFileListItems()
+            IReadOnlyList<Garvivik.Client.Logics.Procedures.Attachment.AttachmentFileListItem> GetAttachmentFileListItems()
             {
                 return images.ConvertAll(x => x.ToAttachmentFileListItem());
             }
@@ -191,7 +191,7 @@ namespace Garvivik.Client.Droid.Views
             // A null or empty list becomes an empty list, which clears the strip through the diff.
             var items = images?.Any() == true
                 ? GetAttachmentFileListItems()
-                : System.Array.Empty<Logics.Procedures.Attachment.AttachmentFileListItem>();
+                : System.Array.Empty<Garvivik.Client.Logics.Procedures.Attachment.AttachmentFileListItem>();
 
             _adapter.UpdateItems(items);
         }
@@ -207,8 +207,8 @@ namespace Garvivik.Client.Droid.Views
             public System.IObservable<AttachmentFileSelectedArgs>
                 AttachmentFileSelected => _attachmentFileSelected;
 
-            private IReadOnlyList<Logics.Procedures.Attachment.AttachmentFileListItem>
-                _items = System.Array.Empty<Logics.Procedures.Attachment.AttachmentFileListItem>();
+            private IReadOnlyList<Garvivik.Client.Logics.Procedures.Attachment.AttachmentFileListItem>
+                _items = System.Array.Empty<Garvivik.Client.Logics.Procedures.Attachment.AttachmentFileListItem>();
 
             public override int ItemCount => _items.Count;
 
@@ -217,7 +217,7 @@ namespace Garvivik.Client.Droid.Views
             {
             }
 
-            public void UpdateItems(IReadOnlyList<Logics.Procedures.Attachment.AttachmentFileListItem> newItems)
+            public void UpdateItems(IReadOnlyList<Garvivik.Client.Logics.Procedures.Attachment.AttachmentFileListItem> newItems)
             {
                 var oldItems = _items;
                 // The diff must see the old list before _items is swapped. _items is set before

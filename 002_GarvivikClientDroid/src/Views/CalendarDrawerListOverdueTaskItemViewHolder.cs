@@ -9,7 +9,6 @@ using Garvivik.Client.Droid.Views.Components;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Logics.Domains.Calendar;
-using static Garvivik.Client.Droid.Views.Constants;
 
 namespace Garvivik.Client.Droid.Views
 {

@@ -22,6 +22,7 @@ using Garvivik.Client.Logics;
 using Garvivik.Client.Logics.Domains.Calendar;
 using Garvivik.Client.Reactive;
 using Garvivik.Shared.Media;
+using Item = Garvivik.Client.Droid.Views.DescriptableActionSheetDialog.Item;
 
 namespace Garvivik.Client.Droid.Views
 {

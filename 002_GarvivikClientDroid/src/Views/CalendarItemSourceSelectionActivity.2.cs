@@ -2,6 +2,7 @@ using Android.App;
 using Android.Content.PM;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Infrastructures;
+using Garvivik.Client.Droid.Views.Controls;
 
 namespace Garvivik.Client.Droid.Views;
 

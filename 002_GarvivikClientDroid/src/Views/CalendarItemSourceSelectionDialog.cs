@@ -19,6 +19,7 @@ using Garvivik.Client.Droid.Views.Infrastructures;
 using Android.Util;
 using Google.Android.Material.TextField;
 using Nito.AsyncEx;
+using Item = Garvivik.Client.Droid.Views.DescriptableActionSheetDialog.Item;
 
 namespace Garvivik.Client.Droid.Views
 {
@@ -132,6 +133,14 @@ namespace Garvivik.Client.Droid.Views
         /// MessagePack serializes these by the integer Key indices. Renumbering a key changes the
         /// serialized form.
         /// </summary>
+        [Union(0, typeof(NonItemParameters))]
+        [Union(1, typeof(LabelItemParameters))]
+        [Union(2, typeof(ExternalCalendarItemParameters))]
+        [Union(3, typeof(UndefinedItemParameters))]
+        [Union(4, typeof(LabelCreationItemParameters))]
+        public interface IParameters
+        { }
+
         [MessagePackObject(keyAsPropertyName: false)]
         public class NonItemParameters : IParameters
         { }

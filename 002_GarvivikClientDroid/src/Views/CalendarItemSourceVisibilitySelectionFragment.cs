@@ -15,6 +15,7 @@ using Garvivik.Client.Droid.Views.Components;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Nito.AsyncEx;
+using Garvivik.Client.Droid.Views.Controls;
 using Object = Java.Lang.Object;
 
 namespace Garvivik.Client.Droid.Views

@@ -4,7 +4,7 @@ using Android.App;
 using Garvivik.Client.Logics.Procedures.Common;
 using Garvivik.Client.Repositories;
 using Garvivik.Shared.Media;
-using static Garvivik.Client.Droid.Views.Constants;
+using Item = Garvivik.Client.Droid.Views.DescriptableActionSheetDialog.Item;
 
 namespace Garvivik.Client.Droid.Views
 {

@@ -24,6 +24,7 @@ using Garvivik.Shared.Collections.Generic;
 using Garvivik.Shared.Linq;
 using AndroidX.AppCompat.App;
 using AndroidX.RecyclerView.Widget;
+using Garvivik.Shared;
 using Activity = Android.App.Activity;
 using ActivityArgs = Garvivik.Client.Droid.Views.Infrastructures.ActivityArgs<Garvivik.Client.Droid.Views.CalendarSearchActivity>;
 using SearchState = Garvivik.Client.Logics.Domains.Calendar.CalendarSearch.State;

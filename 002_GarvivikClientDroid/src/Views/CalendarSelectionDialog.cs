@@ -9,6 +9,7 @@ using Garvivik.Shared.Collections.Generic;
 using Garvivik.Shared.Linq;
 using MessagePack;
 using Android.App;
+using Item = Garvivik.Client.Droid.Views.DescriptableActionSheetDialog.Item;
 
 namespace Garvivik.Client.Droid.Views
 {

@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+using System.Threading.Tasks;
 using Android.App;
 using AndroidX.AppCompat.App;
 using AndroidX.Lifecycle;

@@ -21,9 +21,9 @@ namespace Garvivik.Client.Droid.Views
     using Components;
     using Helpers;
     using Infrastructures;
-    using Metadata;
     using Reactive;
     using Shared.Media;
+    using Garvivik.Client.Droid.Views.Controls;
 
     /// <summary>
     /// Dialog whose rows can show a description, an icon, a highlight and a "create new" entry. It

@@ -25,7 +25,6 @@ using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Reactive;
 using Garvivik.Client.Themes;
 using Garvivik.Shared;
-using GarvivikDroid.Droid;
 using MessagePack;
 using Garvivik.Client.Infrastructures;
 using Garvivik.Client.Droid.Reactive;

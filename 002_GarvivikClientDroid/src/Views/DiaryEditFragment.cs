@@ -15,6 +15,8 @@ using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Logics;
 using MessagePack;
+using Android.App;
+using Garvivik.Client.Droid.Infrastructures;
 
 namespace Garvivik.Client.Droid.Views
 {

@@ -14,6 +14,7 @@ using Garvivik.Client.Droid.Views.Components;
 using Garvivik.Client.Logics;
 using AndroidX.RecyclerView.Widget;
 using Garvivik.Shared;
+using Garvivik.Client.Droid.Infrastructures;
 
 namespace Garvivik.Client.Droid.Views
 {

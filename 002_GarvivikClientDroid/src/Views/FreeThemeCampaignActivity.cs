@@ -20,7 +20,8 @@ using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Logics.Domains.Shop;
 using Garvivik.Shared.Disposables;
-using AppResource = Garvivik.SharedResource.R;
+using AppResource = Garvivik.Client.Droid.Resource;
+using R = Garvivik.Client.Droid.Resource;
 using AppPlatformApplication = Garvivik.Client.Droid.PlatformGarvivikApplication;
 
 namespace Garvivik.Client.Droid.Views
@@ -76,6 +77,13 @@ namespace Garvivik.Client.Droid.Views
                 isNeeded.DisplayMessageIfNeeded(caller);
                 return true;
             }
+        }
+
+        /// <summary>
+        /// Base type for the tap results carried through ItemSelected.
+        /// </summary>
+        private abstract class IItemSelectResult
+        {
         }
 
         private class ThemeSelect : IItemSelectResult

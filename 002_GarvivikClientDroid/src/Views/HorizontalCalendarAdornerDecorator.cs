@@ -1,7 +1,12 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reactive;
 using System.Reactive.Linq;
 using Android.Graphics;
+using System.Threading.Tasks;
 using Garvivik.Client.Droid.ViewModels;
+using Garvivik.Client.Droid.Views.Calendar;
 using Garvivik.Shared;
 using Garvivik.Shared.Media;
 
@@ -52,7 +57,10 @@ namespace Garvivik.Client.Droid.Views
         /// Yield order is the stacking order: background first, counts last. Reordering these
         /// blocks changes which layer draws on top.
         /// </summary>
-        protected override IEnumerable<ICalendarAdornerLayer> CreateLayers()
+        protected override Task<ICalendarAdornerLayer[]> CreateLayersAsync(ICalendarAdornerLayerSurfaceContainer layerSurfaceContainer)
+            => Task.FromResult(CreateLayers().ToArray());
+
+        protected IEnumerable<ICalendarAdornerLayer> CreateLayers()
         {
             // Each monthly layer takes the next offset modulo 4, so with all four monthly layers
             // the offsets are 0, 1, 2, 3. Skipped layers shift the later ones down.

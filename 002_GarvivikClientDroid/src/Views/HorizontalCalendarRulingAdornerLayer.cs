@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Immutable;
 using System.Drawing;
 using System.Reactive.Disposables;

@@ -1,7 +1,10 @@
+using System.Collections.Generic;
+using System.Linq;
 using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Client.Droid.Logics.Calendar.Adorner;
 using Garvivik.Shared;
 using Garvivik.Shared.Linq;
+using Garvivik.Client.Droid.Views.Calendar.Adorner;
 
 #nullable enable
 

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Garvivik.Client.Droid.Logics.Calendar.Adorner;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Logics.Domains.Calendar;

@@ -18,6 +18,7 @@ using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Logics.Procedures.Attachment;
 using MessagePack;
+using Garvivik.Client.Droid.Infrastructures;
 
 namespace Garvivik.Client.Droid.Views
 {

@@ -14,6 +14,7 @@ using System.Reactive.Disposables;
 using Android.Util;
 using Garvivik.Client.Logics;
 using Newtonsoft.Json;
+using Garvivik.Client.Droid.Views.Controls;
 
 namespace Garvivik.Client.Droid.Views
 {

@@ -5,6 +5,7 @@ using Garvivik.Shared;
 using System.Collections.Generic;
 using System.Linq;
 using Garvivik.Client.Repositories;
+using Item = Garvivik.Client.Droid.Views.DescriptableActionSheetDialog.Item;
 
 namespace Garvivik.Client.Droid.Views
 {

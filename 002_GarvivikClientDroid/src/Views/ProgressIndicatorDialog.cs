@@ -9,7 +9,6 @@ using System.Reactive;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
-using AndroidX = Garvivik.Client.Droid.DefineAlias.AndroidX;
 
 namespace Garvivik.Client.Droid.Views
 {

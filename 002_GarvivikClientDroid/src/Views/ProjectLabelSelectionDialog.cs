@@ -4,6 +4,7 @@ namespace Garvivik.Client.Droid.Views
     using System.Collections.Generic;
     using System.Linq;
     using Garvivik.Client.Logics.Procedures.Common;
+    using Item = Garvivik.Client.Droid.Views.DescriptableMultipleChoiceItemsDialog.Item;
 
     public sealed class ProjectLabelSelectionDialog : DescriptableMultipleChoiceItemsDialog<IReadOnlyList<ClientProjectGlobalLabelDefinitionId>>
     {

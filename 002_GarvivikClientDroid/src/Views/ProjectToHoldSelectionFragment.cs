@@ -18,6 +18,7 @@ using Garvivik.Shared;
 using Garvivik.Shared.Media;
 using AndroidX.Annotations;
 using JetBrains.Annotations;
+using Garvivik.Client.Droid.Views.Controls;
 
 namespace Garvivik.Client.Droid.Views
 {

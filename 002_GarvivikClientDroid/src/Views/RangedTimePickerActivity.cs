@@ -16,6 +16,7 @@ using Garvivik.Client.Logics.Domains;
 using static Garvivik.Client.Logics.Domains.RangedTimeEditor;
 using Garvivik.Shared;
 using MessagePack;
+using Garvivik.Client.Droid.Infrastructures;
 using EditorResult = Garvivik.Client.Logics.Domains.RangedTimeEditor.Result;
 
 namespace Garvivik.Client.Droid.Views

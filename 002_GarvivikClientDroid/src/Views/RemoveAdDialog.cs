@@ -14,6 +14,7 @@ using Garvivik.Client.Infrastructures.Tracking.View;
 using static Garvivik.Client.Logics.Procedures.Miscellaneous.AdRemoval;
 using Garvivik.Client.Themes;
 using MessagePack;
+using Garvivik.Shared;
 using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
 using Object = Java.Lang.Object;
 

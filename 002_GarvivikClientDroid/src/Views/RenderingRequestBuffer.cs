@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using Android.Animation;

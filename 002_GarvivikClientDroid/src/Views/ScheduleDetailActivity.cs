@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reactive;
 using System.Threading.Tasks;
-using System.Threading.Tasks.Reactive;
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
@@ -32,8 +31,11 @@ using Garvivik.Client.Logics;
 using Garvivik.Shared;
 using Garvivik.Shared.Media;
 using MessagePack;
+using AndroidX.Annotations;
+using Garvivik.Client.Droid.Infrastructures;
 using Color = Android.Graphics.Color;
 using Debug = System.Diagnostics.Debug;
+using Item = Garvivik.Client.Droid.Views.DescriptableSingleChoiceItemsDialog.Item;
 
 namespace Garvivik.Client.Droid.Views
 {

@@ -6,7 +6,6 @@ namespace Garvivik.Client.Droid.Views
     using AndroidX.Fragment.App;
     using AndroidX.ViewPager.Widget;
     using Client.Logics;
-    using Client.Types;
     using Components;
     using Google.Android.Material.Tabs;
     using Helpers;

@@ -17,6 +17,8 @@ namespace Garvivik.Client.Droid.Views
     using MessagePack;
     using Reactive;
     using ViewModels;
+    using Garvivik.Client.Droid.Infrastructures;
+    using Garvivik.Client.Droid.Views.Controls;
     using static ScheduleReminderSelectionFragment;
 
     /// <summary>

@@ -21,17 +21,13 @@ using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Components;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
-using Garvivik.Client.Droid.Views.StampCampaignReceived;
-using Garvivik.Client.Droid.Views.StampRallyReceive;
 using Garvivik.Client.Infrastructures.Tracking;
 using Garvivik.Client.Logics.Domains.Shop;
 using Garvivik.Client.Reactive;
-using Garvivik.Client.ViewModels.Shop;
 using Garvivik.Shared;
 using Garvivik.Shared.Collections.Generic;
 using MessagePack;
 using Mio;
-using static Garvivik.Client.Droid.Views.Infrastructures.IViewActionInvokerExtensions;
 
 namespace Garvivik.Client.Droid.Views {
     public class StampShopDetailFragment : ViewModelFragmentBase<StampShopDetailFragment.Args, StampShopDetailViewModel> {

@@ -11,16 +11,12 @@ using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using JetBrains.Annotations;
 using Garvivik.Client.Droid.Infrastructures;
-using Garvivik.Client.Droid.Objects.Extensions;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Logics.Domains;
 using Garvivik.Client.Logics.Domains.Shop;
-using Garvivik.Client.Models.Shops;
 using Garvivik.Client.Reactive;
-using Garvivik.Client.Shaping.ViewModels;
-using Garvivik.Client.ViewModels;
 using ReactiveUI;
 
 namespace Garvivik.Client.Droid.Views;

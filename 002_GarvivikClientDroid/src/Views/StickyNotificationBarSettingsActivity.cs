@@ -12,6 +12,7 @@ using MessagePack;
 using AppBuildVersionCodes = Android.OS.BuildVersionCodes;
 using AppBuild = Android.OS.Build;
 using AppApplication = Android.App.Application;
+using R = Garvivik.Client.Droid.Resource;
 
 
 namespace Garvivik.Client.Droid.Views

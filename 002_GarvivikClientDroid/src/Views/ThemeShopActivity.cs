@@ -92,6 +92,13 @@ namespace Garvivik.Client.Droid.Views
             }
         }
 
+        /// <summary>
+        /// Base type for the tap results carried through ItemSelected.
+        /// </summary>
+        private abstract class IItemSelectResult
+        {
+        }
+
         private class AdvertisementSelect : IItemSelectResult
         {
             public IThemeShopAdvertisement Advertisement { get; }

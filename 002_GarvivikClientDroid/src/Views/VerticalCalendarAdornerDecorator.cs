@@ -1,4 +1,5 @@
 using Garvivik.Client.Droid.ViewModels;
+using Garvivik.Client.Droid.Views.Calendar;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -33,6 +33,8 @@ using Garvivik.Shared;
 using Garvivik.Shared.Media;
 using MessagePack;
 using Nito.AsyncEx;
+using Garvivik.Client.Droid.Infrastructures;
+using Garvivik.Client.Logics.Domains;
 
 namespace Garvivik.Client.Droid.Views
 {

@@ -1,6 +1,7 @@
 using Garvivik.Client.Droid.Logics.Calendar.Adorner;
 using Garvivik.Client.Logics.Domains.Calendar;
 using Garvivik.Shared;
+using Garvivik.Client.Droid.Views.Calendar.Adorner;
 
 namespace Garvivik.Client.Droid.Views
 {

@@ -1,3 +1,4 @@
+using System;
 using Android.Views;
 using Android.Webkit;
 using Android.Widget;
@@ -5,13 +6,11 @@ using AndroidX.AppCompat.App;
 using Com.Adgeneration.AdgSdk;
 using Com.Adgeneration.AdgSdk.ADGViewClasses;
 using Garvivik.Client.Diagnostics;
-using Garvivik.Client.Droid.Adagio;
 using Garvivik.Client.Droid.Advertisement;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Components;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
-using Garvivik.Client.Shared;
 using System.Reactive;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;

@@ -21,6 +21,7 @@ using System.Reactive.Concurrency;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
+using Garvivik.Client.Droid.Views.Calendar;
 using Uri = Android.Net.Uri;
 
 namespace Garvivik.Client.Droid.Views

@@ -18,6 +18,7 @@ using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Reactive;
 using Garvivik.Shared;
 using Garvivik.Shared.Linq;
+using Garvivik.Client.Droid.Views.Calendar;
 
 namespace Garvivik.Client.Droid.Views
 {

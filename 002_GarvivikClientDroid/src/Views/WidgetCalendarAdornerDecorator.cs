@@ -22,6 +22,7 @@ using Garvivik.Shared;
 using Garvivik.Shared.Collections.Generic;
 using Garvivik.Shared.Logics;
 using Garvivik.Shared.Media;
+using Garvivik.Client.Droid.Views.Calendar.Adorner;
 
 namespace Garvivik.Client.Droid.Views
 {

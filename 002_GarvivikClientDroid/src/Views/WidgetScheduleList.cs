@@ -16,7 +16,7 @@ using Garvivik.Client.Droid.Serialization;
 using Garvivik.Client.Droid.Workers;
 using System;
 using Android.App;
-using LBApplication = GarvivikApplication;
+using LBApplication = Garvivik.Client.GarvivikApplication;
 
 namespace Garvivik.Client.Droid.Views
 {

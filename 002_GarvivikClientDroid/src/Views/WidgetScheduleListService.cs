@@ -8,7 +8,7 @@ using Garvivik.Client.Droid.Serialization;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Shared;
 using Garvivik.Client.Droid.Views.Helpers;
-using LBApplication = GarvivikApplication;
+using LBApplication = Garvivik.Client.GarvivikApplication;
 
 namespace Garvivik.Client.Droid.Views
 {

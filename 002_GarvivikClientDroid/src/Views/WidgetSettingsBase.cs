@@ -1,3 +1,4 @@
+using System;
 using Android.App;
 using Android.Net;
 using Android.OS;

@@ -7,7 +7,7 @@ using Android.Widget;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Infrastructures;
-using LBApplication = GarvivikApplication;
+using LBApplication = Garvivik.Client.GarvivikApplication;
 using System.Threading;
 using System.Threading.Tasks;
 using Garvivik.Shared.Media;

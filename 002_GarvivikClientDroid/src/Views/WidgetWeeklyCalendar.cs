@@ -4,7 +4,7 @@ using Android.OS;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Shared;
-using LBApplication = GarvivikApplication;
+using LBApplication = Garvivik.Client.GarvivikApplication;
 
 namespace Garvivik.Client.Droid.Views
 {
