@@ -421,7 +421,7 @@ namespace Garvivik.Client.Droid.Views
 
         private void OnLayoutedInEntered()
         {
-            using var _ = ProfilerSession?.Profile("OnLayoutedInEntered");
+            using var _ = ProfilerSession?.Profile("OnLayoutedInEntered", PlatformProfilerCategory.CustomViewLifecycle);
 
             var scrollTarget = ViewModel.GetSavedScrollTarget();
 
@@ -503,7 +503,7 @@ namespace Garvivik.Client.Droid.Views
             }
 
             ICalendarAdornerLayerSurfaceContainer container;
-            using (session?.Profile("CreateAdornerContainer"))
+            using (session?.Profile("CreateAdornerContainer", PlatformProfilerCategory.CustomViewLifecycle))
             {
                 container = CreateAdornerContainer();
             }
@@ -525,7 +525,7 @@ namespace Garvivik.Client.Droid.Views
                     });
             }
 
-            using (session?.Profile("CreateAdornerDecorator"))
+            using (session?.Profile("CreateAdornerDecorator", PlatformProfilerCategory.CustomViewLifecycle))
             {
                 _adornerDecorator = VerticalCalendarAdornerDecorator
                                    .Create(
@@ -539,7 +539,7 @@ namespace Garvivik.Client.Droid.Views
             }
 
             Task createLayersTask;
-            using (session?.Profile("BeginCreateAdornerLayers"))
+            using (session?.Profile("BeginCreateAdornerLayers", PlatformProfilerCategory.CustomViewLifecycle))
             {
                 // ビューの初期化が完了するのを待っているとセットアップに時間がかかるので
                 // ここでレイヤーを作っておく
@@ -706,7 +706,7 @@ namespace Garvivik.Client.Droid.Views
                                .AddTo(SetupViewCleanable);
                 }).Forget();
 
-            using (session?.Profile("InitializeHeader"))
+            using (session?.Profile("InitializeHeader", PlatformProfilerCategory.CustomViewLifecycle))
             {
                 var firstWeek = viewModel.FirstWeek;
 
@@ -737,7 +737,7 @@ namespace Garvivik.Client.Droid.Views
 
                 if (View == null) return;
 
-                using (layoutedSession?.Profile("RestoreScroll"))
+                using (layoutedSession?.Profile("RestoreScroll", PlatformProfilerCategory.CustomViewLifecycle))
                 {
                     // The saved scroll target is applied only after layout because the scroll view
                     // cannot scroll to offsets beyond its measured content.
@@ -745,7 +745,7 @@ namespace Garvivik.Client.Droid.Views
                     ViewModel.NotifySavedScrollTargetApplied();
                 }
 
-                using (layoutedSession?.Profile("DetermineShouldBackToTodayVisible"))
+                using (layoutedSession?.Profile("DetermineShouldBackToTodayVisible", PlatformProfilerCategory.CustomViewLifecycle))
                 {
                     if (_sizeProvider != null)
                     {
@@ -762,7 +762,7 @@ namespace Garvivik.Client.Droid.Views
                         {
                             if (!this.IsAttached("Fragment の SetupView [PrepareListenersAndAdorner] 実行中にデタッチが検知されました。")) return;
 
-                            using (layoutedSession?.Profile("CreateCacheContainer"))
+                            using (layoutedSession?.Profile("CreateCacheContainer", PlatformProfilerCategory.CustomViewLifecycle))
                             {
                                 if (_sizeProvider != null)
                                 {
@@ -779,7 +779,7 @@ namespace Garvivik.Client.Droid.Views
                                 }
                             }
 
-                            using (layoutedSession?.Profile("WaitForCreateAdornerLayers"))
+                            using (layoutedSession?.Profile("WaitForCreateAdornerLayers", PlatformProfilerCategory.CustomViewLifecycle))
                             {
                                 // The adorner can be initialized only after its layers exist.
                                 await createLayersTask.ConfigureAwait(false);
@@ -787,7 +787,7 @@ namespace Garvivik.Client.Droid.Views
                                 if (!this.IsAttached("Fragment の SetupView [WaitForCreateAdornerLayers] 実行中にデタッチが検知されました。")) return;
                             }
 
-                            using (layoutedSession?.Profile("InitializeAdorner"))
+                            using (layoutedSession?.Profile("InitializeAdorner", PlatformProfilerCategory.CustomViewLifecycle))
                             {
                                 await _adornerDecorator.InitializeAsync().ConfigureAwait(false);
                             }
