@@ -127,7 +127,7 @@ namespace Garvivik.Client.Droid.Views
 
         private void OnDialogResult(DescriptableMultipleChoiceItemsDialog.ResultState state, int[] selectedIndices)
         {
-            var arg = Arguments.FromArgument<Args>();
+            var arg = FragmentArgs.FromArgument<Args>(Arguments);
             var result = new AnonymousResult
             {
                 State = state,

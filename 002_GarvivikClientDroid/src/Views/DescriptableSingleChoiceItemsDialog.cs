@@ -149,7 +149,7 @@ namespace Garvivik.Client.Droid.Views
         {
             // The parameter is read back from the bundle, so it survives recreation even when the
             // fields are lost.
-            var args = Arguments.FromArgument<Args>();
+            var args = FragmentArgs.FromArgument<Args>(Arguments);
             
             var result = new AnonymousResult
             {

@@ -324,7 +324,7 @@ namespace Garvivik.Client.Droid.Views
         /// </summary>
         public sealed override global::Android.App.Dialog OnCreateDialog(Bundle? savedInstanceState)
         {
-            var args = Arguments.FromArgument<TArgs>()!;
+            var args = FragmentArgs.FromArgument<TArgs>(Arguments)!;
             var builder = new AlertDialog.Builder(RequireContext())
                 .SetTitle(args.Title!);
             if (!string.IsNullOrEmpty(args.Message))
@@ -429,7 +429,7 @@ namespace Garvivik.Client.Droid.Views
         /// </summary>
         protected void SetResult(TResult result)
         {
-            var args = Arguments.FromArgument<TArgs>()!;
+            var args = FragmentArgs.FromArgument<TArgs>(Arguments)!;
 
             var callbackReceiver = TargetFragment as IDialogResultReceiver ??
                                    ParentFragment as IDialogResultReceiver ??

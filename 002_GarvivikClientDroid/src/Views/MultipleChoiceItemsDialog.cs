@@ -90,7 +90,7 @@ namespace Garvivik.Client.Droid.Views
         /// </summary>
         private void OnDialogResult(bool isCanceled, IReadOnlyCollection<int> selectedIndices)
         {
-            var arg = Arguments.FromArgument<Args>();
+            var arg = FragmentArgs.FromArgument<Args>(Arguments);
             var result = new AnonymousResult
             {
                 IsCanceled = isCanceled,

@@ -73,7 +73,7 @@ namespace Garvivik.Client.Droid.Views
 
         private void OnDialogResult(bool isCanceled)
         {
-            var args = Arguments.FromArgument<Args>()!;
+            var args = FragmentArgs.FromArgument<Args>(Arguments)!;
             var result = new AnonymousResult
             {
                 IsCanceled = isCanceled,

@@ -112,7 +112,7 @@ namespace Garvivik.Client.Droid.Views
         /// </summary>
         private void OnDialogResult(bool isCanceled)
         {
-            var args = Arguments.FromArgument<Args>();
+            var args = FragmentArgs.FromArgument<Args>(Arguments);
 
             var result = new Result
             {

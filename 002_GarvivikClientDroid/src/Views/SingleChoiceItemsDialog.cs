@@ -179,7 +179,7 @@ namespace Garvivik.Client.Droid.Views
         /// </summary>
         private void OnDialogResult(bool isCanceled, int selectedIndex)
         {
-            var args = Arguments.FromArgument<Args>()!;
+            var args = FragmentArgs.FromArgument<Args>(Arguments)!;
             var result = new AnonymousResult
             {
                 IsCanceled = isCanceled,

@@ -186,7 +186,7 @@ namespace Garvivik.Client.Droid.Views
         
         private void OnDialogResult(bool isCanceled, string input)
         {
-            var args = Arguments.FromArgument<Args>();
+            var args = FragmentArgs.FromArgument<Args>(Arguments);
             
             var result = new AnonymousResult
             {

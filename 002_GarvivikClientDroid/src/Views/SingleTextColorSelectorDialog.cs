@@ -134,7 +134,7 @@ namespace Garvivik.Client.Droid.Views
         
         private void OnDialogResult(bool isCanceled, string name, Color selectedColor)
         {
-            var args = Arguments.FromArgument<Args>();
+            var args = FragmentArgs.FromArgument<Args>(Arguments);
             
             var result = new AnonymousResult
             {

@@ -189,6 +189,7 @@ namespace Garvivik.Client.Droid.Views.Infrastructures
             (
                 string title
             ) : this(title, new ReactiveProperty<string>(), (Func<Task>)null, null, null) { }
+            [System.Runtime.CompilerServices.OverloadResolutionPriority(1)]
             public Navigation
             (
                 string title,
@@ -208,6 +209,7 @@ namespace Garvivik.Client.Droid.Views.Infrastructures
             /// The description string is wrapped in a reactive property. A null description stays
             /// null inside it.
             /// </summary>
+            [System.Runtime.CompilerServices.OverloadResolutionPriority(1)]
             public Navigation
             (
                 string title,
