@@ -16,6 +16,10 @@ namespace Garvivik.Client.Droid.Views;
 [UsedImplicitly]
 public partial class AccountReInputMailAddressActivity : ViewModelActivityBase<AccountReInputMailAddressActivity.Args, AccountReInputMailAddressViewModel>
 {
+  public class Args : ActivityArgs<AccountReInputMailAddressActivity>
+  {
+  }
+
   /// <summary>
   /// A caller can tell a cancel apart from a request to restart the flow.
   /// </summary>

@@ -19,6 +19,10 @@ namespace Garvivik.Client.Droid.Views;
 [UsedImplicitly]
 public partial class AccountVerifyMailAddressActivity : ViewModelActivityBase<AccountVerifyMailAddressActivity.Args, AccountVerifyMailAddressViewModel>
 {
+  public class Args : ActivityArgs<AccountVerifyMailAddressActivity>
+  {
+  }
+
   /// <summary>
   /// Unlike the re-input result, these are settable and default to false.
   /// </summary>

@@ -12,6 +12,10 @@ namespace Garvivik.Client.Droid.Views
 {
   public partial class AccountVerifyMailAddressConfirmFragment : ViewModelFragmentBase<AccountVerifyMailAddressConfirmFragment.Args, AccountVerifyMailAddressViewModel>
   {
+    public class Args : FragmentArgs<AccountVerifyMailAddressConfirmFragment>
+    {
+    }
+
     protected override Boolean RequireApplicationStarted => true;
 
     protected override Int32 LayoutResource => Resource.Layout.fragment_account_verify_mailaddress_step_confirm;

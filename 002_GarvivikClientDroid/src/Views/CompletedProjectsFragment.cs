@@ -10,6 +10,10 @@ namespace Garvivik.Client.Droid.Views;
 
 public partial class CompletedProjectsFragment : MainTabContentFragment<CompletedProjectsFragment.Args, CompletedProjectsViewModel>
 {
+    public class Args : FragmentArgs<CompletedProjectsFragment>
+    {
+    }
+
     private RecyclerView? _recyclerView;
     private View? _emptyView;
 

@@ -13,6 +13,10 @@ namespace Garvivik.Client.Droid.Views;
 
 public partial class CompletedTasksFragment : MainTabContentFragment<CompletedTasksFragment.Args, CompletedTasksViewModel>
 {
+    public class Args : FragmentArgs<CompletedTasksFragment>
+    {
+    }
+
     private MaterialButton? _termSelectionButton;
     private RecyclerView? _recyclerView;
     private View? _emptyView;

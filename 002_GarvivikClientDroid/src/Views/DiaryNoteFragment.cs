@@ -99,7 +99,7 @@ namespace Garvivik.Client.Droid.Views
                 // the notebook page.
                 _viewPager.CurrentItem = (TypedArguments.InitialSelection ?? LoadLastTabSelection()) switch
                 {
-                    DiaryNoteTabType.Notebook => _noteTabIndex,
+                    DiaryNoteTabType.Note => _noteTabIndex,
                     DiaryNoteTabType.Diary => _diaryTabIndex,
                     _ => _noteTabIndex,
                 };
@@ -182,7 +182,7 @@ namespace Garvivik.Client.Droid.Views
             // saves the new tab if the page actually changes.
             _viewPager.CurrentItem = diaryNoteOptions.TabType switch
             {
-                DiaryNoteTabType.Notebook => _noteTabIndex,
+                DiaryNoteTabType.Note => _noteTabIndex,
                 DiaryNoteTabType.Diary => _diaryTabIndex,
                 _ => _noteTabIndex
             };
@@ -210,9 +210,9 @@ namespace Garvivik.Client.Droid.Views
             var preferences = GarvivikApplication.Current.PreferencesStorage;
             var tabType = _viewPager.CurrentItem switch
             {
-                _noteTabIndex => DiaryNoteTabType.Notebook,
+                _noteTabIndex => DiaryNoteTabType.Note,
                 _diaryTabIndex => DiaryNoteTabType.Diary,
-                _ => DiaryNoteTabType.Notebook,
+                _ => DiaryNoteTabType.Note,
             };
             // The value is stored as the enum's integer, not the page index, so reordering the
             // enum changes how saved values are read.

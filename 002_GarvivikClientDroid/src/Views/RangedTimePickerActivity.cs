@@ -276,10 +276,10 @@ namespace Garvivik.Client.Droid.Views
         private TextView GetTargetTextView( EditTarget editTarget )
             => editTarget switch
             {
-                EditTarget.StartTime      => _startDateTimeHour,
-                EditTarget.StartTimeMinute => _startDateTimeMinute, 
-                EditTarget.EndTime        => _endDateTimeHour,
-                EditTarget.EndTimeMinute   => _endDateTimeMinute,
+                EditTarget.StartHours      => _startDateTimeHour,
+                EditTarget.StartMinutes => _startDateTimeMinute, 
+                EditTarget.EndHours        => _endDateTimeHour,
+                EditTarget.EndMinutes   => _endDateTimeMinute,
                 _                          => throw new ArgumentException("未対応です"),
             };
 
@@ -338,10 +338,10 @@ namespace Garvivik.Client.Droid.Views
                             var target = ViewModel.Target.Value;
                             switch (target)
                             {
-                                case EditTarget.StartTime:
-                                case EditTarget.StartTimeMinute:
-                                case EditTarget.EndTime:
-                                case EditTarget.EndTimeMinute:
+                                case EditTarget.StartHours:
+                                case EditTarget.StartMinutes:
+                                case EditTarget.EndHours:
+                                case EditTarget.EndMinutes:
                                     // The keypad reports its key as a string. It is parsed as an
                                     // int and cast to TimeKeyboardInput, so a string that is not
                                     // an integer makes int.Parse throw.
@@ -400,10 +400,10 @@ namespace Garvivik.Client.Droid.Views
             // Maps a field to the part of the time it edits; any other view gets null.
             EditTarget? GetEditTarget(TextView textView)
             {
-                if (textView == this._startDateTimeHour) return EditTarget.StartTime;
-                if (textView == this._startDateTimeMinute) return EditTarget.StartTimeMinute;
-                if (textView == this._endDateTimeHour) return EditTarget.EndTime;
-                if (textView == this._endDateTimeMinute) return EditTarget.EndTimeMinute;
+                if (textView == this._startDateTimeHour) return EditTarget.StartHours;
+                if (textView == this._startDateTimeMinute) return EditTarget.StartMinutes;
+                if (textView == this._endDateTimeHour) return EditTarget.EndHours;
+                if (textView == this._endDateTimeMinute) return EditTarget.EndMinutes;
                 return null;
             }
 

@@ -17,6 +17,10 @@ namespace Garvivik.Client.Droid.Views;
 [UsedImplicitly]
 public partial class RegistrationAppealActivity : ViewModelActivityBase<RegistrationAppealActivity.Args, EmptyViewModel>
 {
+  public class Args : ActivityArgs<RegistrationAppealActivity>
+  {
+  }
+
   /// <summary>
   /// The screen must not open before application startup has completed.
   /// </summary>

@@ -288,7 +288,7 @@ namespace Garvivik.Client.Droid.Views
             {
                 RepeatType.Daily => 1,
                 RepeatType.Weekly => 2,
-                RepeatType.Monthly or RepeatType.DayOfWeekMonthly or RepeatType.LastDayOfWeekMonthly => 3,
+                RepeatType.MonthlyDay or RepeatType.MonthlyDayOfWeek or RepeatType.MonthlyReverseDayOfWeek => 3,
                 RepeatType.Yearly => 4,
                 _ => 0
             };
@@ -319,7 +319,7 @@ namespace Garvivik.Client.Droid.Views
                 RepeatType.Daily => RoutineEditFragment.DailyEditor.GetRoutineDescription(routine.Interval, dueDate),
                 RepeatType.Weekly => RoutineEditFragment.WeeklyEditor.GetRoutineDescription(
                     routine.Interval, (DayOfWeeks) routine.RepeatParameter1.Value, date, dueDate),
-                RepeatType.Monthly or RepeatType.DayOfWeekMonthly or RepeatType.LastDayOfWeekMonthly =>
+                RepeatType.MonthlyDay or RepeatType.MonthlyDayOfWeek or RepeatType.MonthlyReverseDayOfWeek =>
                     RoutineEditFragment.MonthlyEditor.GetRoutineDescription(routine.RepeatType, routine.Interval,
                         date, dueDate),
                 RepeatType.Yearly => RoutineEditFragment.YearlyEditor.GetRoutineDescription(date, dueDate),

@@ -44,7 +44,7 @@ namespace Garvivik.Client.Droid.Views
         /// hour field.
         /// </summary>
         protected override void InitializeViewModel(SingleTimePickerViewModel viewModel, Args args) =>
-            viewModel.InitializeAsync(args?.Time ?? UserTime.Zero, SingleTimeEditor.EditTarget.Hour,
+            viewModel.InitializeAsync(args?.Time ?? UserTime.Zero, SingleTimeEditor.EditTarget.Hours,
                     args?.TimeTitle ?? "")
                 .Forget();
 
@@ -83,7 +83,7 @@ namespace Garvivik.Client.Droid.Views
             viewModel.AutoCompleted.SubscribeWeakWithLogging(x => CompleteClose(x))
                 .AddTo(SetupViewCleanable);
             viewModel.Target
-                .SubscribeWeakWithLogging(x => SetSelected(x == SingleTimeEditor.EditTarget.Hour ? _timeHour : _timeMinute))
+                .SubscribeWeakWithLogging(x => SetSelected(x == SingleTimeEditor.EditTarget.Hours ? _timeHour : _timeMinute))
                 .AddTo(SetupViewCleanable);
         }
 
@@ -139,8 +139,8 @@ namespace Garvivik.Client.Droid.Views
         {
             SingleTimeEditor.EditTarget GetEditTarget(View view)
             {
-                if (view.Equals(_timeHour)) return SingleTimeEditor.EditTarget.Hour;
-                if (view.Equals(_timeMinute)) return SingleTimeEditor.EditTarget.Minute;
+                if (view.Equals(_timeHour)) return SingleTimeEditor.EditTarget.Hours;
+                if (view.Equals(_timeMinute)) return SingleTimeEditor.EditTarget.Minutes;
                 // Only the hour and minute views are passed in, so any other view is a wiring
                 // error.
                 throw new ArgumentException("不正なTarget");

@@ -27,6 +27,10 @@ namespace Garvivik.Client.Droid.Views;
 public partial class StampShopSearchActivity
   : ViewModelActivityBase<StampShopSearchActivity.Args, StampShopSearchViewModel>
 {
+  public class Args : ActivityArgs<StampShopSearchActivity>
+  {
+  }
+
   private IDisposable? _loadingIndicator;
 
   /// <summary>

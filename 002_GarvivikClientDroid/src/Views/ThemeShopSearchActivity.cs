@@ -29,6 +29,10 @@ namespace Garvivik.Client.Droid.Views;
 public partial class ThemeShopSearchActivity
   : ViewModelActivityBase<ThemeShopSearchActivity.Args, ThemeShopSearchViewModel>
 {
+  public class Args : ActivityArgs<ThemeShopSearchActivity>
+  {
+  }
+
   private IDisposable? _loadingIndicator;
 
   protected override Boolean RequireApplicationStarted => true;

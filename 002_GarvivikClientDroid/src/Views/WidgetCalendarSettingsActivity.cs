@@ -12,6 +12,10 @@ namespace Garvivik.Client.Droid.Views;
 )]
 public partial class WidgetCalendarSettingsActivity : WidgetSettingsBase<WidgetCalendarSettingsActivity, WidgetCalendarSettingsActivity.Args, WidgetMonthlyCalendarSettingsViewModel, WidgetCalendarSettingsProvider>
 {
+    public class Args : WidgetSettingsBaseArgs<WidgetCalendarSettingsActivity>
+    {
+    }
+
     /// <summary>
     /// This activity only supplies the layout, and all settings behaviour comes from
     /// WidgetSettingsBase.

@@ -12,6 +12,10 @@ namespace Garvivik.Client.Droid.Views;
 )]
 public partial class WidgetScheduleListSettingsActivity : WidgetSettingsBase<WidgetScheduleListSettingsActivity, WidgetScheduleListSettingsActivity.Args, WidgetSettingsScheduleListSettingsViewModel, WidgetScheduleListSettingsProvider>
 {
+    public class Args : WidgetSettingsBaseArgs<WidgetScheduleListSettingsActivity>
+    {
+    }
+
     /// <summary>
     /// This activity only supplies the layout, and all settings behaviour comes from
     /// WidgetSettingsBase.

@@ -13,6 +13,10 @@ namespace Garvivik.Client.Droid.Views;
 )]
 public partial class WidgetTodoListSettingsActivity : WidgetSettingsBase<WidgetTodoListSettingsActivity, WidgetTodoListSettingsActivity.Args, WidgetTodoListSettingsViewModel, WidgetTodoListSettingsProvider>
 {
+    public class Args : WidgetSettingsBaseArgs<WidgetTodoListSettingsActivity>
+    {
+    }
+
     /// <summary>
     /// This activity only supplies the layout, and all settings behaviour comes from
     /// WidgetSettingsBase.

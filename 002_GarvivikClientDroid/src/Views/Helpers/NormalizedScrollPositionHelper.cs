@@ -32,7 +32,7 @@ namespace Garvivik.Client.Droid.Views.Helpers
         /// Maps a time on standardDate to a fraction of the day. Earlier dates clamp to 0 and later
         /// dates to 1; for example, 06:30 becomes 6.5 / 24 ≈ 0.271.
         /// </summary>
-        public static NormalizedScrollPosition GetFromDateTime(UserDateTime targetDateTime, UserDate standardDate)
+        public static NormalizedScrollPosition GetFromDateTime(this UserDateTime targetDateTime, UserDate standardDate)
         {
             if (targetDateTime.Date < standardDate)
             {

@@ -24,7 +24,7 @@ namespace Garvivik.Client.Droid.Views.Helpers
 {
     public static class ViewHelper
     {
-        public static float DipToPixels(float dp)
+        public static float DipToPixels(this float dp)
         {
             return TypedValue.ApplyDimension(ComplexUnitType.Dip, dp, Application.Context.Resources.DisplayMetrics);
         }
@@ -33,7 +33,7 @@ namespace Garvivik.Client.Droid.Views.Helpers
         /// Inverse of DipToPixels: divides by the pixel size of one dp, so at a density of 2.0, 100
         /// px gives 50 dp.
         /// </summary>
-        public static float PixelsToDp(float px)
+        public static float PixelsToDp(this float px)
         {
             return px / DipToPixels(1);
         }
@@ -42,7 +42,7 @@ namespace Garvivik.Client.Droid.Views.Helpers
         /// Unlike dp, sp also scales with the user's font size setting, so it is the unit to use
         /// for text sizes.
         /// </summary>
-        public static float SpToPixels(float sp)
+        public static float SpToPixels(this float sp)
         {
             return TypedValue.ApplyDimension(ComplexUnitType.Sp, sp, Application.Context.Resources.DisplayMetrics);
         }
@@ -165,7 +165,7 @@ namespace Garvivik.Client.Droid.Views.Helpers
             activity.StartActivity(intent);
         }
 
-        public static void SetSelectedAutoLink([NotNull] Android.Widget.TextView textView)
+        public static void SetSelectedAutoLink([NotNull] this Android.Widget.TextView textView)
         {
             Linkify.AddLinks(textView,
                 MatchOptions.WebUrls
