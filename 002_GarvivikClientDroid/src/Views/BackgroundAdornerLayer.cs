@@ -11,6 +11,7 @@ using Garvivik.Client.Reactive;
 using Garvivik.Shared;
 using Garvivik.Shared.Collections.Generic;
 using Garvivik.Shared.Media;
+using Garvivik.Client.Droid.Views.Helpers;
 using Color = Android.Graphics.Color;
 
 namespace Garvivik.Client.Droid.Views

@@ -29,6 +29,8 @@ using static Garvivik.Client.Infrastructures.PreferencesStorage;
 using Garvivik.Client.Reactive.Linq;
 using Garvivik.Client.Stamps;
 using Garvivik.Client.Themes;
+using Garvivik.Client.Reactive;
+using Garvivik.Shared.Linq;
 
 namespace Garvivik.Client.Droid.Views
 {
