@@ -297,7 +297,7 @@ namespace Garvivik.Client.Droid.Views
             buttonView.SetBackgroundColor(color.ToAndroidColor());
             progressIndicatorView.Visibility = ViewStates.Gone;
             buttonView.Enabled = true;
-            return ClickAsViewAction(buttonView, this, action, ExecutingViewState.KeepCurrent);
+            return Helpers.EventHandlerHelper.ClickAsViewAction(buttonView, this, action, ExecutingViewState.KeepCurrent);
         }
     }
 }

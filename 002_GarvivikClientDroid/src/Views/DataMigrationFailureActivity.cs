@@ -65,7 +65,7 @@ namespace Garvivik.Client.Droid.Views
 
         protected override void OnViewCreated()
         {
-            ClickAsViewAction(FindViewById<Button>(Resource.Id.view_datamigration_fromv1_failure_login)!, this, () =>
+            Helpers.EventHandlerHelper.ClickAsViewAction(FindViewById<Button>(Resource.Id.view_datamigration_fromv1_failure_login)!, this, () =>
             {
                 var args = new LoginActivity.Args();
                 // The login field is prefilled with the email address when one is known, falling
@@ -73,7 +73,7 @@ namespace Garvivik.Client.Droid.Views
                 args.ScreenNameOrEmailAddress = Arguments?.Error?.EmailAddress ?? Arguments?.Error?.ScreenName;
                 StartActivityForResult<LoginActivity>(args);
             }, ExecutingViewState.KeepCurrent);
-            ClickAsViewAction(FindViewById<Button>(Resource.Id.view_datamigration_fromv1_failure_inquiry)!, this,
+            Helpers.EventHandlerHelper.ClickAsViewAction(FindViewById<Button>(Resource.Id.view_datamigration_fromv1_failure_inquiry)!, this,
                               () =>
                               {
                                   // The inquiry opens without expecting a result; this screen

@@ -113,7 +113,7 @@ namespace Garvivik.Client.Droid.Views
         protected override void OnViewCreated()
         {
             EmailAddress.TextChanged += (_, _) => UpdateButtonState();
-            ClickAsViewAction(SendButton, this, () =>
+            Helpers.EventHandlerHelper.ClickAsViewAction(SendButton, this, () =>
             {
                 var validation = ViewModel.ValidateEmailAddress(EmailAddress.Text!);
                 validation.DisplayMessageIfNeeded(this);

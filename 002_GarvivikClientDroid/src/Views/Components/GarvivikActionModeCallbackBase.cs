@@ -5,6 +5,7 @@ using Garvivik.Client.Droid.Views.Infrastructures;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using ActionMode = AndroidX.AppCompat.View.ActionMode;
 
 namespace Garvivik.Client.Droid.Views.Components
 {
