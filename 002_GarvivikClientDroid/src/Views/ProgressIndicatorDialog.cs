@@ -87,7 +87,7 @@ namespace Garvivik.Client.Droid.Views
 
             return new ProgressIndicatorDialog()
             {
-                Arguments = args.ToBundle(),
+                Arguments = args.ToBundle<Result>(),
             };
         }
 

@@ -158,7 +158,7 @@ namespace Garvivik.Client.Droid.Views {
                     // changes, its kind following whether a purchase is required.
                     case StampShopDetailState.RequireAuthentication: {
                         if ((_loadingIndicator == null) && IsRunning.Value) {
-                            var progressKind = viewModel.RequirePurchase ? ProgressIndicatorDialog.ProgressKind.Purchasing : ProgressIndicatorDialog.ProgressKind.Stamping;
+                            var progressKind = viewModel.RequirePurchase ? ProgressIndicatorDialog.ProgressKind.Purchase : ProgressIndicatorDialog.ProgressKind.Stamping;
                             ShowLoadingIndicator(progressKind);
                         }
 

@@ -31,6 +31,7 @@ using Garvivik.Client.Logics.Procedures.Attachment;
 using Garvivik.Shared;
 using Garvivik.Shared.Media;
 using MessagePack;
+using Color = Android.Graphics.Color;
 using Application = Android.App.Application;
 using ColorStateList = Android.Content.Res.ColorStateList;
 

@@ -569,7 +569,7 @@ namespace Garvivik.Client.Droid.Views
                             if (_loadingIndicator == null && IsRunning.Value)
                             {
                                 var progressKind = viewModel.RequirePurchase
-                                    ? ProgressIndicatorDialog.ProgressKind.Purchasing
+                                    ? ProgressIndicatorDialog.ProgressKind.Purchase
                                     : ProgressIndicatorDialog.ProgressKind.Applying;
                                 ShowLoadingIndicator(progressKind);
                             }

@@ -27,6 +27,7 @@ using Garvivik.Client.Reactive;
 using Garvivik.Shared;
 using Garvivik.Shared.Logics;
 using Garvivik.Shared.Media;
+using Color = Android.Graphics.Color;
 
 namespace Garvivik.Client.Droid.Views
 {

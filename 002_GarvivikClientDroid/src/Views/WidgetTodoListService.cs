@@ -9,6 +9,7 @@ using Garvivik.Client.Droid.Serialization;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Shared.Media;
 using Garvivik.Client.Droid.Views.Helpers;
+using Color = Android.Graphics.Color;
 using LBApplication = Garvivik.Client.GarvivikApplication;
 
 namespace Garvivik.Client.Droid.Views

@@ -9,6 +9,8 @@ namespace Garvivik.Client.Droid.Views.Infrastructures
     /// </summary>
     public static class ViewExtensions
     {
+        public static View FindById(this View view, [IdRes]int id) => view.FindById<View>(id);
+
         /// <summary>
         /// 指定した ID のビューを検索します。
         /// </summary>
