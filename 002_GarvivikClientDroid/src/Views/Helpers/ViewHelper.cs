@@ -47,6 +47,15 @@ namespace Garvivik.Client.Droid.Views.Helpers
             return TypedValue.ApplyDimension(ComplexUnitType.Sp, sp, Application.Context.Resources.DisplayMetrics);
         }
 
+        public static float DipToPixels(this int dp) => DipToPixels((float)dp);
+
+        public static float PixelsToDp(this int px) => PixelsToDp((float)px);
+
+        /// <summary>
+        /// The string resource of this id in the application's resources.
+        /// </summary>
+        public static string S(this int resId) => Application.Context.GetString(resId);
+
         public static Size Fit(this Size fromSize, int size)
         {
             return fromSize.Fit(new Size(size, size));
