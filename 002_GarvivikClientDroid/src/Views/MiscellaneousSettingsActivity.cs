@@ -44,7 +44,7 @@ namespace Garvivik.Client.Droid.Views
             public static CalendarBandSizeSelectionDialog Create(Android.Content.Context context, CalendarBandSize selectedBandSize)
                 => Create<CalendarBandSizeSelectionDialog, Result>(_items,
                     context.GetString(Resource.String.view_miscellaneous_settings_calendar_band_size),
-                    allowCancelling: true,
+                    cancelable: true,
                     _items.Select(x => x.ToName()).ToArray(),
                     Array.IndexOf(_items, selectedBandSize));
 
@@ -58,7 +58,7 @@ namespace Garvivik.Client.Droid.Views
             public static MonthlyCalendarTypeSelectionDialog Create(Android.Content.Context context, MonthlyCalendarType selectedCalendarType)
                 => Create<MonthlyCalendarTypeSelectionDialog, Result>(_items,
                     context.GetString(Resource.String.view_miscellaneous_settings_monthly_calendar_type),
-                    allowCancelling: true,
+                    cancelable: true,
                     _items.Select(x => x.ToName()).ToArray(),
                     Array.IndexOf(_items, selectedCalendarType));
 
@@ -75,7 +75,7 @@ namespace Garvivik.Client.Droid.Views
             public static HeadDayOfWeekSelectionDialog Create(Android.Content.Context context, DayOfWeek selectedDayOfWeek)
                 => Create<HeadDayOfWeekSelectionDialog, Result>(_items,
                     context.GetString(Resource.String.view_miscellaneous_settings_head_day_of_week),
-                    allowCancelling: true,
+                    cancelable: true,
                     _items.Select(x => x.ToName()).ToArray(),
                     Array.IndexOf(_items, selectedDayOfWeek));
 
@@ -89,7 +89,7 @@ namespace Garvivik.Client.Droid.Views
             public static HolidayDayOfWeeksSelectionDialog Create(Android.Content.Context context, DayOfWeeks selectedDayOfWeeks)
                 => Create<HolidayDayOfWeeksSelectionDialog, Result>(_items,
                     context.GetString(Resource.String.view_miscellaneous_settings_holiday_day_of_weeks),
-                    allowCancelling: true,
+                    cancelable: true,
                     context.GetString(Resource.String.view_miscellaneous_settings_holiday_day_of_weeks_description),
                     _items.Select(x => x.ToName()).ToArray(),
                     selectedDayOfWeeks.Enumerate().Select(x => Array.IndexOf(_items, x)).ToArray(),
@@ -105,7 +105,7 @@ namespace Garvivik.Client.Droid.Views
             public static InitialCalendarTypeSelectionDialog Create(Android.Content.Context context, InitialCalendarType selectedInitialCalendarType)
                 => Create<InitialCalendarTypeSelectionDialog, Result>(_items,
                     context.GetString(Resource.String.view_miscellaneous_settings_initial_calendar_type),
-                    allowCancelling: true,
+                    cancelable: true,
                     _items.Select(x => x.ToName()).ToArray(),
                     Array.IndexOf(_items, selectedInitialCalendarType));
 

@@ -105,8 +105,8 @@ namespace Garvivik.Client.Droid.Views
                 return OkOnlyDialog.Create<NotificationDialog, Result>(
                     title: null,
                     message: message,
-                    okLabel: Application.Context.GetString(Resource.String.common_ok_label),
-                    isDismissableWhenTouchOutside: true);
+                    positiveButtonTitle: Application.Context.GetString(Resource.String.common_ok_label),
+                    cancelable: true);
             }
 
             public class Result: OkOnlyDialog<Unit>.AnonymousResult
@@ -120,8 +120,8 @@ namespace Garvivik.Client.Droid.Views
             {
                 return OkCancelDialog.Create<ConfirmDialog>(
                     message: string.Format(Application.Context.GetString(Resource.String.miscellaneous_purchase_confirm_content), item.Name),
-                    okLabel: Application.Context.GetString(Resource.String.miscellaneous_purchase_confirm_ok),
-                    cancelLabel: Application.Context.GetString(Resource.String.miscellaneous_purchase_confirm_cancel),
+                    positiveButtonTitle: Application.Context.GetString(Resource.String.miscellaneous_purchase_confirm_ok),
+                    negativeButtonTitle: Application.Context.GetString(Resource.String.miscellaneous_purchase_confirm_cancel),
                     title: null);
             }
         }
@@ -133,8 +133,8 @@ namespace Garvivik.Client.Droid.Views
                 return OkOnlyDialog.Create<AppliedDialog, Result>(
                     title: null,
                     message: message,
-                    okLabel: Application.Context.GetString(Resource.String.common_ok_label),
-                    isDismissableWhenTouchOutside: true);
+                    positiveButtonTitle: Application.Context.GetString(Resource.String.common_ok_label),
+                    cancelable: true);
             }
             
             public class Result: OkOnlyDialog<Unit>.AnonymousResult
