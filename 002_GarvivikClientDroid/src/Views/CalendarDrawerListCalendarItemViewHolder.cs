@@ -322,7 +322,7 @@ namespace Garvivik.Client.Droid.Views
                 // other users of this resource.
                 var drawable = ItemView.Context.GetDrawable(Resource.Drawable.ic_calendar_reminder)!.Mutate();
                 // The icon is scaled to fit the text size, so it lines up with the attribute text.
-                var size = Fit(new Size(drawable.IntrinsicWidth, drawable.IntrinsicHeight), (int)AttributesView.TextSize);
+                var size = ViewHelper.Fit(new Size(drawable.IntrinsicWidth, drawable.IntrinsicHeight), (int)AttributesView.TextSize);
                 drawable.SetBounds(0, 0, size.Width, size.Height);
                 drawable.SetTintList(AttributesView.TextColors);
 
@@ -339,7 +339,7 @@ namespace Garvivik.Client.Droid.Views
                 if (builder.Length() > 0) builder.Append(" ");
 
                 var drawable = ItemView.Context.GetDrawable(Resource.Drawable.ic_calendar_schedule_location)!.Mutate();
-                var size = Fit(new Size(drawable.IntrinsicWidth, drawable.IntrinsicHeight), (int)AttributesView.TextSize);
+                var size = ViewHelper.Fit(new Size(drawable.IntrinsicWidth, drawable.IntrinsicHeight), (int)AttributesView.TextSize);
                 drawable.SetBounds(0, 0, size.Width, size.Height);
                 drawable.SetTintList(AttributesView.TextColors);
 

@@ -342,12 +342,12 @@ namespace Garvivik.Client.Droid.Views
 			// Clears the calendar item focus before leaving for account details; ShowSettings does
 			// the same.
 			GarvivikApplication.Current.CalendarItemFocus.Clear();
-			this.StartActivityIfAttached<AccountDetailActivity>(new());
+			this.StartActivityIfAttached<AccountDetailActivity>(new AccountDetailActivity.Args());
 		}
 
 		private void ShowPlan()
 		{
-			this.StartActivityIfAttached<PlanGuidanceActivity>(new());
+			this.StartActivityIfAttached<PlanGuidanceActivity>(new PlanGuidanceActivity.Args());
 		}
 
 		/// <summary>
@@ -376,7 +376,7 @@ namespace Garvivik.Client.Droid.Views
 		private void ShowSettings()
 		{
 			GarvivikApplication.Current.CalendarItemFocus.Clear();
-			this.StartActivityIfAttached<MiscellaneousSettingsActivity>(new());
+			this.StartActivityIfAttached<MiscellaneousSettingsActivity>(new MiscellaneousSettingsActivity.Args());
 		}
 
 		private void ShowInformation()
@@ -387,7 +387,7 @@ namespace Garvivik.Client.Droid.Views
 				.MarkVisited(MasterNotificationFeedCategory
 					.MiscellaneousInformation);
 			
-			this.StartActivityIfAttached<WebContentsActivity>(new(
+			this.StartActivityIfAttached<WebContentsActivity>(new WebContentsActivity.Args(
 				new WebContentsViewModel.InformationContents()));
 		}
 
@@ -399,7 +399,7 @@ namespace Garvivik.Client.Droid.Views
 				.MarkVisited(MasterNotificationFeedCategory
 					.MiscellaneousStampShop);
 			
-			this.StartActivityIfAttached<StampShopActivity>(new());
+			this.StartActivityIfAttached<StampShopActivity>(new StampShopActivity.Args());
 		}
 
 		private void ShowThemeShop() => ShowThemeShopAsync().Forget();
@@ -428,13 +428,13 @@ namespace Garvivik.Client.Droid.Views
 				.MarkVisited(MasterNotificationFeedCategory
 					.MiscellaneousHowToUse);
 			
-			this.StartActivityIfAttached<WebContentsActivity>(new(
+			this.StartActivityIfAttached<WebContentsActivity>(new WebContentsActivity.Args(
 				new WebContentsViewModel.HowToUseContents()));
 		}
 		
 		private void ShowFaq()
 		{
-			this.StartActivityIfAttached<WebContentsActivity>(new(
+			this.StartActivityIfAttached<WebContentsActivity>(new WebContentsActivity.Args(
 				new WebContentsViewModel.FaqContents()));
 		}
 

@@ -128,8 +128,8 @@ namespace Garvivik.Client.Droid.Views
                             // string was built; the texts and the types must stay in the same
                             // order because the dialog returns an index.
                             var repeatTypes = 2 < _patternStrings!.Length
-                                ? new[] {RepeatType.Monthly, RepeatType.MonthlyDayOfWeek, RepeatType.MonthlyReverseDayOfWeek}
-                                : new[] {RepeatType.Monthly, RepeatType.MonthlyDayOfWeek};
+                                ? new[] {RepeatType.MonthlyDay, RepeatType.MonthlyDayOfWeek, RepeatType.MonthlyReverseDayOfWeek}
+                                : new[] {RepeatType.MonthlyDay, RepeatType.MonthlyDayOfWeek};
                             RepeatSettingsSelectDialog.Create(_patternStrings!, _repeatType, repeatTypes)
                                 .ShowAsync(this)
                                 .Forget();
@@ -226,7 +226,7 @@ namespace Garvivik.Client.Droid.Views
                 // two entries.
                 return type switch
                     {
-                    RepeatType.Monthly => this._patternStrings![0],
+                    RepeatType.MonthlyDay => this._patternStrings![0],
                     RepeatType.MonthlyDayOfWeek => this._patternStrings![1],
                     RepeatType.MonthlyReverseDayOfWeek => this._patternStrings![2],
                     _ => throw new ArgumentException("対応していないRepeatTypeです"),
@@ -246,7 +246,7 @@ namespace Garvivik.Client.Droid.Views
             {
                 var parentSettings = this.RequireParent().ViewModel.RoutineParameters;
 
-                if (parentSettings?.RepeatType == RepeatType.Monthly
+                if (parentSettings?.RepeatType == RepeatType.MonthlyDay
                     || parentSettings?.RepeatType == RepeatType.MonthlyDayOfWeek
                     || parentSettings?.RepeatType == RepeatType.MonthlyReverseDayOfWeek)
                 {
@@ -262,7 +262,7 @@ namespace Garvivik.Client.Droid.Views
                     // defaults to day of month; the end date is still carried over.
                     _interval = null;
                     _repeatEndsOn = parentSettings?.RepeatEndsOn;
-                    _repeatType = RepeatType.Monthly;
+                    _repeatType = RepeatType.MonthlyDay;
                     _date = this.RequireParent().ViewModel.Date;
                 }
             }
@@ -335,7 +335,7 @@ namespace Garvivik.Client.Droid.Views
             {
                 return type switch
                     {
-                    RepeatType.Monthly => new MonthlyDayRepeatSettings(interval, date),
+                    RepeatType.MonthlyDay => new MonthlyDayRepeatSettings(interval, date),
                     RepeatType.MonthlyDayOfWeek => new MonthlyDayOfWeekRepeatSettings(interval, date),
                     RepeatType.MonthlyReverseDayOfWeek => new MonthlyReverseDayOfWeekRepeatSettings(interval, date),
                     _ => throw new ArgumentException("対応していないRepeatTypeです"),

@@ -628,8 +628,8 @@ namespace Garvivik.Client.Droid.Views
 
                         // The sheet is hidden before the result is published, and the result is
                         // still sent when the activity is not an IMainTabActivity.
-                        await (Activity as IMainTabActivity)?.HidePersistentBottomSheetAsync() ??
-                              Task.CompletedTask;
+                        await ((Activity as IMainTabActivity)?.HidePersistentBottomSheetAsync() ??
+                              Task.CompletedTask);
 
                         _onResult.OnNext(
                             new Result(ViewModel.GetCreationArgs(CalendarItemCreationViewModel.CreationType
@@ -644,8 +644,8 @@ namespace Garvivik.Client.Droid.Views
                         taskButton.Selected = true;
                         stampButton.Selected = false;
 
-                        await (Activity as IMainTabActivity)?.HidePersistentBottomSheetAsync() ??
-                              Task.CompletedTask;
+                        await ((Activity as IMainTabActivity)?.HidePersistentBottomSheetAsync() ??
+                              Task.CompletedTask);
 
                         _onResult.OnNext(
                             new Result(ViewModel.GetCreationArgs(CalendarItemCreationViewModel.CreationType.Task)));
@@ -687,8 +687,8 @@ namespace Garvivik.Client.Droid.Views
 
                     if (!stampSetId.HasValue)
                     {
-                        await (Activity as IMainTabActivity)?.HidePersistentBottomSheetAsync() ??
-                              Task.CompletedTask;
+                        await ((Activity as IMainTabActivity)?.HidePersistentBottomSheetAsync() ??
+                              Task.CompletedTask);
 
                         this.StartActivityIfAttached<StampShopActivity>(new StampShopActivity.Args());
 

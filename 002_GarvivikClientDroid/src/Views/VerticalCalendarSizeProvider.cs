@@ -47,7 +47,7 @@ namespace Garvivik.Client.Droid.Views
 
             // Row index counts weeks from the week holding Calendar.FirstDate, using the same head
             // day of week as the row layout.
-            var topIndex = week.WeekNumber - Calendar.FirstDate.ToWeek(GarvivikApplication.Current.UserContext.UserPreference.HeadDayOfWeek.Value.ToDayOfWeek()).WeekNumber;
+            var topIndex = week.WeekNumber - Garvivik.Client.Logics.Domains.Calendar.Calendar.FirstDate.ToWeek(GarvivikApplication.Current.UserContext.UserPreference.HeadDayOfWeek.Value.ToDayOfWeek()).WeekNumber;
             var top = topIndex * CellHeight;
 
             return new DayRect(left, top, width, CellHeight, date);
@@ -81,7 +81,7 @@ namespace Garvivik.Client.Droid.Views
         /// </summary>
         private class FirstDayProvider
         {
-            private UserDate _cachedFirstDay = Calendar.FirstDate;
+            private UserDate _cachedFirstDay = Garvivik.Client.Logics.Domains.Calendar.Calendar.FirstDate;
             /// <summary>
             /// Starts at the default value, so the first read compares against it; if the
             /// preference already equals that default, the initial Calendar.FirstDate is returned
