@@ -232,16 +232,16 @@ namespace Garvivik.Client.Droid.Views
 				
 				SetNewIcon(informationButton,
 					xs.Contains(MasterNotificationFeedCategory
-						.MiscellaneousInformation));
+						.Information));
 				SetNewIcon(HowToUseButton,
 					xs.Contains(MasterNotificationFeedCategory
-						.MiscellaneousHowToUse));
+						.HowToUse));
 				SetNewIcon(stampShopButton,
 					xs.Contains(MasterNotificationFeedCategory
-						.MiscellaneousStampShop));
+						.StampShop));
 				SetNewIcon(themeShopButton,
 					xs.Contains(MasterNotificationFeedCategory
-						.MiscellaneousThemeShop));
+						.ThemeShop));
 			})
 				.AddTo(SetupViewCleanable);
 			
@@ -385,7 +385,7 @@ namespace Garvivik.Client.Droid.Views
 				.Current
 				.UpdateNotification
 				.MarkVisited(MasterNotificationFeedCategory
-					.MiscellaneousInformation);
+					.Information);
 			
 			this.StartActivityIfAttached<WebContentsActivity>(new WebContentsActivity.Args(
 				new WebContentsViewModel.InformationContents()));
@@ -397,7 +397,7 @@ namespace Garvivik.Client.Droid.Views
 				.Current
 				.UpdateNotification
 				.MarkVisited(MasterNotificationFeedCategory
-					.MiscellaneousStampShop);
+					.StampShop);
 			
 			this.StartActivityIfAttached<StampShopActivity>(new StampShopActivity.Args());
 		}
@@ -416,7 +416,7 @@ namespace Garvivik.Client.Droid.Views
 			if (showed)
 			{
 				GarvivikApplication.Current.UpdateNotification.MarkVisited(
-					MasterNotificationFeedCategory.MiscellaneousThemeShop);
+					MasterNotificationFeedCategory.ThemeShop);
 			}
 		}
 
@@ -426,7 +426,7 @@ namespace Garvivik.Client.Droid.Views
 				.Current
 				.UpdateNotification
 				.MarkVisited(MasterNotificationFeedCategory
-					.MiscellaneousHowToUse);
+					.HowToUse);
 			
 			this.StartActivityIfAttached<WebContentsActivity>(new WebContentsActivity.Args(
 				new WebContentsViewModel.HowToUseContents()));
