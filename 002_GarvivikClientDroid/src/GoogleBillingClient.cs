@@ -180,7 +180,7 @@ namespace Garvivik. Client. Droid. Billing
                 {
                     if ( result. PurchaseHistoryRecords. IsEmpty() )
                     {
-                        ProblemReport. Send( ProblemReportCategory. Payment,
+                        ProblemReport. Send( ProblemReportCategory. RestorePurchases,
                                              $"Abnormal result returned from Google Play ({skuType}): {result.Result.ResponseCode}: {result.Result.DebugMessage}" );
                     }
                 }

@@ -9,8 +9,8 @@ using Garvivik.Client.Droid.Serialization;
 using Garvivik.Client.Droid.Serialization.MasterData;
 using Garvivik.Client.Droid.Views;
 using Garvivik.Client.Infrastructures;
-using Garvivik.Client.Logics.Procedures.Common.Announcement;
-using Garvivik.Client.Logics.Procedures.Common.VersionControl;
+using static Garvivik.Client.Logics.Procedures.Common.Announcement;
+using static Garvivik.Client.Logics.Procedures.Common.VersionControl;
 using Garvivik.Client.Repositories;
 using Garvivik.Shared;
 using Garvivik.Shared.Linq;
@@ -73,9 +73,8 @@ namespace Garvivik.Client.Droid
         /// Keeps one backup of the database file per schema version. It is taken only the first
         /// time a given version is seen, and later starts with the same version skip it.
         /// </summary>
-        private static void SafeInitializeDatabaseAsync(in ulong schemaVersion, ref (string databasePath, GarvivikDatabase.Migrator migrator, HashSet<string> readOnlyTableNames) databaseContext)
+        private static void TryCreateLastVersionBackup(in ulong schemaVersion, [NotNull] FilePath sourcePath)
         {
-            FilePath sourcePath = databaseContext.databasePath;
             DestructiveFilePath latestBackupFile = GetSchemaLatestBackupFile(sourcePath, schemaVersion);
 
             // Only an existing file for this exact version counts as done, so a backup is taken
@@ -100,7 +99,7 @@ namespace Garvivik.Client.Droid
             {
                 // A failed copy is reported but not rethrown, so startup continues without a
                 // backup.
-                ProblemReport.Send(ProblemReportCategory.BackupFailed, $"スキーマバージョン {schemaVersion} の最終バックアップに失敗しました。", exception: ex);
+                ProblemReport.Send(ProblemReportCategory.DatabaseInitialization, $"スキーマバージョン {schemaVersion} の最終バックアップに失敗しました。", e: ex);
 
                 // Removes any partial copy; otherwise the Exists check on the next start would
                 // treat it as a finished backup.
@@ -133,7 +132,7 @@ namespace Garvivik.Client.Droid
         {
             public static ServerDirectiveAlertDialog Create(Context context, string title, string message)
             {
-                return Create<ServerDirectiveAlertDialog, Result>(title, message, context.GetString(Resource.String.generic_ok), isCancellable: true);
+                return Create<ServerDirectiveAlertDialog, Result>(title, message, context.GetString(Resource.String.generic_ok), cancelable: true);
             }
 
             public class Result : AnonymousResult { }
@@ -154,7 +153,7 @@ namespace Garvivik.Client.Droid
         {
             public static ServerDirectiveChangePasswordDialog Create(Context context, string title, string message)
             {
-                return Create<ServerDirectiveChangePasswordDialog, Result>(title, message, context.GetString(Resource.String.generic_to_setting), isCancellable: true);
+                return Create<ServerDirectiveChangePasswordDialog, Result>(title, message, context.GetString(Resource.String.generic_to_setting), cancelable: true);
             }
 
             public class Result : AnonymousResult { }
@@ -167,7 +166,7 @@ namespace Garvivik.Client.Droid
         {
             public static OkOnlyAnnouncementDialog Create(ShowAlert payload)
             {
-                return Create<OkOnlyAnnouncementDialog, Result>(new Parameters { PositiveButtonHref = payload.PositiveButtonHref }, payload.Title, payload.Body, payload.PositiveButtonText, isCancellable: true);
+                return Create<OkOnlyAnnouncementDialog, Result>(new Parameters { PositiveButtonHref = payload.PositiveButtonHref }, payload.Title, payload.Body, payload.PositiveButtonText, cancelable: true);
             }
             
             /// <summary>
@@ -235,7 +234,7 @@ namespace Garvivik.Client.Droid
             {
                 // The dialog is not cancellable, so the only way to dismiss it is the update
                 // button.
-                return Create<VersionControlForceUpdateDialog, Result>(url, title, message, context.GetString(Resource.String.version_control_update), isCancellable: false);
+                return Create<VersionControlForceUpdateDialog, Result>(url, title, message, context.GetString(Resource.String.version_control_update), cancelable: false);
             }
 
             public class Result : AnonymousResult { }

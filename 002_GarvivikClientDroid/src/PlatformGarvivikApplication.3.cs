@@ -8,7 +8,7 @@ using Garvivik.Client.Infrastructures.Tracking;
 using Garvivik.Client.Repositories;
 using Garvivik.Client.Repositories.Defaults;
 using Garvivik.Shared;
-using ProfilerSessionExtensions = Garvivik.Client.Diagnostics.ProfilerSessionExtensions;
+using ProfilerSessionExtensions = Garvivik.Client.ProfilerSessionExtensions;
 
 namespace Garvivik.Client.Droid
 {
@@ -117,7 +117,7 @@ namespace Garvivik.Client.Droid
                 DefaultDbRepositoryFactory repositoryFactory;
                 using (createSession?.Profile("CreateRepositoryFactory", ProfilerCategory.Logics))
                 {
-                    repositoryFactory = new DefaultDbRepositoryFactory(GetRepositorySettings(directories, preferences));
+                    repositoryFactory = new DefaultDbRepositoryFactory(GetRepositorySettings(directories, preferences), null);
                 }
 
                 PlatformVolatileStorage volatileStorage;
@@ -169,7 +169,7 @@ namespace Garvivik.Client.Droid
                                 // and skips the speculative open, so a database that fails here is
                                 // never retried ahead of time until something clears the flag.
                                 volatileStorage.Set(PlatformVolatileStorage.Key.RequireSafeDatabaseInitialization, true);
-                                ProblemReport.Send(ProblemReportCategory.DatabaseInitializationBelievedExecution, "データベース初期化の投機的実行に失敗しました", null, null, e);
+                                ProblemReport.Send(ProblemReportCategory.DatabaseInitialization, "データベース初期化の投機的実行に失敗しました", null, null, e);
                                 return null;
                             }
                         });

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Garvivik.Client.Diagnostics;
+using Garvivik.Client.Infrastructures;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views;
 using Garvivik.Client.Droid.Views.Infrastructures;
@@ -21,7 +22,7 @@ namespace Garvivik.Client.Droid;
 public partial class PlatformGarvivikApplication : GarvivikApplication
 {
     // ReSharper disable once MemberCanBeMadeStatic.Local
-    private async Task<StartupState> GetStartupStateTaskAsync()
+    private async Task<StartupState> GetStartupStateTaskAsync(InitialArgs args)
     {
         // The profiler session may be null. A null session is used for the calls below as it
         // stands, and the using disposes the child session once both steps are done.
@@ -49,7 +50,7 @@ public partial class PlatformGarvivikApplication : GarvivikApplication
             foreach (var subDirectory in directory.EnumerateDirectories("*"))
             {
                 var fullName = subDirectory.AsDestructive().FullName;
-                var relativePath = GetRelativePath(prefix, directory, fullName);
+                var relativePath = ConstructRelativePath(prefix, directory, fullName);
                 // Exclusion is tested on the relative path. A plain entry excludes any path that
                 // contains it as a substring, not only an exact match.
                 if (excludedPaths.Any(relativePath.Contains) ||
@@ -63,7 +64,7 @@ public partial class PlatformGarvivikApplication : GarvivikApplication
             foreach (var file in directory.EnumerateFiles("*"))
             {
                 var fullName = file.AsDestructive().FullName;
-                var relativePath = GetRelativePath(prefix, directory, fullName);
+                var relativePath = ConstructRelativePath(prefix, directory, fullName);
                 if (excludedPaths.Any(relativePath.Contains) ||
                     excludedPatterns.Any(x => x.IsMatch(relativePath)))
                     continue;
@@ -83,7 +84,7 @@ public partial class PlatformGarvivikApplication : GarvivikApplication
         // Delivery is delayed until some GarvivikActivityBase reports IsRunning as true, so
         // nothing is shown while the app is in the background. A directive that passed the gate is
         // dropped if the sequence completes without a running activity.
-        return ServerDirective.Observable
+        return GarvivikApiClient.ServerDirectiveReceived
             .Where(a =>
             {
                 lock (lockObject)
@@ -93,7 +94,7 @@ public partial class PlatformGarvivikApplication : GarvivikApplication
                     // queued. The gate reopens only in the finally block below.
                     if (gate != GateStatus.Open)
                         return false;
-                    gate = GateStatus.Shut;
+                    gate = GateStatus.Closed;
                     return true;
                 }
             })
@@ -160,7 +161,7 @@ public partial class PlatformGarvivikApplication : GarvivikApplication
                                                     .TransitIfPossible(mailHost);
                                             }));
                                         break;
-                                    case RequestChangeEmailAddressType.Prompt:
+                                    case RequestChangeEmailAddressType.Alert:
                                         // Returning here skips the rest of the delegate but still
                                         // runs the finally, so the gate reopens after the delay.
                                         if (CurrentActivity.Value is not GarvivikActivityBase emailActivity)
@@ -191,7 +192,7 @@ public partial class PlatformGarvivikApplication : GarvivikApplication
                                                     .TransitIfPossible(passwordHost);
                                             }));
                                         break;
-                                    case RequestChangePasswordType.Prompt:
+                                    case RequestChangePasswordType.Alert:
                                         if (CurrentActivity.Value is not GarvivikActivityBase passwordActivity)
                                             // NEVER... maybe
                                             return;

@@ -59,12 +59,28 @@ namespace Garvivik.Client.Droid
             }
         }
 
+        private async Task CheckVersionControlAsync()
+        {
+            VersionControl versionControl = await VersionControl.GetOrNullAsync(new VersionControlSettings());
+            if (versionControl == null)
+                return;
+
+            GarvivikActivityBase garvivikActivityBase = await CurrentActivity
+                .OfType<GarvivikActivityBase>()
+                .FirstAsync(x => x != null);
+            // A forced update gets the dialog that cannot be cancelled.
+            IGarvivikDialog garvivikDialog = versionControl.IsForceUpdate
+                ? VersionControlForceUpdateDialog.Create(garvivikActivityBase, versionControl.Title, versionControl.Message, versionControl.UrlToOpen)
+                : VersionControlSuggestUpdateDialog.Create(garvivikActivityBase, versionControl.Title, versionControl.Message, versionControl.UrlToOpen);
+            await garvivikDialog.ShowAsync(garvivikActivityBase);
+        }
+
         private async Task<StartupState> GetStartupStateCoreCoreAsync()
         {
             StartupState result;
             using (IProfilerSession session = InitializeProfilerSession?.CreateChildSession("GetStartupStateCoreAsync", ProfilerCategory.Logics))
             {
-                result = StartupState.ContinueProcess;
+                result = StartupState.Ok;
                 // An already launched app skips every check and continues.
                 if (IsLaunched)
                     return result;
@@ -89,12 +105,12 @@ namespace Garvivik.Client.Droid
                 session.Profile("HasError", () =>
                 {
                     if (InitializationError.HasError(Directories))
-                        result = StartupState.DatabaseInitializationError;
+                        result = StartupState.Error;
                 });
                 // A failure mark left by an earlier launch ends startup here, before the database
                 // is touched again, so a database that failed to open is not retried on every
                 // launch.
-                if (result == StartupState.DatabaseInitializationError)
+                if (result == StartupState.Error)
                 {
                     OnDatabaseInitializationError();
                     return result;
@@ -124,8 +140,8 @@ namespace Garvivik.Client.Droid
                     if (!flag)
                     {
                         result = OriginalDatabaseFiles.Exists
-                            ? StartupState.HasOriginalDatabase
-                            : StartupState.HasNoUser;
+                            ? StartupState.MigrationFromV3
+                            : StartupState.FirstRun;
                         // With no user, the state tells the caller whether older database files
                         // exist for migration or a fresh start is needed; either way the database
                         // is disabled.
@@ -133,7 +149,7 @@ namespace Garvivik.Client.Droid
                     }
                 }, null, false).ConfigureAwait(false);
 
-                if (result != StartupState.ContinueProcess)
+                if (result != StartupState.Ok)
                     return result;
 
                 // A null task means no speculative initialization was started, so it runs here. On
@@ -155,7 +171,7 @@ namespace Garvivik.Client.Droid
                         }
                         else
                         {
-                            result = StartupState.DatabaseInitializationError;
+                            result = StartupState.Error;
                         }
                     }, null, false);
                     // The log is flushed at once so the initialization outcome is kept even if the
@@ -163,7 +179,7 @@ namespace Garvivik.Client.Droid
                     Logger.FlushLog();
                 }
 
-                if (result == StartupState.DatabaseInitializationError)
+                if (result == StartupState.Error)
                 {
                     OnDatabaseInitializationError();
                     return result;
@@ -173,14 +189,14 @@ namespace Garvivik.Client.Droid
             }
         }
 
-        private async Task StartMainTabActivityAsync(
-            bool startStickyNotificationBar,
-            IProfilerSession session,
-            Intent prefetchedIntent,
+        public async Task ShowNormalRun(
             Context context,
+            bool startStickyNotificationBar,
             ActivityFlags flags,
-            Action postStartActivity,
-            bool requirePasscode)
+            bool requirePasscode,
+            Intent prefetchedIntent = null,
+            Action postStartActivity = null,
+            IProfilerSession session = null)
         {
             if (startStickyNotificationBar)
             {
@@ -193,7 +209,7 @@ namespace Garvivik.Client.Droid
             using (session?.Profile("StartActivity", ProfilerCategory.Logics))
             {
                 // Initial content args come from the launcher intent's "InitialContentArgs" extra.
-                // When it is missing, MainTab opens with ContentKind Nothing.
+                // When it is missing, MainTab opens with the first ContentKind.
                 IInitialContentFragmentArgs initialContentFragmentArgs = (_mainLauncherIntent?.HasExtra("InitialContentArgs") ?? false)
                     ? BundleSerializer.Get<IInitialContentFragmentArgs>(_mainLauncherIntent, "InitialContentArgs")
                     : null;
@@ -201,7 +217,7 @@ namespace Garvivik.Client.Droid
                 // to it.
                 Intent intent = prefetchedIntent ?? new MainTabActivity.Args
                 {
-                    InitialContentKind = initialContentFragmentArgs != null ? initialContentFragmentArgs.ContentKind : MainTabContentKind.Nothing,
+                    InitialContentKind = initialContentFragmentArgs != null ? initialContentFragmentArgs.ContentKind : default(MainTabContentKind),
                     InitialContentArgs = initialContentFragmentArgs
                 }.ToIntent(context);
                 intent.SetFlags(flags);
@@ -234,7 +250,7 @@ namespace Garvivik.Client.Droid
             {
                 overlayActivityArgsList.Add(new PasscodeActivity.Args
                 {
-                    Mode = PasscodeInput.InputMode.PasscodeOnly,
+                    Mode = PasscodeInput.InputMode.Verify,
                     ActivityFlags = ActivityFlags.NoAnimation
                 });
             }

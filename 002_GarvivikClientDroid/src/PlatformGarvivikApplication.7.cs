@@ -41,12 +41,12 @@ namespace Garvivik.Client.Droid
                 byte[] bytes;
                 // With no session, the profiling scope is null; a using block on null just skips
                 // disposal, so the read still runs.
-                using (session?.Profile($"MasterCache.{typeof(TResponse).Name}.ReadBytes", ProfilerCategory.Logics))
+                using (_initializeProfilerSession?.Profile($"MasterCache.{typeof(TResponse).Name}.ReadBytes", ProfilerCategory.Logics))
                 {
                     bytes = await fileName.ReadAllBytesAsync().ConfigureAwait(false);
                 }
 
-                using (session?.Profile($"MasterCache.{typeof(TResponse).Name}.Deserialize", ProfilerCategory.Logics))
+                using (_initializeProfilerSession?.Profile($"MasterCache.{typeof(TResponse).Name}.Deserialize", ProfilerCategory.Logics))
                 {
                     // The deserializer gets whatever bytes are on disk, including the empty array
                     // stored for null responses, so it must accept zero length.
@@ -56,8 +56,8 @@ namespace Garvivik.Client.Droid
         }
 
         /// <summary>
-        /// Fixed value: this platform class always reports the Android smartphone attribute.
+        /// Fixed value: this platform class always reports the normal (Android smartphone) attribute.
         /// </summary>
-        public static DeviceAttribute DeviceAttribute => DeviceAttribute.AndroidSmartphone;
+        public static DeviceAttribute DeviceAttribute => DeviceAttribute.Normal;
     }
 }

@@ -203,19 +203,19 @@ namespace Garvivik.Client.Droid
                     // Any state other than Success stops here with false, before user
                     // initialization, so InitializeUserAsync only runs against a successfully
                     // restarted application.
-                    if (startupState != GarvivikApplication.StartupState.Success)
+                    if (startupState != GarvivikApplication.StartupState.Ok)
                     {
                         return false;
                     }
 
-                    await session.ProfileAsync("InitializeUser", () => application.Initialization.InitializeUserAsync())
+                    await session.ProfileAsync("InitializeUser", () => application.Initialization.InitializeUserAsync(null))
                         .ConfigureAwait(false);
                     Logger.Info("ユーザーの初期化が終わりました。");
 
                     // Calendar initialization is started and not awaited here; only the
                     // waitForCalendarInitialize branch below blocks on its completion through
                     // CalendarInitialized.
-                    session.Profile("RunInitializeCalendar", () => application.Initialization.InitializeCalendar().Forget());
+                    session.Profile("RunInitializeCalendar", () => application.Initialization.InitializeCalendar(null).Forget());
                     // The platform initializer is fire-and-forget; its completion is only logged,
                     // and the ContinueWith runs whether that task succeeded or faulted.
                     session.Profile("RunPlatformInitializer", () =>

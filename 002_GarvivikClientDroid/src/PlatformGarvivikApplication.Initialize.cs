@@ -17,6 +17,7 @@ using Garvivik.Client.Droid.Notifications;
 using Garvivik.Client.Droid.Serialization;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views;
+using Garvivik.Client.Droid.Views.Calendar;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Infrastructures;
 using Garvivik.Client.Logics;
@@ -93,7 +94,7 @@ namespace Garvivik.Client.Droid
         public void TransitToPlanExpirationIfNeeded(Context context)
         {
             Logger.Info("プラン期限切れ状態のチェックを行います。");
-            string planExpiredState = PreferencesStorage.GetString(PreferencesKey.PlanExpiredState);
+            string planExpiredState = PreferencesStorage.GetPreviousPlanForExpirationGuidance()?.ToString();
             bool hasPlanExpiredState = !string.IsNullOrEmpty(planExpiredState);
             // Either a stored expired-state marker or the live plan status triggers the expiration
             // screen; the marker keeps the screen showing even before the plan status reports
@@ -162,20 +163,20 @@ namespace Garvivik.Client.Droid
 
         protected override async Task OnUserInitializedAsync()
         {
-            AfterUserInitializeAsync(() =>
+            SafeInitializeOnWorkThread(() =>
             {
                 _ = UserContext.PlanStatus;
             }).Forget();
 
             if (!((IGarvivikPackage)Theme.Current).IsBuiltin)
             {
-                AfterUserInitializeAsync(() =>
+                SafeInitializeOnWorkThread(() =>
                 {
                     _ = ((IGarvivikPackage)Theme.Current).Name;
                 }).Forget();
             }
 
-            AfterUserInitializeTaskAsync(async () =>
+            SafeInitializeOnWorkThread(async () =>
             {
                 await Initialization.CalendarInitialized.ConfigureAwait(false);
                 // The one-millisecond delay yields after calendar initialization so the adorner
@@ -354,7 +355,7 @@ namespace Garvivik.Client.Droid
                 Logger.Warn("DB を初期化しました; 以前の DB は '" + fileName + "' に移動されました");
             }
 
-            PreferencesStorage.Remove(PreferencesKey.AppCalendarSetting);
+            PreferencesStorage.Remove(PreferencesKey.DefaultCalendarSetId);
             PlatformVolatileStorage.Remove(PlatformVolatileStorage.Key.CurrentThemeId);
         }
 
@@ -385,7 +386,7 @@ namespace Garvivik.Client.Droid
                 // instead of crashing.
                 if (ex is ItemNotFoundException _)
                 {
-                    ProblemReport.Send(ProblemReportCategory.Subsystems, Logger.StringifyException(ex: ex));
+                    ProblemReport.Send(ProblemReportCategory.ItemNotFound, Logger.StringifyException(null, ex));
                     this.ShutdownAndRestart();
                     return;
                 }
@@ -442,7 +443,7 @@ namespace Garvivik.Client.Droid
 
         private void ReportError()
         {
-            Task.Run(() => this.CrashReportException()).Forget();
+            Task.Run(() => TryReportCrashesAsync()).Forget();
         }
 
         /// <summary>
@@ -476,7 +477,7 @@ namespace Garvivik.Client.Droid
             // A calendar setting is only stored once the user has customized it; in that case the
             // calendar items are built in the background so later steps can await
             // _calendarCreationTask.
-            bool isCalendarCustomized = (PreferencesStorage.GetInt64(PreferencesKey.AppCalendarSetting) != null);
+            bool isCalendarCustomized = (PreferencesStorage.GetInt64(PreferencesKey.DefaultCalendarSetId) != null);
             if (isCalendarCustomized)
             {
                 _calendarCreationTask = this.ProfileRunAsync(
@@ -549,7 +550,7 @@ namespace Garvivik.Client.Droid
                 else
                 {
                     ProblemReport.Send(
-                        ProblemReportCategory.Initialization,
+                        ProblemReportCategory.DatabaseInitialization,
                         "現在のデータベースファイルが存在しません。");
                 }
 
@@ -558,7 +559,7 @@ namespace Garvivik.Client.Droid
                 if (lastSchemaVersion != null && lastSchemaVersion.Value != repositoryFactory.RepositorySettings.SchemaVersion)
                 {
                     Logger.Info($"前回のスキーマバージョン {lastSchemaVersion.Value} の最終バックアップから復元し、再試行を試みます。");
-                    DestructiveFilePath lastSchemaVersionBackup = CreateLastVersioningDatabaseFilePath(databasePath, lastSchemaVersion.Value);
+                    DestructiveFilePath lastSchemaVersionBackup = GetSchemaLatestBackupFile(databasePath, lastSchemaVersion.Value);
 
                     if (lastSchemaVersionBackup.Exists())
                     {
@@ -571,14 +572,14 @@ namespace Garvivik.Client.Droid
                         }
                         catch (Exception ex)
                         {
-                            ProblemReport.Send(ProblemReportCategory.Initialization, "バックアップ DB を復元しての初期化再試行に失敗しました。", ex: ex);
+                            ProblemReport.Send(ProblemReportCategory.DatabaseInitialization, "バックアップ DB を復元しての初期化再試行に失敗しました。", e: ex);
                         }
 
                         var dbResult = await InitializeDatabaseFileAsync(repositoryFactory, "バックアップ DB を復元しての初期化再試行");
                         if (dbResult)
                         {
                             ProblemReport.Send(
-                                ProblemReportCategory.Initialization,
+                                ProblemReportCategory.DatabaseInitialization,
                                 $"前回のスキーマバージョン {lastSchemaVersion.Value} の最終バックアップから復元して成功しました。");
                             return true;
                         }
@@ -603,15 +604,15 @@ namespace Garvivik.Client.Droid
                     var loginResult = await ((PlatformUserCreation)CreateUserCreation()).LoginFromBackupAsync(authenticationProvider, false).ConfigureAwait(false);
                     if (loginResult.IsSucceeded)
                     {
-                        ProblemReport.Send(ProblemReportCategory.Initialization, "BackupStorage を利用した再ログインして成功しました。");
+                        ProblemReport.Send(ProblemReportCategory.DatabaseInitialization, "BackupStorage を利用した再ログインして成功しました。");
                         return true;
                     }
 
-                    ProblemReport.Send(ProblemReportCategory.Initialization, "BackupStorage を利用した再ログインに失敗しました。", ex: loginResult.Exception);
+                    ProblemReport.Send(ProblemReportCategory.DatabaseInitialization, "BackupStorage を利用した再ログインに失敗しました。", e: loginResult.Exception);
                 }
                 else
                 {
-                    ProblemReport.Send(ProblemReportCategory.Initialization, "BackupStorage に認証情報が存在しませんでした。");
+                    ProblemReport.Send(ProblemReportCategory.DatabaseInitialization, "BackupStorage に認証情報が存在しませんでした。");
                 }
 
                 return false;
@@ -619,11 +620,36 @@ namespace Garvivik.Client.Droid
             catch (Exception ex)
             {
                 ProblemReport.Send(
-                    ProblemReportCategory.Initialization,
+                    ProblemReportCategory.DatabaseInitialization,
                     "データベースの初期化中に例外が発生しました。",
-                    ex: ex);
+                    e: ex);
                 return false;
             }
+        }
+
+        /// <summary>
+        /// Opens the database file through a user context repository and reads its first user;
+        /// a failure is reported under the given label and gives false.
+        /// </summary>
+        private static Task<bool> InitializeDatabaseFileAsync(DefaultDbRepositoryFactory repositoryFactory, string label)
+        {
+            return Task.Run(() =>
+            {
+                try
+                {
+                    using (var repository = (IUserContextRepository)repositoryFactory.CreateDbRepository(typeof(IUserContextRepository)))
+                    {
+                        repository.GetFirstUserOrNull();
+                    }
+
+                    return true;
+                }
+                catch (Exception ex)
+                {
+                    ProblemReport.Send(ProblemReportCategory.DatabaseInitialization, $"{label}に失敗しました。", e: ex);
+                    return false;
+                }
+            });
         }
 
         private static readonly Dictionary<string, ApplicationUpdater.Operation> _updateOperations =

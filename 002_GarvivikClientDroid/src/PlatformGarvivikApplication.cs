@@ -2,8 +2,6 @@ using System;
 using System.Buffers;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Diagnostics;
-using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -23,11 +21,7 @@ using Firebase.Perf;
 using Java.IO;
 using JetBrains.Annotations;
 using Garvivik.Client.Data.Repositories;
-using Garvivik.Client.Data.SqLite;
-using Garvivik.Client.Data.SqLite.Model;
 using Garvivik.Client.Diagnostics;
-using Garvivik.Client.Droid.AdGeneration;
-using Garvivik.Client.Droid.AmazonPublisherServices;
 using Garvivik.Client.Droid.Billing;
 using Garvivik.Client.Droid.Geography;
 using Garvivik.Client.Droid.Infrastructures;
@@ -43,28 +37,18 @@ using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Infrastructures;
 using Garvivik.Client.Infrastructures.Tracking;
 using Garvivik.Client.Logics;
-using Garvivik.Client.Logics.Domains.Archive.ArchiveStamp;
-using Garvivik.Client.Logics.Domains.Archive.ArchiveStampSet;
 using Garvivik.Client.Logics.Domains.Calendar;
-using Garvivik.Client.Logics.Domains.Messenger.StampMarket;
 using Garvivik.Client.Logics.Domains.Theme;
-using Garvivik.Client.Logics.Domains.User;
 using Garvivik.Client.Logics.Procedures;
 using Garvivik.Client.Logics.Procedures.Introduction;
-using Garvivik.Client.Logics.Procedures.Shop;
-using Garvivik.Client.Logics.Procedures.Standard;
 using Garvivik.Client.Logics.Procedures.User;
-using Garvivik.Client.Logics.Procedures.WebContent;
 using Garvivik.Client.Notifications;
 using Garvivik.Client.Packaging;
 using Garvivik.Client.Reactive;
 using Garvivik.Client.Repositories;
 using Garvivik.Client.Repositories.Defaults;
-using Garvivik.Client.Service;
-using Garvivik.Client.User;
 using Garvivik.Shared;
 using Garvivik.Shared.Disposables;
-using Garvivik.Shared.Geography;
 using Garvivik.Shared.Linq;
 using Mio;
 using Nito.AsyncEx;
@@ -123,6 +107,8 @@ namespace Garvivik.Client.Droid
 		protected override StartupPerformanceTracer StartupPerformanceTracer => _startupPerformanceTracer ?? (_startupPerformanceTracer = new FirebaseStartupPerformanceTracer());
 
 		static Task<PlatformGarvivikApplication>? _creationTask;
+
+		const string __TAG = nameof(PlatformGarvivikApplication);
 
 		public override AppVersion Version
 		{
@@ -204,7 +190,7 @@ namespace Garvivik.Client.Droid
 					{
 						// Unobserved task exceptions are only logged as warnings; if the event
 						// carries no exception, a placeholder is logged instead.
-						Logger.Warn(e.Exception?.Flatten() ?? new NullReferenceException(), "Task 内で発生した未監視の例外が検出されました。");
+						Logger.Warn(Logger.StringifyException("Task 内で発生した未監視の例外が検出されました。", e.Exception?.Flatten() ?? (Exception)new NullReferenceException()));
 					}
 
 					TaskScheduler.UnobservedTaskException += TaskScheduler_UnobservedTaskException;
@@ -267,45 +253,7 @@ namespace Garvivik.Client.Droid
 					Android.Util.Log.Info(__TAG, "Init Logging");
 					Logger.Info("アプリケーション ライフサイクルにおける初回起動試行です。");
 
-					Android.Util.Log.Info(__TAG, "Init ClientObjectId");
-					ClientObjectId.Initialize();
-					Logger.Info("ClientObjectId の初期化が完了しました。");
-
-					Android.Util.Log.Info(__TAG, "Create Directories");
-					var directories = CreateGarvivikDirectories(context!);
-
-					Android.Util.Log.Info(__TAG, "Create PreferenceStorage");
-					var preferencesStorage = new PlatformPreferencesStorage(context!);
-
-					Android.Util.Log.Info(__TAG, "Create VolatileStorage");
-					var volatileStorage = new PlatformVolatileStorage(context!);
-
-					Android.Util.Log.Info(__TAG, "CreateGarvivikDirectories");
-					var directoriesCreationTask = Task.Run(() => directories.EnsureCreated());
-
-					Android.Util.Log.Info(__TAG, "Setting Values");
-					var initialArgs = new InitialArgs(
-						directories,
-						CreateMasterCacheOperator(directories, null),
-						preferencesStorage,
-						volatileStorage,
-						new DefaultDbRepositoryFactory(GetRepositorySettings(directories, preferencesStorage)),
-						initializeProfilerSession,
-						clientObjectIdInitializationTask: Task.Run(() =>
-						{
-							ClientObjectId.Initialize();
-							Logger.Info("ClientObjectId の初期化が完了しました。");
-						}),
-						directoriesCreationTask,
-						analyticsTrackerTask: Task.Run(() =>
-						{
-							return new FirebaseAnalyticsTracker(context!);
-						}),
-						metricsCollectorTask: Task.Run<IMetricsCollector>(() => new JsonFileMetricsCollector(directories.Root.ChildFile(WeChatShared.GarvivikMetricsRecordFileName)))
-					);
-
-					var app = new PlatformGarvivikApplication(initializeProfilerSession);
-					InitializeApplication(app, initialArgs);
+					var app = await CreateForAndroidApplicationAsync(initializeProfilerSession, context!, masterLoadPreparationTask).ConfigureAwait(false);
 					// Replaces the running task with a completed one, so later callers, including
 					// CreateForWorker, get the instance without waiting on the startup task again.
 					_creationTask = Task.FromResult(app);
@@ -329,34 +277,7 @@ namespace Garvivik.Client.Droid
 				// profiler session, because no UI startup has begun.
 				if (_creationTask == null)
 				{
-					var directories = CreateGarvivikDirectories(context!);
-					var preferencesStorage = new PlatformPreferencesStorage(context!);
-					var volatileStorage = new PlatformVolatileStorage(context!);
-					var repositoryFactory = new DefaultDbRepositoryFactory(GetRepositorySettings(directories, preferencesStorage));
-					var directoriesCreationTask = Task.Run(() => directories.EnsureCreated());
-
-					var initialArgs = new InitialArgs(
-						directories,
-						CreateMasterCacheOperator(directories, null),
-						preferencesStorage,
-						volatileStorage,
-						repositoryFactory,
-						initializeProfilerSession: null,
-						clientObjectIdInitializationTask: Task.Run(() =>
-						{
-							ClientObjectId.Initialize();
-							Logger.Info("ClientObjectId の初期化が完了しました。");
-						}),
-						directoriesCreationTask: directoriesCreationTask,
-						analyticsTrackerTask: Task.Run(() =>
-						{
-							return new FirebaseAnalyticsTracker(context!);
-						}),
-						metricsCollectorTask: Task.Run<IMetricsCollector>(() => new JsonFileMetricsCollector(directories.Root.ChildFile(WeChatShared.GarvivikMetricsRecordFileName)))
-					);
-
-					var app = new PlatformGarvivikApplication(null);
-					InitializeApplication(app, initialArgs);
+					var app = CreateForAndroidApplicationAsync(null, context!, Task.CompletedTask).GetAwaiter().GetResult();
 					_creationTask = Task.FromResult(app);
 					return app;
 				}
@@ -415,7 +336,7 @@ namespace Garvivik.Client.Droid
 
 			using (session?.Profile("RunGetStartupState", ProfilerCategory.Logics))
 			{
-				application._startupStateTask = Task.Run(async () => await GetStartupState(application));
+				application._startupStateTask = Task.Run(async () => await application.GetStartupStateTaskAsync(args));
 			}
 
 			session.Profile("ProblemReport", () =>
@@ -433,6 +354,27 @@ namespace Garvivik.Client.Droid
 						return result.ToString();
 					});
 				});
+		}
+
+		/// <summary>
+		/// The preparation step the start-up waits for: object ids, directories and the repository
+		/// build finish first, then the built-in packages load and the time zone receiver is
+		/// registered. The master update task is the load of the (preloaded) master cache.
+		/// </summary>
+		static async Task InitializeOncePreparation([NotNull] PlatformGarvivikApplication application, [NotNull] InitialArgs args, [NotNull] Task repositoryInitializationTask)
+		{
+			using var session = application.InitializeProfilerSession?.CreateChildSession("InitializeOncePreparation", ProfilerCategory.Logics);
+			if (args.ObjectIdInitializationTask != null)
+				await session.ProfileAsync("WaitForObjectIdInitialization", () => args.ObjectIdInitializationTask).ConfigureAwait(false);
+			await session.ProfileAsync("WaitForEnsureDirectoriesCreated", () => args.EnsureDirectoriesCreatedTask).ConfigureAwait(false);
+			await session.ProfileAsync("WaitForRepositoryInitialize", () => repositoryInitializationTask).ConfigureAwait(false);
+			application._masterUpdateTask = args.MasterCacheOperator.LoadCacheOrNullAsync();
+			session.Profile("InitializePackageManager", () => application.InitializePackageManager());
+			session.Profile("RegisterTimeZoneUpdater", () =>
+			{
+				application._timeZoneUpdater = new TimeZoneUpdater(application);
+				Application.Context.RegisterReceiver(application._timeZoneUpdater, new IntentFilter(Intent.ActionTimezoneChanged));
+			});
 		}
 
 		void InitializePackageManager()
@@ -483,7 +425,7 @@ namespace Garvivik.Client.Droid
 			{
 				var paths = context.Assets?.List("BuiltinPackages") ?? Array.Empty<string>();
 				ProblemReport.Send(
-					ProblemReportCategory.ClientUnexpected,
+					ProblemReportCategory.ThemePackage,
 					"ビルトイン着せかえの中にデフォルト着せかえが見つかりませんでした。 Paths: " + paths.JoinString(", "));
 			}
 		}
@@ -497,15 +439,15 @@ namespace Garvivik.Client.Droid
 		}
 
 		/// <summary>
-		/// True only when the plan includes SmartTrial among its assigned services.
+		/// True only when the plan includes SmartPassDevice among its assigned services.
 		/// </summary>
-		public bool IsSmartPass() => base.UserContext.PlanStatus.AssignedServices.HasFlag(PlanAssignedService.SmartTrial);
+		public bool IsSmartPass() => base.UserContext.PlanStatus.AssignedServices.HasFlag(PlanAssignedService.SmartPassDevice);
 		/// <summary>
-		/// GetDeviceAttribute always returns Phone, so this always returns false.
+		/// GetDeviceAttribute always returns Normal, so this always returns false.
 		/// </summary>
-		public bool IsAppPass() => GetDeviceAttribute() == DeviceAttribute.Tablet;
+		public bool IsAppPass() => GetDeviceAttribute() == DeviceAttribute.AppPass;
 
-		public DeviceAttribute GetDeviceAttribute() => DeviceAttribute.Phone;
+		public DeviceAttribute GetDeviceAttribute() => DeviceAttribute.Normal;
 
 		protected override void CleanForLogoutCore()
 		{
@@ -558,7 +500,23 @@ namespace Garvivik.Client.Droid
 			_antiMultiOperation = new AntiMultiOperation();
 		}
 
-		protected override IEnumerable<(string Name, string FilePath)> CreateApplicationDataArchiveForReportCore()
+		// MEMO: もしこの動作でトラブルが出るようならホワイトリスト方式に変更する
+		static readonly string[] excludedPaths = new[]
+		{
+			"Caches/Attachments",
+			"Caches/Packages",
+			"Caches/Stamps",
+			"Caches/StampSets"
+		};
+
+		static readonly HashSet<Regex> excludedPatterns = new HashSet<Regex>
+		{
+			new Regex(@".+\.realm\.note$", RegexOptions.Compiled),
+			new Regex(@".+\.realm\.management$", RegexOptions.Compiled),
+			new Regex(@".+\.(mp4|png|jpg)$", RegexOptions.Compiled | RegexOptions.IgnoreCase),
+		};
+
+		protected override IEnumerable<(string physicalPath, string logicalPath)> CreateApplicationDataArchiveForReportCore()
 		{
 			// ApplicationInfo.DataDir is the app's data root; its databases and shared_prefs
 			// folders sit outside FilesDir, so they are added here by hand.
@@ -574,26 +532,11 @@ namespace Garvivik.Client.Droid
 				}
 				.Where(x => x.Item2.Exists());
 
-			// MEMO: もしこの動作でトラブルが出るようならホワイトリスト方式に変更する
-			var excludedPaths = new[]
-			{
-				"Caches/Attachments",
-				"Caches/Packages",
-				"Caches/Stamps",
-				"Caches/StampSets"
-			};
-
-			var excludedPatterns = new HashSet<Regex>
-			{
-				new Regex(@".+\.realm\.note$", RegexOptions.Compiled),
-				new Regex(@".+\.realm\.management$", RegexOptions.Compiled),
-				new Regex(@".+\.(mp4|png|jpg)$", RegexOptions.Compiled | RegexOptions.IgnoreCase),
-			};
-
 			foreach (var entry in
 				from x in paths
-				from y in Zip.Compress(x.Item2, isTarget: p => p.Name.NotIn(@"prefs-device-protected.xml"))
-				select (Name: Path.Combine(x.Item1, y.RelativePath), FilePath: y.LocalFile.FullPath))
+				from y in GetFileRelativePath(x.Item1, x.Item2)
+				where Path.GetFileName(y.Source) != @"prefs-device-protected.xml"
+				select (y.Source, y.RelativePath))
 			{
 				yield return entry;
 			}
@@ -661,107 +604,6 @@ namespace Garvivik.Client.Droid
 
 		public PlatformOnboarding CreatePlatformOnboarding() => new PlatformOnboarding();
 
-		void SetupApiClient()
-		{
-			object lockObject = new object();
-			GateStatus gate = GateStatus.Open;
-
-			GarvivikApiClient.ServerDirectiveReceived
-				.Where(x => x.HasUserInteraction && PlatformGarvivikApplication.Current.IsLaunched)
-				.Where(x => gate == GateStatus.Open || x.Type == ServerDirectiveType.UserStatusUpdated)
-				.SelectMany(x =>
-				{
-					var t = new TaskCompletionSource<ServerDirective>();
-
-					goTask();
-
-					// async void runs the update at once and reports its outcome only through the
-					// TaskCompletionSource, so exceptions are captured in the catch rather than
-					// lost.
-					async void goTask()
-					{
-						try
-						{
-							gate = GateStatus.GateClosed;
-
-							var updated = false;
-							switch (x.Type)
-							{
-								case ServerDirectiveType.InformationUpdated:
-									Logger.Debug(() => "サーバーから更新指示(information)を受け取りました。");
-									var ruleUpdated = await Client.Instance.Information.UpdateRule(NullLoadingIndicator.Instance).ConfigureAwait(false);
-									var messageUpdated = await Client.Instance.Information.UpdateMessage(NullLoadingIndicator.Instance).ConfigureAwait(false);
-
-									updated = ruleUpdated && messageUpdated;
-									break;
-								case ServerDirectiveType.UserAccountUpdated:
-									updated = await Client.Instance.User.UpdateUserAccount(NullLoadingIndicator.Instance, x.UserId!.Value).ConfigureAwait(false);
-									break;
-								case ServerDirectiveType.UserFamilyPassStatusUpdated:
-									updated = await Client.Instance.User.UpdateUserFamilyPassStatus(NullLoadingIndicator.Instance, x.UserId!.Value).ConfigureAwait(false);
-									break;
-								case ServerDirectiveType.UserStatusUpdated:
-									updated = await Client.Instance.User.UpdateUserStatus(NullLoadingIndicator.Instance).ConfigureAwait(false);
-									break;
-								case ServerDirectiveType.UserIconUpdated:
-									updated = await Client.Instance.User.UpdateUserIcon(NullLoadingIndicator.Instance, x.UserId!.Value, x.Timestamp).ConfigureAwait(false);
-									break;
-								case ServerDirectiveType.WebContentStatusUpdated:
-									updated = await Client.Instance.WebContent.UpdateWebContentStatus().ConfigureAwait(false);
-									break;
-								case ServerDirectiveType.WebContentUpdated:
-									updated = await Client.Instance.WebContent.UpdateWebContent(x.ContentId!.Value.ContentType).ConfigureAwait(false);
-									break;
-								case ServerDirectiveType.WebContentStyleUpdated:
-									updated = await Client.Instance.WebContent.UpdateWebContentStyle().ConfigureAwait(false);
-									break;
-								case ServerDirectiveType.WebContentScheduleUpdated:
-									updated = await Client.Instance.WebContent.UpdateWebContentSchedule().ConfigureAwait(false);
-									break;
-								case ServerDirectiveType.MarketItemUpdated:
-									updated = await Client.Instance.Shop.UpdateMarketItem(x.StampPackCode!).ConfigureAwait(false);
-									break;
-								case ServerDirectiveType.MarketSaleUpdated:
-									updated = await Client.Instance.Shop.UpdateMarketSale().ConfigureAwait(false);
-									break;
-								default:
-									// An unknown directive type faults this directive's task; the
-									// gate still reopens in finally.
-									throw new NotSupportedException();
-							}
-
-							if (updated)
-							{
-								t.TrySetResult(x);
-							}
-							else
-							{
-								// A false result cancels the inner task, so that directive
-								// produces no log entry below.
-								t.TrySetCanceled();
-							}
-						}
-						catch (Exception ex)
-						{
-							t.TrySetException(ex);
-						}
-						finally
-						{
-							// The gate always reopens, even after a failure, so one bad directive
-							// never blocks later ones.
-							gate = GateStatus.Open;
-						}
-					}
-
-					return Observable.FromAsync(() => t.Task);
-				})
-				.Subscribe(x =>
-				{
-					Logger.Info(() => "サーバーから指示があったデータを更新しました。 (Type: " + x.Type + " UserId: " + x.UserId + ") (ContentId: " + x.ContentId + ") (StampPackCode: " + x.StampPackCode + ")");
-				})
-				.AddTo(LifetimeDisposable);
-		}
-
 		#region Lifecycle
 
 		protected override void Dispose(bool disposing)
@@ -808,7 +650,7 @@ namespace Garvivik.Client.Droid
 			var step = PlatformOnboardingSteps.None;
 
 			// A missing stored value gives null, so no case matches and the steps stay None.
-			var saveStep = (OnboardingStep?)Current.PreferencesStorage.GetInt32(Garvivik.Client.Infrastructures.PreferencesStorage.Key.OnboardingStep);
+			var saveStep = (OnboardingStep?)Current.PreferencesStorage.GetInt32(Garvivik.Client.Infrastructures.PreferencesStorage.Key.OnboardingCurrentStep);
 			switch (saveStep)
 			{
 				case OnboardingStep.UiGuidedTour:

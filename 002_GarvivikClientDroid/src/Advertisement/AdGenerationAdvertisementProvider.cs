@@ -77,7 +77,7 @@ namespace Garvivik.Client.Droid.Advertisement
                                 // No-fill and internal errors are common and only logged; other
                                 // codes are reported.
                                 if (x.Code != AdError.ErrorCode.NoFill && x.Code != AdError.ErrorCode.InternalError)
-                                    ProblemReport.Send(ProblemReportCategory.General, $"DTBAdCallback.Failed: Code={x.Code} Message={x.Message}");
+                                    ProblemReport.Send(ProblemReportCategory.ShowAdvertisement, $"DTBAdCallback.Failed: Code={x.Code} Message={x.Message}");
                             })
                         .AddTo(_disposables);
 
@@ -91,7 +91,7 @@ namespace Garvivik.Client.Droid.Advertisement
                 Logger.Error(ex);
 
                 RaiseStatusChanged(ProviderState.Failed);
-                ProblemReport.Send(ProblemReportCategory.General, "BeginLoadAdvertisement に失敗", null, null, ex);
+                ProblemReport.Send(ProblemReportCategory.ShowAdvertisement, "BeginLoadAdvertisement に失敗", null, null, ex);
             }
         }
 
@@ -257,13 +257,13 @@ namespace Garvivik.Client.Droid.Advertisement
                                       _parent._adg?.Start();
 
                                       if (x != ADGConsts.ADGErrorCode.CommunicationError)
-                                          ProblemReport.Send(ProblemReportCategory.General, $"ADGListener.FailedToReceiveAd: ErrorCode={x}");
+                                          ProblemReport.Send(ProblemReportCategory.ShowAdvertisement, $"ADGListener.FailedToReceiveAd: ErrorCode={x}");
                                   }
                                   catch (Exception ex)
                                   {
                                       Logger.Error(ex);
                                       _parent.RaiseStatusChanged(ProviderState.Failed);
-                                      ProblemReport.Send(ProblemReportCategory.General, $"ADGListener.FailedToReceiveAd: ErrorCode={x}; failed to restart.", null,
+                                      ProblemReport.Send(ProblemReportCategory.ShowAdvertisement, $"ADGListener.FailedToReceiveAd: ErrorCode={x}; failed to restart.", null,
                                                          null, ex);
                                   }
                               })
@@ -289,7 +289,7 @@ namespace Garvivik.Client.Droid.Advertisement
                     Logger.Error(ex);
 
                     _parent.RaiseStatusChanged(ProviderState.Failed);
-                    ProblemReport.Send(ProblemReportCategory.General, "Failed to RenderAd.", null, null, ex);
+                    ProblemReport.Send(ProblemReportCategory.ShowAdvertisement, "Failed to RenderAd.", null, null, ex);
                 }
             }
         }

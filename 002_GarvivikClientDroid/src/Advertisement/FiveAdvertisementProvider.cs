@@ -188,7 +188,7 @@ namespace Garvivik.Client.Droid.Advertisement
                     // Failed makes the service try the next queued provider, and the house banner
                     // is last in that queue.
                     _parent.RaiseStatusChanged(ProviderState.Failed);
-                    Diagnostics.ProblemReport.Send(Shared.ProblemReportCategory.Advertisement, "Failed to RenderAd",
+                    Garvivik.Client.Diagnostics.ProblemReport.Send(Shared.ProblemReportCategory.ShowAdvertisement, "Failed to RenderAd",
                         null, null, ex);
                 }
             }

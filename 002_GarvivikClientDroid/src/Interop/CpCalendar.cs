@@ -281,7 +281,7 @@ namespace Garvivik.Client.Droid.Interop {
 
                 // The failure is both logged and reported, yet the caller still gets the fallback,
                 // so reads never throw ObjectDisposedException.
-                ProblemReport.Send(ProblemReportCategory.CpCalendarGetFailed, message);
+                ProblemReport.Send(ProblemReportCategory.AndroidExternalCalendar, message);
                 return fallbackValue;
             }
         }

@@ -540,7 +540,7 @@ namespace Garvivik.Client.Droid.Interop {
                 var message = $"{nameof(CpEvent)} に対して {key} の取得に失敗しました。ContainsKey: {containsKey}, AccountName: {accountName}, AccountType: {accountType}, OwnerAccount: {ownerAccount}";
                 message = Logger.StringifyException(message, e);
 
-                ProblemReport.Send(ProblemReportCategory.CpCalendarGetFailed, message);
+                ProblemReport.Send(ProblemReportCategory.AndroidExternalCalendar, message);
                 return fallbackValue;
             }
         }

@@ -123,7 +123,7 @@ namespace Garvivik.Client.Droid.Interop {
                 var message = $"{nameof(CpInstance)} に対して {key} の取得に失敗しました。ContainsKey: {containsKey}, ID: {id}, EventId: {eventId}, OwnerAccount: {ownerAccount}";
                 message = Logger.StringifyException(message, e);
 
-                ProblemReport.Send(ProblemReportCategory.CpCalendarGetFailed, message);
+                ProblemReport.Send(ProblemReportCategory.AndroidExternalCalendar, message);
                 return fallbackValue;
             }
         }

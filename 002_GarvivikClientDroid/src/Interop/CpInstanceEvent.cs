@@ -157,7 +157,7 @@ namespace Garvivik.Client.Droid.Interop
                     message = Logger.StringifyException(message, exception);
                 }
 
-                Garvivik.Client.Diagnostics.ProblemReport.Send(ProblemReportCategory.CPException, message, null, null, null);
+                Garvivik.Client.Diagnostics.ProblemReport.Send(ProblemReportCategory.AndroidExternalCalendar, message, null, null, null);
             }
         }
     }

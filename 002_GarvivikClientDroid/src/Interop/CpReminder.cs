@@ -160,7 +160,7 @@ namespace Garvivik.Client.Droid.Interop
                 var text = $"{nameof(CpReminder)} に対して {key} の取得に失敗しました。ContainsKey: {containsKey}, ID: {id}, EventId: {eventId}";
                 text = Logger.StringifyException(text, exception);
 
-                ProblemReport.Send(ProblemReportCategory.CalendarDataAccessOuterException, text);
+                ProblemReport.Send(ProblemReportCategory.AndroidExternalCalendar, text);
 
                 return fallbackValue;
             }

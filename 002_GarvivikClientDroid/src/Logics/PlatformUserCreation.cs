@@ -146,7 +146,7 @@ namespace Garvivik.Client.Droid.Logics
 
                 var authentication = oldAuthenticationProvider.GetUserAuthentication();
                 ProblemReport.Send(
-                    ProblemReportCategory.BackupLoginFailure,
+                    ProblemReportCategory.LoginFromAndroidBackup,
                     $"バックアップ情報からのログインに失敗。 OldUserClientId: {authentication.UserClientId}, NewUserClientId: {newAuthenticationProvider?.GetUserAuthentication().UserClientId}",
                     authentication.UserId,
                     authentication.UserClientId,

@@ -25,7 +25,7 @@ namespace Garvivik.Client.Droid.Interop.Platform {
                 // state a problem report is sent and the call returns a network error.
                 if (!current.CurrentStatus.HasBenefit()) {
                     ProblemReport.Send(
-                        ProblemReportCategory.Client,
+                        ProblemReportCategory.SmartPass,
                         $"サーバー上の会員状態が {current.CurrentStatus} の状態でスマートパスの有効化処理が呼びだされました。");
                     return LogicResult.Failure(GarvivikResources.Messages.NetworkError);
                 }
@@ -37,7 +37,7 @@ namespace Garvivik.Client.Droid.Interop.Platform {
 
                 return LogicResult.Success();
             } catch (Exception ex) {
-                ProblemReport.Send(ProblemReportCategory.Client, Logger.StringifyException("スマートパス有効化処理に失敗しました。", ex));
+                ProblemReport.Send(ProblemReportCategory.SmartPass, Logger.StringifyException("スマートパス有効化処理に失敗しました。", ex));
                 return LogicResult.Failure(GarvivikResources.Messages.NetworkError).WithException(ex);
             }
         }
@@ -50,7 +50,7 @@ namespace Garvivik.Client.Droid.Interop.Platform {
 
                 return LogicResult.Success();
             } catch (Exception ex) {
-                ProblemReport.Send(ProblemReportCategory.Client, Logger.StringifyException("スマートパス連携解除処理に失敗しました。", ex));
+                ProblemReport.Send(ProblemReportCategory.SmartPass, Logger.StringifyException("スマートパス連携解除処理に失敗しました。", ex));
                 return LogicResult.Failure(GarvivikResources.Messages.NetworkError).WithException(ex);
             }
         }
