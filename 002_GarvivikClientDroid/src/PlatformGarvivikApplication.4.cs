@@ -12,6 +12,7 @@ using Garvivik.Client.Logics;
 using Garvivik.Client.Notifications;
 using Garvivik.Client.Reactive;
 using Garvivik.Shared;
+using Garvivik.Shared.Disposables;
 using Mio;
 using Mio.Destructive;
 
@@ -240,6 +241,6 @@ public partial class PlatformGarvivikApplication : GarvivikApplication
                             gate = GateStatus.Open;
                     }
                 }, true).Forget())
-                .AddTo(this);
+                .AddTo(LifetimeDisposable);
     }
 }

@@ -15,9 +15,9 @@ namespace Garvivik.Client.Droid.Advertisement
         private static readonly Dictionary<AdType, Func<Context, AdvertisementProvider>> _generators =
             new Dictionary<AdType, Func<Context, AdvertisementProvider>>
             {
-                {AdType.PremiumPlan, _ => new PremiumPlanAdvertisementProvider()},
+                {AdType.Fallback, _ => new PremiumPlanAdvertisementProvider()},
                 {AdType.AdGeneration, ctx => new AdGenerationAdvertisementProvider(ctx)},
-                {AdType.FiveAd, _ => new FiveAdvertisementProvider()},
+                {AdType.Five, _ => new FiveAdvertisementProvider()},
             };
 
         [NotNull]
@@ -72,7 +72,7 @@ namespace Garvivik.Client.Droid.Advertisement
 
             // The house ad is always added last, even if it was already picked by ratio, so the
             // list is never empty.
-            var houseAd = CreateProvider(AdType.PremiumPlan, context);
+            var houseAd = CreateProvider(AdType.Fallback, context);
             if (houseAd != null)
             {
                 providers.Add(houseAd);
@@ -90,7 +90,7 @@ namespace Garvivik.Client.Droid.Advertisement
             }
 
             // フォールバック処理
-            return _generators[AdType.PremiumPlan](context);
+            return _generators[AdType.Fallback](context);
         }
     }
 }

@@ -81,7 +81,7 @@ namespace Garvivik.Client.Droid.Attachment
 
             var filePath = await GarvivikApplication.Current.AttachmentFileOperator.GetOrDownloadAsync(
                 AttachmentFileId,
-                DownloadingAttachmentFileType.FullSize);
+                DownloadingAttachmentFileType.LargeImage);
             if (filePath == null)
             {
                 return null;
@@ -115,7 +115,7 @@ namespace Garvivik.Client.Droid.Attachment
             {
                 var sourceFilePath = await GarvivikApplication.Current.AttachmentFileOperator.GetOrDownloadAsync(
                     AttachmentFileId,
-                    DownloadingAttachmentFileType.FullSize);
+                    DownloadingAttachmentFileType.LargeImage);
                 System.Diagnostics.Debug.Assert(sourceFilePath != null);
 
                 var additionalFilePath = GarvivikApplication.Current.AttachmentFileOperator.Clone(sourceFilePath);
@@ -140,7 +140,7 @@ namespace Garvivik.Client.Droid.Attachment
 
             return GarvivikApplication.Current.AttachmentFileOperator.GetOrDownloadAsync(
                 AttachmentFileId,
-                DownloadingAttachmentFileType.FullSize);
+                DownloadingAttachmentFileType.LargeImage);
         }
 
         #region 等値性の実装

@@ -69,7 +69,7 @@ namespace Garvivik.Client.Droid.Attachment
 
             var filePath = await GarvivikApplication.Current.AttachmentFileOperator.GetOrDownloadAsync(
                 AttachmentFileId,
-                DownloadingAttachmentFileType.FullSize);
+                DownloadingAttachmentFileType.LargeImage);
             if (filePath == null)
             {
                 return null;
@@ -118,7 +118,7 @@ namespace Garvivik.Client.Droid.Attachment
 
             return GarvivikApplication.Current.AttachmentFileOperator.GetOrDownloadAsync(
                 AttachmentFileId,
-                DownloadingAttachmentFileType.FullSize);
+                DownloadingAttachmentFileType.LargeImage);
         }
 
         #region 等値性の実装

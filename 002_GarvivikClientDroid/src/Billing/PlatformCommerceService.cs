@@ -247,7 +247,7 @@ namespace Garvivik.Client.Droid.Billing
                         ReceiptSignatures = purchases
                             .Select(x => x.Signature)
                             .ToArray(),
-                        Reason = RestorePurchasesReason.BackClosed
+                        Reason = RestorePurchasesReason.HandledByUnfinishedPurchases
                     });
 
                 return new RestorationResponseSet

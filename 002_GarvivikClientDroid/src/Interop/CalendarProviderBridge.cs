@@ -45,8 +45,8 @@ namespace Garvivik.Client.Droid.Interop
 
         public static CalendarProviderInstanceIdentifier Parse(ExternalItemKey key)
         {
-            if (key.Type != ExternalCalendarType.CalendarProvider)
-                throw new ArgumentException($"Type of the key must be {ExternalCalendarType.CalendarProvider}", nameof(key));
+            if (key.Type != ExternalCalendarType.Android)
+                throw new ArgumentException($"Type of the key must be {ExternalCalendarType.Android}", nameof(key));
 
             return new(long.Parse(key.Identifier));
         }

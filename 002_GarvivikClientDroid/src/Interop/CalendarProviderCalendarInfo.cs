@@ -23,7 +23,7 @@ namespace Garvivik.Client.Droid.Interop
         public ClientExternalCalendarId Id => ExternalCalendarData.ExternalCalendarId;
         public CalendarProviderCalendarIdentifier CalendarProviderId => CalendarProviderCalendar.Id;
         public CalendarType CalendarType => CalendarType.External;
-        public ExternalCalendarType ExternalCalendarType => ExternalCalendarType.Local;
+        public ExternalCalendarType ExternalCalendarType => ExternalCalendarType.Android;
         public string Key => ExternalCalendarToken.UnsafeGetValue(CalendarProviderCalendar.Token);
         public ExternalCalendarToken Token => new(ExternalCalendarData.Token);
         public string AccountType => CalendarProviderCalendar.AccountType;

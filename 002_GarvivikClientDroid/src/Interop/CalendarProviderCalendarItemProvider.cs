@@ -53,13 +53,13 @@ public class CalendarProviderCalendarItemProvider : ComplexCalendarItemProviderB
             // Settings are keyed by calendar set and external calendar id; a missing row is
             // inserted and an existing one updated.
             var sourceId = new AnyOfObjectId<ClientCalendarLabelDefinitionId, ClientExternalCalendarId, ClientProjectId, ReadOnlyCalendarId>(source.Id);
-            var calendarSetItem = calendarRepository.GetCalendarSetItem(calendarSetId, CalendarSetItemType.ExternalCalendarId, sourceId);
+            var calendarSetItem = calendarRepository.GetCalendarSetItem(calendarSetId, CalendarSetItemType.ExternalCalendar, sourceId);
             if (calendarSetItem == null)
             {
                 calendarRepository.Insert(new CalendarSetItemData
                 {
                     CalendarSetId = calendarSetId,
-                    ItemType = CalendarSetItemType.ExternalCalendarId,
+                    ItemType = CalendarSetItemType.ExternalCalendar,
                     ItemId = sourceId,
                     IsVisible = settings.IsVisible,
                     Color = settings.Color,

@@ -22,7 +22,7 @@ namespace Garvivik.Client.Droid.Interop
         /// Static, so it holds the state set by the last call on any instance.
         /// </summary>
         public static bool IsEnabled { get; private set; }
-        ExternalCalendarType IExternalCalendarService.SupportedCalendarType => ExternalCalendarType.Local;
+        ExternalCalendarType IExternalCalendarService.SupportedCalendarType => ExternalCalendarType.Android;
 
         public CalendarProviderCalendarSet Calendars { get; }
         public CalendarProviderContentObserver ContentObserver => _calendarContentObserver;

@@ -48,7 +48,7 @@ namespace Garvivik.Client.Droid.Interop
                     // Stored rows are ordered by update time, then id descending, before keeping
                     // one per token, so which duplicate wins depends on this order.
                     setItemMap = repo
-                        .GetExternalCalendars(calendarSetId, ExternalCalendarType.Local)
+                        .GetExternalCalendars(calendarSetId, ExternalCalendarType.Android)
                         .OrderBy(x => x.Item1.ClientUpdatedAt)
                         .ThenByDescending(x => x.Item1.ExternalCalendarId)
                         .ToDistinctedDictionary(x => new ExternalCalendarToken(x.Item1.Token), x => x.Item2);
@@ -89,7 +89,7 @@ namespace Garvivik.Client.Droid.Interop
                 {
                     // Every new calendar receives a stored record, found or created, before its
                     // info object is built.
-                    foreach (var externalCalendarData in ExternalCalendarHelper.GetOrAddExternalCalendarsData(ExternalCalendarType.Local, newCalendars.Values.Select(x => ExternalCalendarToken.UnsafeGetValue(x.Item1.Token))))
+                    foreach (var externalCalendarData in ExternalCalendarHelper.GetOrAddExternalCalendarsData(ExternalCalendarType.Android, newCalendars.Values.Select(x => ExternalCalendarToken.UnsafeGetValue(x.Item1.Token))))
                     {
                         var ct = new ExternalCalendarToken(externalCalendarData.Token);
 

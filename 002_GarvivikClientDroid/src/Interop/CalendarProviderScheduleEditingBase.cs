@@ -11,7 +11,7 @@ namespace Garvivik.Client.Droid.Interop
         protected ScheduleEditStatus Status { get; private set; } = null!;
 
         public ScheduleEditProperties AvailableProperties =>
-            ScheduleEditProperties.Title | ScheduleEditProperties.DateTime | ScheduleEditProperties.Routine | ScheduleEditProperties.Memo | ScheduleEditProperties.Reminders;
+            ScheduleEditProperties.Date | ScheduleEditProperties.Routine | ScheduleEditProperties.Reminder;
 
         public bool AllowDifferentDateRoutine { get; } = true;
 

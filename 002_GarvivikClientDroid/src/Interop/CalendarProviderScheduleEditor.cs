@@ -39,12 +39,12 @@ namespace Garvivik.Client.Droid.Interop
             // and only this occurrence or this-and-following can be chosen.
             if (_schedule.Term.StartsAt.Date != Status.DateTimes.Value.StartsAt.Date)
             {
-                return new RoutineApplicableScopeOptions(RoutineApplicableScope.EntireDay,
-                    RoutineApplicableScope.ThisAndFollowing);
+                return new RoutineApplicableScopeOptions(RoutineApplicableScope.All,
+                    RoutineApplicableScope.After);
             }
 
-            return new RoutineApplicableScopeOptions(RoutineApplicableScope.EntireDay,
-                RoutineApplicableScope.ThisAndFollowing, RoutineApplicableScope.All);
+            return new RoutineApplicableScopeOptions(RoutineApplicableScope.All,
+                RoutineApplicableScope.After, RoutineApplicableScope.All);
         }
 
         /// <summary>
@@ -241,11 +241,11 @@ namespace Garvivik.Client.Droid.Interop
                     {
                         // Moving a single occurrence of a recurring event creates a standalone
                         // event, so recurrence is turned off for it.
-                        case RoutineApplicableScope.EntireDay:
+                        case RoutineApplicableScope.All:
                             if (_schedule.IsRoutine)
                                 routine = RoutineParameters.Disable;
                             break;
-                        case RoutineApplicableScope.ThisAndFollowing:
+                        case RoutineApplicableScope.After:
                         case RoutineApplicableScope.All:
                             break;
                         default:

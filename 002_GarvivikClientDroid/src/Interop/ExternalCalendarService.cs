@@ -76,7 +76,7 @@ namespace Garvivik.Client.Droid.Interop
                 // 暫定的に対応
                 if (CalendarProviderCalendarService.IsEnabled)
                 {
-                    dict.Add(ExternalCalendarType.Device, new CalendarProviderScheduleCreator());
+                    dict.Add(ExternalCalendarType.Android, new CalendarProviderScheduleCreator());
                 } 
 
                 return dict;

@@ -18,9 +18,9 @@ namespace Garvivik.Client.Droid.Interop {
                 // account name.
                 if (CalendarProviderCalendar.AccountType == "LOCAL") {
                     // ローカルアカウントの場合は固定
-                    return new CalendarItemSourceCategory(CalendarItemSourceCategoryType.ExternalCategory, "Androidカレンダー");
+                    return new CalendarItemSourceCategory(CalendarItemSourceCategoryType.ExternalCalendar, "Androidカレンダー");
                 }
-                return new CalendarItemSourceCategory(CalendarItemSourceCategoryType.ExternalCategory, CalendarProviderCalendar.AccountName);
+                return new CalendarItemSourceCategory(CalendarItemSourceCategoryType.ExternalCalendar, CalendarProviderCalendar.AccountName);
             }
         }
     }

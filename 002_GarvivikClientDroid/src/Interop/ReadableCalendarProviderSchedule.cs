@@ -77,7 +77,7 @@ namespace Garvivik.Client.Droid.Interop {
         public string Location => CalendarProviderEvent.EventLocation;
         public bool IsAllday => CalendarProviderEvent.AllDay;
         public IReadOnlyList<AttachmentFile> Images => Array.Empty<AttachmentFile>();
-        public ExternalItemKey Key => new ExternalItemKey(ExternalCalendarType.CalendarProvider, InstanceIdentifier.ToString());
+        public ExternalItemKey Key => new ExternalItemKey(ExternalCalendarType.Android, InstanceIdentifier.ToString());
 
         public ImmutableSortedSet<MarginMinutes> Reminders => _reminderMarginMinutes ??= GetReminderMarginMinutes(CalendarProviderEvent);
         public bool HasReminder => Reminders.Any();

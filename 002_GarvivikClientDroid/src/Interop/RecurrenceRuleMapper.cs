@@ -65,11 +65,11 @@ namespace Garvivik.Client.Droid.Interop {
                         // A negative ordinal counts from the end of the month; the magnitude is
                         // kept and the direction goes into the repeat type, so -1 becomes Reverse
                         // with 1.
-                        param.RepeatType = weekNumber < 0 ? RepeatType.MonthlyByNthDayOfWeekReverse : RepeatType.MonthlyByNthDayOfWeek;
+                        param.RepeatType = weekNumber < 0 ? RepeatType.MonthlyReverseDayOfWeek : RepeatType.MonthlyDayOfWeek;
                         param.RepeatParameter1 = Math.Abs(weekNumber.Value);
                         param.RepeatParameter2 = (int)daysOfWeek;
                     } else {
-                        param.RepeatType = RepeatType.Monthly;
+                        param.RepeatType = RepeatType.MonthlyDay;
                         // Only the first BYMONTHDAY value is used. If it is absent, the day of the
                         // month of the event start is used.
                         param.RepeatParameter1 = rRule.ByMonthDay?.FirstOrDefault() ?? start.Day;
@@ -140,7 +140,7 @@ namespace Garvivik.Client.Droid.Interop {
                         };
                     }
 
-                case RepeatType.Monthly: {
+                case RepeatType.MonthlyDay: {
                         Logger.Assert(param.RepeatParameter1 != null, "param.RepeatParameter1 != null");
 
                         var day = param.RepeatParameter1.Value;
@@ -158,7 +158,7 @@ namespace Garvivik.Client.Droid.Interop {
                         };
                     }
 
-                case RepeatType.MonthlyByNthDayOfWeek: {
+                case RepeatType.MonthlyDayOfWeek: {
                         Logger.Assert(param.RepeatParameter1 != null, "param.RepeatParameter1 != null");
                         Logger.Assert(param.RepeatParameter2 != null, "param.RepeatParameter2 != null");
                         var weekNumber = param.RepeatParameter1.Value;
@@ -190,7 +190,7 @@ namespace Garvivik.Client.Droid.Interop {
                         };
                     }
 
-                case RepeatType.MonthlyByNthDayOfWeekReverse: {
+                case RepeatType.MonthlyReverseDayOfWeek: {
                         Logger.Assert(param.RepeatParameter1 != null, "param.RepeatParameter1 != null");
                         Logger.Assert(param.RepeatParameter2 != null, "param.RepeatParameter2 != null");
                         // The reverse type stores a positive week number, so it is negated here to

@@ -101,7 +101,7 @@ namespace Garvivik.Client.Droid.Interop {
             return new WritableCalendarProviderSchedule(schedule.Event, schedule.Instance, schedule.Event);
         }
 
-        CalendarType IWritableCalendar.CalendarType => CalendarType.ExternalCalendar;
+        CalendarType IWritableCalendar.CalendarType => CalendarType.External;
         IExternalSchedule IWritableExternalCalendar.CreateSchedule(string title, bool isAllday, UserDateTime startsAt, UserDateTime endsAt, string location, string comment, RoutineParameters routineParameters, ImmutableSortedSet<MarginMinutes> reminderMarginMinutes) {
             using (var repo = PlatformGarvivikApplication.Current.CalendarProviderCalendarService.CreateRepository())
             using (PlatformGarvivikApplication.Current.CalendarProviderCalendarService.ContentObserver?.BeginUpdate()) {

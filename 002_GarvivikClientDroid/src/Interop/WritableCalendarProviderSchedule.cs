@@ -79,7 +79,7 @@ namespace Garvivik.Client.Droid.Interop
 						var calendar1 = GetCalendar();
 						if (null != calendar1)
 						{
-							var history1 = externalScheduleRepo.GetHistoryOrNull(ExternalCalendarType.CalendarProvider, calendar1.Id, HistoryIdentifier);
+							var history1 = externalScheduleRepo.GetHistoryOrNull(ExternalCalendarType.Android, calendar1.Id, HistoryIdentifier);
 							if (null != history1)
 							{
 								externalScheduleRepo.Delete(history1.UserExternalScheduleHistoryId, now);
@@ -87,7 +87,7 @@ namespace Garvivik.Client.Droid.Interop
 						}
 
 						return true;
-					case RoutineApplicableScope.Single:
+					case RoutineApplicableScope.Only:
 						calendarProviderRepo.DeleteSingle(CalendarProviderEvent, CalendarProviderInstance, RootCalendarProviderEvent);
 						return true;
 					case RoutineApplicableScope.After:
@@ -120,7 +120,7 @@ namespace Garvivik.Client.Droid.Interop
 			var calendar = GetCalendar();
 			if (null != calendar)
 			{
-				var history = externalScheduleRepo.GetHistoryOrNull(ExternalCalendarType.CalendarProvider, calendar.Id, HistoryIdentifier);
+				var history = externalScheduleRepo.GetHistoryOrNull(ExternalCalendarType.Android, calendar.Id, HistoryIdentifier);
 				if (null != history)
 				{
 					externalScheduleRepo.Delete(history.UserExternalScheduleHistoryId, now);
@@ -141,7 +141,7 @@ namespace Garvivik.Client.Droid.Interop
 				{
 					case RoutineApplicableScope.All:
 						return UpdateRoutineAll(title, isAllday, startsAt, endsAt, location, comment, routineParameters, reminderMarginMinutes, repo);
-					case RoutineApplicableScope.Single:
+					case RoutineApplicableScope.Only:
 						// A single occurrence must never carry its own repeat rule, so repeating
 						// is turned off for it.
 						routineParameters = new RoutineParameters { IsEnabled = false };
@@ -499,7 +499,7 @@ namespace Garvivik.Client.Droid.Interop
 
 					if (false == cpEvent.CalendarProviderEvent.IsException)
 					{
-						cpEvent.Update(cpEvent.Title, cpEvent.IsAllday, cpEvent.Term.StartsAt, cpEvent.Term.EndsAt, cpEvent.Location, cpEvent.Comment, cpEvent.RoutineParameters, cpEvent.Reminders, RoutineApplicableScope.Single, repo);
+						cpEvent.Update(cpEvent.Title, cpEvent.IsAllday, cpEvent.Term.StartsAt, cpEvent.Term.EndsAt, cpEvent.Location, cpEvent.Comment, cpEvent.RoutineParameters, cpEvent.Reminders, RoutineApplicableScope.Only, repo);
 					}
 
 					continue;

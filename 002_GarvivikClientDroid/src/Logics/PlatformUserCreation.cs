@@ -89,12 +89,12 @@ namespace Garvivik.Client.Droid.Logics
                     users.CompleteTransaction();
                 }
 
-                var outboundResult = await new OutboundSynchronizer(newAuthenticationProvider).RunAsync(OutboundSyncType.PreLogin).ConfigureAwait(false);
+                var outboundResult = await new OutboundSynchronizer(newAuthenticationProvider).RunAsync(OutboundSyncType.BackupRestore).ConfigureAwait(false);
                 if (!outboundResult.IsSucceeded)
                 {
                     throw new InvalidOperationException("Outbound 同期に失敗しました。", outboundResult.Exception);
                 }
-                await outboundResult.UpdateStatesAsync(OutboundResultCategory.All).ConfigureAwait(false);
+                await outboundResult.UpdateStatesAsync().ConfigureAwait(false);
 
                 var newAuthentication = newAuthenticationProvider.GetUserAuthentication();
 
@@ -130,7 +130,7 @@ namespace Garvivik.Client.Droid.Logics
                 ApplyLoginResponseToPreference(backupLoginResponse);
 
                 // States are updated a second time, after the preferences have been written.
-                await outboundResult.UpdateStatesAsync(OutboundResultCategory.All);
+                await outboundResult.UpdateStatesAsync();
                 
                 // Clears the cached initialization, so the next initialization runs against the
                 // new user.

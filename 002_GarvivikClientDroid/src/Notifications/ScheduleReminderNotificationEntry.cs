@@ -95,19 +95,19 @@ namespace Garvivik.Client.Droid.Notifications
                     OwnerId = ClientScheduleId.UnsafeGetValue(s.Id);
                     break;
                 case RoutineScheduleItem item:
-                    OwnerType = ReminderOwnerObjectType.Routine;
+                    OwnerType = ReminderOwnerObjectType.RoutineSchedule;
                     OwnerId = ClientRoutineId.UnsafeGetValue(item.RoutineId);
                     OwnerRepeatOrder = item.RepeatOrder;
                     break;
                 case AnomalySchedule item:
-                    OwnerType = ReminderOwnerObjectType.AnomalyRoutine;
+                    OwnerType = ReminderOwnerObjectType.AnomalySchedule;
                     OwnerId = ClientAnomalyRoutineId.UnsafeGetValue(item.AnomalyRoutineId);
                     OwnerRepeatOrder = item.RepeatOrder;
                     break;
                 // Must stay after the concrete cases, since a type matching both an earlier case
                 // and IExternalSchedule takes the first matching arm.
                 case IExternalSchedule item:
-                    OwnerType = ReminderOwnerObjectType.External;
+                    OwnerType = ReminderOwnerObjectType.ExternalSchedule;
                     OwnerCalendarType = item.Key.Type;
                     OwnerIdentifier = item.Key.Identifier;
                     break;
@@ -184,9 +184,9 @@ namespace Garvivik.Client.Droid.Notifications
         private OutsiderTransitionArgs CreateTransitionArgs() => this.OwnerType switch
         {
             ReminderOwnerObjectType.Schedule => OutsiderTransitionArgs.Create(ScheduleDetailActivity.Args.Create(new ClientScheduleId(this.OwnerId), doneReminder: true)),
-            ReminderOwnerObjectType.Routine => OutsiderTransitionArgs.Create(ScheduleDetailActivity.Args.Create(new ClientRoutineId(this.OwnerId), this.OwnerRepeatOrder!.Value, doneReminder: true)),
-            ReminderOwnerObjectType.AnomalyRoutine => OutsiderTransitionArgs.Create(ScheduleDetailActivity.Args.Create(new ClientAnomalyRoutineId(this.OwnerId), doneReminder: true)),
-            ReminderOwnerObjectType.External => this.CreateExternalTransitionArgs(),
+            ReminderOwnerObjectType.RoutineSchedule => OutsiderTransitionArgs.Create(ScheduleDetailActivity.Args.Create(new ClientRoutineId(this.OwnerId), this.OwnerRepeatOrder!.Value, doneReminder: true)),
+            ReminderOwnerObjectType.AnomalySchedule => OutsiderTransitionArgs.Create(ScheduleDetailActivity.Args.Create(new ClientAnomalyRoutineId(this.OwnerId), doneReminder: true)),
+            ReminderOwnerObjectType.ExternalSchedule => this.CreateExternalTransitionArgs(),
             _ => null,
         };
 

@@ -16,7 +16,7 @@ namespace Garvivik.Client.Droid.Notifications
         public IObservable<(UserDateTime Time, ICalendarItem? HeadItem, int Count)> Get(UserDate today)
         {
             GarvivikApplication.Current.Calendar.ChangeViewport(
-                CalendarRangeType.Custom,
+                CalendarRangeType.StickyNotificationBar,
                 new CalendarRange(
                     GarvivikApplication.Current.UserContext.UserPreference.HeadDayOfWeek
                         .Value.ToDayOfWeek(),
@@ -76,7 +76,7 @@ namespace Garvivik.Client.Droid.Notifications
         public static async Task<IReadOnlyList<CalendarEvent>> GetEventsAsync(UserDateTime now)
         {
             GarvivikApplication.Current.Calendar.ChangeViewport(
-                CalendarRangeType.Custom,
+                CalendarRangeType.StickyNotificationBar,
                 new CalendarRange(
                     GarvivikApplication.Current.UserContext.UserPreference.HeadDayOfWeek
                         .Value.ToDayOfWeek(),

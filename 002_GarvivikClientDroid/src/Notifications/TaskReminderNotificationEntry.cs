@@ -81,15 +81,15 @@ namespace Garvivik.Client.Droid.Notifications
         {
             switch (reminderType)
             {
-                case TaskReminderType.StartsAt:
+                case TaskReminderType.Start:
                     // The reminder type is part of the identifier, so a start and an end reminder
                     // with the same margin on the same task do not overwrite each other's
                     // notification.
-                    this.Identifier = $"{task.Id.Type};{task.Id.Value}:{task.Id.RepeatOrder}({marginMinutes};{nameof(TaskReminderType.StartsAt)})";
+                    this.Identifier = $"{task.Id.Type};{task.Id.Value}:{task.Id.RepeatOrder}({marginMinutes};{nameof(TaskReminderType.Start)})";
                     this.RaiseAt = marginMinutes.ToRaisedAt(task.Term.StartsAt, task.IsAllday);
                     break;
-                case TaskReminderType.EndsAt:
-                    this.Identifier = $"{task.Id.Type};{task.Id.Value}:{task.Id.RepeatOrder}({marginMinutes};{nameof(TaskReminderType.EndsAt)})";
+                case TaskReminderType.End:
+                    this.Identifier = $"{task.Id.Type};{task.Id.Value}:{task.Id.RepeatOrder}({marginMinutes};{nameof(TaskReminderType.End)})";
                     // Same margin rule as the start case, but measured from the end of the term.
                     this.RaiseAt = marginMinutes.ToRaisedAt(task.Term.EndsAt, task.IsAllday);
                     break;
@@ -111,12 +111,12 @@ namespace Garvivik.Client.Droid.Notifications
                     this.ownerRepeatOrder = null;
                     break;
                 case RoutineTaskItem item:
-                    this.OwnerType = ReminderOwnerObjectType.Routine;
+                    this.OwnerType = ReminderOwnerObjectType.RoutineTask;
                     this.OwnerId = ClientRoutineId.UnsafeGetValue(item.RoutineId);
                     this.ownerRepeatOrder = item.RepeatOrder;
                     break;
                 case AnomalyTask item:
-                    this.OwnerType = ReminderOwnerObjectType.AnomalyRoutine;
+                    this.OwnerType = ReminderOwnerObjectType.AnomalyTask;
                     this.OwnerId = ClientAnomalyRoutineId.UnsafeGetValue(item.AnomalyRoutineId);
                     this.ownerRepeatOrder = item.RepeatOrder;
                     break;
@@ -183,8 +183,8 @@ namespace Garvivik.Client.Droid.Notifications
         private OutsiderTransitionArgs CreateTransitionArgs() => this.OwnerType switch
         {
             ReminderOwnerObjectType.Task => OutsiderTransitionArgs.Create(TaskDetailActivity.Args.Create(new ClientTaskId(this.OwnerId), doneReminder: true)),
-            ReminderOwnerObjectType.Routine => OutsiderTransitionArgs.Create(TaskDetailActivity.Args.Create(new ClientRoutineId(this.OwnerId), this.OwnerRepeatOrder!.Value, doneReminder: true)),
-            ReminderOwnerObjectType.AnomalyRoutine => OutsiderTransitionArgs.Create(TaskDetailActivity.Args.Create(new ClientAnomalyRoutineId(this.OwnerId), doneReminder: true)),
+            ReminderOwnerObjectType.RoutineTask => OutsiderTransitionArgs.Create(TaskDetailActivity.Args.Create(new ClientRoutineId(this.OwnerId), this.OwnerRepeatOrder!.Value, doneReminder: true)),
+            ReminderOwnerObjectType.AnomalyTask => OutsiderTransitionArgs.Create(TaskDetailActivity.Args.Create(new ClientAnomalyRoutineId(this.OwnerId), doneReminder: true)),
             _ => null,
         };
 

@@ -70,7 +70,7 @@ namespace Garvivik.Client.Droid.Workers
             // The token is renewed before and after the sync so the state update below runs with
             // valid credentials.
             var outboundResult = await new OutboundSynchronizer()
-                .RunAsync(OutboundSyncType.LatestOnly, cancellationToken: cancellationToken);
+                .RunAsync(OutboundSyncType.OnDeactivate, cancellationToken: cancellationToken);
             (await GarvivikApplication.Current.CreateUserClientEdit().RenewIfNeeded(cancellationToken))
                 .ThrowIfNotSucceeded();
             cancellationToken.ThrowIfCancellationRequested();

@@ -317,7 +317,7 @@ namespace Garvivik.Client.Droid.Workers
                 if (!input.GetBoolean(_skipOutboundKey, false))
                 {
                     var outboundResult = await new OutboundSynchronizer()
-                        .RunAsync(OutboundSyncType.Widget, cancellationToken: cancellationToken);
+                        .RunAsync(OutboundSyncType.PeriodicBackground, cancellationToken: cancellationToken);
                     if (cancellationToken.IsCancellationRequested)
                         return;
                     await outboundResult.UpdateStatesAsync();

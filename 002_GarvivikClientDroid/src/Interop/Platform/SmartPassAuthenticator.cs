@@ -32,8 +32,8 @@ namespace Garvivik.Client.Droid.Interop.Platform {
 
                 // A full member sync must finish before the benefit state is updated, so the local
                 // state follows what the server holds.
-                var syncResult = await new OutboundSynchronizer().RunAsync(OutboundSyncType.Member, fullSync: true).ConfigureAwait(false);
-                await syncResult.UpdateStatesAsync(OutboundResultCategory.MemberBenefit).ConfigureAwait(false);
+                var syncResult = await new OutboundSynchronizer().RunAsync(OutboundSyncType.EnableSmartPass, fullSync: true).ConfigureAwait(false);
+                await syncResult.UpdateStatesAsync(OutboundResultCategory.UserContext).ConfigureAwait(false);
 
                 return LogicResult.Success();
             } catch (Exception ex) {
