@@ -13,9 +13,9 @@ namespace Garvivik.Client.Droid
         {
             switch (value)
             {
-                case NoteSortType.Last:
+                case NoteSortType.UpdatedAt:
                     return Application.Context.GetString(Resource.String.note_sort_prefix_last);
-                case NoteSortType.Name:
+                case NoteSortType.Title:
                     return Application.Context.GetString(Resource.String.note_sort_prefix_name);
                 case NoteSortType.Size:
                     return Application.Context.GetString(Resource.String.note_sort_prefix_size);

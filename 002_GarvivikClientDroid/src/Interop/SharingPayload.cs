@@ -61,7 +61,7 @@ namespace Garvivik.Client.Droid.Interop {
 
             // Images that fail to download, do not exist or have no URI are left out; a schedule
             // without images gives an empty list.
-            var imageUris = schedule.Images.Any() ? (await Task.WhenAll(schedule.Images.Select(x => GarvivikApplication.Current.AttachmentFileOperator.GetOrDownloadAsync(x.Id)))).WhereNotNull().Where(x => x.Exists()).Select(x => {
+            var imageUris = schedule.Images.Any() ? (await Task.WhenAll(schedule.Images.Select(x => GarvivikApplication.Current.AttachmentFileOperator.GetOrDownloadAsync(x.Id, DownloadingAttachmentFileType.LargeImage)))).WhereNotNull().Where(x => x.Exists()).Select(x => {
                 try {
                     return FileProviderExtensions.GetUriForAttachment(Android.App.Application.Context, x);
                 }

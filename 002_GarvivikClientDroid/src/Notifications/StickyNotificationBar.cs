@@ -539,7 +539,7 @@ namespace Garvivik.Client.Droid.Notifications
             view.SetViewVisibility(Resource.Id.view_sticky_notification_bar_event_color, ViewStates.Gone);
             view.SetViewVisibility(Resource.Id.view_sticky_notification_bar_task_icon, ViewStates.Visible);
             view.SetInt(Resource.Id.view_sticky_notification_bar_task_icon, "setColorFilter", entry.Color.ToArgb());
-            view.SetImageViewResource(Resource.Id.view_sticky_notification_bar_task_icon, entry.Status == Shared.TaskStatus.Done ? Resource.Drawable.ic_task_checked_small : Resource.Drawable.ic_task_unchecked_small);
+            view.SetImageViewResource(Resource.Id.view_sticky_notification_bar_task_icon, entry.Status == Shared.TaskStatus.Finished ? Resource.Drawable.ic_task_checked_small : Resource.Drawable.ic_task_unchecked_small);
 
             // Only the stamp container is hidden here; hiding it also hides the inner stamp image,
             // so the image's own visibility does not need resetting.

@@ -27,7 +27,7 @@ namespace Garvivik.Client.Droid.Packaging
         public override JstClientDateTime DownloadedAt { get; }
 
         private static string GetMetadataPath(ThemeId themeId) =>
-            $"BuiltinPackages/{new PackageId(themeId).ToFileSystemName()}/metadata.json";
+            $"BuiltinPackages/{new PackageId(themeId).ToFileSystemName(1)}/metadata.json";
 
         /// <summary>
         /// Asset version is fixed at 1; metadata is fetched ahead of first use and the read is
@@ -46,7 +46,7 @@ namespace Garvivik.Client.Droid.Packaging
             _context = context;
             DownloadedAt = new JstClientDateTime(new FilePath(context.ApplicationInfo.SourceDir).GetCreationTime());
 
-            var packageDirectory = "BuiltinPackages/" + new PackageId(Id).ToFileSystemName();
+            var packageDirectory = "BuiltinPackages/" + new PackageId(Id).ToFileSystemName(1);
             // Lists the package folder once, on first use, so later lookups check a set instead of
             // opening missing assets.
             _ownedAssetPaths = new Lazy<IReadOnlyCollection<string>>(() =>
@@ -55,7 +55,7 @@ namespace Garvivik.Client.Droid.Packaging
 
         private System.IO.Stream? OpenFileOrNull(ThemeImageResourceName imageResourceName, int scaling)
         {
-            var packageDirectory = "BuiltinPackages/" + new PackageId(Id).ToFileSystemName();
+            var packageDirectory = "BuiltinPackages/" + new PackageId(Id).ToFileSystemName(1);
             var fileName = imageResourceName + (scaling <= 1 ? null : $"@{scaling}x") + ".png";
             // Assets.Open throws for missing files, so existence is checked against the cached
             // list first.

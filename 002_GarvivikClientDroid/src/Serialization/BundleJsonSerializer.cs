@@ -83,29 +83,5 @@ namespace Garvivik.Client.Droid.Serialization
                 throw new BundleJsonSerializerException(typeof(T).FullName + " のデシリアライズに失敗しました。", exception);
             }
         }
-
-        public static Bundle Put<T>(this Bundle bundle, string key, T data)
-        {
-            // Stores raw UTF-8 bytes under the key. Read them back with Get using the same T.
-            bundle.PutByteArray(key, Serialize(data));
-            return bundle;
-        }
-
-        public static T Get<T>(this Bundle bundle, string key)
-        {
-            // If the key is absent, the byte array is null. Deserialization then fails and
-            // surfaces as BundleJsonSerializerException, not as a null value.
-            return Deserialize<T>(bundle.GetByteArray(key)!);
-        }
-
-        public static Intent Put<T>(this Intent intent, string key, T data)
-        {
-            return intent.PutExtra(key, Serialize(data));
-        }
-
-        public static T Get<T>(this Intent intent, string key)
-        {
-            return Deserialize<T>(intent.GetByteArrayExtra(key)!);
-        }
     }
 }

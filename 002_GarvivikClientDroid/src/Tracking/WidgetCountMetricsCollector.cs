@@ -47,13 +47,13 @@ namespace Garvivik.Client.Droid.Tracking
             // Names are compared to the Java class names of the widget types, so renaming or
             // re-registering a widget class changes the match.
             if (typeof(Views.WidgetMonthlyCalendar).ToJavaClassName() == className)
-                return WidgetKind.MonthlyCalendar;
+                return WidgetKind.AndroidMonthlyCalendar;
             if (typeof(Views.WidgetWeeklyCalendar).ToJavaClassName() == className)
-                return WidgetKind.WeeklyCalendar;
+                return WidgetKind.AndroidWeeklyCalendar;
             if (typeof(Views.WidgetScheduleList).ToJavaClassName() == className)
-                return WidgetKind.ScheduleList;
+                return WidgetKind.AndroidScheduleList;
             if (typeof(Views.WidgetTodoList).ToJavaClassName() == className)
-                return WidgetKind.TodoList;
+                return WidgetKind.AndroidTodoList;
 
             // Unknown classes are logged and excluded instead of throwing, so one unexpected
             // provider cannot break collection.

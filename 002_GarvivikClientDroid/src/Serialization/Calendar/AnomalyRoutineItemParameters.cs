@@ -12,7 +12,7 @@ namespace Garvivik.Client.Droid.Serialization.Calendar
     public class AnomalyRoutineItemParameters : ICalendarItemParameters
     {
         [Key(0)]
-        public ClientAnomalyRoutineId Id { get; set; } = null!;
+        public ClientAnomalyRoutineId Id { get; set; }
 
         /// <summary>デシリアライズ用コンストラクター。</summary>
         [Obsolete("シリアライザー専用です。", true)]

@@ -12,7 +12,7 @@ namespace Garvivik.Client.Droid.Serialization.Calendar
     public class DiaryParameters : ICalendarItemParameters
     {
         [Key(0)]
-        public ClientDiaryId Id { get; set; } = null!;
+        public ClientDiaryId Id { get; set; }
 
         /// <summary>デシリアライズ用コンストラクター。</summary>
         [Obsolete("シリアライザー専用です。", true)]

@@ -14,7 +14,7 @@ namespace Garvivik.Client.Droid.Serialization.Calendar
     public class RoutineItemParameters : ICalendarItemParameters
     {
         [Key(0)]
-        public ClientRoutineId Id { get; set; } = null!;
+        public ClientRoutineId Id { get; set; }
 
         [Key(1)]
         public RepeatOrder RepeatOrder { get; set; }

@@ -13,7 +13,7 @@ namespace Garvivik.Client.Droid.Serialization.Calendar
     public class ScheduleParameters : ICalendarItemParameters
     {
         [Key(0)]
-        public ClientScheduleId Id { get; set; } = null!;
+        public ClientScheduleId Id { get; set; }
 
         /// <summary>デシリアライズ用コンストラクター。</summary>
         [Obsolete("シリアライザー専用です。", true)]

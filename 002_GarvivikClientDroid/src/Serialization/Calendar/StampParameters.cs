@@ -12,7 +12,7 @@ namespace Garvivik.Client.Droid.Serialization.Calendar
     public class StampParameters : ICalendarItemParameters
     {
         [Key(0)]
-        public StampIdKey StampIdKey { get; set; } = null!;
+        public StampIdKey StampIdKey { get; set; }
 
         /// <summary>デシリアライズ用コンストラクター。</summary>
         [Obsolete("シリアライザー専用です。", true)]

@@ -13,7 +13,7 @@ namespace Garvivik.Client.Droid.Serialization.Calendar
     public class TaskParameters : ICalendarItemParameters
     {
         [Key(0)]
-        public ClientTaskId Id { get; set; } = null!;
+        public ClientTaskId Id { get; set; }
 
         /// <summary>デシリアライズ用コンストラクター。</summary>
         [Obsolete("シリアライザー専用です。", true)]

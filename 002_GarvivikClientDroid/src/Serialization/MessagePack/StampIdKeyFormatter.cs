@@ -40,10 +40,10 @@ namespace Garvivik.Client.Droid.Serialization.MessagePack
             // instead of producing a key.
             return (StampType)type switch
             {
-                StampType.StandaloneStamp => new StampIdKey(new ClientStandaloneStampId(id)),
-                StampType.ScheduleStamp => new StampIdKey(new ClientScheduleId(id)),
-                StampType.RoutineStamp => new StampIdKey(new ClientRoutineId(id), repeatOrder),
-                StampType.AnomalyRoutineStamp => new StampIdKey(new ClientAnomalyRoutineId(id)),
+                StampType.Standalone => new StampIdKey(new ClientStandaloneStampId(id)),
+                StampType.Schedule => new StampIdKey(new ClientScheduleId(id)),
+                StampType.NormalRoutineItem => new StampIdKey(new ClientRoutineId(id), repeatOrder),
+                StampType.AnomalyRoutineItem => new StampIdKey(new ClientAnomalyRoutineId(id)),
                 _ => throw new ArgumentOutOfRangeException()
             };
         }
