@@ -200,7 +200,7 @@ namespace Garvivik.Client.Droid
                 return Create<ActionSendSelectionDialog, Result>(
                     parcel.Marshall()!,
                     context.GetString(Resource.String.garvivik_outsider_send_title),
-                    hasCancel: true,
+                    cancelable: true,
                     new[]
                     {
                         context.GetString(Resource.String.garvivik_outsider_send_note),

@@ -17,6 +17,7 @@ using Garvivik.Client.Diagnostics;
 using Garvivik.Client.Droid.Reactive;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Reactive;
+using Garvivik.Shared;
 using Garvivik.Shared.Disposables;
 using AdError = Com.Amazon.Device.Ads.AdError;
 using Exception = System.Exception;

@@ -39,11 +39,11 @@ namespace Garvivik.Client.Droid.Interop
             // and only this occurrence or this-and-following can be chosen.
             if (_schedule.Term.StartsAt.Date != Status.DateTimes.Value.StartsAt.Date)
             {
-                return new RoutineApplicableScopeOptions(RoutineApplicableScope.All,
+                return new RoutineApplicableScopeOptions(RoutineApplicableScope.Only,
                     RoutineApplicableScope.After);
             }
 
-            return new RoutineApplicableScopeOptions(RoutineApplicableScope.All,
+            return new RoutineApplicableScopeOptions(RoutineApplicableScope.Only,
                 RoutineApplicableScope.After, RoutineApplicableScope.All);
         }
 
@@ -241,7 +241,7 @@ namespace Garvivik.Client.Droid.Interop
                     {
                         // Moving a single occurrence of a recurring event creates a standalone
                         // event, so recurrence is turned off for it.
-                        case RoutineApplicableScope.All:
+                        case RoutineApplicableScope.Only:
                             if (_schedule.IsRoutine)
                                 routine = RoutineParameters.Disable;
                             break;

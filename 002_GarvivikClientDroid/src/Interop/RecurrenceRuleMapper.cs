@@ -91,7 +91,7 @@ namespace Garvivik.Client.Droid.Interop {
                 var today = new UserDateTime(cpEvent.Start.LocalDateTime).Date;
 
                 param.RepeatEndsOn = param.GetRepeatSettings()
-                    .ToDateProvider(today, new RoutineFinishSettings(RepeatFinishType.ByCount, rRule.Count.Value, null))
+                    .ToDateProvider(today, new RoutineFinishSettings(RepeatFinishType.Count, rRule.Count.Value, null))
                     .LastValidDate?.Item1 ?? today.AddDays(-1);
             } else if (rRule.Until.HasValue) {
                 param.RepeatEndsOn = new UserDateTime(rRule.Until.Value).Date;

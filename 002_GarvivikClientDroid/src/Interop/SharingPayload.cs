@@ -8,6 +8,7 @@ using Android.Net;
 using JetBrains.Annotations;
 using Garvivik.Client.Droid.ContentProviders;
 using Garvivik.Client.Logics.Domains.Calendar;
+using Garvivik.Shared;
 using Garvivik.Shared.Linq;
 using Mio;
 using Mio.Destructive;

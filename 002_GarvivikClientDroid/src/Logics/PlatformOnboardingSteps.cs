@@ -16,5 +16,7 @@ namespace Garvivik.Client.Droid.Logics
         AppealFreeTheme = 1 << 1,
         AppealSmartPass = 1 << 2,
         AppealStickyNotificationBar = 1 << 3,
+        /// <summary>The steps every user goes through; the sticky notification bar step is added by flag.</summary>
+        All = AppealExternalCalendar | AppealFreeTheme | AppealSmartPass,
     }
 }

@@ -17,12 +17,8 @@ namespace Garvivik.Client.Droid.Logics.Calendar
             {
                 CalendarUpdatedItemType.Task,
                 CalendarUpdatedItemType.Schedule,
-                CalendarUpdatedItemType.Holiday,
-                CalendarUpdatedItemType.Vacation,
-                CalendarUpdatedItemType.DataLabel,
-                CalendarUpdatedItemType.DataLabelGroup,
-                CalendarUpdatedItemType.Category,
-                CalendarUpdatedItemType.TaskColumn,
+                CalendarUpdatedItemType.Routine,
+                CalendarUpdatedItemType.ExternalItem,
             }.ToImmutableHashSet();
         
         public PlatformCalendarUpdater(Garvivik.Client.Logics.Domains.Calendar.Calendar calendar) : base(calendar)

@@ -64,6 +64,9 @@ namespace Garvivik.Client.Droid.Logics.Calendar.Adorner
         public override bool Equals(object obj) =>
             obj is DayRect rect ? Equals(rect) : false;
 
+        /// <summary>Same cell rectangle on the same date.</summary>
+        public bool Equals(DayRect other) => Rect.Equals(other.Rect) && _date.Equals(other._date);
+
         #endregion
     }
 }
