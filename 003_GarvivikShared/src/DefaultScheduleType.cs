@@ -9,5 +9,10 @@ namespace Garvivik.Shared
     {
         Normal = 1,
         AllDay = 2,
+
+        /// <summary>
+        /// A new item starts as a stamp.
+        /// </summary>
+        Stamp = 3,
     }
 }

@@ -41,7 +41,7 @@ namespace Garvivik.Shared.Linq
         /// <param name="first">最初の値を指定します。この値はシーケンスの最初の値になります。</param>
         /// <param name="nextSelector">値と次の値を返す関数を指定します。この関数により無限に値を供給し、無限シーケンスを生成します。</param>
         /// <returns>無限の値を反復するシーケンス。引数 <paramref name="nextSelector"/> により反復的に生成された無限の値を返します、</returns>
-        public static IEnumerable<T> Unfold<T>(T first, System.Func<T, T> nextSelector)
+        public static IEnumerable<T> Unfold<T>(this T first, System.Func<T, T> nextSelector)
         {
             yield return first;
             var cur = first;

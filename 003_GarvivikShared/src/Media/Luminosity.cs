@@ -24,7 +24,7 @@ namespace Garvivik.Shared.Media
         /// </summary>
         /// <param name="c"></param>
         /// <returns></returns>
-        public static bool IsHigh(Color c)
+        public static bool IsHigh(this Color c)
         {
             // 128 and above counts as high. For example 0x808080 gives 128 and is high, while pure
             // red at 76 is not.

@@ -7,7 +7,7 @@ namespace Garvivik.Shared.Collections.Generic
 	/// </summary>
 	public static class ReadOnlyListExtensions
 	{
-		public static IReadOnlyList<T> AsReadOnlyList<T>(IReadOnlyList<T> source)
+		public static IReadOnlyList<T> AsReadOnlyList<T>(this IReadOnlyList<T> source)
 		{
 			return source;
 		}
