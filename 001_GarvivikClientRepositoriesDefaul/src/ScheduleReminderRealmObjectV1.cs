@@ -1,4 +1,4 @@
-using Garvivik.Shared.Protobuf.ClientData;
+using System;
 using PropertyChanged;
 using Realms;
 

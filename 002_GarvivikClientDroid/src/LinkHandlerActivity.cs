@@ -7,7 +7,6 @@ using AndroidX.AppCompat.App;
 using Garvivik.Client.Droid.BroadcastReceivers;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views;
-using Garvivik.Client.Droid.Views.Dialogs;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Shared;
 
@@ -201,7 +200,7 @@ namespace Garvivik.Client.Droid
                 return Create<ActionSendSelectionDialog, Result>(
                     parcel.Marshall()!,
                     context.GetString(Resource.String.garvivik_outsider_send_title),
-                    hasCancel: true,
+                    cancelable: true,
                     new[]
                     {
                         context.GetString(Resource.String.garvivik_outsider_send_note),

@@ -9,8 +9,8 @@ using Garvivik.Client.Droid.Serialization;
 using Garvivik.Client.Droid.Serialization.MasterData;
 using Garvivik.Client.Droid.Views;
 using Garvivik.Client.Infrastructures;
-using Garvivik.Client.Logics.Procedures.Common.Announcement;
-using Garvivik.Client.Logics.Procedures.Common.VersionControl;
+using static Garvivik.Client.Logics.Procedures.Common.Announcement;
+using static Garvivik.Client.Logics.Procedures.Common.VersionControl;
 using Garvivik.Client.Repositories;
 using Garvivik.Shared;
 using Garvivik.Shared.Linq;
@@ -73,9 +73,8 @@ namespace Garvivik.Client.Droid
         /// Keeps one backup of the database file per schema version. It is taken only the first
         /// time a given version is seen, and later starts with the same version skip it.
         /// </summary>
-        private static void SafeInitializeDatabaseAsync(in ulong schemaVersion, ref (string databasePath, GarvivikDatabase.Migrator migrator, HashSet<string> readOnlyTableNames) databaseContext)
+        private static void TryCreateLastVersionBackup(in ulong schemaVersion, [NotNull] FilePath sourcePath)
         {
-            FilePath sourcePath = databaseContext.databasePath;
             DestructiveFilePath latestBackupFile = GetSchemaLatestBackupFile(sourcePath, schemaVersion);
 
             // Only an existing file for this exact version counts as done, so a backup is taken
@@ -100,7 +99,7 @@ namespace Garvivik.Client.Droid
             {
                 // A failed copy is reported but not rethrown, so startup continues without a
                 // backup.
-                ProblemReport.Send(ProblemReportCategory.BackupFailed, $"スキーマバージョン {schemaVersion} の最終バックアップに失敗しました。", exception: ex);
+                ProblemReport.Send(ProblemReportCategory.DatabaseInitialization, $"スキーマバージョン {schemaVersion} の最終バックアップに失敗しました。", e: ex);
 
                 // Removes any partial copy; otherwise the Exists check on the next start would
                 // treat it as a finished backup.
@@ -120,6 +119,9 @@ namespace Garvivik.Client.Droid
             return sourcePath.Parent.ChildDirectory("SchemaLatestBackup").EnsureCreated().ChildFile($"schema_{schemaVersion}_latest.backup").AsDestructive();
         }
         
+        /// <summary>
+        /// アプリケーションのアップデートに失敗したことを表す例外。
+        /// </summary>
         public class ApplicationUpdateException : Exception
         {
             public ApplicationUpdateException(string message) : base(message) { }
@@ -130,7 +132,7 @@ namespace Garvivik.Client.Droid
         {
             public static ServerDirectiveAlertDialog Create(Context context, string title, string message)
             {
-                return Create<ServerDirectiveAlertDialog, Result>(title, message, context.GetString(Resource.String.generic_ok), isCancellable: true);
+                return Create<ServerDirectiveAlertDialog, Result>(title, message, context.GetString(Resource.String.generic_ok), cancelable: true);
             }
 
             public class Result : AnonymousResult { }
@@ -151,17 +153,20 @@ namespace Garvivik.Client.Droid
         {
             public static ServerDirectiveChangePasswordDialog Create(Context context, string title, string message)
             {
-                return Create<ServerDirectiveChangePasswordDialog, Result>(title, message, context.GetString(Resource.String.generic_to_setting), isCancellable: true);
+                return Create<ServerDirectiveChangePasswordDialog, Result>(title, message, context.GetString(Resource.String.generic_to_setting), cancelable: true);
             }
 
             public class Result : AnonymousResult { }
         }
         
+        /// <summary>
+        /// Android用お知らせのアラートダイアログ。
+        /// </summary>
         public class OkOnlyAnnouncementDialog : OkOnlyDialog<OkOnlyAnnouncementDialog.Parameters>
         {
             public static OkOnlyAnnouncementDialog Create(ShowAlert payload)
             {
-                return Create<OkOnlyAnnouncementDialog, Result>(new Parameters { PositiveButtonHref = payload.PositiveButtonHref }, payload.Title, payload.Body, payload.PositiveButtonText, isCancellable: true);
+                return Create<OkOnlyAnnouncementDialog, Result>(new Parameters { PositiveButtonHref = payload.PositiveButtonHref }, payload.Title, payload.Body, payload.PositiveButtonText, cancelable: true);
             }
             
             /// <summary>
@@ -178,6 +183,9 @@ namespace Garvivik.Client.Droid
             public class Result : AnonymousResult { }
         }
         
+        /// <summary>
+        /// Android用お知らせの確認ダイアログ。
+        /// </summary>
         public class OkCancelAnnouncementDialog : OkCancelDialog<OkCancelAnnouncementDialog.Parameters>
         {
             public static OkCancelAnnouncementDialog Create(ShowAlert payload)
@@ -226,7 +234,7 @@ namespace Garvivik.Client.Droid
             {
                 // The dialog is not cancellable, so the only way to dismiss it is the update
                 // button.
-                return Create<VersionControlForceUpdateDialog, Result>(url, title, message, context.GetString(Resource.String.version_control_update), isCancellable: false);
+                return Create<VersionControlForceUpdateDialog, Result>(url, title, message, context.GetString(Resource.String.version_control_update), cancelable: false);
             }
 
             public class Result : AnonymousResult { }
@@ -266,7 +274,7 @@ namespace Garvivik.Client.Droid
         /// directory. Every response type used by Load and Save must have an entry in
         /// _fileNamesByType, or the lookup throws KeyNotFoundException.
         /// </summary>
-        private class MasterCache : IMasterCache
+        private partial class MasterCache : IMasterCache
         {
             private readonly DirectoryPath _masterDirectory;
             private readonly IReadOnlyDictionary<Type, FilePath> _fileNamesByType;

@@ -15,31 +15,6 @@ namespace Garvivik.Client.Droid
 
     public partial class PlatformGarvivikApplication : GarvivikApplication
     {
-        /// <summary>
-        /// Android用お知らせのアラートダイアログ。
-        /// </summary>
-        public class OkOnlyAnnouncementDialog : OkOnlyDialog<OkOnlyAnnouncementDialog.Parameters>
-        {
-            public class Parameters
-            {
-                public Parameters()
-                {
-                }
-            }
-        }
-
-        /// <summary>
-        /// Android用お知らせの確認ダイアログ。
-        /// </summary>
-        public class OkCancelAnnouncementDialog : OkCancelDialog<OkCancelAnnouncementDialog.Parameters>
-        {
-            public class Parameters
-            {
-                public Parameters()
-                {
-                }
-            }
-        }
         private partial class MasterCache : IMasterCache
         {
             /// <summary>
@@ -66,12 +41,12 @@ namespace Garvivik.Client.Droid
                 byte[] bytes;
                 // With no session, the profiling scope is null; a using block on null just skips
                 // disposal, so the read still runs.
-                using (session?.Profile($"MasterCache.{typeof(TResponse).Name}.ReadBytes", ProfilerCategory.Logics))
+                using (_initializeProfilerSession?.Profile($"MasterCache.{typeof(TResponse).Name}.ReadBytes", ProfilerCategory.Logics))
                 {
                     bytes = await fileName.ReadAllBytesAsync().ConfigureAwait(false);
                 }
 
-                using (session?.Profile($"MasterCache.{typeof(TResponse).Name}.Deserialize", ProfilerCategory.Logics))
+                using (_initializeProfilerSession?.Profile($"MasterCache.{typeof(TResponse).Name}.Deserialize", ProfilerCategory.Logics))
                 {
                     // The deserializer gets whatever bytes are on disk, including the empty array
                     // stored for null responses, so it must accept zero length.
@@ -79,38 +54,10 @@ namespace Garvivik.Client.Droid
                 }
             }
         }
-        private class Reinitializer
-        {
-        }
-        private class ApplicationPreparation
-        {
-        }
-        private class PlatformInitializer
-        {
-        }
-        private sealed class PlatformUserInitializer : UserInitializer
-        {
-        }
-        private sealed class PlatformCalendarInitializer : CalendarInitializer
-        {
-        }
 
         /// <summary>
-        /// アプリケーションのアップデートに失敗したことを表す例外。
+        /// Fixed value: this platform class always reports the normal (Android smartphone) attribute.
         /// </summary>
-        public class ApplicationUpdateException : System.Exception
-        {
-            /// <summary>
-            /// Carries only a message, with no inner exception.
-            /// </summary>
-            public ApplicationUpdateException(string message) : base(message)
-            {
-            }
-        }
-
-        /// <summary>
-        /// Fixed value: this platform class always reports the Android smartphone attribute.
-        /// </summary>
-        public static DeviceAttribute DeviceAttribute => DeviceAttribute.AndroidSmartphone;
+        public static DeviceAttribute DeviceAttribute => DeviceAttribute.Normal;
     }
 }

@@ -1,5 +1,5 @@
+using System;
 using Garvivik.Client.Logics.Procedures.Miscellaneous;
-using Garvivik.Client.Logics.Shared;
 using Garvivik.Client.Reactive;
 
 namespace Garvivik.Client.Droid.ViewModels

@@ -1,13 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Immutable;
-using Garvivik.Client.Commands;
-using Garvivik.Client.Logics.Accounts.Global;
-using Garvivik.Client.Logics.Diagnostics;
 using Garvivik.Client.Logics.Domains;
 using Garvivik.Client.Logics.Domains.Calendar;
-using Garvivik.Client.Logics.Models;
-using Garvivik.Client.Logics.Possessions;
 using Garvivik.Shared;
 using Garvivik.Shared.Collections;
 using Garvivik.Shared.Collections.Generic;
@@ -51,7 +46,7 @@ public partial class CalendarItemSourceSelectionViewModel : JsonViewModelBase<Ca
 	/// <summary>
 	/// ビューで参照するスケジュール項目区分の表示種類を取得もしくは設定します。
 	/// </summary>
-	private CalendarType CalendarType { get; set; } = CalendarType.Personal;
+	private CalendarType CalendarType { get; set; } = CalendarType.Garvivik;
 
 	/// <summary>
 	/// ビューで参照可能な表示種類を切り替える権限があるかどうかを取得もしくは設定します。
@@ -71,7 +66,7 @@ public partial class CalendarItemSourceSelectionViewModel : JsonViewModelBase<Ca
 		/// <summary>
 		/// ビューで参照するスケジュール項目区分の表示種類を取得もしくは設定します。
 		/// </summary>
-		public CalendarType CalendarType { get; set; } = CalendarType.Personal;
+		public CalendarType CalendarType { get; set; } = CalendarType.Garvivik;
 
 		/// <summary>
 		/// ビューで参照可能な表示種類を切り替える権限があるかどうかを取得もしくは設定します。

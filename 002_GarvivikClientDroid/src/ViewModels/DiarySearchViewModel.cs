@@ -72,7 +72,7 @@ namespace Garvivik.Client.Droid.ViewModels
             if (string.IsNullOrWhiteSpace(queryString))
             {
                 _seaching.Value = false;
-                UIDispatcher.DispatchAndForget(() => _result.SetValueAndForceNotify(Array.Empty<DiaryListViewItem>()), posted: false);
+                UIDispatcher.DispatchAndForget(() => _result.SetValueAndForceNotify(Array.Empty<DiaryListViewItem>()), forceDispatch: false);
                 return;
             }
 
@@ -85,11 +85,11 @@ namespace Garvivik.Client.Droid.ViewModels
             if (QueryString.Value == queryString)
             {
                 _seaching.Value = false;
-                UIDispatcher.DispatchAndForget(() => _result.SetValueAndForceNotify(items), posted: false);
+                UIDispatcher.DispatchAndForget(() => _result.SetValueAndForceNotify(items), forceDispatch: false);
             }
         }
 
-        public bool IsSearchRestricted() => !GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.Search);
+        public bool IsSearchRestricted() => !GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.SearchRange);
 
         public IReadOnlyList<ClientDiaryId> GetResultIds() => Result.Value.OfType<DiaryListViewItem.Diary>().Select(x => x.Id).ToArray();
 

@@ -6,23 +6,18 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Threading.Tasks;
 using JetBrains.Annotations;
-using Garvivik.Client.Data.Entities.SqlHelpers;
 using Garvivik.Client.Droid.Diagnostics;
 using Garvivik.Client.Droid.Infrastructures;
-using Garvivik.Client.Droid.Master;
 using Garvivik.Client.Droid.Reactive;
 using Garvivik.Client.Logics;
-using Garvivik.Client.Logics.Domains.Analyze;
 using Garvivik.Client.Logics.Domains.Calendar;
-using Garvivik.Client.Logics.Domains.Calendar.CalendarItemFocus;
-using Garvivik.Client.Logics.Domains.Routines;
+using static Garvivik.Client.Logics.Domains.Calendar.CalendarItemFocus;
 using Garvivik.Client.Reactive;
 using Garvivik.Client.Stamps;
 using Garvivik.Shared;
-using Garvivik.Shared.Assertions;
 using Garvivik.Shared.Disposables;
 using MessagePack;
-using static GarvivikApplication;
+using static Garvivik.Client.GarvivikApplication;
 
 namespace Garvivik.Client.Droid.ViewModels
 {
@@ -171,9 +166,9 @@ namespace Garvivik.Client.Droid.ViewModels
                     return new StampEditParameters(new CalendarItemCreationViewModel.CreationArgs.StampCreate(stampId.Id.Cast(ClientObjectId.StandaloneStamp)), null);
                 case StampType.Schedule:
                     return new StampEditParameters(null, new ScheduleEditViewModel.EditorParameters.NormalScheduleEdit(stampId.Id.Cast(ClientObjectId.Schedule)));
-                case StampType.Routine:
+                case StampType.NormalRoutineItem:
                     return new StampEditParameters(null, new ScheduleEditViewModel.EditorParameters.RoutineScheduleEdit(stampId.Id.Cast(ClientObjectId.Routine), stampId.RepeatOrder));
-                case StampType.Anomaly:
+                case StampType.AnomalyRoutineItem:
                     return new StampEditParameters(null, new ScheduleEditViewModel.EditorParameters.AnomalyScheduleEdit(stampId.Id.Cast(ClientObjectId.AnomalyRoutine)));
                 default:
                     // Unknown stamp types give None rather than null, which keeps the NotNull

@@ -6,12 +6,8 @@ using System.Threading.Tasks;
 using AndroidX.Lifecycle;
 using JetBrains.Annotations;
 using Garvivik.Client.Data;
-using Garvivik.Client.Drawings;
-using Garvivik.Client.Droid.ExtensionMethods;
 using Garvivik.Client.Droid.Diagnostics;
 using Garvivik.Client.Droid.Infrastructures;
-using Garvivik.Client.Droid.Views.Views;
-using Garvivik.Client.Drawings.ExtensionMethods;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Infrastructures;
 using Garvivik.Client.Logics;
@@ -19,7 +15,6 @@ using Garvivik.Client.Logics.Domains.Calendar;
 using Garvivik.Client.Logics.Procedures.Attachment;
 using Garvivik.Client.Logics.Procedures.Reminder;
 using Garvivik.Shared;
-using Garvivik.Shared.Infrastructures;
 using Garvivik.Shared.Linq;
 using Garvivik.Shared.Media;
 using MessagePack;
@@ -301,7 +296,7 @@ namespace Garvivik.Client.Droid.ViewModels
             /// </summary>
             public bool HasFeature()
             {
-                return GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.CanUseSubtasks);
+                return GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.Subtasks);
             }
         }
 
@@ -695,7 +690,7 @@ namespace Garvivik.Client.Droid.ViewModels
 
                 // If the plan has no label feature and the task has labels, copy is hidden. A copy
                 // would carry labels the plan cannot use.
-                var canUseLabel = GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.CanUseLabel);
+                var canUseLabel = GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.ProjectLabels);
 
                 if (!canUseLabel && Model.GetLabels().Any())
                     return CopyCommand.Hidden;
@@ -982,7 +977,7 @@ namespace Garvivik.Client.Droid.ViewModels
                 if (isProjectRestricted)
                     return CopyCommand.Hidden;
 
-                var canUseLabel = GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.CanUseLabel);
+                var canUseLabel = GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.ProjectLabels);
 
                 if (!canUseLabel && Model.GetLabels().Any())
                     return CopyCommand.Hidden;
@@ -1136,7 +1131,7 @@ namespace Garvivik.Client.Droid.ViewModels
                 if (isProjectRestricted)
                     return CopyCommand.Hidden;
 
-                var canUseLabel = GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.CanUseLabel);
+                var canUseLabel = GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.ProjectLabels);
 
                 if (!canUseLabel && Model.GetLabels().Any())
                     return CopyCommand.Hidden;
@@ -1159,12 +1154,12 @@ namespace Garvivik.Client.Droid.ViewModels
 
         public bool GetIsTutorialShown()
         {
-            return GarvivikApplication.Current.PreferencesStorage.GetHintShownOnViews().HasFlag(ViewsToShowHint.TaskDetail);
+            return GarvivikApplication.Current.PreferencesStorage.GetHintShownOnViews().HasFlag(ViewsToShowHint.ScheduleOrTaskDetail);
         }
 
         public void UpdateTutorialShown()
         {
-            GarvivikApplication.Current.PreferencesStorage.AddHintShownOnView(ViewsToShowHint.TaskDetail);
+            GarvivikApplication.Current.PreferencesStorage.AddHintShownOnView(ViewsToShowHint.ScheduleOrTaskDetail);
         }
 
         /// <summary>

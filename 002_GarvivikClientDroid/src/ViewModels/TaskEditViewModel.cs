@@ -549,10 +549,10 @@ namespace Garvivik.Client.Droid.ViewModels
                     // The task editor comes from a full calendar item editor built for the given
                     // term, and only its Task part is kept.
                     var calendarItemCreation = new CalendarItemCreation(
-                        CalendarItemCreation.CreationType.Normal,
+                        CalendarItemCreation.CreationType.Default,
                         isAllday: IsAllday,
-                        scheduleTerm: new EditorScheduleTerm(StartsAt, EndsAt),
-                        stampAvailability: CalendarItemCreation.StampAvailability.Available);
+                        term: new EditorScheduleTerm(StartsAt, EndsAt),
+                        isStampAvailable: CalendarItemCreation.StampAvailability.Available);
                     var editor = CalendarItemEditor.Create(calendarItemCreation, GetCreationParameters(displayTexts));
                     return editor.Task;
                 }
@@ -778,7 +778,7 @@ namespace Garvivik.Client.Droid.ViewModels
                 {
                     // The item must be a RoutineTaskItem for that repeat order. A missing item and
                     // an item of a different type both throw.
-                    var task = Routine.GetItemOrNull(Id, RepeatOrder) as RoutineTaskItem
+                    var task = Garvivik.Client.Logics.Domains.Calendar.Routine.GetItemOrNull(Id, RepeatOrder) as RoutineTaskItem
                                ?? throw new InvalidOperationException($"{Id} {RepeatOrder} のタスクが見つかりません。");
                     return TaskEditor.CopyFrom(task, GetCopyingParameters(CallFromCalendar, taskDisplayTexts));
                 }
@@ -885,7 +885,7 @@ namespace Garvivik.Client.Droid.ViewModels
                 {
                     // Only an AnomalyTask is accepted. Any other item type for the ID is treated
                     // as not found.
-                    var task = Routine.GetItemOrNull(Id) as AnomalyTask
+                    var task = Garvivik.Client.Logics.Domains.Calendar.Routine.GetItemOrNull(Id) as AnomalyTask
                                ?? throw new InvalidOperationException($"{Id} のタスクが見つかりません。");
                     return TaskEditor.CopyFrom(task, GetCopyingParameters(CallFromCalendar, taskDisplayTexts));
                 }
@@ -1287,7 +1287,7 @@ namespace Garvivik.Client.Droid.ViewModels
                 var selectedColor = projSelection.GetNewColor();
                 return (
                     selectedColor,
-                    new ColorSelection().GetProjectColors(selectedColor)
+                    new ColorSelection().GetProjectColors(selectedColor, null)
                         .Where(x => x.IsUsed)
                         .Select(x => x.Data)
                         .ToArray());
@@ -1399,7 +1399,7 @@ namespace Garvivik.Client.Droid.ViewModels
             // Label changes depend only on the user's current plan enabling the project-label
             // feature, not on the editor's state.
             return GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value
-                .IsEnabled(PlanFeature.CalendarProjectLabel);
+                .IsEnabled(PlanFeature.ProjectLabels);
         }
 
         /// <summary>

@@ -4,10 +4,8 @@ using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Client.Droid.Reactive;
-using Garvivik.Client.Droid.ViewStates;
 using Garvivik.Client.Logics;
 using Garvivik.Client.Logics.Domains.Calendar;
-using Garvivik.Client.Logics.Queries;
 using Garvivik.Client.Reactive;
 using Garvivik.Shared;
 using Garvivik.Shared.Disposables;
@@ -265,7 +263,7 @@ namespace Garvivik.Client.Droid.ViewModels
                     return LogicResult.Success(moveOptions);
                 }
 
-                stamp.Move(date, position, RoutineApplicableScope.OnlyThisTime);
+                stamp.Move(date, position, RoutineApplicableScope.Only);
                 return LogicResult.Success(moveOptions);
             });
         }
@@ -297,7 +295,7 @@ namespace Garvivik.Client.Droid.ViewModels
                 return StampEditParameters.None;
             }
 
-            if (selectedStamp.Value.SelectionType != Stamp.SelectionType.Selected)
+            if (selectedStamp.Value.SelectionType != StampSelectionType.Select)
             {
                 return StampEditParameters.None;
             }
@@ -305,15 +303,15 @@ namespace Garvivik.Client.Droid.ViewModels
             var stampId = selectedStamp.Value.Stamp.GetId();
             switch (stampId.Type)
             {
-                case StampType.StandaloneStamp:
+                case StampType.Standalone:
                     // A standalone stamp opens the creation editor. The schedule-based types open
                     // the schedule editor, and the routine case also carries the repeat order.
                     return new StampEditParameters(new CalendarItemCreationViewModel.CreationArgs.StampCreate(stampId.Id.Cast(ClientObjectId.StandaloneStamp)), null);
                 case StampType.Schedule:
                     return new StampEditParameters(null, new ScheduleEditViewModel.EditorParameters.NormalScheduleEdit(stampId.Id.Cast(ClientObjectId.Schedule)));
-                case StampType.Routine:
+                case StampType.NormalRoutineItem:
                     return new StampEditParameters(null, new ScheduleEditViewModel.EditorParameters.RoutineScheduleEdit(stampId.Id.Cast(ClientObjectId.Routine), stampId.RepeatOrder));
-                case StampType.AnomalyRoutine:
+                case StampType.AnomalyRoutineItem:
                     return new StampEditParameters(null, new ScheduleEditViewModel.EditorParameters.AnomalyScheduleEdit(stampId.Id.Cast(ClientObjectId.AnomalyRoutine)));
                 default:
                     return StampEditParameters.None;
@@ -334,7 +332,7 @@ namespace Garvivik.Client.Droid.ViewModels
                 return LogicResult.Failure<StampDeleteParameters>();
             }
 
-            if (selectedStamp.Value.SelectionType != Stamp.SelectionType.Selected)
+            if (selectedStamp.Value.SelectionType != StampSelectionType.Select)
             {
                 return LogicResult.Failure<StampDeleteParameters>();
             }
@@ -345,7 +343,7 @@ namespace Garvivik.Client.Droid.ViewModels
             {
                 if (!stamp.RequireDeleteConfirmation && !stamp.DeleteOptions.RequireSelection)
                 {
-                    stamp.Delete(RoutineApplicableScope.OnlyThisTime);
+                    stamp.Delete(RoutineApplicableScope.Only);
                 }
                 return LogicResult.Success(new StampDeleteParameters(stamp.GetId(), stamp.OriginDate, stamp.RequireDeleteConfirmation, stamp.DeleteOptions));
             });

@@ -18,21 +18,16 @@ using Firebase.Analytics;
 
 using Google.Android.Material.AppBar;
 
-using Garvivik.Client.Droid.Sound;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Components;
 using Garvivik.Client.Droid.Views.Controls;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
-using Garvivik.Client.Droid.Views.Renderer.ActivityDecoratings;
 
 using AndroidX.RecyclerView.Widget;
 
 namespace Garvivik.Client.Droid.Views
 {
-    [Activity(
-        Label = "@string/view_miscellaneous_about",
-        ScreenOrientation = ScreenOrientation.Portrait)]
     public partial class AboutActivity : ListViewActivityBase<AboutActivity.Args, AboutViewModel>
     {
         #region ViewHolers
@@ -40,7 +35,7 @@ namespace Garvivik.Client.Droid.Views
         /// <summary>
         /// Two-line row that opens the about-us screen; it can also react to a long tap.
         /// </summary>
-        private class OpenAboutUsViewHolder : ListViewItemViewHolder<TwoLineListItem, OpenAboutUsListViewItem>
+        private partial class OpenAboutUsViewHolder : ListViewItemViewHolder<TwoLineListItem, OpenAboutUsListViewItem>
         {
             /// <summary>
             /// Whatever description arrives replaces the row's second line, with no formatting
@@ -50,17 +45,6 @@ namespace Garvivik.Client.Droid.Views
             {
                 ItemView.Description = description;
             }
-
-            #region LongTap
-
-            /// <summary>
-            /// Holds the row's long-tap handling, kept apart from its normal tap.
-            /// </summary>
-            private class LongTap
-            {
-            }
-
-            #endregion LongTap
         }
 
         #endregion ViewHolers

@@ -18,23 +18,16 @@ using JetBrains.Annotations;
 
 using Google.Android.Material.AppBar;
 
-using Garvivik.Client.Droid.Sound;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Components;
 using Garvivik.Client.Droid.Views.Controls;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
-using Garvivik.Client.Droid.Views.Renderer.ActivityDecoratings;
 
 using AndroidX.RecyclerView.Widget;
 
 namespace Garvivik.Client.Droid.Views
 {
-    [Activity(
-        Label = "@string/view_miscellaneous_account_detail",
-        WindowSoftInputMode = SoftInput.AdjustResize,
-        ScreenOrientation = ScreenOrientation.Portrait)]
-    [UsedImplicitly]
     public partial class AccountDetailActivity : ListViewActivityBase<AccountDetailActivity.Args, AccountDetailViewModel>
     {
         #region ViewHolder

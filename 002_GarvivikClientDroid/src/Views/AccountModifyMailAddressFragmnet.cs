@@ -4,10 +4,9 @@ using Android.OS;
 using Android.Widget;
 using JetBrains.Annotations;
 using Garvivik.Client.Droid.Infrastructures;
-using Garvivik.Client.Droid.Objects.Extensions;
 using Garvivik.Client.Droid.ViewModels;
-using Garvivik.Client.ViewModels;
 using ReactiveUI;
+using Garvivik.Client.Droid.Views.Infrastructures;
 using GoogleMaterial = Google.Android.Material;
 
 namespace Garvivik.Client.Droid.Views;

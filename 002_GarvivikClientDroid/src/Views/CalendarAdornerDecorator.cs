@@ -1,8 +1,6 @@
 using Android.Graphics;
 using Android.Views;
 using Garvivik.Client.Droid.Logics.Calendar.Adorner;
-using Garvivik.Client.Droid.Utilities;
-using Garvivik.Client.Droid.Utilities.Event;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Components;
 using Garvivik.Client.Droid.Views.Controls;
@@ -84,6 +82,7 @@ namespace Garvivik.Client.Droid.Views
         protected ICalendarAdornerViewModel ViewModel { get; set; }
         private readonly IScrollViewer _scrollViewer;
         private readonly ICalendarAdornerLayerSurfaceContainer _layerSurfaceContainer;
+        protected ICalendarAdornerLayerSurfaceContainer LayerSurfaceContainer => _layerSurfaceContainer;
         private IReadOnlyList<ICalendarAdornerLayer> _layers;
         protected IAdornerSizeProvider SizeProvider { get; }
         protected AdornerBandParameters BandParameters { get; }

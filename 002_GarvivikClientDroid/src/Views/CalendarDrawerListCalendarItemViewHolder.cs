@@ -20,7 +20,7 @@ using AViewGroup = Android.Views.ViewGroup;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Droid.Views.Components;
 using Garvivik.Client.Droid.Views.Controls;
-using Garvivik.Client.Droid.Views.Controls.CalendarDrawer;
+using static Garvivik.Client.Droid.Views.Controls.CalendarDrawer;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Reactive;
 using Garvivik.Shared.Linq;
@@ -34,6 +34,9 @@ using System.Threading;
 
 namespace Garvivik.Client.Droid.Views
 {
+    /// <summary>
+    /// View holder for a calendar row in the calendar drawer list.
+    /// </summary>
     public class CalendarDrawerListCalendarItemViewHolder : RecyclerViewViewHolder
     {
         public class Adapter : CleanableRecyclerViewAdapter, IAttachmentAdapter
@@ -319,7 +322,7 @@ namespace Garvivik.Client.Droid.Views
                 // other users of this resource.
                 var drawable = ItemView.Context.GetDrawable(Resource.Drawable.ic_calendar_reminder)!.Mutate();
                 // The icon is scaled to fit the text size, so it lines up with the attribute text.
-                var size = Fit(new Size(drawable.IntrinsicWidth, drawable.IntrinsicHeight), (int)AttributesView.TextSize);
+                var size = ViewHelper.Fit(new Size(drawable.IntrinsicWidth, drawable.IntrinsicHeight), (int)AttributesView.TextSize);
                 drawable.SetBounds(0, 0, size.Width, size.Height);
                 drawable.SetTintList(AttributesView.TextColors);
 
@@ -336,7 +339,7 @@ namespace Garvivik.Client.Droid.Views
                 if (builder.Length() > 0) builder.Append(" ");
 
                 var drawable = ItemView.Context.GetDrawable(Resource.Drawable.ic_calendar_schedule_location)!.Mutate();
-                var size = Fit(new Size(drawable.IntrinsicWidth, drawable.IntrinsicHeight), (int)AttributesView.TextSize);
+                var size = ViewHelper.Fit(new Size(drawable.IntrinsicWidth, drawable.IntrinsicHeight), (int)AttributesView.TextSize);
                 drawable.SetBounds(0, 0, size.Width, size.Height);
                 drawable.SetTintList(AttributesView.TextColors);
 

@@ -18,19 +18,19 @@ using Garvivik.Client;
 using Garvivik.Client.Diagnostics;
 using Garvivik.Client.Droid.BroadcastReceivers;
 using Garvivik.Client.Droid.Diagnostics;
-using Garvivik.Client.Droid.Extensions;
 using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Client.Droid.Reactive;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Controls;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
-using Garvivik.Client.Droid.Views.ResultDialogs;
 using Garvivik.Client.Infrastructures;
-using Garvivik.Client.Infrastructures.PreferencesStorage;
+using static Garvivik.Client.Infrastructures.PreferencesStorage;
 using Garvivik.Client.Reactive.Linq;
 using Garvivik.Client.Stamps;
 using Garvivik.Client.Themes;
+using Garvivik.Client.Reactive;
+using Garvivik.Shared.Linq;
 
 namespace Garvivik.Client.Droid.Views
 {

@@ -2,10 +2,10 @@ using Android.App;
 using Android.Content.PM;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Infrastructures;
+using Garvivik.Client.Droid.Views.Controls;
 
 namespace Garvivik.Client.Droid.Views;
 
-[Activity(Label = "@string/view_calendar_item_source_selection", ScreenOrientation = ScreenOrientation.Portrait)]
 public partial class CalendarItemSourceSelectionActivity : ListViewActivityBase<CalendarItemSourceSelectionActivity.Args, CalendarItemSourceSelectionViewModel>
 {
 	private static class ListViewItemViewHolder

@@ -2,14 +2,7 @@ using System;
 using Android.App;
 using Android.Content.PM;
 using AndroidX.RecyclerView.Widget;
-using Garvivik.Client.Droid.Extensions;
 using Garvivik.Client.Droid.Views.Infrastructures;
-using Garvivik.Client.Droid.Views.Infrastructures.Bindings.Android;
-using Garvivik.Client.Droid.Views.Infrastructures.Bindings.Interfaces;
-using Garvivik.Client.Droid.Views.Infrastructures.Bindings.Interfaces.Android;
-using Garvivik.Client.Droid.Views.Infrastructures.Bindings.ViewDetails;
-using Garvivik.Client.Droid.Views.Infrastructures.Bindings.ViewHolders.Calendar;
-using Garvivik.Client.Droid.Views.Infrastructures.Bindings.ViewHolders.Common;
 using Garvivik.Client.Logics.Domains.Calendar;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Reactive;
@@ -21,7 +14,7 @@ namespace Garvivik.Client.Droid.Views
     /// The screen is locked to portrait, so a rotation never recreates it.
     /// </summary>
     [Activity(Label = "@string/view_calendar_item_source_selection", ScreenOrientation = ScreenOrientation.Portrait)]
-    public class CalendarItemSourceSelectionActivity : ListViewActivityBase<CalendarItemSourceSelectionActivity.Args, CalendarItemSourceSelectionViewModel>
+    public partial class CalendarItemSourceSelectionActivity : ListViewActivityBase<CalendarItemSourceSelectionActivity.Args, CalendarItemSourceSelectionViewModel>
     {
         /// <summary>
         /// This screen may open only after the application has finished starting.
@@ -35,8 +28,8 @@ namespace Garvivik.Client.Droid.Views
         /// Each row kind's view-type key is the hash of its view holder type, so these two values
         /// must differ for rows to bind to the right holder.
         /// </summary>
-        private readonly Int32 _calendarItemSourceListItemHash = typeof(ViewHolder.CalendarItemSourceListItem).GetHashCode();
-        private readonly Int32 _IconTextHash = typeof(ViewHolder.IconText).GetHashCode();
+        private readonly Int32 _calendarItemSourceListItemHash = typeof(ListViewItemViewHolder.CalendarItemSourceListItem).GetHashCode();
+        private readonly Int32 _IconTextHash = typeof(ListViewItemViewHolder.IconText).GetHashCode();
 
         private static class ListViewItem
         {

@@ -1,11 +1,11 @@
 #nullable enable
 using Android.Content;
-using Garvivik.Client.Droid.Views.Components.Extensions;
 using Garvivik.Client.Logics;
 using Garvivik.Shared;
 using System.Collections.Generic;
 using System.Linq;
 using Garvivik.Client.Repositories;
+using Item = Garvivik.Client.Droid.Views.DescriptableActionSheetDialog.Item;
 
 namespace Garvivik.Client.Droid.Views
 {

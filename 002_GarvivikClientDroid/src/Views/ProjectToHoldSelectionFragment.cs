@@ -18,6 +18,7 @@ using Garvivik.Shared;
 using Garvivik.Shared.Media;
 using AndroidX.Annotations;
 using JetBrains.Annotations;
+using Garvivik.Client.Droid.Views.Controls;
 
 namespace Garvivik.Client.Droid.Views
 {
@@ -41,6 +42,9 @@ namespace Garvivik.Client.Droid.Views
             IsMaxError
         }
 
+        /// <summary>
+        /// Adapter listing the projects that can be chosen in this fragment.
+        /// </summary>
         private class Adapter : ViewModelRecyclerViewAdapter<ProjectToHoldSelectionViewModel>
         {
             public IObservable<ItemSelectedResult> ItemSelected => _itemSelected.AsObservable();

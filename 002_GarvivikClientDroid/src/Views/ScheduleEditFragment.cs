@@ -29,7 +29,7 @@ using Garvivik.Client.Infrastructures;
 using Garvivik.Client.Logics;
 using Garvivik.Client.Logics.Domains;
 using Garvivik.Client.Logics.Domains.Calendar;
-using Garvivik.Client.Logics.Domains.DateTimeEditor;
+using static Garvivik.Client.Logics.Domains.DateTimeEditor;
 using Garvivik.Client.Logics.Procedures.Calendar;
 using Garvivik.Client.Logics.Procedures.Common;
 using Garvivik.Client.Logics.Procedures.Reminder;
@@ -844,6 +844,9 @@ namespace Garvivik.Client.Droid.Views
                 }
             }
 
+            /// <summary>
+            /// Property view for a schedule's reminder.
+            /// </summary>
             public class Reminder
                 : PropertyView
             {
@@ -896,6 +899,9 @@ namespace Garvivik.Client.Droid.Views
                 }
             }
             
+            /// <summary>
+            /// Property view for a schedule's routine, the rule that makes it repeat.
+            /// </summary>
             public class Routine
                 : PropertyView
             {

@@ -27,7 +27,7 @@ using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Logics;
 using Garvivik.Client.Logics.Domains.Calendar;
-using Garvivik.Client.Logics.Domains.RangedTimeEditor;
+using static Garvivik.Client.Logics.Domains.RangedTimeEditor;
 using static Garvivik.Client.Logics.Procedures.Calendar.ScheduleTemplate;
 using Garvivik.Client.Logics.Procedures.Reminder;
 using Garvivik.Client.Reactive;
@@ -157,6 +157,9 @@ namespace Garvivik.Client.Droid.Views
                         .ShowAsync(activity);
             }
 
+            /// <summary>
+            /// Property view for the reminder setting of a schedule template.
+            /// </summary>
             public class Reminder : PropertyView
             {
                 public Reminder(OneLineListItem view) : base(view)

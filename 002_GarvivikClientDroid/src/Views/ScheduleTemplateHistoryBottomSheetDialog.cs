@@ -9,7 +9,6 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using Garvivik.Client.Data.Repositories;
-using Garvivik.Client.Droid.ExceptionExtensions;
 using Garvivik.Client.Droid.Reactive;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Components;
@@ -25,6 +24,9 @@ using Action = System.Action;
 
 namespace Garvivik.Client.Droid.Views
 {
+    /// <summary>
+    /// Android Scheduleテンプレート履歴一覧のダイアログ。
+    /// </summary>
     public class ScheduleTemplateHistoryBottomSheetDialog : GarvivikBottomSheetDialogBase<ScheduleTemplateHistoryBottomSheetDialog.Args, ScheduleTemplateHistoryBottomSheetDialog.Result>
     {
         protected override int LayoutResource => Resource.Layout.fragment_schedule_template_history_bottom_sheet_dialog;

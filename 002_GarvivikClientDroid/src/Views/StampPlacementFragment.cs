@@ -101,10 +101,20 @@ namespace Garvivik.Client.Droid.Views
             }
         }
 
+        /// <summary>
+        /// Adapter for the stamp pages shown in the placement sheet.
+        /// </summary>
         private class StampAdapter : CleanableRecyclerViewAdapter
         {
+            /// <summary>
+            /// Holds one page of stamps.
+            /// </summary>
             private class StampPageViewHolder : RecyclerViewViewHolder
             {
+                /// <summary>
+                /// Derives from Java.Lang.Object because the Java gesture interface must be backed
+                /// by a Java peer object.
+                /// </summary>
                 private class StampViewGestureListener : Java.Lang.Object, GestureDetector.IOnGestureListener
                 {
                     private readonly MainTabActivity _activity;
@@ -618,8 +628,8 @@ namespace Garvivik.Client.Droid.Views
 
                         // The sheet is hidden before the result is published, and the result is
                         // still sent when the activity is not an IMainTabActivity.
-                        await (Activity as IMainTabActivity)?.HidePersistentBottomSheetAsync() ??
-                              Task.CompletedTask;
+                        await ((Activity as IMainTabActivity)?.HidePersistentBottomSheetAsync() ??
+                              Task.CompletedTask);
 
                         _onResult.OnNext(
                             new Result(ViewModel.GetCreationArgs(CalendarItemCreationViewModel.CreationType
@@ -634,8 +644,8 @@ namespace Garvivik.Client.Droid.Views
                         taskButton.Selected = true;
                         stampButton.Selected = false;
 
-                        await (Activity as IMainTabActivity)?.HidePersistentBottomSheetAsync() ??
-                              Task.CompletedTask;
+                        await ((Activity as IMainTabActivity)?.HidePersistentBottomSheetAsync() ??
+                              Task.CompletedTask);
 
                         _onResult.OnNext(
                             new Result(ViewModel.GetCreationArgs(CalendarItemCreationViewModel.CreationType.Task)));
@@ -677,8 +687,8 @@ namespace Garvivik.Client.Droid.Views
 
                     if (!stampSetId.HasValue)
                     {
-                        await (Activity as IMainTabActivity)?.HidePersistentBottomSheetAsync() ??
-                              Task.CompletedTask;
+                        await ((Activity as IMainTabActivity)?.HidePersistentBottomSheetAsync() ??
+                              Task.CompletedTask);
 
                         this.StartActivityIfAttached<StampShopActivity>(new StampShopActivity.Args());
 

@@ -11,19 +11,14 @@ using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using JetBrains.Annotations;
 using Garvivik.Client.Droid.Infrastructures;
-using Garvivik.Client.Droid.Objects.Extensions;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Logics.Domains;
 using Garvivik.Client.Logics.Domains.Shop;
 using Garvivik.Client.Logics.Procedures;
-using Garvivik.Client.Models.Shops;
 using Garvivik.Client.Reactive;
-using Garvivik.Client.Shaping.ViewModels;
-using Garvivik.Client.ViewModels;
 using ReactiveUI;
-using Garvivik.Client.ViewModels.Shapings;
 using View = Android.Views.View;
 
 namespace Garvivik.Client.Droid.Views;
@@ -34,6 +29,10 @@ namespace Garvivik.Client.Droid.Views;
 public partial class ThemeShopSearchActivity
   : ViewModelActivityBase<ThemeShopSearchActivity.Args, ThemeShopSearchViewModel>
 {
+  public class Args : ActivityArgs<ThemeShopSearchActivity>
+  {
+  }
+
   private IDisposable? _loadingIndicator;
 
   protected override Boolean RequireApplicationStarted => true;

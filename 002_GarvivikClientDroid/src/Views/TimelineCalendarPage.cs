@@ -27,6 +27,7 @@ using Garvivik.Client.Reactive;
 using Garvivik.Shared;
 using Garvivik.Shared.Logics;
 using Garvivik.Shared.Media;
+using Color = Android.Graphics.Color;
 
 namespace Garvivik.Client.Droid.Views
 {
@@ -529,6 +530,9 @@ namespace Garvivik.Client.Droid.Views
             return Disposable.Create(() => view.Touch -= handler);
         }
 
+        /// <summary>
+        /// Detects gestures on the timeline page.
+        /// </summary>
         private class GestureListener : GestureDetector.SimpleOnGestureListener
         {
             private readonly Action<MotionEvent?> _onLongPress;

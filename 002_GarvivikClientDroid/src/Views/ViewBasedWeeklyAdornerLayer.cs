@@ -6,7 +6,6 @@ using Android.Views;
 using System.Threading.Tasks;
 using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Shared;
-using Garvivik.Shared.Infrastructures;
 
 namespace Garvivik.Client.Droid.Views
 {
@@ -145,6 +144,9 @@ namespace Garvivik.Client.Droid.Views
             view.Visibility = ViewStates.Visible;
         }
 
+        /// <summary>
+        /// Empty override; this layer draws nothing through the canvas itself.
+        /// </summary>
         protected override void OnDraw(Canvas canvas, UserTerm currentViewport)
         {
         }

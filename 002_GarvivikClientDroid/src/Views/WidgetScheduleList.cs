@@ -12,12 +12,11 @@ using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Shared;
 using Garvivik.Client.Infrastructures;
-using Garvivik.Client.Infrastructures.Extensions;
 using Garvivik.Client.Droid.Serialization;
 using Garvivik.Client.Droid.Workers;
 using System;
 using Android.App;
-using LBApplication = GarvivikApplication;
+using LBApplication = Garvivik.Client.GarvivikApplication;
 
 namespace Garvivik.Client.Droid.Views
 {

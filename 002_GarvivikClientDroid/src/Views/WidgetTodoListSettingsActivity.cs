@@ -8,10 +8,15 @@ namespace Garvivik.Client.Droid.Views;
     Label = "@string/view_widget_settings_common",
     ScreenOrientation = ScreenOrientation.Portrait,
     NoHistory = true,
+    // Widgetの設定画面を起動した時点で、最近使ったアプリ欄に背後のアプリマシマシで出るのを防ぐ
     ExcludeFromRecents = true
 )]
 public partial class WidgetTodoListSettingsActivity : WidgetSettingsBase<WidgetTodoListSettingsActivity, WidgetTodoListSettingsActivity.Args, WidgetTodoListSettingsViewModel, WidgetTodoListSettingsProvider>
 {
+    public class Args : WidgetSettingsBaseArgs<WidgetTodoListSettingsActivity>
+    {
+    }
+
     /// <summary>
     /// This activity only supplies the layout, and all settings behaviour comes from
     /// WidgetSettingsBase.

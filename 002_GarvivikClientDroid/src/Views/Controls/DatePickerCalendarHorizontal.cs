@@ -4,11 +4,9 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;
-using Garvivik.Client.Data.Models;
 using Garvivik.Client.Droid.Views.Components;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
-using Garvivik.Client.Libs;
 using Garvivik.Client.Reactive;
 using Garvivik.Shared;
 using Garvivik.Shared.Media;
@@ -64,7 +62,7 @@ namespace Garvivik.Client.Droid.Views.Controls
                 // leading grey days maps to a date in the previous month.
                 var newDate = weeks[0].AddDays(dayOfMonth);
                 var validateResult = CanSelectDate(newDate);
-                if (validateResult == SelectDateValidateResult.Ok)
+                if (validateResult == SelectDateValidateResult.Valid)
                 {
                     SelectedDate = newDate;
                     Redraw(previousDate, newDate);

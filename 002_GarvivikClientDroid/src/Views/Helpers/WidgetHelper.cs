@@ -9,13 +9,8 @@ using Android.Util;
 using Android.Widget;
 using Garvivik.Client.Droid.BroadcastReceivers;
 using Garvivik.Client.Droid.ViewModels;
-using Garvivik.Client.Logic.Services.GeneralProcessing;
-using Garvivik.Client.Logics.Services.Authentications;
-using Garvivik.Client.Logics.Services.FlowControl;
 using Type = System.Type;
 using Android.Views;
-using Garvivik.Client.Logics.Foundations.Transit;
-using Garvivik.Client.Models;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Shared;
 using R = Garvivik.Client.Droid.Resource;
@@ -215,11 +210,11 @@ namespace Garvivik.Client.Droid.Views.Helpers
             // Stamp.
             var isEnabledDefaultStump = GarvivikApplication.Current.UserContext.UserPreference.DefaultScheduleType.Value == DefaultScheduleType.Stamp;
 
-            var creation = new Logics.Domains.CalendarItemCreation(
-                creationType: Logics.Domains.CalendarItemCreation.CreationType.NewEntity
+            var creation = new Garvivik.Client.Logics.Domains.CalendarItemCreation(
+                creationType: Garvivik.Client.Logics.Domains.CalendarItemCreation.CreationType.NewEntity
                 , isDefaultStamp: isEnabledDefaultStump
-                , term: Logics.Domains.Calendar.EditorScheduleTerm.FromNextHour()
-                , stampAvailability: Logics.Domains.CalendarItemCreation.StampAvailability.AllowedByDataEntity
+                , term: Garvivik.Client.Logics.Domains.Calendar.EditorScheduleTerm.FromNextHour()
+                , stampAvailability: Garvivik.Client.Logics.Domains.CalendarItemCreation.StampAvailability.AllowedByDataEntity
             );
 
             var args = new CalendarItemCreationViewModel.CreationArgs.Create(creationType, creation);

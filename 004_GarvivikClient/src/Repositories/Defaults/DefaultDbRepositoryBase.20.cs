@@ -6,9 +6,7 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Reflection;
 using Garvivik.Client.Repositories;
-using Garvivik.Client.Repositories.Datas;
 using Garvivik.Shared;
-using Mio.Immutable;
 using Realms;
 
 namespace Garvivik.Client.Repositories.Defaults

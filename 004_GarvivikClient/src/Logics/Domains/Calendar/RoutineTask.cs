@@ -5,12 +5,10 @@ using System.Linq;
 using JetBrains.Annotations;
 using Garvivik.Client.Collections;
 using Garvivik.Client.Data;
-using Garvivik.Client.Extensions;
 using Garvivik.Client.Logics.Domains.ToDo;
 using Garvivik.Client.Logics.Procedures.Attachment;
 using Garvivik.Client.Repositories;
 using Garvivik.Shared;
-using Garvivik.Shared.Extensions;
 using Garvivik.Shared.Linq;
 using Garvivik.Shared.Logics;
 using Garvivik.Shared.Media;
@@ -403,7 +401,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar {
                             tfl = new TaskFamilyLabelData {
                                 TaskFamilyType = TaskFamilyType.Anomaly,
                                 TaskFamilyId = new AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId>(anomalyRoutineId),
-                                LabelType = ProjectLabelType.GlobalLabel,
+                                LabelType = ProjectLabelType.Global,
                                 ProjectLabelDefinitionId = labelId,
                                 IsActive = true,
                                 ClientCreatedAt = updater.Now,
@@ -620,7 +618,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar {
             foreach (var taskFamilyLabel in edited.LabelIds.Select(x => new TaskFamilyLabelData {
                 TaskFamilyType = TaskFamilyType.Routine,
                 TaskFamilyId = new AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId>(routine.RoutineId),
-                LabelType = ProjectLabelType.GlobalLabel,
+                LabelType = ProjectLabelType.Global,
                 ProjectLabelDefinitionId = x,
                 IsActive = true,
                 ClientCreatedAt = updater.Now,
@@ -755,7 +753,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar {
                         updater.Repository.Insert(new TaskFamilyLabelData {
                             TaskFamilyType = TaskFamilyType.Routine,
                             TaskFamilyId = new AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId>(routineId),
-                            LabelType = ProjectLabelType.GlobalLabel,
+                            LabelType = ProjectLabelType.Global,
                             ProjectLabelDefinitionId = newId,
                             IsActive = true,
                             ClientCreatedAt = updater.Now,

@@ -3,14 +3,12 @@ using System.Collections.Generic;
 using System.Collections.Immutable;
 using System.Linq;
 using Garvivik.Client.Diagnostics;
-using Garvivik.Client.Logics.Domains.RoutineAnomaly;
 using Garvivik.Client.Logics.Domains.ToDo;
 using Garvivik.Client.Logics.Procedures.Attachment;
 using Garvivik.Client.Repositories;
 using Garvivik.Shared;
 using Garvivik.Shared.Linq;
 using Garvivik.Shared.Media;
-using Garvivik.Shared.Validation;
 using JetBrains.Annotations;
 
 namespace Garvivik.Client.Logics.Domains.Calendar
@@ -507,7 +505,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 var newLabel =
                     new TaskFamilyLabelData()
                     {
-                        TaskFamilyType = TaskFamilyType.Task,
+                        TaskFamilyType = TaskFamilyType.Normal,
                         TaskFamilyId = new TaskFamilyId(Id),
                         LabelType = ProjectLabelType.Folder,
                         ProjectLabelDefinitionId = toBeMerged,
@@ -730,7 +728,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
             var labels = edited.LabelIds.Select(x => new TaskFamilyLabelData()
             {
-                TaskFamilyType = TaskFamilyType.Task,
+                TaskFamilyType = TaskFamilyType.Normal,
                 TaskFamilyId = new TaskFamilyId(task.TaskId),
                 LabelType = ProjectLabelType.Folder,
                 ProjectLabelDefinitionId = x,
@@ -761,7 +759,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 UserId = userId,
                 ProjectId = edited.ProjectId,
                 Position = position,
-                TaskFamilyType = TaskFamilyType.Task,
+                TaskFamilyType = TaskFamilyType.Normal,
                 TaskFamilyId = new TaskFamilyId(task.TaskId),
                 ClientCreatedAt = updater.Now,
                 ClientUpdatedAt = updater.Now,

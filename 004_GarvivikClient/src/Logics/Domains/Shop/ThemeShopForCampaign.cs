@@ -5,7 +5,6 @@ using Garvivik.Client.Infrastructures;
 using Garvivik.Client.Infrastructures.Tracking;
 using Garvivik.Client.Reactive;
 using Garvivik.Shared;
-using Garvivik.Shared.Optionals;
 using Garvivik.Shared.Responses.Commerce;
 using Mio;
 using Mio.Destructive;
@@ -39,7 +38,7 @@ namespace Garvivik.Client.Logics.Domains.Shop
             _items.Value = Array.Empty<ThemeShopFreeItem>();
 
             var shopClient = new ThemeShopClient();
-            var optionalItems = await shopClient.GetItemsOrNullAsync(BaseDirectory.Value, ThemeShopType.Campaign);
+            var optionalItems = await shopClient.GetItemsOrNullAsync(BaseDirectory.Value, ThemeShopType.Default);
             if (optionalItems == null)
             {
                 _state.Value = ThemeShopState.Offline;

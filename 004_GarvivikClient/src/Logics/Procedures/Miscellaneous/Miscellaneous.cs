@@ -5,7 +5,6 @@ using Garvivik.Client.Diagnostics;
 using Garvivik.Client.Infrastructures;
 using Garvivik.Client.Repositories;
 using Garvivik.Shared;
-using Garvivik.Shared.Requests._Base;
 using Garvivik.Shared.Requests.Commerce;
 using Nito.AsyncEx;
 
@@ -27,7 +26,7 @@ namespace Garvivik.Client.Logics.Procedures.Miscellaneous
                 var response = await api.Commerce.GetAvailableThemeShopsAsync(new GetAvailableThemeShopsRequest());
 
                 // True only when the server lists the present shop among the available shops.
-                return LogicResult.Success(response.AvailableShops.Contains(ThemeShopType.PresentShop));
+                return LogicResult.Success(response.AvailableShops.Contains(ThemeShopType.FirstRunPresent));
             }
             catch (Exception e)
             {
