@@ -365,7 +365,7 @@ namespace Garvivik.Client
                     {
                         LogInfo("ユーザー初期化を開始します。");
 
-                        authenticationProvider = await session.ProfileRunAsync("GetAuthenticationProvider", () => GetAuthenticationProviderAsync(authenticationProvider, application, session)).ConfigureAwait(false);
+                        authenticationProvider = await session.ProfileRunAsync("GetAuthenticationProvider", () => GetAuthenticationProviderAsync(authenticationProvider, application, session), configureAwait: false).ConfigureAwait(false);
                         LogInfo("AuthenticationProvider を取得しました。");
 
                         void LoadPackage()
@@ -414,7 +414,7 @@ namespace Garvivik.Client
                             LogInfo("着せかえの初期化が完了しました。");
                         }
 
-                        Task userCotextTask = session.ProfileRunAsync("InitializeUserContext", InitializeUserContext);
+                        Task userCotextTask = session.ProfileRunAsync("InitializeUserContext", InitializeUserContext, configureAwait: false);
                         Task masterTask = session.ProfileRunAsync("GetMasterData", async () =>
                         {
                             // The subscription to the first OnMasterDataUpdated item is made
@@ -428,7 +428,7 @@ namespace Garvivik.Client
                             session.Profile("RunSubscriberAsync", () => Task.Run(() => application.Repositories.Master.RunSubscriberAsync(authenticationProvider, InitializationDelay, session)).Forget());
                             await session.ProfileAsync("GetMasterData.WaitForMasterData", () => waitTask).ConfigureAwait(false);
                             LogInfo("Master の取得が完了しました。");
-                        });
+                        }, configureAwait: false);
                         Task packageTask = session.ProfileRunAsync("LoadPackage", LoadPackage);
                         // The initial theme reads UserContext.UserClientPreference and may depend
                         // on loaded packages. So it is applied only after both the user context
@@ -552,7 +552,7 @@ namespace Garvivik.Client
                         try
                         {
                             UserAuthentication userAuthentication = authenticationProvider?.GetUserAuthentication();
-                            ProblemReport.Send(ProblemReportCategory.Initialize, "ユーザー初期化に失敗しました。" + Environment.NewLine + progress.JoinString(Environment.NewLine), userAuthentication?.UserId, userAuthentication?.UserClientId, ex);
+                            ProblemReport.Send(ProblemReportCategory.UserInitialization, "ユーザー初期化に失敗しました。" + Environment.NewLine + progress.JoinString(Environment.NewLine), userAuthentication?.UserId, userAuthentication?.UserClientId, ex);
                         }
                         catch (Exception eex)
                         {

@@ -265,7 +265,7 @@ namespace Garvivik.Client
             Directories.PersistentCache.DeleteEntriesSafely();
             // The Snapshots and fsCachedData entries in Cache are kept. Everything else there is
             // deleted.
-            Directories.Cache.DeleteEntriesSafely(exceptNames: new HashSet<string> { "Snapshots", "fsCachedData" });
+            Directories.Cache.DeleteEntriesSafely(excludedDirectories: new HashSet<string> { "Snapshots", "fsCachedData" });
 
             try
             {

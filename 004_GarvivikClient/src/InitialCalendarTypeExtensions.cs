@@ -10,10 +10,10 @@ namespace Garvivik.Client
         public static string ToName(this Garvivik.Shared.InitialCalendarType type)
             => type switch
             {
-                Garvivik.Shared.InitialCalendarType.MonthlyUnselected => "月カレンダー",
-                Garvivik.Shared.InitialCalendarType.MonthlySelectedToday => "月カレンダー（当日選択済み）",
-                Garvivik.Shared.InitialCalendarType.Weekly => "週カレンダー",
-                Garvivik.Shared.InitialCalendarType.Daily => "日カレンダー",
+                Garvivik.Shared.InitialCalendarType.Month => "月カレンダー",
+                Garvivik.Shared.InitialCalendarType.MonthWithDrawer => "月カレンダー（当日選択済み）",
+                Garvivik.Shared.InitialCalendarType.Week => "週カレンダー",
+                Garvivik.Shared.InitialCalendarType.Day => "日カレンダー",
                 _ => throw new ArgumentOutOfRangeException(nameof(type), type, null)
             };
     }

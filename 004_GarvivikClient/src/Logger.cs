@@ -162,7 +162,7 @@ namespace Garvivik.Client
                     // not yet flushed.
                     entries = Buffer.SkipWhile(x => x.SerialId <= lastFlushedId).ToArray();
                 }
-                logFile.AsDestructive().Append(entries.Select(x => x.SerializeForLog()));
+                logFile.AsDestructive().Append(entries.Select(x => Serializer.SerializeForLog(x)));
             }
         }
 

@@ -61,12 +61,12 @@ namespace Garvivik.Client
             // clearing them.
             if (plans.IsEmpty())
             {
-                ProblemReport.Send(ProblemReportCategory.MasterFileError, "PlanCollection.OnMasterUpdated: plans が空です！ (更新を無視します！)");
+                ProblemReport.Send(ProblemReportCategory.MasterData, "PlanCollection.OnMasterUpdated: plans が空です！ (更新を無視します！)");
                 return;
             }
             if (featureMap.IsEmpty())
             {
-                ProblemReport.Send(ProblemReportCategory.MasterFileError, "PlanCollection.OnMasterUpdated: planFeatures が空です！ (更新を無視します！)");
+                ProblemReport.Send(ProblemReportCategory.MasterData, "PlanCollection.OnMasterUpdated: planFeatures が空です！ (更新を無視します！)");
                 return;
             }
             using (_lock.WriteLock())

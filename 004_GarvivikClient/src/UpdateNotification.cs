@@ -88,7 +88,7 @@ namespace Garvivik.Client
 
         private void UpdatePreference()
         {
-            var data = _visitedUpdates.OrderBy(x => x.Key).Select(x => $"{x.Key}={x.Value.Serialize()}").JoinString(";");
+            var data = _visitedUpdates.OrderBy(x => x.Key).Select(x => $"{x.Key}={x.Value.Serialize<string>()}").JoinString(";");
             GarvivikApplication.Current.PreferencesStorage.Set(PreferencesStorage.Key.VisitedMasterUpdates, data);
         }
 

@@ -758,7 +758,7 @@ namespace Garvivik.Client
             // bestEntry is null and the default plan is used.
             var bestEntry =
                 entries
-                    .OrderByDescending(x => x.Attributes.HasFlag(UserPlanStatusAttributes.Attribute1))
+                    .OrderByDescending(x => x.Attributes.HasFlag(UserPlanStatusAttributes.CurrentPlan))
                     .ThenByDescending(x => x.Plan.Priority)
                     .ThenBy(x => x.ValidFrom)
                     .ThenByDescending(x => x.ValidUntil)

@@ -84,9 +84,7 @@ namespace Garvivik.Client
                 _defaultCalendarType.Value = data.DefaultCalendarType;
                 _defaultExternalCalendarKey.Value = data.DefaultExternalCalendarKey;
                 _defaultScheduleType.Value = data.DefaultScheduleType;
-                // The Inbox flag is always OR-ed in, so Inbox tasks stay visible whatever the
-                // stored value says. A stored value without Inbox still reads back with it set.
-                _tasksVisibility.Value = data.TasksVisibility | Garvivik.Shared.TasksVisibility.Inbox;
+                _tasksVisibility.Value = data.TasksVisibility;
                 _alldayEventAppearance.Value = data.AlldayEventAppearance;
                 _normalEventAppearance.Value = data.NormalEventAppearance;
                 _stampScheduleShowType.Value = data.StampScheduleShowType;
@@ -165,7 +163,7 @@ namespace Garvivik.Client
             this.InboxNoteFolderId = 取得(SpecialObjectReferenceType.InboxNoteFolder).Cast(ClientObjectId.NoteFolder);
             this.InboxNotebookId = 取得(SpecialObjectReferenceType.InboxNotebook).Cast(ClientObjectId.Notebook);
             this.InboxDiarybookId = 取得(SpecialObjectReferenceType.InboxDiarybook).Cast(ClientObjectId.Diarybook);
-            this.DefaultCalendarSetId = 取得(SpecialObjectReferenceType.InitialCalendarSet).Cast(ClientObjectId.CalendarSet);
+            this.DefaultCalendarSetId = 取得(SpecialObjectReferenceType.DefaultCalendarSet).Cast(ClientObjectId.CalendarSet);
         }
     }
 }

@@ -25,7 +25,7 @@ namespace Garvivik.Client
             // Built-ins get no commerce ids or expiry and keep their ParentThemeId so a granted
             // child theme can hide its built-in parent.
             _builtins = GarvivikApplication.Current.PackageManager.Themes.Values.Where(x => x.IsBuiltin)
-                .Select(x => new StatusEntry(x.Id, x.Name, ThemeAssignmentReason.Unknown, null, null, default, null, ThemeStatus.Activated, x.ParentThemeId)).ToArray();
+                .Select(x => new StatusEntry(x.Id, x.Name, ThemeAssignmentReason.AdHoc, null, null, default, null, ThemeStatus.Activated, x.ParentThemeId)).ToArray();
             foreach (var e in _builtins)
             {
                 _statuses[e.ThemeId] = e;
@@ -90,7 +90,7 @@ namespace Garvivik.Client
                 if (status.Status != ThemeStatus.Activated)
                 {
                     ApplySystemTheme(userClientId.Value);
-                    if (status.Status == ThemeStatus.Gracing)
+                    if (status.Status == ThemeStatus.Expired)
                     {
                         GarvivikApplication.Current.PreferencesStorage.Set(PreferencesStorage.Key.ThemeExpiredNotification, true);
                     }

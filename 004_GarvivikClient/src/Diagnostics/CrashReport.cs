@@ -76,8 +76,8 @@ namespace Garvivik.Client.Diagnostics
                         null :
                     (long?)userClientId.Value!.UnsafeGetValue(),
                 OccurredAt = clock.ClientDateTime,
-                DeviceModelName = deviceInfo.DeviceName.UnsafeGetModelName() ?? "",
-                DeviceName = deviceInfo.DeviceName.UnsafeGetPersonalName() ?? "",
+                DeviceModelName = DeviceName.UnsafeGetModelName(deviceInfo.DeviceName) ?? "",
+                DeviceName = DeviceName.UnsafeGetPersonalName(deviceInfo.DeviceName) ?? "",
                 OS = deviceInfo.OS,
                 OSVersion = deviceInfo.OSVersion,
                 AppVersion = "4.1.12",

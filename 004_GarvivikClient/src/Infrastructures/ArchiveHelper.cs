@@ -8,7 +8,7 @@ namespace Garvivik.Client.Infrastructures
 {
     public static class ArchiveHelper
     {
-        public static void ExtractZip(ZipArchive zip, DirectoryPath destinationDirectory)
+        public static void ExtractZip(this ZipArchive zip, DirectoryPath destinationDirectory)
         {
             foreach (var entry in zip.Entries)
             {

@@ -83,7 +83,7 @@ namespace Garvivik.Client.Infrastructures
 
             // Without a client token, no Authorization header is sent and the user agent stays
             // unchanged. This is the anonymous path.
-            if (auth.ClientToken != null)
+            if (auth.ClientToken.HasValue)
             {
                 // Appends the client id to the existing user agent so that requests can be
                 // attributed to a client on the server side.
@@ -203,12 +203,12 @@ namespace Garvivik.Client.Infrastructures
                 try
                 {
                     var content = await response.Content.ReadAsStringAsync();
-                    // A body that deserializes to null is replaced by an InternalError response
+                    // A body that deserializes to null is replaced by an Critical response
                     // with no code, so the caller still receives a typed exception instead of a
                     // null reference.
                     var errorResponse = Serializer.Deserialize<ErrorResponse<TResponse>>(content) ?? new ErrorResponse
                     {
-                        ErrorType = ErrorResponseType.InternalError,
+                        ErrorType = ErrorResponseType.Critical,
                         ErrorMessage = @"ErrorResponse が空です。",
                         ErrorCode = null,
                     };

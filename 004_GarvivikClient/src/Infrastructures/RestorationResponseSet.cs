@@ -26,8 +26,8 @@ namespace Garvivik.Client.Infrastructures
                 // Any ad removal reason counts, whatever its value.
                 if (this.AdRemovalStatus != null) return true;
 
-                if (this.StampSetStatuses.Any(x=>x.Status == StampSetStatus.Purchased)) return true;
-                if (this.ThemeStatuses.Any(x=>x.Status== ThemeStatus.Purchased)) return true;
+                if (this.StampSetStatuses.Any(x=>x.Status == StampSetStatus.Activated)) return true;
+                if (this.ThemeStatuses.Any(x=>x.Status== ThemeStatus.Activated)) return true;
 
                 return false;
             }

@@ -231,7 +231,7 @@ namespace Garvivik.Client.Repositories
                                     // data, and forceAll is set so the retry asks for everything.
                                     if (response.Plans != null && response.Plans.IsEmpty())
                                     {
-                                        ProblemReport.Send(ProblemReportCategory.NoData, $"サーバーから 0 件の PlanMaster が取得されました。 ForceAll: {request.ForceAll}");
+                                        ProblemReport.Send(ProblemReportCategory.MasterData, $"サーバーから 0 件の PlanMaster が取得されました。 ForceAll: {request.ForceAll}");
                                         forceAll = true;
                                         // 全取得を要求したにも関わらずデータが空の場合例外扱い
                                         throw new InvalidOperationException("不完全なマスタが取得されました。");
@@ -244,7 +244,7 @@ namespace Garvivik.Client.Repositories
                                     // and the previous plans were empty.
                                     if (response.Plans != null && mergedResponse.Plans.IsEmpty())
                                     {
-                                        ProblemReport.Send(ProblemReportCategory.NoData, $"マスタのマージを行った結果、PlanMaster が 0 件になりました。 ForceAll: {request.ForceAll}, ResponseCount: {response.Plans?.Length.ToString() ?? "(null)"}, PreviousCount: {previousResponse?.Plans?.Length.ToString() ?? "(null)"}");
+                                        ProblemReport.Send(ProblemReportCategory.MasterData, $"マスタのマージを行った結果、PlanMaster が 0 件になりました。 ForceAll: {request.ForceAll}, ResponseCount: {response.Plans?.Length.ToString() ?? "(null)"}, PreviousCount: {previousResponse?.Plans?.Length.ToString() ?? "(null)"}");
                                         forceAll = true;
                                         // 全取得を要求したにも関わらずデータが空の場合例外扱い
                                         throw new InvalidOperationException("マスタのマージ結果が不完全です。");
@@ -312,7 +312,7 @@ namespace Garvivik.Client.Repositories
                                         // is empty.
                                         if (previous.Plans != null && previous.Plans.IsEmpty())
                                         {
-                                            ProblemReport.Send(ProblemReportCategory.NoData, "マスター取得失敗時のフォールバック先 PlanMaster が 0 件です。");
+                                            ProblemReport.Send(ProblemReportCategory.MasterData, "マスター取得失敗時のフォールバック先 PlanMaster が 0 件です。");
                                             NextInquiryInterval = _defaultInquiryInterval;
                                             Logger.Warn($"マスタの取得およびフォールバックに失敗 (次回取得: {NextInquiryInterval.TotalMinutes} 分後): {ex}");
                                         }
@@ -403,7 +403,7 @@ namespace Garvivik.Client.Repositories
             // cache".
             if (initial.Plans == null || initial.Plans.IsEmpty())
             {
-                ProblemReport.Send(ProblemReportCategory.NoData, $"キャッシュされたデータが不完全なため破棄します。 {phase}, PlanCount: {initial.Plans?.Length.ToString() ?? "(null)"}");
+                ProblemReport.Send(ProblemReportCategory.MasterData, $"キャッシュされたデータが不完全なため破棄します。 {phase}, PlanCount: {initial.Plans?.Length.ToString() ?? "(null)"}");
                 return null;
             }
             await UpdateAsync(initial, null).ConfigureAwait(false);

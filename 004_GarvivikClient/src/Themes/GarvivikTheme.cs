@@ -113,7 +113,7 @@ namespace Garvivik.Client.Themes
 
             if (!packageManager.Themes.TryGetValue(themeId, out var currentTheme))
             {
-                ProblemReport.Send(ProblemReportCategory.Integrity, $"適用中の着せかえパッケージが見つからなかったためフォールバックします。 ThemeId: {themeId}, Status: {packageManager.CurrentStatus}");
+                ProblemReport.Send(ProblemReportCategory.ThemePackage, $"適用中の着せかえパッケージが見つからなかったためフォールバックします。 ThemeId: {themeId}, Status: {packageManager.CurrentStatus}");
                 _current = System;
                 Logger.Warn($"適用中の着せかえパッケージが見つからなかったためフォールバックしました: {themeId}");
                 ClearCurrentThemeDirectory();
@@ -170,7 +170,7 @@ namespace Garvivik.Client.Themes
                 var packageManager = GarvivikApplication.Current.PackageManager;
                 if (!packageManager.Themes.TryGetValue(DefaultValues.UserClientPreference.ThemeId, out var currentTheme))
                 {
-                    ProblemReport.Send(ProblemReportCategory.Integrity, $"デフォルト着せかえが見つかりません。 Status: {packageManager.CurrentStatus}");
+                    ProblemReport.Send(ProblemReportCategory.ThemePackage, $"デフォルト着せかえが見つかりません。 Status: {packageManager.CurrentStatus}");
                     throw new InvalidOperationException("デフォルト着せかえが見つかりません。");
                 }
 

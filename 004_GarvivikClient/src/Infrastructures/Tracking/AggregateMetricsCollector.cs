@@ -25,7 +25,7 @@ namespace Garvivik.Client.Infrastructures.Tracking
                 } catch (Exception e) {
                     // The exception is reported and swallowed, so it never reaches the inbound
                     // sync that triggered collection.
-                    ProblemReport.Send(ProblemReportCategory.UnhandledException, "メトリクス収集中に例外が発生しました。", e: e);
+                    ProblemReport.Send(ProblemReportCategory.Metrics, "メトリクス収集中に例外が発生しました。", e: e);
                 }
         }
     }

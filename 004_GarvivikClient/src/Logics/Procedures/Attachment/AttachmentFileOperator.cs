@@ -207,7 +207,7 @@ namespace Garvivik.Client.Logics.Procedures.Attachment {
                                 // because the lambda goes on to return it.
                                 if (queuedItem.Data.MimeType == "image/png" && !VerifyPng(file)) {
                                     Logger.Warn($"破損したPNGファイル: {file}");
-                                    ProblemReport.Send(ProblemReportCategory.IllegalProgramBehavior, $"破損したPNGファイルを検出しました。 {nameof(AttachmentFileOperator)}.{nameof(UploadAsync)} FileSize:{fileSize}");
+                                    ProblemReport.Send(ProblemReportCategory.AttachmentFileOperator, $"破損したPNGファイルを検出しました。 {nameof(AttachmentFileOperator)}.{nameof(UploadAsync)} FileSize:{fileSize}");
                                 }
 
                                 return new UploadingFile(queuedItem, file, fileSize);
@@ -469,7 +469,7 @@ namespace Garvivik.Client.Logics.Procedures.Attachment {
                                     return cacheFile;
                                 }
                                 Logger.Warn($"破損したPNGファイル: {cacheFile}");
-                                ProblemReport.Send(ProblemReportCategory.IllegalProgramBehavior, $"破損したPNGファイルを検出しました。 {nameof(AttachmentFileOperator)}.{nameof(GetOrDownloadAsync)}");
+                                ProblemReport.Send(ProblemReportCategory.AttachmentFileOperator, $"破損したPNGファイルを検出しました。 {nameof(AttachmentFileOperator)}.{nameof(GetOrDownloadAsync)}");
                                 cacheFile.Delete();
                             }
 

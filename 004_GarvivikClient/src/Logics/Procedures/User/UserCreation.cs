@@ -119,7 +119,7 @@ namespace Garvivik.Client.Logics.Procedures.User
             catch (Exception ex)
             {
                 Logger.Error(ex);
-                ProblemReport.Send(ProblemReportCategory.UserCreation, "新規会員登録に失敗", userId, userClientId, ex);
+                ProblemReport.Send(ProblemReportCategory.CreateNewUser, "新規会員登録に失敗", userId, userClientId, ex);
                 // Any step after the server call may have left local data half-written, so the app
                 // is reset towards a logged-out state before returning the failure.
                 GarvivikApplication.Current.CleanForLogout(); // 中途半端な状態になる可能性があるのである程度ログアウト状態に戻す。
