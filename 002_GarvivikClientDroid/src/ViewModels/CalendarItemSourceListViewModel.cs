@@ -84,7 +84,7 @@ namespace Garvivik.Client.Droid.ViewModels
             _currentState.Value = state;
         }
 
-        protected override IEnumerable<(CalendarItemSourceCategoryType categoryType, CalendarItemSourceListViewModelItem.CommandDefinition commandDefinition)> EnumerateCommandDefinitions()
+        protected override IEnumerable<(CalendarItemSourceCategoryType type, CalendarItemSourceListViewModelItem.CommandDefinition definition)> EnumerateCommandDefinitions()
         {
             // The add-calendar command is offered only in normal mode.
             if (CurrentState.Value != State.Normal)

@@ -67,6 +67,8 @@ namespace Garvivik.Client.Droid.ViewModels
 
 			return day.Schedules.Count(x => SchedulePredicate(x)) + day.Tasks.Count(x => TaskPredicate(x));
 		}
+		private bool SchedulePredicate(ISchedule x) => this._options.IsMatch(x);
+		private bool TaskPredicate(ITermedTask x) => this._options.IsMatch(x);
 		public void Dispose()
 		{
 			// The subscription is disposed before the subject, so no update can reach a disposed

@@ -744,7 +744,7 @@ namespace Garvivik.Client.Droid.ViewModels
 					ScheduleEditor.Create(
 						isAllday: IsAllday,
 						term: new EditorScheduleTerm(StartsAt, EndsAt),
-						name: Title,
+						title: Title,
 						location: Location,
 						comment: Comment,
 						parameters: GetCreationParameters(displayTexts));

@@ -176,7 +176,7 @@ namespace Garvivik.Client.Droid.ViewModels
 
 				// Dates are restored before calendar and label, so the changes that follow apply
 				// to the restored term.
-				editor.ChangeDateTimes(isAllday: IsAllday, term: new EditorScheduleTerm(StartsAt, EndsAt));
+				editor.ChangeDateTimes(isAllday: IsAllday, dateTimes: new EditorScheduleTerm(StartsAt, EndsAt));
 
 				// A calendar missing from the saved state falls back to the user's inbox calendar
 				// instead of keeping the one chosen by the editor.
