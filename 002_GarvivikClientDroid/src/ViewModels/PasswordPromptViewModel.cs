@@ -50,12 +50,12 @@ namespace Garvivik.Client.Droid.ViewModels
         }
 
         /// <summary>
-        /// Pushes every outbound change type with force set and no cancellation, so the caller
-        /// cannot abort it.
+        /// Pushes the outbound changes as the after-password-check sync, forced and with no
+        /// cancellation, so the caller cannot abort it.
         /// </summary>
         public Task<IOutboundSynchronizationResult> SynchronizeAsync()
         {
-            return new OutboundSynchronizer().RunAsync(Shared.OutboundSyncType.All, force: true, CancellationToken.None);
+            return new OutboundSynchronizer().RunAsync(Shared.OutboundSyncType.AfterCheckPassword, force: true, CancellationToken.None);
         }
     }
 }

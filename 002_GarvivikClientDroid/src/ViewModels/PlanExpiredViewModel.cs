@@ -8,7 +8,6 @@ using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Shared.Responses.Commerce;
 using Garvivik.Shared;
 using Garvivik.Shared.Serialization;
-using static Garvivik.Shared.PreventExceptionPropagation;
 using Newtonsoft.Json.Linq;
 using MessagePack;
 using System;

@@ -19,7 +19,6 @@ using Garvivik.Shared.Linq;
 using Garvivik.Shared.Media;
 using MessagePack;
 
-using static Garvivik.Shared.CustomAssertions;
 
 namespace Garvivik.Client.Droid.ViewModels
 {
