@@ -1,3 +1,6 @@
+using System.Threading.Tasks;
+using Garvivik.Client.Droid.Infrastructures;
+
 namespace Garvivik.Client.Droid.ViewModels
 {
   /// <summary>
@@ -18,6 +21,10 @@ namespace Garvivik.Client.Droid.ViewModels
     public string? Password { get; private set; }
     public string? EmailAddress { get; private set; }
 
+    public AccountTransferCodeIssueFragmentViewModel(IViewStateLifecycle lifecycle) : base(lifecycle)
+    {
+    }
+
     #region ViewModelBase members
 
     /// <summary>
@@ -31,6 +38,16 @@ namespace Garvivik.Client.Droid.ViewModels
         Password = _password,
         EmailAddress = _emailAddress,
       };
+    }
+
+    /// <summary>
+    /// Restores the fields that GetSerializableData saves.
+    /// </summary>
+    protected override Task PrepareCoreAsync(SerializableData data)
+    {
+      _password = data.Password;
+      _emailAddress = data.EmailAddress;
+      return Task.CompletedTask;
     }
 
     #endregion

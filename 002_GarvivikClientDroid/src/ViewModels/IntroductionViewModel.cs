@@ -1,5 +1,6 @@
 using System.Collections.Immutable;
 using System.Threading.Tasks;
+using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Client.Logics;
 using AndroidX.Annotations;
 using static System.Reactive.Unit;
@@ -11,6 +12,10 @@ namespace Garvivik.Client.Droid.ViewModels;
 /// </summary>
 public class IntroductionViewModel : JsonViewModelBase<System.Reactive.Unit>
 {
+	public IntroductionViewModel(IViewStateLifecycle lifecycle) : base(lifecycle)
+	{
+	}
+
 	/// <summary>
 	/// Nothing needs saving for this screen, so the default unit value is stored.
 	/// </summary>

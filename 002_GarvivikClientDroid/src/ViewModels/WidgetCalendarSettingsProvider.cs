@@ -1,14 +1,13 @@
 using System.Text.Json;
 using Android.Content;
-using Garvivik.Client.Droid.Storages;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Shared;
 
 #nullable enable
 namespace Garvivik.Client.Droid.ViewModels
 {
-    public class WidgetCalendarSettingsProvider(ISettingsStorage storage)
-        : WidgetSettingsProvider<WidgetCalendarSettingsProvider.SettingsKey>(storage)
+    public class WidgetCalendarSettingsProvider
+        : WidgetSettingsProvider<WidgetCalendarSettingsProvider.SettingsKey>
     {
         public enum SettingsKey
         {

@@ -1,11 +1,10 @@
-using Garvivik.Client.Droid.Storages;
 using Garvivik.Client.Droid.ViewModels;
 
 #nullable enable
 namespace Garvivik.Client.Droid.ViewModels
 {
-    public class WidgetScheduleListSettingsProvider(ISettingsStorage storage)
-        : WidgetSettingsProvider<WidgetScheduleListSettingsProvider.SettingsKey>(storage)
+    public class WidgetScheduleListSettingsProvider
+        : WidgetSettingsProvider<WidgetScheduleListSettingsProvider.SettingsKey>
     {
         public enum SettingsKey
         {

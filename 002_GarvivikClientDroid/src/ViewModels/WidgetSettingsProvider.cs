@@ -1,6 +1,7 @@
 using Android.Content;
 using Garvivik.Shared;
 using Garvivik.Shared.Linq;
+using Garvivik.Shared.Serialization;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -39,6 +40,12 @@ namespace Garvivik.Client.Droid.ViewModels
     {
       _sharedPreferences = GetSharedPreferences(widgetId, kind);
     }
+
+    /// <summary>
+    /// One preferences file per widget, named by kind and id, e.g. "widget_settings_AndroidTodoList_42".
+    /// </summary>
+    static ISharedPreferences GetSharedPreferences(int widgetId, WidgetKind kind)
+      => Android.App.Application.Context.GetSharedPreferences($"widget_settings_{kind}_{widgetId}", FileCreationMode.Private)!;
 
     /// <summary>
     /// Snapshot of pending and stored values for keys of this enum only, with pending edits listed
