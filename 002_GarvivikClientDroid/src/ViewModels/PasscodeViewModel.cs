@@ -81,6 +81,7 @@ namespace Garvivik.Client.Droid.ViewModels
 
                     switch (x.state)
                     {
+                        case PasscodeInput.InputState.VerifyCurrent:
                         case PasscodeInput.InputState.Input:
                             _displayText.Value = (defaultTitle, context.GetString(Resources.PasscodeInputCurrent), false);
                             break;
