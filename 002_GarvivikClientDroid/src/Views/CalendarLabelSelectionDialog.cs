@@ -4,6 +4,7 @@ using Android.App;
 using Garvivik.Client.Logics.Procedures.Common;
 using Garvivik.Client.Repositories;
 using Garvivik.Shared.Media;
+using Item = Garvivik.Client.Droid.Views.DescriptableActionSheetDialog.Item;
 
 namespace Garvivik.Client.Droid.Views
 {

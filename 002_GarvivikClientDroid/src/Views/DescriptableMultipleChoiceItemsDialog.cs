@@ -21,9 +21,9 @@ namespace Garvivik.Client.Droid.Views
     using Components;
     using Helpers;
     using Infrastructures;
-    using Metadata;
     using Reactive;
     using Shared.Media;
+    using Garvivik.Client.Droid.Views.Controls;
 
     /// <summary>
     /// Dialog whose rows can show a description, an icon, a highlight and a "create new" entry. It
@@ -127,7 +127,7 @@ namespace Garvivik.Client.Droid.Views
 
         private void OnDialogResult(DescriptableMultipleChoiceItemsDialog.ResultState state, int[] selectedIndices)
         {
-            var arg = Arguments.FromArgument<Args>();
+            var arg = FragmentArgs.FromArgument<Args>(Arguments);
             var result = new AnonymousResult
             {
                 State = state,

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics.CodeAnalysis;
 using System.Reactive.Disposables;
 using System.Runtime.CompilerServices;
 using System.Threading;
@@ -317,7 +316,7 @@ namespace Garvivik.Client.Droid.Workers
                 if (!input.GetBoolean(_skipOutboundKey, false))
                 {
                     var outboundResult = await new OutboundSynchronizer()
-                        .RunAsync(OutboundSyncType.Widget, cancellationToken: cancellationToken);
+                        .RunAsync(OutboundSyncType.PeriodicBackground, cancellationToken: cancellationToken);
                     if (cancellationToken.IsCancellationRequested)
                         return;
                     await outboundResult.UpdateStatesAsync();

@@ -174,7 +174,7 @@ namespace Garvivik.Client.Droid.Views.Helpers
             activity.StartActivity(intent);
         }
 
-        public static void SetSelectedAutoLink([NotNull] Android.Widget.TextView textView)
+        public static void SetSelectedAutoLink([NotNull] this Android.Widget.TextView textView)
         {
             Linkify.AddLinks(textView,
                 MatchOptions.WebUrls
@@ -253,7 +253,7 @@ namespace Garvivik.Client.Droid.Views.Helpers
         public static void StartActivityForResultIfAttached<TActivity>(
             this Fragment fragment,
             ActivityArgs<TActivity> args,
-            int requestCode)
+            int requestCode = 0)
             where TActivity : Activity
         {
             if (!fragment.IsAttached()) return;
