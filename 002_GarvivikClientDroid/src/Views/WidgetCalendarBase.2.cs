@@ -29,6 +29,8 @@ namespace Garvivik.Client.Droid.Views
     public abstract class WidgetCalendarBase<TUpdater>:GarvivikWidgetBase<TUpdater>
         where TUpdater : WidgetCalendarBase<TUpdater>.UpdaterBase
     {
+        public const string ActionNextClick = "jp.co.garvivik.widget.ACTION_NEXT_CLICK";
+        public const string ActionPreviousClick = "jp.co.garvivik.widget.ACTION_PREV_CLICK";
         private const string _bundleTargetDay = "bundle_target_day";
         private const string _sharedPreferencesKeyDate = "TargetDate";
         private const string _sharedPreferencesLastUpdateTime = "LastUpdateTime";
