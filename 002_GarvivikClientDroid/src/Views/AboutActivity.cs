@@ -25,6 +25,7 @@ using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Infrastructures.Tracking.View;
 using Garvivik.Client.Reactive;
 using Nito.AsyncEx;
+using Garvivik.Client.Droid.Views.Components;
 
 namespace Garvivik.Client.Droid.Views
 {
@@ -39,7 +40,7 @@ namespace Garvivik.Client.Droid.Views
         public class RecoveryDialog : OkOnlyDialog
         {
             public static RecoveryDialog Create(Context context, string message)
-                => OkOnlyDialog.Create<RecoveryDialog, AnonymousResult>("", message, context.GetString(Resource.String.Aboutactivity_recovery_buttonTitle));
+                => OkOnlyDialog.Create<RecoveryDialog, AnonymousResult>("", message, context.GetString(Resource.String.Aboutactivity_recovery_buttonTitle), true);
         }
 
         public class SyncSucceededDialog : OkOnlyDialog
@@ -289,6 +290,12 @@ namespace Garvivik.Client.Droid.Views
             {
             }
 
+            public OpenAboutUsListViewItem(string title, IReadOnlyReactiveProperty<string> description)
+            {
+                Title = title;
+                Description = description;
+            }
+
             /// <summary>
             /// The item is not clickable, so a click does nothing.
             /// </summary>
@@ -301,6 +308,12 @@ namespace Garvivik.Client.Droid.Views
             private readonly AboutViewModel _viewModel;
             private readonly SerialDisposable _onContentChanged;
             private LongTap _longTap;
+
+            public OpenAboutUsViewHolder(AboutActivity activity, ILifecycleOwner owner) : base(owner, new Controls.TwoLineListItem(activity))
+            {
+                _viewModel = activity.ViewModel;
+                _onContentChanged = new SerialDisposable();
+            }
 
             protected override void Bind(OpenAboutUsListViewItem viewItem, ViewStates iconVisibility)
             {
