@@ -52,7 +52,7 @@ namespace Garvivik.Client.Droid.Views
             return Create<CalendarItemSourceSelectionDialog, Result>(
                 items.ConvertAll(x => x.parameters),
                 title,
-                emptyMessage: null,
+                null,
                 true,
                 items.ConvertAll(x => x.item).ToArray());
 

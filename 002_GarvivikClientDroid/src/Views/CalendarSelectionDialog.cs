@@ -68,7 +68,7 @@ namespace Garvivik.Client.Droid.Views
 
             return Create<CalendarSelectionDialog, Result>(calendarParameters,
                 Application.Context.GetString(Resource.String.SettingEventCalendar),
-                items: calendarDialogItems);
+                null, true, items: calendarDialogItems);
 
             IEnumerable<(CalendarSelectionParameter, Item)> GetGarvivikCalendarItemInfos()
             {

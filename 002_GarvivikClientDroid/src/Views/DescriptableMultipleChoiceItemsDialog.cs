@@ -280,7 +280,7 @@ namespace Garvivik.Client.Droid.Views
                     CheckBox.Checked = item.IsSelected;
                     Title.Text = item.MainText;
                     // An empty description is hidden even though it still chose this view type.
-                    Description.Visibility = !string.IsNullOrEmpty(item.Description).ToViewState();
+                    Description.Visibility = (!string.IsNullOrEmpty(item.Description)).ToViewState();
                     Description.Text = item.Description;
                     Icon.Visibility = (item.IsCreateNew || item.IconResource != null).ToViewState();
                     // An explicit IconColor wins. Otherwise highlighted and "create new" rows take

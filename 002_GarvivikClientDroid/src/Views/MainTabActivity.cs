@@ -35,7 +35,6 @@ using Garvivik.Client.Reactive;
 using MessagePack;
 using AdvertisementService = Garvivik.Client.Droid.Advertisement.AdvertisementService;
 using Exception = System.Exception;
-using PlanExpiredActivity = Garvivik.Client.Droid.Views.SubscriptionsPageComponents.PlanExpiredActivity;
 using Type = System.Type;
 using Garvivik.Client.Droid.BroadcastReceivers;
 using Garvivik.Client.Droid.ViewModels;
@@ -427,7 +426,7 @@ namespace Garvivik.Client.Droid.Views
 
             // Because LaunchMode is SingleTop, a notification or widget intent for an already
             // running main tab arrives here instead of creating a new activity.
-            if (intent?.Action == OutsiderTransitToMainTab.ActionMoveCurrentMainTab &&
+            if (intent?.Action == OutsiderTransitToMainTab.TransitionOptions.ActionMoveCurrentMainTab &&
                 OutsiderTransitToMainTab.TransitionOptions.GetTransitionOptions(intent) is {} transitionOptions) {
                 ViewModel.SelectedContentKind.Value = transitionOptions.ContentKind;
                 CurrentContent?.OnOutsiderTransition(transitionOptions);

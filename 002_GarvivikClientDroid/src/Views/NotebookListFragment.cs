@@ -237,7 +237,7 @@ namespace Garvivik.Client.Droid.Views
 
         public ActivityArgs GetSearchArgs() => new NoteSearchActivity.Args();
 
-        public ActivityArgs GetCreateItemArgs() => NoteEditActivity.Args.CreateNewNote();
+        public ActivityArgs GetCreateItemArgs() => NoteEditActivity.Args.CreateNewNote(null);
 
         public void OnMainTabReselected()
         {
