@@ -332,7 +332,7 @@ namespace Garvivik.Client.Droid.Views
                 var tuple = _items.GetItemFromPosition(position);
                 // The view type enum value doubles as the RecyclerView view type;
                 // OnCreateViewHolder casts it back, so the two must stay in step.
-                return (int) tuple.viewType;
+                return (int) tuple.type;
             }
 
             public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)

@@ -20,7 +20,6 @@ using Object = Java.Lang.Object;
 
 namespace Garvivik.Client.Droid.Views
 {
-    using Message = Garvivik.Client.Logics.Infrastructures.Message;
 
     /// <summary>
     /// Modal offering the paid ad-removal option; the result always carries the commodity, product

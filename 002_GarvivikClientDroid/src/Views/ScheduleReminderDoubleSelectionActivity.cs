@@ -71,7 +71,7 @@ namespace Garvivik.Client.Droid.Views
             return true;
         }
 
-        protected override EmptyViewModel CreateViewModel(Infrastructures.IViewStateLifecycle lifecycle)
+        protected override EmptyViewModel CreateViewModel(Droid.Infrastructures.IViewStateLifecycle lifecycle)
         {
             return EmptyViewModel.Instance;
         }
