@@ -51,7 +51,7 @@ namespace Garvivik.Client.Droid.Views
                     // is added already selected.
                     if (ViewModel.CanMakeReminderSelected())
                     {
-                        this.StartActivityForResultIfAttached<AlldayReminderCreationActivity>(new AlldayReminderCreationActivity.Args());
+                        this.StartActivityForResultIfAttached<AlldayReminderCreationActivity>(new AlldayReminderCreationActivity.Args(), 0);
                     }
                     else
                     {

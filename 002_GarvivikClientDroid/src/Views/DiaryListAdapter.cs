@@ -38,7 +38,7 @@ namespace Garvivik.Client.Droid.Views
 
         public IObservable<DiaryListViewItem.Diary> ItemSelected => _itemSelected;
 
-        public IObservable<(DiaryListViewItem.Diary, ImageView)> AttachmentFileSelected => _attachmentFileSelected;
+        public IObservable<(DiaryListViewItem.Diary Diary, ImageView ImageView)> AttachmentFileSelected => _attachmentFileSelected;
 
         public void SetupWithRecyclerView(RecyclerView recyclerView)
         {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Immutable;
 using System.Drawing;
+using System.Linq;
 using System.Reactive.Disposables;
 using Android.Graphics;
 using Garvivik.Client.Droid.Logics.Calendar.Adorner;

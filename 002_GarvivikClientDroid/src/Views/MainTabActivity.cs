@@ -278,7 +278,7 @@ namespace Garvivik.Client.Droid.Views
             _buttonEnumerationTask = Task.Run(() => (from button in _tabBar.EnumerateChildren()
                                                      .Concat(_tabBarRich.EnumerateChildren())
                                                      .OfType<Button>()
-                                                     select (button, kind: GetKindFromTabButton(button))).ToArray().AsReadOnly());
+                                                     select (button, kind: GetKindFromTabButton(button))).ToList().AsReadOnly());
 
             using (childProfiler?.Profile("SetSupportActionBar", ProfilerCategory.Logics)) {
                 // ActionBarをToolbarに変更

@@ -345,7 +345,7 @@ namespace Garvivik.Client.Droid.Views
                 {
                     // The passcode is entered in PasscodeActivity, and this screen does not set
                     // the enabled flag itself.
-                    StartActivity(new PasscodeActivity.Args { Mode = Logics.Domains.PasscodeInput.InputMode.Setting }.ToIntent(this));
+                    StartActivity(new PasscodeActivity.Args { Mode = Garvivik.Client.Logics.Domains.PasscodeInput.InputMode.Setting }.ToIntent(this));
                     return true;
                 }
                 else

@@ -821,7 +821,7 @@ namespace Garvivik.Client.Droid.Views
                     }
                     else if (parameters.EditParameters != null)
                     {
-                        this.StartActivityForResultIfAttached<ScheduleEditActivity>(ScheduleEditActivity.Args.Create(parameters.EditParameters));
+                        this.StartActivityForResultIfAttached<ScheduleEditActivity>(ScheduleEditActivity.Args.Create(parameters.EditParameters), 0);
                     }
                 });
         }
