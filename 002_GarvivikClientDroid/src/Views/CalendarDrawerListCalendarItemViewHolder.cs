@@ -439,7 +439,7 @@ namespace Garvivik.Client.Droid.Views
                 _imageDisposable.Disposable = _adapter.AttachmentFileSelected.SubscribeWeak(x => _attachmentFileSelected.OnNext(x));
                 AttachmentsView.Visibility = ViewState.Visible;
 
-                var color = GetGarvivikTheme(ItemView.Context).MainColor.ToAndroidColor();
+                var color = ItemView.Context.GetGarvivikTheme().MainColor.ToAndroidColor();
                 AttachmentsIndicatorView.DotColor = color;
                 AttachmentsIndicatorView.SelectedDotColor = color;
                 AttachmentsIndicatorView.AttachToRecyclerView(AttachmentsView);

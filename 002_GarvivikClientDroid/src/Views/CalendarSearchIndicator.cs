@@ -67,7 +67,7 @@ namespace Garvivik.Client.Droid.Views
             if (_layoutManager == null) { return; }
 
             // Past-direction indicators always stay visible.
-            if (Direction == CalendarSearchViewModel.Item.Indicator.IndicatorDirection.Past)
+            if (Direction == CalendarSearchViewModel.Item.Indicator.IndicatorDirection.Backward)
             {
                 if (Visibility != ViewStates.Visible)
                 {

@@ -270,7 +270,7 @@ namespace Garvivik.Client.Droid.Views
 
                     var textBackgroundRenderer = new RectRenderer(rect, parameters.TodayTextBackgroundPaint);
                     
-                    return new CompositeRenderer(todayBackgroundRenderer, textBackgroundRenderer, textRenderer);
+                    return new CompositeRenderer(new IRenderer[] { todayBackgroundRenderer, textBackgroundRenderer, textRenderer });
                 }
             }
         }

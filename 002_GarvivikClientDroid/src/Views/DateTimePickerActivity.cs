@@ -491,7 +491,7 @@ namespace Garvivik.Client.Droid.Views
                     // validation is ignored.
                     fragment.DateSelected.SubscribeWeakWithLogging(x =>
                     {
-                        if (x.Item1 != SelectDateValidateResult.Ok) return;
+                        if (x.Item1 != SelectDateValidateResult.Valid) return;
 
                         if (ViewModel.Target.Value == EditTarget.StartDate)
                         {
