@@ -101,7 +101,7 @@ namespace Garvivik.Client.Droid.Views
                 var intent = new Intent(context, typeof(MainTabActivity));
                 intent.PutExtra(_initialContentKindKey, (int)InitialContentKind);
                 if (InitialContentArgs is {} initialContentArgs)
-                    intent.Put(_initialContentArgsKey, initialContentArgs);
+                    BundleSerializer.Put(intent, _initialContentArgsKey, initialContentArgs);
 
                 // Only the launching activity's arguments and intent are stored, so the caller can
                 // be reconstructed later from this intent.
