@@ -591,7 +591,7 @@ namespace Garvivik.Client.Droid.Views
                     ItemView.ItemCreationRequested
                         .SubscribeWeakWithLogging(x =>
                         {
-                            var creationParameter = ViewModel.GetCalendarItemCreation(x.date, x.time).ToCreationParameter();
+                            var creationParameter = ViewModel.GetCalendarItemCreation(x.Date, x.Time).ToCreationParameter();
 
                             _itemCreationRequested.OnNext(creationParameter);
                         })

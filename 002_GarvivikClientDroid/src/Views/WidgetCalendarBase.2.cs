@@ -85,7 +85,7 @@ namespace Garvivik.Client.Droid.Views
             // fix : 2022/10/3 Widget レイアウト要修正 利用時は表示サイズを使って良いはずだが、ワイドサイズは常に0となる。よって表示行数が0になったらウィジェットレイアウトをリセット(widget.SizeModeと0でも差別化してリセット出来る)
             if(1 < widgetWidth && 1 < widgetHeight)
             {
-                int displayRowCount = WidgetHelper.GetWidgetSize(widgetWidth, widgetHeight).displayRowCount;
+                int displayRowCount = WidgetHelper.GetWidgetSize(widgetWidth, widgetHeight).lines;
                 if(displayRowCount < 2)
                 {
                     var sharedPreferences = context.GetSharedPreferences(GetSharedPreferencesName(appWidgetId), FileCreationMode.Private);
@@ -109,7 +109,7 @@ namespace Garvivik.Client.Droid.Views
             var edit = sharedPreferences!.Edit();
             edit!
                 .PutLong(_sharedPreferencesKeyDate, userDate.SerializeToUint())!
-                .PutString(_sharedPreferencesLastUpdateTime, GarvivikApplication.Current.Clock.Now().ClientDateTime.Serialize())!
+                .PutString(_sharedPreferencesLastUpdateTime, GarvivikApplication.Current.Clock.Now().ClientDateTime.Serialize<string>())!
                 .Commit();
         }
 
@@ -171,7 +171,7 @@ namespace Garvivik.Client.Droid.Views
             protected abstract WidgetCalendarBaseViewModel GetViewModel(Context context, UserDate targetDate);
             protected abstract UserDate GetNextTargetDate(UserDate targetDate);
             protected abstract UserDate GetPreviousTargetDate(UserDate targetDate);
-            protected abstract (int defaultWidgetWidth, int defaultWidgetHeight, bool hasHeader) GetNonSizeModeSettings();
+            protected abstract (int previewWidth, int previewHeight, bool previewResize) GetNonSizeModeSettings();
             /// <summary>
             /// Widgets are updated one after another; cancellation is checked inside
             /// UpdateMonthWidget, so a cancelled run stops at the next widget or after data
@@ -216,7 +216,7 @@ namespace Garvivik.Client.Droid.Views
                 }
                 catch(System.Exception ex)
                 {
-                    Infrastructures.Logger.Warn($"WidgetでSharedPreferencesのデシリアライズに失敗しました。id: {appWidgetId} ex: {ex}");
+                    Logger.Warn($"WidgetでSharedPreferencesのデシリアライズに失敗しました。id: {appWidgetId} ex: {ex}");
                 }
                 // Reached when the stored time has expired or could not be parsed; both keys are
                 // removed so the next update starts from the initial date without reparsing stale
@@ -282,7 +282,7 @@ namespace Garvivik.Client.Droid.Views
                 // A non-positive band step count is logged but drawing continues with that value.
                 if(maxBandSteps <= 0)
                 {
-                    Garvivik.Client.Droid.Infrastructures.Logger.Warn($"カレンダーウィジェットの MaxBandSteps が 0 以下です。 width: {widgetWidth} height: {widgetHeight}");
+                    Logger.Warn($"カレンダーウィジェットの MaxBandSteps が 0 以下です。 width: {widgetWidth} height: {widgetHeight}");
                 }
                 await viewModel.PrepareAsync(maxBandSteps, cancellationToken);
                 // PrepareAsync may take long; checking again avoids drawing and pushing a view
