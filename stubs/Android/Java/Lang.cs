@@ -51,7 +51,6 @@ namespace Java.Lang
 
         protected virtual void Dispose(bool disposing) { }
 
-        public virtual int GetHashCode_() => base.GetHashCode();
 
         public static implicit operator Object(string value) => value == null ? null : new String(value);
         public static implicit operator Object(int value) => new Integer(value);
@@ -107,10 +106,6 @@ namespace Java.Lang
         void Run();
     }
 
-    public interface ICloneable : IJavaObject { }
-
-    public interface IIterable : IJavaObject { }
-
     public interface IAppendable : IJavaObject { }
 
     public class Class : Object
@@ -118,8 +113,6 @@ namespace Java.Lang
         public Class(Type type) { Type = type; }
         public Type Type { get; }
         public string Name => Type?.FullName;
-        public string SimpleName => Type?.Name;
-        public string CanonicalName => Type?.FullName;
         public static Class FromType(Type type) => new Class(type);
         public static Class ForName(string className)
         {
@@ -128,7 +121,6 @@ namespace Java.Lang
             throw new ClassNotFoundException(className);
         }
         public bool IsAssignableFrom(Class c) => Type != null && c?.Type != null && Type.IsAssignableFrom(c.Type);
-        public bool IsInstance(Object o) => o != null && Type.IsInstanceOfType(o);
         public override string ToString() => "class " + Name;
         public override bool Equals(object obj) => obj is Class c && c.Type == Type;
         public override int GetHashCode() => Type?.GetHashCode() ?? 0;
@@ -163,8 +155,6 @@ namespace Java.Lang
         public abstract object Value { get; }
         public int IntValue() => Convert.ToInt32(Value);
         public long LongValue() => Convert.ToInt64(Value);
-        public float FloatValue() => Convert.ToSingle(Value);
-        public double DoubleValue() => Convert.ToDouble(Value);
         public override string ToString() => Convert.ToString(Value, System.Globalization.CultureInfo.InvariantCulture);
         public override bool Equals(object obj) => obj is Number n && n.GetType() == GetType() && Equals(n.Value, Value);
         public override int GetHashCode() => Value.GetHashCode();
@@ -176,6 +166,7 @@ namespace Java.Lang
         public Integer(int value) { this.value = value; }
         public override object Value => value;
         public static Integer ValueOf(int i) => new Integer(i);
+        public static implicit operator int(Integer value) => value.value;
         public int CompareTo(Object o) => value.CompareTo(((Number)o).IntValue());
     }
 
@@ -185,13 +176,31 @@ namespace Java.Lang
         public Long(long value) { this.value = value; }
         public override object Value => value;
         public static Long ValueOf(long l) => new Long(l);
+        public static implicit operator long(Long value) => value.value;
         public int CompareTo(Object o) => value.CompareTo(((Number)o).LongValue());
+    }
+
+    public sealed class Short : Number
+    {
+        readonly short value;
+        public Short(short value) { this.value = value; }
+        public override object Value => value;
+        public static implicit operator short(Short value) => value.value;
+    }
+
+    public sealed class Byte : Number
+    {
+        readonly sbyte value;
+        public Byte(sbyte value) { this.value = value; }
+        public override object Value => value;
+        public static implicit operator sbyte(Byte value) => value.value;
     }
 
     public sealed class Float : Number
     {
         readonly float value;
         public Float(float value) { this.value = value; }
+        public static implicit operator float(Float value) => value.value;
         public override object Value => value;
     }
 
@@ -199,6 +208,7 @@ namespace Java.Lang
     {
         readonly double value;
         public Double(double value) { this.value = value; }
+        public static implicit operator double(Double value) => value.value;
         public override object Value => value;
     }
 
@@ -207,7 +217,7 @@ namespace Java.Lang
         readonly bool value;
         public Boolean(bool value) { this.value = value; }
         object IValue.Value => value;
-        public bool BooleanValue() => value;
+        public static implicit operator bool(Boolean value) => value.value;
         public static Boolean ValueOf(bool b) => new Boolean(b);
         public int CompareTo(Object o) => value.CompareTo(((Boolean)o).value);
         public override string ToString() => value ? "true" : "false";
@@ -228,10 +238,7 @@ namespace Java.Lang
         public IntPtr Handle => handle;
         public JniObjectReference PeerReference => new JniObjectReference(handle);
         public virtual JniPeerMembers JniPeerMembers => null;
-        public virtual string LocalizedMessage => Message;
-        public Throwable Cause => InnerException as Throwable;
         public static Throwable FromException(System.Exception e) => e as Throwable ?? new Throwable(e?.Message);
-        public void PrintStackTrace() => Console.Error.WriteLine(ToString());
         public void Dispose() { }
     }
 
@@ -334,12 +341,9 @@ namespace Java.IO
         public string CanonicalPath => System.IO.Path.GetFullPath(Path);
         public string Name => System.IO.Path.GetFileName(Path);
         public string Parent => System.IO.Path.GetDirectoryName(Path);
-        public File ParentFile => Parent == null ? null : new File(Parent);
         public bool Exists() => System.IO.File.Exists(Path) || System.IO.Directory.Exists(Path);
         public bool IsDirectory => System.IO.Directory.Exists(Path);
-        public bool IsFile => System.IO.File.Exists(Path);
         public long Length() => System.IO.File.Exists(Path) ? new System.IO.FileInfo(Path).Length : 0;
-        public bool Mkdirs() { System.IO.Directory.CreateDirectory(Path); return true; }
 
         public bool Delete()
         {
@@ -348,7 +352,6 @@ namespace Java.IO
             return false;
         }
 
-        public File[] ListFiles() => IsDirectory ? System.Array.ConvertAll(System.IO.Directory.GetFileSystemEntries(Path), p => new File(p)) : null;
         public override string ToString() => Path;
     }
 }
