@@ -131,7 +131,7 @@ namespace Garvivik.Client.Droid.Views
                     // keyboard does not come back when the user returns.
                     ViewHelper.HideKeyboard(this);
                     toolbar.ClearFocusToEditText();
-                    this.StartActivityForResult<TaskDetailActivity>(TaskDetailActivity.Args.Create(x.Id));
+                    this.StartActivityForResult<TaskDetailActivity>(TaskDetailActivity.Args.Create(x.Id, false));
                 })
                 .AddTo(_viewDisposables);
         }
