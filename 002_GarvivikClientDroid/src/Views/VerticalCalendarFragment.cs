@@ -220,8 +220,7 @@ namespace Garvivik.Client.Droid.Views
                     async Task Execute(ICalendarDrawerViewModel vm)
                     {
                         await vm.DeleteAttachmentFileAsync(
-                            result.SerializedParameters
-                                .Deserialize<ICalendarItemParameters>(),
+                            BundleSerializer.Deserialize<ICalendarItemParameters>(result.SerializedParameters),
                             result.DeleteTargetFile.AttachmentFileId.Value
                         );
                     }
@@ -270,7 +269,7 @@ namespace Garvivik.Client.Droid.Views
 
             Task.Run(() =>
             {
-                this.InitializeDrawerView();
+                this.InitializeDrawerView(this);
             }).Forget();
 
             base.OnViewCreatedCore(args);
