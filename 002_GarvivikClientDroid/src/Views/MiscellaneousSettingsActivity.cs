@@ -269,7 +269,7 @@ namespace Garvivik.Client.Droid.Views
             yield return new ListViewItem.Switch(GetString(Resource.String.view_miscellaneous_settings_use_passcode), ViewModel.IsPasscodeEnabled, SwitchPasscode);
             // Biometrics can be toggled only while a passcode is enabled and the device reports
             // that it can authenticate.
-            yield return new ListViewItem.Switch(GetString(Resource.String.view_miscellaneous_settings_use_biometric), ViewModel.UseBiometrics, SwitchUseBiometrics, isEnabled: ViewModel.IsPasscodeEnabled.Select(CanUseBiometricsToUnlock).ToReadOnlyReactiveProperty());
+            yield return new ListViewItem.Switch(GetString(Resource.String.view_miscellaneous_settings_use_biometric), ViewModel.UseBiometrics, SwitchUseBiometrics, enabled: ViewModel.IsPasscodeEnabled.Select(CanUseBiometricsToUnlock).ToReadOnlyReactiveProperty());
             yield return new ListViewItem.Navigation(GetString(Resource.String.view_miscellaneous_settings_initial_calendar_type), ViewModel.InitialCalendarTypeDescription, SelectInitialCalendarType);
             yield return new ListViewItem.Navigation(GetString(Resource.String.view_miscellaneous_settings_sticky_notification_bar), ViewModel.StickyNotificationBarStatus, ShowNotificationBarSettings);
             yield return new ListViewItem.Navigation(GetString(Resource.String.view_miscellaneous_settings_reminder), null, ShowReminderSettings);

@@ -65,20 +65,20 @@ namespace Garvivik.Client.Droid.Views
 
             yield return new ListViewItem.Navigation(
                 GetString(Resource.String.view_reminder_settings_daily),
-                value: ViewModel.DailyReminderString,
+                description: ViewModel.DailyReminderString,
                 onClick: () => DailyReminderSelectionDialog.Create(this, ViewModel).ShowAsync(this));
 
             yield return new ListViewItem.Hint(GetString(Resource.String.view_reminder_settings_daily_hint));
 
             yield return new ListViewItem.Switch(
                 GetString(Resource.String.view_reminder_settings_announcement),
-                value: ViewModel.AnnouncementEnabled,
-                onSwitch: ViewModel.UpdateAnnouncementEnabled) { HasDivider = true };
+                isChecked: ViewModel.AnnouncementEnabled,
+                onToggle: ViewModel.UpdateAnnouncementEnabled) { HasDivider = true };
 
             yield return new ListViewItem.Switch(
                 GetString(Resource.String.view_reminder_settings_promotion),
-                value: ViewModel.PromotionEnabled,
-                onSwitch: ViewModel.UpdatePromotionEnabled);
+                isChecked: ViewModel.PromotionEnabled,
+                onToggle: ViewModel.UpdatePromotionEnabled);
         }
 
         public class Args : ActivityArgs<ReminderSettingsActivity> { }
