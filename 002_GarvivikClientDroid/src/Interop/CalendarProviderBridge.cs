@@ -69,7 +69,7 @@ namespace Garvivik.Client.Droid.Interop
         public static ReadableCalendarProviderSchedule CreateSchedule(
             [NotNull] CpEventInstanceBundle cpInstance,
             [NotNull] ICalendarProviderRepository repository,
-            System.Collections.Generic.Dictionary<CalendarProviderEventIdentifier, CpEvent> eventCache)
+            System.Collections.Generic.Dictionary<CalendarProviderEventIdentifier, CpEvent> eventCache = null)
         {
             // Follows OriginalId up to the root event of a recurrence exception; a parent that
             // cannot be loaded stops the walk at the current event. Loaded parents are cached for

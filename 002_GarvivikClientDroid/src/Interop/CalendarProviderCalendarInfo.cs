@@ -15,7 +15,7 @@ namespace Garvivik.Client.Droid.Interop
     /// instances sort by their position in the provider's calendar list.
     /// </summary>
     public abstract class CalendarProviderCalendarInfo
-        : IReadableExternalCalendar , ISortableExternalCalendar, IComparable<CalendarProviderCalendarInfo>
+        : IReadableExternalCalendar , ISortableExternalCalendar, IComparable<CalendarProviderCalendarInfo>, ICalendarItemSource<ClientExternalCalendarId>
     {
         protected ExternalCalendarData ExternalCalendarData { get; }
         protected CpCalendar CalendarProviderCalendar { get; private set; }

@@ -118,7 +118,7 @@ namespace Garvivik.Client.Droid.Interop
             }
 
             using var repo = CreateRepository();
-            var bundle = repo.GetFirstScheduleByEventStart(eventStart, calendar.CalendarProviderId);
+            var bundle = repo.GetFirstScheduleByEventStart(eventStart, new[] { calendar.CalendarProviderId });
             if (bundle == null)
             {
                 return Array.Empty<IExternalSchedule>();

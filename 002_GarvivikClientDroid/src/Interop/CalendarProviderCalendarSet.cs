@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using JetBrains.Annotations;
+using Garvivik.Client.Interop;
 using Garvivik.Client.Logics.Domains.Calendar;
 using Garvivik.Client.Repositories;
 using Garvivik.Shared;

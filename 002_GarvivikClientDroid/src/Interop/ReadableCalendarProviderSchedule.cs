@@ -34,7 +34,7 @@ namespace Garvivik.Client.Droid.Interop {
         /// A missing calendar is replaced by the fallback, and the result is kept for the life of
         /// this object.
         /// </summary>
-        public ISortableExternalCalendar SortableCalendar => _sortableCalendar ??= GetCalendar() ?? FallbackSortableExternalCalendar.Instance;
+        public ISortableExternalCalendar SortableCalendar => _sortableCalendar ??= (ISortableExternalCalendar)GetCalendar() ?? FallbackSortableExternalCalendar.Instance;
 
         /// <summary>
         /// Swaps begin and end if they are reversed, so Term always runs forward.
