@@ -20,11 +20,11 @@ namespace Garvivik.Client.Droid
         /// The extra keys are the member names as strings; GetActivityIntent and GetOriginalIntent
         /// must use the same set or the round trip loses data.
         /// </summary>
-        private const string _classNameKey = nameof(ClassName);
+        private const string _classNameKey = "ClassName";
         private const string _actionKey = nameof(Action);
-        private const string _componentPackageKey = nameof(ComponentPackage);
-        private const string _componentClassKey = nameof(ComponentClass);
-        private const string _extrasKey = nameof(Extras);
+        private const string _componentPackageKey = "ComponentPackage";
+        private const string _componentClassKey = "ComponentClass";
+        private const string _extrasKey = "Extras";
 
         /// <summary>
         /// Rebuilds the wrapped intent and broadcasts it. A launch without an intent does nothing

@@ -2,7 +2,7 @@ using Android.App;
 using Android.Content;
 using Garvivik.Client.Droid.Serialization;
 using Garvivik.Client.Droid.Views;
-using ContentActivity = Garvivik.Client.Droid.Views.Infrastructures.GarvivikActivityBase;
+using ContentActivity = Garvivik.Client.Droid.BootstrapActivity;
 
 namespace Garvivik.Client.Droid.BroadcastReceivers
 {

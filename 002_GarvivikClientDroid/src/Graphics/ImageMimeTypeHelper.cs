@@ -11,12 +11,12 @@ namespace Garvivik.Client.Droid.Graphics
         public const string JpegMimeType = "image/jpeg";
         public const string PngMimeType = "image/png";
 
-        public static bool IsExifImplementType(string mimeType)
+        public static bool IsExifImplementType(this string mimeType)
         {
             return mimeType.ToLower() == JpegMimeType;
         }
 
-        public static bool IsSupportedMimeType(string mimeType)
+        public static bool IsSupportedMimeType(this string mimeType)
         {
             return mimeType == JpegMimeType || mimeType == PngMimeType;
         }

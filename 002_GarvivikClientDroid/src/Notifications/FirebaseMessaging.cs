@@ -93,7 +93,7 @@ public static class FirebaseMessaging
             }
 
             var previousToken = GarvivikApplication.Current.PreferencesStorage
-                .GetString(PreferencesStorage.Key.FirebaseNotificationToken);
+                .GetString(PreferencesStorage.Key.LatestPushNotificationToken);
 
             // Skip if token is unchanged
             if (previousToken == token)
@@ -109,7 +109,7 @@ public static class FirebaseMessaging
             // Saved only after a successful call, so the stored value always reflects the last
             // token the server accepted.
             GarvivikApplication.Current.PreferencesStorage
-                .Set(PreferencesStorage.Key.FirebaseNotificationToken, token);
+                .Set(PreferencesStorage.Key.LatestPushNotificationToken, token);
         }
         catch (Exception e)
         {

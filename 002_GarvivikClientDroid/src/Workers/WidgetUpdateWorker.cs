@@ -170,7 +170,7 @@ namespace Garvivik.Client.Droid.Workers
             // Restores the periodic schedule if it was lost, for example after all work under its
             // tag was cancelled.
             EnsureStartPeriodicWork(context);
-            var data = new Data.Builder();
+            var data = new AndroidX.Work.Data.Builder();
             data.PutBoolean(_skipOutboundKey, parameters.SkipOutbound);
             // One-time requests never reschedule the daily job; only the periodic and daily runs
             // do.
@@ -191,7 +191,7 @@ namespace Garvivik.Client.Droid.Workers
             // Unlike OneTimeRequest, a null manager is not checked here before the widget lookup.
             if (!GarvivikWidgetBase.HasEnabledWidget(appWidgetManager, context))
                 return;
-            var data = new Data.Builder();
+            var data = new AndroidX.Work.Data.Builder();
             data.PutBoolean(_skipOutboundKey, parameters.SkipOutbound);
             data.PutBoolean(_ignoreDailyWorkerKey, value: true);
             data.PutInt(_targetWidgetIdKey, parameters.TargetWidgetId);

@@ -21,7 +21,7 @@ namespace Garvivik.Client.Droid.Migration.FromV1
         /// </summary>
         public static Dictionary<string, object> GetAllValues(string sharedPreferencesName)
         {
-            var @object = Context.GetSharedPreferences(sharedPreferencesName, FileCreationMode.Private);
+            var @object = Android.App.Application.Context.GetSharedPreferences(sharedPreferencesName, FileCreationMode.Private);
 
             return
                 @object
