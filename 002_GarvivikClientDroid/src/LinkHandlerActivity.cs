@@ -40,7 +40,7 @@ namespace Garvivik.Client.Droid
         private async Task HandleIntentAsync(Intent? intent)
         {
             var app = PlatformGarvivikApplication.Current;
-            var isLoggedIn = await app.ReinitializeAsync(runInCurrentContext: true);
+            var isLoggedIn = await app.ReinitializeAsync();
 
             // Everything below touches the activity and the UI, so it has to run on the main
             // thread after the await.
