@@ -232,16 +232,16 @@ namespace Garvivik.Client.Droid.Views
 				
 				SetNewIcon(informationButton,
 					xs.Contains(MasterNotificationFeedCategory
-						.MiscellaneousInformation));
+						.Information));
 				SetNewIcon(HowToUseButton,
 					xs.Contains(MasterNotificationFeedCategory
-						.MiscellaneousHowToUse));
+						.HowToUse));
 				SetNewIcon(stampShopButton,
 					xs.Contains(MasterNotificationFeedCategory
-						.MiscellaneousStampShop));
+						.StampShop));
 				SetNewIcon(themeShopButton,
 					xs.Contains(MasterNotificationFeedCategory
-						.MiscellaneousThemeShop));
+						.ThemeShop));
 			})
 				.AddTo(SetupViewCleanable);
 			
@@ -342,12 +342,12 @@ namespace Garvivik.Client.Droid.Views
 			// Clears the calendar item focus before leaving for account details; ShowSettings does
 			// the same.
 			GarvivikApplication.Current.CalendarItemFocus.Clear();
-			this.StartActivityIfAttached<AccountDetailActivity>(new());
+			this.StartActivityIfAttached<AccountDetailActivity>(new AccountDetailActivity.Args());
 		}
 
 		private void ShowPlan()
 		{
-			this.StartActivityIfAttached<PlanGuidanceActivity>(new());
+			this.StartActivityIfAttached<PlanGuidanceActivity>(new PlanGuidanceActivity.Args());
 		}
 
 		/// <summary>
@@ -376,7 +376,7 @@ namespace Garvivik.Client.Droid.Views
 		private void ShowSettings()
 		{
 			GarvivikApplication.Current.CalendarItemFocus.Clear();
-			this.StartActivityIfAttached<MiscellaneousSettingsActivity>(new());
+			this.StartActivityIfAttached<MiscellaneousSettingsActivity>(new MiscellaneousSettingsActivity.Args());
 		}
 
 		private void ShowInformation()
@@ -385,9 +385,9 @@ namespace Garvivik.Client.Droid.Views
 				.Current
 				.UpdateNotification
 				.MarkVisited(MasterNotificationFeedCategory
-					.MiscellaneousInformation);
+					.Information);
 			
-			this.StartActivityIfAttached<WebContentsActivity>(new(
+			this.StartActivityIfAttached<WebContentsActivity>(new WebContentsActivity.Args(
 				new WebContentsViewModel.InformationContents()));
 		}
 
@@ -397,9 +397,9 @@ namespace Garvivik.Client.Droid.Views
 				.Current
 				.UpdateNotification
 				.MarkVisited(MasterNotificationFeedCategory
-					.MiscellaneousStampShop);
+					.StampShop);
 			
-			this.StartActivityIfAttached<StampShopActivity>(new());
+			this.StartActivityIfAttached<StampShopActivity>(new StampShopActivity.Args());
 		}
 
 		private void ShowThemeShop() => ShowThemeShopAsync().Forget();
@@ -416,7 +416,7 @@ namespace Garvivik.Client.Droid.Views
 			if (showed)
 			{
 				GarvivikApplication.Current.UpdateNotification.MarkVisited(
-					MasterNotificationFeedCategory.MiscellaneousThemeShop);
+					MasterNotificationFeedCategory.ThemeShop);
 			}
 		}
 
@@ -426,15 +426,15 @@ namespace Garvivik.Client.Droid.Views
 				.Current
 				.UpdateNotification
 				.MarkVisited(MasterNotificationFeedCategory
-					.MiscellaneousHowToUse);
+					.HowToUse);
 			
-			this.StartActivityIfAttached<WebContentsActivity>(new(
+			this.StartActivityIfAttached<WebContentsActivity>(new WebContentsActivity.Args(
 				new WebContentsViewModel.HowToUseContents()));
 		}
 		
 		private void ShowFaq()
 		{
-			this.StartActivityIfAttached<WebContentsActivity>(new(
+			this.StartActivityIfAttached<WebContentsActivity>(new WebContentsActivity.Args(
 				new WebContentsViewModel.FaqContents()));
 		}
 

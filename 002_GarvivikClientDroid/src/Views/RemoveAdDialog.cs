@@ -14,6 +14,7 @@ using Garvivik.Client.Infrastructures.Tracking.View;
 using static Garvivik.Client.Logics.Procedures.Miscellaneous.AdRemoval;
 using Garvivik.Client.Themes;
 using MessagePack;
+using Garvivik.Shared;
 using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
 using Object = Java.Lang.Object;
 
@@ -111,7 +112,7 @@ namespace Garvivik.Client.Droid.Views
         /// </summary>
         private void OnDialogResult(bool isCanceled)
         {
-            var args = Arguments.FromArgument<Args>();
+            var args = FragmentArgs.FromArgument<Args>(Arguments);
 
             var result = new Result
             {

@@ -4,6 +4,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Java.Interop;
 
 namespace Android.Runtime
@@ -25,7 +26,6 @@ namespace Android.Runtime
         public string Signature { get; set; }
         public string Connector { get; set; }
         public bool DoNotGenerateAcw { get; set; }
-        public int ApiSince { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue | AttributeTargets.Property)]
@@ -80,8 +80,19 @@ namespace Android.Runtime
         /// <summary>A peer stays reachable only through its owners.</summary>
         public static void RegisterPeer(IntPtr handle, object peer)
         {
-            lock (weak) weak[handle] = new WeakReference(peer);
+            lock (weak)
+            {
+                weak[handle] = new WeakReference(peer);
+                // Peers die without telling the table; entries of collected ones are dropped as it grows.
+                if (weak.Count >= pruneAt)
+                {
+                    foreach (var dead in weak.Where(kv => !kv.Value.IsAlive).Select(kv => kv.Key).ToList()) weak.Remove(dead);
+                    pruneAt = Math.Max(4096, weak.Count * 2);
+                }
+            }
         }
+
+        static int pruneAt = 4096;
 
         /// <summary>A value (string, array, collection) kept until its reference is deleted.</summary>
         public static IntPtr Add(object value)
@@ -140,20 +151,16 @@ namespace Android.Runtime
         public static string GetString(IntPtr value, JniHandleOwnership transfer) => HandleTable.Take(value, transfer) as string;
 
         public static IntPtr ToLocalJniHandle(IJavaObject value) => value == null ? IntPtr.Zero : value.Handle;
-        public static IntPtr ToJniHandle(IJavaObject value) => value == null ? IntPtr.Zero : value.Handle;
         public static void DeleteLocalRef(IntPtr handle) => HandleTable.Delete(handle);
         public static void DeleteGlobalRef(IntPtr handle) => HandleTable.Delete(handle);
         public static IntPtr NewGlobalRef(IntPtr handle) => handle;
-        public static IntPtr NewLocalRef(IntPtr handle) => handle;
 
         public static IntPtr GetObjectClass(IntPtr handle) => IntPtr.Zero;
-        public static IntPtr FindClass(string className) => IntPtr.Zero;
         public static string GetClassNameFromInstance(IntPtr handle) => HandleTable.Get(handle)?.GetType().FullName;
         public static bool IsInstanceOf(IntPtr handle, IntPtr klass) => handle != IntPtr.Zero;
 
         public static IntPtr GetMethodID(IntPtr klass, string name, string signature) => IntPtr.Zero;
         public static IntPtr GetStaticMethodID(IntPtr klass, string name, string signature) => IntPtr.Zero;
-        public static IntPtr GetFieldID(IntPtr klass, string name, string signature) => IntPtr.Zero;
         public static IntPtr GetStaticFieldID(IntPtr klass, string name, string signature) => IntPtr.Zero;
         public static IntPtr GetStaticObjectField(IntPtr klass, IntPtr field) => IntPtr.Zero;
 
@@ -175,7 +182,6 @@ namespace Android.Runtime
         public static void CallNonvirtualVoidMethod(IntPtr obj, IntPtr klass, IntPtr method, JValue* args) { }
         public static bool CallNonvirtualBooleanMethod(IntPtr obj, IntPtr klass, IntPtr method) => false;
         public static bool CallNonvirtualBooleanMethod(IntPtr obj, IntPtr klass, IntPtr method, JValue* args) => false;
-        public static int CallNonvirtualIntMethod(IntPtr obj, IntPtr klass, IntPtr method) => 0;
         public static IntPtr CallNonvirtualObjectMethod(IntPtr obj, IntPtr klass, IntPtr method) => IntPtr.Zero;
         public static IntPtr CallNonvirtualObjectMethod(IntPtr obj, IntPtr klass, IntPtr method, JValue* args) => IntPtr.Zero;
 
@@ -218,6 +224,5 @@ namespace Android.Runtime
                 Array.Copy(s, destination, Math.Min(s.Length, destination.Length));
         }
 
-        public static int GetArrayLength(IntPtr array) => (HandleTable.Get(array) as Array)?.Length ?? 0;
     }
 }

@@ -1,5 +1,4 @@
 using AndroidX.RecyclerView.Widget;
-using AndroidX.RecyclerView.Widget.Helper;
 using Android.Graphics;
 using Android.Runtime;
 using Android.Util;
@@ -69,7 +68,7 @@ namespace Garvivik.Client.Droid.Views.Controls
                 // Failed validations are still published below, so listeners can react to a
                 // rejected tap. Only a successful one changes SelectedDate and the cells.
                 var result = CanSelectDate(selectedDate);
-                if (result == SelectDateValidateResult.Succeed)
+                if (result == SelectDateValidateResult.Valid)
                 {
                     SelectedDate = selectedDate;
                     // Redraw needs the old date to restyle the cell that loses its selection.
