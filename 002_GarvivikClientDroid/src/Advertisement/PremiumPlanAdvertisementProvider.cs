@@ -3,6 +3,7 @@ using Android.Content;
 using JetBrains.Annotations;
 using Garvivik.Client.Droid.Views;
 using Garvivik.Client.Infrastructures.Tracking;
+using CommonResources = Garvivik.Client.Droid.Resource;
 
 namespace Garvivik.Client.Droid.Advertisement
 {
