@@ -21,5 +21,7 @@ namespace Garvivik.Shared
         LegacyWebAdvertisement = 204,
         LegacyWebInterview = 205,
         LegacyWebOther = 206,
+
+        RequestDataDeletion = 301,
     }
 }

@@ -18,5 +18,8 @@ namespace Garvivik.Shared
 
         ///<summary>プレミアムプラン（スマートパス）</summary>
         ExternalServiceActivated = 4,
+
+        ///<summary>スマートパスの期限切れ</summary>
+        SmartPassExpiration = 5,
     }
 }

@@ -10,5 +10,10 @@ namespace Garvivik.Shared
         Free = 1,
         Basic = 2,
         Premium = 3,
+
+        /// <summary>
+        /// A plan given through a carrier's service (SmartPass).
+        /// </summary>
+        Carrier = 4,
     }
 }

@@ -21,5 +21,6 @@ namespace Garvivik.Shared
         SmartPass = 12,
         Metrics = 13,
         DatabaseInitialization = 14,
+        ValidationError = 15,
     }
 }

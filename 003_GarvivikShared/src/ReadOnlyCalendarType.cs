@@ -3,10 +3,11 @@
 namespace Garvivik.Shared
 {
     /// <summary>
-    /// Holiday is the only type for now.
+    /// Holidays, and birthdays, which the schedule list widget leaves out.
     /// </summary>
     public enum ReadOnlyCalendarType
     {
         Holiday = 1, // 0 が真値にならないよう 1 始まりで
+        Birthday = 2,
     }
 }

@@ -47,6 +47,16 @@ namespace Garvivik.Tests.Shared
             Assert.Null(endAt);
         }
 
+        [Fact]
+        public void RokuyoFollowsTheLunarDateAndItsLeapMonths()
+        {
+            Assert.Equal(Rokuyo.先勝, new UserDate(2026, 2, 17).GetRokuyo()); // lunar new year, 1/1
+            Assert.Equal(Rokuyo.赤口, new UserDate(2025, 7, 25).GetRokuyo()); // leap 6/1 counts as 6/1
+            Assert.Equal(Rokuyo.友引, JapaneseCalendarHelper.GetRokuyoOrNull(new UserDate(2026, 3, 19))); // lunar 2/1
+            Assert.Null(JapaneseCalendarHelper.GetRokuyoOrNull(new UserDate(2100, 1, 1)));
+            Assert.Throws<ArgumentOutOfRangeException>(() => new UserDate(2100, 1, 1).GetRokuyo());
+        }
+
         /// <summary>
         /// The 5th Friday falls only in some months: the months without one use up a repeat count
         /// but yield no date.
