@@ -153,7 +153,7 @@ public class AccountDetailViewModel : MessagePackViewModelBase<Unit>
             this.IsShowSmartPassLogin = GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.Grade == PlanGrade.Carrier;
             var statusEntry = GarvivikApplication.Current.UserContext.PlanStatus.CurrentStatusEntry.Value;
             // With no status entry, the plan is never treated as the conversion variant.
-            var isSmartPass = statusEntry != null ? statusEntry.Reason == PlanAssignmentReason.Conversion && PlatformGarvivikApplication.Current.IsSmartPass() : false;
+            var isSmartPass = statusEntry != null ? statusEntry.Reason == PlanAssignmentReason.ExternalServiceActivated && PlatformGarvivikApplication.Current.IsSmartPass() : false;
             var plan = GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value;
             this.PlanName = plan.DisplayName + (isSmartPass ? GetResourceString(2131755544) : "");
             this.SmartPassPlanDescription = isSmartPass ? string.Format(GetResourceString(2131755547), plan.DisplayName) : string.Empty;

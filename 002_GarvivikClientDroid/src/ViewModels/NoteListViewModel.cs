@@ -28,7 +28,7 @@ namespace Garvivik.Client.Droid.ViewModels
         /// A notebook that is not loaded yet counts as locked, so deletion stays off until
         /// preparation has finished.
         /// </summary>
-        public bool CanDeleteNotebook => !(Notebook?.Attributes.HasFlag(NotebookAttributes.IsLocked) ?? true);
+        public bool CanDeleteNotebook => !(Notebook?.Attributes.HasFlag(NotebookAttributes.Inbox) ?? true);
         private readonly NoteList _noteList = new NoteList(new MultibyteStringHelper());
         private readonly NotebookEdit _notebookEdit = new NotebookEdit();
         private readonly HashSet<ClientNoteId> _idsToDelete = new HashSet<ClientNoteId>();

@@ -55,7 +55,7 @@ namespace Garvivik.Client.Droid.ViewModels
         /// </summary>
         public Task<IOutboundSynchronizationResult> SynchronizeAsync()
         {
-            return new OutboundSynchronizer().RunAsync(Shared.OutboundSyncType.AfterCheckPassword, force: true, CancellationToken.None);
+            return new OutboundSynchronizer().RunAsync(Shared.OutboundSyncType.AfterCheckPassword, forced: true, cancellationToken: CancellationToken.None);
         }
     }
 }

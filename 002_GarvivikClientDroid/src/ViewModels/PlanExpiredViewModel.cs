@@ -36,7 +36,7 @@ namespace Garvivik.Client.Droid.ViewModels
         /// Both comparisons go through null-conditionals, so before the stored detail is loaded, or
         /// when none was stored, this is false.
         /// </summary>
-        public bool IsSmartPassExpiration => PreviousPlanDetail?.AssignedService == PlanAssignedService.SmartPass || PreviousPlanDetail?.Reason == PlanAssignmentReason.SmartPassExpiration;
+        public bool IsSmartPassExpiration => PreviousPlanDetail?.AssignedService is PlanAssignedService.SmartPassDevice or PlanAssignedService.SmartPassOpenId || PreviousPlanDetail?.Reason == PlanAssignmentReason.SmartPassExpiration;
 
         readonly PlanExpiration _model = new PlanExpiration();
 
