@@ -275,10 +275,10 @@ namespace Garvivik.Client.Droid.Views
             // Tab buttons from both bars are paired with their kind on a background thread.
             // GetKindFromTabButton throws if a button's Tag is not a MainTabContentKind name, and
             // SetupView rethrows that when it waits on this task.
-            _buttonEnumerationTask = Task.Run(() => (from button in _tabBar.EnumerateChildren()
+            _buttonEnumerationTask = Task.Run(() => ReadOnlyLstExtensions.AsReadOnly((from button in _tabBar.EnumerateChildren()
                                                      .Concat(_tabBarRich.EnumerateChildren())
                                                      .OfType<Button>()
-                                                     select (button, kind: GetKindFromTabButton(button))).ToList().AsReadOnly());
+                                                     select (button, kind: GetKindFromTabButton(button))).ToArray()));
 
             using (childProfiler?.Profile("SetSupportActionBar", ProfilerCategory.Logics)) {
                 // ActionBarをToolbarに変更
