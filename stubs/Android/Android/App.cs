@@ -60,6 +60,9 @@ namespace Android.App
         public bool IsDestroyed { get; internal set; }
         public virtual string Title { get; set; }
         public virtual Java.Lang.ICharSequence TitleFormatted { get => Title == null ? null : new Java.Lang.String(Title); set => Title = value?.ToString(); }
+        public void SetTitle(int titleId) => Title = GetString(titleId);
+        /// <summary>The launcher activity is its task's root; any other activity sits above another one.</summary>
+        public bool IsTaskRoot => HostActivities.Running.Count == 0 || HostActivities.Running[0] == this;
         public ComponentName ComponentName => new ComponentName(this, GetType());
         public virtual ActionBar ActionBar => null;
         public virtual Intent ParentActivityIntent => null;
@@ -144,6 +147,36 @@ namespace Android.App
     }
 
     public sealed class PersistableBundle : Java.Lang.Object { }
+
+    /// <summary>A back stack of intents, started together; parents come from the manifest's ParentActivity.</summary>
+    public sealed class TaskStackBuilder : Java.Lang.Object
+    {
+        readonly Context context;
+        readonly List<Intent> intents = new();
+        TaskStackBuilder(Context context) { this.context = context; }
+
+        public static TaskStackBuilder Create(Context context) => new TaskStackBuilder(context);
+        public TaskStackBuilder AddNextIntent(Intent nextIntent) { intents.Add(nextIntent); return this; }
+
+        public TaskStackBuilder AddNextIntentWithParentStack(Intent nextIntent)
+        {
+            var at = intents.Count;
+            var type = nextIntent.Component == null ? null : Java.Lang.Class.ForName(nextIntent.Component.ClassName).Type;
+            for (var parent = ParentOf(type); parent != null; parent = ParentOf(parent))
+                intents.Insert(at, new Intent(context, parent));
+            intents.Add(nextIntent);
+            return this;
+        }
+
+        static Type ParentOf(Type activity)
+            => activity == null ? null : ((ActivityAttribute)Attribute.GetCustomAttribute(activity, typeof(ActivityAttribute)))?.ParentActivity;
+
+        public int IntentCount => intents.Count;
+        public Intent EditIntentAt(int index) => intents[index];
+        public Intent[] GetIntents() => intents.ToArray();
+        public void StartActivities() => context.StartActivities(GetIntents());
+        public void StartActivities(Bundle options) => StartActivities();
+    }
 
     [Register("android/app/Service", DoNotGenerateAcw = true)]
     public abstract class Service : ContextWrapper

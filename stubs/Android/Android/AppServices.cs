@@ -224,6 +224,30 @@ namespace Android.App
         public class AppTask : Java.Lang.Object
         {
             public void FinishAndRemoveTask() { foreach (var a in HostActivities.Running.ToArray()) a.Finish(); }
+
+            /// <summary>The task's bottom and top activities, from the activities the host runs.</summary>
+            public RecentTaskInfo TaskInfo
+            {
+                get
+                {
+                    var running = HostActivities.Running.FindAll(a => !a.IsFinishing && !a.IsDestroyed);
+                    return new RecentTaskInfo
+                    {
+                        BaseActivity = running.Count == 0 ? null : running[0].ComponentName,
+                        TopActivity = running.Count == 0 ? null : running[running.Count - 1].ComponentName,
+                        NumActivities = running.Count,
+                    };
+                }
+            }
+
+            public void StartActivity(Context context, Intent intent, Android.OS.Bundle options) => context.StartActivity(intent, options);
+        }
+
+        public class RecentTaskInfo : Java.Lang.Object
+        {
+            public ComponentName BaseActivity { get; set; }
+            public ComponentName TopActivity { get; set; }
+            public int NumActivities { get; set; }
         }
 
         public class RunningAppProcessInfo : Java.Lang.Object { public int Pid; public string ProcessName; public Importance Importance; }
@@ -260,6 +284,7 @@ namespace Android.App
         public virtual void SetContentView(View view) => Window.SetContentView(view);
         public virtual void SetContentView(View view, ViewGroup.LayoutParams @params) => Window.SetContentView(view, @params);
         public T FindViewById<T>(int id) where T : View => Window.FindViewById<T>(id);
+        public View FindViewById(int id) => Window.FindViewById<View>(id);
         public virtual void SetTitle(int titleId) => Title = Context.GetString(titleId);
         public virtual void SetTitle(string title) => Title = title;
         public string Title { get; private set; }

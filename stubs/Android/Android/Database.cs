@@ -66,6 +66,7 @@ namespace Android.Database
     {
         readonly Android.OS.Handler handler;
         protected ContentObserver(Android.OS.Handler handler) { this.handler = handler; }
+        protected ContentObserver(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
         public virtual bool DeliverSelfNotifications() => false;
         public virtual void OnChange(bool selfChange) { }
         public virtual void OnChange(bool selfChange, Android.Net.Uri uri) => OnChange(selfChange);

@@ -317,6 +317,9 @@ namespace Android.Content
         void Dismiss();
     }
 
+    /// <summary>The "which" of a dialog's buttons, as AlertDialog.GetButton and click listeners take it.</summary>
+    public enum DialogButtonType { Positive = -1, Negative = -2, Neutral = -3 }
+
     public interface IDialogInterfaceOnClickListener : IJavaObject { void OnClick(IDialogInterface dialog, int which); }
     public interface IDialogInterfaceOnCancelListener : IJavaObject { void OnCancel(IDialogInterface dialog); }
     public interface IDialogInterfaceOnDismissListener : IJavaObject { void OnDismiss(IDialogInterface dialog); }

@@ -31,6 +31,29 @@ namespace Android
 
 namespace Android.Provider
 {
+    /// <summary>The media provider's names. No media provider is registered on the host unless the runner adds one.</summary>
+    public static class MediaStore
+    {
+        public const string Authority = "media";
+        public const string ActionImageCapture = "android.media.action.IMAGE_CAPTURE";
+        public const string ExtraOutput = "output";
+
+        public interface IMediaColumns : Android.Runtime.IJavaObject
+        {
+            const string Id = "_id", Data = "_data", DisplayName = "_display_name", MimeType = "mime_type", Size = "_size",
+                RelativePath = "relative_path", IsPending = "is_pending", DateAdded = "date_added", Title = "title";
+        }
+
+        public static class Images
+        {
+            public static class Media
+            {
+                public static Android.Net.Uri ExternalContentUri { get; } = Android.Net.Uri.Parse("content://" + Authority + "/external/images/media");
+                public static Android.Net.Uri InternalContentUri { get; } = Android.Net.Uri.Parse("content://" + Authority + "/internal/images/media");
+            }
+        }
+    }
+
     public static class CalendarContract
     {
         public const string Authority = "com.android.calendar";

@@ -163,6 +163,7 @@ namespace Java.IO
         public FileOutputStream(string name, bool append) { Channel = new Java.Nio.Channels.FileChannel(name, true, append); }
         public FileOutputStream(string name) : this(name, false) { }
         public FileOutputStream(File file) : this(file.Path, false) { }
+        public FileOutputStream(FileDescriptor fdObj) : this(fdObj.Path, false) { }
         public Java.Nio.Channels.FileChannel Channel { get; }
         public override void Close() => Channel.Close();
     }

@@ -35,6 +35,21 @@ namespace Android.Text
         void RemoveSpan(Java.Lang.Object what);
     }
 
+    /// <summary>A text's selection, kept as two point spans on the text, as Android keeps it.</summary>
+    public static class Selection
+    {
+        static readonly Java.Lang.Object SelectionStart = new(), SelectionEnd = new();
+        public static int GetSelectionStart(Java.Lang.ICharSequence text) => text is ISpanned s ? s.GetSpanStart(SelectionStart) : -1;
+        public static int GetSelectionEnd(Java.Lang.ICharSequence text) => text is ISpanned s ? s.GetSpanStart(SelectionEnd) : -1;
+        public static void SetSelection(ISpannable text, int start, int stop)
+        {
+            text.SetSpan(SelectionStart, start, start, SpanTypes.ExclusiveInclusive);
+            text.SetSpan(SelectionEnd, stop, stop, SpanTypes.ExclusiveInclusive);
+        }
+        public static void SetSelection(ISpannable text, int index) => SetSelection(text, index, index);
+        public static void RemoveSelection(ISpannable text) { text.RemoveSpan(SelectionStart); text.RemoveSpan(SelectionEnd); }
+    }
+
     public interface IEditable : ISpannable
     {
         IEditable Append(string text);
@@ -260,11 +275,17 @@ namespace Android.Text
 
         public static Metrics IsBoring(Java.Lang.ICharSequence text, TextPaint paint) => IsBoring(text?.ToString(), paint);
 
-        public static Metrics IsBoring(string text, TextPaint paint)
+        public static Metrics IsBoring(string text, TextPaint paint) => IsBoring(text, paint, null);
+        public static Metrics IsBoring(Java.Lang.ICharSequence text, TextPaint paint, Metrics metrics) => IsBoring(text?.ToString(), paint, metrics);
+
+        /// <summary>Fills <paramref name="metrics"/> (or a new one) for one line of text; null when the text has a line break.</summary>
+        public static Metrics IsBoring(string text, TextPaint paint, Metrics metrics)
         {
             if (text == null || text.IndexOf('\n') >= 0) return null;
             var m = paint.GetFontMetricsInt();
-            return new Metrics { Width = (int)MathF.Ceiling(paint.MeasureText(text)), Ascent = m.Ascent, Descent = m.Descent, Top = m.Top, Bottom = m.Bottom };
+            metrics ??= new Metrics();
+            metrics.Width = (int)MathF.Ceiling(paint.MeasureText(text)); metrics.Ascent = m.Ascent; metrics.Descent = m.Descent; metrics.Top = m.Top; metrics.Bottom = m.Bottom;
+            return metrics;
         }
 
         public static BoringLayout Make(string source, TextPaint paint, int outerwidth, Alignment align, float spacingMult, float spacingAdd, Metrics metrics, bool includePad)

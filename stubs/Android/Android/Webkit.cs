@@ -7,6 +7,45 @@ using Android.Runtime;
 
 namespace Android.Webkit
 {
+    /// <summary>Extension and MIME type lookups over a table of the common types.</summary>
+    public class MimeTypeMap : Java.Lang.Object
+    {
+        static readonly Dictionary<string, string> types = new(StringComparer.Ordinal)
+        {
+            ["jpg"] = "image/jpeg", ["jpeg"] = "image/jpeg", ["png"] = "image/png", ["gif"] = "image/gif", ["webp"] = "image/webp",
+            ["bmp"] = "image/x-ms-bmp", ["heic"] = "image/heic", ["heif"] = "image/heif", ["svg"] = "image/svg+xml",
+            ["mp4"] = "video/mp4", ["3gp"] = "video/3gpp", ["webm"] = "video/webm", ["mov"] = "video/quicktime",
+            ["mp3"] = "audio/mpeg", ["m4a"] = "audio/mpeg", ["ogg"] = "audio/ogg", ["wav"] = "audio/x-wav", ["aac"] = "audio/aac",
+            ["txt"] = "text/plain", ["html"] = "text/html", ["htm"] = "text/html", ["css"] = "text/css", ["csv"] = "text/comma-separated-values",
+            ["json"] = "application/json", ["xml"] = "text/xml", ["pdf"] = "application/pdf", ["zip"] = "application/zip",
+            ["js"] = "application/javascript", ["ttf"] = "application/x-font-ttf", ["otf"] = "font/otf",
+        };
+
+        MimeTypeMap() { }
+        public static MimeTypeMap Singleton { get; } = new MimeTypeMap();
+
+        /// <summary>The extension of the URL's last path segment (query and fragment dropped), or "" when it has none or odd characters.</summary>
+        public static string GetFileExtensionFromUrl(string url)
+        {
+            if (string.IsNullOrEmpty(url)) return "";
+            var end = url.IndexOfAny(new[] { '#', '?' });
+            if (end >= 0) url = url.Substring(0, end);
+            var name = url.Substring(url.LastIndexOf('/') + 1);
+            if (name.Length == 0 || !System.Text.RegularExpressions.Regex.IsMatch(name, @"^[a-zA-Z_0-9\.\-\(\)\%]+$")) return "";
+            var dot = name.LastIndexOf('.');
+            return dot >= 0 ? name.Substring(dot + 1) : "";
+        }
+
+        public bool HasExtension(string extension) => !string.IsNullOrEmpty(extension) && types.ContainsKey(extension);
+        public string GetMimeTypeFromExtension(string extension) => !string.IsNullOrEmpty(extension) && types.TryGetValue(extension, out var t) ? t : null;
+        public bool HasMimeType(string mimeType) => GetExtensionFromMimeType(mimeType) != null;
+        public string GetExtensionFromMimeType(string mimeType)
+        {
+            foreach (var kv in types) if (kv.Value == mimeType) return kv.Key;
+            return null;
+        }
+    }
+
     [Register("android/webkit/WebView", DoNotGenerateAcw = true)]
     public class WebView : Android.Widget.AbsoluteLayout
     {

@@ -15,6 +15,7 @@ namespace Android.Widget
         public FrameLayout(Context context, Util.IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
         public FrameLayout(Context context, Util.IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { }
         protected FrameLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() => new LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
 
         public new class LayoutParams : MarginLayoutParams
         {
@@ -93,6 +94,8 @@ namespace Android.Widget
         public virtual Java.Lang.ICharSequence HintFormatted { get; set; }
         public ColorStateList TextColors { get; private set; } = ColorStateList.ValueOf(Color.Black);
         public int CurrentTextColor => TextColors.DefaultColor;
+        public Color HighlightColor { get; private set; }
+        public void SetHighlightColor(Color color) => HighlightColor = color;
         public void SetTextColor(Color color) => TextColors = ColorStateList.ValueOf(color);
         public void SetTextColor(ColorStateList colors) => TextColors = colors;
         public ColorStateList HintTextColors { get; private set; }
@@ -216,6 +219,7 @@ namespace Android.Widget
         IOnCheckedChangeListener listener;
         protected CompoundButton(Context context) : base(context) { }
         protected CompoundButton(Context context, Util.IAttributeSet attrs) : base(context, attrs) { }
+        protected CompoundButton(Context context, Util.IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
         protected CompoundButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public event EventHandler<CheckedChangeEventArgs> CheckedChange;
@@ -257,6 +261,7 @@ namespace Android.Widget
     {
         public CheckBox(Context context) : base(context) { }
         public CheckBox(Context context, Util.IAttributeSet attrs) : base(context, attrs) { }
+        public CheckBox(Context context, Util.IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
         protected CheckBox(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
     }
 
@@ -264,6 +269,7 @@ namespace Android.Widget
     {
         public RadioButton(Context context) : base(context) { }
         public RadioButton(Context context, Util.IAttributeSet attrs) : base(context, attrs) { }
+        public RadioButton(Context context, Util.IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
         protected RadioButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
         public override void Toggle() { if (!Checked) base.Toggle(); }
     }
@@ -282,6 +288,7 @@ namespace Android.Widget
         public ImageView(Context context) : base(context) { }
         public ImageView(Context context, Util.IAttributeSet attrs) : base(context, attrs) { }
         public ImageView(Context context, Util.IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        public ImageView(Context context, Util.IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { }
         protected ImageView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public Drawable Drawable { get; private set; }
@@ -354,6 +361,8 @@ namespace Android.Widget
     {
         public RelativeLayout(Context context) : base(context) { }
         public RelativeLayout(Context context, Util.IAttributeSet attrs) : base(context, attrs) { }
+        public RelativeLayout(Context context, Util.IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        public RelativeLayout(Context context, Util.IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { }
         protected RelativeLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
         public GravityFlags Gravity { get; set; }
         public void SetGravity(GravityFlags gravity) => Gravity = gravity;
@@ -379,6 +388,8 @@ namespace Android.Widget
     {
         public ScrollView(Context context) : base(context) { }
         public ScrollView(Context context, Util.IAttributeSet attrs) : base(context, attrs) { }
+        public ScrollView(Context context, Util.IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        public ScrollView(Context context, Util.IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { }
         protected ScrollView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
         public bool FillViewport { get; set; }
         public bool SmoothScrollingEnabled { get; set; } = true;
@@ -392,6 +403,7 @@ namespace Android.Widget
     {
         public HorizontalScrollView(Context context) : base(context) { }
         public HorizontalScrollView(Context context, Util.IAttributeSet attrs) : base(context, attrs) { }
+        public HorizontalScrollView(Context context, Util.IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
         protected HorizontalScrollView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
         public void SmoothScrollTo(int x, int y) => ScrollTo(x, y);
     }
@@ -411,6 +423,7 @@ namespace Android.Widget
         public ColorStateList ProgressTintList { get; set; }
         public ColorStateList ProgressBackgroundTintList { get; set; }
         public ColorStateList IndeterminateTintList { get; set; }
+        public PorterDuff.Mode IndeterminateTintMode { get; set; }
     }
 
     public abstract class AbsSeekBar : ProgressBar
@@ -623,6 +636,7 @@ namespace Android.Widget
         public void ShowAtLocation(View parent, GravityFlags gravity, int x, int y) => Show(parent);
         public void Update() { }
         public void Update(int width, int height) { Width = width; Height = height; }
+        public void Update(View anchor, int width, int height) { Anchor = anchor; Width = width; Height = height; }
         public void Update(View anchor, int xoff, int yoff, int width, int height) { Anchor = anchor; Width = width; Height = height; }
         public void Update(int x, int y, int width, int height) { Width = width; Height = height; }
 
@@ -650,7 +664,8 @@ namespace Android.Widget
         public void SetTextViewText(int viewId, string text) => Add("setText", viewId, text);
         public void SetTextViewText(int viewId, Java.Lang.ICharSequence text) => Add("setText", viewId, text?.ToString());
         public void SetTextColor(int viewId, Color color) => Add("setTextColor", viewId, color);
-        public void SetTextViewTextSize(int viewId, Util.ComplexUnitType units, float size) => Add("setTextSize", viewId, size);
+        /// <summary>Records the size with its unit (a ComplexUnitType value).</summary>
+        public void SetTextViewTextSize(int viewId, int units, float size) => Add("setTextSize", viewId, (Unit: (Util.ComplexUnitType)units, Size: size));
         public void SetImageViewResource(int viewId, int srcId) => Add("setImageResource", viewId, srcId);
         public void SetImageViewBitmap(int viewId, Bitmap bitmap) => Add("setImageBitmap", viewId, bitmap);
         public void SetViewVisibility(int viewId, ViewStates visibility) => Add("setVisibility", viewId, visibility);

@@ -376,6 +376,7 @@ namespace AndroidX.AppCompat.Widget
     {
         public AppCompatCheckBox(Context context) : base(context) { }
         public AppCompatCheckBox(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
+        public AppCompatCheckBox(Context context, Android.Util.IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
         protected AppCompatCheckBox(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
     }
 
@@ -397,6 +398,7 @@ namespace AndroidX.AppCompat.Widget
     {
         public SwitchCompat(Context context) : base(context) { }
         public SwitchCompat(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
+        public SwitchCompat(Context context, Android.Util.IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
         protected SwitchCompat(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
         public Android.Content.Res.ColorStateList ThumbTintList { get; set; }
         public Android.Content.Res.ColorStateList TrackTintList { get; set; }

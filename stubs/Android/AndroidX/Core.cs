@@ -223,6 +223,19 @@ namespace AndroidX.Core.Widget
         public void SmoothScrollBy(int dx, int dy) => ScrollBy(dx, dy);
         public bool FullScroll(FocusSearchDirection direction) { ScrollTo(0, direction == FocusSearchDirection.Down ? Math.Max(0, (GetChildAt(0)?.Height ?? 0) - Height) : 0); return true; }
         public override bool CanScrollVertically(int direction) => direction < 0 ? ScrollY > 0 : ScrollY < Math.Max(0, (GetChildAt(0)?.Height ?? 0) - Height);
+
+        IOnScrollChangeListener nestedScrollChangeListener;
+        public void SetOnScrollChangeListener(IOnScrollChangeListener listener) => nestedScrollChangeListener = listener;
+        protected override void OnScrollChanged(int l, int t, int oldl, int oldt)
+        {
+            base.OnScrollChanged(l, t, oldl, oldt);
+            nestedScrollChangeListener?.OnScrollChange(this, l, t, oldl, oldt);
+        }
+
+        public new interface IOnScrollChangeListener : Android.Runtime.IJavaObject
+        {
+            void OnScrollChange(NestedScrollView v, int scrollX, int scrollY, int oldScrollX, int oldScrollY);
+        }
     }
 
 }

@@ -44,7 +44,7 @@ namespace AndroidX.Fragment.App
         public bool IsHidden { get; internal set; }
         public bool IsVisible => IsAdded && !IsHidden && View != null && View.IsAttachedToWindow && View.Visibility == ViewStates.Visible;
         public bool IsStateSaved => false;
-        public bool HasOptionsMenu { get; private set; }
+        public bool HasOptionsMenu { get; set; }
         public bool MenuVisibility { get; private set; } = true;
         public Fragment TargetFragment { get; private set; }
         public int TargetRequestCode { get; private set; }
@@ -361,6 +361,10 @@ namespace AndroidX.Fragment.App
 
         public FragmentManager SupportFragmentManager => fragments ??= new FragmentManager(new FragmentManager.FragmentHost(this));
 
+        /// <summary>Kept for the host runner; there are no window transitions on the host.</summary>
+        public AndroidX.Core.App.SharedElementCallback EnterSharedElementCallback { get; private set; }
+        public void SetEnterSharedElementCallback(AndroidX.Core.App.SharedElementCallback callback) => EnterSharedElementCallback = callback;
+
         protected override void OnCreate(Bundle savedInstanceState) { base.OnCreate(savedInstanceState); SupportFragmentManager.DispatchState(FragmentState.ViewCreated); }
         protected override void OnStart() { base.OnStart(); SupportFragmentManager.DispatchState(FragmentState.Started); }
         protected override void OnResume() { base.OnResume(); }
@@ -389,6 +393,7 @@ namespace AndroidX.Fragment.App
     public class DialogFragment : Fragment, IDialogInterfaceOnCancelListener, IDialogInterfaceOnDismissListener
     {
         public const int StyleNormal = 0, StyleNoTitle = 1, StyleNoFrame = 2, StyleNoInput = 3;
+        public const int STYLE_NORMAL = StyleNormal;
 
         public DialogFragment() { }
         protected DialogFragment(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
@@ -397,8 +402,9 @@ namespace AndroidX.Fragment.App
         public bool ShowsDialog { get; set; } = true;
         public bool Cancelable { get; set; } = true;
         public int Style { get; private set; }
-        public int Theme { get; private set; }
-        public void SetStyle(int style, int theme) { Style = style; Theme = theme; }
+        int theme;
+        public virtual int Theme => theme;
+        public void SetStyle(int style, int theme) { Style = style; this.theme = theme; }
 
         public virtual Android.App.Dialog OnCreateDialog(Bundle savedInstanceState) => new Android.App.Dialog(RequireContext(), Theme);
         public virtual void OnCancel(IDialogInterface dialog) { }

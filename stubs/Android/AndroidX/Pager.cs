@@ -13,6 +13,7 @@ namespace AndroidX.ViewPager.Widget
     public abstract class PagerAdapter : Java.Lang.Object
     {
         public const int PositionUnchanged = -1, PositionNone = -2;
+        public const int POSITION_NONE = PositionNone;
         readonly List<Android.Database.DataSetObserver> observers = new();
         public abstract int Count { get; }
         public abstract bool IsViewFromObject(View view, Java.Lang.Object @object);

@@ -120,6 +120,8 @@ namespace Java.Lang
                 if (asm.GetType(className.Replace('$', '+')) is Type t) return new Class(t);
             throw new ClassNotFoundException(className);
         }
+        /// <summary>Initialization and loader play no part on the host: the type is looked up by name.</summary>
+        public static Class ForName(string name, bool initialize, ClassLoader loader) => ForName(name);
         public bool IsAssignableFrom(Class c) => Type != null && c?.Type != null && Type.IsAssignableFrom(c.Type);
         public override string ToString() => "class " + Name;
         public override bool Equals(object obj) => obj is Class c && c.Type == Type;

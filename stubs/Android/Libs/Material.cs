@@ -54,6 +54,7 @@ namespace Google.Android.Material.Tabs
 
         public TabLayout(Context context) : base(context) { }
         public TabLayout(Context context, global::Android.Util.IAttributeSet attrs) : base(context, attrs) { }
+        public TabLayout(Context context, global::Android.Util.IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
         protected TabLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public event EventHandler<TabSelectedEventArgs> TabSelected;
