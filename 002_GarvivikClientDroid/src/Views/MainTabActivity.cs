@@ -35,7 +35,6 @@ using Garvivik.Client.Reactive;
 using MessagePack;
 using AdvertisementService = Garvivik.Client.Droid.Advertisement.AdvertisementService;
 using Exception = System.Exception;
-using PlanExpiredActivity = Garvivik.Client.Droid.Views.SubscriptionsPageComponents.PlanExpiredActivity;
 using Type = System.Type;
 using Garvivik.Client.Droid.BroadcastReceivers;
 using Garvivik.Client.Droid.ViewModels;
@@ -102,7 +101,7 @@ namespace Garvivik.Client.Droid.Views
                 var intent = new Intent(context, typeof(MainTabActivity));
                 intent.PutExtra(_initialContentKindKey, (int)InitialContentKind);
                 if (InitialContentArgs is {} initialContentArgs)
-                    intent.Put(_initialContentArgsKey, initialContentArgs);
+                    BundleSerializer.Put(intent, _initialContentArgsKey, initialContentArgs);
 
                 // Only the launching activity's arguments and intent are stored, so the caller can
                 // be reconstructed later from this intent.
@@ -279,7 +278,7 @@ namespace Garvivik.Client.Droid.Views
             _buttonEnumerationTask = Task.Run(() => (from button in _tabBar.EnumerateChildren()
                                                      .Concat(_tabBarRich.EnumerateChildren())
                                                      .OfType<Button>()
-                                                     select (button, kind: GetKindFromTabButton(button))).ToArray().AsReadOnly());
+                                                     select (button, kind: GetKindFromTabButton(button))).ToList().AsReadOnly());
 
             using (childProfiler?.Profile("SetSupportActionBar", ProfilerCategory.Logics)) {
                 // ActionBarをToolbarに変更
@@ -427,7 +426,7 @@ namespace Garvivik.Client.Droid.Views
 
             // Because LaunchMode is SingleTop, a notification or widget intent for an already
             // running main tab arrives here instead of creating a new activity.
-            if (intent?.Action == OutsiderTransitToMainTab.ActionMoveCurrentMainTab &&
+            if (intent?.Action == OutsiderTransitToMainTab.TransitionOptions.ActionMoveCurrentMainTab &&
                 OutsiderTransitToMainTab.TransitionOptions.GetTransitionOptions(intent) is {} transitionOptions) {
                 ViewModel.SelectedContentKind.Value = transitionOptions.ContentKind;
                 CurrentContent?.OnOutsiderTransition(transitionOptions);
