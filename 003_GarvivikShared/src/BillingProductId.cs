@@ -32,6 +32,8 @@ namespace Garvivik.Shared
         /// </summary>
         public static string UnsafeGetValue(BillingProductId id) => id._value;
 
+        public string UnsafeGetValue() => _value;
+
         public override bool Equals(object obj)
         {
             return obj is BillingProductId id && Equals(id);

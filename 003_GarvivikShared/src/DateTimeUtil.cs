@@ -34,23 +34,23 @@ namespace Garvivik.Shared
         /// <summary>
         /// On a tie the first argument is returned.
         /// </summary>
-        public static UserDate Earlier(UserDate d1, UserDate d2) => d1 <= d2 ? d1 : d2;
+        public static UserDate Earlier(this UserDate d1, UserDate d2) => d1 <= d2 ? d1 : d2;
 
         /// <summary>
         /// A null side is ignored; null comes back only when both are null.
         /// </summary>
-        public static UserDate? Earlier(UserDate? d1, UserDate? d2) =>
+        public static UserDate? Earlier(this UserDate? d1, UserDate? d2) =>
             d1.HasValue ? (d2.HasValue ? Earlier(d1.Value, d2.Value) : d1) : d2;
 
-        public static UserDate Later(UserDate d1, UserDate d2) => d1 >= d2 ? d1 : d2;
+        public static UserDate Later(this UserDate d1, UserDate d2) => d1 >= d2 ? d1 : d2;
 
-        public static UserDateTime Earlier(UserDateTime d1, UserDateTime d2) => d1 <= d2 ? d1 : d2;
+        public static UserDateTime Earlier(this UserDateTime d1, UserDateTime d2) => d1 <= d2 ? d1 : d2;
 
-        public static UserDateTime Later(UserDateTime d1, UserDateTime d2) => d1 >= d2 ? d1 : d2;
+        public static UserDateTime Later(this UserDateTime d1, UserDateTime d2) => d1 >= d2 ? d1 : d2;
 
-        public static DateTimeOffset Earlier(DateTimeOffset d1, DateTimeOffset d2) => d1 <= d2 ? d1 : d2;
+        public static DateTimeOffset Earlier(this DateTimeOffset d1, DateTimeOffset d2) => d1 <= d2 ? d1 : d2;
 
-        public static DateTimeOffset Later(DateTimeOffset d1, DateTimeOffset d2) => d1 >= d2 ? d1 : d2;
+        public static DateTimeOffset Later(this DateTimeOffset d1, DateTimeOffset d2) => d1 >= d2 ? d1 : d2;
 
         public static (UserTime StartAt, UserTime EndAt) NextHourInDay(UserTime time)
         {

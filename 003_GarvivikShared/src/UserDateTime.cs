@@ -97,6 +97,8 @@ namespace Garvivik.Shared
         /// The offset comes from the Unspecified kind, which DateTimeOffset treats as local time.
         /// </summary>
         public static DateTimeOffset ToDateTimeOffset(UserDateTime value) => new DateTimeOffset(value._dateTime);
+
+        public DateTimeOffset ToDateTimeOffset() => ToDateTimeOffset(this);
         
         public override bool Equals(object obj)
         {

@@ -290,23 +290,6 @@ namespace Garvivik.Shared.Linq
         }
 
         /// <summary>
-        /// シーケンスから <see cref="Dictionary{TKey,TValue}" /> を作成します。
-        /// </summary>
-        /// <typeparam name="TKey">キーの型。</typeparam>
-        /// <typeparam name="TValue">値の型。</typeparam>
-        /// <param name="source">ディクショナリに変換する シーケンス。</param>
-        /// <returns>ディクショナリ。</returns>
-        public static Dictionary<TKey, TValue> ToDictionary<TKey, TValue>(this IEnumerable<KeyValuePair<TKey, TValue>> source)
-        {
-            // An existing dictionary is copied with its entries but not its comparer, because the
-            // copy uses the default key equality.
-            if (source is IDictionary<TKey, TValue> c)
-                return new Dictionary<TKey, TValue>(c);
-
-            return source.ToDictionary(x => x.Key, x => x.Value);
-        }
-
-        /// <summary>
         /// ソートされたディクショナリ オブジェクト内の各キーと値を格納します。
         /// </summary>
         /// <typeparam name="TSource">シーケンスの要素の型を指定します。</typeparam>
