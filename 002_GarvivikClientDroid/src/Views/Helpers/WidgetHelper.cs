@@ -206,15 +206,13 @@ namespace Garvivik.Client.Droid.Views.Helpers
         /// </summary>
         public static PendingIntent GetPendingIntentCreateForm(Context context, int widgetId, CalendarItemCreationViewModel.CreationType creationType)
         {
-            // The creation form opens in stamp mode only when the user's default schedule type is
-            // Stamp.
-            var isEnabledDefaultStump = GarvivikApplication.Current.UserContext.UserPreference.DefaultScheduleType.Value == DefaultScheduleType.Stamp;
-
+            // A new item from the next hour, all-day when the user's default schedule type is
+            // AllDay; stamps may be picked.
             var creation = new Garvivik.Client.Logics.Domains.CalendarItemCreation(
-                creationType: Garvivik.Client.Logics.Domains.CalendarItemCreation.CreationType.NewEntity
-                , isDefaultStamp: isEnabledDefaultStump
+                type: Garvivik.Client.Logics.Domains.CalendarItemCreation.CreationType.Default
+                , isAllday: GarvivikApplication.Current.UserContext.UserPreference.DefaultScheduleType.Value == DefaultScheduleType.AllDay
                 , term: Garvivik.Client.Logics.Domains.Calendar.EditorScheduleTerm.FromNextHour()
-                , stampAvailability: Garvivik.Client.Logics.Domains.CalendarItemCreation.StampAvailability.AllowedByDataEntity
+                , isStampAvailable: Garvivik.Client.Logics.Domains.CalendarItemCreation.StampAvailability.Available
             );
 
             var args = new CalendarItemCreationViewModel.CreationArgs.Create(creationType, creation);
