@@ -34,7 +34,7 @@ namespace Garvivik.Client.Droid.Views
 
             var textRect = GetRect(rect, textMarginToRect);
             TextRenderer = new SingleLineTextRenderer(text,
-                new AdornerLocation(textRect.Left, textRect.Top), textPaint, maxWidth: textRect.Width);
+                new AdornerLocation(textRect.Left, textRect.Top), textPaint, clippingWidth: textRect.Width);
         }
 
         public abstract void Render(Canvas canvas);

@@ -46,7 +46,7 @@ namespace Garvivik.Client.Droid.Views
             foreach (var licenseFile in ViewModel.LicenseFiles)
             {
                 yield return new ListViewItem.Navigation(licenseFile.LicenseName,
-                    onSelected: () =>
+                    onClick: () =>
                     {
                         StartActivity(new LicenseDetailActivity.Args()
                         {

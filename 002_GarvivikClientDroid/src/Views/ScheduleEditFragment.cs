@@ -1038,7 +1038,7 @@ namespace Garvivik.Client.Droid.Views
                     message: Application.Context.GetString(isNew
                         ? Resource.String.discard_schedule_edit_message
                         : Resource.String.change_schedule_edit_message),
-                    okText: Application.Context.GetString(isNew
+                    positiveButtonTitle: Application.Context.GetString(isNew
                         ? Resource.String.discard
                         : Resource.String.change)
                 );

@@ -711,9 +711,10 @@ namespace Garvivik.Client.Droid.Views
             public static DirectDeleteDialog Create(Context context, bool hasSubtask)
                 => Create<DirectDeleteDialog, Result>
                 (
+                    title: null,
                     message: context.GetString(hasSubtask ? 2131755813 : 2131755812),// 本体の削除を確認するメッセージ
-                    okText: context.GetString(hasSubtask ? 2131755810 : 2131755809),// 本体を削除を実行
-                    cancelText: context.GetString(2131755811)// 本体を削除をキャンセル
+                    positiveButtonTitle: context.GetString(hasSubtask ? 2131755810 : 2131755809),// 本体を削除を実行
+                    negativeButtonTitle: context.GetString(2131755811)// 本体を削除をキャンセル
                 );
 
             public new class Result
