@@ -108,8 +108,8 @@ namespace Garvivik.Client.Droid.Views
         {
             // Title and message are drawn by the custom layout, so the builder's own are cleared
             // to avoid showing them twice.
-            builder.SetTitle(null);
-            builder.SetMessage(null);
+            builder.SetTitle((string?)null);
+            builder.SetMessage((string?)null);
 
             var view = LayoutInflater.From(RequireContext()).Inflate(LayoutResource, null);
 

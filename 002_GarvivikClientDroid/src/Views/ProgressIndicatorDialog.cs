@@ -193,8 +193,8 @@ namespace Garvivik.Client.Droid.Views
         protected override void BuildDialog(AlertDialog.Builder builder, Args args)
         {
             // Title and message are cleared because the custom view carries the text.
-            builder.SetTitle(null);
-            builder.SetMessage(null);
+            builder.SetTitle((string?)null);
+            builder.SetMessage((string?)null);
 
             var view = Android.Views.LayoutInflater.From(Context).Inflate(Resource.Layout.progress_indicator, null);
             var text = view.FindById<Android.Widget.TextView>(Resource.Id.message_text);
