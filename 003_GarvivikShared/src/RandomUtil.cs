@@ -11,9 +11,6 @@ namespace Garvivik.Shared
         /// </summary>
         public static Random Random { get; } = new Random();
 
-        public static IEnumerable<TSource> Shuffle<TSource>(this IEnumerable<TSource> source)
-            => source.OrderBy(x => Random.Next());
-
         public static TSource RandomOne<TSource>(this IReadOnlyList<TSource> source)
             => source[Random.Next(source.Count)];
     }
