@@ -5,6 +5,11 @@ namespace Garvivik.Client
     public static class DayOfWeekExtensions
     {
         /// <summary>
+        /// The number of days in a week.
+        /// </summary>
+        public const int Count = 7;
+
+        /// <summary>
         /// Only the seven defined DayOfWeek values are accepted; any other cast integer throws
         /// ArgumentOutOfRangeException.
         /// </summary>

@@ -89,6 +89,12 @@ namespace Garvivik.Client
             Log(new LogEntry(LogLevel.Warn, message, callerFilePath, callerMemberName, callerLineNumber));
         }
 
+        public static void Warn(Exception exception, string message = null,
+            [CallerFilePath] string callerFilePath = "", [CallerMemberName] string callerMemberName = "", [CallerLineNumber] int callerLineNumber = 0)
+        {
+            Log(new LogEntry(LogLevel.Warn, StringifyException(message, exception), callerFilePath, callerMemberName, callerLineNumber));
+        }
+
         public static void Info(string message,
             [CallerFilePath] string callerFilePath = "", [CallerMemberName] string callerMemberName = "", [CallerLineNumber] int callerLineNumber = 0)
         {

@@ -12,6 +12,13 @@ namespace Garvivik.Client
     /// </summary>
     public static class ProblemReport
     {
+        private static Func<string> _deviceStatusGenerator;
+
+        /// <summary>
+        /// The text generator returns is sent with each report as its device status.
+        /// </summary>
+        public static void SetDeviceStatusGenerator(Func<string> generator) => _deviceStatusGenerator = generator;
+
         /// <summary>
         /// An explicit userId or userClientId wins; otherwise the user context's ids are used once
         /// it is initialized.
@@ -32,6 +39,7 @@ namespace Garvivik.Client
                     DeviceName = DeviceName.UnsafeGetPersonalName(deviceInfo.DeviceName) ?? "",
                     OS = deviceInfo.OS,
                     OSVersion = deviceInfo.OSVersion,
+                    DeviceStatus = _deviceStatusGenerator?.Invoke(),
                     Content = content,
                     ExceptionInfo = e == null ? null : Logger.StringifyException(null, e),
                 };

@@ -35,6 +35,10 @@ namespace Garvivik.Client.Infrastructures
 
         public static bool operator >=(ByteSize left, ByteSize right) => left._value >= right._value;
 
+        public static bool operator ==(ByteSize left, ByteSize right) => left.Equals(right);
+
+        public static bool operator !=(ByteSize left, ByteSize right) => !left.Equals(right);
+
         public bool Equals(ByteSize other) => _value.Equals(other._value);
 
         public override bool Equals(object obj) => obj is ByteSize other && Equals(other);

@@ -1,4 +1,5 @@
 using System;
+using System.Reactive.Linq;
 
 namespace Garvivik.Client.Reactive
 {
@@ -15,5 +16,19 @@ namespace Garvivik.Client.Reactive
         /// </summary>
         public static ReadOnlyReactiveProperty<T> ToReadOnlyReactiveProperty<T>(this IObservable<T> source, T initialValue)
             => new ReadOnlyReactiveProperty<T>(source, initialValue);
+
+        /// <summary>
+        /// Like ToReadOnlyReactiveProperty, but every value is handed on in order, also one equal
+        /// to the current value.
+        /// </summary>
+        public static ReadOnlyReactiveProperty<T> ToSequentialReadOnlyReactiveProperty<T>(this IObservable<T> source)
+            => new ReadOnlyReactiveProperty<T>(source, distinctUntilChanged: false);
+
+        /// <summary>
+        /// Subscribers get only the changes after subscribing: the value the property replays on
+        /// subscribe, if it has one, is skipped.
+        /// </summary>
+        public static IObservable<T> SkipLatestValueOnSubscribe<T>(this IReadOnlyReactiveProperty<T> source)
+            => Observable.Defer(() => source.HasValue ? source.Skip(1) : source);
     }
 }

@@ -8,7 +8,7 @@ namespace Garvivik.Client.Reactive
     /// Caches the latest value, replays it to new subscribers and keeps the subscribers in a doubly
     /// linked list of nodes.
     /// </summary>
-    public class ReadOnlyReactiveProperty<T> : IReadOnlyReactiveProperty<T>, IObserverLinkedList<T>, IObserver<T>
+    public class ReadOnlyReactiveProperty<T> : IReadOnlyReactiveProperty<T>, IObserverLinkedList<T>, IObserver<T>, IDisposable
     {
         private static readonly IEqualityComparer<T> _defaultEqualityComparer = EqualityComparer<T>.Default;
 

@@ -31,6 +31,8 @@ namespace Garvivik.Client.Logics.Domains.Stamp
 
         public IReadOnlyReactiveProperty<StampManagerState> State => _state;
 
+        public IndexedLookupWithEmptyKey<StampState, StampManagerItem> Items { get; }
+
         public void RefreshAll()
         {
             InternalRefreshAllAsync().Forget();

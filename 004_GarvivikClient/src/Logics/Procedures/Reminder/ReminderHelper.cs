@@ -166,7 +166,7 @@ namespace Garvivik.Client.Logics.Procedures.Reminder
             return sb.ToString();
         }
 
-        public static string ToScheduleDetailString(IReadOnlyCollection<ReminderSelection> reminderSelections, bool isAllday)
+        public static string ToScheduleDetailString(this IReadOnlyCollection<ReminderSelection> reminderSelections, bool isAllday)
         {
             var marginMinutes = from x in reminderSelections where x.IsSelected select x.MarginMinutes;
             return ToScheduleDetailString((from x in marginMinutes orderby x select x).ToArray(), isAllday);
