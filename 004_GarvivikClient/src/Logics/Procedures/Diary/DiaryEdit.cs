@@ -130,8 +130,8 @@ namespace Garvivik.Client.Logics.Procedures.Diary
                     // has succeeded.
                     GarvivikApplication.Current.CalendarItemFocus.FromDiaryCreation(id.Value, date);
                     GarvivikApplication.Current.AnalyticsTracker.TrackEvent(new DiaryCreated(
-                        diaryCharCount: input.Body.Length,
-                        numPhotographs: attachmentFiles.Count));
+                        length: input.Body.Length,
+                        attachmentCount: attachmentFiles.Count));
                 }
                 else
                 {

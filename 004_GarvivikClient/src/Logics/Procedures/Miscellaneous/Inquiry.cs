@@ -72,7 +72,7 @@ namespace Garvivik.Client.Logics.Procedures.Miscellaneous
                     var archive = await GarvivikApplication.Current.CreateApplicationDataArchiveForReportAsync();
                     var content = new MultipartFormDataContent()
                     {
-                        { new StringContent(Serializer.Serialize(request, isCameCase: false), Encoding.UTF8), "request" },
+                        { new StringContent(Serializer.Serialize(request), Encoding.UTF8), "request" },
                         { new ByteArrayContent(archive), "archive", "data.zip" }
                     };
                     response = await api.InquireWithArchiveAsync(content);

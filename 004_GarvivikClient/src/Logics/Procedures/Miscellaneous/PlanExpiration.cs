@@ -84,7 +84,7 @@ namespace Garvivik.Client.Logics.Procedures.Miscellaneous
                 context.ThemeStatus.Refresh();
 
                 // パスコードが利用可能でないかどうかを確認し、パスコードを使用しない形に更新
-                new Passcode().DisablePasscodeIfNotEligible(minimize: true);
+                new Passcode().DisablePasscodeIfNotEligible(force: true);
 
                 // ライトユーザー向けスタンプメニューを更新
                 if (GarvivikApplication.Current.HasUserContextInitialized)

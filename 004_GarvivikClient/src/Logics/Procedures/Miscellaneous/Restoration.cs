@@ -40,7 +40,7 @@ namespace Garvivik.Client.Logics.Procedures.Miscellaneous
                 {
                     ctx.PlanStatus.UpdateWith(repo, response.PlanStatuses);
                     ctx.StampSetStatus.UpdateWith(
-                        repo, response.StampSetStatuses, builtinStampSetStatuses: null);
+                        repo, response.StampSetStatuses, builtinStampSetResponses: null);
                     ctx.ThemeStatus.UpdateWith(repo, response.ThemeStatuses);
                     repo.CompleteTransaction();
                 }

@@ -96,7 +96,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
             if (!IsSucceeded)
                 return;
 
-            using var profilerSession = Profiler.Instance.CreateSession("ApplyOutboundSynchronizationResult", external: false);
+            using var profilerSession = Profiler.Instance.CreateSession("ApplyOutboundSynchronizationResult", detachFromCurrentThread: false);
 
             // Both conditions must hold: the category must contain every UserContext bit, not just
             // overlap it.

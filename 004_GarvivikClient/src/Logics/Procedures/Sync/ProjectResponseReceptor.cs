@@ -45,10 +45,10 @@ namespace Garvivik.Client.Logics.Procedures.Sync
             if (!response.Attributes.HasFlag(ProjectAttributes.HasClosed))
                 return OperationResult.Success<ClientProjectId>(default);
 
-            // allowNullResult is false, so a missing root project counts as a failure, not as an
+            // A root project deleted locally still resolves; a missing one counts as a failure, not as an
             // empty root.
             var rootProjectId =
-                OutboundIdResolver.ResolveServerProjectIdOrNull(response.RootProjectId, Repository, allowNullResult: false);
+                OutboundIdResolver.ResolveServerProjectIdOrNull(response.RootProjectId, Repository, nullIfDeleted: false);
             if (rootProjectId == null)
                 return OperationResult.Failure<ClientProjectId>("ID resolving failed: RootProjectId");
 

@@ -73,17 +73,17 @@ public abstract class RoutineReminderResponseReceptorBase
 			// The server id and Synchronized state are written after the insert or update, so the
 			// row must already exist when this runs.
 			Repository.UpdateRoutineReminderServerIdAndSynchronizationState
-				(clientRoutineReminderId:updated.RoutineReminderId,
-				 serverRoutineReminderId:response.RoutineReminderId,
-				 synchronizationState:SynchronizationState.Synchronized);
+				(clientId:updated.RoutineReminderId,
+				 serverId:response.RoutineReminderId,
+				 state:SynchronizationState.Synchronized);
 		}
 		else
 		{
 			Repository.Update(updated);
 			Repository.UpdateRoutineReminderServerIdAndSynchronizationState
-				(clientRoutineReminderId:updated.RoutineReminderId,
-				 serverRoutineReminderId:response.RoutineReminderId,
-				 synchronizationState:SynchronizationState.Synchronized);
+				(clientId:updated.RoutineReminderId,
+				 serverId:response.RoutineReminderId,
+				 state:SynchronizationState.Synchronized);
 		}
 
 		PostProcess(updated, response, original);
@@ -99,7 +99,7 @@ public abstract class RoutineReminderResponseReceptorBase
 		([NotNull] RoutineReminderResponse response,
 		 ClientRoutineId routineId)
 	{
-		return Repository.GetRoutineReminderDataOrNull(response.RoutineReminderId);
+		return Repository.GetRoutineReminderDataOrNull(response.RoutineReminderId, false);
 	}
 
 	[NotNull]
@@ -107,7 +107,7 @@ public abstract class RoutineReminderResponseReceptorBase
 		([NotNull] RoutineReminderResponse response)
 	{
 		var routineId
-			= OutboundIdResolver.ResolveServerRoutineIdOrNull(response.RoutineId, Repository);
+			= OutboundIdResolver.ResolveServerRoutineIdOrNull(response.RoutineId, Repository, false);
 		if(routineId == null)
 		{
 			return OperationResult.Failure<ClientRoutineId>($"ID resolving failed: {nameof(response.RoutineId)}");

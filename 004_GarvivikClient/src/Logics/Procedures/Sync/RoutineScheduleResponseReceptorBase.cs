@@ -94,7 +94,7 @@ public abstract class RoutineScheduleResponseReceptorBase
 			// written, so the attachment set ends up owned by one schedule only. A match on this
 			// routine is kept because it is the row being updated.
 			var dupulicatesData
-				= Repository.GetRoutineScheduleDataByAttachmentFileSetIdOrNull(attachmentFileSetIdResult.Value.Value);
+				= Repository.GetRoutineScheduleDataByAttachmentFileSetIdOrNull(attachmentFileSetIdResult.Value.Value, false);
 			if(dupulicatesData != null
 			   && dupulicatesData.RoutineId != updated.RoutineId)
 			{
@@ -107,17 +107,17 @@ public abstract class RoutineScheduleResponseReceptorBase
 			Repository.Insert(updated);
 			// The server id and sync state are written only after the row is inserted or updated.
 			Repository.UpdateRoutineScheduleServerIdAndSynchronizationState
-				(clientRoutineId:updated.RoutineId,
-				 serverRoutineId:response.RoutineId,
-				 synchronizationState:SynchronizationState.Synchronized);
+				(clientId:updated.RoutineId,
+				 serverId:response.RoutineId,
+				 state:SynchronizationState.Synchronized);
 		}
 		else
 		{
 			Repository.Update(updated);
 			Repository.UpdateRoutineScheduleServerIdAndSynchronizationState
-				(clientRoutineId:updated.RoutineId,
-				 serverRoutineId:response.RoutineId,
-				 synchronizationState:SynchronizationState.Synchronized);
+				(clientId:updated.RoutineId,
+				 serverId:response.RoutineId,
+				 state:SynchronizationState.Synchronized);
 		}
 
 		PostProcess(updated, response, original);
@@ -135,7 +135,7 @@ public abstract class RoutineScheduleResponseReceptorBase
 		 ClientCalendarId calendarId,
 		 ClientAttachmentFileSetId? attachmentFileSetId)
 	{
-		return Repository.GetRoutineScheduleDataOrNull(routineId);
+		return Repository.GetRoutineScheduleDataOrNull(routineId, false);
 	}
 
 	[NotNull]
@@ -143,7 +143,7 @@ public abstract class RoutineScheduleResponseReceptorBase
 		([NotNull] RoutineScheduleResponse response)
 	{
 		var routineId
-			= OutboundIdResolver.ResolveServerRoutineIdOrNull(response.RoutineId, Repository);
+			= OutboundIdResolver.ResolveServerRoutineIdOrNull(response.RoutineId, Repository, false);
 		if(routineId == null)
 		{
 			return OperationResult.Failure<ClientRoutineId>($"ID resolving failed: {nameof(response.RoutineId)}");
@@ -158,7 +158,7 @@ public abstract class RoutineScheduleResponseReceptorBase
 	{
 		// 参照先データが削除されている（既にその ServerId を持たない）ケースを想定しているため、
 		// 存在チェックはしません。
-		var calendarId = OutboundIdResolver.ResolveServerCalendarIdOrNull(response.CalendarId, Repository);
+		var calendarId = OutboundIdResolver.ResolveServerCalendarIdOrNull(response.CalendarId, Repository, false);
 		// A calendar id that cannot be mapped to a local id rejects the whole schedule.
 		if(calendarId == null)
 			return OperationResult.Failure<ClientCalendarId>($"ID resolving failed: {nameof(response.CalendarId)}");
@@ -178,7 +178,7 @@ public abstract class RoutineScheduleResponseReceptorBase
 		// 参照先データが削除されている（既にその ServerId を持たない）ケースを想定しているため、
 		// 存在チェックはしません。
 		var localResult
-			= OutboundIdResolver.ResolveServerAttachmentFileSetIdOrNull(response.AttachmentFileSetId.Value, Repository);
+			= OutboundIdResolver.ResolveServerAttachmentFileSetIdOrNull(response.AttachmentFileSetId.Value, Repository, false);
 		if(localResult == null)
 			return OperationResult.Failure<ClientAttachmentFileSetId?>($"ID resolving failed: {nameof(response.AttachmentFileSetId)}");
 

@@ -70,17 +70,17 @@ public abstract class RoutineStampResponseReceptorBase
 			Repository.Insert(updated);
 			// The server id mapping and Synchronized state are set after the row is written.
 			Repository.UpdateRoutineStampServerIdAndSynchronizationState
-				(clientRoutineId:updated.RoutineId,
-				 serverRoutineId:response.RoutineId,
-				 synchronizationState:SynchronizationState.Synchronized);
+				(clientId:updated.RoutineId,
+				 serverId:response.RoutineId,
+				 state:SynchronizationState.Synchronized);
 		}
 		else
 		{
 			Repository.Update(updated);
 			Repository.UpdateRoutineStampServerIdAndSynchronizationState
-				(clientRoutineId:updated.RoutineId,
-				 serverRoutineId:response.RoutineId,
-				 synchronizationState:SynchronizationState.Synchronized);
+				(clientId:updated.RoutineId,
+				 serverId:response.RoutineId,
+				 state:SynchronizationState.Synchronized);
 		}
 
 		PostProcess(updated, response, original);
@@ -95,7 +95,7 @@ public abstract class RoutineStampResponseReceptorBase
 		([NotNull] RoutineStampResponse response,
 		 ClientRoutineId routineId)
 	{
-		return Repository.GetRoutineStampDataOrNull(routineId);
+		return Repository.GetRoutineStampDataOrNull(routineId, false);
 	}
 
 	[NotNull]
@@ -103,7 +103,7 @@ public abstract class RoutineStampResponseReceptorBase
 		([NotNull] RoutineStampResponse response)
 	{
 		var routineId
-			= OutboundIdResolver.ResolveServerRoutineIdOrNull(response.RoutineId, Repository);
+			= OutboundIdResolver.ResolveServerRoutineIdOrNull(response.RoutineId, Repository, false);
 		if(routineId == null)
 		{
 			return OperationResult.Failure<ClientRoutineId>($"ID resolving failed: {nameof(response.RoutineId)}");

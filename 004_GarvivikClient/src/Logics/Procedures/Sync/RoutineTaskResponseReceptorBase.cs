@@ -92,7 +92,7 @@ public abstract class RoutineTaskResponseReceptorBase
 			// each attachment set belongs to a single task. A match on this routine is kept
 			// because it is the row being updated.
 			var dupulicatesData
-				= Repository.GetRoutineTaskDataByAttachmentFileSetIdOrNull(attachmentFileSetIdResult.Value.Value);
+				= Repository.GetRoutineTaskDataByAttachmentFileSetIdOrNull(attachmentFileSetIdResult.Value.Value, false);
 			if(dupulicatesData != null
 			   && dupulicatesData.RoutineId != updated.RoutineId)
 			{
@@ -106,17 +106,17 @@ public abstract class RoutineTaskResponseReceptorBase
 			// The server id and sync state are set only after the insert or update, so the row
 			// exists when they are written.
 			Repository.UpdateRoutineTaskServerIdAndSynchronizationState
-				(clientRoutineId:updated.RoutineId,
-				 serverRoutineId:response.RoutineId,
-				 synchronizationState:SynchronizationState.Synchronized);
+				(clientId:updated.RoutineId,
+				 serverId:response.RoutineId,
+				 state:SynchronizationState.Synchronized);
 		}
 		else
 		{
 			Repository.Update(updated);
 			Repository.UpdateRoutineTaskServerIdAndSynchronizationState
-				(clientRoutineId:updated.RoutineId,
-				 serverRoutineId:response.RoutineId,
-				 synchronizationState:SynchronizationState.Synchronized);
+				(clientId:updated.RoutineId,
+				 serverId:response.RoutineId,
+				 state:SynchronizationState.Synchronized);
 		}
 
 		PostProcess(updated, response, original);
@@ -134,7 +134,7 @@ public abstract class RoutineTaskResponseReceptorBase
 		 ClientProjectId projectId,
 		 ClientAttachmentFileSetId? attachmentFileSetId)
 	{
-		return Repository.GetRoutineTaskDataOrNull(routineId);
+		return Repository.GetRoutineTaskDataOrNull(routineId, false);
 	}
 
 	[NotNull]
@@ -142,7 +142,7 @@ public abstract class RoutineTaskResponseReceptorBase
 		([NotNull] RoutineTaskResponse response)
 	{
 		var routineId
-			= OutboundIdResolver.ResolveServerRoutineIdOrNull(response.RoutineId, Repository);
+			= OutboundIdResolver.ResolveServerRoutineIdOrNull(response.RoutineId, Repository, false);
 		if(routineId == null)
 		{
 			return OperationResult.Failure<ClientRoutineId>($"ID resolving failed: {nameof(response.RoutineId)}");
@@ -157,7 +157,7 @@ public abstract class RoutineTaskResponseReceptorBase
 	{
 		// 参照先データが削除されている（既にその ServerId を持たない）ケースを想定しているため、
 		// 存在チェックはしません。
-		var projectId = OutboundIdResolver.ResolveServerProjectIdOrNull(response.ProjectId, Repository);
+		var projectId = OutboundIdResolver.ResolveServerProjectIdOrNull(response.ProjectId, Repository, false);
 		// A project id that cannot be mapped to a local id rejects the task.
 		if(projectId == null)
 			return OperationResult.Failure<ClientProjectId>($"ID resolving failed: {nameof(response.ProjectId)}");
@@ -176,7 +176,7 @@ public abstract class RoutineTaskResponseReceptorBase
 		// 参照先データが削除されている（既にその ServerId を持たない）ケースを想定しているため、
 		// 存在チェックはしません。
 		var localResult
-			= OutboundIdResolver.ResolveServerAttachmentFileSetIdOrNull(response.AttachmentFileSetId.Value, Repository);
+			= OutboundIdResolver.ResolveServerAttachmentFileSetIdOrNull(response.AttachmentFileSetId.Value, Repository, false);
 		if(localResult == null)
 			return OperationResult.Failure<ClientAttachmentFileSetId?>($"ID resolving failed: {nameof(response.AttachmentFileSetId)}");
 

@@ -64,7 +64,7 @@ public abstract class RoutineTaskStatusResponseReceptorBase
 
 		// RoutineIdとRepeatOrderが完全一致しているデータでServerModifiedAtが古い方が勝つ制約がある。
 		// お互いに削除する挙動だと、後者の場合にPhysicalDeleteできずに例外となるので priorData を消すようにしている。
-		var alternative = Repository.GetRoutineTaskStatusDataByRoutineIdAndRepeatOrderOrNull(routineIdResult.Value, response.RepeatOrder);
+		var alternative = Repository.GetRoutineTaskStatusDataByRoutineIdAndRepeatOrderOrNull(routineIdResult.Value, response.RepeatOrder, false);
 		// Only a different row holding the same routine id and repeat order is deleted, so the row
 		// being updated is never removed here. For example, an existing status for repeat 3 with
 		// another id is removed before this status for repeat 3 is written.
@@ -80,17 +80,17 @@ public abstract class RoutineTaskStatusResponseReceptorBase
 			// The server id mapping is written after the row exists; for a new row it links the
 			// local status id to the server's.
 			Repository.UpdateRoutineTaskStatusServerIdAndSynchronizationState
-				(clientRoutineTaskStatusId:updated.RoutineTaskStatusId,
-				 serverRoutineTaskStatusId:response.RoutineTaskStatusId,
-				 synchronizationState:SynchronizationState.Synchronized);
+				(clientId:updated.RoutineTaskStatusId,
+				 serverId:response.RoutineTaskStatusId,
+				 state:SynchronizationState.Synchronized);
 		}
 		else
 		{
 			Repository.Update(updated);
 			Repository.UpdateRoutineTaskStatusServerIdAndSynchronizationState
-				(clientRoutineTaskStatusId:updated.RoutineTaskStatusId,
-				 serverRoutineTaskStatusId:response.RoutineTaskStatusId,
-				 synchronizationState:SynchronizationState.Synchronized);
+				(clientId:updated.RoutineTaskStatusId,
+				 serverId:response.RoutineTaskStatusId,
+				 state:SynchronizationState.Synchronized);
 		}
 
 		PostProcess(updated, response, original);
@@ -106,7 +106,7 @@ public abstract class RoutineTaskStatusResponseReceptorBase
 		([NotNull] RoutineTaskStatusResponse response,
 		 ClientRoutineId routineId)
 	{
-		return Repository.GetRoutineTaskStatusDataOrNull(response.RoutineTaskStatusId);
+		return Repository.GetRoutineTaskStatusDataOrNull(response.RoutineTaskStatusId, false);
 	}
 
 	[NotNull]
@@ -114,7 +114,7 @@ public abstract class RoutineTaskStatusResponseReceptorBase
 		([NotNull] RoutineTaskStatusResponse response)
 	{
 		var routineId
-			= OutboundIdResolver.ResolveServerRoutineIdOrNull(response.RoutineId, Repository);
+			= OutboundIdResolver.ResolveServerRoutineIdOrNull(response.RoutineId, Repository, false);
 		if(routineId == null)
 		{
 			return OperationResult.Failure<ClientRoutineId>($"ID resolving failed: {nameof(response.RoutineId)}");

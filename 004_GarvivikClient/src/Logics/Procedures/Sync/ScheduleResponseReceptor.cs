@@ -26,7 +26,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
             // NOTE: ScheduleData を参照するのは「Update 直前に指定されているローカルデータ」であり「Updateの結果、ローカルデータに保存されるデータ」では無い。
             // NOTE: そもそもからして、Writer 側で Update(upatedData) する前の状態なので。
             // NOTE: 今回は、Update 直後の、ローカルのデータを参照したいので、新しく生成して取得する。
-            var gotData = Repository.GetScheduleDataByAttachmentFileSetIdOrNull(updatedData.AttachmentFileSetId.Value);
+            var gotData = Repository.GetScheduleDataByAttachmentFileSetIdOrNull(updatedData.AttachmentFileSetId.Value, false);
             if (gotData == null) return updatedData;
             // The only holder is this schedule itself, so nothing needs clearing.
             if (gotData.ScheduleId == updatedData.ScheduleId) return updatedData;

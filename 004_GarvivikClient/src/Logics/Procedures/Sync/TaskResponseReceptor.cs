@@ -60,7 +60,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
             // NOTE: TaskData を参照するのは「Update 直前に指定されているローカルデータ」であり「Updateの結果、ローカルデータに保存されるデータ」では無い。
             // NOTE: そもそもからして、Writer 側で Update(upatedData) する前の状態なので。
             // NOTE: 今回は、Update 直後の、ローカルのデータを参照したいので、新しく生成して取得する。
-            var gotData = Repository.GetTaskDataByAttachmentFileSetIdOrNull(updatedData.AttachmentFileSetId.Value);
+            var gotData = Repository.GetTaskDataByAttachmentFileSetIdOrNull(updatedData.AttachmentFileSetId.Value, false);
             if (gotData == null) return updatedData;
             // The only holder is this task itself, so nothing needs clearing.
             if (gotData.TaskId == updatedData.TaskId) return updatedData;

@@ -64,7 +64,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
             {
                 // Only one reference may exist per ObjectReferenceType. Any other row holding the
                 // same type is deleted before the write, so the store never keeps two.
-                var dataByOptionalKey = Repository.GetUserSpecialObjectReferenceDataByObjectReferenceTypeOrNull(response.ObjectReferenceType);
+                var dataByOptionalKey = Repository.GetUserSpecialObjectReferenceDataByObjectReferenceTypeOrNull(response.ObjectReferenceType, false);
                 if (dataByOptionalKey != null && dataByOptionalKey.UserSpecialObjectReferenceId != updatedData.UserSpecialObjectReferenceId)
                 {
                     Repository.PhysicalDeleteUserSpecialObjectReference(dataByOptionalKey.UserSpecialObjectReferenceId);
@@ -89,7 +89,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
 
         protected virtual UserSpecialObjectReferenceData? GetOriginalDataOrNull([NotNull] UserSpecialObjectReferenceResponse response, AnyOfObjectId<ClientCalendarId, ClientProjectFolderId, ClientProjectId, ClientNoteFolderId, ClientNotebookId, ClientDiarybookId, ClientCalendarSetId> objectId)
         {
-            return Repository.GetUserSpecialObjectReferenceDataOrNull(response.UserSpecialObjectReferenceId);
+            return Repository.GetUserSpecialObjectReferenceDataOrNull(response.UserSpecialObjectReferenceId, false);
         }
     }
 }

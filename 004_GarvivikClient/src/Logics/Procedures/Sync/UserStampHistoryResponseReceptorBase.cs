@@ -46,7 +46,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
             {
                 // A second row for the same stamp, under a different id, is deleted so the StampId
                 // key stays unique.
-                var dataByOptionalKey = Repository.GetUserStampHistoryDataByStampIdOrNull(response.StampId);
+                var dataByOptionalKey = Repository.GetUserStampHistoryDataByStampIdOrNull(response.StampId, false);
                 if (dataByOptionalKey != null && dataByOptionalKey.UserStampHistoryId != updatedData.UserStampHistoryId)
                 {
                     Repository.PhysicalDeleteUserStampHistory(dataByOptionalKey.UserStampHistoryId);
@@ -71,7 +71,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
 
         protected virtual UserStampHistoryData? GetOriginalDataOrNull([NotNull] UserStampHistoryResponse response)
         {
-            return Repository.GetUserStampHistoryDataOrNull(response.UserStampHistoryId);
+            return Repository.GetUserStampHistoryDataOrNull(response.UserStampHistoryId, false);
         }
     }
 }

@@ -50,7 +50,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
             {
                 // Another row for the same stamp set, under a different id, is removed so only one
                 // order entry exists per set.
-                var dataByOptionalKey = Repository.GetUserStampSetPositionDataByStampSetIdOrNull(response.StampSetId);
+                var dataByOptionalKey = Repository.GetUserStampSetPositionDataByStampSetIdOrNull(response.StampSetId, false);
                 if (dataByOptionalKey != null && dataByOptionalKey.UserStampSetPositionId != updatedData.UserStampSetPositionId)
                 {
                     Repository.PhysicalDeleteUserStampSetPosition(dataByOptionalKey.UserStampSetPositionId);
@@ -74,7 +74,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
 
         protected virtual UserStampSetPositionData? GetOriginalDataOrNull([NotNull] UserStampSetPositionResponse response)
         {
-            return Repository.GetUserStampSetPositionDataOrNull(response.UserStampSetPositionId);
+            return Repository.GetUserStampSetPositionDataOrNull(response.UserStampSetPositionId, false);
         }
     }
 }

@@ -75,7 +75,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 // Uniqueness is checked on the resolved local family id, not the server one.
                 // Another row for the same family is deleted even if it sits in a different
                 // project.
-                var dataByOptionalKey = Repository.GetUserTaskFamilyPositionDataByTaskFamilyTypeAndTaskFamilyIdOrNull(response.TaskFamilyType, taskFamilyIdResult.Value);
+                var dataByOptionalKey = Repository.GetUserTaskFamilyPositionDataByTaskFamilyTypeAndTaskFamilyIdOrNull(response.TaskFamilyType, taskFamilyIdResult.Value, false);
                 if (dataByOptionalKey != null && dataByOptionalKey.UserTaskFamilyPositionId != updatedData.UserTaskFamilyPositionId)
                 {
                     Repository.PhysicalDeleteUserTaskFamilyPosition(dataByOptionalKey.UserTaskFamilyPositionId);
@@ -99,7 +99,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
 
         protected virtual UserTaskFamilyPositionData? GetOriginalDataOrNull([NotNull] UserTaskFamilyPositionResponse response, ClientProjectId projectId, AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId> taskFamilyId)
         {
-            return Repository.GetUserTaskFamilyPositionDataOrNull(response.UserTaskFamilyPositionId);
+            return Repository.GetUserTaskFamilyPositionDataOrNull(response.UserTaskFamilyPositionId, false);
         }
         /// <summary>
         /// Returns a failure naming ProjectId when the server project has no local counterpart.
@@ -107,7 +107,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
         [NotNull]
         protected virtual OperationResult<ClientProjectId> ResolveProjectIdOrNull([NotNull] UserTaskFamilyPositionResponse response)
         {
-            var localProjectId = OutboundIdResolver.ResolveServerProjectIdOrNull(response.ProjectId, Repository);
+            var localProjectId = OutboundIdResolver.ResolveServerProjectIdOrNull(response.ProjectId, Repository, false);
             if (localProjectId == null)
             {
                 return OperationResult.Failure<ClientProjectId>("ID resolving failed: " + nameof(response.ProjectId));

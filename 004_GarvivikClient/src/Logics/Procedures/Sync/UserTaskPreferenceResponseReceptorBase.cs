@@ -58,7 +58,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
             {
                 // Looked up by the resolved local task id. Any other preference row for that task
                 // is deleted so each task keeps one.
-                var dataByOptionalKey = Repository.GetUserTaskPreferenceDataByTaskIdOrNull(taskIdResult.Value);
+                var dataByOptionalKey = Repository.GetUserTaskPreferenceDataByTaskIdOrNull(taskIdResult.Value, false);
                 if (dataByOptionalKey != null && dataByOptionalKey.UserTaskPreferenceId != updatedData.UserTaskPreferenceId)
                 {
                     Repository.PhysicalDeleteUserTaskPreference(dataByOptionalKey.UserTaskPreferenceId);
@@ -83,7 +83,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
 
         protected virtual UserTaskPreferenceData? GetOriginalDataOrNull([NotNull] UserTaskPreferenceResponse response, ClientTaskId taskId)
         {
-            return Repository.GetUserTaskPreferenceDataOrNull(response.UserTaskPreferenceId);
+            return Repository.GetUserTaskPreferenceDataOrNull(response.UserTaskPreferenceId, false);
         }
         /// <summary>
         /// Returns a failure naming TaskId when the server task cannot be mapped to a local task.
@@ -91,7 +91,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
         [NotNull]
         protected virtual OperationResult<ClientTaskId> ResolveTaskIdOrNull([NotNull] UserTaskPreferenceResponse response)
         {
-            var localTaskId = OutboundIdResolver.ResolveServerTaskIdOrNull(response.TaskId, Repository);
+            var localTaskId = OutboundIdResolver.ResolveServerTaskIdOrNull(response.TaskId, Repository, false);
             if (localTaskId == null)
             {
                 return OperationResult.Failure<ClientTaskId>("ID resolving failed: " + nameof(response.TaskId));
