@@ -206,9 +206,9 @@ namespace Garvivik.Client.Logics.Procedures.Calendar
             UserPreference up = GarvivikApplication.Current.UserContext.UserPreference;
             DefaultCalendarLabelDefinitionPreference dclp = GarvivikApplication.Current.UserContext.DefaultCalendarLabelDefinitionPreference;
 
-            // The schedule default matters only when the default calendar type is Schedule; the
+            // The schedule default matters only when the default calendar type is Garvivik; the
             // stamp default is checked regardless.
-            bool isSchedule = up.DefaultCalendarType.Value == CalendarType.Schedule && dclp.Schedule == Id.Value;
+            bool isSchedule = up.DefaultCalendarType.Value == CalendarType.Garvivik && dclp.Schedule == Id.Value;
             bool isStamp = dclp.StampSchedule == Id.Value;
 
             if (!isSchedule && !isStamp) return;

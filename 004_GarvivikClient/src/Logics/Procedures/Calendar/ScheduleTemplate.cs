@@ -105,7 +105,7 @@ namespace Garvivik.Client.Logics.Procedures.Calendar
         {
             return GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan
                        .Value.IsEnabled(PlanFeature
-                       .UnlimitedAmountScheduleTemplate) || Index < 2;
+                       .NumberOfScheduleTemplates) || Index < 2;
         }
     }
 }

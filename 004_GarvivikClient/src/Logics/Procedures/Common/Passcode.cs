@@ -43,9 +43,9 @@ namespace Garvivik.Client.Logics.Procedures.Common
             {
                 var preferenceData = repo.GetById(GarvivikApplication.Current.UserContext.UserClientId);
                 preferenceData.PasscodeEnabled = true;
-                // Setting a new passcode always resets biometric lock to the disabled-but-eligible
+                // Setting a new passcode always resets biometric lock to the disabled
                 // state.
-                preferenceData.BiometricLockStatus = BiometricLockStatus.DisabledEligible;
+                preferenceData.BiometricLockStatus = BiometricLockStatus.Disabled;
                 preferenceData.ClientUpdatedAt = now;
                 repo.Update(preferenceData);
                 repo.CompleteTransaction();

@@ -28,7 +28,7 @@ namespace Garvivik.Client.Logics.Procedures.Miscellaneous
 					{
 						// Only a temporary user without an email address may register; anyone else
 						// gets a generic error and a warning is logged.
-						if (user.RegistrationType != Shared.RegistrationType.Temporary || !string.IsNullOrEmpty(user.EmailAddress))
+						if (user.RegistrationType != Shared.RegistrationType.Unregistered || !string.IsNullOrEmpty(user.EmailAddress))
 						{
 							Logger.Warn($"データベース上は会員登録された状態で、新たに会員登録をしようとしました (RegistrationType: {user.RegistrationType}, EmailAddress: {user.EmailAddress})。");
 							return LogicResult.Case.UnknownError();

@@ -28,7 +28,7 @@ namespace Garvivik.Client.Logics.Procedures.Miscellaneous
 
 				// Only fully registered users sync before logging out; temporary users skip
 				// straight to the server logout.
-				if(userContext.RegistrationType.Value == RegistrationType.Full)
+				if(userContext.RegistrationType.Value == RegistrationType.Registered)
 				{
 					//ログアウトする前にコメット・強制同期
 					await GarvivikApplication.Current.CreateUserClientEdit().RenewIfNeeded().ConfigureAwait(false);

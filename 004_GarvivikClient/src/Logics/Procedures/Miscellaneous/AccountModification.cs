@@ -37,7 +37,7 @@ namespace Garvivik.Client.Logics.Procedures.Miscellaneous
                     var user = db.GetUser(GarvivikApplication.Current.UserContext.UserId);
                     // A non-member has no server account to change, so this is reported as an
                     // unknown error rather than calling the API.
-                    if (user.RegistrationType == RegistrationType.NonUser)
+                    if (user.RegistrationType == RegistrationType.Unregistered)
                     {
                         Logger.Warn("データベース上は非会員の状態で、メールアドレスを変更しようとしました。");
                         return LogicResult.Case.UnknownError();
@@ -81,7 +81,7 @@ namespace Garvivik.Client.Logics.Procedures.Miscellaneous
                 using (var db = DbRepositories.AccountCreationWithTransaction())
                 {
                     var user = db.GetUser(GarvivikApplication.Current.UserContext.UserId);
-                    if (user.RegistrationType == RegistrationType.NonUser)
+                    if (user.RegistrationType == RegistrationType.Unregistered)
                     {
                         Logger.Warn("データベース上は非会員の状態で、ScreenName を変更しようとしました。");
                         return LogicResult.Case.UnknownError();

@@ -64,8 +64,8 @@ namespace Garvivik.Client.Logics.Procedures.Miscellaneous
             {
                 foreach (var project in projectListRepo.GetProjects())
                 {
-                    // Clears only the RateLimited bit and keeps the other attributes.
-                    project.Attributes &= ~ProjectAttributes.RateLimited;
+                    // Clears only the Restricted bit and keeps the other attributes.
+                    project.Attributes &= ~ProjectAttributes.Restricted;
                     project.ClientUpdatedAt = clock;
                     projectEditRepo.Update(project);
                 }

@@ -42,8 +42,8 @@ namespace Garvivik.Client.Logics.Procedures.Miscellaneous
                 var body = new Shared.Requests.Commerce.GetContinuousPlanCommodityRequest();
                 var res = await api.Commerce.GetContinuousPlanCommodityAsync(body);
 
-                // Failプランの場合は代替商品はない
-                if (!GarvivikApplication.Current.Plans.TryGetValue(res.PlanId, out var plan) || (plan.Grade == PlanGrade.Fail))
+                // 無料プランの場合は代替商品はない
+                if (!GarvivikApplication.Current.Plans.TryGetValue(res.PlanId, out var plan) || (plan.Grade == PlanGrade.Free))
                 {
                     return OperationResult.Success<CommodityInfo>(null);
                 }
@@ -211,7 +211,7 @@ namespace Garvivik.Client.Logics.Procedures.Miscellaneous
                 {
                     // 制限しないもの意外、つまり、制限するプロジェクトをループ
                     foreach (var id in repo.GetProjects()
-                        .Where(x => (x.Attributes & ProjectAttributes.Accomplished) == 0)
+                        .Where(x => (x.Attributes & ProjectAttributes.Inbox) == 0)
                         .Where(x => !keeps.Contains(x.ProjectId))
                         .Select(x => x.ProjectId))
                     {
@@ -246,7 +246,7 @@ namespace Garvivik.Client.Logics.Procedures.Miscellaneous
             {
                 // プロジェクト取得
                 var projects = repo.GetProjects()
-                    .Where(x => (x.Attributes & ProjectAttributes.Accomplished) == 0 && (x.Attributes & ProjectAttributes.Restricted) == 0)
+                    .Where(x => (x.Attributes & ProjectAttributes.Inbox) == 0 && (x.Attributes & ProjectAttributes.Restricted) == 0)
                     .OrderBy(x => x, SortComparers.Project)
                     .ToArray();
 
@@ -383,10 +383,10 @@ namespace Garvivik.Client.Logics.Procedures.Miscellaneous
                             RepeatOrder order;
 
                             // タプルで分解して代入
-                            (date, order) = (item.Date, item.RepeatCount.ToRepeatOrder());
+                            (date, order) = (item.Date, item.Count.ToRepeatOrder());
 
                             // カレンダーの最終日を超えたらループを抜ける
-                            if (date > Calendar.LastDate)
+                            if (date > Domains.Calendar.Calendar.LastDate)
                             {
                                 break;
                             }
@@ -407,8 +407,8 @@ namespace Garvivik.Client.Logics.Procedures.Miscellaneous
                                 // ステータスを取得。これを基に、無視タスクにあたる場合、新規じゃない場合、なので
                                 var status = routine.StatusesByRepeatOrder.GetValueOrDefault(order);
 
-                                // 無視術タスクに当たらない、つまり有効で、Untouchableじゃないならば
-                                if (status == null || !status.IsActive || status.Status != Shared.TaskStatus.Untouchable)
+                                // 無視術タスクに当たらない、つまり有効で、Finishedじゃないならば
+                                if (status == null || !status.IsActive || status.Status != Shared.TaskStatus.Finished)
                                 {
                                     // predicate に当てはまるもの。
                                     if (predicateForNormalRoutineItem((date, order)))

@@ -16,10 +16,10 @@ namespace Garvivik.Client.Logics.Procedures.Sync
         /// </summary>
         public static AnyOfObjectId<ClientProjectFolderId, ClientProjectId>? ResolveServerAnyOfObjectIdOrNull(AnyOfObjectId<ProjectFolderId, ProjectId> serverId, ProjectAttributes matchKey, IOutboundSyncRepositoryImpl repository)
         {
-            // Any matchKey carrying the Project flag resolves as a project, even if other flags
+            // Any matchKey carrying the Child flag resolves as a project, even if other flags
             // are also set. Every other value, including one with no flags, is read as a project
             // folder, so matchKey must agree with the kind actually held in serverId.
-            if (matchKey.HasFlag(ProjectAttributes.Project))
+            if (matchKey.HasFlag(ProjectAttributes.Child))
                 return ResolveServerProjectIdOrNull(serverId.Cast(ObjectId.Project), repository, false).Select(x => new AnyOfObjectId<ClientProjectFolderId, ClientProjectId>(x));
             else
                 return ResolveServerProjectFolderIdOrNull(serverId.Cast(ObjectId.ProjectFolder), repository, false).Select(x => new AnyOfObjectId<ClientProjectFolderId, ClientProjectId>(x));
@@ -81,11 +81,11 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 case TaskFamilyType.Normal: return ResolveServerTaskIdOrNull(serverId.Cast(ObjectId.Task), repository, false).Select(x => new AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId>(x));
                 case TaskFamilyType.Routine: return ResolveServerRoutineIdOrNull(serverId.Cast(ObjectId.Routine), repository, false).Select(x => new AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId>(x));
                 case TaskFamilyType.Anomaly: return ResolveServerAnomalyRoutineIdOrNull(serverId.Cast(ObjectId.AnomalyRoutine), repository, false).Select(x => new AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId>(x));
-                // This kind, and NonSpecifiedRoutine below, has no mapping to a client id. Both
+                // This kind, and AnomalySubtask below, has no mapping to a client id. Both
                 // throw NotSupportedException rather than returning null, so callers cannot
                 // mistake them for a missing local copy.
-                case TaskFamilyType.OriginalTaskFamily: throw new NotSupportedException("このバージョンでは対応していません。");
-                case TaskFamilyType.NonSpecifiedRoutine: throw new NotSupportedException("このバージョンでは対応していません。");
+                case TaskFamilyType.RoutineSubtask: throw new NotSupportedException("このバージョンでは対応していません。");
+                case TaskFamilyType.AnomalySubtask: throw new NotSupportedException("このバージョンでは対応していません。");
                 // Only values outside the enum reach this branch.
                 default: throw new ArgumentOutOfRangeException(nameof(matchKey), matchKey, null);
             }
@@ -102,10 +102,10 @@ namespace Garvivik.Client.Logics.Procedures.Sync
             {
                 case RoutineFamilyType.Routine: return ResolveServerRoutineIdOrNull(serverId.Cast(ObjectId.Routine), repository, false).Select(x => new AnyOfObjectId<ClientRoutineId, ClientAnomalyRoutineId>(x));
                 case RoutineFamilyType.Anomaly: return ResolveServerAnomalyRoutineIdOrNull(serverId.Cast(ObjectId.AnomalyRoutine), repository, false).Select(x => new AnyOfObjectId<ClientRoutineId, ClientAnomalyRoutineId>(x));
-                // The future-compatibility kind and NonSpecified have no mapping to a client id.
+                // The subtask kinds have no mapping to a client id.
                 // Both throw instead of returning null.
-                case RoutineFamilyType.OriginalRoutineFamilyForFutureCompatibility: throw new NotSupportedException("このバージョンでは対応していません。");
-                case RoutineFamilyType.NonSpecified: throw new NotSupportedException("このバージョンでは対応していません。");
+                case RoutineFamilyType.RoutineSubtask: throw new NotSupportedException("このバージョンでは対応していません。");
+                case RoutineFamilyType.AnomalySubtask: throw new NotSupportedException("このバージョンでは対応していません。");
                 // Only values outside the enum reach this branch.
                 default: throw new ArgumentOutOfRangeException(nameof(matchKey), matchKey, null);
             }
@@ -120,13 +120,13 @@ namespace Garvivik.Client.Logics.Procedures.Sync
             // This lets references to objects deleted locally still map to their local ids.
             switch (matchKey)
             {
-                case SpecialObjectReferenceType.Calendar: return ResolveServerCalendarIdOrNull(serverId.Cast(ObjectId.Calendar), repository, false).Select(x => new AnyOfObjectId<ClientCalendarId, ClientProjectFolderId, ClientProjectId, ClientNoteFolderId, ClientNotebookId, ClientDiarybookId, ClientCalendarSetId>(x));
-                case SpecialObjectReferenceType.ProjectFolder: return ResolveServerProjectFolderIdOrNull(serverId.Cast(ObjectId.ProjectFolder), repository, false).Select(x => new AnyOfObjectId<ClientCalendarId, ClientProjectFolderId, ClientProjectId, ClientNoteFolderId, ClientNotebookId, ClientDiarybookId, ClientCalendarSetId>(x));
-                case SpecialObjectReferenceType.Project: return ResolveServerProjectIdOrNull(serverId.Cast(ObjectId.Project), repository, false).Select(x => new AnyOfObjectId<ClientCalendarId, ClientProjectFolderId, ClientProjectId, ClientNoteFolderId, ClientNotebookId, ClientDiarybookId, ClientCalendarSetId>(x));
-                case SpecialObjectReferenceType.NoteFolder: return ResolveServerNoteFolderIdOrNull(serverId.Cast(ObjectId.NoteFolder), repository, false).Select(x => new AnyOfObjectId<ClientCalendarId, ClientProjectFolderId, ClientProjectId, ClientNoteFolderId, ClientNotebookId, ClientDiarybookId, ClientCalendarSetId>(x));
-                case SpecialObjectReferenceType.Notebook: return ResolveServerNotebookIdOrNull(serverId.Cast(ObjectId.Notebook), repository, false).Select(x => new AnyOfObjectId<ClientCalendarId, ClientProjectFolderId, ClientProjectId, ClientNoteFolderId, ClientNotebookId, ClientDiarybookId, ClientCalendarSetId>(x));
-                case SpecialObjectReferenceType.Diarybook: return ResolveServerDiarybookIdOrNull(serverId.Cast(ObjectId.Diarybook), repository, false).Select(x => new AnyOfObjectId<ClientCalendarId, ClientProjectFolderId, ClientProjectId, ClientNoteFolderId, ClientNotebookId, ClientDiarybookId, ClientCalendarSetId>(x));
-                case SpecialObjectReferenceType.CalendarSet: return ResolveServerCalendarSetIdOrNull(serverId.Cast(ObjectId.CalendarSet), repository, false).Select(x => new AnyOfObjectId<ClientCalendarId, ClientProjectFolderId, ClientProjectId, ClientNoteFolderId, ClientNotebookId, ClientDiarybookId, ClientCalendarSetId>(x));
+                case SpecialObjectReferenceType.InboxCalendar: return ResolveServerCalendarIdOrNull(serverId.Cast(ObjectId.Calendar), repository, false).Select(x => new AnyOfObjectId<ClientCalendarId, ClientProjectFolderId, ClientProjectId, ClientNoteFolderId, ClientNotebookId, ClientDiarybookId, ClientCalendarSetId>(x));
+                case SpecialObjectReferenceType.SystemProjectFolder: return ResolveServerProjectFolderIdOrNull(serverId.Cast(ObjectId.ProjectFolder), repository, false).Select(x => new AnyOfObjectId<ClientCalendarId, ClientProjectFolderId, ClientProjectId, ClientNoteFolderId, ClientNotebookId, ClientDiarybookId, ClientCalendarSetId>(x));
+                case SpecialObjectReferenceType.InboxProject: return ResolveServerProjectIdOrNull(serverId.Cast(ObjectId.Project), repository, false).Select(x => new AnyOfObjectId<ClientCalendarId, ClientProjectFolderId, ClientProjectId, ClientNoteFolderId, ClientNotebookId, ClientDiarybookId, ClientCalendarSetId>(x));
+                case SpecialObjectReferenceType.InboxNoteFolder: return ResolveServerNoteFolderIdOrNull(serverId.Cast(ObjectId.NoteFolder), repository, false).Select(x => new AnyOfObjectId<ClientCalendarId, ClientProjectFolderId, ClientProjectId, ClientNoteFolderId, ClientNotebookId, ClientDiarybookId, ClientCalendarSetId>(x));
+                case SpecialObjectReferenceType.InboxNotebook: return ResolveServerNotebookIdOrNull(serverId.Cast(ObjectId.Notebook), repository, false).Select(x => new AnyOfObjectId<ClientCalendarId, ClientProjectFolderId, ClientProjectId, ClientNoteFolderId, ClientNotebookId, ClientDiarybookId, ClientCalendarSetId>(x));
+                case SpecialObjectReferenceType.InboxDiarybook: return ResolveServerDiarybookIdOrNull(serverId.Cast(ObjectId.Diarybook), repository, false).Select(x => new AnyOfObjectId<ClientCalendarId, ClientProjectFolderId, ClientProjectId, ClientNoteFolderId, ClientNotebookId, ClientDiarybookId, ClientCalendarSetId>(x));
+                case SpecialObjectReferenceType.DefaultCalendarSet: return ResolveServerCalendarSetIdOrNull(serverId.Cast(ObjectId.CalendarSet), repository, false).Select(x => new AnyOfObjectId<ClientCalendarId, ClientProjectFolderId, ClientProjectId, ClientNoteFolderId, ClientNotebookId, ClientDiarybookId, ClientCalendarSetId>(x));
                 // Only values outside the enum reach this branch.
                 default: throw new ArgumentOutOfRangeException(nameof(matchKey), matchKey, null);
             }

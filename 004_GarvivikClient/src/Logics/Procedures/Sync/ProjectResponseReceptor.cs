@@ -36,13 +36,13 @@ namespace Garvivik.Client.Logics.Procedures.Sync
         }
 
         /// <summary>
-        /// The root is resolved only when the HasClosed flag is set; without it, default stands in
+        /// The root is resolved only when the Child flag is set; without it, default stands in
         /// and PostProcess sets the root.
         /// </summary>
         protected override OperationResult<ClientProjectId> ResolveRootProjectIdOrNull(
             ProjectResponse response)
         {
-            if (!response.Attributes.HasFlag(ProjectAttributes.HasClosed))
+            if (!response.Attributes.HasFlag(ProjectAttributes.Child))
                 return OperationResult.Success<ClientProjectId>(default);
 
             // A root project deleted locally still resolves; a missing one counts as a failure, not as an
@@ -56,13 +56,13 @@ namespace Garvivik.Client.Logics.Procedures.Sync
         }
 
         /// <summary>
-        /// Without HasClosed the project is its own root, but its local ID exists only after
+        /// Without Child the project is its own root, but its local ID exists only after
         /// saving, so the root is set here and not while resolving.
         /// </summary>
         protected override void PostProcess(ProjectData updatedData, ProjectResponse response,
             ProjectData originalData)
         {
-            if (!response.Attributes.HasFlag(ProjectAttributes.HasClosed))
+            if (!response.Attributes.HasFlag(ProjectAttributes.Child))
             {
                 updatedData.RootProjectId = updatedData.ProjectId;
                 Repository.Update(updatedData);

@@ -137,7 +137,7 @@ namespace Garvivik.Client.Logics.Procedures.ToDo
             var routineCache = new HashSet<ClientRoutineId>();
             using (var repo = DbRepositories.ProjectEditWithTransaction())
             {
-                if (repo.GetById(projectId).Attributes.HasFlag(ProjectAttributes.IsSpecial))
+                if (repo.GetById(projectId).Attributes.HasFlag(ProjectAttributes.Inbox))
                 {
                     throw new ArgumentException("Inbox の Project は削除できません。", nameof(projectId));
                 }

@@ -335,15 +335,15 @@ namespace Garvivik.Client.Logics.Procedures.ToDo
             public GetAllResult(IReadOnlyList<ProjectInfo> projects, IReadOnlyList<ProjectLabelInfo> labelDefinitions, int starredTaskCount, int thisWeekTaskCount)
             {
                 // Sorting comes before grouping so both groups keep the project sort order.
-                var grouped = projects.OrderBy(x => x.Project, SortComparers.Project).ToLookup(x => (x.Project.Attributes & ProjectAttributes.IsInboxProject) != 0);
+                var grouped = projects.OrderBy(x => x.Project, SortComparers.Project).ToLookup(x => (x.Project.Attributes & ProjectAttributes.Inbox) != 0);
                 // Exactly one inbox project is expected; with none First throws.
                 this.InboxProject = grouped[true].First();
                 this.StarredTaskCount = starredTaskCount;
                 this.ThisWeekTaskCount = thisWeekTaskCount;
                 // Non-inbox projects split on the restricted flag, so each lands in exactly one
                 // list.
-                this.NormalProjects = grouped[false].Where(x => !x.Project.Attributes.HasFlag(ProjectAttributes.IsRestrictedProject)).ToArray();
-                this.RestrictedProjects = grouped[false].Where(x => x.Project.Attributes.HasFlag(ProjectAttributes.IsRestrictedProject)).ToArray();
+                this.NormalProjects = grouped[false].Where(x => !x.Project.Attributes.HasFlag(ProjectAttributes.Restricted)).ToArray();
+                this.RestrictedProjects = grouped[false].Where(x => x.Project.Attributes.HasFlag(ProjectAttributes.Restricted)).ToArray();
                 this.LabelDefinitions = labelDefinitions.OrderBy(x => x.LabelDefinition.Name).ToArray();
             }
         }

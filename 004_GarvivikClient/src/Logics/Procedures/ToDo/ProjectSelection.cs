@@ -20,12 +20,12 @@ namespace Garvivik.Client.Logics.Procedures.ToDo
         {
             using var repository = DbRepositories.ProjectSelection();
 
-            // Virtual projects are never offered, since they cannot be picked as a real
-            // destination.
+            // Restricted projects are never offered, since the client must not change them
+            // (they cannot be picked as a destination).
             return repository.GetUnfinishedProjects()
-                .Where(x => !x.Attributes.HasFlag(ProjectAttributes.Virtual))
+                .Where(x => !x.Attributes.HasFlag(ProjectAttributes.Restricted))
                 .OrderBy(x => x, SortComparers.Project)
-                .Select(x => new SelectionItem<ProjectData>(x, selectedProjectId.HasValue ? x.ProjectId == selectedProjectId : x.Attributes.HasFlag(ProjectAttributes.Default)))
+                .Select(x => new SelectionItem<ProjectData>(x, selectedProjectId.HasValue ? x.ProjectId == selectedProjectId : x.Attributes.HasFlag(ProjectAttributes.Inbox)))
                 .ToArray();
         }
 
