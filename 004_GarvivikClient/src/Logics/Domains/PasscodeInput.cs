@@ -318,6 +318,6 @@ namespace Garvivik.Client.Logics.Domains
         /// <summary>
         /// Biometric unlock applies only when verifying, never when setting a new code.
         /// </summary>
-        public bool IsBiometricLockPreferred() => Mode == InputMode.Verify && GarvivikApplication.Current.UserContext.UserClientPreference.BiometricLockStatus.Value == BiometricLockStatus.Use;
+        public bool IsBiometricLockPreferred() => Mode == InputMode.Verify && GarvivikApplication.Current.UserContext.UserClientPreference.BiometricLockStatus.Value == BiometricLockStatus.Enabled;
     }
 }

@@ -51,7 +51,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
         /// Independent when flagged so, or when no routine of the same type backs it.
         /// </summary>
         public bool IsIndependent
-            => AnomalyRoutineData.Attributes.HasFlag(AnomalyRoutineAttributes.IsIndependent) ||
+            => AnomalyRoutineData.Attributes.HasFlag(AnomalyRoutineAttributes.Independent) ||
                !HasSameTypeRoutine;
 
         protected AnomalyRoutineItemBase(

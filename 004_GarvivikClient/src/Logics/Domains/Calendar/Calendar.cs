@@ -252,7 +252,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
 
         /// <summary>
-        /// Calendar and week ranges are throttled, reminder ranges are moved to the task pool, and
+        /// Calendar ranges are throttled, reminder ranges are moved to the task pool, and
         /// others pass through unchanged.
         /// </summary>
         internal static IObservable<CalendarRange?> MakeFilteredRange(CalendarRangeType type, IObservable<CalendarRange?> source)
@@ -260,7 +260,6 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             switch (type)
             {
                 case CalendarRangeType.Calendar:
-                case CalendarRangeType.Week:
                     return new CalendarRangeThrottleObservable(source, _daysUpdateDueTime, _daysUpdateWeekDiff, Scheduler.Default);
 
                 case CalendarRangeType.Reminder:

@@ -42,20 +42,20 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     // Background look comes from the user's all-day or normal event preference,
                     // depending on the item.
                     this.HasBackground = schedule.IsAllday
-                        ? GarvivikApplication.Current.UserContext.UserPreference.AlldayEventAppearance.Value == CalendarEventAppearance.Background
-                        : GarvivikApplication.Current.UserContext.UserPreference.NormalEventAppearance.Value == CalendarEventAppearance.Background;
+                        ? GarvivikApplication.Current.UserContext.UserPreference.AlldayEventAppearance.Value == CalendarEventAppearance.BackgroundColored
+                        : GarvivikApplication.Current.UserContext.UserPreference.NormalEventAppearance.Value == CalendarEventAppearance.BackgroundColored;
                     break;
                 }
                 case ITermedTask task:
                 {
-                    this.Type = task.HasFinished ? CalendarBandType.FinishedTask : CalendarBandType.Task;
+                    this.Type = task.HasFinished ? CalendarBandType.FinishedTask : CalendarBandType.IncompletedTask;
                     this.Start = task.Term.StartsAt.Date.Later(term.Start).Add(task.Term.StartsAt.TimeOfDay);
                     this.End = task.Term.EndsAt.Date.Earlier(term.End).Add(task.Term.EndsAt.TimeOfDay);
                     this.Color = task.Color;
                     this.Text = task.Title;
                     this.HasBackground = task.IsAllday
-                        ? GarvivikApplication.Current.UserContext.UserPreference.AlldayEventAppearance.Value == CalendarEventAppearance.Background
-                        : GarvivikApplication.Current.UserContext.UserPreference.NormalEventAppearance.Value == CalendarEventAppearance.Background;
+                        ? GarvivikApplication.Current.UserContext.UserPreference.AlldayEventAppearance.Value == CalendarEventAppearance.BackgroundColored
+                        : GarvivikApplication.Current.UserContext.UserPreference.NormalEventAppearance.Value == CalendarEventAppearance.BackgroundColored;
                     break;
                 }
                 default:

@@ -410,7 +410,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             // left out. Timed tasks sort before all-day ones (false before true), then by start.
             AllTasks = _allTasksById.Values.Concat<ITermedTask>(_routineItemsByKey.Values.OfType<ITermedTask>()).Concat(_externalItemsByKey.Values.OfType<ITermedTask>())
                 .Where(x => !x.HasProjectFinished)
-                .Where(x => tasksVisibility.HasFlag(TaskHelper.IsAvailable(x, now) ? TasksVisibility.OnlyAvailable : TasksVisibility.OnlyUnavailable))
+                .Where(x => tasksVisibility.HasFlag(TaskHelper.IsAvailable(x, now) ? TasksVisibility.Incomplete : TasksVisibility.Finished))
                 .OrderBy(x => x.IsAllday)
                 .ThenBy(x => x.Term.StartsAt)
                 .ToArray();

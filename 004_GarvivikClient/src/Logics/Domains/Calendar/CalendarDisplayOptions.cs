@@ -16,7 +16,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
         /// access rather than captured at construction.
         /// </summary>
         public bool IncludeStampSchedules => _includeStampSchedulesProp ??
-            GarvivikApplication.Current.UserContext.UserPreference.StampScheduleShowType.Value == Shared.StampScheduleShowType.Always;
+            GarvivikApplication.Current.UserContext.UserPreference.StampScheduleShowType.Value == Shared.StampScheduleShowType.StampAndSchedule;
 
         public bool IncludeUntitledStampSchedules { get; }
 

@@ -279,7 +279,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             public TimelineItem(UserDate date, ITermedTask data) : this(date, data.Term)
             {
                 Source = data;
-                Type = data.HasFinished ? CalendarTimelineItemType.Memory : CalendarTimelineItemType.Task;
+                Type = data.HasFinished ? CalendarTimelineItemType.FinishedTask : CalendarTimelineItemType.IncompletedTask;
                 Color = data.Color;
                 Text = data.Title;
             }

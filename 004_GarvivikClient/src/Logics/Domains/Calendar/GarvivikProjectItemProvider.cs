@@ -94,13 +94,13 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             using (var repo = DbRepositories.CalendarWithTransaction())
             {
                 var sourceId = new AnyOfObjectId<ClientCalendarLabelDefinitionId, ClientExternalCalendarId, ClientProjectId, ReadOnlyCalendarId>(source.Id);
-                CalendarSetItemData item = repo.GetCalendarSetItem(calendarSetId, CalendarSetItemType.LocalProject, sourceId);
+                CalendarSetItemData item = repo.GetCalendarSetItem(calendarSetId, CalendarSetItemType.Project, sourceId);
                 if (item == null)
                 {
                     repo.Insert(new CalendarSetItemData
                     {
                         CalendarSetId = calendarSetId,
-                        ItemType = CalendarSetItemType.LocalProject,
+                        ItemType = CalendarSetItemType.Project,
                         ItemId = sourceId,
                         IsVisible = settings.IsVisible,
                         Color = settings.Color,

@@ -22,7 +22,7 @@ namespace Garvivik.Client.Logics.Domains.Shop {
         /// <summary>
         /// Fixed status; it never changes for builtin sets.
         /// </summary>
-        public override IReadOnlyReactiveProperty<StampSetStatus> Status { get; } = new ReactiveProperty<StampSetStatus>(StampSetStatus.InProgress);
+        public override IReadOnlyReactiveProperty<StampSetStatus> Status { get; } = new ReactiveProperty<StampSetStatus>(StampSetStatus.Activated);
         private readonly ReactiveProperty<ShopItemClientStatus> _itemStatus = new ReactiveProperty<ShopItemClientStatus>();
 
         private BuiltinStampShopItemDetail([NotNull] GetBuiltinStampSetDetailsResponse response, ShopItemClientStatus itemStatus, DirectoryPath baseDirectory) : base(baseDirectory) {
@@ -103,7 +103,7 @@ namespace Garvivik.Client.Logics.Domains.Shop {
         /// the status is fixed at in-progress.
         /// </summary>
         public override async Task<IShopItemPurchaseResult> PurchaseAndDownloadAsync() {
-            if (Status.Value == StampSetStatus.Describing || Status.Value == StampSetStatus.Ended) {
+            if (Status.Value == StampSetStatus.NotAvailable || Status.Value == StampSetStatus.Expired) {
                 return ShopItemPurchaseResult.Failure;
             }
 

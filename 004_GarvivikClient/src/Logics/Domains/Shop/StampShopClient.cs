@@ -57,7 +57,7 @@ namespace Garvivik.Client.Logics.Domains.Shop
                     : JstClientDateTime.Deserialize(lastVisitedAt);
                 var response = await c.GetStampSetCommoditiesAsync(new GetStampSetCommoditiesRequest
                 {
-                    Type = StampShopType.Normal,
+                    Type = StampShopType.Default,
                     LastVisitedAt = shopDate,
                 });
                 // Entries without a sales order are dropped before construction, since the item
@@ -93,7 +93,7 @@ namespace Garvivik.Client.Logics.Domains.Shop
                 var response = await c.GetStampShopBannerAsync(new GetStampShopBannerRequest()
                 {
                     StampShopId = id,
-                    ShopOrder = StampShopOrder.Default
+                    ShopOrder = StampShopOrder.Rank
                 });
                 return StampShopAdvertisement.CreateAdvertisement(response, baseDirectory);
             }

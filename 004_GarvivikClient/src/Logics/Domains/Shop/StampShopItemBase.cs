@@ -26,7 +26,7 @@ namespace Garvivik.Client.Logics.Domains.Shop
         public string Name => Commodity.Name;
 
         public string Price => Commodity.Price;
-        public bool IsNew => Commodity.Decorations.HasFlag(ShopItemDecorations.New);
+        public bool IsNew => Commodity.Decorations.HasFlag(ShopItemDecorations.NewItem);
 
         protected StampShopItemBase(StampEntry commodity, DirectoryPath baseDirectory)
         {
@@ -74,7 +74,7 @@ namespace Garvivik.Client.Logics.Domains.Shop
         public int SalesOrder => Commodity.SalesOrder.Value;
 
         public int SalesRank => Commodity.SalesRank;
-        public bool IsSalesRankPickup => Commodity.Decorations.HasFlag(ShopItemDecorations.PickupItem);
+        public bool IsSalesRankPickup => Commodity.Decorations.HasFlag(ShopItemDecorations.SalesRankPickup);
 
         public StampShopSalesOrderedItem(StampEntry commodity, DirectoryPath baseDirectory) :
             base(commodity, baseDirectory)

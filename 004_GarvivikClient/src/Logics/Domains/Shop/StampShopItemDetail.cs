@@ -103,15 +103,15 @@ namespace Garvivik.Client.Logics.Domains.Shop {
         /// starts asset download; never throws, all failures map to a result value.
         /// </summary>
         public override async Task<IShopItemPurchaseResult> PurchaseAndDownloadAsync() {
-            // Sets still being described or already ended cannot be bought or fetched.
-            if (Status.Value == StampSetStatus.Describing || Status.Value == StampSetStatus.Ended) {
+            // Sets not available or expired cannot be bought or fetched.
+            if (Status.Value == StampSetStatus.NotAvailable || Status.Value == StampSetStatus.Expired) {
                 return ShopItemPurchaseResult.Failure;
             }
 
             try {
                 var commerce = GarvivikApplication.Current.CommerceService;
 
-                if (Status.Value == StampSetStatus.Unpurchased) {
+                if (Status.Value == StampSetStatus.CanActivate) {
                     StampSetStatusResponse[] statuses;
                     // A null billing product id marks a free set, which goes through the free
                     // activation call instead of a billed one.

@@ -105,7 +105,7 @@ namespace Garvivik.Client.Logics.Domains.Shop
                 var res = await commerce.GetThemeShopBannerAsync(new GetThemeShopBannerRequest
                 {
                     ThemeShopId = id,
-                    ShopOrder = ThemeShopOrder.Sales,
+                    ShopOrder = ThemeShopOrder.Rank,
                 });
 
                 return ThemeShopAdvertisement.CreateAdvertisement(res, baseDirectory);

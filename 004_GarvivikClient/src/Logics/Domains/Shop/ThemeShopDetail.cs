@@ -88,7 +88,7 @@ namespace Garvivik.Client.Logics.Domains.Shop
             // もし「NEW」の場合、Updateタブに表示されている金額が消されるようにする
             if (optionalItem.IsNew)
             {
-                GarvivikApplication.Current.UpdateNotification.MarkVisited(MasterNotificationFeedCategory.Theme);
+                GarvivikApplication.Current.UpdateNotification.MarkVisited(MasterNotificationFeedCategory.ThemeShop);
             }
         }
 

@@ -74,7 +74,7 @@ namespace Garvivik.Client.Logics.Domains.Shop
 
         public string Price => Commodity.Price;
 
-        public bool IsNew => Commodity.Decorations.HasFlag(ShopItemDecorations.New);
+        public bool IsNew => Commodity.Decorations.HasFlag(ShopItemDecorations.NewItem);
 
         protected ThemeShopItemBase(GetThemeCommoditiesResponse.CommodityEntry commodity, DirectoryPath baseDirectory)
         {

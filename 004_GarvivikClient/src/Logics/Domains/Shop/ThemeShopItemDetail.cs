@@ -94,10 +94,10 @@ namespace Garvivik.Client.Logics.Domains.Shop
 
         public override async Task<IShopItemPurchaseResult> PurchaseAndDownloadAsync()
         {
-            // Activated or Archived themes are rejected up front, so only Owned themes reach
+            // Activated or NotAvailable themes are rejected up front, so only CanActivate themes reach
             // activation and other states go straight to download and apply.
             if (ThemeStatus.Value == Shared.ThemeStatus.Activated ||
-                ThemeStatus.Value == Shared.ThemeStatus.Archived)
+                ThemeStatus.Value == Shared.ThemeStatus.NotAvailable)
             {
                 return ShopItemPurchaseResult.Failure;
             }
@@ -105,7 +105,7 @@ namespace Garvivik.Client.Logics.Domains.Shop
             var themeId = _response.ThemeId;
             try
             {
-                if (ThemeStatus.Value == Shared.ThemeStatus.Owned)
+                if (ThemeStatus.Value == Shared.ThemeStatus.CanActivate)
                 {
                     ThemeStatusResponse[] newStates;
                     var commerceService = GarvivikApplication.Current.CommerceService;
@@ -189,12 +189,12 @@ namespace Garvivik.Client.Logics.Domains.Shop
 
     /// <summary>
     /// Detail for a theme shipped with the app: always free, always downloaded, status fixed to
-    /// Builtin, so applying needs no commerce or download step.
+    /// Activated, so applying needs no commerce or download step.
     /// </summary>
     public class BuiltinThemeShopItemDetail : ThemeShopItemDetailBase
     {
         public override IReadOnlyReactiveProperty<ThemeStatus> ThemeStatus { get; } =
-            new ReactiveProperty<ThemeStatus>(Shared.ThemeStatus.Builtin);
+            new ReactiveProperty<ThemeStatus>(Shared.ThemeStatus.Activated);
 
         private readonly IGarvivikTheme _package;
 

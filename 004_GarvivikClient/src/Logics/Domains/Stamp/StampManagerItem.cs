@@ -28,7 +28,7 @@ namespace Garvivik.Client.Logics.Domains.Stamp
 
         public bool IsDeleted => _positionData.Hidden;
 
-        public bool IsDisabled => _entry.Status != StampSetStatus.Active;
+        public bool IsDisabled => _entry.Status != StampSetStatus.Activated;
 
         public int Position => _positionData.Position;
 

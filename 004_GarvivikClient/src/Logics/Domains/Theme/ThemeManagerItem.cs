@@ -30,7 +30,7 @@ namespace Garvivik.Client.Logics.Domains.Theme
 
         public string Name => _entry.Name;
 
-        public bool IsDisabled => _entry.Status != ThemeStatus.Active;
+        public bool IsDisabled => _entry.Status != ThemeStatus.Activated;
 
         public JstServerDateTime PurchaseDateTime => _entry.AssignedAt;
 

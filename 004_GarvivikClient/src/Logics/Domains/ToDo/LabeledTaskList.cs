@@ -134,9 +134,9 @@ namespace Garvivik.Client.Logics.Domains.ToDo
             // definition.
             var canGenerateRoutineItem = bundle.Labels.Any(x => x.Label.ProjectGlobalLabelDefinitionId == _labelDefinitionId);
 
-            // IsOutOfScope が false のもの、またはこのラベルが付いているもののみ取り出す
+            // OverrideLabel が false のもの、またはこのラベルが付いているもののみ取り出す
             var anomalyTasks = bundle.AnomalyTasks
-                .Where(x => (canGenerateRoutineItem && !x.AnomalyTask.Attributes.HasFlag(AnomalyTaskAttributes.IsOutOfScope))
+                .Where(x => (canGenerateRoutineItem && !x.AnomalyTask.Attributes.HasFlag(AnomalyTaskAttributes.OverrideLabel))
                     || (x.Labels != null
                         && x.Labels.Any(label => label.Label.ProjectGlobalLabelDefinitionId == _labelDefinitionId)))
                 .ToArray();

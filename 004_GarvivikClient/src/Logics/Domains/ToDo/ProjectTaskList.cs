@@ -42,8 +42,8 @@ namespace Garvivik.Client.Logics.Domains.ToDo
         public override ITaskListItem CreateTask(string title, bool isStarred)
         {
             var project = GetProject();
-            // No tasks are created in a missing or archived project; callers get null.
-            if (project == null || project.Attributes.HasFlag(ProjectAttributes.IsArchived))
+            // No tasks are created in a missing or restricted project; callers get null.
+            if (project == null || project.Attributes.HasFlag(ProjectAttributes.Restricted))
             {
                 return null;
             }
@@ -161,7 +161,7 @@ namespace Garvivik.Client.Logics.Domains.ToDo
 
                 // Inbox の Project の場合に例外を投げる
                 // （通常来る想定のパスではないが万一の検知のために念のため）
-                if (project.Attributes.HasFlag(ProjectAttributes.IsInbox)) { throw new ArgumentException("Inbox の Project は完了できません。", nameof(_projectId)); }
+                if (project.Attributes.HasFlag(ProjectAttributes.Inbox)) { throw new ArgumentException("Inbox の Project は完了できません。", nameof(_projectId)); }
 
                 // データ更新
                 project.FinishedAt = now;

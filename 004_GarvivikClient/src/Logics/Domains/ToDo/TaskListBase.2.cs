@@ -158,7 +158,7 @@ namespace Garvivik.Client.Logics.Domains.ToDo
             var today = new UserDate(now.Year, now.Month, now.Day);
             foreach (var anomalyData in bundle.AnomalyTasks)
             {
-                if (anomalyData.AnomalyRoutine.Attributes.HasFlag(AnomalyRoutineAttributes.Canceled)) continue;
+                if (anomalyData.AnomalyRoutine.Attributes.HasFlag(AnomalyRoutineAttributes.Cancelled)) continue;
                 if (anomalyData.Project.FinishedAt != null) continue;
 
                 var item = new AnomalyTaskListItem(anomalyData, bundle);

@@ -232,7 +232,7 @@ namespace Garvivik.Client.Logics.Domains.ToDo
             foreach (var y in bundle.AnomalyTasks)
             {
                 // 外れタスクの非表示属性付きは判定しない
-                if (y.AnomalyRoutine.Attributes.HasFlag(AnomalyRoutineAttributes.Disabled))
+                if (y.AnomalyRoutine.Attributes.HasFlag(AnomalyRoutineAttributes.Cancelled))
                 {
                     continue;
                 }
