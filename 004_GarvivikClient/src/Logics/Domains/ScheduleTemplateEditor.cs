@@ -79,7 +79,7 @@ namespace Garvivik.Client.Logics.Domains
         {
             // Default times are the next hour of today, and they apply when the user turns all-day
             // off in a new template.
-            var (startTime, endTime) = GarvivikApplication.Current.Clock.Now().UserTime.NextHourInDay();
+            var (startTime, endTime) = DateTimeUtil.NextHourInDay(GarvivikApplication.Current.Clock.Now().UserTime);
             _templateId = null;
             CalendarId = GarvivikApplication.Current.Calendar.CalendarSetItems.InboxCalendar.Id;
 

@@ -72,7 +72,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
             // Own comment first with line breaks normalised, then the routine's, then an empty
             // string.
-            Comment = _anomalyScheduleData.Comment.CorrectLineBreak() ?? RoutineSchedule?.Comment ?? "";
+            Comment = TextHelper.CorrectLineBreak(_anomalyScheduleData.Comment) ?? RoutineSchedule?.Comment ?? "";
             // A non-null image list, even an empty one, overrides the routine's images.
             Images = anomalyImages?.Select(x => new AttachmentFile(x)).ToArray() ?? RoutineSchedule?.Images ?? Array.Empty<AttachmentFile>();
         }

@@ -134,7 +134,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
             // The occurrence's comment replaces the parent's only when CorrectLineBreak returns
             // non-null. The result is never null; it falls back to "".
-            Comment = anomalyTaskData.Comment.CorrectLineBreak() ?? RoutineTask?.Comment ?? "";
+            Comment = TextHelper.CorrectLineBreak(anomalyTaskData.Comment) ?? RoutineTask?.Comment ?? "";
             
             // A null image list means the images are inherited. An empty, non-null list means this
             // occurrence has no images even if the parent has some.

@@ -725,6 +725,19 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 context.EnqueueOperation(nextOperation);
                 return true;
             }
+
+            /// <summary>
+            /// Queues a compaction around the viewing date; with no viewing date nothing is queued.
+            /// The compaction itself trims only past its item limit.
+            /// </summary>
+            private void EnqueueCompactionIfNeeded(SearchContext context)
+            {
+                var viewingDate = context.ViewingDate;
+                if (viewingDate == null)
+                    return;
+
+                context.EnqueueOperation(new Compaction(viewingDate.Value));
+            }
         }
 
         private class SearchRange : IDisposable
@@ -902,6 +915,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
         private partial class SearchResult : IDisposable
         {
             private readonly Subject<Unit> _bufferingSubject;
+            private readonly IndexedLookupWithoutEmptyKey<UserDate, ICalendarItem> _items;
             
             public IObservable<IList<IndexedLookupChangedEvent<UserDate, ICalendarItem>>> ItemChanged { get; }
 

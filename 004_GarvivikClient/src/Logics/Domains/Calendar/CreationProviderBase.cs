@@ -1,6 +1,7 @@
 using JetBrains.Annotations;
 using Garvivik.Client.Logics.Procedures.Calendar;
 using Garvivik.Client.Reactive;
+using Garvivik.Client.Repositories;
 using Garvivik.Shared;
 using System.Linq;
 using Garvivik.Shared.Linq;
@@ -145,7 +146,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     {
                         Logger.Warn(
                             $"{nameof(ScheduleTemplate)}.{nameof(template.IsAllday)} == null なので" +
-                            $" {nameof(ScheduleTemplateReminder)} 適用できません");
+                            $" {nameof(ScheduleTemplateReminderData)} 適用できません");
                     }
                     else
                     {

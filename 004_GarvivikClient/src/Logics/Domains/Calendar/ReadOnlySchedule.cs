@@ -25,7 +25,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
         string ISchedule.Location => "";
         bool ISchedule.IsAllday => IsAllday;
         string ISchedule.Comment => "";
-        ImmutableSortedSet<MarginMinutes> ISchedule.Reminders { get; }
+        ImmutableSortedSet<MarginMinutes> ISchedule.Reminders => ImmutableSortedSet<MarginMinutes>.Empty;
         bool ISchedule.HasReminder => false;
         /// <summary>
         /// All-day schedules keep only dates, so time parts of StartsAt and EndsAt are dropped for
@@ -36,6 +36,16 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                                             : new ScheduleTerm(StartsAt, EndsAt);
         IReadOnlyList<AttachmentFile> ISchedule.Images => System.Array.Empty<AttachmentFile>();
         UserTerm ICalendarItem.CalendarTerm => new UserTerm(StartsAt.Date, EndsAt.Date);
+
+        public ReadOnlySchedule([NotNull] ReadOnlyScheduleMasterResponse master)
+        {
+            Id = master.ReadOnlyScheduleId;
+            ReadOnlyCalendarId = master.ReadOnlyCalendarId;
+            StartsAt = master.StartsAt;
+            EndsAt = master.EndsAt;
+            IsAllday = master.IsAllDay;
+            Title = master.Title;
+        }
 
         /// <summary>
         /// Throws if the calendar of this schedule is no longer among the calendar set's sources.

@@ -417,7 +417,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 // Existing rows with a matching MarginMinutes are expected to be kept, and the
                 // rest are inserted or deleted, so the date stops following the routine's
                 // reminders.
-                UpdateReminders(
+                CalendarItem.UpdateReminders(
                     updater.Repository.GetReminders(anomalyRoutineId, AnomalyRoutineReminderType.Start),
                     Reminders,
                     x => x.MarginMinutes,
@@ -825,7 +825,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
             if (parameters.Reminders.RequireUpdate)
             {
-                UpdateReminders(
+                CalendarItem.UpdateReminders(
                     _reminderData,
                     parameters.Reminders.Value,
                     x => x.MarginMinutes,

@@ -495,10 +495,10 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             // null times.
             var editedStartTime = edited.IsAllday
                 ? default(UserTime?)
-                : edited.StartsAt.TimeOfDay.Cast<UserTime>();
+                : NullableEx.Cast<UserTime>(edited.StartsAt.TimeOfDay);
             var editedEndTime = edited.IsAllday
                 ? default(UserTime?)
-                : edited.EndsAt.TimeOfDay.Cast<UserTime>();
+                : NullableEx.Cast<UserTime>(edited.EndsAt.TimeOfDay);
 
             var routineParameters = GetRoutineParameters();
 
@@ -724,10 +724,10 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
             var editedStartTime = edited.IsAllday
                 ? default(UserTime?)
-                : edited.StartsAt.TimeOfDay.Cast<UserTime>();
+                : NullableEx.Cast<UserTime>(edited.StartsAt.TimeOfDay);
             var editedEndTime = edited.IsAllday
                 ? default(UserTime?)
-                : edited.EndsAt.TimeOfDay.Cast<UserTime>();
+                : NullableEx.Cast<UserTime>(edited.EndsAt.TimeOfDay);
 
             // Holds the routine's old set and its resulting set. Anomalies using either one are
             // not emptied below, and each other set is emptied only once.
@@ -852,10 +852,10 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
             var editedStartTime = edited.IsAllday
                 ? default(UserTime?)
-                : edited.StartsAt.TimeOfDay.Cast<UserTime>();
+                : NullableEx.Cast<UserTime>(edited.StartsAt.TimeOfDay);
             var editedEndTime = edited.IsAllday
                 ? default(UserTime?)
-                : edited.EndsAt.TimeOfDay.Cast<UserTime>();
+                : NullableEx.Cast<UserTime>(edited.EndsAt.TimeOfDay);
 
             // A single-occurrence edit is stored as an anomaly for this repeat order; each field
             // below holds a value only where it differs from the routine, and null means it

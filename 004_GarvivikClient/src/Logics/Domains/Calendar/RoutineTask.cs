@@ -89,7 +89,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar {
             _endReminderData = endReminders;
             // Comment is normalised once here, so an absent comment reads as an empty string
             // rather than null to every caller.
-            Comment = routineTaskData.Comment.CorrectLineBreak() ?? "";
+            Comment = TextHelper.CorrectLineBreak(routineTaskData.Comment) ?? "";
             // Attachment rows are wrapped eagerly into a fixed array, so later changes to the
             // source list are not seen through Images.
             Images = images.Select(x => new AttachmentFile(x)).ToArray();
@@ -109,7 +109,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar {
             // Checks the routine type, an existing task row and its active state before touching
             // anything, so non-task or inactive routines are left as they are.
             var routine = updater.Repository.GetRoutineOrNull(routineId);
-            if (routine?.RoutineType != RoutineType.TaskRoutine) return;
+            if (routine?.RoutineType != RoutineType.Task) return;
             var routineTask = updater.Repository.GetRoutineTaskOrNull(routineId);
             if (routineTask == null) return;
             if (!routineTask.IsActive) return;
@@ -577,7 +577,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar {
             var repeatStartsOnDate = edited.Routine.GetRepeatSettings().ToDateProvider(repeatStartsOn, RoutineFinishSettings.None).FirstValidDate!.Value.date;
             var routine = new RoutineData {
                 CreatorUserId = userId,
-                RoutineType = RoutineType.TaskRoutine,
+                RoutineType = RoutineType.Task,
                 Title = edited.Title,
                 StartTime = edited.IsAllday ? null : edited.StartsAt?.TimeOfDay,
                 EndTime = edited.IsAllday ? null : edited.EndsAt?.TimeOfDay,
@@ -687,8 +687,8 @@ namespace Garvivik.Client.Logics.Domains.Calendar {
             var routineData = RoutineData.ShallowClone();
             // Forces the routine type to task, so a routine loaded with another type is converted
             // here.
-            if (routineData.RoutineType != RoutineType.TaskRoutine) {
-                routineData.RoutineType = RoutineType.TaskRoutine;
+            if (routineData.RoutineType != RoutineType.Task) {
+                routineData.RoutineType = RoutineType.Task;
                 routineUpdated = true;
             }
             if (parameters.Title.RequireUpdate) {

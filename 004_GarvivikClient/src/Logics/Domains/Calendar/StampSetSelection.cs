@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Garvivik.Client.Infrastructures;
 using Garvivik.Client.Repositories;
 using Garvivik.Client.Stamps;
 using Garvivik.Shared;

@@ -10,6 +10,7 @@ using Garvivik.Shared.Responses.Commerce;
 using Mio;
 using Mio.Destructive;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 
