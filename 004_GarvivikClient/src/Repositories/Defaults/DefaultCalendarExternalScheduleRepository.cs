@@ -24,7 +24,7 @@ namespace Garvivik.Client.Repositories.Defaults
         public IReadOnlyList<UserExternalScheduleHistoryData> GetHistories()
         {
             // Newest client update comes first.
-            return this.EnumerateUserExternalScheduleHistoryData(orderMode: x => x.ClientUpdatedAt,
+            return this.EnumerateUserExternalScheduleHistoryData(orderBy: x => x.ClientUpdatedAt,
                     orderMode: OrderMode.Descending)
                 .ToArray();
         }

@@ -30,7 +30,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
             // デフォルトのカレンダーがとっくの昔に作成したカレンダーのままだった場合セーブする必要はない
             if (preferenceData == null || 
-                (preferenceData.DefaultCalendarType == CalendarType.CalendarLabelDefinition &&
+                (preferenceData.DefaultCalendarType == CalendarType.Garvivik &&
                  currentCalendar?.IsActive == true))
             {
                 // Also returns when there is no preference row, so no label rows are touched
@@ -38,7 +38,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 return;
             }
 
-            preferenceData.DefaultCalendarType = CalendarType.CalendarLabelDefinition;
+            preferenceData.DefaultCalendarType = CalendarType.Garvivik;
             preferenceData.ClientUpdatedAt = now;
 
             // Switching the type back from an external calendar happens even when the label row is
@@ -86,13 +86,13 @@ namespace Garvivik.Client.Repositories.Defaults
             // Picking an external calendar leaves the label rows' IsActive flags unchanged; only
             // the type decides which default applies.
             if (preferenceData == null || 
-                (preferenceData.DefaultCalendarType == CalendarType.ExternalCalendar &&
+                (preferenceData.DefaultCalendarType == CalendarType.External &&
                  preferenceData.DefaultExternalCalendarKey == externalCalendarKey))
             {
                 return;
             }
 
-            preferenceData.DefaultCalendarType = CalendarType.ExternalCalendar;
+            preferenceData.DefaultCalendarType = CalendarType.External;
             preferenceData.DefaultExternalCalendarKey = externalCalendarKey;
             preferenceData.ClientUpdatedAt = now;
 
@@ -106,7 +106,7 @@ namespace Garvivik.Client.Repositories.Defaults
             // Stamp defaults live in the same table as schedule defaults, separated by the target
             // column.
             var calendars = EnumerateUserDefaultCalendarLabelDefinitionPreferenceData(
-                    x => x.UserId == rawUserId && x.DefaultCalendarLabelTarget == (int) DefaultCalendarLabelTarget.Stamp, 
+                    x => x.UserId == rawUserId && x.DefaultCalendarLabelTarget == (int) DefaultCalendarLabelTarget.StampSchedule, 
                     null, OrderMode.Ascending)
                 .ToArray();
 
@@ -138,7 +138,7 @@ namespace Garvivik.Client.Repositories.Defaults
                 currentCalendar = new UserDefaultCalendarLabelDefinitionPreferenceData
                 {
                     UserId = userId,
-                    DefaultCalendarLabelTarget = DefaultCalendarLabelTarget.Stamp,
+                    DefaultCalendarLabelTarget = DefaultCalendarLabelTarget.StampSchedule,
                     CalendarLabelDefinitionId = id,
                     IsActive = true,
                     ClientCreatedAt = now,
@@ -162,8 +162,8 @@ namespace Garvivik.Client.Repositories.Defaults
 
             // true maps to all-day, false to timed.
             var defaultScheduleType = preferAllday 
-                ? DefaultScheduleType.Allday 
-                : DefaultScheduleType.Timed;
+                ? DefaultScheduleType.AllDay 
+                : DefaultScheduleType.Normal;
 
             if (preferenceData.DefaultScheduleType == defaultScheduleType)
             {

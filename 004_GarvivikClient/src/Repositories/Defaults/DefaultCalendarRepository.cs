@@ -20,7 +20,7 @@ namespace Garvivik.Client.Repositories.Defaults
         /// returns.
         /// </summary>
         public IReadOnlyList<CalendarLabelDataBundle> GetCalendarLabelDefinitions(ClientCalendarSetId calendarSetId)
-            => GetCalendarLabelDefinitions(EnumerateCalendarData(orderMode: OrderMode.Ascending, TrackChanges: true), calendarSetId);
+            => GetCalendarLabelDefinitions(EnumerateCalendarData(orderMode: OrderMode.Ascending), calendarSetId);
 
         /// <summary>
         /// Produces one bundle per label, ordered by calendar and then by label. The item data is
@@ -49,7 +49,7 @@ namespace Garvivik.Client.Repositories.Defaults
         /// null ItemData.
         /// </summary>
         public IReadOnlyList<(ProjectData Data, CalendarSetItemData ItemData)> GetProjects(ClientCalendarSetId calendarSetId)
-            => EnumerateProjectData(orderMode: OrderMode.Ascending, TrackChanges: true)
+            => EnumerateProjectData(orderMode: OrderMode.Ascending)
                 .Select(x => (x, GetCalendarSetItemDataByCalendarSetIdAndItemTypeAndItemIdOrNull(calendarSetId, CalendarSetItemType.Project, new CalendarSetItemId(x.ProjectId))))
                 .ToArray();
 
@@ -85,15 +85,15 @@ namespace Garvivik.Client.Repositories.Defaults
                 .ToArray();
         }
 
-        public IReadOnlyList<CalendarData> GetCalendars() => EnumerateCalendarData(orderMode: OrderMode.Ascending, TrackChanges: true).ToArray();
+        public IReadOnlyList<CalendarData> GetCalendars() => EnumerateCalendarData(orderMode: OrderMode.Ascending).ToArray();
 
-        public ProjectLabelDataBundle GetProjectLabels() => new ProjectLabelDataBundle(EnumerateProjectGlobalLabelDefinitionData(orderMode: OrderMode.Ascending, TrackChanges: true).ToArray());
+        public ProjectLabelDataBundle GetProjectLabels() => new ProjectLabelDataBundle(EnumerateProjectGlobalLabelDefinitionData(orderMode: OrderMode.Ascending).ToArray());
 
         /// <summary>
         /// Newest first by LastUsedAt, so the most recently used stamp comes first.
         /// </summary>
         public IReadOnlyList<UserStampHistoryData> GetStampHistories()
-            => EnumerateUserStampHistoryData(OrderBy: x => x.LastUsedAt, OrderMode: OrderMode.Descending, TrackChanges: true).ToArray();
+            => EnumerateUserStampHistoryData(orderBy: x => x.LastUsedAt, OrderMode: OrderMode.Descending).ToArray();
 
         public UserStampHistoryData? GetStampHistoryDataOrNull(StampId stampId) => GetUserStampHistoryDataByStampIdOrNull(stampId);
 

@@ -22,7 +22,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         public ScheduleFamilyLabelData? GetLabelOrNull(ClientScheduleId scheduleId, ClientCalendarLabelDefinitionId labelDefinitionId)
         {
-            return GetScheduleFamilyLabelDataByScheduleFamilyTypeAndScheduleFamilyIdAndCalendarLabelDefinitionIdOrNull(ScheduleFamilyType.Normal, scheduleId, labelDefinitionId, onlyActive: true);
+            return GetScheduleFamilyLabelDataByScheduleFamilyTypeAndScheduleFamilyIdAndCalendarLabelDefinitionIdOrNull(ScheduleFamilyType.Normal, scheduleId, labelDefinitionId, ignoreDeleted: true);
         }
 
         public ScheduleStampData? GetScheduleStampOrNull(ClientScheduleId id)
@@ -73,7 +73,7 @@ namespace Garvivik.Client.Repositories.Defaults
         public IReadOnlyList<UserScheduleHistoryData> GetHistories()
         {
             // Newest first, ordered by the client-side update time rather than any server value.
-            return (from x in EnumerateUserScheduleHistoryData(orderMode: x => x.ClientUpdatedAt, orderMode: OrderMode.Descending) select x).ToArray();
+            return (from x in EnumerateUserScheduleHistoryData(orderBy: x => x.ClientUpdatedAt, orderMode: OrderMode.Descending) select x).ToArray();
         }
 
         public void Insert(UserScheduleHistoryData data)

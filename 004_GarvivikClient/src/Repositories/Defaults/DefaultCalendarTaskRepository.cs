@@ -34,12 +34,12 @@ namespace Garvivik.Client.Repositories.Defaults
         {
             // Only labels of the global type are matched; labels of other types are not found
             // through this call.
-            return GetTaskFamilyLabelDataByTaskFamilyTypeAndTaskFamilyIdAndLabelTypeAndProjectLabelDefinitionIdOrNull(TaskFamilyType.Normal, id, ProjectLabelType.Global, labelDefinitionId, onlyActive: true);
+            return GetTaskFamilyLabelDataByTaskFamilyTypeAndTaskFamilyIdAndLabelTypeAndProjectLabelDefinitionIdOrNull(TaskFamilyType.Normal, id, ProjectLabelType.Global, labelDefinitionId, ignoreDeleted: true);
         }
 
         public UserTaskFamilyPositionData? GetTaskFamilyPositionOrNull(ClientTaskId id)
         {
-            return GetUserTaskFamilyPositionDataByTaskFamilyTypeAndTaskFamilyIdOrNull(TaskFamilyType.Normal, id, onlyActive: true);
+            return GetUserTaskFamilyPositionDataByTaskFamilyTypeAndTaskFamilyIdOrNull(TaskFamilyType.Normal, id, ignoreDeleted: true);
         }
 
         public int GetLastTaskPosition(ClientProjectId projectId)
@@ -47,7 +47,7 @@ namespace Garvivik.Client.Repositories.Defaults
             var rawProjectId = ClientProjectId.UnsafeGetValue(projectId);
             // Takes the highest position in the project, and returns 0 when the project has no
             // positions yet.
-            return (from x in EnumerateUserTaskFamilyPositionData(x => x.ProjectId == rawProjectId, orderMode: x => x.Position, orderMode: OrderMode.Descending) select x).FirstOrDefault()?.Position ?? 0;
+            return (from x in EnumerateUserTaskFamilyPositionData(x => x.ProjectId == rawProjectId, orderBy: x => x.Position, orderMode: OrderMode.Descending) select x).FirstOrDefault()?.Position ?? 0;
         }
 
         public IReadOnlyList<TaskData> GetTasks(UserDate from, UserDate to)

@@ -22,9 +22,9 @@ namespace Garvivik.Client.Repositories.Defaults
             // type throws.
             result = sortType switch
             {
-                NoteSortType.ModifiedAt => result.OrderByDescending(x => x.ModifiedAt).ThenBy(x => x.NotebookId),
+                NoteSortType.UpdatedAt => result.OrderByDescending(x => x.ModifiedAt).ThenBy(x => x.NotebookId),
                 NoteSortType.CreatedAt => result.OrderByDescending(x => x.ClientCreatedAt).ThenBy(x => x.NotebookId),
-                NoteSortType.TitleAsc => result.OrderBy(x => x.Title).ThenByDescending(x => x.ClientCreatedAt).ThenBy(x => x.NotebookId),
+                NoteSortType.Title => result.OrderBy(x => x.Title).ThenByDescending(x => x.ClientCreatedAt).ThenBy(x => x.NotebookId),
                 _ => throw new ArgumentOutOfRangeException(),
             };
             // ToArray forces each note's attachment lookup to run now, while the repository is in

@@ -41,9 +41,9 @@ namespace Garvivik.Client.Repositories.Defaults
             // the order is repeatable. An unknown sort type throws.
             result = sortType switch
             {
-                NoteSortType.ModifiedAt => result.OrderByDescending(x => x.ModifiedAt).ThenBy(x => x.NotebookId),
+                NoteSortType.UpdatedAt => result.OrderByDescending(x => x.ModifiedAt).ThenBy(x => x.NotebookId),
                 NoteSortType.CreatedAt => result.OrderByDescending(x => x.ClientCreatedAt).ThenBy(x => x.NotebookId),
-                NoteSortType.TitleAsc => result.OrderBy(x => x.Title).ThenByDescending(x => x.ClientCreatedAt).ThenBy(x => x.NotebookId),
+                NoteSortType.Title => result.OrderBy(x => x.Title).ThenByDescending(x => x.ClientCreatedAt).ThenBy(x => x.NotebookId),
                 _ => throw new ArgumentOutOfRangeException(),
             };
             // Attachments are loaded per note and sorted with the shared comparer. A note without

@@ -105,7 +105,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
             // The default all-day flag comes from the user preference; the overloads below may
             // override it after this runs.
-            IsAllday.Value = GarvivikApplication.Current.UserContext.UserPreference.DefaultScheduleType.Value == DefaultScheduleType.Allday;
+            IsAllday.Value = GarvivikApplication.Current.UserContext.UserPreference.DefaultScheduleType.Value == DefaultScheduleType.AllDay;
 
             // Both reminder sets are seeded from the user's defaults so switching all-day later
             // shows sensible reminders for either mode.
