@@ -3392,6 +3392,7 @@ namespace Garvivik.Client
 
     public static partial class ClientObjectId
     {
+        private static readonly object _lock = new object();
         private static object _registered;
 
         /// <summary>
@@ -3400,6 +3401,8 @@ namespace Garvivik.Client
         /// </summary>
         public static void Initialize()
         {
+            lock (_lock)
+            {
             if (_registered != null) return;
             _registered = ObjectId.RegisterNewTypes(
                 new Dictionary<Type, Delegate>
@@ -3506,6 +3509,7 @@ namespace Garvivik.Client
                     [typeof(ClientUserTaskPreferenceId)] = new Func<ClientUserTaskPreferenceId, long>(ClientUserTaskPreferenceId.UnsafeGetValue),
                     [typeof(ClientUserThemeStatusId)] = new Func<ClientUserThemeStatusId, long>(ClientUserThemeStatusId.UnsafeGetValue),
                 });
+            }
         }
     }
 }
