@@ -9,15 +9,15 @@ namespace Garvivik.Client.Logics.Procedures.ToDo
     public class LabelEditItem
     {
         /// <summary>
-        /// The name is editable only when neither date flag is set, but the label can be deleted
-        /// whenever the no-start-date flag is absent.
+        /// The name is editable only when neither the Inbox nor the Stamp flag is set, but the label
+        /// can be deleted whenever the Inbox flag is absent.
         /// </summary>
         public LabelEditItem([NotNull] CalendarLabelEditBundle bundle)
         {
             Name = bundle.Data.Name;
             Color = bundle.Data.Color;
-            CanEditName = !bundle.Data.Attributes.HasFlag(IsNoStartDate) && !bundle.Data.Attributes.HasFlag(IsNoEndDate);
-            CanDelete = !bundle.Data.Attributes.HasFlag(IsNoStartDate);
+            CanEditName = !bundle.Data.Attributes.HasFlag(Inbox) && !bundle.Data.Attributes.HasFlag(Stamp);
+            CanDelete = !bundle.Data.Attributes.HasFlag(Inbox);
         }
 
         public LabelEditItem([NotNull] ProjectLabelEditBundle bundle)

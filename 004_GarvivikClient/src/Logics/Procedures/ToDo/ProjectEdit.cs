@@ -39,7 +39,7 @@ namespace Garvivik.Client.Logics.Procedures.ToDo
             // the cast to Color? makes FirstOrDefault return null, and the fallback picks any
             // standard color.
             return
-                RandomUtil
+                Enumerable
                 .Shuffle(KnownColors.StandardColors
                     .Except(projects.Select(x => x.DefaultColor)))
                 .Cast<Color?>()

@@ -67,11 +67,11 @@ namespace Garvivik.Client.Logics.Procedures.ToDo
                 CurrentName.Value = InitialName = "";
                 // Picks a random color not yet in use; when every known color is taken,
                 // FirstOrDefault yields null and any known color is picked.
-                CurrentColor.Value = InitialColor = RandomUtil.Shuffle(KnownColors.LabelColors.Except(colorStrings)).Cast<Color?>().FirstOrDefault() ?? RandomUtil.RandomOne(KnownColors.LabelColors);
+                CurrentColor.Value = InitialColor = Enumerable.Shuffle(KnownColors.LabelColors.Except(colorStrings)).Cast<Color?>().FirstOrDefault() ?? RandomUtil.RandomOne(KnownColors.LabelColors);
             }
         }
 
-        public IReadOnlyList<ColorSelectionItem> GetColors() => KnownColors.LabelColors.Select(x => new ColorSelectionItem(x, x == CurrentColor.Value)).ToArray();
+        public IReadOnlyList<ColorSelectionItem> GetColors() => KnownColors.LabelColors.Select(x => new ColorSelectionItem(x, x == CurrentColor.Value, false)).ToArray();
 
         public LogicResult<ClientProjectGlobalLabelDefinitionId> Save() => CreateOrUpdate(Id, CurrentName.Value, CurrentColor.Value);
 
