@@ -41,7 +41,7 @@ namespace Garvivik.Client.Logics.Procedures.ToDo
         /// Caches are filled as a side effect and may be shared across calls; fetchers are only
         /// called on a cache miss and may return null.
         /// </summary>
-        public static bool IsAvailableTask(TaskData task, JstClientDateTime now, Dictionary<ClientTaskId, TaskData> taskCache, Dictionary<ClientProjectId, ProjectData> projectCache, [InstantHandle] Func<ClientTaskId, TaskData> taskFetcher, [InstantHandle] Func<ClientProjectId, ProjectData> projectFetcher, bool keepUntilNextMidnight = true)
+        public static bool IsAvailableTask(this TaskData task, JstClientDateTime now, Dictionary<ClientTaskId, TaskData> taskCache, Dictionary<ClientProjectId, ProjectData> projectCache, [InstantHandle] Func<ClientTaskId, TaskData> taskFetcher, [InstantHandle] Func<ClientProjectId, ProjectData> projectFetcher, bool keepUntilNextMidnight = true)
         {
             if (!projectCache.TryGetValue(task.ProjectId, out var project))
             {
