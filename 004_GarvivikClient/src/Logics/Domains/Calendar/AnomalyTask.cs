@@ -258,7 +258,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             // goes after the last task of the target list. For example, if the last position is 7,
             // the new task gets 8.
             if (Project.Id == edited.ProjectId)
-                position = updater.Repository.GetTaskFamilyPositionOrNull(TaskFamilyType.Routine, RoutineId);
+                position = updater.Repository.GetTaskFamilyPositionOrNull(TaskFamilyType.Routine, new AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId>(RoutineId));
 
             var collateralId =
                 (position?.Position ?? updater.Repository.GetLastTaskPosition(edited.ProjectId) + 1);
@@ -410,7 +410,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             updater.CalendarUpdater.MarkAsAffected(RoutineId);
 
             var preferenceData =
-                updater.Repository.GetPreferenceOrNull(RoutineFamilyType.Anomaly, AnomalyRoutineId);
+                updater.Repository.GetPreferenceOrNull(RoutineFamilyType.Anomaly, new AnyOfObjectId<ClientRoutineId, ClientAnomalyRoutineId>(AnomalyRoutineId));
 
             if (preferenceData != null)
             {
@@ -425,7 +425,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                                  {
                                      UserId = GarvivikApplication.Current.UserContext.UserId,
                                      RoutineFamilyType = RoutineFamilyType.Anomaly,
-                                     RoutineFamilyId = AnomalyRoutineId,
+                                     RoutineFamilyId = new AnyOfObjectId<ClientRoutineId, ClientAnomalyRoutineId>(AnomalyRoutineId),
                                      Color = null,
                                      IsStarred = true,
                                      ClientCreatedAt = updater.Now,
@@ -1183,7 +1183,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 UserTaskFamilyPositionData position = null;
 
                 if (Project.Id == edited.ProjectId)
-                    position = updater.Repository.GetTaskFamilyPositionOrNull(TaskFamilyType.Routine, RoutineId);
+                    position = updater.Repository.GetTaskFamilyPositionOrNull(TaskFamilyType.Routine, new AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId>(RoutineId));
 
                 var taskId = RoutineTask.Create(userId, position?.Position ??
                                                         updater.Repository.GetLastTaskPosition(edited.ProjectId) + 1,
@@ -1588,7 +1588,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                                      {
                                          UserId = userId,
                                          RoutineFamilyType = RoutineFamilyType.Anomaly,
-                                         RoutineFamilyId = anomalyRoutineData.AnomalyRoutineId,
+                                         RoutineFamilyId = new AnyOfObjectId<ClientRoutineId, ClientAnomalyRoutineId>(anomalyRoutineData.AnomalyRoutineId),
                                          Color = null,
                                          IsStarred = edited.IsStarred,
                                          ClientCreatedAt = updater.Now,
@@ -1619,7 +1619,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 }
 
                 var labelDict = updater.Repository
-                                       .GetLabels(TaskFamilyType.Anomaly, AnomalyRoutineId)
+                                       .GetLabels(TaskFamilyType.Anomaly, new AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId>(AnomalyRoutineId))
                                        .ToDictionary(x => x.ProjectLabelDefinitionId);
 
                 foreach (var x in labelDict.Where(x => x.Value.IsActive)
@@ -1651,7 +1651,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                         updater.Repository.Insert(new TaskFamilyLabelData
                                                   {
                                                       TaskFamilyType = TaskFamilyType.Anomaly,
-                                                      TaskFamilyId = AnomalyRoutineId,
+                                                      TaskFamilyId = new AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId>(AnomalyRoutineId),
                                                       LabelType = ProjectLabelType.Global,
                                                       ProjectLabelDefinitionId = x,
                                                       IsActive = true,

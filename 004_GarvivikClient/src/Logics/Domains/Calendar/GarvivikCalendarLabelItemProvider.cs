@@ -89,7 +89,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
                 // The result is schedules, then their attached stamps, then routine items, then
                 // routine stamps; callers see that order.
-                return new IEnumerable<ICalendarItem>[] {schedules, scheduleAttachedStamps, routineResult.RoutineItems, routineResult.Stamps}.Concat().ToArray();
+                return EnumerableEx.Concat(new IEnumerable<ICalendarItem>[] {schedules, scheduleAttachedStamps, routineResult.RoutineItems, routineResult.Stamps}).ToArray();
             }
         }
 

@@ -66,7 +66,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 var tasks = TaskBase.GetMany(fromDate, toDate, localProjectIds, Pool, true, profilerSession);
                 var routineResult = Routine.GetItems(fromDate, toDate, localProjectIds, Pool, profilerSession);
 
-                return new IEnumerable<ICalendarItem>[] {tasks.OfType<ICalendarItem>(), routineResult.RoutineItems, routineResult.Stamps}.Concat().ToArray();
+                return EnumerableEx.Concat(new IEnumerable<ICalendarItem>[] {tasks.OfType<ICalendarItem>(), routineResult.RoutineItems, routineResult.Stamps}).ToArray();
             }
         }
 

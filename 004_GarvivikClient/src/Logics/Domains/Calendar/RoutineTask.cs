@@ -157,7 +157,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar {
             }
             // Regular dates already covered by an exception are skipped; any other date lacking a
             // Finished status means the series is still open.
-            foreach (var repeatOrder in routineDateProvider.EnumerateDates().Select(x => x.repeatCount.ToRepeatOrder())) {
+            foreach (var repeatOrder in routineDateProvider.EnumerateDates().Select(x => x.Count.ToRepeatOrder())) {
                 if (!considered.Add(repeatOrder)) continue;
                 if (!completedRepeats.Contains(repeatOrder)) return false; // 見つからないということは、作られていない＝そもそも未完了ということになる
             }
@@ -574,7 +574,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar {
             // The stored start date is moved to the first date the repeat rule actually yields
             // from the requested start; the null-forgiving operator assumes such a date always
             // exists.
-            var repeatStartsOnDate = edited.Routine.GetRepeatSettings().ToDateProvider(repeatStartsOn, RoutineFinishSettings.None).FirstValidDate!.Value.date;
+            var repeatStartsOnDate = edited.Routine.GetRepeatSettings().ToDateProvider(repeatStartsOn, RoutineFinishSettings.None).FirstValidDate!.Value.Date;
             var routine = new RoutineData {
                 CreatorUserId = userId,
                 RoutineType = RoutineType.Task,
@@ -649,7 +649,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar {
                 ClientDeletedAt = null
             };
             updater.Repository.Insert(uptfp);
-            var reminders = new IEnumerable<RoutineReminderData>[] {
+            var reminders = EnumerableEx.Concat(new IEnumerable<RoutineReminderData>[] {
                 edited.StartReminders.Select(x => new RoutineReminderData {
                     UserId = userId,
                     RoutineId = routine.RoutineId,
@@ -668,7 +668,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar {
                     ClientUpdatedAt = updater.Now,
                     ClientDeletedAt = null
                 })
-            }.Concat().ToArray();
+            }).ToArray();
             // The Any check changes nothing, because a foreach over an empty array does nothing.
             if (reminders.Any())
                 foreach (var reminder in reminders) updater.Repository.Insert(reminder);

@@ -659,18 +659,18 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             // Each value carries a changed flag, so cascading and updating touch only fields this
             // edit changed.
             var sharedRoutineParameters = new RoutineTaskUpdateParameters(
-                Title: new SelectiveUpdateValue<string>(edited.Title, edited.Title != Title),
-                IsStarred: new SelectiveUpdateValue<bool>(edited.IsStarred, edited.IsStarred != IsStarred),
-                ProjectId: new SelectiveUpdateValue<ClientProjectId>(edited.ProjectId, edited.ProjectId != Project.Id),
-                LabelIds: new SelectiveUpdateValue<IReadOnlyCollection<ClientProjectGlobalLabelDefinitionId>>(
+                title: new SelectiveUpdateValue<string>(edited.Title, edited.Title != Title),
+                isStarred: new SelectiveUpdateValue<bool>(edited.IsStarred, edited.IsStarred != IsStarred),
+                projectId: new SelectiveUpdateValue<ClientProjectId>(edited.ProjectId, edited.ProjectId != Project.Id),
+                labelIds: new SelectiveUpdateValue<IReadOnlyCollection<ClientProjectGlobalLabelDefinitionId>>(
                     edited.LabelIds, hasChangedLabels),
-                Location: new SelectiveUpdateValue<string>(edited.Location, edited.Location != Location),
-                Comment: new SelectiveUpdateValue<string>(edited.Comment, edited.Comment != Comment),
-                StartReminders: new SelectiveUpdateValue<IReadOnlyCollection<MarginMinutes>>(edited.StartReminders,
+                location: new SelectiveUpdateValue<string>(edited.Location, edited.Location != Location),
+                comment: new SelectiveUpdateValue<string>(edited.Comment, edited.Comment != Comment),
+                startReminders: new SelectiveUpdateValue<IReadOnlyCollection<MarginMinutes>>(edited.StartReminders,
                     hasChangedReminders),
-                EndReminders: new SelectiveUpdateValue<IReadOnlyCollection<MarginMinutes>>(edited.EndReminders,
+                endReminders: new SelectiveUpdateValue<IReadOnlyCollection<MarginMinutes>>(edited.EndReminders,
                     hasChangedReminders),
-                AttachmentFileSetId: new SelectiveUpdateValue<ClientAttachmentFileSetId?>(attachmentFileSetId,
+                attachmentFileSetId: new SelectiveUpdateValue<ClientAttachmentFileSetId?>(attachmentFileSetId,
                     hasChangedAttachmentFiles));
 
             foreach (var routineItems in allInstances)
@@ -953,18 +953,18 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             }
 
             var sharedRoutineParameters = new RoutineTaskUpdateParameters(
-                Title: new SelectiveUpdateValue<string>(edited.Title, edited.Title != Title),
-                IsStarred: new SelectiveUpdateValue<bool>(edited.IsStarred, edited.IsStarred != IsStarred),
-                ProjectId: new SelectiveUpdateValue<ClientProjectId>(edited.ProjectId, edited.ProjectId != Project.Id),
-                LabelIds: new SelectiveUpdateValue<IReadOnlyCollection<ClientProjectGlobalLabelDefinitionId>>(
+                title: new SelectiveUpdateValue<string>(edited.Title, edited.Title != Title),
+                isStarred: new SelectiveUpdateValue<bool>(edited.IsStarred, edited.IsStarred != IsStarred),
+                projectId: new SelectiveUpdateValue<ClientProjectId>(edited.ProjectId, edited.ProjectId != Project.Id),
+                labelIds: new SelectiveUpdateValue<IReadOnlyCollection<ClientProjectGlobalLabelDefinitionId>>(
                     edited.LabelIds, hasChangedLabels),
-                Location: new SelectiveUpdateValue<string>(edited.Location, edited.Location != Location),
-                Comment: new SelectiveUpdateValue<string>(edited.Comment, edited.Comment != Comment),
-                StartReminders: new SelectiveUpdateValue<IReadOnlyCollection<MarginMinutes>>(edited.StartReminders,
+                location: new SelectiveUpdateValue<string>(edited.Location, edited.Location != Location),
+                comment: new SelectiveUpdateValue<string>(edited.Comment, edited.Comment != Comment),
+                startReminders: new SelectiveUpdateValue<IReadOnlyCollection<MarginMinutes>>(edited.StartReminders,
                     hasChangedReminders),
-                EndReminders: new SelectiveUpdateValue<IReadOnlyCollection<MarginMinutes>>(edited.EndReminders,
+                endReminders: new SelectiveUpdateValue<IReadOnlyCollection<MarginMinutes>>(edited.EndReminders,
                     hasChangedReminders),
-                AttachmentFileSetId: new SelectiveUpdateValue<ClientAttachmentFileSetId?>(attachmentFileResult.ResultId,
+                attachmentFileSetId: new SelectiveUpdateValue<ClientAttachmentFileSetId?>(attachmentFileResult.ResultId,
                     hasChangedAttachmentFiles));
 
             // Loaded once; the completion step further down reuses the same rows.
@@ -979,7 +979,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
                 // The task row may be null; CascadeAnomaly receives it as it is.
                 var task = updater.Repository.GetAnomalyTaskOrNull(routine.AnomalyRoutineId);
-                var cascadedTask = this.RoutineTask.CascadeAnomaly(routine, task, sharedRoutineParameters, updater);
+                var cascadedTask = RoutineTask.CascadeAnomaly(routine, task, sharedRoutineParameters, updater);
 
                 if (routine.AnomalyRoutineType == AnomalyRoutineType.Task)
                 {

@@ -409,7 +409,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                         var newLabel = new ScheduleFamilyLabelData
                         {
                             ScheduleFamilyType = ScheduleFamilyType.Normal,
-                            ScheduleFamilyId = Id,
+                            ScheduleFamilyId = new AnyOfObjectId<ClientScheduleId, ClientRoutineId, ClientAnomalyRoutineId>(Id),
                             CalendarLabelDefinitionId = edited.LabelId!.Value,
                             IsActive = true,
                             ClientCreatedAt = now,
@@ -571,7 +571,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             var label = new ScheduleFamilyLabelData
             {
                 ScheduleFamilyType = ScheduleFamilyType.Normal,
-                ScheduleFamilyId = schedule.ScheduleId,
+                ScheduleFamilyId = new AnyOfObjectId<ClientScheduleId, ClientRoutineId, ClientAnomalyRoutineId>(schedule.ScheduleId),
                 CalendarLabelDefinitionId = edited.LabelId!.Value,
                 IsActive = true,
                 ClientCreatedAt = updater.Now,

@@ -506,7 +506,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     new TaskFamilyLabelData()
                     {
                         TaskFamilyType = TaskFamilyType.Normal,
-                        TaskFamilyId = new TaskFamilyId(Id),
+                        TaskFamilyId = new TaskFamilyId(Id).Value,
                         LabelType = ProjectLabelType.Normal,
                         ProjectLabelDefinitionId = toBeMerged,
                         IsActive = true,
@@ -729,7 +729,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             var labels = edited.LabelIds.Select(x => new TaskFamilyLabelData()
             {
                 TaskFamilyType = TaskFamilyType.Normal,
-                TaskFamilyId = new TaskFamilyId(task.TaskId),
+                TaskFamilyId = new TaskFamilyId(task.TaskId).Value,
                 LabelType = ProjectLabelType.Normal,
                 ProjectLabelDefinitionId = x,
                 IsActive = true,
@@ -760,7 +760,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 ProjectId = edited.ProjectId,
                 Position = position,
                 TaskFamilyType = TaskFamilyType.Normal,
-                TaskFamilyId = new TaskFamilyId(task.TaskId),
+                TaskFamilyId = new TaskFamilyId(task.TaskId).Value,
                 ClientCreatedAt = updater.Now,
                 ClientUpdatedAt = updater.Now,
                 ClientDeletedAt = null

@@ -36,11 +36,11 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             // term D to D.
             Term = taskData.IsAllDay
                 ? (ScheduleTermBase)new AlldayScheduleTerm(
-                    date1: taskData.StartsAt?.Date ?? taskData.EndsAt.Value.Date,
-                    date2: taskData.EndsAt?.Date ?? taskData.StartsAt.Value.Date)
+                    start: taskData.StartsAt?.Date ?? taskData.EndsAt.Value.Date,
+                    end: taskData.EndsAt?.Date ?? taskData.StartsAt.Value.Date)
                 : new ScheduleTerm(
-                    date1: taskData.StartsAt ?? taskData.EndsAt.Value,
-                    date2: taskData.EndsAt ?? taskData.StartsAt.Value);
+                    start: taskData.StartsAt ?? taskData.EndsAt.Value,
+                    end: taskData.EndsAt ?? taskData.StartsAt.Value);
         }
     }
 }

@@ -24,7 +24,7 @@ namespace Garvivik.Client.Logics.Domains.Stamp
 
         public StampManager()
         {
-            Items = new IndexedLookupWithEmptyKey<StampState, StampManagerItem>(null);
+            Items = new IndexedLookupWithEmptyKey<StampState, StampManagerItem>();
         }
 
         private UserId UserId => GarvivikApplication.Current.UserContext.UserId;
@@ -130,7 +130,7 @@ namespace Garvivik.Client.Logics.Domains.Stamp
 
                 for (var i = 0; i < Items[StampState.InUse].Count; i++)
                 {
-                    var item = Items[StampState.InUse, i];
+                    var item = Items[StampState.InUse][i];
 
                     if (item.IsDeleted) continue;
 

@@ -92,7 +92,7 @@ namespace Garvivik.Client.Logics.Domains.ToDo
             // changes either way so the list shows the new state.
             Calendar.TaskBase.GetOrNull(_task.TaskId)?.SetStar(isStarred);
             IsStarred = isStarred;
-            return new TaskListBase.SetStartResult(taskId: _task.TaskId, predefinedRoutineId: null);
+            return new TaskListBase.SetStartResult(updatedTaskId: _task.TaskId, updatedRoutineId: null);
         }
 
         TaskListBase.SetStatusResult ITaskListItemOperation.SetStatus(bool isFinished)
@@ -103,7 +103,7 @@ namespace Garvivik.Client.Logics.Domains.ToDo
             // The status change time is stamped with the client clock and later decides how long a
             // finished task stays visible.
             _task.StatusChangedAt = GarvivikApplication.Current.Clock.Now().ClientDateTime;
-            return new TaskListBase.SetStatusResult(taskId: _task.TaskId, predefinedRoutineId: null);
+            return new TaskListBase.SetStatusResult(updatedTaskId: _task.TaskId, updatedRoutineId: null);
         }
 
         /// <summary>
@@ -128,7 +128,7 @@ namespace Garvivik.Client.Logics.Domains.ToDo
                 deletedIds.Add(_task.TaskId);
             }
 
-            return new TaskListBase.DeleteResult(deletedIds, predefinedRoutineId: null);
+            return new TaskListBase.DeleteResult(deletedIds, updatedRoutineId: null);
         }
 
         private class ParentTask : IParentTask

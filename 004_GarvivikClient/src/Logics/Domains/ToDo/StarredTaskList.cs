@@ -48,7 +48,7 @@ namespace Garvivik.Client.Logics.Domains.ToDo
 
             var taskBundles = repo.GetTasksStarred(x =>
                 TaskHelper.IsAvailableTask(x, now, taskCache, projectCache,
-                    id => repo.GetTaskByIdOrNull(id), id => repo.GetProjectByIdOrNull(id), forStarred: true));
+                    id => repo.GetTaskByIdOrNull(id), id => repo.GetProjectByIdOrNull(id), keepUntilNextMidnight: true));
 
             var routineBundles = repo.GetRoutinesStarred(Now.ClientDateTime);
 

@@ -250,7 +250,7 @@ namespace Garvivik.Client.Logics.Domains.ToDo
             [NotNull] ClientRoutineId id, RepeatOrder repeatOrder,
             [NotNull] IEditingParameters parameters)
         {
-            var data = Routine.GetItemOrNull(id, repeatOrder);
+            var data = Garvivik.Client.Logics.Domains.Calendar.Routine.GetItemOrNull(id, repeatOrder);
             switch (data)
             {
                 case RoutineTaskItem r:
@@ -269,7 +269,7 @@ namespace Garvivik.Client.Logics.Domains.ToDo
         /// </summary>
         public static TaskEditor Edit([NotNull] ClientAnomalyRoutineId id, [NotNull] IEditingParameters parameters)
         {
-            var data = Routine.GetItemOrNull(id);
+            var data = Garvivik.Client.Logics.Domains.Calendar.Routine.GetItemOrNull(id);
             if (data is AnomalyTask anomaly)
             {
                 return new TaskEditor(new TaskEditStatus(anomaly, parameters.AttachmentFileFactory), parameters)

@@ -181,7 +181,7 @@ namespace Garvivik.Client.Logics.Domains.ToDo
                             projectCache,
                             id => repo.GetTaskByIdOrNull(id),
                             id => repo.GetProjectByIdOrNull(id),
-                            includePostponed: true));
+                            keepUntilNextMidnight: true));
 
                     // Routines are searched only when there is no bound, so users without the
                     // full-search feature never see routine results.

@@ -146,7 +146,7 @@ namespace Garvivik.Client.Logics.Domains.ToDo
                     ProjectId = task.ProjectId,
                     Position = taskListPosition + 1,
                     TaskFamilyType = TaskFamilyType.Normal,
-                    TaskFamilyId = taskId,
+                    TaskFamilyId = new AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId>(taskId),
                     ClientCreatedAt = clientNow,
                     ClientUpdatedAt = clientNow,
                     ClientDeletedAt = null,
@@ -159,7 +159,7 @@ namespace Garvivik.Client.Logics.Domains.ToDo
                     taskLabel = new TaskFamilyLabelData
                     {
                         TaskFamilyType = TaskFamilyType.Normal,
-                        TaskFamilyId = taskId,
+                        TaskFamilyId = new AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId>(taskId),
                         LabelType = ProjectLabelType.Global,
                         ProjectLabelDefinitionId = labelDefinitionId.Value,
                         IsActive = true,
@@ -211,13 +211,13 @@ namespace Garvivik.Client.Logics.Domains.ToDo
 
                 return new DefaultTaskListItem(
                     task,
-                    reminders: null,
-                    label: labelDefinition is null ? Array.Empty<TaskListLabelInfo>() : new[] { TaskListLabelInfo.Create(labelDefinition) },
+                    parentTask: null,
+                    labels: labelDefinition is null ? Array.Empty<TaskListLabelInfo>() : new[] { TaskListLabelInfo.Create(labelDefinition) },
                     isStarred,
                     position: taskListPosition,
                     hasChildren: false,
-                    isFirst: false,
-                    isLast: false,
+                    hasAttachment: false,
+                    hasReminder: false,
                     project: project
                 );
             }

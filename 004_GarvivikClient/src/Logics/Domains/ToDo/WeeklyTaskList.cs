@@ -94,9 +94,9 @@ namespace Garvivik.Client.Logics.Domains.ToDo
         {
             var newItem = CreateTask(
                 projectId: null,
-                globalDefinitionId: null,
+                labelDefinitionId: null,
                 parentTaskId: null,
-                userDate: Now.UserDate,
+                date: Now.UserDate,
                 title: title,
                 isStarred: isStarred
             );
@@ -138,11 +138,11 @@ namespace Garvivik.Client.Logics.Domains.ToDo
                 var taskCache = new Dictionary<ClientTaskId, TaskData>();
                 var projectCache = new Dictionary<ClientProjectId, ProjectData>();
                 var tasks = repo.GetTasksNotFinished(
-                        predicate: x => TaskHelper.IsAvailableTask(
+                        fastFilter: x => TaskHelper.IsAvailableTask(
                             task: x, now: now, taskCache: taskCache, projectCache: projectCache,
-                            getTaskById: id => repo.GetTaskByIdOrNull(id),
-                            getProjectById: id => repo.GetProjectByIdOrNull(id),
-                            isEditable: true
+                            taskFetcher: id => repo.GetTaskByIdOrNull(id),
+                            projectFetcher: id => repo.GetProjectByIdOrNull(id),
+                            keepUntilNextMidnight: true
                         ) && (x.EndsAt ?? x.StartsAt) is UserDateTime deadline
                           && clockNow.DateTimeOffset >= UserDateTime.ToDateTime(deadline.Add(TimeSpan.FromDays(1)).Date.ToUserDateTime())
                     );
@@ -158,14 +158,14 @@ namespace Garvivik.Client.Logics.Domains.ToDo
 
                 // 期限内を追加する
                 foreach (var x in repo.GetTasksBetween(
-                    startDate: thisYearFirstDay,
-                    endDate: thisYearLastDay,
-                    predicate: x => (x.StartsAt != null || x.EndsAt != null) && TaskHelper.IsAvailableTask(
+                    from: thisYearFirstDay,
+                    to: thisYearLastDay,
+                    fastFilter: x => (x.StartsAt != null || x.EndsAt != null) && TaskHelper.IsAvailableTask(
                         task: x, now: now,
                         taskCache: taskCache, projectCache: projectCache,
-                        getTaskById: id => repo.GetTaskByIdOrNull(id),
-                        getProjectById: id => repo.GetProjectByIdOrNull(id),
-                        isEditable: true
+                        taskFetcher: id => repo.GetTaskByIdOrNull(id),
+                        projectFetcher: id => repo.GetProjectByIdOrNull(id),
+                        keepUntilNextMidnight: true
                     )
                 ).Select(x => DefaultTaskListItem.FromDataBundle(UserId, x)))
                 {
