@@ -48,7 +48,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
         private ImmutableSortedSet<MarginMinutes>? _reminders;
 
         /// <summary>
-        /// Built once and cached; own reminders are used only with RemindersIsOwn set, otherwise
+        /// Built once and cached; own reminders are used only with OverrideReminder set, otherwise
         /// the routine's, and an empty set when neither has any.
         /// </summary>
         public ImmutableSortedSet<MarginMinutes> Reminders => _reminders ??=
@@ -435,10 +435,9 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     }
 
                     var anomalyRoutine = AnomalyRoutineData.ShallowClone(); // update にするので Id は取る
-                    // The occurrence is not removed; it is marked detached so later cascades over
-                    // all or following occurrences skip it, and its attachment reference is
-                    // cleared below.
-                    anomalyRoutine.Attributes |= AnomalyRoutineAttributes.Independent;
+                    // The occurrence is not removed; it is marked cancelled so the regular schedule
+                    // does not regenerate it, and its attachment reference is cleared below.
+                    anomalyRoutine.Attributes |= AnomalyRoutineAttributes.Cancelled;
                     anomalyRoutine.ClientUpdatedAt = updater.Now;
                     updater.Repository.Update(anomalyRoutine);
 

@@ -73,7 +73,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
         public string Location => _anomalyTaskData.Location ?? RoutineTask?.Location ?? "";
 
         /// <summary>
-        /// With IndependentRemind clear, the parent's reminders are used. With it set, the
+        /// With OverrideReminder clear, the parent's reminders are used. With it set, the
         /// occurrence's own reminder rows are used, sorted. A null source becomes an empty set,
         /// never null.
         /// </summary>
@@ -269,7 +269,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
         }
 
         /// <summary>
-        /// Marks this occurrence Fixed and creates a separate task, leaving the series itself
+        /// Marks this occurrence Independent and creates a separate task, leaving the series itself
         /// unchanged.
         /// </summary>
         private LogicResult<ClientTaskId?> ConvertToTaskOnly(
@@ -617,9 +617,9 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     }
 
                     var anomalyRoutineData = AnomalyRoutineData.ShallowClone();
-                    // A deleted single occurrence is recorded as a Fixed occurrence rather than by
+                    // A deleted single occurrence is recorded as a Cancelled occurrence rather than by
                     // removing rows, so the regular schedule does not regenerate it.
-                    anomalyRoutineData.Attributes |= AnomalyRoutineAttributes.Independent;
+                    anomalyRoutineData.Attributes |= AnomalyRoutineAttributes.Cancelled;
                     anomalyRoutineData.ClientUpdatedAt = updater.Now;
 
                     updater.Repository.Update(anomalyRoutineData);
@@ -912,7 +912,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                             attachmentFileSetId, isImageChanged));
 
                 // Updates the other occurrences. Those on or after applyDate follow the new
-                // values; earlier ones are frozen with their current values. Fixed occurrences are
+                // values; earlier ones are frozen with their current values. Independent occurrences are
                 // skipped entirely.
                 foreach (var (anomalyRoutineData, _, anomalyTaskData) in independentAnomalies)
                 {
@@ -1269,7 +1269,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
                 foreach (var anomalyRoutineData in anomalyRoutines)
                 {
-                    // Fixed occurrences keep their own values through a series-wide edit.
+                    // Independent occurrences keep their own values through a series-wide edit.
                     if (anomalyRoutineData.Attributes.HasFlag(AnomalyRoutineAttributes.Independent)) continue;
 
                     var cascadeAnomaly = RoutineTask.CascadeAnomaly(
@@ -1439,7 +1439,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 isAnomalyRoutineDataChanged = true;
             }
 
-            // Any edit that applies to this occurrence alone turns it into a Custom occurrence.
+            // Any edit that applies to this occurrence alone turns it into a Task occurrence.
             if (anomalyRoutineData.AnomalyRoutineType != AnomalyRoutineType.Task)
             {
                 anomalyRoutineData.AnomalyRoutineType = AnomalyRoutineType.Task;

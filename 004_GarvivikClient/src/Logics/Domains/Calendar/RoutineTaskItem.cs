@@ -445,8 +445,8 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     break;
                 case RoutineApplicableScope.Only:
                     {
-                        // Scope Only keeps the occurrence as an anomaly flagged Disable instead of
-                        // removing it, so the repeat still skips it. The update loops skip Disable
+                        // Scope Only keeps the occurrence as an anomaly flagged Cancelled instead of
+                        // removing it, so the repeat still skips it. The update loops skip Cancelled
                         // anomalies.
                         var anomalyRoutineId = Routine.CreateAnomaly(repeatOrder, updater);
                         var anomalyRoutineData = updater.Repository.GetAnomalyRoutine(anomalyRoutineId);

@@ -149,7 +149,7 @@ namespace Garvivik.Client.Logics.Domains.ToDo
             // there is no preference, the item is not starred.
             IsStarred = _bundle.Preference?.IsStarred ?? false;
             // An order with no status entry counts as not finished, and StatusChangedAt stays
-            // null. Only Completed counts as finished; any other status does not.
+            // null. Only Finished counts as finished; any other status does not.
             var status = _bundle.StatusesByRepeatOrder.GetValueOrDefault(repeatOrder);
             IsFinished = (status != null) && (status.Status == TaskStatus.Finished);
             StatusChangedAt = status?.StatusChangedAt;
