@@ -406,7 +406,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             var tasksVisibility = GarvivikApplication.Current.UserContext.UserPreference.TasksVisibility.Value;
             var now = GarvivikApplication.Current.Clock.Now().ClientDateTime;
             // An available task passes only if the preference has the Incomplete flag, an
-            // unavailable one only with OnlyUnavailable; tasks of finished projects are always
+            // unavailable one only with Finished; tasks of finished projects are always
             // left out. Timed tasks sort before all-day ones (false before true), then by start.
             AllTasks = _allTasksById.Values.Concat<ITermedTask>(_routineItemsByKey.Values.OfType<ITermedTask>()).Concat(_externalItemsByKey.Values.OfType<ITermedTask>())
                 .Where(x => !x.HasProjectFinished)
