@@ -73,7 +73,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
         public string Location => _anomalyTaskData.Location ?? RoutineTask?.Location ?? "";
 
         /// <summary>
-        /// With IndependentRemind clear, the parent's reminders are used. With it set, the
+        /// With OverrideReminder clear, the parent's reminders are used. With it set, the
         /// occurrence's own reminder rows are used, sorted. A null source becomes an empty set,
         /// never null.
         /// </summary>
@@ -258,7 +258,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             // goes after the last task of the target list. For example, if the last position is 7,
             // the new task gets 8.
             if (Project.Id == edited.ProjectId)
-                position = updater.Repository.GetTaskFamilyPositionOrNull(TaskFamilyType.Routine, RoutineId);
+                position = updater.Repository.GetTaskFamilyPositionOrNull(TaskFamilyType.Routine, new AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId>(RoutineId));
 
             var collateralId =
                 (position?.Position ?? updater.Repository.GetLastTaskPosition(edited.ProjectId) + 1);
@@ -269,7 +269,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
         }
 
         /// <summary>
-        /// Marks this occurrence Fixed and creates a separate task, leaving the series itself
+        /// Marks this occurrence Independent and creates a separate task, leaving the series itself
         /// unchanged.
         /// </summary>
         private LogicResult<ClientTaskId?> ConvertToTaskOnly(
@@ -410,7 +410,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             updater.CalendarUpdater.MarkAsAffected(RoutineId);
 
             var preferenceData =
-                updater.Repository.GetPreferenceOrNull(RoutineFamilyType.Anomaly, AnomalyRoutineId);
+                updater.Repository.GetPreferenceOrNull(RoutineFamilyType.Anomaly, new AnyOfObjectId<ClientRoutineId, ClientAnomalyRoutineId>(AnomalyRoutineId));
 
             if (preferenceData != null)
             {
@@ -425,7 +425,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                                  {
                                      UserId = GarvivikApplication.Current.UserContext.UserId,
                                      RoutineFamilyType = RoutineFamilyType.Anomaly,
-                                     RoutineFamilyId = AnomalyRoutineId,
+                                     RoutineFamilyId = new AnyOfObjectId<ClientRoutineId, ClientAnomalyRoutineId>(AnomalyRoutineId),
                                      Color = null,
                                      IsStarred = true,
                                      ClientCreatedAt = updater.Now,
@@ -617,9 +617,9 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     }
 
                     var anomalyRoutineData = AnomalyRoutineData.ShallowClone();
-                    // A deleted single occurrence is recorded as a Fixed occurrence rather than by
+                    // A deleted single occurrence is recorded as a Cancelled occurrence rather than by
                     // removing rows, so the regular schedule does not regenerate it.
-                    anomalyRoutineData.Attributes |= AnomalyRoutineAttributes.Independent;
+                    anomalyRoutineData.Attributes |= AnomalyRoutineAttributes.Cancelled;
                     anomalyRoutineData.ClientUpdatedAt = updater.Now;
 
                     updater.Repository.Update(anomalyRoutineData);
@@ -912,7 +912,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                             attachmentFileSetId, isImageChanged));
 
                 // Updates the other occurrences. Those on or after applyDate follow the new
-                // values; earlier ones are frozen with their current values. Fixed occurrences are
+                // values; earlier ones are frozen with their current values. Independent occurrences are
                 // skipped entirely.
                 foreach (var (anomalyRoutineData, _, anomalyTaskData) in independentAnomalies)
                 {
@@ -1183,7 +1183,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 UserTaskFamilyPositionData position = null;
 
                 if (Project.Id == edited.ProjectId)
-                    position = updater.Repository.GetTaskFamilyPositionOrNull(TaskFamilyType.Routine, RoutineId);
+                    position = updater.Repository.GetTaskFamilyPositionOrNull(TaskFamilyType.Routine, new AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId>(RoutineId));
 
                 var taskId = RoutineTask.Create(userId, position?.Position ??
                                                         updater.Repository.GetLastTaskPosition(edited.ProjectId) + 1,
@@ -1269,7 +1269,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
                 foreach (var anomalyRoutineData in anomalyRoutines)
                 {
-                    // Fixed occurrences keep their own values through a series-wide edit.
+                    // Independent occurrences keep their own values through a series-wide edit.
                     if (anomalyRoutineData.Attributes.HasFlag(AnomalyRoutineAttributes.Independent)) continue;
 
                     var cascadeAnomaly = RoutineTask.CascadeAnomaly(
@@ -1439,7 +1439,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 isAnomalyRoutineDataChanged = true;
             }
 
-            // Any edit that applies to this occurrence alone turns it into a Custom occurrence.
+            // Any edit that applies to this occurrence alone turns it into a Task occurrence.
             if (anomalyRoutineData.AnomalyRoutineType != AnomalyRoutineType.Task)
             {
                 anomalyRoutineData.AnomalyRoutineType = AnomalyRoutineType.Task;
@@ -1588,7 +1588,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                                      {
                                          UserId = userId,
                                          RoutineFamilyType = RoutineFamilyType.Anomaly,
-                                         RoutineFamilyId = anomalyRoutineData.AnomalyRoutineId,
+                                         RoutineFamilyId = new AnyOfObjectId<ClientRoutineId, ClientAnomalyRoutineId>(anomalyRoutineData.AnomalyRoutineId),
                                          Color = null,
                                          IsStarred = edited.IsStarred,
                                          ClientCreatedAt = updater.Now,
@@ -1619,7 +1619,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 }
 
                 var labelDict = updater.Repository
-                                       .GetLabels(TaskFamilyType.Anomaly, AnomalyRoutineId)
+                                       .GetLabels(TaskFamilyType.Anomaly, new AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId>(AnomalyRoutineId))
                                        .ToDictionary(x => x.ProjectLabelDefinitionId);
 
                 foreach (var x in labelDict.Where(x => x.Value.IsActive)
@@ -1651,7 +1651,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                         updater.Repository.Insert(new TaskFamilyLabelData
                                                   {
                                                       TaskFamilyType = TaskFamilyType.Anomaly,
-                                                      TaskFamilyId = AnomalyRoutineId,
+                                                      TaskFamilyId = new AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId>(AnomalyRoutineId),
                                                       LabelType = ProjectLabelType.Global,
                                                       ProjectLabelDefinitionId = x,
                                                       IsActive = true,
