@@ -327,7 +327,7 @@ namespace Garvivik.Client.Logics.Procedures.Calendar
                         {
                             CalendarSetId = calendarSetId,
                             ItemType = CalendarSetItemType.CalendarLabel,
-                            ItemId = labelDefinitionId.Value,
+                            ItemId = new AnyOfObjectId<ClientCalendarLabelDefinitionId, ClientExternalCalendarId, ClientProjectId, ReadOnlyCalendarId>(labelDefinitionId.Value),
                             Position = position + 1,
                             ClientCreatedAt = now,
                             ClientUpdatedAt = now,

@@ -63,7 +63,7 @@ namespace Garvivik.Client.Logics.Procedures.ToDo
                 using var db = DbRepositories.ProjectEditWithTransaction();
                 var data = new ProjectData
                 {
-                    ProjectFolderId = GarvivikApplication.Current.UserContext.SpecialObjectIds.SystemProjectFolderId,
+                    ProjectFolderId = new AnyOfObjectId<ClientProjectFolderId, ClientProjectId>(GarvivikApplication.Current.UserContext.SpecialObjectIds.SystemProjectFolderId),
                     RootProjectId = default,
                     Name = input.Name,
                     DefaultColor = input.Color,
@@ -84,7 +84,7 @@ namespace Garvivik.Client.Logics.Procedures.ToDo
                 {
                     CalendarSetId = GarvivikApplication.Current.UserContext.SpecialObjectIds.DefaultCalendarSetId,
                     ItemType = CalendarSetItemType.Project,
-                    ItemId = projectId.Value,
+                    ItemId = new AnyOfObjectId<ClientCalendarLabelDefinitionId, ClientExternalCalendarId, ClientProjectId, ReadOnlyCalendarId>(projectId.Value),
                     IsVisible = true,
                     Color = default,
                     ClientCreatedAt = now,
