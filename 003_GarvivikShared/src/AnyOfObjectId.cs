@@ -20,6 +20,8 @@ namespace Garvivik.Shared
         public AnyOfObjectId(long value) => _value = value;
         public AnyOfObjectId(TId1 value) => _value = ObjectId.UnsafeGetValue(value);
         public AnyOfObjectId(TId2 value) => _value = ObjectId.UnsafeGetValue(value);
+        public static implicit operator AnyOfObjectId<TId1, TId2>(TId1 value) => new AnyOfObjectId<TId1, TId2>(value);
+        public static implicit operator AnyOfObjectId<TId1, TId2>(TId2 value) => new AnyOfObjectId<TId1, TId2>(value);
 
         /// <summary>
         /// Equality compares only the stored long, the same as Equals does.
@@ -65,6 +67,9 @@ namespace Garvivik.Shared
         public AnyOfObjectId(TId1 value) => _value = ObjectId.UnsafeGetValue(value);
         public AnyOfObjectId(TId2 value) => _value = ObjectId.UnsafeGetValue(value);
         public AnyOfObjectId(TId3 value) => _value = ObjectId.UnsafeGetValue(value);
+        public static implicit operator AnyOfObjectId<TId1, TId2, TId3>(TId1 value) => new AnyOfObjectId<TId1, TId2, TId3>(value);
+        public static implicit operator AnyOfObjectId<TId1, TId2, TId3>(TId2 value) => new AnyOfObjectId<TId1, TId2, TId3>(value);
+        public static implicit operator AnyOfObjectId<TId1, TId2, TId3>(TId3 value) => new AnyOfObjectId<TId1, TId2, TId3>(value);
 
         public static long UnsafeGetValue(AnyOfObjectId<TId1, TId2, TId3> id) => id._value;
 
@@ -102,6 +107,10 @@ namespace Garvivik.Shared
         public AnyOfObjectId(TId2 value) => _value = ObjectId.UnsafeGetValue(value);
         public AnyOfObjectId(TId3 value) => _value = ObjectId.UnsafeGetValue(value);
         public AnyOfObjectId(TId4 value) => _value = ObjectId.UnsafeGetValue(value);
+        public static implicit operator AnyOfObjectId<TId1, TId2, TId3, TId4>(TId1 value) => new AnyOfObjectId<TId1, TId2, TId3, TId4>(value);
+        public static implicit operator AnyOfObjectId<TId1, TId2, TId3, TId4>(TId2 value) => new AnyOfObjectId<TId1, TId2, TId3, TId4>(value);
+        public static implicit operator AnyOfObjectId<TId1, TId2, TId3, TId4>(TId3 value) => new AnyOfObjectId<TId1, TId2, TId3, TId4>(value);
+        public static implicit operator AnyOfObjectId<TId1, TId2, TId3, TId4>(TId4 value) => new AnyOfObjectId<TId1, TId2, TId3, TId4>(value);
 
         public static long UnsafeGetValue(AnyOfObjectId<TId1, TId2, TId3, TId4> id) => id._value;
 
@@ -205,6 +214,13 @@ namespace Garvivik.Shared
         public AnyOfObjectId(TId5 value) => _value = ObjectId.UnsafeGetValue(value);
         public AnyOfObjectId(TId6 value) => _value = ObjectId.UnsafeGetValue(value);
         public AnyOfObjectId(TId7 value) => _value = ObjectId.UnsafeGetValue(value);
+        public static implicit operator AnyOfObjectId<TId1, TId2, TId3, TId4, TId5, TId6, TId7>(TId1 value) => new AnyOfObjectId<TId1, TId2, TId3, TId4, TId5, TId6, TId7>(value);
+        public static implicit operator AnyOfObjectId<TId1, TId2, TId3, TId4, TId5, TId6, TId7>(TId2 value) => new AnyOfObjectId<TId1, TId2, TId3, TId4, TId5, TId6, TId7>(value);
+        public static implicit operator AnyOfObjectId<TId1, TId2, TId3, TId4, TId5, TId6, TId7>(TId3 value) => new AnyOfObjectId<TId1, TId2, TId3, TId4, TId5, TId6, TId7>(value);
+        public static implicit operator AnyOfObjectId<TId1, TId2, TId3, TId4, TId5, TId6, TId7>(TId4 value) => new AnyOfObjectId<TId1, TId2, TId3, TId4, TId5, TId6, TId7>(value);
+        public static implicit operator AnyOfObjectId<TId1, TId2, TId3, TId4, TId5, TId6, TId7>(TId5 value) => new AnyOfObjectId<TId1, TId2, TId3, TId4, TId5, TId6, TId7>(value);
+        public static implicit operator AnyOfObjectId<TId1, TId2, TId3, TId4, TId5, TId6, TId7>(TId6 value) => new AnyOfObjectId<TId1, TId2, TId3, TId4, TId5, TId6, TId7>(value);
+        public static implicit operator AnyOfObjectId<TId1, TId2, TId3, TId4, TId5, TId6, TId7>(TId7 value) => new AnyOfObjectId<TId1, TId2, TId3, TId4, TId5, TId6, TId7>(value);
 
         public static long UnsafeGetValue(AnyOfObjectId<TId1, TId2, TId3, TId4, TId5, TId6, TId7> id) => id._value;
 

@@ -55,44 +55,4 @@ namespace Garvivik.Shared.Requests.Synchronization
         /// </summary>
         UserClientId IIdentifiable<UserClientId>.ObjectId => UserClientId;
     }
-
-    // MARK: - Enumerations
-
-    /// <summary>
-    /// カレンダーの帯の高さ
-    /// </summary>
-    public enum CalendarBandSize
-    {
-        /// <summary>
-        /// 狭
-        /// </summary>
-        Narrow = 1,
-
-        /// <summary>
-        /// 標準
-        /// </summary>
-        Default = 2,
-
-        /// <summary>
-        /// 広
-        /// </summary>
-        Large = 3,
-    }
-
-    /// <summary>
-    /// ユーザークライアント設定
-    /// </summary>
-    [Flags]
-    public enum UserClientPreferenceAttributes
-    {
-        /// <summary>
-        /// マイナンバー注意喚起フラグ
-        /// </summary>
-        MyNumberNotified = 0x00000001,
-
-        /// <summary>
-        /// 端末のフラット表示適用フラグ2019-01-09
-        /// </summary>
-        FlatDesign20190109Applied = 0x00000002,
-    }
 }
