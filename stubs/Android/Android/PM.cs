@@ -20,6 +20,8 @@ namespace Android.Content.PM
         public string Name;
         public string PackageName;
         public Android.OS.Bundle MetaData = new();
+        /// <summary>Resource id of the icon; 0 when the host was given none.</summary>
+        public int Icon;
     }
 
     public class ApplicationInfo : PackageItemInfo
@@ -28,6 +30,9 @@ namespace Android.Content.PM
         public string DataDir;
         public string SourceDir;
         public int Theme;
+        /// <summary>The manifest's description of the app; the host is given none, so it stays null.</summary>
+        public string Description;
+        public string LoadDescription(PackageManager pm) => Description;
     }
 
     public class PackageInfo : Java.Lang.Object
