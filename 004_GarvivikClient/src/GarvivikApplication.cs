@@ -26,7 +26,6 @@ using Garvivik.Client.Repositories;
 using Garvivik.Client.Themes;
 using Garvivik.Shared;
 using Garvivik.Shared.Linq;
-using Garvivik.Shared.Preferences;
 using Mio.Destructive;
 
 namespace Garvivik.Client
@@ -266,7 +265,7 @@ namespace Garvivik.Client
             Directories.PersistentCache.DeleteEntriesSafely();
             // The Snapshots and fsCachedData entries in Cache are kept. Everything else there is
             // deleted.
-            Directories.Cache.DeleteEntriesSafely(exceptNames: new HashSet<string> { "Snapshots", "fsCachedData" });
+            Directories.Cache.DeleteEntriesSafely(excludedDirectories: new HashSet<string> { "Snapshots", "fsCachedData" });
 
             try
             {

@@ -34,7 +34,7 @@ namespace Garvivik.Client.Droid.Interop {
         /// A missing calendar is replaced by the fallback, and the result is kept for the life of
         /// this object.
         /// </summary>
-        public ISortableExternalCalendar SortableCalendar => _sortableCalendar ??= GetCalendar() ?? FallbackSortableExternalCalendar.Instance;
+        public ISortableExternalCalendar SortableCalendar => _sortableCalendar ??= (ISortableExternalCalendar)GetCalendar() ?? FallbackSortableExternalCalendar.Instance;
 
         /// <summary>
         /// Swaps begin and end if they are reversed, so Term always runs forward.
@@ -77,7 +77,7 @@ namespace Garvivik.Client.Droid.Interop {
         public string Location => CalendarProviderEvent.EventLocation;
         public bool IsAllday => CalendarProviderEvent.AllDay;
         public IReadOnlyList<AttachmentFile> Images => Array.Empty<AttachmentFile>();
-        public ExternalItemKey Key => new ExternalItemKey(ExternalCalendarType.CalendarProvider, InstanceIdentifier.ToString());
+        public ExternalItemKey Key => new ExternalItemKey(ExternalCalendarType.Android, InstanceIdentifier.ToString());
 
         public ImmutableSortedSet<MarginMinutes> Reminders => _reminderMarginMinutes ??= GetReminderMarginMinutes(CalendarProviderEvent);
         public bool HasReminder => Reminders.Any();

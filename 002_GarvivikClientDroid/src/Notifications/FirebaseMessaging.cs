@@ -25,8 +25,6 @@ using AndroidX.Core.Content;
 using AndroidX.Lifecycle;
 using Firebase.Messaging;
 using Java.Interop;
-using Garvivik.Client.Common;
-using Garvivik.Client.Data.I18N;
 using Garvivik.Client.Droid.BroadcastReceivers;
 using Garvivik.Client.Droid.Services;
 using Garvivik.Client.Droid.Views.Infrastructures;
@@ -95,7 +93,7 @@ public static class FirebaseMessaging
             }
 
             var previousToken = GarvivikApplication.Current.PreferencesStorage
-                .GetString(PreferencesStorage.Key.FirebaseNotificationToken);
+                .GetString(PreferencesStorage.Key.LatestPushNotificationToken);
 
             // Skip if token is unchanged
             if (previousToken == token)
@@ -111,7 +109,7 @@ public static class FirebaseMessaging
             // Saved only after a successful call, so the stored value always reflects the last
             // token the server accepted.
             GarvivikApplication.Current.PreferencesStorage
-                .Set(PreferencesStorage.Key.FirebaseNotificationToken, token);
+                .Set(PreferencesStorage.Key.LatestPushNotificationToken, token);
         }
         catch (Exception e)
         {

@@ -84,14 +84,14 @@ namespace Garvivik.Client.Droid.ViewModels
             _currentState.Value = state;
         }
 
-        protected override IEnumerable<(CalendarItemSourceCategoryType categoryType, CalendarItemSourceListViewModelItem.CommandDefinition commandDefinition)> EnumerateCommandDefinitions()
+        protected override IEnumerable<(CalendarItemSourceCategoryType type, CalendarItemSourceListViewModelItem.CommandDefinition definition)> EnumerateCommandDefinitions()
         {
             // The add-calendar command is offered only in normal mode.
             if (CurrentState.Value != State.Normal)
             {
                 yield break;
             }
-            yield return (CalendarItemSourceCategoryType.OSCalendar, new CalendarItemSourceListViewModelItem.CommandDefinition(Resource.Drawable.ic_system_calendar_add_m, Resource.String.calendar_sync_settings_add_os_calendar));
+            yield return (CalendarItemSourceCategoryType.ExternalCalendar, new CalendarItemSourceListViewModelItem.CommandDefinition(Resource.Drawable.ic_system_calendar_add_m, Resource.String.calendar_sync_settings_add_os_calendar));
         }
 
         public Task DeleteAsync(ClientCalendarId calendarId, ClientCalendarLabelDefinitionId calendarLabelDefinitionId)

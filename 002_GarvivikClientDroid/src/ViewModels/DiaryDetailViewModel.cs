@@ -33,7 +33,7 @@ namespace Garvivik.Client.Droid.ViewModels
         public bool IdsToView { get; set; }
         public int ItemCount => _diaryData.Count;
         public int SelectedPosition { get; private set; }
-        private readonly Logics.Procedures.Diary.DiaryDetail _model = new Logics.Procedures.Diary.DiaryDetail();
+        private readonly Garvivik.Client.Logics.Procedures.Diary.DiaryDetail _model = new Garvivik.Client.Logics.Procedures.Diary.DiaryDetail();
         private readonly float _longTitleFontSize = ViewHelper.SpToPixels(13.3f);
         private readonly float _shortTitleFontSize = ViewHelper.SpToPixels(20f);
 
@@ -89,12 +89,12 @@ namespace Garvivik.Client.Droid.ViewModels
 
         public bool GetIsTutorialShown()
         {
-            return GarvivikApplication.Current.PreferencesStorage.GetHintShownOnViews().HasFlag(ViewsToShowHint.TimelineView);
+            return GarvivikApplication.Current.PreferencesStorage.GetHintShownOnViews().HasFlag(ViewsToShowHint.DiaryDetailOrEdit);
         }
 
         public void UpdateTutorialShown()
         {
-            GarvivikApplication.Current.PreferencesStorage.AddHintShownOnView(ViewsToShowHint.TimelineView);
+            GarvivikApplication.Current.PreferencesStorage.AddHintShownOnView(ViewsToShowHint.DiaryDetailOrEdit);
         }
 
         public ClientDiaryId GetTargetId(int position)

@@ -1,7 +1,7 @@
 using System.Collections.Immutable;
 using System.Threading.Tasks;
+using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Client.Logics;
-using Garvivik.Client.Logics.Atoms;
 using AndroidX.Annotations;
 using static System.Reactive.Unit;
 
@@ -12,6 +12,10 @@ namespace Garvivik.Client.Droid.ViewModels;
 /// </summary>
 public class IntroductionViewModel : JsonViewModelBase<System.Reactive.Unit>
 {
+	public IntroductionViewModel(IViewStateLifecycle lifecycle) : base(lifecycle)
+	{
+	}
+
 	/// <summary>
 	/// Nothing needs saving for this screen, so the default unit value is stored.
 	/// </summary>

@@ -8,11 +8,9 @@ using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Shared.Responses.Commerce;
 using Garvivik.Shared;
 using Garvivik.Shared.Serialization;
-using static Garvivik.Shared.PreventExceptionPropagation;
 using Newtonsoft.Json.Linq;
 using MessagePack;
 using System;
-using Garvivik.Shared.MatterModels;
 
 namespace Garvivik.Client.Droid.ViewModels
 {
@@ -38,7 +36,7 @@ namespace Garvivik.Client.Droid.ViewModels
         /// Both comparisons go through null-conditionals, so before the stored detail is loaded, or
         /// when none was stored, this is false.
         /// </summary>
-        public bool IsSmartPassExpiration => PreviousPlanDetail?.AssignedService == PlanAssignedService.SmartPass || PreviousPlanDetail?.Reason == PlanAssignmentReason.SmartPassExpiration;
+        public bool IsSmartPassExpiration => PreviousPlanDetail?.AssignedService is PlanAssignedService.SmartPassDevice or PlanAssignedService.SmartPassOpenId || PreviousPlanDetail?.Reason == PlanAssignmentReason.SmartPassExpiration;
 
         readonly PlanExpiration _model = new PlanExpiration();
 
@@ -62,7 +60,7 @@ namespace Garvivik.Client.Droid.ViewModels
 
             // The stored plan-expiring record drives the whole screen. When it is absent or empty,
             // IsNoNeedShow is set and nothing else is prepared, so both plans stay at the default.
-            var prevPlanDetail = GarvivikApplication.Current.PreferencesStorage.GetString(PreferencesStorage.Key.PlanExpiring);
+            var prevPlanDetail = GarvivikApplication.Current.PreferencesStorage.GetString(PreferencesStorage.Key.PreviousPlanDetailForExpirationGuidance);
             if (string.IsNullOrEmpty(prevPlanDetail))
             {
                 IsNoNeedShow = true;

@@ -72,7 +72,7 @@ namespace Garvivik.Client.Droid.ViewModels
             return Task.Run(() =>
             {
                 var newColor = _projectEdit.GetNewColor();
-                var usedColors = new ColorSelection().GetProjectColors(newColor).Where(x => x.IsUsed).Select(x => x.Data).ToArray();
+                var usedColors = new ColorSelection().GetProjectColors(newColor, null).Where(x => x.IsUsed).Select(x => x.Data).ToArray();
                 return (newColor, usedColors);
             });
         }
@@ -101,7 +101,7 @@ namespace Garvivik.Client.Droid.ViewModels
         }
         
         public bool CanCreateLabel()
-            => GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.CanUseLabel);
+            => GarvivikApplication.Current.UserContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.ProjectLabels);
 
         /// <summary>
         /// This uses whatever snapshot is current; before PrepareCoreAsync finishes, Default gives

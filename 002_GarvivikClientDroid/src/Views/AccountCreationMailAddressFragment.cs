@@ -9,10 +9,10 @@ using Java.Util.Regex;
 using Garvivik.Client.Droid.Reactive;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
-using Garvivik.Client.Logics.Data;
 using AndroidX.Transitions;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Infrastructures;
+using Google.Android.Material.TextField;
 
 namespace Garvivik.Client.Droid.Views
 {

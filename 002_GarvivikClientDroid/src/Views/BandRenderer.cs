@@ -6,7 +6,6 @@ using Garvivik.Client.Droid.Logics.Calendar.Adorner;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Logics.Domains.Calendar;
 using Garvivik.Shared.Media;
-using Garvivik.Shared.Objects;
 using Color = Garvivik.Shared.Media.Color;
 
 namespace Garvivik.Client.Droid.Views
@@ -35,7 +34,7 @@ namespace Garvivik.Client.Droid.Views
 
             var textRect = GetRect(rect, textMarginToRect);
             TextRenderer = new SingleLineTextRenderer(text,
-                new AdornerLocation(textRect.Left, textRect.Top), textPaint, maxWidth: textRect.Width);
+                new AdornerLocation(textRect.Left, textRect.Top), textPaint, clippingWidth: textRect.Width);
         }
 
         public abstract void Render(Canvas canvas);

@@ -22,11 +22,12 @@ using Garvivik.Client.Logics;
 using Garvivik.Client.Logics.Domains.Calendar;
 using Garvivik.Client.Reactive;
 using Garvivik.Shared.Media;
+using Item = Garvivik.Client.Droid.Views.DescriptableActionSheetDialog.Item;
 
 namespace Garvivik.Client.Droid.Views
 {
     [Activity(Label = "@string/view_miscellaneous_calendar_item_creation_defaults", ScreenOrientation = ScreenOrientation.Portrait)]
-    public class CalendarItemCreationDefaultsActivity : ListViewActivityBase<CalendarItemCreationDefaultsActivity.Args, CalendarItemCreationDefaultsViewModel>
+    public partial class CalendarItemCreationDefaultsActivity : ListViewActivityBase<CalendarItemCreationDefaultsActivity.Args, CalendarItemCreationDefaultsViewModel>
     {
         protected override bool RequireApplicationStarted => true;
 
@@ -207,7 +208,7 @@ namespace Garvivik.Client.Droid.Views
         {
         }
 
-        private class CalendarItemCreationDefaultsViewHolder : ListViewItemViewHolder<TwoLineListItem, CalendarItemCreationDefaultsViewNavigationItem>
+        private partial class CalendarItemCreationDefaultsViewHolder : ListViewItemViewHolder<TwoLineListItem, CalendarItemCreationDefaultsViewNavigationItem>
         {
             private readonly CalendarItemCreationDefaultsViewModel _viewModel;
             private readonly SerialDisposable _onContentChanged;

@@ -8,7 +8,6 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using Garvivik.Client.Logics.Applications;
 using Garvivik.Client.Logics.Domains.Calendar;
 using Garvivik.Shared;
 using Garvivik.Shared.Collections;
@@ -16,11 +15,11 @@ using Garvivik.Shared.Linq;
 using Garvivik.Shared.Media;
 using MessagePack;
 using Unit = System.Reactive.Unit;
-using Garvivik.Client.Droid.IO;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Android.Util;
 using Google.Android.Material.TextField;
 using Nito.AsyncEx;
+using Item = Garvivik.Client.Droid.Views.DescriptableActionSheetDialog.Item;
 
 namespace Garvivik.Client.Droid.Views
 {
@@ -53,7 +52,7 @@ namespace Garvivik.Client.Droid.Views
             return Create<CalendarItemSourceSelectionDialog, Result>(
                 items.ConvertAll(x => x.parameters),
                 title,
-                emptyMessage: null,
+                null,
                 true,
                 items.ConvertAll(x => x.item).ToArray());
 
@@ -134,6 +133,14 @@ namespace Garvivik.Client.Droid.Views
         /// MessagePack serializes these by the integer Key indices. Renumbering a key changes the
         /// serialized form.
         /// </summary>
+        [Union(0, typeof(NonItemParameters))]
+        [Union(1, typeof(LabelItemParameters))]
+        [Union(2, typeof(ExternalCalendarItemParameters))]
+        [Union(3, typeof(UndefinedItemParameters))]
+        [Union(4, typeof(LabelCreationItemParameters))]
+        public interface IParameters
+        { }
+
         [MessagePackObject(keyAsPropertyName: false)]
         public class NonItemParameters : IParameters
         { }

@@ -6,7 +6,6 @@ using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Infrastructures;
-using Garvivik.Client.Logics.Applications;
 using Garvivik.Shared;
 using Nito.AsyncEx;
 using System;
@@ -68,7 +67,7 @@ namespace Garvivik.Client.Droid.Views
             if (_layoutManager == null) { return; }
 
             // Past-direction indicators always stay visible.
-            if (Direction == CalendarSearchViewModel.Item.Indicator.IndicatorDirection.Past)
+            if (Direction == CalendarSearchViewModel.Item.Indicator.IndicatorDirection.Backward)
             {
                 if (Visibility != ViewStates.Visible)
                 {

@@ -6,10 +6,10 @@ using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Logics.Domains.Calendar;
 using Garvivik.Shared;
 using Garvivik.Shared.Collections.Generic;
-using Garvivik.Shared.Extensions;
 using Garvivik.Shared.Linq;
 using MessagePack;
 using Android.App;
+using Item = Garvivik.Client.Droid.Views.DescriptableActionSheetDialog.Item;
 
 namespace Garvivik.Client.Droid.Views
 {
@@ -68,7 +68,7 @@ namespace Garvivik.Client.Droid.Views
 
             return Create<CalendarSelectionDialog, Result>(calendarParameters,
                 Application.Context.GetString(Resource.String.SettingEventCalendar),
-                items: calendarDialogItems);
+                null, true, items: calendarDialogItems);
 
             IEnumerable<(CalendarSelectionParameter, Item)> GetGarvivikCalendarItemInfos()
             {

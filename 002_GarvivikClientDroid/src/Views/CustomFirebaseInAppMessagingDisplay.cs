@@ -1,9 +1,11 @@
+using System;
+using System.IO;
+using System.Threading.Tasks;
 using Android.App;
 using AndroidX.AppCompat.App;
 using AndroidX.Lifecycle;
 using Firebase.InAppMessaging;
 using Firebase.InAppMessaging.Model;
-using Garvivik.Client.Data.Infrastructures;
 using Garvivik.Client.Droid.Reactive;
 using Garvivik.Client.Droid.Views;
 using Garvivik.Client.Droid.Views.Infrastructures;

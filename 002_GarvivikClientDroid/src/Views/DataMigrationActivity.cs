@@ -14,11 +14,9 @@ using JetBrains.Annotations;
 using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Client.Droid.Migration.FromV1;
 using Garvivik.Client.Droid.Reactive;
-using Garvivik.Client.Droid.Reactive.Infrastructures;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
-using Garvivik.Client.ViewModels.Infrastructures;
 using Garvivik.Shared.Media;
 using MessagePack;
 using System;
@@ -299,7 +297,7 @@ namespace Garvivik.Client.Droid.Views
             buttonView.SetBackgroundColor(color.ToAndroidColor());
             progressIndicatorView.Visibility = ViewStates.Gone;
             buttonView.Enabled = true;
-            return ClickAsViewAction(buttonView, this, action, ExecutingViewState.KeepCurrent);
+            return Helpers.EventHandlerHelper.ClickAsViewAction(buttonView, this, action, ExecutingViewState.KeepCurrent);
         }
     }
 }

@@ -10,7 +10,6 @@ using Garvivik.Client.Droid.Reactive;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
-using Garvivik.Shared.Communications;
 using MessagePack;
 using System.Threading.Tasks;
 using static Garvivik.Client.Droid.Views.Helpers.EventHandlerHelper;
@@ -114,7 +113,7 @@ namespace Garvivik.Client.Droid.Views
         protected override void OnViewCreated()
         {
             EmailAddress.TextChanged += (_, _) => UpdateButtonState();
-            ClickAsViewAction(SendButton, this, () =>
+            Helpers.EventHandlerHelper.ClickAsViewAction(SendButton, this, () =>
             {
                 var validation = ViewModel.ValidateEmailAddress(EmailAddress.Text!);
                 validation.DisplayMessageIfNeeded(this);

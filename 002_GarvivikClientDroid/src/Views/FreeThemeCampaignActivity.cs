@@ -20,8 +20,8 @@ using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Logics.Domains.Shop;
 using Garvivik.Shared.Disposables;
-using Garvivik.SharedResource;
-using AppResource = Garvivik.SharedResource.R;
+using AppResource = Garvivik.Client.Droid.Resource;
+using R = Garvivik.Client.Droid.Resource;
 using AppPlatformApplication = Garvivik.Client.Droid.PlatformGarvivikApplication;
 
 namespace Garvivik.Client.Droid.Views
@@ -77,6 +77,13 @@ namespace Garvivik.Client.Droid.Views
                 isNeeded.DisplayMessageIfNeeded(caller);
                 return true;
             }
+        }
+
+        /// <summary>
+        /// Base type for the tap results carried through ItemSelected.
+        /// </summary>
+        private abstract class IItemSelectResult
+        {
         }
 
         private class ThemeSelect : IItemSelectResult
@@ -200,6 +207,9 @@ namespace Garvivik.Client.Droid.Views
             Advertisement,
         }
 
+        /// <summary>
+        /// Adapter for the themes offered in a free-theme campaign.
+        /// </summary>
         private class ThemeAdapter : CleanableRecyclerViewAdapter
         {
             private const int _columnCount = 3;
@@ -286,6 +296,9 @@ namespace Garvivik.Client.Droid.Views
                 }
             }
 
+            /// <summary>
+            /// Holds one row of theme items.
+            /// </summary>
             private class ThemeItemRowHolder : RecyclerViewViewHolder
             {
                 public IObservable<int> ItemSelected => _itemSelected;

@@ -5,7 +5,6 @@ using AndroidX.RecyclerView.Widget;
 using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Client.Droid.Reactive;
 using Garvivik.Client.Droid.Views.Components;
-using Garvivik.Client.Droid.Views.Components.Extensions;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Droid.ViewModels;
@@ -15,6 +14,7 @@ using System.Reactive.Disposables;
 using Android.Util;
 using Garvivik.Client.Logics;
 using Newtonsoft.Json;
+using Garvivik.Client.Droid.Views.Controls;
 
 namespace Garvivik.Client.Droid.Views
 {
@@ -237,7 +237,7 @@ namespace Garvivik.Client.Droid.Views
 
         public ActivityArgs GetSearchArgs() => new NoteSearchActivity.Args();
 
-        public ActivityArgs GetCreateItemArgs() => NoteEditActivity.Args.CreateNewNote();
+        public ActivityArgs GetCreateItemArgs() => NoteEditActivity.Args.CreateNewNote(null);
 
         public void OnMainTabReselected()
         {

@@ -1,15 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reactive.Linq;
 using Android.Content;
 using Android.Content.PM;
 using Android.OS;
 using Android.App;
-using Garvivik.Client.Entities;
-using Garvivik.Client.Extensions;
-using Garvivik.Client.Droid.AndroidX.AppCompat.Views.Infrastructures;
 using Garvivik.Client.Droid.Reactive;
-using Garvivik.Client.Droid.Utility;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Infrastructures.Tracking.View;
@@ -69,20 +66,20 @@ namespace Garvivik.Client.Droid.Views
 
             yield return new ListViewItem.Navigation(
                 GetString(Resource.String.view_reminder_settings_daily),
-                value: ViewModel.DailyReminderString,
+                description: ViewModel.DailyReminderString,
                 onClick: () => DailyReminderSelectionDialog.Create(this, ViewModel).ShowAsync(this));
 
             yield return new ListViewItem.Hint(GetString(Resource.String.view_reminder_settings_daily_hint));
 
             yield return new ListViewItem.Switch(
                 GetString(Resource.String.view_reminder_settings_announcement),
-                value: ViewModel.AnnouncementEnabled,
-                onSwitch: ViewModel.UpdateAnnouncementEnabled) { HasDivider = true };
+                isChecked: ViewModel.AnnouncementEnabled,
+                onToggle: ViewModel.UpdateAnnouncementEnabled) { HasDivider = true };
 
             yield return new ListViewItem.Switch(
                 GetString(Resource.String.view_reminder_settings_promotion),
-                value: ViewModel.PromotionEnabled,
-                onSwitch: ViewModel.UpdatePromotionEnabled);
+                isChecked: ViewModel.PromotionEnabled,
+                onToggle: ViewModel.UpdatePromotionEnabled);
         }
 
         public class Args : ActivityArgs<ReminderSettingsActivity> { }

@@ -11,16 +11,15 @@ using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Infrastructures.Tracking.View;
-using Garvivik.Client.Logics.Infrastructures;
-using Garvivik.Client.Logics.Procedures.Miscellaneous.AdRemoval;
+using static Garvivik.Client.Logics.Procedures.Miscellaneous.AdRemoval;
 using Garvivik.Client.Themes;
 using MessagePack;
+using Garvivik.Shared;
 using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
 using Object = Java.Lang.Object;
 
 namespace Garvivik.Client.Droid.Views
 {
-    using Message = Garvivik.Client.Logics.Infrastructures.Message;
 
     /// <summary>
     /// Modal offering the paid ad-removal option; the result always carries the commodity, product
@@ -112,7 +111,7 @@ namespace Garvivik.Client.Droid.Views
         /// </summary>
         private void OnDialogResult(bool isCanceled)
         {
-            var args = Arguments.FromArgument<Args>();
+            var args = FragmentArgs.FromArgument<Args>(Arguments);
 
             var result = new Result
             {

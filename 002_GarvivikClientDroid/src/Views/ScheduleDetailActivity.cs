@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reactive;
 using System.Threading.Tasks;
-using System.Threading.Tasks.Reactive;
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
@@ -25,16 +24,18 @@ using Garvivik.Client.Droid.Views.Controls;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Droid.ViewModels;
-using Garvivik.Client.Droid.ViewModels.ScheduleEditViewModel;
+using static Garvivik.Client.Droid.ViewModels.ScheduleEditViewModel;
 using Garvivik.Client.Infrastructures;
 using Garvivik.Client.Infrastructures.Tracking.View;
 using Garvivik.Client.Logics;
-using Garvivik.Client.Logics.Procedures.ClientSchedule;
 using Garvivik.Shared;
 using Garvivik.Shared.Media;
 using MessagePack;
+using AndroidX.Annotations;
+using Garvivik.Client.Droid.Infrastructures;
 using Color = Android.Graphics.Color;
 using Debug = System.Diagnostics.Debug;
+using Item = Garvivik.Client.Droid.Views.DescriptableSingleChoiceItemsDialog.Item;
 
 namespace Garvivik.Client.Droid.Views
 {

@@ -29,7 +29,7 @@ using Garvivik.Client.Infrastructures;
 using Garvivik.Client.Logics;
 using Garvivik.Client.Logics.Domains;
 using Garvivik.Client.Logics.Domains.Calendar;
-using Garvivik.Client.Logics.Domains.DateTimeEditor;
+using static Garvivik.Client.Logics.Domains.DateTimeEditor;
 using Garvivik.Client.Logics.Procedures.Calendar;
 using Garvivik.Client.Logics.Procedures.Common;
 using Garvivik.Client.Logics.Procedures.Reminder;
@@ -844,6 +844,9 @@ namespace Garvivik.Client.Droid.Views
                 }
             }
 
+            /// <summary>
+            /// Property view for a schedule's reminder.
+            /// </summary>
             public class Reminder
                 : PropertyView
             {
@@ -896,6 +899,9 @@ namespace Garvivik.Client.Droid.Views
                 }
             }
             
+            /// <summary>
+            /// Property view for a schedule's routine, the rule that makes it repeat.
+            /// </summary>
             public class Routine
                 : PropertyView
             {
@@ -1032,7 +1038,7 @@ namespace Garvivik.Client.Droid.Views
                     message: Application.Context.GetString(isNew
                         ? Resource.String.discard_schedule_edit_message
                         : Resource.String.change_schedule_edit_message),
-                    okText: Application.Context.GetString(isNew
+                    positiveButtonTitle: Application.Context.GetString(isNew
                         ? Resource.String.discard
                         : Resource.String.change)
                 );

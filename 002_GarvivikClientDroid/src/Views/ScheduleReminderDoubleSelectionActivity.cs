@@ -6,7 +6,6 @@ namespace Garvivik.Client.Droid.Views
     using AndroidX.Fragment.App;
     using AndroidX.ViewPager.Widget;
     using Client.Logics;
-    using Client.Types;
     using Components;
     using Google.Android.Material.Tabs;
     using Helpers;
@@ -72,7 +71,7 @@ namespace Garvivik.Client.Droid.Views
             return true;
         }
 
-        protected override EmptyViewModel CreateViewModel(Infrastructures.IViewStateLifecycle lifecycle)
+        protected override EmptyViewModel CreateViewModel(Droid.Infrastructures.IViewStateLifecycle lifecycle)
         {
             return EmptyViewModel.Instance;
         }

@@ -16,28 +16,22 @@ using AndroidX.Annotations;
 using AndroidX.AppCompat.App;
 using AndroidX.RecyclerView.Widget;
 using Google.Android.Material.Chip;
-using Garvivik.Client.Data.DataModels;
-using Garvivik.Client.Drawers;
 using Garvivik.Client.Droid.Infrastructures;
-using Garvivik.Client.Droid.Models;
-using Garvivik.Client.Droid.Models.Theme.Droid;
 using Garvivik.Client.Droid.Reactive;
 using Garvivik.Client.Droid.ViewModels;
-using Garvivik.Client.Droid.ViewModels.Infrastructures;
 using Garvivik.Client.Droid.Views.Components;
 using Garvivik.Client.Droid.Views.Controls;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
-using Garvivik.Client.Droid.Views.Infrastructures.Dialogs;
 using Garvivik.Client.Infrastructures;
 using Garvivik.Client.Infrastructures.Tracking;
 using Garvivik.Client.Infrastructures.Tracking.View;
 using Garvivik.Client.Logics;
 using Garvivik.Client.Logics.Procedures.Attachment;
-using Garvivik.Client.Logics.Procedures.Task;
 using Garvivik.Shared;
 using Garvivik.Shared.Media;
 using MessagePack;
+using Color = Android.Graphics.Color;
 using Application = Android.App.Application;
 using ColorStateList = Android.Content.Res.ColorStateList;
 
@@ -717,9 +711,10 @@ namespace Garvivik.Client.Droid.Views
             public static DirectDeleteDialog Create(Context context, bool hasSubtask)
                 => Create<DirectDeleteDialog, Result>
                 (
+                    title: null,
                     message: context.GetString(hasSubtask ? 2131755813 : 2131755812),// 本体の削除を確認するメッセージ
-                    okText: context.GetString(hasSubtask ? 2131755810 : 2131755809),// 本体を削除を実行
-                    cancelText: context.GetString(2131755811)// 本体を削除をキャンセル
+                    positiveButtonTitle: context.GetString(hasSubtask ? 2131755810 : 2131755809),// 本体を削除を実行
+                    negativeButtonTitle: context.GetString(2131755811)// 本体を削除をキャンセル
                 );
 
             public new class Result

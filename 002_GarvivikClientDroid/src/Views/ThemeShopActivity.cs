@@ -25,7 +25,6 @@ using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Client.Droid.Reactive;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Components;
-using Garvivik.Client.Droid.Views.Components.Block;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Infrastructures.Tracking;
@@ -91,6 +90,13 @@ namespace Garvivik.Client.Droid.Views
                 caller.StartActivity(new Args().ToIntent(caller.RequireContext()));
                 return true;
             }
+        }
+
+        /// <summary>
+        /// Base type for the tap results carried through ItemSelected.
+        /// </summary>
+        private abstract class IItemSelectResult
+        {
         }
 
         private class AdvertisementSelect : IItemSelectResult

@@ -4,7 +4,7 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using AndroidX.ViewPager.Widget;
-using Garvivik.Client.Droid.BroadcastReceivers.OutsiderTransitToMainTab.TransitionOptions;
+using static Garvivik.Client.Droid.BroadcastReceivers.OutsiderTransitToMainTab.TransitionOptions;
 using Garvivik.Client.Droid.Reactive;
 using Garvivik.Client.Droid.Views.Components;
 using Garvivik.Client.Droid.Views.Controls;
@@ -591,7 +591,7 @@ namespace Garvivik.Client.Droid.Views
                     ItemView.ItemCreationRequested
                         .SubscribeWeakWithLogging(x =>
                         {
-                            var creationParameter = ViewModel.GetCalendarItemCreation(x.date, x.time).ToCreationParameter();
+                            var creationParameter = ViewModel.GetCalendarItemCreation(x.Date, x.Time).ToCreationParameter();
 
                             _itemCreationRequested.OnNext(creationParameter);
                         })

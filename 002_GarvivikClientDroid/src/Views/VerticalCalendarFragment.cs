@@ -14,30 +14,27 @@ using Android.Widget;
 using AndroidX.Fragment.App;
 using Google.Android.Material.BottomSheet;
 using Garvivik.Client.Diagnostics;
-using Garvivik.Client.Droid.BroadcastReceivers.OutsiderTransitToMainTab;
+using static Garvivik.Client.Droid.BroadcastReceivers.OutsiderTransitToMainTab;
 using Garvivik.Client.Droid.Diagnostics;
 using Garvivik.Client.Droid.Logics.Calendar.Adorner;
 using Garvivik.Client.Droid.Reactive;
 using Garvivik.Client.Droid.Serialization;
 using Garvivik.Client.Droid.Serialization.Calendar;
-using Garvivik.Client.Droid.Serialization.News.Contents;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Components;
 using Garvivik.Client.Droid.Views.Controls;
-using Garvivik.Client.Droid.Views.Entertainments;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Logics;
 using Garvivik.Client.Logics.Domains.Calendar;
-using Garvivik.Client.Logics.Domains.News;
-using Garvivik.Client.Logics.Domains.News.Contents;
 using Garvivik.Client.Reactive;
-using Garvivik.Client.Resources;
 using Garvivik.Client.Stamps;
 using Garvivik.Shared;
 using Garvivik.Shared.Media;
 using MessagePack;
 using Nito.AsyncEx;
+using Garvivik.Client.Droid.Infrastructures;
+using Garvivik.Client.Logics.Domains;
 
 namespace Garvivik.Client.Droid.Views
 {
@@ -223,8 +220,7 @@ namespace Garvivik.Client.Droid.Views
                     async Task Execute(ICalendarDrawerViewModel vm)
                     {
                         await vm.DeleteAttachmentFileAsync(
-                            result.SerializedParameters
-                                .Deserialize<ICalendarItemParameters>(),
+                            BundleSerializer.Deserialize<ICalendarItemParameters>(result.SerializedParameters),
                             result.DeleteTargetFile.AttachmentFileId.Value
                         );
                     }
@@ -273,7 +269,7 @@ namespace Garvivik.Client.Droid.Views
 
             Task.Run(() =>
             {
-                this.InitializeDrawerView();
+                this.InitializeDrawerView(this);
             }).Forget();
 
             base.OnViewCreatedCore(args);
@@ -424,7 +420,7 @@ namespace Garvivik.Client.Droid.Views
 
         private void OnLayoutedInEntered()
         {
-            using var _ = ProfilerSession?.Profile("OnLayoutedInEntered");
+            using var _ = ProfilerSession?.Profile("OnLayoutedInEntered", PlatformProfilerCategory.CustomViewLifecycle);
 
             var scrollTarget = ViewModel.GetSavedScrollTarget();
 
@@ -506,7 +502,7 @@ namespace Garvivik.Client.Droid.Views
             }
 
             ICalendarAdornerLayerSurfaceContainer container;
-            using (session?.Profile("CreateAdornerContainer"))
+            using (session?.Profile("CreateAdornerContainer", PlatformProfilerCategory.CustomViewLifecycle))
             {
                 container = CreateAdornerContainer();
             }
@@ -528,7 +524,7 @@ namespace Garvivik.Client.Droid.Views
                     });
             }
 
-            using (session?.Profile("CreateAdornerDecorator"))
+            using (session?.Profile("CreateAdornerDecorator", PlatformProfilerCategory.CustomViewLifecycle))
             {
                 _adornerDecorator = VerticalCalendarAdornerDecorator
                                    .Create(
@@ -542,7 +538,7 @@ namespace Garvivik.Client.Droid.Views
             }
 
             Task createLayersTask;
-            using (session?.Profile("BeginCreateAdornerLayers"))
+            using (session?.Profile("BeginCreateAdornerLayers", PlatformProfilerCategory.CustomViewLifecycle))
             {
                 // ビューの初期化が完了するのを待っているとセットアップに時間がかかるので
                 // ここでレイヤーを作っておく
@@ -709,7 +705,7 @@ namespace Garvivik.Client.Droid.Views
                                .AddTo(SetupViewCleanable);
                 }).Forget();
 
-            using (session?.Profile("InitializeHeader"))
+            using (session?.Profile("InitializeHeader", PlatformProfilerCategory.CustomViewLifecycle))
             {
                 var firstWeek = viewModel.FirstWeek;
 
@@ -740,7 +736,7 @@ namespace Garvivik.Client.Droid.Views
 
                 if (View == null) return;
 
-                using (layoutedSession?.Profile("RestoreScroll"))
+                using (layoutedSession?.Profile("RestoreScroll", PlatformProfilerCategory.CustomViewLifecycle))
                 {
                     // The saved scroll target is applied only after layout because the scroll view
                     // cannot scroll to offsets beyond its measured content.
@@ -748,7 +744,7 @@ namespace Garvivik.Client.Droid.Views
                     ViewModel.NotifySavedScrollTargetApplied();
                 }
 
-                using (layoutedSession?.Profile("DetermineShouldBackToTodayVisible"))
+                using (layoutedSession?.Profile("DetermineShouldBackToTodayVisible", PlatformProfilerCategory.CustomViewLifecycle))
                 {
                     if (_sizeProvider != null)
                     {
@@ -765,7 +761,7 @@ namespace Garvivik.Client.Droid.Views
                         {
                             if (!this.IsAttached("Fragment の SetupView [PrepareListenersAndAdorner] 実行中にデタッチが検知されました。")) return;
 
-                            using (layoutedSession?.Profile("CreateCacheContainer"))
+                            using (layoutedSession?.Profile("CreateCacheContainer", PlatformProfilerCategory.CustomViewLifecycle))
                             {
                                 if (_sizeProvider != null)
                                 {
@@ -782,7 +778,7 @@ namespace Garvivik.Client.Droid.Views
                                 }
                             }
 
-                            using (layoutedSession?.Profile("WaitForCreateAdornerLayers"))
+                            using (layoutedSession?.Profile("WaitForCreateAdornerLayers", PlatformProfilerCategory.CustomViewLifecycle))
                             {
                                 // The adorner can be initialized only after its layers exist.
                                 await createLayersTask.ConfigureAwait(false);
@@ -790,7 +786,7 @@ namespace Garvivik.Client.Droid.Views
                                 if (!this.IsAttached("Fragment の SetupView [WaitForCreateAdornerLayers] 実行中にデタッチが検知されました。")) return;
                             }
 
-                            using (layoutedSession?.Profile("InitializeAdorner"))
+                            using (layoutedSession?.Profile("InitializeAdorner", PlatformProfilerCategory.CustomViewLifecycle))
                             {
                                 await _adornerDecorator.InitializeAsync().ConfigureAwait(false);
                             }
@@ -824,7 +820,7 @@ namespace Garvivik.Client.Droid.Views
                     }
                     else if (parameters.EditParameters != null)
                     {
-                        this.StartActivityForResultIfAttached<ScheduleEditActivity>(ScheduleEditActivity.Args.Create(parameters.EditParameters));
+                        this.StartActivityForResultIfAttached<ScheduleEditActivity>(ScheduleEditActivity.Args.Create(parameters.EditParameters), 0);
                     }
                 });
         }

@@ -7,11 +7,8 @@ using Garvivik.Client.Droid.Logics.Calendar.Adorner;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Logics.Domains.Calendar;
 using Garvivik.Client.Reactive;
-using Garvivik.Client.UseCases;
 using Garvivik.Shared;
-using Garvivik.Shared.Infrastructures;
 using Garvivik.Shared.Linq;
-using Garvivik.Shared.UseCases;
 using MessagePack;
 using MessagePack.Resolvers;
 using Nito.AsyncEx;
@@ -24,6 +21,7 @@ using System.Reactive.Concurrency;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
+using Garvivik.Client.Droid.Views.Calendar;
 using Uri = Android.Net.Uri;
 
 namespace Garvivik.Client.Droid.Views

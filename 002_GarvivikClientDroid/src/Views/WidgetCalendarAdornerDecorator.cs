@@ -13,22 +13,16 @@ using Garvivik;
 using Garvivik.Client.Data;
 using Garvivik.Client.Droid.Graphics;
 using Garvivik.Client.Droid.Logics.Calendar.Adorner;
-using Garvivik.Client.Droid.Logics.Theming;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Logics;
-using Garvivik.Client.Logics.Ad;
-using Garvivik.Client.Logics.Calendar;
-using Garvivik.Client.Logics.Calendar.Adorner;
-using Garvivik.Client.Logics.Calendar.Decorator;
 using Garvivik.Client.Logics.Domains.Calendar;
-using Garvivik.Client.Servicing;
-using Garvivik.Client.Services;
 using Garvivik.Client.Stamps;
 using Garvivik.Shared;
 using Garvivik.Shared.Collections.Generic;
 using Garvivik.Shared.Logics;
 using Garvivik.Shared.Media;
+using Garvivik.Client.Droid.Views.Calendar.Adorner;
 
 namespace Garvivik.Client.Droid.Views
 {

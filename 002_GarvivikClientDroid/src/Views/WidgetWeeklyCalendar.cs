@@ -3,9 +3,8 @@ using Android.Content;
 using Android.OS;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Helpers;
-using Garvivik.Client.Infrastructures.Extensions;
 using Garvivik.Shared;
-using LBApplication = GarvivikApplication;
+using LBApplication = Garvivik.Client.GarvivikApplication;
 
 namespace Garvivik.Client.Droid.Views
 {

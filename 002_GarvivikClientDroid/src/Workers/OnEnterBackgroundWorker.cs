@@ -13,6 +13,10 @@ using Application = Android.App.Application;
 
 namespace Garvivik.Client.Droid.Workers
 {
+    /// <summary>
+    /// アプリバックグラウンド遷移ワーカー。
+    /// Marked as used because WorkManager creates it by reflection, not by direct code.
+    /// </summary>
     [JetBrains.Annotations.UsedImplicitly]
     public class OnEnterBackgroundWorker : Worker
     {
@@ -66,7 +70,7 @@ namespace Garvivik.Client.Droid.Workers
             // The token is renewed before and after the sync so the state update below runs with
             // valid credentials.
             var outboundResult = await new OutboundSynchronizer()
-                .RunAsync(OutboundSyncType.LatestOnly, cancellationToken: cancellationToken);
+                .RunAsync(OutboundSyncType.OnDeactivate, cancellationToken: cancellationToken);
             (await GarvivikApplication.Current.CreateUserClientEdit().RenewIfNeeded(cancellationToken))
                 .ThrowIfNotSucceeded();
             cancellationToken.ThrowIfCancellationRequested();

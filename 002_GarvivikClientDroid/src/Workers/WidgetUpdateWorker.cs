@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics.CodeAnalysis;
 using System.Reactive.Disposables;
 using System.Runtime.CompilerServices;
 using System.Threading;
@@ -171,7 +170,7 @@ namespace Garvivik.Client.Droid.Workers
             // Restores the periodic schedule if it was lost, for example after all work under its
             // tag was cancelled.
             EnsureStartPeriodicWork(context);
-            var data = new Data.Builder();
+            var data = new AndroidX.Work.Data.Builder();
             data.PutBoolean(_skipOutboundKey, parameters.SkipOutbound);
             // One-time requests never reschedule the daily job; only the periodic and daily runs
             // do.
@@ -192,7 +191,7 @@ namespace Garvivik.Client.Droid.Workers
             // Unlike OneTimeRequest, a null manager is not checked here before the widget lookup.
             if (!GarvivikWidgetBase.HasEnabledWidget(appWidgetManager, context))
                 return;
-            var data = new Data.Builder();
+            var data = new AndroidX.Work.Data.Builder();
             data.PutBoolean(_skipOutboundKey, parameters.SkipOutbound);
             data.PutBoolean(_ignoreDailyWorkerKey, value: true);
             data.PutInt(_targetWidgetIdKey, parameters.TargetWidgetId);
@@ -317,7 +316,7 @@ namespace Garvivik.Client.Droid.Workers
                 if (!input.GetBoolean(_skipOutboundKey, false))
                 {
                     var outboundResult = await new OutboundSynchronizer()
-                        .RunAsync(OutboundSyncType.Widget, cancellationToken: cancellationToken);
+                        .RunAsync(OutboundSyncType.PeriodicBackground, cancellationToken: cancellationToken);
                     if (cancellationToken.IsCancellationRequested)
                         return;
                     await outboundResult.UpdateStatesAsync();

@@ -8,7 +8,6 @@ using JetBrains.Annotations;
 using Garvivik.Client.Droid.Logics.Calendar.Adorner;
 using Garvivik.Client.Droid.Serialization;
 using Garvivik.Client.Droid.Views.Helpers;
-using Garvivik.Client.Logics.Calendar.Renderer;
 using Garvivik.Client.Logics.Domains.Calendar;
 using Garvivik.Client.Stamps;
 using Garvivik.Shared;
@@ -98,6 +97,16 @@ namespace Garvivik.Client.Droid.Views.Controls
         {
             _dropOffsetY = Resources.GetDimensionPixelSize(Resource.Dimension.adjustable_stamp_drop_offset_y);
             _stampSize = Resources.GetDimensionPixelSize(Resource.Dimension.stamp_size);
+        }
+
+        /// <summary>
+        /// Payload put on the drag intent under IdKey; the drop target tells a moved stamp from a
+        /// new one by its type. The union keys are part of the serialized form.
+        /// </summary>
+        [Union(0, typeof(DraggingStampMovement))]
+        [Union(1, typeof(DraggingStampCreation))]
+        public interface IDraggingStamp
+        {
         }
 
         /// <summary>

@@ -3,9 +3,7 @@ using Android.Graphics;
 using AndroidX.Core.Graphics;
 using Garvivik.Client.Logics.Domains.Calendar;
 using Garvivik.Client.Stamps;
-using Garvivik.Client.Droid.DataModels;
 using Mio;
-using Mio.Droid;
 
 namespace Garvivik.Client.Droid.Views.Helpers
 {

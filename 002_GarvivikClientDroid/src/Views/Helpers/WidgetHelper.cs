@@ -9,13 +9,8 @@ using Android.Util;
 using Android.Widget;
 using Garvivik.Client.Droid.BroadcastReceivers;
 using Garvivik.Client.Droid.ViewModels;
-using Garvivik.Client.Logic.Services.GeneralProcessing;
-using Garvivik.Client.Logics.Services.Authentications;
-using Garvivik.Client.Logics.Services.FlowControl;
 using Type = System.Type;
 using Android.Views;
-using Garvivik.Client.Logics.Foundations.Transit;
-using Garvivik.Client.Models;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Shared;
 using R = Garvivik.Client.Droid.Resource;
@@ -211,15 +206,13 @@ namespace Garvivik.Client.Droid.Views.Helpers
         /// </summary>
         public static PendingIntent GetPendingIntentCreateForm(Context context, int widgetId, CalendarItemCreationViewModel.CreationType creationType)
         {
-            // The creation form opens in stamp mode only when the user's default schedule type is
-            // Stamp.
-            var isEnabledDefaultStump = GarvivikApplication.Current.UserContext.UserPreference.DefaultScheduleType.Value == DefaultScheduleType.Stamp;
-
-            var creation = new Logics.Domains.CalendarItemCreation(
-                creationType: Logics.Domains.CalendarItemCreation.CreationType.NewEntity
-                , isDefaultStamp: isEnabledDefaultStump
-                , term: Logics.Domains.Calendar.EditorScheduleTerm.FromNextHour()
-                , stampAvailability: Logics.Domains.CalendarItemCreation.StampAvailability.AllowedByDataEntity
+            // A new item from the next hour, all-day when the user's default schedule type is
+            // AllDay; stamps may be picked.
+            var creation = new Garvivik.Client.Logics.Domains.CalendarItemCreation(
+                type: Garvivik.Client.Logics.Domains.CalendarItemCreation.CreationType.Default
+                , isAllday: GarvivikApplication.Current.UserContext.UserPreference.DefaultScheduleType.Value == DefaultScheduleType.AllDay
+                , term: Garvivik.Client.Logics.Domains.Calendar.EditorScheduleTerm.FromNextHour()
+                , isStampAvailable: Garvivik.Client.Logics.Domains.CalendarItemCreation.StampAvailability.Available
             );
 
             var args = new CalendarItemCreationViewModel.CreationArgs.Create(creationType, creation);

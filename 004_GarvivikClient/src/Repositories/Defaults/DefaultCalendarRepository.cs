@@ -1,10 +1,7 @@
 using Garvivik.Client.Data;
-using Garvivik.Client.Repositories.Internal;
-using Garvivik.Client.UtilSources;
 using Garvivik.Shared;
 using System.Collections.Generic;
 using System.Linq;
-using static Garvivik.Client.Repositories.Internal.IDbRepositoryModels;
 
 namespace Garvivik.Client.Repositories.Defaults
 {
@@ -23,7 +20,7 @@ namespace Garvivik.Client.Repositories.Defaults
         /// returns.
         /// </summary>
         public IReadOnlyList<CalendarLabelDataBundle> GetCalendarLabelDefinitions(ClientCalendarSetId calendarSetId)
-            => GetCalendarLabelDefinitions(EnumerateCalendarData(OrderMode: OrderMode.Ascending, TrackChanges: true), calendarSetId);
+            => GetCalendarLabelDefinitions(EnumerateCalendarData(orderMode: OrderMode.Ascending), calendarSetId);
 
         /// <summary>
         /// Produces one bundle per label, ordered by calendar and then by label. The item data is
@@ -32,10 +29,10 @@ namespace Garvivik.Client.Repositories.Defaults
         /// </summary>
         public IReadOnlyList<CalendarLabelDataBundle> GetCalendarLabelDefinitions(IEnumerable<CalendarData> calendars, ClientCalendarSetId calendarSetId)
             => calendars
-                .SelectMany(x => EnumerateCalendarLabelDefinitionDataByCalendarId(x.CalendarId, OrderMode: OrderMode.Ascending))
+                .SelectMany(x => EnumerateCalendarLabelDefinitionDataByCalendarId(x.CalendarId, orderMode: OrderMode.Ascending))
                 .Select(x => new CalendarLabelDataBundle(x,
-                    GetCalendarSetItemDataByCalendarSetIdAndItemTypeAndItemIdOrNull(calendarSetId, CalendarSetItemType.Label, new CalendarSetItemId(x.CalendarLabelDefinitionId)),
-                    GetCalendarSetItemPositionDataByCalendarSetIdAndItemTypeAndItemId(calendarSetId, CalendarSetItemType.Label, new CalendarSetItemId(x.CalendarLabelDefinitionId))))
+                    GetCalendarSetItemDataByCalendarSetIdAndItemTypeAndItemIdOrNull(calendarSetId, CalendarSetItemType.CalendarLabel, new CalendarSetItemId(x.CalendarLabelDefinitionId)),
+                    GetCalendarSetItemPositionDataByCalendarSetIdAndItemTypeAndItemId(calendarSetId, CalendarSetItemType.CalendarLabel, new CalendarSetItemId(x.CalendarLabelDefinitionId))))
                 .ToArray();
 
         /// <summary>
@@ -43,8 +40,8 @@ namespace Garvivik.Client.Repositories.Defaults
         /// it; ItemData is then null.
         /// </summary>
         public IReadOnlyList<(ExternalCalendarData Data, CalendarSetItemData ItemData)> GetExternalCalendars(ClientCalendarSetId calendarSetId, ExternalCalendarType externalCalendarType)
-            => EnumerateExternalCalendarDataByCalendarType(externalCalendarType, OrderMode: OrderMode.Ascending)
-                .Select(x => (x, GetCalendarSetItemDataByCalendarSetIdAndItemTypeAndItemIdOrNull(calendarSetId, CalendarSetItemType.External, new CalendarSetItemId(x.ExternalCalendarId))))
+            => EnumerateExternalCalendarDataByCalendarType(externalCalendarType, orderMode: OrderMode.Ascending)
+                .Select(x => (x, GetCalendarSetItemDataByCalendarSetIdAndItemTypeAndItemIdOrNull(calendarSetId, CalendarSetItemType.ExternalCalendar, new CalendarSetItemId(x.ExternalCalendarId))))
                 .ToArray();
 
         /// <summary>
@@ -52,7 +49,7 @@ namespace Garvivik.Client.Repositories.Defaults
         /// null ItemData.
         /// </summary>
         public IReadOnlyList<(ProjectData Data, CalendarSetItemData ItemData)> GetProjects(ClientCalendarSetId calendarSetId)
-            => EnumerateProjectData(OrderMode: OrderMode.Ascending, TrackChanges: true)
+            => EnumerateProjectData(orderMode: OrderMode.Ascending)
                 .Select(x => (x, GetCalendarSetItemDataByCalendarSetIdAndItemTypeAndItemIdOrNull(calendarSetId, CalendarSetItemType.Project, new CalendarSetItemId(x.ProjectId))))
                 .ToArray();
 
@@ -70,7 +67,7 @@ namespace Garvivik.Client.Repositories.Defaults
             return EnumerateCalendarSetItemPositionData(
                     x => x.CalendarSetId == rawId
                     && x.ItemType == (int)itemType,
-                    OrderMode: OrderMode.Ascending)
+                    orderMode: OrderMode.Ascending)
                 .ToArray();
         }
 
@@ -84,19 +81,19 @@ namespace Garvivik.Client.Repositories.Defaults
             return EnumerateCalendarSetItemData(
                     x => x.CalendarSetId == rawCalendarSetId
                     && x.ItemType == (int)CalendarSetItemType.ReadOnlyCalendar,
-                    OrderMode: OrderMode.Ascending)
+                    orderMode: OrderMode.Ascending)
                 .ToArray();
         }
 
-        public IReadOnlyList<CalendarData> GetCalendars() => EnumerateCalendarData(OrderMode: OrderMode.Ascending, TrackChanges: true).ToArray();
+        public IReadOnlyList<CalendarData> GetCalendars() => EnumerateCalendarData(orderMode: OrderMode.Ascending).ToArray();
 
-        public ProjectLabelDataBundle GetProjectLabels() => new ProjectLabelDataBundle(EnumerateProjectGlobalLabelDefinitionData(OrderMode: OrderMode.Ascending, TrackChanges: true).ToArray());
+        public ProjectLabelDataBundle GetProjectLabels() => new ProjectLabelDataBundle(EnumerateProjectGlobalLabelDefinitionData(orderMode: OrderMode.Ascending).ToArray());
 
         /// <summary>
         /// Newest first by LastUsedAt, so the most recently used stamp comes first.
         /// </summary>
         public IReadOnlyList<UserStampHistoryData> GetStampHistories()
-            => EnumerateUserStampHistoryData(OrderBy: x => x.LastUsedAt, OrderMode: OrderMode.Descending, TrackChanges: true).ToArray();
+            => EnumerateUserStampHistoryData(orderBy: x => x.LastUsedAt, OrderMode: OrderMode.Descending).ToArray();
 
         public UserStampHistoryData? GetStampHistoryDataOrNull(StampId stampId) => GetUserStampHistoryDataByStampIdOrNull(stampId);
 
@@ -109,7 +106,7 @@ namespace Garvivik.Client.Repositories.Defaults
         public IReadOnlyList<ClientScheduleTemplateId> GetScheduleTemplateIdsByLabelDefinitionId(ClientCalendarLabelDefinitionId id)
         {
             var rawId = ClientCalendarLabelDefinitionId.UnsafeGetValue(id);
-            return EnumerateScheduleTemplateLabelData(x => x.CalendarLabelDefinitionId == rawId && x.IsActive, OrderMode: OrderMode.Ascending)
+            return EnumerateScheduleTemplateLabelData(x => x.CalendarLabelDefinitionId == rawId && x.IsActive, orderMode: OrderMode.Ascending)
                 .Select(x => x.ScheduleTemplateId)
                 .ToArray();
         }
@@ -121,7 +118,7 @@ namespace Garvivik.Client.Repositories.Defaults
         public IReadOnlyList<ClientScheduleTemplateLabelId> GetScheduleTemplateLabelIds(ClientScheduleTemplateId id)
         {
             var rawId = ClientScheduleTemplateId.UnsafeGetValue(id);
-            return EnumerateScheduleTemplateLabelData(x => x.ScheduleTemplateId == rawId, OrderMode: OrderMode.Ascending)
+            return EnumerateScheduleTemplateLabelData(x => x.ScheduleTemplateId == rawId, orderMode: OrderMode.Ascending)
                 .Select(x => x.ScheduleTemplateLabelId)
                 .ToArray();
         }
@@ -132,7 +129,7 @@ namespace Garvivik.Client.Repositories.Defaults
         public IReadOnlyList<ClientScheduleTemplateReminderId> GetScheduleTemplateReminderIds(ClientScheduleTemplateId id)
         {
             var rawId = ClientScheduleTemplateId.UnsafeGetValue(id);
-            return EnumerateScheduleTemplateReminderData(x => x.ScheduleTemplateId == rawId, OrderMode: OrderMode.Ascending)
+            return EnumerateScheduleTemplateReminderData(x => x.ScheduleTemplateId == rawId, orderMode: OrderMode.Ascending)
                 .Select(x => x.ScheduleTemplateReminderId)
                 .ToArray();
         }

@@ -1,6 +1,4 @@
 using Garvivik.Client.Diagnostics;
-using Garvivik.Client.Repositories.Imports;
-using Garvivik.Client.Repositories.Migrations;
 using Garvivik.Shared;
 using Garvivik.Shared.Linq;
 using System;
@@ -9,8 +7,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using Realms;
 using JetBrains.Annotations;
-using Garvivik.Shared.Batches;
-using IClock = Garvivik.Client.Clocks.IClock;
+using IClock = Garvivik.Client.IClock;
 
 namespace Garvivik.Client.Repositories.Defaults
 {
@@ -53,7 +50,7 @@ namespace Garvivik.Client.Repositories.Defaults
                     ClientDeletedAt = data.ClientDeletedAt != null
                         ? RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientDeletedAt.Value)
                         : null as DateTimeOffset?,
-                    SynchronizationState = SynchronizationStateRealmObjectV1.Created
+                    SynchronizationState = (int)SynchronizationState.NotAdded
                 };
                 // Realm.Add needs an open write transaction, which the caller must supply.
                 Realm.Add(o);
@@ -107,7 +104,7 @@ namespace Garvivik.Client.Repositories.Defaults
                     throw new InvalidOperationException("Unique constraint violation: UserId, StampSetId");
                 // The Updated state is set last, so it is reached only when no exception was
                 // thrown above.
-                o.SynchronizationState = SynchronizationStateRealmObjectV1.Updated;
+                o.SynchronizationState = (int)SynchronizationState.Modified;
             }
         }
 
@@ -321,7 +318,7 @@ namespace Garvivik.Client.Repositories.Defaults
                     ClientDeletedAt = data.ClientDeletedAt != null
                         ? RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientDeletedAt.Value)
                         : null as DateTimeOffset?,
-                    SynchronizationState = SynchronizationStateRealmObjectV1.Created
+                    SynchronizationState = (int)SynchronizationState.NotAdded
                 };
                 Realm.Add(o);
 
@@ -373,7 +370,7 @@ namespace Garvivik.Client.Repositories.Defaults
                         "Unique constraint violation: UserId, TaskFamilyType, TaskFamilyId");
                 // Marking the row Updated queues it for the next server sync; it is reached only
                 // when the check above passed.
-                o.SynchronizationState = SynchronizationStateRealmObjectV1.Updated;
+                o.SynchronizationState = (int)SynchronizationState.Modified;
             }
         }
 

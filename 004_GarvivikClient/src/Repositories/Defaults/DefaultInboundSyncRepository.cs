@@ -1,6 +1,5 @@
 namespace Garvivik.Client.Repositories.Defaults {
     using System.Linq.Expressions;
-    using Garvivik.Mio.Reactive;
     using Garvivik.Shared;
     using Realms;
 
@@ -18,7 +17,7 @@ namespace Garvivik.Client.Repositories.Defaults {
         }
 
         /// <inheritdoc />
-        TRealmObject? IInboundSyncRepository.FindRealmObjectOrNull<TRealmObject>(long primaryId) {
+        TRealmObject IInboundSyncRepository.FindRealmObjectOrNull<TRealmObject>(long primaryId) {
             // The explicit interface member forwards to the base lookup, so callers reach it only
             // through IInboundSyncRepository. It returns null when no record of that type has the
             // given primary key.

@@ -1,9 +1,6 @@
 using Garvivik.Client.Diagnostics;
-using Garvivik.Client.Logics.Helpers;
-using Garvivik.Client.Models.Referenced.Calendar;
 using Garvivik.Client.Reactive;
 using Garvivik.Client.Reactive.Linq;
-using Garvivik.Client.Repositories.KVS.Calendar;
 using Garvivik.Shared;
 using Garvivik.Shared.Collections.Generic;
 using Garvivik.Shared.Linq;
@@ -255,7 +252,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
 
         /// <summary>
-        /// Calendar and week ranges are throttled, reminder ranges are moved to the task pool, and
+        /// Calendar ranges are throttled, reminder ranges are moved to the task pool, and
         /// others pass through unchanged.
         /// </summary>
         internal static IObservable<CalendarRange?> MakeFilteredRange(CalendarRangeType type, IObservable<CalendarRange?> source)
@@ -263,7 +260,6 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             switch (type)
             {
                 case CalendarRangeType.Calendar:
-                case CalendarRangeType.Week:
                     return new CalendarRangeThrottleObservable(source, _daysUpdateDueTime, _daysUpdateWeekDiff, Scheduler.Default);
 
                 case CalendarRangeType.Reminder:

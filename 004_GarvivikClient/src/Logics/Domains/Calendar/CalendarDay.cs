@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
-using Garvivik.Client.Logics.Data.RoutineItems;
 using Garvivik.Client.Logics.Procedures.ToDo;
 using Garvivik.Shared;
 using Garvivik.Shared.Linq;
@@ -406,12 +405,12 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             // judged against a single instant.
             var tasksVisibility = GarvivikApplication.Current.UserContext.UserPreference.TasksVisibility.Value;
             var now = GarvivikApplication.Current.Clock.Now().ClientDateTime;
-            // An available task passes only if the preference has the OnlyAvailable flag, an
-            // unavailable one only with OnlyUnavailable; tasks of finished projects are always
+            // An available task passes only if the preference has the Incomplete flag, an
+            // unavailable one only with Finished; tasks of finished projects are always
             // left out. Timed tasks sort before all-day ones (false before true), then by start.
             AllTasks = _allTasksById.Values.Concat<ITermedTask>(_routineItemsByKey.Values.OfType<ITermedTask>()).Concat(_externalItemsByKey.Values.OfType<ITermedTask>())
                 .Where(x => !x.HasProjectFinished)
-                .Where(x => tasksVisibility.HasFlag(TaskHelper.IsAvailable(x, now) ? TasksVisibility.OnlyAvailable : TasksVisibility.OnlyUnavailable))
+                .Where(x => tasksVisibility.HasFlag(TaskHelper.IsAvailable(x, now) ? TasksVisibility.Incomplete : TasksVisibility.Finished))
                 .OrderBy(x => x.IsAllday)
                 .ThenBy(x => x.Term.StartsAt)
                 .ToArray();

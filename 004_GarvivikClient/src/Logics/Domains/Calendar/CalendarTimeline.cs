@@ -6,7 +6,6 @@ using System.Reactive.Subjects;
 using Garvivik.Client.Data;
 using Garvivik.Shared;
 using Garvivik.Shared.Collections.Generic;
-using Garvivik.Shared.Extensions.System;
 using Garvivik.Shared.Linq;
 using Garvivik.Shared.Media;
 using ScheduleItem = System.ValueTuple<Garvivik.Client.Logics.Domains.Calendar.ScheduleTermBase, object, string>;
@@ -280,7 +279,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             public TimelineItem(UserDate date, ITermedTask data) : this(date, data.Term)
             {
                 Source = data;
-                Type = data.HasFinished ? CalendarTimelineItemType.Memory : CalendarTimelineItemType.Task;
+                Type = data.HasFinished ? CalendarTimelineItemType.FinishedTask : CalendarTimelineItemType.IncompletedTask;
                 Color = data.Color;
                 Text = data.Title;
             }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Garvivik.Client.Diagnostics;
-using Garvivik.Client.Linq;
 using Garvivik.Client.Repositories;
 using Garvivik.Shared;
 using Garvivik.Shared.Linq;
@@ -67,7 +66,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 var tasks = TaskBase.GetMany(fromDate, toDate, localProjectIds, Pool, true, profilerSession);
                 var routineResult = Routine.GetItems(fromDate, toDate, localProjectIds, Pool, profilerSession);
 
-                return new IEnumerable<ICalendarItem>[] {tasks.OfType<ICalendarItem>(), routineResult.RoutineItems, routineResult.Stamps}.Concat().ToArray();
+                return EnumerableEx.Concat(new IEnumerable<ICalendarItem>[] {tasks.OfType<ICalendarItem>(), routineResult.RoutineItems, routineResult.Stamps}).ToArray();
             }
         }
 
@@ -95,13 +94,13 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             using (var repo = DbRepositories.CalendarWithTransaction())
             {
                 var sourceId = new AnyOfObjectId<ClientCalendarLabelDefinitionId, ClientExternalCalendarId, ClientProjectId, ReadOnlyCalendarId>(source.Id);
-                CalendarSetItemData item = repo.GetCalendarSetItem(calendarSetId, CalendarSetItemType.LocalProject, sourceId);
+                CalendarSetItemData item = repo.GetCalendarSetItem(calendarSetId, CalendarSetItemType.Project, sourceId);
                 if (item == null)
                 {
                     repo.Insert(new CalendarSetItemData
                     {
                         CalendarSetId = calendarSetId,
-                        ItemType = CalendarSetItemType.LocalProject,
+                        ItemType = CalendarSetItemType.Project,
                         ItemId = sourceId,
                         IsVisible = settings.IsVisible,
                         Color = settings.Color,

@@ -6,7 +6,6 @@ using JetBrains.Annotations;
 using Garvivik.Client.Logics.Domains.ToDo;
 using Garvivik.Client.Logics.Procedures.Attachment;
 using Garvivik.Client.Repositories;
-using Garvivik.Client.Repositories.Databases;
 using Garvivik.Shared;
 using Garvivik.Shared.Linq;
 using Garvivik.Shared.Logics;
@@ -263,7 +262,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 var statusData = updater.Repository.GetRoutineTaskStatusOrNull(RoutineId, RepeatOrder);
                 if (statusData != null)
                 {
-                    statusData.Status = hasFinished ? TaskStatus.Finished : TaskStatus.Pending;
+                    statusData.Status = hasFinished ? TaskStatus.Finished : TaskStatus.Incompleted;
                     statusData.IsActive = true;
                     statusData.StatusChangedAt = updater.Now;
                     statusData.ClientUpdatedAt = updater.Now;
@@ -311,14 +310,14 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 // アノマリを作成する
                 anomalyRoutineId = RoutineTask.CreateAnomaly(RepeatOrder, updater);
 
-                var set = updater.Repository.GetPreferenceOrNull(RoutineFamilyType.AnomalyRoutine,
+                var set = updater.Repository.GetPreferenceOrNull(RoutineFamilyType.Anomaly,
                     new AnyOfObjectId<ClientRoutineId, ClientAnomalyRoutineId>(anomalyRoutineId));
                 if (set == null)
                 {
                     set = new UserRoutineFamilyPreferenceData
                     {
                         UserId = GarvivikApplication.Current.UserContext.UserId,
-                        RoutineFamilyType = RoutineFamilyType.AnomalyRoutine,
+                        RoutineFamilyType = RoutineFamilyType.Anomaly,
                         RoutineFamilyId = new AnyOfObjectId<ClientRoutineId, ClientAnomalyRoutineId>(anomalyRoutineId),
                         Color = null,
                         IsStarred = isStarred,
@@ -375,7 +374,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 // アノマリに新しい添付ファイルセットを紐づける
                 var anomalyTaskData = updater.Repository.GetAnomalyTaskOrNull(anomalyRoutineId);
                 anomalyTaskData.AttachmentFileSetId = attachmentFileSetId;
-                anomalyTaskData.Attributes = AnomalyTaskAttributes.AttachmentFileSetId;
+                anomalyTaskData.Attributes = AnomalyTaskAttributes.OverrideAttachmentFile;
 
                 updater.Repository.Update(anomalyTaskData);
                 updater.Repository.CompleteTransaction();
@@ -417,7 +416,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 // アノマリに紐づけられた添付ファイルセットを変更する
                 var anomalyTaskData = updater.Repository.GetAnomalyTaskOrNull(anomalyRoutineId);
                 anomalyTaskData.AttachmentFileSetId = attachmentFileSetId;
-                anomalyTaskData.Attributes = AnomalyTaskAttributes.AttachmentFileSetId;
+                anomalyTaskData.Attributes = AnomalyTaskAttributes.OverrideAttachmentFile;
 
                 updater.Repository.Update(anomalyTaskData);
                 updater.Repository.CompleteTransaction();
@@ -446,12 +445,12 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     break;
                 case RoutineApplicableScope.Only:
                     {
-                        // Scope Only keeps the occurrence as an anomaly flagged Disable instead of
-                        // removing it, so the repeat still skips it. The update loops skip Disable
+                        // Scope Only keeps the occurrence as an anomaly flagged Cancelled instead of
+                        // removing it, so the repeat still skips it. The update loops skip Cancelled
                         // anomalies.
                         var anomalyRoutineId = Routine.CreateAnomaly(repeatOrder, updater);
                         var anomalyRoutineData = updater.Repository.GetAnomalyRoutine(anomalyRoutineId);
-                        anomalyRoutineData.Attributes |= AnomalyRoutineAttributes.Disable;
+                        anomalyRoutineData.Attributes |= AnomalyRoutineAttributes.Cancelled;
                         updater.Repository.Update(anomalyRoutineData);
                         GarvivikApplication.Current.CalendarItemFocus.FromTaskDeletion(anomalyRoutineData.StartDate);
                         break;
@@ -660,18 +659,18 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             // Each value carries a changed flag, so cascading and updating touch only fields this
             // edit changed.
             var sharedRoutineParameters = new RoutineTaskUpdateParameters(
-                Title: new SelectiveUpdateValue<string>(edited.Title, edited.Title != Title),
-                IsStarred: new SelectiveUpdateValue<bool>(edited.IsStarred, edited.IsStarred != IsStarred),
-                ProjectId: new SelectiveUpdateValue<ClientProjectId>(edited.ProjectId, edited.ProjectId != Project.Id),
-                LabelIds: new SelectiveUpdateValue<IReadOnlyCollection<ClientProjectGlobalLabelDefinitionId>>(
+                title: new SelectiveUpdateValue<string>(edited.Title, edited.Title != Title),
+                isStarred: new SelectiveUpdateValue<bool>(edited.IsStarred, edited.IsStarred != IsStarred),
+                projectId: new SelectiveUpdateValue<ClientProjectId>(edited.ProjectId, edited.ProjectId != Project.Id),
+                labelIds: new SelectiveUpdateValue<IReadOnlyCollection<ClientProjectGlobalLabelDefinitionId>>(
                     edited.LabelIds, hasChangedLabels),
-                Location: new SelectiveUpdateValue<string>(edited.Location, edited.Location != Location),
-                Comment: new SelectiveUpdateValue<string>(edited.Comment, edited.Comment != Comment),
-                StartReminders: new SelectiveUpdateValue<IReadOnlyCollection<MarginMinutes>>(edited.StartReminders,
+                location: new SelectiveUpdateValue<string>(edited.Location, edited.Location != Location),
+                comment: new SelectiveUpdateValue<string>(edited.Comment, edited.Comment != Comment),
+                startReminders: new SelectiveUpdateValue<IReadOnlyCollection<MarginMinutes>>(edited.StartReminders,
                     hasChangedReminders),
-                EndReminders: new SelectiveUpdateValue<IReadOnlyCollection<MarginMinutes>>(edited.EndReminders,
+                endReminders: new SelectiveUpdateValue<IReadOnlyCollection<MarginMinutes>>(edited.EndReminders,
                     hasChangedReminders),
-                AttachmentFileSetId: new SelectiveUpdateValue<ClientAttachmentFileSetId?>(attachmentFileSetId,
+                attachmentFileSetId: new SelectiveUpdateValue<ClientAttachmentFileSetId?>(attachmentFileSetId,
                     hasChangedAttachmentFiles));
 
             foreach (var routineItems in allInstances)
@@ -679,7 +678,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 var anomalyRoutineId = routineItems.Routine.AnomalyRoutineId;
 
                 // この場合は適用対象外です
-                if (routineItems.Routine.Attributes.HasFlag(AnomalyRoutineAttributes.Disable))
+                if (routineItems.Routine.Attributes.HasFlag(AnomalyRoutineAttributes.Cancelled))
                     continue;
 
                 // Anomalies starting on or after the apply date take the shared edit. Earlier ones
@@ -695,7 +694,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     {
                         // 削除指示つきなら、添付ファイルセットを空にする
                         if (hasChangedAttachmentFiles && cascadedTask != null &&
-                            cascadedTask.Attributes.HasFlag(AnomalyTaskAttributes.AttachmentFileSetId))
+                            cascadedTask.Attributes.HasFlag(AnomalyTaskAttributes.OverrideAttachmentFile))
                         {
                             // Takes this anomaly out of the group of anomalies referring to its
                             // old set before the link is cleared. The group then lists only
@@ -703,7 +702,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                             if (cascadedTask.AttachmentFileSetId.HasValue)
                                 attachmentFileGroups[cascadedTask.AttachmentFileSetId.Value].Remove(anomalyRoutineId);
                             cascadedTask.AttachmentFileSetId = null;
-                            cascadedTask.Attributes &= ~AnomalyTaskAttributes.AttachmentFileSetId;
+                            cascadedTask.Attributes &= ~AnomalyTaskAttributes.OverrideAttachmentFile;
                             cascadedTask.ClientUpdatedAt = updater.Now;
                             updater.Repository.Update(cascadedTask);
                         }
@@ -811,7 +810,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                             RoutineId = RoutineId,
                             RepeatOrder = RepeatOrder,
                             IsActive = true,
-                            Status = TaskStatus.Pending,
+                            Status = TaskStatus.Incompleted,
                             StatusChangedAt = updater.Now,
                             ClientCreatedAt = updater.Now,
                             ClientUpdatedAt = updater.Now,
@@ -819,10 +818,10 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                         };
                         updater.Repository.Insert(statusData);
                     }
-                    else if (!statusData.IsActive || statusData.Status != TaskStatus.Pending)
+                    else if (!statusData.IsActive || statusData.Status != TaskStatus.Incompleted)
                     {
                         statusData.IsActive = true;
-                        statusData.Status = TaskStatus.Pending;
+                        statusData.Status = TaskStatus.Incompleted;
                         statusData.StatusChangedAt = updater.Now;
                         statusData.ClientUpdatedAt = updater.Now;
 
@@ -954,18 +953,18 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             }
 
             var sharedRoutineParameters = new RoutineTaskUpdateParameters(
-                Title: new SelectiveUpdateValue<string>(edited.Title, edited.Title != Title),
-                IsStarred: new SelectiveUpdateValue<bool>(edited.IsStarred, edited.IsStarred != IsStarred),
-                ProjectId: new SelectiveUpdateValue<ClientProjectId>(edited.ProjectId, edited.ProjectId != Project.Id),
-                LabelIds: new SelectiveUpdateValue<IReadOnlyCollection<ClientProjectGlobalLabelDefinitionId>>(
+                title: new SelectiveUpdateValue<string>(edited.Title, edited.Title != Title),
+                isStarred: new SelectiveUpdateValue<bool>(edited.IsStarred, edited.IsStarred != IsStarred),
+                projectId: new SelectiveUpdateValue<ClientProjectId>(edited.ProjectId, edited.ProjectId != Project.Id),
+                labelIds: new SelectiveUpdateValue<IReadOnlyCollection<ClientProjectGlobalLabelDefinitionId>>(
                     edited.LabelIds, hasChangedLabels),
-                Location: new SelectiveUpdateValue<string>(edited.Location, edited.Location != Location),
-                Comment: new SelectiveUpdateValue<string>(edited.Comment, edited.Comment != Comment),
-                StartReminders: new SelectiveUpdateValue<IReadOnlyCollection<MarginMinutes>>(edited.StartReminders,
+                location: new SelectiveUpdateValue<string>(edited.Location, edited.Location != Location),
+                comment: new SelectiveUpdateValue<string>(edited.Comment, edited.Comment != Comment),
+                startReminders: new SelectiveUpdateValue<IReadOnlyCollection<MarginMinutes>>(edited.StartReminders,
                     hasChangedReminders),
-                EndReminders: new SelectiveUpdateValue<IReadOnlyCollection<MarginMinutes>>(edited.EndReminders,
+                endReminders: new SelectiveUpdateValue<IReadOnlyCollection<MarginMinutes>>(edited.EndReminders,
                     hasChangedReminders),
-                AttachmentFileSetId: new SelectiveUpdateValue<ClientAttachmentFileSetId?>(attachmentFileResult.ResultId,
+                attachmentFileSetId: new SelectiveUpdateValue<ClientAttachmentFileSetId?>(attachmentFileResult.ResultId,
                     hasChangedAttachmentFiles));
 
             // Loaded once; the completion step further down reuses the same rows.
@@ -975,18 +974,18 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             foreach (var routine in routines)
             {
                 // 反映対象外です
-                if (routine.Attributes.HasFlag(AnomalyRoutineAttributes.Disable))
+                if (routine.Attributes.HasFlag(AnomalyRoutineAttributes.Cancelled))
                     continue;
 
                 // The task row may be null; CascadeAnomaly receives it as it is.
                 var task = updater.Repository.GetAnomalyTaskOrNull(routine.AnomalyRoutineId);
-                var cascadedTask = this.RoutineTask.CascadeAnomaly(routine, task, sharedRoutineParameters, updater);
+                var cascadedTask = RoutineTask.CascadeAnomaly(routine, task, sharedRoutineParameters, updater);
 
                 if (routine.AnomalyRoutineType == AnomalyRoutineType.Task)
                 {
                     // 添付ファイルを変更した場合は、アノマリ固有の添付ファイルセットを空にして紐づけを外す
                     if (hasChangedAttachmentFiles && cascadedTask != null &&
-                        cascadedTask.Attributes.HasFlag(AnomalyTaskAttributes.AttachmentFileSetId))
+                        cascadedTask.Attributes.HasFlag(AnomalyTaskAttributes.OverrideAttachmentFile))
                     {
                         // Each anomaly-specific set is emptied at most once, and the routine's own
                         // sets are skipped. The id is recorded so anomalies sharing the same set
@@ -1000,7 +999,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                         }
 
                         cascadedTask.AttachmentFileSetId = null;
-                        cascadedTask.Attributes &= ~AnomalyTaskAttributes.AttachmentFileSetId;
+                        cascadedTask.Attributes &= ~AnomalyTaskAttributes.OverrideAttachmentFile;
                         cascadedTask.ClientUpdatedAt = updater.Now;
                         updater.Repository.Update(cascadedTask);
                     }
@@ -1017,7 +1016,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 if (statusData != null)
                 {
                     statusData.IsActive = true;
-                    statusData.Status = TaskStatus.Pending;
+                    statusData.Status = TaskStatus.Incompleted;
                     statusData.StatusChangedAt = updater.Now;
                     statusData.ClientUpdatedAt = updater.Now;
 
@@ -1129,7 +1128,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
             if (edited.RequireIndependent)
             {
-                anomalyRoutineData.Attributes |= AnomalyRoutineAttributes.RequireIndependent;
+                anomalyRoutineData.Attributes |= AnomalyRoutineAttributes.Independent;
             }
 
             anomalyRoutineData.ClientUpdatedAt = updater.Now;
@@ -1142,7 +1141,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
             if (hasChangedAttachmentFiles)
             {
-                attributes |= AnomalyTaskAttributes.AttachmentFileSetId;
+                attributes |= AnomalyTaskAttributes.OverrideAttachmentFile;
                 attachmentFileSetId =
                     attachmentFileEdit.CloneAndUpdate(RoutineTask.AttachmentFileSetId, AttachmentTargetType.Task,
                         edited.AttachmentFiles, updater.Now, updater.Repository);
@@ -1172,7 +1171,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 else if (statusData != null)
                 {
                     statusData.IsActive = true;
-                    statusData.Status = edited.HasFinished ? TaskStatus.Finished : TaskStatus.Pending;
+                    statusData.Status = edited.HasFinished ? TaskStatus.Finished : TaskStatus.Incompleted;
                     statusData.StatusChangedAt = updater.Now;
                     statusData.ClientUpdatedAt = updater.Now;
 
@@ -1184,14 +1183,14 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             // The star preference is written only when it changed.
             if (IsStarred != edited.IsStarred)
             {
-                var set = updater.Repository.GetPreferenceOrNull(RoutineFamilyType.AnomalyRoutine,
+                var set = updater.Repository.GetPreferenceOrNull(RoutineFamilyType.Anomaly,
                     new AnyOfObjectId<ClientRoutineId, ClientAnomalyRoutineId>(anomalyRoutineId));
                 if (set == null)
                 {
                     set = new UserRoutineFamilyPreferenceData
                     {
                         UserId = userId,
-                        RoutineFamilyType = RoutineFamilyType.AnomalyRoutine,
+                        RoutineFamilyType = RoutineFamilyType.Anomaly,
                         RoutineFamilyId = new AnyOfObjectId<ClientRoutineId, ClientAnomalyRoutineId>(anomalyRoutineId),
                         Color = null,
                         IsStarred = edited.IsStarred,
@@ -1215,10 +1214,10 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             // list is empty.
             if (hasChangedLabels)
             {
-                attributes |= AnomalyTaskAttributes.Labels;
+                attributes |= AnomalyTaskAttributes.OverrideLabel;
 
                 // ラベル割り当て情報の更新
-                var rels = updater.Repository.GetLabels(TaskFamilyType.AnomalyRoutine,
+                var rels = updater.Repository.GetLabels(TaskFamilyType.Anomaly,
                         new AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId>(anomalyRoutineId))
                     .ToDictionary(x => x.ProjectLabelDefinitionId);
                 // Active labels missing from the edit are deactivated rather than deleted.
@@ -1250,10 +1249,10 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     {
                         updater.Repository.Insert(new TaskFamilyLabelData
                         {
-                            TaskFamilyType = TaskFamilyType.AnomalyRoutine,
+                            TaskFamilyType = TaskFamilyType.Anomaly,
                             TaskFamilyId = new AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId>(
                                 anomalyRoutineId),
-                            LabelType = ProjectLabelType.GlobalLabelDefinition,
+                            LabelType = ProjectLabelType.Global,
                             ProjectLabelDefinitionId = id,
                             IsActive = true,
                             ClientCreatedAt = updater.Now,
@@ -1268,17 +1267,17 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             // overrides.
             if (hasChangedReminders)
             {
-                attributes |= AnomalyTaskAttributes.Reminders;
+                attributes |= AnomalyTaskAttributes.OverrideReminder;
 
                 CalendarItem.UpdateReminders(
-                    updater.Repository.GetReminders(anomalyRoutineId, AnomalyRoutineReminderType.StartReminder),
+                    updater.Repository.GetReminders(anomalyRoutineId, AnomalyRoutineReminderType.Start),
                     edited.StartReminders,
                     x => x.MarginMinutes,
                     x => new AnomalyRoutineReminderData
                     {
                         UserId = userId,
                         AnomalyRoutineId = anomalyRoutineId,
-                        AnomalyRoutineReminderType = AnomalyRoutineReminderType.StartReminder,
+                        AnomalyRoutineReminderType = AnomalyRoutineReminderType.Start,
                         MarginMinutes = x,
                         ClientCreatedAt = updater.Now,
                         ClientUpdatedAt = updater.Now,
@@ -1288,14 +1287,14 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     x => updater.Repository.Delete(x.AnomalyRoutineReminderId, updater.Now));
 
                 CalendarItem.UpdateReminders(
-                    updater.Repository.GetReminders(anomalyRoutineId, AnomalyRoutineReminderType.EndReminder),
+                    updater.Repository.GetReminders(anomalyRoutineId, AnomalyRoutineReminderType.End),
                     edited.EndReminders,
                     x => x.MarginMinutes,
                     x => new AnomalyRoutineReminderData
                     {
                         UserId = userId,
                         AnomalyRoutineId = anomalyRoutineId,
-                        AnomalyRoutineReminderType = AnomalyRoutineReminderType.EndReminder,
+                        AnomalyRoutineReminderType = AnomalyRoutineReminderType.End,
                         MarginMinutes = x,
                         ClientCreatedAt = updater.Now,
                         ClientUpdatedAt = updater.Now,

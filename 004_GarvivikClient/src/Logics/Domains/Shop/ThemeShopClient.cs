@@ -44,7 +44,7 @@ namespace Garvivik.Client.Logics.Domains.Shop
 
     public class ThemeShopClient
     {
-        public async Task<ThemeShopItemsBundle?> GetItemsOrNullAsync(DirectoryPath baseDirectory, ThemeShopType shopType = ThemeShopType.Normal)
+        public async Task<ThemeShopItemsBundle?> GetItemsOrNullAsync(DirectoryPath baseDirectory, ThemeShopType shopType = ThemeShopType.Default)
         {
             var commerce = new GarvivikApiClient(GarvivikApplication.Current.UserContext).Commerce;
             try
@@ -105,7 +105,7 @@ namespace Garvivik.Client.Logics.Domains.Shop
                 var res = await commerce.GetThemeShopBannerAsync(new GetThemeShopBannerRequest
                 {
                     ThemeShopId = id,
-                    ShopOrder = ThemeShopOrder.Sales,
+                    ShopOrder = ThemeShopOrder.Rank,
                 });
 
                 return ThemeShopAdvertisement.CreateAdvertisement(res, baseDirectory);

@@ -250,7 +250,7 @@ namespace Garvivik.Client.Logics.Domains.ToDo
             [NotNull] ClientRoutineId id, RepeatOrder repeatOrder,
             [NotNull] IEditingParameters parameters)
         {
-            var data = Routine.GetItemOrNull(id, repeatOrder);
+            var data = Garvivik.Client.Logics.Domains.Calendar.Routine.GetItemOrNull(id, repeatOrder);
             switch (data)
             {
                 case RoutineTaskItem r:
@@ -269,7 +269,7 @@ namespace Garvivik.Client.Logics.Domains.ToDo
         /// </summary>
         public static TaskEditor Edit([NotNull] ClientAnomalyRoutineId id, [NotNull] IEditingParameters parameters)
         {
-            var data = Routine.GetItemOrNull(id);
+            var data = Garvivik.Client.Logics.Domains.Calendar.Routine.GetItemOrNull(id);
             if (data is AnomalyTask anomaly)
             {
                 return new TaskEditor(new TaskEditStatus(anomaly, parameters.AttachmentFileFactory), parameters)
@@ -2049,6 +2049,20 @@ namespace Garvivik.Client.Logics.Domains.ToDo
         {
             bool CallFromCalendar { get; }
             TaskDisplayTexts DisplayTexts { get; }
+        }
+
+        /// <summary>
+        /// Parameters for creating a new task.
+        /// </summary>
+        public interface ICreationParameters : IParameters
+        {
+        }
+
+        /// <summary>
+        /// Parameters for copying an existing task into a new one.
+        /// </summary>
+        public interface ICopyingParameters : IEditingParameters
+        {
         }
 
         private static class Messages

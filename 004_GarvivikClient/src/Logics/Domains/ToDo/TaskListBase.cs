@@ -93,7 +93,7 @@ namespace Garvivik.Client.Logics.Domains.ToDo
                     EndsAt = date?.ToUserDateTime(),
                     IsAllDay = true,
                     TimeZone = GarvivikApplication.Current.Clock.TimeZone,
-                    Status = Shared.TaskStatus.NotStarted,
+                    Status = Shared.TaskStatus.Initial,
                     StatusChangedAt = null,
                     Attributes = TaskAttributes.None,
                     CalendarColor = null,
@@ -145,8 +145,8 @@ namespace Garvivik.Client.Logics.Domains.ToDo
                     UserId = UserId,
                     ProjectId = task.ProjectId,
                     Position = taskListPosition + 1,
-                    TaskFamilyType = TaskFamilyType.Task,
-                    TaskFamilyId = taskId,
+                    TaskFamilyType = TaskFamilyType.Normal,
+                    TaskFamilyId = new AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId>(taskId),
                     ClientCreatedAt = clientNow,
                     ClientUpdatedAt = clientNow,
                     ClientDeletedAt = null,
@@ -158,9 +158,9 @@ namespace Garvivik.Client.Logics.Domains.ToDo
                 {
                     taskLabel = new TaskFamilyLabelData
                     {
-                        TaskFamilyType = TaskFamilyType.Task,
-                        TaskFamilyId = taskId,
-                        LabelType = ProjectLabelType.ProjectGlobalLabelDefinition,
+                        TaskFamilyType = TaskFamilyType.Normal,
+                        TaskFamilyId = new AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId>(taskId),
+                        LabelType = ProjectLabelType.Global,
                         ProjectLabelDefinitionId = labelDefinitionId.Value,
                         IsActive = true,
                         ClientCreatedAt = clientNow,
@@ -211,13 +211,13 @@ namespace Garvivik.Client.Logics.Domains.ToDo
 
                 return new DefaultTaskListItem(
                     task,
-                    reminders: null,
-                    label: labelDefinition is null ? Array.Empty<TaskListLabelInfo>() : new[] { TaskListLabelInfo.Create(labelDefinition) },
+                    parentTask: null,
+                    labels: labelDefinition is null ? Array.Empty<TaskListLabelInfo>() : new[] { TaskListLabelInfo.Create(labelDefinition) },
                     isStarred,
                     position: taskListPosition,
                     hasChildren: false,
-                    isFirst: false,
-                    isLast: false,
+                    hasAttachment: false,
+                    hasReminder: false,
                     project: project
                 );
             }

@@ -5,7 +5,6 @@ using Garvivik.Client.Diagnostics;
 using Garvivik.Client.Infrastructures;
 using Garvivik.Client.Repositories;
 using Garvivik.Shared;
-using Garvivik.Shared.Requests._Base;
 using Garvivik.Shared.Requests.Commerce;
 using Nito.AsyncEx;
 
@@ -72,7 +71,7 @@ namespace Garvivik.Client.Logics.Procedures.Introduction
                 var response = await api.Commerce.GetAvailableThemeShopsAsync(new GetAvailableThemeShopsRequest())
                     .ConfigureAwait(false);
 
-                return response.AvailableShops.Contains(ThemeShopType.PresentShop);
+                return response.AvailableShops.Contains(ThemeShopType.FirstRunPresent);
             }
             catch (Exception e)
             {

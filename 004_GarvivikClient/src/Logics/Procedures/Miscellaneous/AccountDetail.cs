@@ -28,13 +28,13 @@ namespace Garvivik.Client.Logics.Procedures.Miscellaneous
 
 				// Only fully registered users sync before logging out; temporary users skip
 				// straight to the server logout.
-				if(userContext.RegistrationType.Value == RegistrationType.Full)
+				if(userContext.RegistrationType.Value == RegistrationType.Registered)
 				{
 					//ログアウトする前にコメット・強制同期
 					await GarvivikApplication.Current.CreateUserClientEdit().RenewIfNeeded().ConfigureAwait(false);
 					// The inbound sync ignores the usual range limit, so data outside the normal
 					// sync range is also fetched.
-					await new InboundSynchronizer().RunAsync(InboundSyncType.Normal, ignoresRangeConstraint: true).ConfigureAwait(false);	//抽出足りない分追加
+					await new InboundSynchronizer().RunAsync(InboundSyncType.Manual, ignoresRangeConstraint: true).ConfigureAwait(false);	//抽出足りない分追加
 				}
 
 				var client = new GarvivikApiClient(userContext);

@@ -1,6 +1,5 @@
 using Garvivik.Client.Logics.Procedures;
 using Garvivik.Client.Repositories;
-using Garvivik.Client.Repositories.Core;
 using Garvivik.Client.Repositories.Defaults;
 using Garvivik.Shared;
 using Garvivik.Shared.Responses.Synchronization;
@@ -37,19 +36,19 @@ namespace Garvivik.Client.Logics.Procedures.Sync
         }
 
         /// <summary>
-        /// The root is resolved only when the HasClosed flag is set; without it, default stands in
+        /// The root is resolved only when the Child flag is set; without it, default stands in
         /// and PostProcess sets the root.
         /// </summary>
         protected override OperationResult<ClientProjectId> ResolveRootProjectIdOrNull(
             ProjectResponse response)
         {
-            if (!response.Attributes.HasFlag(ProjectAttributes.HasClosed))
+            if (!response.Attributes.HasFlag(ProjectAttributes.Child))
                 return OperationResult.Success<ClientProjectId>(default);
 
-            // allowNullResult is false, so a missing root project counts as a failure, not as an
+            // A root project deleted locally still resolves; a missing one counts as a failure, not as an
             // empty root.
             var rootProjectId =
-                OutboundIdResolver.ResolveServerProjectIdOrNull(response.RootProjectId, Repository, allowNullResult: false);
+                OutboundIdResolver.ResolveServerProjectIdOrNull(response.RootProjectId, Repository, nullIfDeleted: false);
             if (rootProjectId == null)
                 return OperationResult.Failure<ClientProjectId>("ID resolving failed: RootProjectId");
 
@@ -57,20 +56,20 @@ namespace Garvivik.Client.Logics.Procedures.Sync
         }
 
         /// <summary>
-        /// Without HasClosed the project is its own root, but its local ID exists only after
+        /// Without Child the project is its own root, but its local ID exists only after
         /// saving, so the root is set here and not while resolving.
         /// </summary>
         protected override void PostProcess(ProjectData updatedData, ProjectResponse response,
             ProjectData originalData)
         {
-            if (!response.Attributes.HasFlag(ProjectAttributes.HasClosed))
+            if (!response.Attributes.HasFlag(ProjectAttributes.Child))
             {
                 updatedData.RootProjectId = updatedData.ProjectId;
                 Repository.Update(updatedData);
 
                 // Stores the server ID and marks the project AllShared once its root is set.
                 Repository.UpdateProjectServerIdAndSynchronizationState(updatedData.ProjectId, response.ProjectId,
-                    SynchronizationState.AllShared);
+                    SynchronizationState.Synchronized);
             }
         }
     }

@@ -97,7 +97,7 @@ namespace Garvivik.Client.Logics.Procedures.User
                 var authenticationProvider = new AdHocUserAuthenticationProvider(userId.Value, userClientId.Value, response.UserClient.ClientAuthenticationToken);
                 // Pending local changes are pushed with the new client's token; a failure is
                 // turned into an exception so the catch block cleans up.
-                IOutboundSynchronizationResult result = await new OutboundSynchronizer(authenticationProvider).RunAsync(OutboundSyncType.AppNew);
+                IOutboundSynchronizationResult result = await new OutboundSynchronizer(authenticationProvider).RunAsync(OutboundSyncType.CreateUser);
                 if (!result.IsSucceeded)
                 {
                     throw new InvalidOperationException("Outbound 同期に失敗しました。", result.Exception);
@@ -119,7 +119,7 @@ namespace Garvivik.Client.Logics.Procedures.User
             catch (Exception ex)
             {
                 Logger.Error(ex);
-                ProblemReport.Send(ProblemReportCategory.UserCreation, "新規会員登録に失敗", userId, userClientId, ex);
+                ProblemReport.Send(ProblemReportCategory.CreateNewUser, "新規会員登録に失敗", userId, userClientId, ex);
                 // Any step after the server call may have left local data half-written, so the app
                 // is reset towards a logged-out state before returning the failure.
                 GarvivikApplication.Current.CleanForLogout(); // 中途半端な状態になる可能性があるのである程度ログアウト状態に戻す。
@@ -172,7 +172,7 @@ namespace Garvivik.Client.Logics.Procedures.User
 
                 // サーバに未送信の更新を行う
                 var authenticationProvider = new AdHocUserAuthenticationProvider(userId.Value, userClientId.Value, res.UserClient.ClientAuthenticationToken);
-                IOutboundSynchronizationResult result = await new OutboundSynchronizer(authenticationProvider).RunAsync(OutboundSyncType.AppStart);
+                IOutboundSynchronizationResult result = await new OutboundSynchronizer(authenticationProvider).RunAsync(OutboundSyncType.Login);
                 if (!result.IsSucceeded)
                 {
                     throw new InvalidOperationException("Outbound 同期に失敗しました。", result.Exception);
