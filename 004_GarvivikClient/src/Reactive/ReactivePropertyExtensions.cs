@@ -1,4 +1,5 @@
 using System;
+using System.Reactive.Linq;
 
 namespace Garvivik.Client.Reactive
 {
@@ -15,5 +16,12 @@ namespace Garvivik.Client.Reactive
         /// </summary>
         public static ReadOnlyReactiveProperty<T> ToReadOnlyReactiveProperty<T>(this IObservable<T> source, T initialValue)
             => new ReadOnlyReactiveProperty<T>(source, initialValue);
+
+        /// <summary>
+        /// Leaves out the value a subscriber would get at once because the property already holds
+        /// one, so only later changes come through.
+        /// </summary>
+        public static IObservable<T> SkipLatestValueOnSubscribe<T>(this IReadOnlyReactiveProperty<T> source)
+            => Observable.Defer(() => source.HasValue ? source.Skip(1) : source);
     }
 }

@@ -51,7 +51,7 @@ namespace Garvivik.Client.Stamps
         /// Usable only when not hidden and the server marks it Available.
         /// </summary>
         public bool IsAvailable
-            => !_data.Hidden && _status.Status == StampSetStatus.Available;
+            => !_data.Hidden && _status.Status == StampSetStatus.Activated;
 
         [ItemNotNull]
         public Task<FilePath> GetTabImageFileAsync()

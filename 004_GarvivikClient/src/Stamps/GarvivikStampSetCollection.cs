@@ -62,7 +62,7 @@ namespace Garvivik.Client.Stamps
                 positions = repository.GetPositions().ToDictionary(x => x.Key, x => x.Value);
 
                 var unassignedStatuses = statuses.Values
-                    .Where(x => x.Status == StampSetStatus.Available && !positions.ContainsKey(x.StampSetId))
+                    .Where(x => x.Status == StampSetStatus.Activated && !positions.ContainsKey(x.StampSetId))
                     .ToArray();
                 // The transaction is opened only when there are rows to insert.
                 if (unassignedStatuses.Any())

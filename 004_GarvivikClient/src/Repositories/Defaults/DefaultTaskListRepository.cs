@@ -138,7 +138,7 @@ namespace Garvivik.Client.Repositories.Defaults
 					// Stays null, not empty, when the occurrence lacks the Label attribute.
 					// Callers can then tell "no own labels" from "own label set that is empty".
 					IReadOnlyList<TaskListLabelBundle> anomalyTaskLabels = null;
-					if (anomalyBundle.AnomalyTask.Attributes.HasFlag(AnomalyTaskAttributes.Label)) {
+					if (anomalyBundle.AnomalyTask.Attributes.HasFlag(AnomalyTaskAttributes.OverrideLabel)) {
 						anomalyTaskLabels = EnumerateTaskFamilyLabelData(x => x.TaskFamilyType == (int)TaskFamilyType.Anomaly && x.TaskFamilyId == anomalyRawRoutineId && x.LabelType == (int)ProjectLabelType.Global && x.IsActive)
 							.Select(x => GetProjectGlobalLabelDefinitionDataOrNull(x.ProjectLabelDefinitionId))
 							.WhereNotNull()
@@ -162,7 +162,7 @@ namespace Garvivik.Client.Repositories.Defaults
 					// Null when the Reminders attribute is absent. Otherwise true if either
 					// reminder type exists for this occurrence.
 					bool? hasReminders = null;
-					if (anomalyBundle.AnomalyTask.Attributes.HasFlag(AnomalyTaskAttributes.Reminders)) {
+					if (anomalyBundle.AnomalyTask.Attributes.HasFlag(AnomalyTaskAttributes.OverrideReminder)) {
 						hasReminders = EnumerateAnomalyRoutineReminderDataByAnomalyRoutineIdAndAnomalyRoutineReminderType(
 								anomalyBundle.AnomalyRoutine.AnomalyRoutineId,
 								AnomalyRoutineReminderType.Relative
@@ -282,7 +282,7 @@ namespace Garvivik.Client.Repositories.Defaults
 					var anomalyRawRoutineId = ClientAnomalyRoutineId.UnsafeGetValue(anomalyBundle.AnomalyRoutine.AnomalyRoutineId);
 
 					IReadOnlyList<TaskListLabelBundle> anomalyTaskLabels = null;
-					if (anomalyBundle.AnomalyTask.Attributes.HasFlag(AnomalyTaskAttributes.Label)) {
+					if (anomalyBundle.AnomalyTask.Attributes.HasFlag(AnomalyTaskAttributes.OverrideLabel)) {
 						anomalyTaskLabels = EnumerateTaskFamilyLabelData(x => x.TaskFamilyType == (int)TaskFamilyType.Anomaly && x.TaskFamilyId == anomalyRawRoutineId && x.LabelType == (int)ProjectLabelType.Global && x.IsActive)
 							.Select(x => GetProjectGlobalLabelDefinitionDataOrNull(x.ProjectLabelDefinitionId))
 							.WhereNotNull()
@@ -302,7 +302,7 @@ namespace Garvivik.Client.Repositories.Defaults
 					}
 
 					bool? hasReminders = null;
-					if (anomalyBundle.AnomalyTask.Attributes.HasFlag(AnomalyTaskAttributes.Reminders)) {
+					if (anomalyBundle.AnomalyTask.Attributes.HasFlag(AnomalyTaskAttributes.OverrideReminder)) {
 						hasReminders = EnumerateAnomalyRoutineReminderDataByAnomalyRoutineIdAndAnomalyRoutineReminderType(
 								anomalyBundle.AnomalyRoutine.AnomalyRoutineId,
 								AnomalyRoutineReminderType.Relative
@@ -560,7 +560,7 @@ namespace Garvivik.Client.Repositories.Defaults
 							// Occurrences without their own label set inherit the routine's labels
 							// and are kept. Those with their own set must carry this label
 							// actively.
-							if (!x.AnomalyTask.Attributes.HasFlag(AnomalyTaskAttributes.Label)) {
+							if (!x.AnomalyTask.Attributes.HasFlag(AnomalyTaskAttributes.OverrideLabel)) {
 								return true;
 							}
 
@@ -592,7 +592,7 @@ namespace Garvivik.Client.Repositories.Defaults
 					return new AnomalyTaskDataBundle(anomalyRoutine, anomalyTask);
 				})
 				.WhereNotNull()
-				.Where(x => x.AnomalyRoutine.IsActive && x.AnomalyRoutine.AnomalyRoutineType == AnomalyRoutineType.Repeat && x.AnomalyTask.IsActive && x.AnomalyTask.Attributes.HasFlag(AnomalyTaskAttributes.Label) && !targetRoutineIds.Contains(x.AnomalyRoutine.RoutineId))
+				.Where(x => x.AnomalyRoutine.IsActive && x.AnomalyRoutine.AnomalyRoutineType == AnomalyRoutineType.Repeat && x.AnomalyTask.IsActive && x.AnomalyTask.Attributes.HasFlag(AnomalyTaskAttributes.OverrideLabel) && !targetRoutineIds.Contains(x.AnomalyRoutine.RoutineId))
 				.ToLookup(x => x.AnomalyRoutine.RoutineId)
 				.Select(g => GetOrphanRoutineBundleOrNull(g.Key, g.ToArray()));
 

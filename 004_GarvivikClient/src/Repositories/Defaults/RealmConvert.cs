@@ -41,32 +41,32 @@ namespace Garvivik.Client.Repositories.Defaults
         /// Reads the calendar fields as they appear in the value's own offset, with no conversion
         /// to UTC, matching how UserDateToDateTimeOffset writes at offset zero.
         /// </summary>
-        public static UserDate DateTimeOffsetToUserDate(DateTimeOffset dateTime) =>
+        public static UserDate DateTimeOffsetToUserDate(this DateTimeOffset dateTime) =>
             new UserDate(dateTime.Year, dateTime.Month, dateTime.Day);
 
         /// <summary>
         /// Uses the DateTime part, which drops the offset and keeps the wall-clock time.
         /// </summary>
-        public static UserDateTime DateTimeOffsetToUserDateTime(DateTimeOffset dateTime) =>
+        public static UserDateTime DateTimeOffsetToUserDateTime(this DateTimeOffset dateTime) =>
             new UserDateTime(dateTime.DateTime);
 
-        public static UserTime IntToUserTime(int i) => new UserTime(i);
+        public static UserTime IntToUserTime(this int i) => new UserTime(i);
 
-        public static JstClientDateTime DateTimeOffsetToJstClientDateTime(DateTimeOffset dateTime) =>
+        public static JstClientDateTime DateTimeOffsetToJstClientDateTime(this DateTimeOffset dateTime) =>
              new JstClientDateTime(dateTime);
 
-        public static JstServerDateTime DateTimeOffsetToJstServerDateTime(DateTimeOffset dateTime) =>
+        public static JstServerDateTime DateTimeOffsetToJstServerDateTime(this DateTimeOffset dateTime) =>
              JstServerDateTime.ForClient.Create(dateTime);
 
         public static int ColorToInt(this Color color) => color.ToInt32();
 
-        public static Color IntToColor(int colorValue) => new Color(colorValue);
+        public static Color IntToColor(this int colorValue) => new Color(colorValue);
 
-        public static RepeatOrder IntToRepeatOrder(int i) => new RepeatOrder(i);
+        public static RepeatOrder IntToRepeatOrder(this int i) => new RepeatOrder(i);
 
         public static int RepeatOrderToInt(this RepeatOrder repeatOrder) => RepeatOrder.GetRawValue(repeatOrder);
 
-        public static MarginMinutes IntToMarginMinutes(int i) => new MarginMinutes(i);
+        public static MarginMinutes IntToMarginMinutes(this int i) => new MarginMinutes(i);
 
         public static int MarginMinutesToInt(this MarginMinutes marginMinutes) => MarginMinutes.UnsafeGetValue(marginMinutes);
 
@@ -78,7 +78,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
         public static long FileSizeToLong(this FileSize fileSize) => FileSize.GetRawValue(fileSize);
 
-        public static FileSize LongToFileSize(long value) => new FileSize(value);
+        public static FileSize LongToFileSize(this long value) => new FileSize(value);
 
 
     }

@@ -39,7 +39,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
         /// The occurrence uses its own set only while AttachmentFieldIsOwn is set; its own id may
         /// be null, meaning no attachments, and does not fall back to the routine.
         /// </summary>
-        protected ClientAttachmentFileSetId? AttachmentFileSetId => _anomalyScheduleData.Attributes.HasFlag(AnomalyScheduleAttributes.AttachmentFieldIsOwn)
+        protected ClientAttachmentFileSetId? AttachmentFileSetId => _anomalyScheduleData.Attributes.HasFlag(AnomalyScheduleAttributes.OverrideAttachmentFile)
             ? _anomalyScheduleData.AttachmentFileSetId
             : RoutineSchedule?.AttachmentFileSetId;
 
@@ -52,7 +52,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
         /// the routine's, and an empty set when neither has any.
         /// </summary>
         public ImmutableSortedSet<MarginMinutes> Reminders => _reminders ??=
-            (_anomalyScheduleData.Attributes.HasFlag(AnomalyScheduleAttributes.RemindersIsOwn)
+            (_anomalyScheduleData.Attributes.HasFlag(AnomalyScheduleAttributes.OverrideReminder)
                 ? _anomalyReminderData?.Select(x => x.MarginMinutes).OrderBy(x => x).ToImmutableSortedSet()
                 : RoutineSchedule?.Reminders)
             ?? ImmutableSortedSet.Create<MarginMinutes>();
@@ -268,7 +268,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             // The routine stays as it is; this occurrence is detached so later cascades leave it
             // alone, and the new standalone schedule gets a cloned set.
             var anomalyRoutine = AnomalyRoutineData.ShallowClone(); // update にするので Id は取る
-            anomalyRoutine.Attributes |= AnomalyRoutineAttributes.DetachedFromAnomaliesBelow;
+            anomalyRoutine.Attributes |= AnomalyRoutineAttributes.Independent;
             anomalyRoutine.ClientUpdatedAt = updater.Now;
             updater.Repository.Update(anomalyRoutine);
 
@@ -336,7 +336,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             // other occurrences or the routine, so a private clone is made and the occurrence
             // takes ownership.
             if (fileSetId != null
-                && _anomalyScheduleData.Attributes.HasFlag(AnomalyScheduleAttributes.AttachmentFieldIsOwn)
+                && _anomalyScheduleData.Attributes.HasFlag(AnomalyScheduleAttributes.OverrideAttachmentFile)
                 && updater.Repository.GetAnomalyRoutines(editingSetId)
                     .Where(x => x.AnomalyRoutineId != AnomalyRoutineId)
                     .All(x => updater.Repository.GetAnomalyScheduleOrNull(x.AnomalyRoutineId)?.AttachmentFileSetId != _anomalyScheduleData.AttachmentFileSetId))
@@ -352,7 +352,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 fileSetId = createResult.ResultId;
 
                 var data = _anomalyScheduleData.ShallowClone(); // update にするので Id は取る
-                data.Attributes |= AnomalyScheduleAttributes.AttachmentFieldIsOwn;
+                data.Attributes |= AnomalyScheduleAttributes.OverrideAttachmentFile;
                 data.AttachmentFileSetId = fileSetId;
                 data.ClientUpdatedAt = updater.Now;
                 updater.Repository.Update(data);
@@ -374,7 +374,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             using var updater = HappySet.Create<ICalendarRoutineRepository>(DbRepositories.CalendarRoutineWithTransaction);
             updater.CalendarUpdater.MarkAsAffected(RoutineId);
 
-            var fileOwn = _anomalyScheduleData.Attributes.HasFlag(AnomalyScheduleAttributes.AttachmentFieldIsOwn);
+            var fileOwn = _anomalyScheduleData.Attributes.HasFlag(AnomalyScheduleAttributes.OverrideAttachmentFile);
             // Despite the name, shared is true only when this occurrence owns a set and no other
             // anomaly of the routine points at it, so only then is a file deleted in place;
             // otherwise the set is cloned without the file, so other occurrences and the routine
@@ -393,7 +393,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 var fileSetId = fileOwn ? _anomalyScheduleData.AttachmentFileSetId : RoutineSchedule?.AttachmentFileSetId;
                 var cloned = fileEdit.CloneAndDelete(fileSetId, attachmentFileId, updater.Now, updater.Repository);
                 var data = _anomalyScheduleData.ShallowClone(); // update にするので Id は取る
-                data.Attributes |= AnomalyScheduleAttributes.AttachmentFieldIsOwn;
+                data.Attributes |= AnomalyScheduleAttributes.OverrideAttachmentFile;
                 // CloneAndDelete returns null when the clone ends up empty, which leaves the
                 // occurrence owning an empty attachment field rather than falling back to the
                 // routine's set.
@@ -424,7 +424,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 case RoutineApplicableScope.Only:
                     // Note: この行動のみにチェックが入る条件は更新の場合と同じ
                     if (_anomalyScheduleData.AttachmentFileSetId != null
-                        && _anomalyScheduleData.Attributes.HasFlag(AnomalyScheduleAttributes.AttachmentFieldIsOwn)
+                        && _anomalyScheduleData.Attributes.HasFlag(AnomalyScheduleAttributes.OverrideAttachmentFile)
                         && updater.Repository.GetAnomalyRoutines(editingSetId)
                             .Where(x => x.AnomalyRoutineId != anomalyRoutineId)
                             .All(x => updater.Repository.GetAnomalyScheduleOrNull(x.AnomalyRoutineId)?.AttachmentFileSetId
@@ -438,13 +438,13 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     // The occurrence is not removed; it is marked detached so later cascades over
                     // all or following occurrences skip it, and its attachment reference is
                     // cleared below.
-                    anomalyRoutine.Attributes |= AnomalyRoutineAttributes.DetachedFromAnomaliesBelow;
+                    anomalyRoutine.Attributes |= AnomalyRoutineAttributes.Independent;
                     anomalyRoutine.ClientUpdatedAt = updater.Now;
                     updater.Repository.Update(anomalyRoutine);
 
                     var anomalySchedule = _anomalyScheduleData.ShallowClone(); // update にするので Id は取る
                     anomalySchedule.AttachmentFileSetId = null;
-                    anomalySchedule.Attributes &= ~AnomalyScheduleAttributes.AttachmentFieldIsOwn;
+                    anomalySchedule.Attributes &= ~AnomalyScheduleAttributes.OverrideAttachmentFile;
                     anomalySchedule.ClientUpdatedAt = updater.Now;
                     updater.Repository.Update(anomalySchedule);
 
@@ -581,11 +581,11 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 // When this occurrence alone owns its set, the set is handed to the new routine,
                 // updated with the edited files, and the old anomaly row drops its reference so
                 // two rows never own one set.
-                if (_anomalyScheduleData.AttachmentFileSetId != null && _anomalyScheduleData.Attributes.HasFlag(AnomalyScheduleAttributes.AttachmentFieldIsOwn)
+                if (_anomalyScheduleData.AttachmentFileSetId != null && _anomalyScheduleData.Attributes.HasFlag(AnomalyScheduleAttributes.OverrideAttachmentFile)
                     && targetAnomalyRoutines.All(x => x.Item2?.AttachmentFileSetId != _anomalyScheduleData.AttachmentFileSetId))
                 {
                     var data = _anomalyScheduleData.ShallowClone(); // update にするので Id は取る
-                    data.Attributes &= ~AnomalyScheduleAttributes.AttachmentFieldIsOwn;
+                    data.Attributes &= ~AnomalyScheduleAttributes.OverrideAttachmentFile;
                     data.AttachmentFileSetId = null;
                     data.ClientUpdatedAt = updater.Now;
                     updater.Repository.Update(data);
@@ -633,7 +633,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             foreach (var item in targetAnomalyRoutines)
             {
                 var committed = item.Item1.AnomalyRoutineId;
-                if (item.Item1.Attributes.HasFlag(AnomalyRoutineAttributes.DetachedFromAnomaliesBelow))
+                if (item.Item1.Attributes.HasFlag(AnomalyRoutineAttributes.Independent))
                 {
                     // 独立しているものは除外
                     continue;
@@ -648,7 +648,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     if (item.Item1.AnomalyRoutineType == AnomalyRoutineType.Schedule && cloned != null)
                     {
                         // 最後に自分が映り込んでいる付属ファイルがなくなる場合は片付ける
-                        if (attributesNeedsCloneAttachmentFileSetId && cloned.Attributes.HasFlag(AnomalyScheduleAttributes.AttachmentFieldIsOwn))
+                        if (attributesNeedsCloneAttachmentFileSetId && cloned.Attributes.HasFlag(AnomalyScheduleAttributes.OverrideAttachmentFile))
                         {
                             if (cloned.AttachmentFileSetId != null)
                             {
@@ -664,7 +664,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                             }
 
                             cloned.AttachmentFileSetId = null;
-                            cloned.Attributes &= ~AnomalyScheduleAttributes.AttachmentFieldIsOwn;
+                            cloned.Attributes &= ~AnomalyScheduleAttributes.OverrideAttachmentFile;
                             cloned.ClientUpdatedAt = updater.Now;
                             updater.Repository.Update(cloned);
                         }
@@ -682,7 +682,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             var inducedReplacements = targetAnomalyRoutines.Select(x => x.Item1.RepeatOrder).ToHashSet();
 
             var ownCloned = RoutineSchedule.CascadeAnomaly(AnomalyRoutineData, _anomalyScheduleData, parameterDelta, updater);
-            if (attributesNeedsCloneAttachmentFileSetId && ownCloned != null && ownCloned.Attributes.HasFlag(AnomalyScheduleAttributes.AttachmentFieldIsOwn))
+            if (attributesNeedsCloneAttachmentFileSetId && ownCloned != null && ownCloned.Attributes.HasFlag(AnomalyScheduleAttributes.OverrideAttachmentFile))
             {
                 if (ownCloned.AttachmentFileSetId != null)
                 {
@@ -697,7 +697,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 }
 
                 ownCloned.AttachmentFileSetId = null;
-                ownCloned.Attributes &= ~AnomalyScheduleAttributes.AttachmentFieldIsOwn;
+                ownCloned.Attributes &= ~AnomalyScheduleAttributes.OverrideAttachmentFile;
                 ownCloned.ClientUpdatedAt = updater.Now;
                 updater.Repository.Update(ownCloned);
             }
@@ -797,7 +797,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             // parameterDelta.
             foreach (var item in updater.Repository.GetAnomalyRoutines(RoutineId))
             {
-                if (item.Attributes.HasFlag(AnomalyRoutineAttributes.DetachedFromAnomaliesBelow))
+                if (item.Attributes.HasFlag(AnomalyRoutineAttributes.Independent))
                 {
                     // 独立しているものは除外
                     continue;
@@ -808,7 +808,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 if (item.AnomalyRoutineType == AnomalyRoutineType.Schedule && cloned != null)
                 {
                     // 最後に自分が映り込んでいる付属ファイルがなくなる場合は片付ける
-                    if (attributesNeedsCloneAttachmentFileSetId && cloned.Attributes.HasFlag(AnomalyScheduleAttributes.AttachmentFieldIsOwn))
+                    if (attributesNeedsCloneAttachmentFileSetId && cloned.Attributes.HasFlag(AnomalyScheduleAttributes.OverrideAttachmentFile))
                     {
                         // Each other set owned by an anomaly is emptied once, and the id is
                         // recorded so a set shared by several anomalies is not processed twice.
@@ -820,7 +820,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                         }
 
                         cloned.AttachmentFileSetId = null;
-                        cloned.Attributes &= ~AnomalyScheduleAttributes.AttachmentFieldIsOwn;
+                        cloned.Attributes &= ~AnomalyScheduleAttributes.OverrideAttachmentFile;
                         cloned.ClientUpdatedAt = updater.Now;
                         updater.Repository.Update(cloned);
                     }
@@ -922,10 +922,10 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
             if (attributesNeedsCloneAttachmentFileSetId)
             {
-                var ownedFile = anomalySchedule.Attributes.HasFlag(AnomalyScheduleAttributes.AttachmentFieldIsOwn);
+                var ownedFile = anomalySchedule.Attributes.HasFlag(AnomalyScheduleAttributes.OverrideAttachmentFile);
                 if (!ownedFile)
                 {
-                    anomalySchedule.Attributes |= AnomalyScheduleAttributes.AttachmentFieldIsOwn;
+                    anomalySchedule.Attributes |= AnomalyScheduleAttributes.OverrideAttachmentFile;
                     scheduleUpdated = true;
                 }
 
@@ -1007,9 +1007,9 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
             if (attributesNeedsChangeReminders)
             {
-                if (!anomalySchedule.Attributes.HasFlag(AnomalyScheduleAttributes.RemindersIsOwn))
+                if (!anomalySchedule.Attributes.HasFlag(AnomalyScheduleAttributes.OverrideReminder))
                 {
-                    anomalySchedule.Attributes |= AnomalyScheduleAttributes.RemindersIsOwn;
+                    anomalySchedule.Attributes |= AnomalyScheduleAttributes.OverrideReminder;
                     scheduleUpdated = true;
                 }
 

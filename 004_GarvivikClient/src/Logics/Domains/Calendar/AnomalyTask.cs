@@ -13,6 +13,7 @@ using System.Collections.Immutable;
 using System.Linq;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
+using TaskStatus = Garvivik.Shared.TaskStatus;
 
 namespace Garvivik.Client.Logics.Domains.Calendar
 {
@@ -52,7 +53,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
         /// set. Otherwise the parent's set is used, even if the occurrence's data still holds an
         /// id.
         /// </summary>
-        protected ClientAttachmentFileSetId? AttachmentFileSetId => (_anomalyTaskData.Attributes & AnomalyTaskAttributes.IndependentAttachment) != 0
+        protected ClientAttachmentFileSetId? AttachmentFileSetId => (_anomalyTaskData.Attributes & AnomalyTaskAttributes.OverrideAttachmentFile) != 0
             ? _anomalyTaskData.AttachmentFileSetId
             : RoutineTask?.AttachmentFileSetId;
         TaskFamilyId ITask.Id => new TaskFamilyId(AnomalyRoutineId);
@@ -78,14 +79,14 @@ namespace Garvivik.Client.Logics.Domains.Calendar
         /// </summary>
         public ImmutableSortedSet<MarginMinutes> StartReminders =>
             _startReminders ?? (_startReminders =
-                ((_anomalyTaskData.Attributes & AnomalyTaskAttributes.IndependentRemind) == 0
+                ((_anomalyTaskData.Attributes & AnomalyTaskAttributes.OverrideReminder) == 0
                     ? RoutineTask?.StartReminders
                     : _anomalyStartReminderData?.Select(x => x.MarginMinutes).OrderBy(x => x).ToImmutableSortedSet()) ??
                 ImmutableSortedSet<MarginMinutes>.Empty);
 
         public ImmutableSortedSet<MarginMinutes> EndReminders =>
             _endReminders ?? (_endReminders =
-                ((_anomalyTaskData.Attributes & AnomalyTaskAttributes.IndependentRemind) == 0
+                ((_anomalyTaskData.Attributes & AnomalyTaskAttributes.OverrideReminder) == 0
                     ? RoutineTask?.EndReminders
                     : _anomalyEndReminderData?.Select(x => x.MarginMinutes).OrderBy(x => x).ToImmutableSortedSet()) ??
                 ImmutableSortedSet<MarginMinutes>.Empty);
@@ -281,7 +282,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             var anomalyRoutineData = AnomalyRoutineData.ShallowClone();
             // The Fixed flag makes later series-wide updates skip this occurrence, as the cascade
             // loops in UpdateAll and UpdateAfter do.
-            anomalyRoutineData.Attributes |= AnomalyRoutineAttributes.Fixed;
+            anomalyRoutineData.Attributes |= AnomalyRoutineAttributes.Independent;
             anomalyRoutineData.ClientUpdatedAt = updater.Now;
 
             updater.Repository.Update(anomalyRoutineData);
@@ -366,7 +367,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
             if (routineTaskStatusData != null)
             {
-                routineTaskStatusData.Status = hasFinished ? TaskStatus.Finished : TaskStatus.Pending;
+                routineTaskStatusData.Status = hasFinished ? TaskStatus.Finished : TaskStatus.Initial;
                 routineTaskStatusData.IsActive = true;
                 routineTaskStatusData.StatusChangedAt = updater.Now;
                 routineTaskStatusData.ClientUpdatedAt = updater.Now;
@@ -460,7 +461,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 // own set, the set is flagged independent, and no other occurrence of the routine
                 // points at the same set id. Appending to a shared set would change siblings too.
                 if (_anomalyTaskData.AttachmentFileSetId != null &&
-                    _anomalyTaskData.Attributes.HasFlag(AnomalyTaskAttributes.IndependentAttachment) &&
+                    _anomalyTaskData.Attributes.HasFlag(AnomalyTaskAttributes.OverrideAttachmentFile) &&
                     updater.Repository.GetAnomalyRoutines(routineId)
                            .Where(x => x.AnomalyRoutineId != AnomalyRoutineId)
                            .All(
@@ -496,7 +497,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
                     var anomalyTaskData = _anomalyTaskData.ShallowClone();
                     // From here on the occurrence stops inheriting the parent's attachments.
-                    anomalyTaskData.Attributes |= AnomalyTaskAttributes.IndependentAttachment;
+                    anomalyTaskData.Attributes |= AnomalyTaskAttributes.OverrideAttachmentFile;
                     anomalyTaskData.AttachmentFileSetId = attachmentFileSetId;
                     anomalyTaskData.ClientUpdatedAt = updater.Now;
 
@@ -528,7 +529,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             {
                 updater.CalendarUpdater.MarkAsAffected(RoutineId);
 
-                var isIndependent = _anomalyTaskData.Attributes.HasFlag(AnomalyTaskAttributes.IndependentAttachment);
+                var isIndependent = _anomalyTaskData.Attributes.HasFlag(AnomalyTaskAttributes.OverrideAttachmentFile);
 
                 if (_anomalyTaskData.AttachmentFileSetId != null && isIndependent &&
                     updater.Repository.GetAnomalyRoutines(RoutineId)
@@ -560,7 +561,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                         updater.Repository);
 
                     var anomalyTaskData = _anomalyTaskData.ShallowClone();
-                    anomalyTaskData.Attributes |= AnomalyTaskAttributes.IndependentAttachment;
+                    anomalyTaskData.Attributes |= AnomalyTaskAttributes.OverrideAttachmentFile;
                     anomalyTaskData.AttachmentFileSetId = attachmentFileSetId;
                     anomalyTaskData.ClientUpdatedAt = updater.Now;
 
@@ -601,7 +602,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     // The attachment set is emptied only when no sibling references it. A shared
                     // set is left in place and only unlinked below.
                     if (_anomalyTaskData.AttachmentFileSetId != null &&
-                        _anomalyTaskData.Attributes.HasFlag(AnomalyTaskAttributes.IndependentAttachment) &&
+                        _anomalyTaskData.Attributes.HasFlag(AnomalyTaskAttributes.OverrideAttachmentFile) &&
                         updater.Repository.GetAnomalyRoutines(routineId)
                                .Where(x => x.AnomalyRoutineId != anomalyRoutineId)
                                .All(x => updater.Repository.GetAnomalyTaskOrNull(x.AnomalyRoutineId)
@@ -618,7 +619,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     var anomalyRoutineData = AnomalyRoutineData.ShallowClone();
                     // A deleted single occurrence is recorded as a Fixed occurrence rather than by
                     // removing rows, so the regular schedule does not regenerate it.
-                    anomalyRoutineData.Attributes |= AnomalyRoutineAttributes.Fixed;
+                    anomalyRoutineData.Attributes |= AnomalyRoutineAttributes.Independent;
                     anomalyRoutineData.ClientUpdatedAt = updater.Now;
 
                     updater.Repository.Update(anomalyRoutineData);
@@ -627,7 +628,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     // emptied above or was shared.
                     var anomalyTaskData = _anomalyTaskData.ShallowClone();
                     anomalyTaskData.AttachmentFileSetId = null;
-                    anomalyTaskData.Attributes &= ~AnomalyTaskAttributes.IndependentAttachment;
+                    anomalyTaskData.Attributes &= ~AnomalyTaskAttributes.OverrideAttachmentFile;
                     anomalyTaskData.ClientUpdatedAt = updater.Now;
 
                     updater.Repository.Update(anomalyTaskData);
@@ -791,7 +792,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 // updated in place, and this occurrence is unlinked because it ends with the
                 // terminated routine.
                 var isUnshared = _anomalyTaskData.AttachmentFileSetId != null &&
-                                 _anomalyTaskData.Attributes.HasFlag(AnomalyTaskAttributes.IndependentAttachment) &&
+                                 _anomalyTaskData.Attributes.HasFlag(AnomalyTaskAttributes.OverrideAttachmentFile) &&
                                  independentAnomalies.All(x => x.AnomalyTaskData?.AttachmentFileSetId !=
                                                                _anomalyTaskData.AttachmentFileSetId);
 
@@ -800,7 +801,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 if (isUnshared)
                 {
                     var anomalyTaskData = _anomalyTaskData.ShallowClone();
-                    anomalyTaskData.Attributes &= ~AnomalyTaskAttributes.IndependentAttachment;
+                    anomalyTaskData.Attributes &= ~AnomalyTaskAttributes.OverrideAttachmentFile;
                     anomalyTaskData.AttachmentFileSetId = null;
                     anomalyTaskData.ClientUpdatedAt = updater.Now;
 
@@ -917,7 +918,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 {
                     var siblingAnomalyRoutineId = anomalyRoutineData.AnomalyRoutineId;
 
-                    if (anomalyRoutineData.Attributes.HasFlag(AnomalyRoutineAttributes.Fixed)) continue;
+                    if (anomalyRoutineData.Attributes.HasFlag(AnomalyRoutineAttributes.Independent)) continue;
 
                     if (anomalyRoutineData.StartDate >= applyDate)
                     {
@@ -928,7 +929,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                             // When the images change, an independent set on a later custom
                             // occurrence is dropped so it inherits the new set. This reference map
                             // only loses an entry here; the set itself is not deleted.
-                            if (isImageChanged && cascadeAnomaly.Attributes.HasFlag(AnomalyTaskAttributes.IndependentAttachment))
+                            if (isImageChanged && cascadeAnomaly.Attributes.HasFlag(AnomalyTaskAttributes.OverrideAttachmentFile))
                             {
                                 if (cascadeAnomaly.AttachmentFileSetId != null)
                                 {
@@ -937,7 +938,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                                 }
 
                                 cascadeAnomaly.AttachmentFileSetId = null;
-                                cascadeAnomaly.Attributes &= ~AnomalyTaskAttributes.IndependentAttachment;
+                                cascadeAnomaly.Attributes &= ~AnomalyTaskAttributes.OverrideAttachmentFile;
                                 cascadeAnomaly.ClientUpdatedAt = updater.Now;
 
                                 updater.Repository.Update(cascadeAnomaly);
@@ -965,7 +966,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     // Unlinks this occurrence's own set and deletes it once no other occurrence
                     // refers to it.
                     if (isImageChanged && cascadeAnomaly != null &&
-                        cascadeAnomaly.Attributes.HasFlag(AnomalyTaskAttributes.IndependentAttachment))
+                        cascadeAnomaly.Attributes.HasFlag(AnomalyTaskAttributes.OverrideAttachmentFile))
                     {
                         if (cascadeAnomaly.AttachmentFileSetId != null)
                         {
@@ -984,7 +985,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                         }
 
                         cascadeAnomaly.AttachmentFileSetId = null;
-                        cascadeAnomaly.Attributes &= ~AnomalyTaskAttributes.IndependentAttachment;
+                        cascadeAnomaly.Attributes &= ~AnomalyTaskAttributes.OverrideAttachmentFile;
                         cascadeAnomaly.ClientUpdatedAt = updater.Now;
 
                         updater.Repository.Update(cascadeAnomaly);
@@ -1091,7 +1092,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                                                             RoutineId = RoutineId,
                                                             RepeatOrder = AnomalyRoutineData.RepeatOrder,
                                                             IsActive = true,
-                                                            Status = TaskStatus.Pending,
+                                                            Status = TaskStatus.Initial,
                                                             StatusChangedAt = updater.Now,
                                                             ClientCreatedAt = updater.Now,
                                                             ClientUpdatedAt = updater.Now,
@@ -1101,10 +1102,10 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                                 updater.Repository.Insert(routineTaskStatusData);
                             }
                             else if (!routineTaskStatusData.IsActive ||
-                                     routineTaskStatusData.Status != TaskStatus.Pending)
+                                     routineTaskStatusData.Status != TaskStatus.Initial)
                             {
                                 routineTaskStatusData.IsActive = true;
-                                routineTaskStatusData.Status = TaskStatus.Pending;
+                                routineTaskStatusData.Status = TaskStatus.Initial;
                                 routineTaskStatusData.StatusChangedAt = updater.Now;
                                 routineTaskStatusData.ClientUpdatedAt = updater.Now;
 
@@ -1269,7 +1270,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 foreach (var anomalyRoutineData in anomalyRoutines)
                 {
                     // Fixed occurrences keep their own values through a series-wide edit.
-                    if (anomalyRoutineData.Attributes.HasFlag(AnomalyRoutineAttributes.Fixed)) continue;
+                    if (anomalyRoutineData.Attributes.HasFlag(AnomalyRoutineAttributes.Independent)) continue;
 
                     var cascadeAnomaly = RoutineTask.CascadeAnomaly(
                         anomalyRoutineData,
@@ -1282,7 +1283,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     // has already written it.
                     if (anomalyRoutineData.AnomalyRoutineType == AnomalyRoutineType.Custom && cascadeAnomaly != null)
                     {
-                        if (isImageChanged && cascadeAnomaly.Attributes.HasFlag(AnomalyTaskAttributes.IndependentAttachment))
+                        if (isImageChanged && cascadeAnomaly.Attributes.HasFlag(AnomalyTaskAttributes.OverrideAttachmentFile))
                         {
                             if (cascadeAnomaly.AttachmentFileSetId != null)
                             {
@@ -1299,7 +1300,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                                 }
 
                                 cascadeAnomaly.AttachmentFileSetId = null;
-                                cascadeAnomaly.Attributes &= ~AnomalyTaskAttributes.IndependentAttachment;
+                                cascadeAnomaly.Attributes &= ~AnomalyTaskAttributes.OverrideAttachmentFile;
                                 cascadeAnomaly.ClientUpdatedAt = updater.Now;
 
                                 updater.Repository.Update(cascadeAnomaly);
@@ -1317,7 +1318,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     if (routineTaskStatusData != null)
                     {
                         routineTaskStatusData.IsActive = true;
-                        routineTaskStatusData.Status = TaskStatus.Pending;
+                        routineTaskStatusData.Status = TaskStatus.Initial;
                         routineTaskStatusData.StatusChangedAt = updater.Now;
                         routineTaskStatusData.ClientUpdatedAt = updater.Now;
 
@@ -1493,11 +1494,11 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
             if (isImageChanged)
             {
-                var attachmentIndependent = anomalyTaskData.Attributes.HasFlag(AnomalyTaskAttributes.IndependentAttachment);
+                var attachmentIndependent = anomalyTaskData.Attributes.HasFlag(AnomalyTaskAttributes.OverrideAttachmentFile);
 
                 if (!attachmentIndependent)
                 {
-                    anomalyTaskData.Attributes |= AnomalyTaskAttributes.IndependentAttachment;
+                    anomalyTaskData.Attributes |= AnomalyTaskAttributes.OverrideAttachmentFile;
                     isAnomalyTaskDataChanged = true;
                 }
 
@@ -1569,7 +1570,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 else if (routineTaskStatusData != null)
                 {
                     routineTaskStatusData.IsActive = true;
-                    routineTaskStatusData.Status = edited.HasFinished ? TaskStatus.Finished : TaskStatus.Pending;
+                    routineTaskStatusData.Status = edited.HasFinished ? TaskStatus.Finished : TaskStatus.Initial;
                     routineTaskStatusData.StatusChangedAt = updater.Now;
                     routineTaskStatusData.ClientUpdatedAt = updater.Now;
 
@@ -1666,9 +1667,9 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             // Only the margins that differ are inserted or deleted.
             if (isReminderChanged)
             {
-                if (!anomalyTaskData.Attributes.HasFlag(AnomalyTaskAttributes.IndependentRemind))
+                if (!anomalyTaskData.Attributes.HasFlag(AnomalyTaskAttributes.OverrideReminder))
                 {
-                    anomalyTaskData.Attributes |= AnomalyTaskAttributes.IndependentRemind;
+                    anomalyTaskData.Attributes |= AnomalyTaskAttributes.OverrideReminder;
                     isAnomalyTaskDataChanged = true;
                 }
 

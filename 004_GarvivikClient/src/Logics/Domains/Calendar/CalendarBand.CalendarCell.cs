@@ -42,8 +42,8 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     // Background look comes from the user's all-day or normal event preference,
                     // depending on the item.
                     this.HasBackground = schedule.IsAllday
-                        ? GarvivikApplication.Current.UserContext.UserPreference.AlldayEventAppearance.Value == CalendarEventAppearance.Background
-                        : GarvivikApplication.Current.UserContext.UserPreference.NormalEventAppearance.Value == CalendarEventAppearance.Background;
+                        ? GarvivikApplication.Current.UserContext.UserPreference.AlldayEventAppearance.Value == CalendarEventAppearance.BackgroundColored
+                        : GarvivikApplication.Current.UserContext.UserPreference.NormalEventAppearance.Value == CalendarEventAppearance.BackgroundColored;
                     break;
                 }
                 case ITermedTask task:
@@ -54,8 +54,8 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     this.Color = task.Color;
                     this.Text = task.Title;
                     this.HasBackground = task.IsAllday
-                        ? GarvivikApplication.Current.UserContext.UserPreference.AlldayEventAppearance.Value == CalendarEventAppearance.Background
-                        : GarvivikApplication.Current.UserContext.UserPreference.NormalEventAppearance.Value == CalendarEventAppearance.Background;
+                        ? GarvivikApplication.Current.UserContext.UserPreference.AlldayEventAppearance.Value == CalendarEventAppearance.BackgroundColored
+                        : GarvivikApplication.Current.UserContext.UserPreference.NormalEventAppearance.Value == CalendarEventAppearance.BackgroundColored;
                     break;
                 }
                 default:

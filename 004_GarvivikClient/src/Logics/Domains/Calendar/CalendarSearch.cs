@@ -902,6 +902,11 @@ namespace Garvivik.Client.Logics.Domains.Calendar
         private partial class SearchResult : IDisposable
         {
             private readonly Subject<Unit> _bufferingSubject;
+
+            /// <summary>
+            /// The found items by day; a day with no items is not kept.
+            /// </summary>
+            private readonly IndexedLookupWithoutEmptyKey<UserDate, ICalendarItem> _items;
             
             public IObservable<IList<IndexedLookupChangedEvent<UserDate, ICalendarItem>>> ItemChanged { get; }
 

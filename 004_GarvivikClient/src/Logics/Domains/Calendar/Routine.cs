@@ -595,7 +595,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             {
                 return null;
             }
-            if (anomalyRoutineData.Attributes.HasFlag(AnomalyRoutineAttributes.Deleted))
+            if (anomalyRoutineData.Attributes.HasFlag(AnomalyRoutineAttributes.Cancelled))
             {
                 return null;
             }
@@ -640,7 +640,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     var scheduleItemReminderData = anomalyTaskData.Attributes.HasFlag(AnomalyTaskAttributes.OverrideFamilyReminder) ? repo.GetReminders(anomalyRoutineData.AnomalyRoutineId, AnomalyRoutineReminderType.AnomalyRoutineSchedule) : null;
                     var taskItemReminderData = anomalyTaskData.Attributes.HasFlag(AnomalyTaskAttributes.OverrideFamilyReminder) ? repo.GetReminders(anomalyRoutineData.AnomalyRoutineId, AnomalyRoutineReminderType.AnomalyRoutineTask) : null;
 
-                    var attachmentFileData = anomalyTaskData.Attributes.HasFlag(AnomalyTaskAttributes.OverrideFamilyAttachmentFile) ? attachmentFileResolver(anomalyTaskData.AttachmentFileSetId) : null;
+                    var attachmentFileData = anomalyTaskData.Attributes.HasFlag(AnomalyTaskAttributes.OverrideAttachmentFile) ? attachmentFileResolver(anomalyTaskData.AttachmentFileSetId) : null;
 
                     return new AnomalyTask(routine, anomalyRoutineData, preferenceData, anomalyTaskData, taskStatusData, labelData, scheduleItemReminderData, taskItemReminderData, attachmentFileData);
                 }
@@ -670,7 +670,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
                 var reminderData = anomalyScheduleData.Attributes.HasFlag(AnomalyScheduleAttributes.OverrideFamilyReminder) ? repo.GetReminders(anomalyRoutineData.AnomalyRoutineId, AnomalyRoutineReminderType.AnomalyRoutineSchedule) : null;
 
-                var attachmentFileData = anomalyScheduleData.Attributes.HasFlag(AnomalyScheduleAttributes.OverrideFamilyAttachmentFile) ? attachmentFileResolver(anomalyScheduleData.AttachmentFileSetId) : null;
+                var attachmentFileData = anomalyScheduleData.Attributes.HasFlag(AnomalyScheduleAttributes.OverrideAttachmentFile) ? attachmentFileResolver(anomalyScheduleData.AttachmentFileSetId) : null;
 
                 var stampData = stampResolver(routine.RoutineId);
                 var anomalyStampData = repo.GetAnomalyRoutineStampOrNull(anomalyRoutineData.AnomalyRoutineId);
@@ -748,7 +748,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
             // Deleted exceptions and the target's own exception are left out, so a moved or
             // removed occurrence cannot hold the end date later than it should be.
-            var dteTemp1 = anomalyRoutineDataList.Where(x => x.RepeatOrder != targetRepeatOrder && !x.Attributes.HasFlag(AnomalyRoutineAttributes.Deleted) && x.StartDate < targetDate).Select(x => x.StartDate);
+            var dteTemp1 = anomalyRoutineDataList.Where(x => x.RepeatOrder != targetRepeatOrder && !x.Attributes.HasFlag(AnomalyRoutineAttributes.Cancelled) && x.StartDate < targetDate).Select(x => x.StartDate);
             // Occurrences that already have an exception are skipped here because their real date
             // comes from the exception's StartDate in the first set, not from the rule.
             var dteTemp2 = EnumerateDates().TakeWhile(x => x.userDate < targetDate).Where(x => x.repeatOrder != targetRepeatOrder && !anomalyRepeatOrders.Contains(x.repeatOrder)).Select(x => x.userDate);
@@ -782,18 +782,18 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             {
                 // Only live exceptions dated on or after the target are removed; earlier ones stay
                 // as part of the shortened routine.
-                if (x.item.Attributes.HasFlag(AnomalyRoutineAttributes.Deleted) || x.item.StartDate < targetDate)
+                if (x.item.Attributes.HasFlag(AnomalyRoutineAttributes.Cancelled) || x.item.StartDate < targetDate)
                 {
                     continue;
                 }
                 
                 var dataClone = x.item.ShallowClone();
-                dataClone.Attributes |= AnomalyRoutineAttributes.Deleted;
+                dataClone.Attributes |= AnomalyRoutineAttributes.Cancelled;
                 dataClone.ClientUpdatedAt = updater.Now;
                 updater.Repository.Update(dataClone);
 
                 var deletingSchedule = x.schedule?.ShallowClone();
-                if (deletingSchedule?.Attributes.HasFlag(AnomalyScheduleAttributes.OverrideFamilyAttachmentFile) ?? false)
+                if (deletingSchedule?.Attributes.HasFlag(AnomalyScheduleAttributes.OverrideAttachmentFile) ?? false)
                 {
                     if (deletingSchedule.AttachmentFileSetId is { } setId)
                     {
@@ -811,14 +811,14 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                         // The override flag is cleared together with the set id so the schedule no
                         // longer claims its own attachments.
                         deletingSchedule.AttachmentFileSetId = null;
-                        deletingSchedule.Attributes &= ~AnomalyScheduleAttributes.OverrideFamilyAttachmentFile;
+                        deletingSchedule.Attributes &= ~AnomalyScheduleAttributes.OverrideAttachmentFile;
                         deletingSchedule.ClientUpdatedAt = updater.Now;
                         updater.Repository.Update(deletingSchedule);
                     }
                 }
 
                 var deletingTask = x.task?.ShallowClone();
-                if (deletingTask?.Attributes.HasFlag(AnomalyTaskAttributes.OverrideFamilyAttachmentFile) ?? false)
+                if (deletingTask?.Attributes.HasFlag(AnomalyTaskAttributes.OverrideAttachmentFile) ?? false)
                 {
                     if (deletingTask.AttachmentFileSetId is { } setId)
                     {
@@ -826,10 +826,10 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                         dic.Remove(dataClone.AnomalyRoutineId);
                         if (dic.IsEmpty())
                         {
-                            attachmentFileEdit.CreateOrUpdateOrDelete(deletingTask.AttachmentFileSetId, AttachmentTargetType.RoutineTask, Array.Empty<IAttachmentFile>(), updater.Now, updater.Repository);
+                            attachmentFileEdit.CreateOrUpdateOrDelete(deletingTask.AttachmentFileSetId, AttachmentTargetType.Task, Array.Empty<IAttachmentFile>(), updater.Now, updater.Repository);
                         }
                         deletingTask.AttachmentFileSetId = null;
-                        deletingTask.Attributes &= ~AnomalyTaskAttributes.OverrideFamilyAttachmentFile;
+                        deletingTask.Attributes &= ~AnomalyTaskAttributes.OverrideAttachmentFile;
                         deletingTask.ClientUpdatedAt = updater.Now;
                         updater.Repository.Update(deletingTask);
                     }
@@ -846,17 +846,17 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     var newId = CreateAnomaly(targetRepeatOrder, updater);
                     anomalyRoutine = updater.Repository.GetAnomalyRoutine(newId);
                     anomalyRoutine.IsActive = true;
-                    anomalyRoutine.Attributes |= AnomalyRoutineAttributes.Deleted;
+                    anomalyRoutine.Attributes |= AnomalyRoutineAttributes.Cancelled;
                     updater.Repository.Update(anomalyRoutine);
                 }
-                else if (!anomalyRoutine.IsActive || !anomalyRoutine.Attributes.HasFlag(AnomalyRoutineAttributes.Deleted))
+                else if (!anomalyRoutine.IsActive || !anomalyRoutine.Attributes.HasFlag(AnomalyRoutineAttributes.Cancelled))
                 {
                     anomalyRoutine.IsActive = true;
-                    anomalyRoutine.Attributes |= AnomalyRoutineAttributes.Deleted;
+                    anomalyRoutine.Attributes |= AnomalyRoutineAttributes.Cancelled;
                     updater.Repository.Update(anomalyRoutine);
 
                     var anomalyScheduleData = updater.Repository.GetAnomalyScheduleOrNull(anomalyRoutine.AnomalyRoutineId);
-                    if (anomalyScheduleData?.Attributes.HasFlag(AnomalyScheduleAttributes.OverrideFamilyAttachmentFile) ?? false)
+                    if (anomalyScheduleData?.Attributes.HasFlag(AnomalyScheduleAttributes.OverrideAttachmentFile) ?? false)
                     {
                         if (anomalyScheduleData.AttachmentFileSetId is { } setId)
                         {
@@ -869,14 +869,14 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                                 attachmentFileEdit.CreateOrUpdateOrDelete(anomalyScheduleData.AttachmentFileSetId, AttachmentTargetType.RoutineSchedule, Array.Empty<IAttachmentFile>(), updater.Now, updater.Repository);
                             }
                             anomalyScheduleData.AttachmentFileSetId = null;
-                            anomalyScheduleData.Attributes &= ~AnomalyScheduleAttributes.OverrideFamilyAttachmentFile;
+                            anomalyScheduleData.Attributes &= ~AnomalyScheduleAttributes.OverrideAttachmentFile;
                             anomalyScheduleData.ClientUpdatedAt = updater.Now;
                             updater.Repository.Update(anomalyScheduleData);
                         }
                     }
 
                     var anomalyTaskData = updater.Repository.GetAnomalyTaskOrNull(anomalyRoutine.AnomalyRoutineId);
-                    if (anomalyTaskData?.Attributes.HasFlag(AnomalyTaskAttributes.OverrideFamilyAttachmentFile) ?? false)
+                    if (anomalyTaskData?.Attributes.HasFlag(AnomalyTaskAttributes.OverrideAttachmentFile) ?? false)
                     {
                         if (anomalyTaskData.AttachmentFileSetId is { } setId)
                         {
@@ -884,10 +884,10 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                             dic.Remove(anomalyRoutine.AnomalyRoutineId);
                             if (dic.IsEmpty())
                             {
-                                attachmentFileEdit.CreateOrUpdateOrDelete(anomalyTaskData.AttachmentFileSetId, AttachmentTargetType.RoutineTask, Array.Empty<IAttachmentFile>(), updater.Now, updater.Repository);
+                                attachmentFileEdit.CreateOrUpdateOrDelete(anomalyTaskData.AttachmentFileSetId, AttachmentTargetType.Task, Array.Empty<IAttachmentFile>(), updater.Now, updater.Repository);
                             }
                             anomalyTaskData.AttachmentFileSetId = null;
-                            anomalyTaskData.Attributes &= ~AnomalyTaskAttributes.OverrideFamilyAttachmentFile;
+                            anomalyTaskData.Attributes &= ~AnomalyTaskAttributes.OverrideAttachmentFile;
                             anomalyTaskData.ClientUpdatedAt = updater.Now;
                             updater.Repository.Update(anomalyTaskData);
                         }

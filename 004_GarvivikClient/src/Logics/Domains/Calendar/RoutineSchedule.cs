@@ -185,7 +185,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             foreach (var anomaly in updater.Repository.GetAnomalyRoutines(routineId))
             {
                 // Deleted exceptions are skipped, since they no longer take part in the routine.
-                if (anomaly.Attributes.HasFlag(AnomalyRoutineAttributes.Deleted)) continue;
+                if (anomaly.Attributes.HasFlag(AnomalyRoutineAttributes.Cancelled)) continue;
                 switch (anomaly.AnomalyRoutineType)
                 {
                     case AnomalyRoutineType.Schedule:
@@ -194,7 +194,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                         if (anomalySchedule == null) continue;
                         // Only exceptions with their own attachment set own one. Others share the
                         // routine's set, which is handled above.
-                        if (!anomalySchedule.Attributes.HasFlag(AnomalyScheduleAttributes.AttachmentFileSetIdCustomized)) continue;
+                        if (!anomalySchedule.Attributes.HasFlag(AnomalyScheduleAttributes.OverrideAttachmentFile)) continue;
                         var anomalyAttachmentFileSetId = anomalySchedule.AttachmentFileSetId;
                         if (anomalyAttachmentFileSetId == null) continue;
 
@@ -206,7 +206,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                         // The exception is unlinked from the emptied set, and its customized flag
                         // is cleared so it no longer points at a removed set.
                         anomalySchedule.AttachmentFileSetId = null;
-                        anomalySchedule.Attributes &= ~AnomalyScheduleAttributes.AttachmentFileSetIdCustomized;
+                        anomalySchedule.Attributes &= ~AnomalyScheduleAttributes.OverrideAttachmentFile;
                         anomalySchedule.ClientUpdatedAt = updater.Now;
                         updater.Repository.Update(anomalySchedule);
                         break;
@@ -215,7 +215,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     {
                         var anomalyTask = updater.Repository.GetAnomalyTaskOrNull(anomaly.AnomalyRoutineId);
                         if (anomalyTask == null) continue;
-                        if (!anomalyTask.Attributes.HasFlag(AnomalyTaskAttributes.AttachmentFileSetIdCustomized)) continue;
+                        if (!anomalyTask.Attributes.HasFlag(AnomalyTaskAttributes.OverrideAttachmentFile)) continue;
                         var anomalyAttachmentFileSetId = anomalyTask.AttachmentFileSetId;
                         if (anomalyAttachmentFileSetId == null) continue;
 
@@ -225,7 +225,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                         }
 
                         anomalyTask.AttachmentFileSetId = null;
-                        anomalyTask.Attributes &= ~AnomalyTaskAttributes.AttachmentFileSetIdCustomized;
+                        anomalyTask.Attributes &= ~AnomalyTaskAttributes.OverrideAttachmentFile;
                         anomalyTask.ClientUpdatedAt = updater.Now;
                         updater.Repository.Update(anomalyTask);
                         break;
@@ -279,7 +279,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             // A customized label is stored as separate label rows. Those rows are deactivated
             // rather than deleted, and the flag is cleared so the routine's label applies to the
             // date again.
-            if (updateParameters.LabelId.RequireUpdate && newAnomalyScheduleData.Attributes.HasFlag(AnomalyScheduleAttributes.LabelIdCustomized))
+            if (updateParameters.LabelId.RequireUpdate && newAnomalyScheduleData.Attributes.HasFlag(AnomalyScheduleAttributes.OverrideLabel))
             {
                 foreach (var label in updater.Repository.GetLabels(ScheduleFamilyType.Anomaly, new AnyOfObjectId<ClientScheduleId, ClientRoutineId, ClientAnomalyRoutineId>(anomalyRoutineId)))
                 {
@@ -288,20 +288,20 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     updater.Repository.Update(label);
                 }
 
-                newAnomalyScheduleData.Attributes &= ~AnomalyScheduleAttributes.LabelIdCustomized;
+                newAnomalyScheduleData.Attributes &= ~AnomalyScheduleAttributes.OverrideLabel;
                 isUpdated = true;
             }
 
             // Customized reminders are per-date alert rows. Deleting them and clearing the flag
             // makes the date fall back to the routine's reminders.
-            if (updateParameters.Reminders.RequireUpdate && newAnomalyScheduleData.Attributes.HasFlag(AnomalyScheduleAttributes.RemindersCustomized))
+            if (updateParameters.Reminders.RequireUpdate && newAnomalyScheduleData.Attributes.HasFlag(AnomalyScheduleAttributes.OverrideReminder))
             {
                 foreach (var reminder in updater.Repository.GetReminders(anomalyRoutineId, AnomalyRoutineReminderType.Alert))
                 {
                     updater.Repository.Delete(reminder.AnomalyRoutineReminderId, updater.Now);
                 }
 
-                newAnomalyScheduleData.Attributes &= ~AnomalyScheduleAttributes.RemindersCustomized;
+                newAnomalyScheduleData.Attributes &= ~AnomalyScheduleAttributes.OverrideReminder;
                 isUpdated = true;
             }
 
@@ -371,7 +371,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
             // Freezing only acts on values the date has not customized yet. A date that already
             // carries its own label keeps it when the routine's label changes.
-            if (updateParameters.LabelId.RequireUpdate && !newAnomalyScheduleData.Attributes.HasFlag(AnomalyScheduleAttributes.LabelIdCustomized))
+            if (updateParameters.LabelId.RequireUpdate && !newAnomalyScheduleData.Attributes.HasFlag(AnomalyScheduleAttributes.OverrideLabel))
             {
                 var labelDefId = GetLabel().Id;
                 foreach (var label in updater.Repository.GetLabels(ScheduleFamilyType.Anomaly, new AnyOfObjectId<ClientScheduleId, ClientRoutineId, ClientAnomalyRoutineId>(anomalyRoutineId)))
@@ -407,11 +407,11 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     updater.Repository.Update(familyLabel);
                 }
 
-                newAnomalyScheduleData.Attributes |= AnomalyScheduleAttributes.LabelIdCustomized;
+                newAnomalyScheduleData.Attributes |= AnomalyScheduleAttributes.OverrideLabel;
                 isUpdated = true;
             }
 
-            if (updateParameters.Reminders.RequireUpdate && !newAnomalyScheduleData.Attributes.HasFlag(AnomalyScheduleAttributes.RemindersCustomized))
+            if (updateParameters.Reminders.RequireUpdate && !newAnomalyScheduleData.Attributes.HasFlag(AnomalyScheduleAttributes.OverrideReminder))
             {
                 // The date's alert reminders are brought in line with the routine's current set.
                 // Existing rows with a matching MarginMinutes are expected to be kept, and the
@@ -434,14 +434,14 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     x => updater.Repository.Insert(x),
                     x => updater.Repository.Delete(x.AnomalyRoutineReminderId, updater.Now)
                 );
-                newAnomalyScheduleData.Attributes |= AnomalyScheduleAttributes.RemindersCustomized;
+                newAnomalyScheduleData.Attributes |= AnomalyScheduleAttributes.OverrideReminder;
                 isUpdated = true;
             }
 
-            if (updateParameters.AttachmentFileSetId.RequireUpdate && !newAnomalyScheduleData.Attributes.HasFlag(AnomalyScheduleAttributes.AttachmentFileSetIdCustomized))
+            if (updateParameters.AttachmentFileSetId.RequireUpdate && !newAnomalyScheduleData.Attributes.HasFlag(AnomalyScheduleAttributes.OverrideAttachmentFile))
             {
                 newAnomalyScheduleData.AttachmentFileSetId = AttachmentFileSetId;
-                newAnomalyScheduleData.Attributes |= AnomalyScheduleAttributes.AttachmentFileSetIdCustomized;
+                newAnomalyScheduleData.Attributes |= AnomalyScheduleAttributes.OverrideAttachmentFile;
                 isUpdated = true;
             }
 

@@ -162,7 +162,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             // has to get its own copy of the files.
             var attachmentFileSetId = attachmentFileEditor.CloneAndUpdate(
                 RoutineSchedule.AttachmentFileSetId,
-                AttachmentTargetType.NormalSchedule,
+                AttachmentTargetType.Schedule,
                 edited.AttachmentFiles,
                 updater.Now,
                 updater.Repository);
@@ -192,7 +192,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
             var attachmentFileSetId = attachmentFileEditor.CloneAndUpdate(
                 RoutineSchedule.AttachmentFileSetId,
-                AttachmentTargetType.NormalSchedule,
+                AttachmentTargetType.Schedule,
                 edited.AttachmentFiles,
                 updater.Now,
                 updater.Repository);
@@ -219,7 +219,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             RoutineSchedule.Terminate(applyDate, RepeatOrder, updater);
             var attachmentFileSetId = attachmentFileEditor.CloneAndUpdate(
                 RoutineSchedule.AttachmentFileSetId,
-                AttachmentTargetType.NormalSchedule,
+                AttachmentTargetType.Schedule,
                 edited.AttachmentFiles,
                 updater.Now,
                 updater.Repository);
@@ -267,7 +267,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
             var result = attachmentFileEditor.CreateOrAppend(
                 attachmentFileSetId,
-                AttachmentTargetType.NormalSchedule,
+                AttachmentTargetType.Schedule,
                 attachmentFiles,
                 updater.Now,
                 updater.Repository);
@@ -282,7 +282,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             data.AttachmentFileSetId = attachmentFileSetId;
             // The attributes are assigned rather than OR-ed, so any flags the anomaly schedule
             // already held are replaced by AttachmentFile alone.
-            data.Attributes = AnomalyScheduleAttributes.AttachmentFile;
+            data.Attributes = AnomalyScheduleAttributes.OverrideAttachmentFile;
             updater.Repository.Update(data);
 
             updater.Repository.CompleteTransaction();
@@ -323,7 +323,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
             var data = updater.Repository.GetAnomalyScheduleOrNull(anomalyId);
             data.AttachmentFileSetId = attachmentFileSetId;
-            data.Attributes = AnomalyScheduleAttributes.AttachmentFile;
+            data.Attributes = AnomalyScheduleAttributes.OverrideAttachmentFile;
             updater.Repository.Update(data);
 
             updater.Repository.CompleteTransaction();
@@ -358,7 +358,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                         Routine.CreateAnomaly(repeatOrder, updater);
                     var anomaly = updater.Repository.GetAnomalyRoutine(anomalyId);
                     // The flag is OR-ed in, so attributes the anomaly already carried are kept.
-                    anomaly.Attributes |= AnomalyRoutineAttributes.HasDeleted;
+                    anomaly.Attributes |= AnomalyRoutineAttributes.Cancelled;
                     updater.Repository.Update(anomaly);
 
                     GarvivikApplication.Current.CalendarItemFocus
@@ -515,7 +515,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
                 var clonedAttachmentFileSetId = attachmentFileEditor.CloneAndUpdate(
                     RoutineSchedule.AttachmentFileSetId,
-                    AttachmentTargetType.NormalSchedule,
+                    AttachmentTargetType.Schedule,
                     edited.AttachmentFiles,
                     updater.Now,
                     updater.Repository);
@@ -554,7 +554,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             {
                 attachmentFileSetId = attachmentFileEditor.CloneAndUpdate(
                     RoutineSchedule.AttachmentFileSetId,
-                    AttachmentTargetType.NormalSchedule,
+                    AttachmentTargetType.Schedule,
                     edited.AttachmentFiles,
                     updater.Now,
                     updater.Repository);
@@ -583,7 +583,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             {
                 var anomalyId = anomaly.a.AnomalyRoutineId;
 
-                if (anomaly.a.Attributes.HasFlag(AnomalyRoutineAttributes.HasDeleted))
+                if (anomaly.a.Attributes.HasFlag(AnomalyRoutineAttributes.Cancelled))
                 {
                     continue;
                 }
@@ -605,7 +605,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                         if (isDirtyAttachmentFiles)
                         {
                             if (editedAnomaly.Attributes
-                                .HasFlag(AnomalyScheduleAttributes.AttachmentFile))
+                                .HasFlag(AnomalyScheduleAttributes.OverrideAttachmentFile))
                             {
                                 if (editedAnomaly.AttachmentFileSetId.HasValue)
                                 {
@@ -620,7 +620,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                                         attachmentFileEditor
                                             .CreateOrUpdateOrDelete(
                                                 editedAnomaly.AttachmentFileSetId,
-                                                AttachmentTargetType.NormalSchedule,
+                                                AttachmentTargetType.Schedule,
                                                 Array.Empty<IAttachmentFile>(),
                                                 updater.Now,
                                                 updater.Repository);
@@ -630,7 +630,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                                 // Both the id and the flag are cleared together, so an anomaly
                                 // never claims its own files while holding no set.
                                 editedAnomaly.AttachmentFileSetId = null;
-                                editedAnomaly.Attributes &= ~AnomalyScheduleAttributes.AttachmentFile;
+                                editedAnomaly.Attributes &= ~AnomalyScheduleAttributes.OverrideAttachmentFile;
 
                                 editedAnomaly.ClientUpdatedAt = updater.Now;
                                 updater.Repository.Update(editedAnomaly);
@@ -737,7 +737,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             // clone, since the edit covers every occurrence.
             var attachmentFileResult = attachmentFileEditor.CreateOrUpdateOrDelete(
                 RoutineSchedule.AttachmentFileSetId,
-                AttachmentTargetType.NormalSchedule,
+                AttachmentTargetType.Schedule,
                 edited.AttachmentFiles,
                 updater.Now,
                 updater.Repository);
@@ -779,7 +779,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
                 foreach (var anomalyRoutine in updater.Repository.GetAnomalyRoutines(RoutineId))
                 {
-                    if (anomalyRoutine.Attributes.HasFlag(AnomalyRoutineAttributes.HasDeleted))
+                    if (anomalyRoutine.Attributes.HasFlag(AnomalyRoutineAttributes.Cancelled))
                     {
                         continue;
                     }
@@ -795,7 +795,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                         if (isDirtyAttachmentFiles)
                         {
                             if (editedAnomaly.Attributes
-                                .HasFlag(AnomalyScheduleAttributes.AttachmentFile))
+                                .HasFlag(AnomalyScheduleAttributes.OverrideAttachmentFile))
                             {
                                 // A set used by one or more anomalies is emptied the first time it
                                 // is met; adding it to the set makes later matches skip it.
@@ -804,7 +804,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                                 {
                                     attachmentFileEditor
                                         .CreateOrUpdateOrDelete(editedAnomaly.AttachmentFileSetId,
-                                            AttachmentTargetType.NormalSchedule,
+                                            AttachmentTargetType.Schedule,
                                             Array.Empty<IAttachmentFile>(),
                                             updater.Now,
                                             updater.Repository);
@@ -812,7 +812,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                                 }
 
                                 editedAnomaly.AttachmentFileSetId = null;
-                                editedAnomaly.Attributes &= ~AnomalyScheduleAttributes.AttachmentFile;
+                                editedAnomaly.Attributes &= ~AnomalyScheduleAttributes.OverrideAttachmentFile;
 
                                 editedAnomaly.ClientUpdatedAt = updater.Now;
                                 updater.Repository.Update(editedAnomaly);
@@ -891,10 +891,10 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             var attr = AnomalyScheduleAttributes.None;
             if (isDirtyAttachmentFiles)
             {
-                attr |= AnomalyScheduleAttributes.AttachmentFile;
+                attr |= AnomalyScheduleAttributes.OverrideAttachmentFile;
                 fileDataSetId = attachmentFileEditor.CloneAndUpdate(
                     RoutineSchedule.AttachmentFileSetId,
-                    AttachmentTargetType.NormalSchedule,
+                    AttachmentTargetType.Schedule,
                     edited.AttachmentFiles,
                     updater.Now,
                     updater.Repository);
@@ -946,7 +946,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
             if (isDirtyReminder)
             {
-                attr |= AnomalyScheduleAttributes.Reminder;
+                attr |= AnomalyScheduleAttributes.OverrideReminder;
 
                 // Reminders are synced against the anomaly's existing rows by margin minutes:
                 // missing margins are inserted and extra ones deleted.

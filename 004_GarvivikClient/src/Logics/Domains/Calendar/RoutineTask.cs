@@ -186,7 +186,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar {
             // Add returns false for an id already handled, which prevents deleting the same
             // attachment set twice; a null id is added and handled once like any other.
             if (treated.Add(routineTaskData.AttachmentFileSetId)) {
-                attachmentFileEdit.CreateOrUpdateOrDelete(routineTaskData.AttachmentFileSetId, AttachmentTargetType.RoutineTask, new IAttachmentFile[0],
+                attachmentFileEdit.CreateOrUpdateOrDelete(routineTaskData.AttachmentFileSetId, AttachmentTargetType.Task, new IAttachmentFile[0],
                     updater.Now, updater.Repository);
                 // This second Add is a no-op because the id was added by the condition above.
                 treated.Add(routineTaskData.AttachmentFileSetId);
@@ -220,17 +220,17 @@ namespace Garvivik.Client.Logics.Domains.Calendar {
                         var anomalyTask = updater.Repository.GetAnomalyTaskOrNull(anomaly.AnomalyRoutineId);
                         // Only task exceptions flagged with Attachment own a set; others show the
                         // routine's attachments.
-                        if (anomalyTask == null || !anomalyTask.Attributes.HasFlagQ(AnomalyTaskAttributes.Attachment)) continue; // 本体の情報を使用する＝カスタマイズされていない
+                        if (anomalyTask == null || !anomalyTask.Attributes.HasFlagQ(AnomalyTaskAttributes.OverrideAttachmentFile)) continue; // 本体の情報を使用する＝カスタマイズされていない
                         if (anomalyTask.AttachmentFileSetId == null) continue; // 添付なし（発生しない）
                         if (treated.Add(anomalyTask.AttachmentFileSetId)) {
-                            attachmentFileEdit.CreateOrUpdateOrDelete(anomalyTask.AttachmentFileSetId, AttachmentTargetType.RoutineTask,
+                            attachmentFileEdit.CreateOrUpdateOrDelete(anomalyTask.AttachmentFileSetId, AttachmentTargetType.Task,
                                 new IAttachmentFile[0], updater.Now, updater.Repository);
                         }
                         // 変則日付を編集モードに変更して添付ファイルを無効化する
                         anomalyTask.AttachmentFileSetId = null;
                         // Clearing the Attachment flag keeps flag and id consistent, so the
                         // exception no longer claims its own attachments.
-                        anomalyTask.Attributes &= ~AnomalyTaskAttributes.Attachment;
+                        anomalyTask.Attributes &= ~AnomalyTaskAttributes.OverrideAttachmentFile;
                         anomalyTask.ClientUpdatedAt = updater.Now;
                         updater.Repository.Update(anomalyTask);
                         break;
@@ -288,25 +288,25 @@ namespace Garvivik.Client.Logics.Domains.Calendar {
             // Labels are detached only when the exception has its own label set, then the Label
             // flag is dropped so the routine's labels apply.
             if (updateParameters.LabelIds.RequireUpdate) {
-                if (at.Attributes.HasFlagQ(AnomalyTaskAttributes.Label)) {
+                if (at.Attributes.HasFlagQ(AnomalyTaskAttributes.OverrideLabel)) {
                     foreach (var label in updater.Repository.GetLabels(TaskFamilyType.Anomaly, new AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId>(ar.AnomalyRoutineId))) {
                         label.IsActive = false;
                         label.ClientUpdatedAt = updater.Now;
                         updater.Repository.Update(label);
                     }
-                    at.Attributes &= ~AnomalyTaskAttributes.Label;
+                    at.Attributes &= ~AnomalyTaskAttributes.OverrideLabel;
                     updated = true;
                 }
             }
             // Start and end reminders share one Reminder flag, so a change to either removes both
             // reminder lists of the exception.
             if (updateParameters.StartReminders.RequireUpdate || updateParameters.EndReminders.RequireUpdate) {
-                if (at.Attributes.HasFlagQ(AnomalyTaskAttributes.Reminder)) {
-                    foreach (var r in updater.Repository.GetReminders(ar.AnomalyRoutineId, AnomalyRoutineReminderType.BeforeStart))
+                if (at.Attributes.HasFlagQ(AnomalyTaskAttributes.OverrideReminder)) {
+                    foreach (var r in updater.Repository.GetReminders(ar.AnomalyRoutineId, AnomalyRoutineReminderType.Start))
                         updater.Repository.Delete(r.AnomalyRoutineReminderId, updater.Now);
-                    foreach (var r in updater.Repository.GetReminders(ar.AnomalyRoutineId, AnomalyRoutineReminderType.AfterEnd))
+                    foreach (var r in updater.Repository.GetReminders(ar.AnomalyRoutineId, AnomalyRoutineReminderType.End))
                         updater.Repository.Delete(r.AnomalyRoutineReminderId, updater.Now);
-                    at.Attributes &= ~AnomalyTaskAttributes.Reminder;
+                    at.Attributes &= ~AnomalyTaskAttributes.OverrideReminder;
                     updated = true;
                 }
             }
@@ -386,7 +386,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar {
             if (updateParameters.LabelIds.RequireUpdate) {
                 // Without its own Label flag the exception gets the routine's current labels; rows
                 // not in that set are deactivated and the rest are reactivated or inserted.
-                if (!at.Attributes.HasFlagQ(AnomalyTaskAttributes.Label)) {
+                if (!at.Attributes.HasFlagQ(AnomalyTaskAttributes.OverrideLabel)) {
                     var labelIds = GetLabels().Select(x => x.Id).ToHashSet();
                     foreach (var taskFamilyLabels in updater.Repository.GetLabels(TaskFamilyType.Anomaly, new AnyOfObjectId<ClientTaskId, ClientRoutineId, ClientAnomalyRoutineId>(anomalyRoutineId))) {
                         if (!labelIds.Contains(taskFamilyLabels.ProjectLabelDefinitionId)) {
@@ -417,7 +417,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar {
                     }
                     // Setting Label afterwards marks the exception's labels as its own, so later
                     // routine label changes no longer reach it.
-                    at.Attributes |= AnomalyTaskAttributes.Label;
+                    at.Attributes |= AnomalyTaskAttributes.OverrideLabel;
                     updated = true;
                 }
             }
@@ -425,7 +425,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar {
             if (updateParameters.StartReminders.RequireUpdate || updateParameters.EndReminders.RequireUpdate) {
                 // Both start and end reminders are copied at once because a single Reminder flag
                 // covers both lists.
-                if (!at.Attributes.HasFlagQ(AnomalyTaskAttributes.Reminder)) {
+                if (!at.Attributes.HasFlagQ(AnomalyTaskAttributes.OverrideReminder)) {
                     // Local factory shares user, exception id and timestamps between the
                     // before-start and after-end reminder rows.
                     AnomalyRoutineReminderData Create(MarginMinutes x, AnomalyRoutineReminderType y) => new AnomalyRoutineReminderData {
@@ -437,24 +437,24 @@ namespace Garvivik.Client.Logics.Domains.Calendar {
                         ClientUpdatedAt = updater.Now,
                         ClientDeletedAt = null
                     };
-                    CalendarItem.UpdateReminders(updater.Repository.GetReminders(anomalyRoutineId, AnomalyRoutineReminderType.BeforeStart),
+                    CalendarItem.UpdateReminders(updater.Repository.GetReminders(anomalyRoutineId, AnomalyRoutineReminderType.Start),
                         StartReminders, x => x.MarginMinutes,
-                        x => Create(x, AnomalyRoutineReminderType.BeforeStart),
+                        x => Create(x, AnomalyRoutineReminderType.Start),
                         x => updater.Repository.Insert(x), x => updater.Repository.Delete(x.AnomalyRoutineReminderId, updater.Now));
-                    CalendarItem.UpdateReminders(updater.Repository.GetReminders(anomalyRoutineId, AnomalyRoutineReminderType.AfterEnd),
+                    CalendarItem.UpdateReminders(updater.Repository.GetReminders(anomalyRoutineId, AnomalyRoutineReminderType.End),
                         EndReminders, x => x.MarginMinutes,
-                        x => Create(x, AnomalyRoutineReminderType.AfterEnd),
+                        x => Create(x, AnomalyRoutineReminderType.End),
                         x => updater.Repository.Insert(x), x => updater.Repository.Delete(x.AnomalyRoutineReminderId, updater.Now));
-                    at.Attributes |= AnomalyTaskAttributes.Reminder;
+                    at.Attributes |= AnomalyTaskAttributes.OverrideReminder;
                     updated = true;
                 }
             }
             if (updateParameters.AttachmentFileSetId.RequireUpdate) {
                 // Points the exception at the routine's current attachment set without copying the
                 // files.
-                if (!at.Attributes.HasFlagQ(AnomalyTaskAttributes.Attachment)) {
+                if (!at.Attributes.HasFlagQ(AnomalyTaskAttributes.OverrideAttachmentFile)) {
                     at.AttachmentFileSetId = AttachmentFileSetId;
-                    at.Attributes |= AnomalyTaskAttributes.Attachment;
+                    at.Attributes |= AnomalyTaskAttributes.OverrideAttachmentFile;
                     updated = true;
                 }
             }
@@ -558,7 +558,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar {
             var attachmentFileEdit = AttachmentFileEdit.CreateInstance();
             using (var updater = HappySet.Create(() => DbRepositories.CalendarRoutineWithTransaction())) {
                 // The attachment set is saved first so its id can be stored on the new task row.
-                var r = attachmentFileEdit.CreateOrUpdateOrDelete(null, AttachmentTargetType.RoutineTask, edited.AttachmentFiles, updater.Now, updater.Repository);
+                var r = attachmentFileEdit.CreateOrUpdateOrDelete(null, AttachmentTargetType.Task, edited.AttachmentFiles, updater.Now, updater.Repository);
                 // The new routine takes the current last position in its project.
                 var position = updater.Repository.GetLastTaskPosition(edited.ProjectId);
                 var res = Create(userId, position, r.ResultId, edited, edited.StartsAt.Value.Date, updater);
@@ -653,7 +653,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar {
                 edited.StartReminders.Select(x => new RoutineReminderData {
                     UserId = userId,
                     RoutineId = routine.RoutineId,
-                    RoutineReminderType = RoutineReminderType.BeforeStart,
+                    RoutineReminderType = RoutineReminderType.Start,
                     MarginMinutes = x,
                     ClientCreatedAt = updater.Now,
                     ClientUpdatedAt = updater.Now,
@@ -662,7 +662,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar {
                 edited.EndReminders.Select(x => new RoutineReminderData {
                     UserId = userId,
                     RoutineId = routine.RoutineId,
-                    RoutineReminderType = RoutineReminderType.AfterEnd,
+                    RoutineReminderType = RoutineReminderType.End,
                     MarginMinutes = x,
                     ClientCreatedAt = updater.Now,
                     ClientUpdatedAt = updater.Now,
@@ -771,7 +771,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar {
                     x => new RoutineReminderData {
                         UserId = userId,
                         RoutineId = routineId,
-                        RoutineReminderType = RoutineReminderType.BeforeStart,
+                        RoutineReminderType = RoutineReminderType.Start,
                         MarginMinutes = x,
                         ClientCreatedAt = updater.Now,
                         ClientUpdatedAt = updater.Now,
@@ -784,7 +784,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar {
                     x => new RoutineReminderData {
                         UserId = userId,
                         RoutineId = routineId,
-                        RoutineReminderType = RoutineReminderType.AfterEnd,
+                        RoutineReminderType = RoutineReminderType.End,
                         MarginMinutes = x,
                         ClientCreatedAt = updater.Now,
                         ClientUpdatedAt = updater.Now,

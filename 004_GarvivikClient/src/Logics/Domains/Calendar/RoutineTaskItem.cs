@@ -262,7 +262,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 var statusData = updater.Repository.GetRoutineTaskStatusOrNull(RoutineId, RepeatOrder);
                 if (statusData != null)
                 {
-                    statusData.Status = hasFinished ? TaskStatus.Finished : TaskStatus.Pending;
+                    statusData.Status = hasFinished ? TaskStatus.Finished : TaskStatus.Initial;
                     statusData.IsActive = true;
                     statusData.StatusChangedAt = updater.Now;
                     statusData.ClientUpdatedAt = updater.Now;
@@ -374,7 +374,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 // アノマリに新しい添付ファイルセットを紐づける
                 var anomalyTaskData = updater.Repository.GetAnomalyTaskOrNull(anomalyRoutineId);
                 anomalyTaskData.AttachmentFileSetId = attachmentFileSetId;
-                anomalyTaskData.Attributes = AnomalyTaskAttributes.AttachmentFileSetId;
+                anomalyTaskData.Attributes = AnomalyTaskAttributes.OverrideAttachmentFile;
 
                 updater.Repository.Update(anomalyTaskData);
                 updater.Repository.CompleteTransaction();
@@ -416,7 +416,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 // アノマリに紐づけられた添付ファイルセットを変更する
                 var anomalyTaskData = updater.Repository.GetAnomalyTaskOrNull(anomalyRoutineId);
                 anomalyTaskData.AttachmentFileSetId = attachmentFileSetId;
-                anomalyTaskData.Attributes = AnomalyTaskAttributes.AttachmentFileSetId;
+                anomalyTaskData.Attributes = AnomalyTaskAttributes.OverrideAttachmentFile;
 
                 updater.Repository.Update(anomalyTaskData);
                 updater.Repository.CompleteTransaction();
@@ -450,7 +450,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                         // anomalies.
                         var anomalyRoutineId = Routine.CreateAnomaly(repeatOrder, updater);
                         var anomalyRoutineData = updater.Repository.GetAnomalyRoutine(anomalyRoutineId);
-                        anomalyRoutineData.Attributes |= AnomalyRoutineAttributes.Disable;
+                        anomalyRoutineData.Attributes |= AnomalyRoutineAttributes.Cancelled;
                         updater.Repository.Update(anomalyRoutineData);
                         GarvivikApplication.Current.CalendarItemFocus.FromTaskDeletion(anomalyRoutineData.StartDate);
                         break;
@@ -678,7 +678,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 var anomalyRoutineId = routineItems.Routine.AnomalyRoutineId;
 
                 // この場合は適用対象外です
-                if (routineItems.Routine.Attributes.HasFlag(AnomalyRoutineAttributes.Disable))
+                if (routineItems.Routine.Attributes.HasFlag(AnomalyRoutineAttributes.Cancelled))
                     continue;
 
                 // Anomalies starting on or after the apply date take the shared edit. Earlier ones
@@ -694,7 +694,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     {
                         // 削除指示つきなら、添付ファイルセットを空にする
                         if (hasChangedAttachmentFiles && cascadedTask != null &&
-                            cascadedTask.Attributes.HasFlag(AnomalyTaskAttributes.AttachmentFileSetId))
+                            cascadedTask.Attributes.HasFlag(AnomalyTaskAttributes.OverrideAttachmentFile))
                         {
                             // Takes this anomaly out of the group of anomalies referring to its
                             // old set before the link is cleared. The group then lists only
@@ -702,7 +702,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                             if (cascadedTask.AttachmentFileSetId.HasValue)
                                 attachmentFileGroups[cascadedTask.AttachmentFileSetId.Value].Remove(anomalyRoutineId);
                             cascadedTask.AttachmentFileSetId = null;
-                            cascadedTask.Attributes &= ~AnomalyTaskAttributes.AttachmentFileSetId;
+                            cascadedTask.Attributes &= ~AnomalyTaskAttributes.OverrideAttachmentFile;
                             cascadedTask.ClientUpdatedAt = updater.Now;
                             updater.Repository.Update(cascadedTask);
                         }
@@ -810,7 +810,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                             RoutineId = RoutineId,
                             RepeatOrder = RepeatOrder,
                             IsActive = true,
-                            Status = TaskStatus.Pending,
+                            Status = TaskStatus.Initial,
                             StatusChangedAt = updater.Now,
                             ClientCreatedAt = updater.Now,
                             ClientUpdatedAt = updater.Now,
@@ -818,10 +818,10 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                         };
                         updater.Repository.Insert(statusData);
                     }
-                    else if (!statusData.IsActive || statusData.Status != TaskStatus.Pending)
+                    else if (!statusData.IsActive || statusData.Status != TaskStatus.Initial)
                     {
                         statusData.IsActive = true;
-                        statusData.Status = TaskStatus.Pending;
+                        statusData.Status = TaskStatus.Initial;
                         statusData.StatusChangedAt = updater.Now;
                         statusData.ClientUpdatedAt = updater.Now;
 
@@ -974,7 +974,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             foreach (var routine in routines)
             {
                 // 反映対象外です
-                if (routine.Attributes.HasFlag(AnomalyRoutineAttributes.Disable))
+                if (routine.Attributes.HasFlag(AnomalyRoutineAttributes.Cancelled))
                     continue;
 
                 // The task row may be null; CascadeAnomaly receives it as it is.
@@ -985,7 +985,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 {
                     // 添付ファイルを変更した場合は、アノマリ固有の添付ファイルセットを空にして紐づけを外す
                     if (hasChangedAttachmentFiles && cascadedTask != null &&
-                        cascadedTask.Attributes.HasFlag(AnomalyTaskAttributes.AttachmentFileSetId))
+                        cascadedTask.Attributes.HasFlag(AnomalyTaskAttributes.OverrideAttachmentFile))
                     {
                         // Each anomaly-specific set is emptied at most once, and the routine's own
                         // sets are skipped. The id is recorded so anomalies sharing the same set
@@ -999,7 +999,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                         }
 
                         cascadedTask.AttachmentFileSetId = null;
-                        cascadedTask.Attributes &= ~AnomalyTaskAttributes.AttachmentFileSetId;
+                        cascadedTask.Attributes &= ~AnomalyTaskAttributes.OverrideAttachmentFile;
                         cascadedTask.ClientUpdatedAt = updater.Now;
                         updater.Repository.Update(cascadedTask);
                     }
@@ -1016,7 +1016,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 if (statusData != null)
                 {
                     statusData.IsActive = true;
-                    statusData.Status = TaskStatus.Pending;
+                    statusData.Status = TaskStatus.Initial;
                     statusData.StatusChangedAt = updater.Now;
                     statusData.ClientUpdatedAt = updater.Now;
 
@@ -1141,7 +1141,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
             if (hasChangedAttachmentFiles)
             {
-                attributes |= AnomalyTaskAttributes.AttachmentFileSetId;
+                attributes |= AnomalyTaskAttributes.OverrideAttachmentFile;
                 attachmentFileSetId =
                     attachmentFileEdit.CloneAndUpdate(RoutineTask.AttachmentFileSetId, AttachmentTargetType.Task,
                         edited.AttachmentFiles, updater.Now, updater.Repository);
@@ -1171,7 +1171,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 else if (statusData != null)
                 {
                     statusData.IsActive = true;
-                    statusData.Status = edited.HasFinished ? TaskStatus.Finished : TaskStatus.Pending;
+                    statusData.Status = edited.HasFinished ? TaskStatus.Finished : TaskStatus.Initial;
                     statusData.StatusChangedAt = updater.Now;
                     statusData.ClientUpdatedAt = updater.Now;
 
@@ -1267,7 +1267,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             // overrides.
             if (hasChangedReminders)
             {
-                attributes |= AnomalyTaskAttributes.Reminders;
+                attributes |= AnomalyTaskAttributes.OverrideReminder;
 
                 CalendarItem.UpdateReminders(
                     updater.Repository.GetReminders(anomalyRoutineId, AnomalyRoutineReminderType.StartReminder),

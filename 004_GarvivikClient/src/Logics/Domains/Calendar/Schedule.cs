@@ -297,7 +297,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 repo.DeleteStamp(Id, now);
                 // Passing an empty file list to CreateOrUpdateOrDelete is how the attachment set
                 // is removed.
-                edit.CreateOrUpdateOrDelete(ScheduleData.AttachmentFileSetId, AttachmentTargetType.ScheduleAttachmentFile, Array.Empty<IAttachmentFile>(), now, repo);
+                edit.CreateOrUpdateOrDelete(ScheduleData.AttachmentFileSetId, AttachmentTargetType.Schedule, Array.Empty<IAttachmentFile>(), now, repo);
                 repo.CompleteTransaction();
             }
 
@@ -321,7 +321,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             {
                 // Works on a copy so the ScheduleData of this instance is not altered.
                 var schedule = ScheduleData.ShallowClone();
-                var result = edit.CreateOrAppend(schedule.AttachmentFileSetId, AttachmentTargetType.ScheduleAttachmentFile, attachmentFiles, now, repo);
+                var result = edit.CreateOrAppend(schedule.AttachmentFileSetId, AttachmentTargetType.Schedule, attachmentFiles, now, repo);
                 // The row is rewritten only when a new attachment set was created; appending to an
                 // existing set leaves the row unchanged.
                 if (schedule.AttachmentFileSetId != result.ResultId)
@@ -371,7 +371,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
                 var attachments =
                     edit.CreateOrUpdateOrDelete(
-                        ScheduleData.AttachmentFileSetId, AttachmentTargetType.ScheduleAttachmentFile, edited.AttachmentFiles,
+                        ScheduleData.AttachmentFileSetId, AttachmentTargetType.Schedule, edited.AttachmentFiles,
                         now, repo);
                 // Copy of the stored row; CalendarId and other fields not set from edited keep
                 // their old values.
@@ -477,10 +477,10 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 // The attachments are cloned before the originals are removed by the next call, so
                 // the routine owns its own copy.
                 var newAttachmentFileId = edit.CloneAndUpdate(
-                    ScheduleData.AttachmentFileSetId, AttachmentTargetType.ScheduleAttachmentFile, edited.AttachmentFiles,
+                    ScheduleData.AttachmentFileSetId, AttachmentTargetType.Schedule, edited.AttachmentFiles,
                     updater.Now, updater.Repository);
                 edit.CreateOrUpdateOrDelete(
-                    ScheduleData.AttachmentFileSetId, AttachmentTargetType.ScheduleAttachmentFile, Array.Empty<IAttachmentFile>(),
+                    ScheduleData.AttachmentFileSetId, AttachmentTargetType.Schedule, Array.Empty<IAttachmentFile>(),
                     updater.Now, updater.Repository);
                 updater.Repository.Delete(Id, updater.Now);
 
@@ -511,7 +511,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             {
                 var attachments =
                     edit.CreateOrUpdateOrDelete(
-                        null, AttachmentTargetType.ScheduleAttachmentFile, edited.AttachmentFiles, updater.Now,
+                        null, AttachmentTargetType.Schedule, edited.AttachmentFiles, updater.Now,
                         updater.Repository);
                 // The new entry owns the attachment set that was just created.
                 var id = Create(userId, attachments.ResultId, edited, sourceStamp, updater);

@@ -136,20 +136,20 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             // Routine.GetItemOrNull.
             switch (stampIdKey.Type)
             {
-                case StampType.StandaloneStamp:
+                case StampType.Standalone:
                     return StandaloneStamp.GetOrNull(stampIdKey.Id.Cast(ClientObjectId.StandaloneStamp), GarvivikApplication.Current.Calendar.Objects);
 
-                case StampType.ScheduleAttachedStamp:
+                case StampType.Schedule:
                     // A schedule not implementing IStampSchedule yields null rather than an
                     // exception.
                     return (Schedule.GetOrNull(stampIdKey.Id.Cast(ClientObjectId.Schedule), GarvivikApplication.Current.Calendar.Objects) as IStampSchedule)?.Stamp;
 
-                case StampType.NormalRoutineItemAttachedStamp:
+                case StampType.NormalRoutineItem:
                     // Only normal routines pass the repeat order. Anomaly items are found by id
                     // alone.
                     return (Routine.GetItemOrNull(stampIdKey.Id.Cast(ClientObjectId.Routine), stampIdKey.RepeatOrder) as IStampSchedule)?.Stamp;
 
-                case StampType.AnomalyRoutineItemAttachedStamp:
+                case StampType.AnomalyRoutineItem:
                     return (Routine.GetItemOrNull(stampIdKey.Id.Cast(ClientObjectId.AnomalyRoutine)) as IStampSchedule)?.Stamp;
 
                 // Unknown types give null, the same as not found.

@@ -19,7 +19,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
         public StampIdKey(ClientStandaloneStampId id)
         {
-            Type = StampType.StandaloneStamp;
+            Type = StampType.Standalone;
             Id = new AnyOfObjectId<ClientStandaloneStampId, ClientScheduleId, ClientRoutineId, ClientAnomalyRoutineId>(id);
             // Non-routine keys set RepeatOrder to default, so equality and ordering among them
             // depend on type and id only.
@@ -28,21 +28,21 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
         public StampIdKey(ClientScheduleId id)
         {
-            Type = StampType.ScheduleAttachedStamp;
+            Type = StampType.Schedule;
             Id = new AnyOfObjectId<ClientStandaloneStampId, ClientScheduleId, ClientRoutineId, ClientAnomalyRoutineId>(id);
             RepeatOrder = default;
         }
 
         public StampIdKey(ClientRoutineId id, RepeatOrder repeatOrder)
         {
-            Type = StampType.NormalRoutineItemAttachedStamp;
+            Type = StampType.NormalRoutineItem;
             Id = new AnyOfObjectId<ClientStandaloneStampId, ClientScheduleId, ClientRoutineId, ClientAnomalyRoutineId>(id);
             RepeatOrder = repeatOrder;
         }
 
         public StampIdKey(ClientAnomalyRoutineId id)
         {
-            Type = StampType.AnomalyRoutineItemAttachedStamp;
+            Type = StampType.AnomalyRoutineItem;
             Id = new AnyOfObjectId<ClientStandaloneStampId, ClientScheduleId, ClientRoutineId, ClientAnomalyRoutineId>(id);
             RepeatOrder = default;
         }

@@ -307,7 +307,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             var taskData = _taskData.ShallowClone();
             using (var repo = DbRepositories.CalendarTaskWithTransaction())
             {
-                taskData.Status = hasFinished ? TaskStatus.Completed : TaskStatus.Incomplete;
+                taskData.Status = hasFinished ? TaskStatus.Finished : TaskStatus.Incompleted;
                 taskData.StatusChangedAt = now;
                 taskData.ClientUpdatedAt = now;
                 repo.Update(taskData);
@@ -419,7 +419,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
             // True only when the completed state actually changes, so StatusChangedAt keeps its
             // old value for edits that do not touch completion.
-            var shouldUpdateStatus = (taskData.Status == TaskStatus.Completed) != edited.HasFinished;
+            var shouldUpdateStatus = (taskData.Status == TaskStatus.Finished) != edited.HasFinished;
 
             // Only a top-level task may change project; a subtask keeps its stored project and
             // edited.ProjectId is ignored.
@@ -462,7 +462,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
             if (shouldUpdateStatus)
             {
-                taskData.Status = edited.HasFinished ? TaskStatus.Completed : TaskStatus.Incomplete;
+                taskData.Status = edited.HasFinished ? TaskStatus.Finished : TaskStatus.Incompleted;
                 taskData.StatusChangedAt = updater.Now;
             }
 
@@ -705,7 +705,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 EndsAt = edited.EndsAt,
                 IsAllDay = edited.IsAllday,
                 TimeZone = GarvivikApplication.Current.Clock.TimeZone,
-                Status = edited.HasFinished ? TaskStatus.Completed : TaskStatus.NotStarted,
+                Status = edited.HasFinished ? TaskStatus.Finished : TaskStatus.Initial,
                 StatusChangedAt = edited.HasFinished ? updater.Now : (JstClientDateTime?)null,
                 Attributes = TaskAttributes.Default,
                 CalendarColor = null,
@@ -851,7 +851,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
         /// <summary>
         /// A status set through SetStatus on this instance takes precedence over the stored status.
         /// </summary>
-        public bool HasFinished => this._overriddenHasFinished ?? _taskData.Status == TaskStatus.Completed;
+        public bool HasFinished => this._overriddenHasFinished ?? _taskData.Status == TaskStatus.Finished;
 
         public bool HasProjectFinished => Project.HasFinished;
 

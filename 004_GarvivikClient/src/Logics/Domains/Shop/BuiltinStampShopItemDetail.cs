@@ -103,7 +103,7 @@ namespace Garvivik.Client.Logics.Domains.Shop {
         /// the status is fixed at in-progress.
         /// </summary>
         public override async Task<IShopItemPurchaseResult> PurchaseAndDownloadAsync() {
-            if (Status.Value == StampSetStatus.Describing || Status.Value == StampSetStatus.Ended) {
+            if (Status.Value == StampSetStatus.Describing || Status.Value == StampSetStatus.Expired) {
                 return ShopItemPurchaseResult.Failure;
             }
 

@@ -104,7 +104,7 @@ namespace Garvivik.Client.Logics.Domains.Shop {
         /// </summary>
         public override async Task<IShopItemPurchaseResult> PurchaseAndDownloadAsync() {
             // Sets still being described or already ended cannot be bought or fetched.
-            if (Status.Value == StampSetStatus.Describing || Status.Value == StampSetStatus.Ended) {
+            if (Status.Value == StampSetStatus.Describing || Status.Value == StampSetStatus.Expired) {
                 return ShopItemPurchaseResult.Failure;
             }
 

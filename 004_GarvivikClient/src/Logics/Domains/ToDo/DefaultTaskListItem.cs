@@ -99,7 +99,7 @@ namespace Garvivik.Client.Logics.Domains.ToDo
         {
             Calendar.TaskBase.GetOrNull(_task.TaskId)?.SetStatus(isFinished);
             // Unfinishing always sets NotStarted, whatever status the task had before.
-            _task.Status = isFinished ? TaskStatus.Finished : TaskStatus.NotStarted;
+            _task.Status = isFinished ? TaskStatus.Finished : TaskStatus.Initial;
             // The status change time is stamped with the client clock and later decides how long a
             // finished task stays visible.
             _task.StatusChangedAt = GarvivikApplication.Current.Clock.Now().ClientDateTime;

@@ -151,7 +151,7 @@ namespace Garvivik.Client.Logics.Domains.ToDo
             // An order with no status entry counts as not finished, and StatusChangedAt stays
             // null. Only Completed counts as finished; any other status does not.
             var status = _bundle.StatusesByRepeatOrder.GetValueOrDefault(repeatOrder);
-            IsFinished = (status != null) && (status.Status == TaskStatus.Completed);
+            IsFinished = (status != null) && (status.Status == TaskStatus.Finished);
             StatusChangedAt = status?.StatusChangedAt;
             // Labels are copied into an array once, here, so later changes to the bundle's labels
             // do not show in this item.

@@ -93,7 +93,7 @@ namespace Garvivik.Client.Logics.Domains.ToDo
                     EndsAt = date?.ToUserDateTime(),
                     IsAllDay = true,
                     TimeZone = GarvivikApplication.Current.Clock.TimeZone,
-                    Status = Shared.TaskStatus.NotStarted,
+                    Status = Shared.TaskStatus.Initial,
                     StatusChangedAt = null,
                     Attributes = TaskAttributes.None,
                     CalendarColor = null,

@@ -260,7 +260,7 @@ namespace Garvivik.Client.Logics.Procedures.Attachment {
                         errors.Add(new ErrorResponse {
                             ErrorMessage = "エラーが発生しました。",
                             ErrorCode = null,
-                            ErrorType = ErrorResponseType.General,
+                            ErrorType = ErrorResponseType.Domain,
                         });
                     }
 
@@ -301,7 +301,7 @@ namespace Garvivik.Client.Logics.Procedures.Attachment {
                             errors.Add(new ErrorResponse {
                                 ErrorMessage = "エラーが発生しました。",
                                 ErrorCode = null,
-                                ErrorType = ErrorResponseType.General,
+                                ErrorType = ErrorResponseType.Domain,
                             });
                         }
                     }
@@ -353,7 +353,7 @@ namespace Garvivik.Client.Logics.Procedures.Attachment {
                         errors.Add(new ErrorResponse {
                             ErrorMessage = "エラーが発生しました。",
                             ErrorCode = null,
-                            ErrorType = ErrorResponseType.General,
+                            ErrorType = ErrorResponseType.Domain,
                         });
                     }
 
@@ -532,7 +532,7 @@ namespace Garvivik.Client.Logics.Procedures.Attachment {
         }
 
         public FilePath Clone(AttachmentFileData attachmentFile) {
-            var file = GetFile(attachmentFile, DownloadingAttachmentFileType.Original);
+            var file = GetFile(attachmentFile, DownloadingAttachmentFileType.LargeImage);
             return Clone(file);
         }
 
@@ -552,8 +552,8 @@ namespace Garvivik.Client.Logics.Procedures.Attachment {
             var outboxFile = GetOutboxFileOrNull(attachmentFile);
             outboxFile?.AsDestructive().Delete();
 
-            GetCacheFile(attachmentFile.AttachmentFileId, DownloadingAttachmentFileType.Original).AsDestructive().Delete();
-            GetCacheValidFile(attachmentFile.AttachmentFileId, DownloadingAttachmentFileType.Original).AsDestructive().Delete();
+            GetCacheFile(attachmentFile.AttachmentFileId, DownloadingAttachmentFileType.LargeImage).AsDestructive().Delete();
+            GetCacheValidFile(attachmentFile.AttachmentFileId, DownloadingAttachmentFileType.LargeImage).AsDestructive().Delete();
             GetCacheFile(attachmentFile.AttachmentFileId, DownloadingAttachmentFileType.Thumbnail).AsDestructive().Delete();
             GetCacheValidFile(attachmentFile.AttachmentFileId, DownloadingAttachmentFileType.Thumbnail).AsDestructive().Delete();
         }

@@ -109,8 +109,8 @@ namespace Garvivik.Client.Logics.Procedures.Miscellaneous
                 // For example, base flags 0b0101 with the flag at 0b0100 and visibility false give
                 // 0b0001.
                 var newTasksVisibility = (TasksVisibility) (visibility
-                    ? baseTasksVisibility | TasksVisibility.ShowCompletedInList
-                    : baseTasksVisibility & ~TasksVisibility.ShowCompletedInList);
+                    ? baseTasksVisibility | TasksVisibility.Finished
+                    : baseTasksVisibility & ~TasksVisibility.Finished);
                 settingsRepository.UpdateTasksVisibility(UserId, newTasksVisibility,
                     GarvivikApplication.Current.Clock.Now().ClientDateTime);
                 settingsRepository.CompleteTransaction();
