@@ -127,6 +127,16 @@ namespace Garvivik.Shared.Media
             return new Color(r, g, b);
         }
 
+        /// <summary>
+        /// Reads "#RRGGBB" (opaque) or "#AARRGGBB".
+        /// </summary>
+        public static Color Parse(string value)
+        {
+            var hex = value.TrimStart('#');
+            var number = UInt32.Parse(hex, System.Globalization.NumberStyles.HexNumber);
+            return FromUInt32(hex.Length == 6 ? 0xFF000000 | number : number);
+        }
+
         #endregion
     }
 

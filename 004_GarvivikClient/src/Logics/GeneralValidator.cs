@@ -162,8 +162,8 @@ namespace Garvivik.Client.Logics
 
             if (schedule.Routine.IsEnabled)
             {
-                // For private calendars a repeating event must start and end on the same day.
-                if (schedule.StartsAt.Date != schedule.EndsAt.Date && schedule.CalendarType == CalendarType.Private)
+                // For the app's own calendars a repeating event must start and end on the same day.
+                if (schedule.StartsAt.Date != schedule.EndsAt.Date && schedule.CalendarType == CalendarType.Garvivik)
                 {
                     return LogicResult.Failure("日付をまたぐ行動を繰り返すことはできません。");
                 }
@@ -176,8 +176,8 @@ namespace Garvivik.Client.Logics
                 }
             }
 
-            // Private calendar events must carry a label; other calendar types may leave it unset.
-            if (schedule.CalendarType == CalendarType.Private)
+            // Events of the app's own calendars must carry a label; other calendar types may leave it unset.
+            if (schedule.CalendarType == CalendarType.Garvivik)
             {
                 if (!schedule.Label.HasValue)
                 {

@@ -123,10 +123,10 @@ namespace Garvivik.Client.Logics
             {
                 switch (exception.ErrorType)
                 {
-                    case ErrorResponseType.UserError:
+                    case ErrorResponseType.Domain:
                         return LogicResult.Failure(exception.Message).WithException(exception);
 
-                    case ErrorResponseType.SystemError:
+                    case ErrorResponseType.Critical:
                     default:
                         return LogicResult.Critical(exception.Message).WithException(exception);
                 }

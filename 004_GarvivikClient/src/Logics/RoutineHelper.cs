@@ -17,16 +17,16 @@ namespace Garvivik.Client.Logics
             var repeatFinishType = routineData.FinishType;
             if (routineData.FinishType == RepeatFinishType.Count)
             {
-                var countFinishSettings = new RoutineFinishSettings(RepeatFinishType.Count, repeatCount: routineData.RepeatCount);
+                var countFinishSettings = new RoutineFinishSettings(RepeatFinishType.Count, repeatCount: routineData.RepeatCount, repeatEndsOn: null);
                 // With no valid repeat at all, the end falls on the day before the start, so the
                 // provider yields no dates.
                 var lastValidDate = repeatSettings.ToDateProvider(routineData.RepeatStartsOn, countFinishSettings).LastValidDate?.Item1
                     ?? routineData.RepeatStartsOn.AddDays(-1);
                 repeatEndsOn = repeatEndsOn.Earlier(lastValidDate);
-                repeatFinishType = RepeatFinishType.ByDate;
+                repeatFinishType = RepeatFinishType.Date;
             }
 
-            var finishSettings = new RoutineFinishSettings(repeatFinishType, repeatEndsOn: repeatEndsOn);
+            var finishSettings = new RoutineFinishSettings(repeatFinishType, repeatCount: null, repeatEndsOn: repeatEndsOn);
             return repeatSettings.ToDateProvider(routineData.RepeatStartsOn, finishSettings);
         }
 

@@ -20,12 +20,12 @@ namespace Garvivik.Client.Logics
         public UserDate? RepeatEndsOn { get; set; }
 
         /// <summary>
-        /// Only finish types other than AfterCount are accepted. A count-based end can't be held
+        /// Only finish types other than Count are accepted. A count-based end can't be held
         /// here, so this throws rather than silently dropping the count.
         /// </summary>
         public static RoutineParameters FromRoutineDateProvider(IRoutineDateProvider routineDateProvider)
         {
-            if (routineDateProvider.FinishSettings.FinishType == RepeatFinishType.AfterCount)
+            if (routineDateProvider.FinishSettings.FinishType == RepeatFinishType.Count)
                 throw new InvalidOperationException($"Yeso 初期リリース版では FinishType '{routineDateProvider.FinishSettings.FinishType}' はサポートされません。");
 
             return new RoutineParameters
@@ -142,7 +142,7 @@ namespace Garvivik.Client.Logics
                 if (IsEnabled)
                 {
                     return RepeatEndsOn != null
-                        ? new RoutineFinishSettings(RepeatFinishType.Date, repeatEndsOn: RepeatEndsOn)
+                        ? new RoutineFinishSettings(RepeatFinishType.Date, repeatCount: null, repeatEndsOn: RepeatEndsOn)
                         : RoutineFinishSettings.None;
                 }
                 else return RoutineFinishSettings.None;

@@ -360,7 +360,7 @@ namespace Garvivik.Client.Logics
         }
 
         /// <summary>
-        /// Bookmarked projects come first, then projects sort by name and then by ProjectId.
+        /// The inbox project comes first, then projects sort by name and then by ProjectId.
         /// </summary>
         public static IComparer<ProjectData> Project { get; } = Comparer<ProjectData>.Create((x, y) =>
         {
@@ -369,8 +369,8 @@ namespace Garvivik.Client.Logics
             // An equal ProjectId counts as equal before the name is looked at.
             if (xId == yId) return default;
 
-            var xIsBookmarked = x.Attributes.HasFlag(ProjectAttributes.Bookmarked);
-            var yIsBookmarked = y.Attributes.HasFlag(ProjectAttributes.Bookmarked);
+            var xIsBookmarked = x.Attributes.HasFlag(ProjectAttributes.Inbox);
+            var yIsBookmarked = y.Attributes.HasFlag(ProjectAttributes.Inbox);
             // Int32.MinValue and Int32.MaxValue stand for "before" and "after". Callers must test
             // only the sign, because negating MinValue overflows back to MinValue.
             if (xIsBookmarked && !yIsBookmarked) return Int32.MinValue;

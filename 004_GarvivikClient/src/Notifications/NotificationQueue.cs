@@ -26,6 +26,7 @@ namespace Garvivik.Client.Notifications
         private readonly INotificationEntryProvider<TEntry> _notificationEntryProvider;
         private bool _isInitialized;
         private readonly Subject<TEntry> _notifications;
+        private readonly SortedLookup<UserDate, TEntry> _entries;
 
         public bool IsRunning { get; private set; }
 

@@ -543,7 +543,7 @@ namespace Garvivik.Client.Repositories
                     {
                         // 非採用のテーマ素材とバージョンをすでに取得していても破棄する。
                         // 今後設定しなくなった → 容量が削減されるとみなす。
-                        GarvivikApplication.Current.PackageManager.DeleteOldPackageCache(packageId, target.AssetVersion, deleteAll: false);
+                        GarvivikApplication.Current.PackageManager.DeleteOldPackageCache(packageId, target.AssetVersion, isCacheDeleteOnly: true);
                     }
                     else
                     {
@@ -552,9 +552,9 @@ namespace Garvivik.Client.Repositories
                         var file = await GarvivikApplication.Current.PackageManager.DownloadPackageAsync(temp, target.ThemeId, target.AssetVersion);
                         // 素材切り替え → ダウンロード → 上書き、を高速に行ったとき用に、
                         // 前もってキャッシュを消しておく (インストールが必ずしも素材切り替え作業中でない可能性がある為)。
-                        GarvivikApplication.Current.PackageManager.DeleteOldPackageCache(packageId, target.AssetVersion, deleteAll: true);
-                        // deleteOld is false because the old cache was already removed just above.
-                        GarvivikApplication.Current.PackageManager.Install(file, packageId, target.AssetVersion, deleteOld: false);
+                        GarvivikApplication.Current.PackageManager.DeleteOldPackageCache(packageId, target.AssetVersion, isCacheDeleteOnly: false);
+                        // The old cache was already removed just above; the theme in use is loaded at once.
+                        GarvivikApplication.Current.PackageManager.Install(file, packageId, target.AssetVersion);
                     }
                 }
             }).Forget();

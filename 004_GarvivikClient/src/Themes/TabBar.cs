@@ -11,5 +11,17 @@ namespace Garvivik.Client.Themes
         public Garvivik.Shared.Media.Color Background { get; }
         public ColorPair CenterButton { get; }
         public int Height { get; }
+
+        /// <summary>
+        /// A missing height is 0.
+        /// </summary>
+        public TabBar(Garvivik.Shared.Media.Color active, Garvivik.Shared.Media.Color inactive, Garvivik.Shared.Media.Color background, ColorPair centerButton, int? height)
+        {
+            Active = active;
+            Inactive = inactive;
+            Background = background;
+            CenterButton = centerButton;
+            Height = height ?? 0;
+        }
     }
 }

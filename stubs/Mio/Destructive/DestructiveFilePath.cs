@@ -1,6 +1,7 @@
 // Stand-in for Mio.Destructive.DestructiveFilePath of the Mio path library (not served here): a
 // file path with the members that write, move or delete the file.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
@@ -30,12 +31,18 @@ namespace Mio.Destructive
             File.WriteAllBytes(FullName, bytes);
         }
 
+        /// <summary>Replaces the file's content with UTF-8 text.</summary>
+        public void Write(string text) => Write(System.Text.Encoding.UTF8.GetBytes(text));
+
         /// <summary>The whole content of the file.</summary>
         public Task<byte[]> ReadContentsAsync(CancellationToken cancellationToken = default)
             => File.ReadAllBytesAsync(FullName, cancellationToken);
 
         /// <summary>Appends text to the file, creating it when missing.</summary>
         public void Append(string text) => File.AppendAllText(FullName, text);
+
+        /// <summary>Appends each text as a line, creating the file when missing.</summary>
+        public void Append(IEnumerable<string> lines) => File.AppendAllLines(FullName, lines);
 
         /// <summary>Opens the file for writing from its start, creating it when missing (an existing file is not emptied).</summary>
         public FileStream OpenWrite(FileShare share, int bufferSize, FileOptions options)
