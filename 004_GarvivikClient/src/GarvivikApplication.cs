@@ -109,7 +109,7 @@ namespace Garvivik.Client
             }
         }
 
-        public string StaticAssetsEndpoint => "https://public-static.example/";
+        public string StaticAssetsEndpoint => Environment.GetEnvironmentVariable("GARVIVIK_STATIC_ASSETS_ENDPOINT") ?? "https://public-static.example/";
 
         public CustomSchedulers Schedulers => _schedulers ?? (_schedulers = new CustomSchedulers(CreateMainThreadScheduler()));
 
