@@ -25,8 +25,8 @@ namespace Garvivik.Client.Reactive
             => new ReadOnlyReactiveProperty<T>(source, distinctUntilChanged: false);
 
         /// <summary>
-        /// Subscribers get only the changes after subscribing: the value the property replays on
-        /// subscribe, if it has one, is skipped.
+        /// Leaves out the value a subscriber would get at once because the property already holds
+        /// one, so only later changes come through.
         /// </summary>
         public static IObservable<T> SkipLatestValueOnSubscribe<T>(this IReadOnlyReactiveProperty<T> source)
             => Observable.Defer(() => source.HasValue ? source.Skip(1) : source);
