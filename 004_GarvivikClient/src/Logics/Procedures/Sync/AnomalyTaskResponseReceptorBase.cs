@@ -119,7 +119,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
             // Soft-deleted rows are excluded, so a task deleted locally gets inserted again as a
             // new row. The project and attachment set ids go unused here, but overrides can use
             // them.
-            return Repository.GetAnomalyTaskDataOrNull(anomalyRoutineId, nullIfDeleted: true);
+            return Repository.GetAnomalyTaskDataOrNull(anomalyRoutineId, ignoreDeleted: true);
         }
 
         protected virtual OperationResult<ClientAnomalyRoutineId> ResolveAnomalyRoutineIdOrNull(AnomalyTaskResponse response)

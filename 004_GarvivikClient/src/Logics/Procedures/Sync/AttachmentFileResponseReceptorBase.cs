@@ -92,7 +92,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
         {
             // The resolved set id is unused here but passed so overrides can use it. Soft-deleted
             // files are not matched.
-            return Repository.GetAttachmentFileDataOrNull(response.AttachmentFileId, nullIfDeleted: true);
+            return Repository.GetAttachmentFileDataOrNull(response.AttachmentFileId, ignoreDeleted: true);
         }
 
         protected virtual OperationResult<ClientAttachmentFileSetId?> ResolveAttachmentFileSetIdOrNull(AttachmentFileResponse response)

@@ -72,7 +72,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
         protected virtual AttachmentFileSetData? GetOriginalDataOrNull(
             AttachmentFileSetResponse response)
         {
-            return Repository.GetAttachmentFileSetDataOrNull(response.AttachmentFileSetId, nullIfDeleted: true);
+            return Repository.GetAttachmentFileSetDataOrNull(response.AttachmentFileSetId, ignoreDeleted: true);
         }
     }
 }

@@ -87,7 +87,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
             CalendarLabelDefinitionResponse response,
             ClientCalendarId calendarId)
         {
-            return Repository.GetCalendarLabelDefinitionDataOrNull(response.CalendarLabelDefinitionId, nullIfDeleted: true);
+            return Repository.GetCalendarLabelDefinitionDataOrNull(response.CalendarLabelDefinitionId, ignoreDeleted: true);
         }
 
         protected virtual OperationResult<ClientCalendarId> ResolveCalendarIdOrNull(CalendarLabelDefinitionResponse response)

@@ -73,17 +73,17 @@ public abstract class RoutineReminderResponseReceptorBase
 			// The server id and Synchronized state are written after the insert or update, so the
 			// row must already exist when this runs.
 			Repository.UpdateRoutineReminderServerIdAndSynchronizationState
-				(clientRoutineReminderId:updated.RoutineReminderId,
-				 serverRoutineReminderId:response.RoutineReminderId,
-				 synchronizationState:SynchronizationState.Synchronized);
+				(clientId:updated.RoutineReminderId,
+				 serverId:response.RoutineReminderId,
+				 state:SynchronizationState.Synchronized);
 		}
 		else
 		{
 			Repository.Update(updated);
 			Repository.UpdateRoutineReminderServerIdAndSynchronizationState
-				(clientRoutineReminderId:updated.RoutineReminderId,
-				 serverRoutineReminderId:response.RoutineReminderId,
-				 synchronizationState:SynchronizationState.Synchronized);
+				(clientId:updated.RoutineReminderId,
+				 serverId:response.RoutineReminderId,
+				 state:SynchronizationState.Synchronized);
 		}
 
 		PostProcess(updated, response, original);

@@ -107,17 +107,17 @@ public abstract class RoutineScheduleResponseReceptorBase
 			Repository.Insert(updated);
 			// The server id and sync state are written only after the row is inserted or updated.
 			Repository.UpdateRoutineScheduleServerIdAndSynchronizationState
-				(clientRoutineId:updated.RoutineId,
-				 serverRoutineId:response.RoutineId,
-				 synchronizationState:SynchronizationState.Synchronized);
+				(clientId:updated.RoutineId,
+				 serverId:response.RoutineId,
+				 state:SynchronizationState.Synchronized);
 		}
 		else
 		{
 			Repository.Update(updated);
 			Repository.UpdateRoutineScheduleServerIdAndSynchronizationState
-				(clientRoutineId:updated.RoutineId,
-				 serverRoutineId:response.RoutineId,
-				 synchronizationState:SynchronizationState.Synchronized);
+				(clientId:updated.RoutineId,
+				 serverId:response.RoutineId,
+				 state:SynchronizationState.Synchronized);
 		}
 
 		PostProcess(updated, response, original);

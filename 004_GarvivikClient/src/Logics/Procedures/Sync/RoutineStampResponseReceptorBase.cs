@@ -70,17 +70,17 @@ public abstract class RoutineStampResponseReceptorBase
 			Repository.Insert(updated);
 			// The server id mapping and Synchronized state are set after the row is written.
 			Repository.UpdateRoutineStampServerIdAndSynchronizationState
-				(clientRoutineId:updated.RoutineId,
-				 serverRoutineId:response.RoutineId,
-				 synchronizationState:SynchronizationState.Synchronized);
+				(clientId:updated.RoutineId,
+				 serverId:response.RoutineId,
+				 state:SynchronizationState.Synchronized);
 		}
 		else
 		{
 			Repository.Update(updated);
 			Repository.UpdateRoutineStampServerIdAndSynchronizationState
-				(clientRoutineId:updated.RoutineId,
-				 serverRoutineId:response.RoutineId,
-				 synchronizationState:SynchronizationState.Synchronized);
+				(clientId:updated.RoutineId,
+				 serverId:response.RoutineId,
+				 state:SynchronizationState.Synchronized);
 		}
 
 		PostProcess(updated, response, original);

@@ -106,17 +106,17 @@ public abstract class RoutineTaskResponseReceptorBase
 			// The server id and sync state are set only after the insert or update, so the row
 			// exists when they are written.
 			Repository.UpdateRoutineTaskServerIdAndSynchronizationState
-				(clientRoutineId:updated.RoutineId,
-				 serverRoutineId:response.RoutineId,
-				 synchronizationState:SynchronizationState.Synchronized);
+				(clientId:updated.RoutineId,
+				 serverId:response.RoutineId,
+				 state:SynchronizationState.Synchronized);
 		}
 		else
 		{
 			Repository.Update(updated);
 			Repository.UpdateRoutineTaskServerIdAndSynchronizationState
-				(clientRoutineId:updated.RoutineId,
-				 serverRoutineId:response.RoutineId,
-				 synchronizationState:SynchronizationState.Synchronized);
+				(clientId:updated.RoutineId,
+				 serverId:response.RoutineId,
+				 state:SynchronizationState.Synchronized);
 		}
 
 		PostProcess(updated, response, original);

@@ -80,17 +80,17 @@ public abstract class RoutineTaskStatusResponseReceptorBase
 			// The server id mapping is written after the row exists; for a new row it links the
 			// local status id to the server's.
 			Repository.UpdateRoutineTaskStatusServerIdAndSynchronizationState
-				(clientRoutineTaskStatusId:updated.RoutineTaskStatusId,
-				 serverRoutineTaskStatusId:response.RoutineTaskStatusId,
-				 synchronizationState:SynchronizationState.Synchronized);
+				(clientId:updated.RoutineTaskStatusId,
+				 serverId:response.RoutineTaskStatusId,
+				 state:SynchronizationState.Synchronized);
 		}
 		else
 		{
 			Repository.Update(updated);
 			Repository.UpdateRoutineTaskStatusServerIdAndSynchronizationState
-				(clientRoutineTaskStatusId:updated.RoutineTaskStatusId,
-				 serverRoutineTaskStatusId:response.RoutineTaskStatusId,
-				 synchronizationState:SynchronizationState.Synchronized);
+				(clientId:updated.RoutineTaskStatusId,
+				 serverId:response.RoutineTaskStatusId,
+				 state:SynchronizationState.Synchronized);
 		}
 
 		PostProcess(updated, response, original);
