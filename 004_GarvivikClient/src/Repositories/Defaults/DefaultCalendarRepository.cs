@@ -93,7 +93,7 @@ namespace Garvivik.Client.Repositories.Defaults
         /// Newest first by LastUsedAt, so the most recently used stamp comes first.
         /// </summary>
         public IReadOnlyList<UserStampHistoryData> GetStampHistories()
-            => EnumerateUserStampHistoryData(orderBy: x => x.LastUsedAt, OrderMode: OrderMode.Descending).ToArray();
+            => EnumerateUserStampHistoryData(orderBy: x => x.LastUsedAt, orderMode: OrderMode.Descending).ToArray();
 
         public UserStampHistoryData? GetStampHistoryDataOrNull(StampId stampId) => GetUserStampHistoryDataByStampIdOrNull(stampId);
 

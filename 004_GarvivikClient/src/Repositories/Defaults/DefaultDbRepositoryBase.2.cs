@@ -68,6 +68,75 @@ namespace Garvivik.Client.Repositories.Defaults
             return QuerySingleRealm(fs)
                 ?.ToData();
         }
+
+        protected AnomalyRoutineData? GetAnomalyRoutineDataOrNull(ClientAnomalyRoutineId id, bool nullIfDeleted = true)
+        {
+            using var profile = ProfilerSession?.Profile(nameof(GetAnomalyRoutineDataOrNull), ProfilerCategory.RealmRawAccess);
+            profile?.SetDescription($"{nameof(id)}={id}, {nameof(nullIfDeleted)}={nullIfDeleted}");
+            var realmObj = Realm.Find<AnomalyRoutineRealmObjectV1>(ClientAnomalyRoutineId.UnsafeGetValue(id));
+            return realmObj != null && (!nullIfDeleted || realmObj.ClientDeletedAt == null) ? realmObj.ToData() : null;
+        }
+
+        protected AnomalyRoutineData GetAnomalyRoutineData(ClientAnomalyRoutineId id, bool throwIfDeleted = true) =>
+            GetAnomalyRoutineDataOrNull(id, throwIfDeleted) ?? throw new ArgumentException($"{id.ToString()} が見つかりませんでした。");
+
+        /// <summary>
+        /// A default id is replaced by a newly issued one and written back into data.
+        /// </summary>
+        protected ClientAnomalyRoutineId InsertData(AnomalyRoutineData data)
+        {
+            using var profile = ProfilerSession?.Profile("InsertAnomalyRoutineData", ProfilerCategory.RealmRawAccess);
+            profile?.SetDescription($"data={data}");
+
+            if (data.AnomalyRoutineId == default(ClientAnomalyRoutineId))
+                data.AnomalyRoutineId = new ClientAnomalyRoutineId(IssueAndGetId());
+
+            var realmObj = new AnomalyRoutineRealmObjectV1
+            {
+                AnomalyRoutineId = ClientAnomalyRoutineId.UnsafeGetValue(data.AnomalyRoutineId),
+                SynchronizationState = (int)SynchronizationState.NotAdded
+            };
+            Copy(data, realmObj);
+            Realm.Add(realmObj, update: false);
+            return data.AnomalyRoutineId;
+        }
+
+        /// <summary>
+        /// Overwrites every stored field from data and marks the row for syncing; a missing row
+        /// throws unless insertIfNotExists is set.
+        /// </summary>
+        protected void UpdateData(AnomalyRoutineData data, bool insertIfNotExists = false)
+        {
+            using var profile = ProfilerSession?.Profile("UpdateAnomalyRoutineData", ProfilerCategory.RealmRawAccess);
+            profile?.SetDescription($"{nameof(data)}={data}, {nameof(insertIfNotExists)}={insertIfNotExists}");
+
+            var realmObj = Realm.Find<AnomalyRoutineRealmObjectV1>(ClientAnomalyRoutineId.UnsafeGetValue(data.AnomalyRoutineId));
+            if (realmObj == null)
+            {
+                if (!insertIfNotExists) throw new ArgumentException($"{data.AnomalyRoutineId.ToString()} が見つかりませんでした。");
+                InsertData(data);
+                return;
+            }
+            Copy(data, realmObj);
+            realmObj.SynchronizationState = (int)SynchronizationState.Modified;
+        }
+
+        private static void Copy(AnomalyRoutineData data, AnomalyRoutineRealmObjectV1 realmObj)
+        {
+            realmObj.RoutineId = ClientRoutineId.UnsafeGetValue(data.RoutineId);
+            realmObj.RepeatOrder = RealmConvert.RepeatOrderToInt(data.RepeatOrder);
+            realmObj.IsActive = data.IsActive;
+            realmObj.AnomalyRoutineType = (int)data.AnomalyRoutineType;
+            realmObj.Title = data.Title;
+            realmObj.StartDate = data.StartDate.UserDateToDateTimeOffset();
+            realmObj.StartTime = data.StartTime is {} st ? RealmConvert.UserTimeToInt(st) : (int?)default;
+            realmObj.EndTime = data.EndTime is {} et ? RealmConvert.UserTimeToInt(et) : (int?)default;
+            realmObj.IsAllDay = data.IsAllDay;
+            realmObj.Attributes = (int)data.Attributes;
+            realmObj.ClientCreatedAt = data.ClientCreatedAt.JstClientDateTimeToDateTimeOffset();
+            realmObj.ClientUpdatedAt = data.ClientUpdatedAt.JstClientDateTimeToDateTimeOffset();
+            realmObj.ClientDeletedAt = data.ClientDeletedAt is {} cdelat ? RealmConvert.JstClientDateTimeToDateTimeOffset(cdelat) : (DateTimeOffset?)default;
+        }
         
         #endregion
 

@@ -323,5 +323,16 @@ namespace Garvivik.Client.Repositories.Defaults
                 : new[] { filter };
             return QueryRealm(filters, orderBy, orderMode, DiaryIdSelector).Select(x => x.ToData());
         }
+
+        /// <summary>
+        /// Every given filter applies, as the search combines its word and date conditions.
+        /// </summary>
+        [System.Runtime.CompilerServices.OverloadResolutionPriority(-1)]
+        protected IEnumerable<DiaryData> EnumerateDiaryData(
+            IEnumerable<Expression<Func<DiaryRealmObjectV1, bool>>> filters,
+            Expression<Func<DiaryRealmObjectV1, object>>? orderBy = default,
+            OrderMode orderMode = OrderMode.Ascending,
+            bool ignoreDeleted = true)
+            => QueryRealm(ignoreDeleted ? filters.Append(DiaryDeletedAtCheck) : filters, orderBy, orderMode, DiaryIdSelector).Select(x => x.ToData());
     }
 }

@@ -43,6 +43,15 @@ namespace Garvivik.Client.Repositories.Defaults
             return query;
         }
 
+        /// <summary>
+        /// Every given filter applies, as the search combines its keyword and date conditions.
+        /// </summary>
+        [System.Runtime.CompilerServices.OverloadResolutionPriority(-1)]
+        protected IEnumerable<NoteData> EnumerateNoteData(IEnumerable<Expression<Func<NoteRealmObjectV1, bool>>> filters,
+            Expression<Func<NoteRealmObjectV1, object>>? orderBy = null,
+            OrderMode orderMode = OrderMode.Ascending, bool ignoreDeleted = true)
+            => QueryRealm(ignoreDeleted ? filters.Append(NoteDeletedAtCheck) : filters, orderBy, orderMode, NoteIdSelector).Select(x => x.ToData());
+
         protected IEnumerable<NoteData> EnumerateNoteDataByNotebookId(ClientNotebookId notebookId,
             Expression<Func<NoteRealmObjectV1, bool>>? filter = null,
             Expression<Func<NoteRealmObjectV1, object>>? orderBy = null,

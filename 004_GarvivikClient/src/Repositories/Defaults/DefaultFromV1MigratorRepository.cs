@@ -15,12 +15,11 @@ namespace Garvivik.Client.Repositories.Defaults
         }
 #pragma warning disable CA1062 // パブリック メソッドのパラメーターを null でないことを検証します
         /// <summary>
-        /// The isDefaultValueHack flag is passed here and in the daily reminder lookup below for
-        /// data taken over by the migration.
+        /// Read with the usual lookups for the data taken over by the migration.
         /// </summary>
         UserClientPreferenceData IFromV1MigratorRepository.GetUserClientPreferenceById(Garvivik.Shared.UserClientId userClientId)
  #pragma warning restore CA1062 // パブリック メソッドのパラメーターを null でないことを検証します
-     => GetUserClientPreferenceData(userClientId, isDefaultValueHack: true);
+     => GetUserClientPreferenceData(userClientId);
 
         DailyReminderPreferenceData IFromV1MigratorRepository.GetDailyReminderPreferenceByUserId(UserId userId)
         {
@@ -29,7 +28,7 @@ namespace Garvivik.Client.Repositories.Defaults
             int rawUserId = UserId.UnsafeGetValue(userId);
             // UserClientId 0 picks the entry for the user as a whole rather than for one client.
             // First throws when there is no such entry.
-            return EnumerateDailyReminderPreferenceData(x => x.UserId == rawUserId && x.UserClientId == 0, orderMode: OrderMode.Ascending, isDefaultValueHack: true).First();
+            return EnumerateDailyReminderPreferenceData(x => x.UserId == rawUserId && x.UserClientId == 0, orderMode: OrderMode.Ascending).First();
         }
 
         public AttachmentFileSetData GetAttachmentFileSetOrNull(ClientAttachmentFileSetId id, bool nullIfDeleted) => GetAttachmentFileSetDataOrNull(id, nullIfDeleted);
@@ -38,15 +37,14 @@ namespace Garvivik.Client.Repositories.Defaults
         {
             // Database order alone does not set the final order; the result is sorted again with
             // the shared comparer.
-            var list = EnumerateAttachmentFileDataByAttachmentFileSetId(id, r: null, userId: null, order: OrderMode.Ascending).ToArray();
+            var list = EnumerateAttachmentFileDataByAttachmentFileSetId(id, null, null, OrderMode.Ascending).ToArray();
             Array.Sort(list, RepositorySortComparers.AttachmentFile);
             return list;
         }
 
         void IFromV1MigratorRepository.Update(UserClientPreferenceData data)
         {
-            // forceLocalUpdate false leaves the usual update handling in place.
-            UpdateData(data, forceLocalUpdate: false);
+            UpdateData(data);
         }
 
         #region IUserRepository

@@ -135,7 +135,7 @@ namespace Garvivik.Client.Repositories.Defaults
         /// </summary>
         public void RemoveNonBuiltinUserStampSetStatuses()
         {
-            RemoveRealmObject<UserStampSetStatusRealmObjectV1>(x => x.Reason != (int)UserStampSetStatusReason.BuiltIn);
+            RemoveRealmObject<UserStampSetStatusRealmObjectV1>(x => x.Reason != (int)StampSetAssignmentReason.Builtin);
         }
 
         /// <summary>
