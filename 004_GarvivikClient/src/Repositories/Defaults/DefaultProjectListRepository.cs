@@ -32,7 +32,7 @@ namespace Garvivik.Client.Repositories.Defaults
                     var labelDefinitionIds = EnumerateTaskFamilyLabelData(x => 
                             x.TaskFamilyType == (long) TaskFamilyType.Normal
                             && x.TaskFamilyId == rawTaskId
-                            && x.LabelType == (long) LabelType.ProjectGlobalLabelDefinition
+                            && x.LabelType == (long) ProjectLabelType.Global
                             && x.IsActive,
                         orderMode: OrderMode.Ascending)
                         .Select(x => x.ProjectLabelDefinitionId).ToHashSet();
@@ -43,15 +43,15 @@ namespace Garvivik.Client.Repositories.Defaults
                 }).ToArray();
 
         /// <summary>
-        /// Builds two groups. The first holds visible active NezunoKi routines with their own
-        /// missed-occurrence items. The second holds missed-occurrence items whose routine was not
-        /// bundled and is not NezunoKi.
+        /// Builds two groups. The first holds uncompleted active task routines with their own
+        /// task-occurrence items. The second holds task-occurrence items whose routine was not
+        /// bundled and is not a task routine.
         /// </summary>
         public ProjectListRoutineListDataBundle GetUnfinishedRoutines()
         {
-            // Routine tasks flagged ProjectHidden are skipped before any routine lookup happens.
+            // Routine tasks flagged Completed are skipped before any routine lookup happens.
             var routineBundles = EnumerateRoutineTaskData(x => x.IsActive, orderMode: OrderMode.Ascending)
-                .Where(x => ((RoutineTaskAttributes) x.Attributes & RoutineTaskAttributes.ProjectHidden) == 0)
+                .Where(x => ((RoutineTaskAttributes) x.Attributes & RoutineTaskAttributes.Completed) == 0)
                 .Select(routineTask =>
                 {
                     var routine = GetRoutineDataOrNull(routineTask.RoutineId);
@@ -60,7 +60,7 @@ namespace Garvivik.Client.Repositories.Defaults
                     // routines can only appear through the orphan group below.
                     if (routine == null) return null;
                     
-                    if (routine.RoutineType != RoutineType.NezunoKi) return null;
+                    if (routine.RoutineType != RoutineType.Task) return null;
 
                     var routineId = routine.RoutineId;
                     var anyOfRoutineId = new AnyOfObjectId<ClientRoutineId, ClientAnomalyRoutineId>(routineId);
@@ -69,7 +69,7 @@ namespace Garvivik.Client.Repositories.Defaults
                     var labelDefinitionIds = EnumerateTaskFamilyLabelData(x => 
                             x.TaskFamilyType == (long) TaskFamilyType.Routine
                             && x.TaskFamilyId == rawRoutineId
-                            && x.LabelType == (long) LabelType.ProjectGlobalLabelDefinition
+                            && x.LabelType == (long) ProjectLabelType.Global
                             && x.IsActive,
                         orderMode: OrderMode.Ascending)
                         .Select(x => x.ProjectLabelDefinitionId).ToHashSet();
@@ -85,11 +85,11 @@ namespace Garvivik.Client.Repositories.Defaults
                         orderMode: OrderMode.Ascending).ToArray();
                     
                     var anomalyBundles = anomalyRoutines
-                        .Where(x => x.AnomalyRoutineType == AnomalyRoutineType.AnomalyWhenMissed && ((AnomalyRoutineAttributes) x.Attributes & AnomalyRoutineAttributes.ProjectHidden) == 0)
+                        .Where(x => x.AnomalyRoutineType == AnomalyRoutineType.Task && ((AnomalyRoutineAttributes) x.Attributes & AnomalyRoutineAttributes.Cancelled) == 0)
                         .Select(anomalyRoutine =>
                         {
                             // An occurrence already finished through an active status row needs no
-                            // missed item, so it is left out.
+                            // occurrence item, so it is left out.
                             if (statusesByRepeatOrder.TryGetValue(anomalyRoutine.RepeatOrder, out var routineTaskStatusData) 
                                 && routineTaskStatusData.IsActive
                                 && routineTaskStatusData.Status == TaskStatus.Finished)
@@ -104,16 +104,16 @@ namespace Garvivik.Client.Repositories.Defaults
                             
                             var anomalyPreference = GetUserRoutineFamilyPreferenceDataByRoutineFamilyTypeAndRoutineFamilyIdOrNull(RoutineFamilyType.Anomaly, new AnyOfObjectId<ClientRoutineId, ClientAnomalyRoutineId>(anomalyRoutine.AnomalyRoutineId));
 
-                            // Labels are loaded only when the anomaly task carries ProjectHidden;
+                            // Labels are loaded only when the anomaly task carries OverrideLabel;
                             // otherwise the set stays null rather than empty.
                             HashSet<ClientProjectGlobalLabelDefinitionId>? anomalyLabelDefinitionIds = null;
-                            if (anomalyTask.Attributes.HasFlag(AnomalyTaskAttributes.ProjectHidden))
+                            if (anomalyTask.Attributes.HasFlag(AnomalyTaskAttributes.OverrideLabel))
                             {
                                 var rawAnomalyId = ClientAnomalyRoutineId.UnsafeGetValue(anomalyRoutine.AnomalyRoutineId);
                                 anomalyLabelDefinitionIds = EnumerateTaskFamilyLabelData(x => 
                                         x.TaskFamilyType == (long) TaskFamilyType.Anomaly
                                         && x.TaskFamilyId == rawAnomalyId
-                                        && x.LabelType == (long) LabelType.ProjectGlobalLabelDefinition
+                                        && x.LabelType == (long) ProjectLabelType.Global
                                         && x.IsActive,
                                     orderMode: OrderMode.Ascending)
                                     .Select(x => x.ProjectLabelDefinitionId).ToHashSet();
@@ -123,7 +123,7 @@ namespace Garvivik.Client.Repositories.Defaults
                         }).WhereNotNull().ToArray();
 
                     // All active anomaly repeat orders are kept, including the ones filtered out
-                    // above for being hidden or finished.
+                    // above for being cancelled or finished.
                     var anomalyRepeatOrders = anomalyRoutines.Select(x => x.RepeatOrder).ToHashSet();
 
                     return new ProjectListRoutineDataBundle(routine, routineTask, labelDefinitionIds, routinePreference, taskStatuses, anomalyBundles, anomalyRepeatOrders);
@@ -135,11 +135,11 @@ namespace Garvivik.Client.Repositories.Defaults
             // This stage queries the anomalies again without any routine filter and groups them by
             // RoutineId to form the orphan group.
             var anomalyBundlesRoutersIgnored = EnumerateAnomalyRoutineData(
-                    x => x.AnomalyRoutineType == (long) AnomalyRoutineType.AnomalyWhenMissed 
+                    x => x.AnomalyRoutineType == (long) AnomalyRoutineType.Task 
                             && x.IsActive,
                     orderMode: OrderMode.Ascending)
                 .Where(x => !bundledRoutineIds.Contains(x.RoutineId) &&
-                            !((AnomalyRoutineAttributes) x.Attributes).HasFlag(AnomalyRoutineAttributes.ProjectHidden))
+                            !((AnomalyRoutineAttributes) x.Attributes).HasFlag(AnomalyRoutineAttributes.Cancelled))
                 .Select(anomalyRtouine =>
                 {
                     var anomalyTask = GetAnomalyTaskDataOrNull(anomalyRtouine.AnomalyRoutineId);
@@ -166,25 +166,25 @@ namespace Garvivik.Client.Repositories.Defaults
                 var routineId = g.Key;
                 var routine = GetRoutineDataOrNull(routineId);
                 if (routine == null) return null;
-                // NezunoKi routines are skipped here because that type belongs to the first group.
-                // An unbundled NezunoKi routine, such as one whose routine task is hidden or
+                // Task routines are skipped here because that type belongs to the first group.
+                // An unbundled task routine, such as one whose routine task is completed or
                 // inactive, therefore never appears in either group.
-                if (routine.RoutineType == RoutineType.NezunoKi) return null;
+                if (routine.RoutineType == RoutineType.Task) return null;
                     
                 var subBundles = g.Select(anomalyBundle =>
                 {
                     var anomalyPreference = GetUserRoutineFamilyPreferenceDataByRoutineFamilyTypeAndRoutineFamilyIdOrNull(RoutineFamilyType.Anomaly, new AnyOfObjectId<ClientRoutineId, ClientAnomalyRoutineId>(anomalyBundle.anomalyRtouine.AnomalyRoutineId));
                                     
                     HashSet<ClientProjectGlobalLabelDefinitionId>? anomalyLabelDefinitionIds = null;
-                    // As above, label ids are fetched only for ProjectHidden anomaly tasks and are
+                    // As above, label ids are fetched only for OverrideLabel anomaly tasks and are
                     // null otherwise.
-                    if (anomalyBundle.anomalyTask.Attributes.HasFlag(AnomalyTaskAttributes.ProjectHidden))
+                    if (anomalyBundle.anomalyTask.Attributes.HasFlag(AnomalyTaskAttributes.OverrideLabel))
                     {
                         var rawAnomalyId = ClientAnomalyRoutineId.UnsafeGetValue(anomalyBundle.anomalyRtouine.AnomalyRoutineId);
                         anomalyLabelDefinitionIds = EnumerateTaskFamilyLabelData(x => 
                                 x.TaskFamilyType == (long) TaskFamilyType.Anomaly
                                 && x.TaskFamilyId == rawAnomalyId
-                                && x.LabelType == (long) LabelType.ProjectGlobalLabelDefinition
+                                && x.LabelType == (long) ProjectLabelType.Global
                                 && x.IsActive,
                             orderMode: OrderMode.Ascending)
                             .Select(x => x.ProjectLabelDefinitionId).ToHashSet();

@@ -76,11 +76,11 @@ namespace Garvivik.Client.Repositories.Defaults
 				hasAttachments = CountAttachmentFileData(x => x.AttachmentFileSetId == rawAttachmentId) > 0;
 			}
 
-			// Either a relative or an absolute reminder sets the flag. The second query runs only
+			// Either a start or an end reminder sets the flag. The second query runs only
 			// when the first finds nothing.
-			var hasReminders = EnumerateTaskReminderDataByTaskIdAndTaskReminderType(task.TaskId, TaskReminderType.Relative)
+			var hasReminders = EnumerateTaskReminderDataByTaskIdAndTaskReminderType(task.TaskId, TaskReminderType.Start)
 				.Any()
-				|| EnumerateTaskReminderDataByTaskIdAndTaskReminderType(task.TaskId, TaskReminderType.Absolute)
+				|| EnumerateTaskReminderDataByTaskIdAndTaskReminderType(task.TaskId, TaskReminderType.End)
 					.Any();
 
 			return new(task, parent, ancestors, taskLabels, preference, position, hasChildTasks, hasAttachments, hasReminders, project);
@@ -116,9 +116,9 @@ namespace Garvivik.Client.Repositories.Defaults
 				hasAttachments = CountAttachmentFileData(x => x.AttachmentFileSetId == rawAttachmentId) > 0;
 			}
 
-			var hasReminders = EnumerateRoutineReminderDataByRoutineIdAndRoutineReminderType(routineId, RoutineReminderType.Relative)
+			var hasReminders = EnumerateRoutineReminderDataByRoutineIdAndRoutineReminderType(routineId, RoutineReminderType.Start)
 				.Any()
-				|| EnumerateRoutineReminderDataByRoutineIdAndRoutineReminderType(routineId, RoutineReminderType.Absolute)
+				|| EnumerateRoutineReminderDataByRoutineIdAndRoutineReminderType(routineId, RoutineReminderType.End)
 					.Any();
 			// Each occurrence is resolved to its own entry. Occurrences whose project cannot be
 			// loaded are dropped, and the rest are still returned.
@@ -135,7 +135,7 @@ namespace Garvivik.Client.Repositories.Defaults
 					var anomalyRoutineFamilyPreference = GetUserRoutineFamilyPreferenceDataByRoutineFamilyTypeAndRoutineFamilyIdOrNull(RoutineFamilyType.Anomaly, anomalyBundle.AnomalyRoutine.AnomalyRoutineId);
 					var anomalyRawRoutineId = ClientAnomalyRoutineId.UnsafeGetValue(anomalyBundle.AnomalyRoutine.AnomalyRoutineId);
 
-					// Stays null, not empty, when the occurrence lacks the Label attribute.
+					// Stays null, not empty, when the occurrence lacks the OverrideLabel attribute.
 					// Callers can then tell "no own labels" from "own label set that is empty".
 					IReadOnlyList<TaskListLabelBundle> anomalyTaskLabels = null;
 					if (anomalyBundle.AnomalyTask.Attributes.HasFlag(AnomalyTaskAttributes.OverrideLabel)) {
@@ -147,10 +147,10 @@ namespace Garvivik.Client.Repositories.Defaults
 							.ToArray();
 					}
 
-					// Null when the Attachments attribute is absent. False when the attribute is
+					// Null when the OverrideAttachmentFile attribute is absent. False when the attribute is
 					// present but no attachment set is linked.
 					bool? hasAttachments = null;
-					if (anomalyBundle.AnomalyTask.Attributes.HasFlag(AnomalyTaskAttributes.Attachments)) {
+					if (anomalyBundle.AnomalyTask.Attributes.HasFlag(AnomalyTaskAttributes.OverrideAttachmentFile)) {
 						if (anomalyBundle.AnomalyTask.AttachmentFileSetId.HasValue) {
 							var rawAttachmentId = ClientAttachmentFileSetId.UnsafeGetValue(anomalyBundle.AnomalyTask.AttachmentFileSetId.Value);
 							hasAttachments = CountAttachmentFileData(x => x.AttachmentFileSetId == rawAttachmentId) > 0;
@@ -159,18 +159,18 @@ namespace Garvivik.Client.Repositories.Defaults
 						}
 					}
 
-					// Null when the Reminders attribute is absent. Otherwise true if either
+					// Null when the OverrideReminder attribute is absent. Otherwise true if either
 					// reminder type exists for this occurrence.
 					bool? hasReminders = null;
 					if (anomalyBundle.AnomalyTask.Attributes.HasFlag(AnomalyTaskAttributes.OverrideReminder)) {
 						hasReminders = EnumerateAnomalyRoutineReminderDataByAnomalyRoutineIdAndAnomalyRoutineReminderType(
 								anomalyBundle.AnomalyRoutine.AnomalyRoutineId,
-								AnomalyRoutineReminderType.Relative
+								AnomalyRoutineReminderType.Start
 							)
 							.Any()
 							|| EnumerateAnomalyRoutineReminderDataByAnomalyRoutineIdAndAnomalyRoutineReminderType(
 									anomalyBundle.AnomalyRoutine.AnomalyRoutineId,
-									AnomalyRoutineReminderType.Absolute
+									AnomalyRoutineReminderType.End
 								)
 								.Any();
 					}
@@ -250,9 +250,9 @@ namespace Garvivik.Client.Repositories.Defaults
 					.Select(x => new TaskListLabelBundle(x))
 					.ToArray();
 				routineFamilyPreference = GetUserRoutineFamilyPreferenceDataByRoutineFamilyTypeAndRoutineFamilyIdOrNull(RoutineFamilyType.Routine, anyRoutineFamilyId);
-				hasReminders = EnumerateRoutineReminderDataByRoutineIdAndRoutineReminderType(routineId, RoutineReminderType.Relative)
+				hasReminders = EnumerateRoutineReminderDataByRoutineIdAndRoutineReminderType(routineId, RoutineReminderType.Start)
 					.Any()
-					|| EnumerateRoutineReminderDataByRoutineIdAndRoutineReminderType(routineId, RoutineReminderType.Absolute)
+					|| EnumerateRoutineReminderDataByRoutineIdAndRoutineReminderType(routineId, RoutineReminderType.End)
 						.Any();
 			} else {
 				taskLabels = Array.Empty<TaskListLabelBundle>();
@@ -292,7 +292,7 @@ namespace Garvivik.Client.Repositories.Defaults
 					}
 
 					bool? hasAttachments = null;
-					if (anomalyBundle.AnomalyTask.Attributes.HasFlag(AnomalyTaskAttributes.Attachments)) {
+					if (anomalyBundle.AnomalyTask.Attributes.HasFlag(AnomalyTaskAttributes.OverrideAttachmentFile)) {
 						if (anomalyBundle.AnomalyTask.AttachmentFileSetId.HasValue) {
 							var rawAttachmentId = ClientAttachmentFileSetId.UnsafeGetValue(anomalyBundle.AnomalyTask.AttachmentFileSetId.Value);
 							hasAttachments = CountAttachmentFileData(x => x.AttachmentFileSetId == rawAttachmentId) > 0;
@@ -305,12 +305,12 @@ namespace Garvivik.Client.Repositories.Defaults
 					if (anomalyBundle.AnomalyTask.Attributes.HasFlag(AnomalyTaskAttributes.OverrideReminder)) {
 						hasReminders = EnumerateAnomalyRoutineReminderDataByAnomalyRoutineIdAndAnomalyRoutineReminderType(
 								anomalyBundle.AnomalyRoutine.AnomalyRoutineId,
-								AnomalyRoutineReminderType.Relative
+								AnomalyRoutineReminderType.Start
 							)
 							.Any()
 							|| EnumerateAnomalyRoutineReminderDataByAnomalyRoutineIdAndAnomalyRoutineReminderType(
 									anomalyBundle.AnomalyRoutine.AnomalyRoutineId,
-									AnomalyRoutineReminderType.Absolute
+									AnomalyRoutineReminderType.End
 								)
 								.Any();
 					}
@@ -359,9 +359,9 @@ namespace Garvivik.Client.Repositories.Defaults
 
 			var routineTask = GetRoutineTaskDataOrNull(routineId);
 			if (routineTask != null) {
-				// The routine task is discarded unless the routine is a repeat routine and the
+				// The routine task is discarded unless the routine is a task routine and the
 				// task is active. The bundle is still built from the routine alone.
-				if (routine.RoutineType != RoutineType.Repeat) {
+				if (routine.RoutineType != RoutineType.Task) {
 					routineTask = null;
 				} else if (!routineTask.IsActive) {
 					routineTask = null;
@@ -370,8 +370,8 @@ namespace Garvivik.Client.Repositories.Defaults
 
 			var routineBundle = new RoutineTaskDataBundle(routine, routineTask);
 			var rawRoutineId = ClientRoutineId.UnsafeGetValue(routineId);
-			// Only active repeat occurrences that have an active occurrence task are kept.
-			var anomalyBundles = EnumerateAnomalyRoutineData(x => x.IsActive && x.RoutineId == rawRoutineId && x.AnomalyRoutineType == (int)AnomalyRoutineType.Repeat)
+			// Only active task occurrences that have an active occurrence task are kept.
+			var anomalyBundles = EnumerateAnomalyRoutineData(x => x.IsActive && x.RoutineId == rawRoutineId && x.AnomalyRoutineType == (int)AnomalyRoutineType.Task)
 				.Select(x => {
 					var anomalyTask = GetAnomalyTaskDataOrNull(x.AnomalyRoutineId);
 					if (anomalyTask == null) {
@@ -434,7 +434,7 @@ namespace Garvivik.Client.Repositories.Defaults
 
 			var rawProjectId = ClientProjectId.UnsafeGetValue(projectId);
 			var routineBundles = EnumerateRoutineTaskData(x => x.ProjectId == rawProjectId && x.IsActive)
-				.Where(x => !x.Attributes.HasFlag(RoutineTaskAttributes.IsHideIfFinished) || TaskHelper.IsVisibleFinishedTask(now, x.ClientUpdatedAt))      // 完了表示中
+				.Where(x => !x.Attributes.HasFlag(RoutineTaskAttributes.Completed) || TaskHelper.IsVisibleFinishedTask(now, x.ClientUpdatedAt))      // 完了表示中
 				.Select(x => {
 					var routine = GetRoutineDataOrNull(x.RoutineId);
 					if (routine == null) {
@@ -444,14 +444,14 @@ namespace Garvivik.Client.Repositories.Defaults
 					return new RoutineTaskDataBundle(routine, x);
 				})
 				.WhereNotNull()
-				.Where(x => x.Routine.RoutineType == RoutineType.Repeat)
+				.Where(x => x.Routine.RoutineType == RoutineType.Task)
 				.ToArray();
 			// Routines already listed here are excluded from the orphan pass below, so one routine
 			// never yields two entries.
 			var targetRoutineIds = routineBundles.Select(x => x.Routine.RoutineId).ToHashSet();
 			var routineTasks = routineBundles.Select(routineBundle => {
 					var rawRoutineId = ClientRoutineId.UnsafeGetValue(routineBundle.Routine.RoutineId);
-					var anomalyBundles = EnumerateAnomalyRoutineData(x => x.IsActive && x.RoutineId == rawRoutineId && x.AnomalyRoutineType == (int)AnomalyRoutineType.Repeat)
+					var anomalyBundles = EnumerateAnomalyRoutineData(x => x.IsActive && x.RoutineId == rawRoutineId && x.AnomalyRoutineType == (int)AnomalyRoutineType.Task)
 						.Select(x => {
 							var anomalyTask = GetAnomalyTaskDataOrNull(x.AnomalyRoutineId);
 							if (anomalyTask == null) {
@@ -494,7 +494,7 @@ namespace Garvivik.Client.Repositories.Defaults
 					return new AnomalyTaskDataBundle(anomalyRoutine, x);
 				})
 				.WhereNotNull()
-				.Where(x => x.AnomalyRoutine.AnomalyRoutineType == AnomalyRoutineType.Repeat && !targetRoutineIds.Contains(x.AnomalyRoutine.RoutineId))
+				.Where(x => x.AnomalyRoutine.AnomalyRoutineType == AnomalyRoutineType.Task && !targetRoutineIds.Contains(x.AnomalyRoutine.RoutineId))
 				.ToLookup(x => x.AnomalyRoutine.RoutineId)
 				.Select(g => GetOrphanRoutineBundleOrNull(g.Key, g.ToArray()));
 
@@ -538,11 +538,11 @@ namespace Garvivik.Client.Repositories.Defaults
 					return new RoutineTaskDataBundle(routine, routineTask);
 				})
 				.WhereNotNull()
-				.Where(x => x.Routine.RoutineType == RoutineType.Repeat && x.RoutineTask != null && x.RoutineTask.IsActive && (!x.RoutineTask.Attributes.HasFlag(RoutineTaskAttributes.IsHideIfFinished) || TaskHelper.IsVisibleFinishedTask(now, x.RoutineTask.ClientUpdatedAt)))
+				.Where(x => x.Routine.RoutineType == RoutineType.Task && x.RoutineTask != null && x.RoutineTask.IsActive && (!x.RoutineTask.Attributes.HasFlag(RoutineTaskAttributes.Completed) || TaskHelper.IsVisibleFinishedTask(now, x.RoutineTask.ClientUpdatedAt)))
 				.ToArray();
 			var routineTasks = routineBundles.Select(routineBundle => {
 					var rawRoutineId = ClientRoutineId.UnsafeGetValue(routineBundle.Routine.RoutineId);
-					var anomalyBundles = EnumerateAnomalyRoutineData(x => x.IsActive && x.RoutineId == rawRoutineId && x.AnomalyRoutineType == (int)AnomalyRoutineType.Repeat)
+					var anomalyBundles = EnumerateAnomalyRoutineData(x => x.IsActive && x.RoutineId == rawRoutineId && x.AnomalyRoutineType == (int)AnomalyRoutineType.Task)
 						.Select(x => {
 							var anomalyTask = GetAnomalyTaskDataOrNull(x.AnomalyRoutineId);
 							if (anomalyTask == null) {
@@ -574,7 +574,7 @@ namespace Garvivik.Client.Repositories.Defaults
 				.ToArray();
 			var targetRoutineIds = routineBundles.Select(x => x.Routine.RoutineId).ToHashSet();
 			// Occurrences labelled directly, whose routine was not listed above, become orphan
-			// entries grouped by routine. They must have the Label attribute for their own label
+			// entries grouped by routine. They must have the OverrideLabel attribute for their own label
 			// to count.
 			var orphanRoutineTasks = EnumerateTaskFamilyLabelData(x => x.TaskFamilyType == (int)TaskFamilyType.Anomaly && x.LabelType == (int)ProjectLabelType.Global && x.ProjectLabelDefinitionId == rawLabelDefinitionId && x.IsActive)
 				.Select(x => {
@@ -592,7 +592,7 @@ namespace Garvivik.Client.Repositories.Defaults
 					return new AnomalyTaskDataBundle(anomalyRoutine, anomalyTask);
 				})
 				.WhereNotNull()
-				.Where(x => x.AnomalyRoutine.IsActive && x.AnomalyRoutine.AnomalyRoutineType == AnomalyRoutineType.Repeat && x.AnomalyTask.IsActive && x.AnomalyTask.Attributes.HasFlag(AnomalyTaskAttributes.OverrideLabel) && !targetRoutineIds.Contains(x.AnomalyRoutine.RoutineId))
+				.Where(x => x.AnomalyRoutine.IsActive && x.AnomalyRoutine.AnomalyRoutineType == AnomalyRoutineType.Task && x.AnomalyTask.IsActive && x.AnomalyTask.Attributes.HasFlag(AnomalyTaskAttributes.OverrideLabel) && !targetRoutineIds.Contains(x.AnomalyRoutine.RoutineId))
 				.ToLookup(x => x.AnomalyRoutine.RoutineId)
 				.Select(g => GetOrphanRoutineBundleOrNull(g.Key, g.ToArray()));
 
@@ -635,11 +635,11 @@ namespace Garvivik.Client.Repositories.Defaults
 					return new RoutineTaskDataBundle(routine, routineTask);
 				})
 				.WhereNotNull()
-				.Where(x => x.Routine.RoutineType == RoutineType.Repeat && x.RoutineTask != null && x.RoutineTask.IsActive && (!x.RoutineTask.Attributes.HasFlag(RoutineTaskAttributes.IsHideIfFinished) || TaskHelper.IsVisibleFinishedTask(now, x.RoutineTask.ClientUpdatedAt)))
+				.Where(x => x.Routine.RoutineType == RoutineType.Task && x.RoutineTask != null && x.RoutineTask.IsActive && (!x.RoutineTask.Attributes.HasFlag(RoutineTaskAttributes.Completed) || TaskHelper.IsVisibleFinishedTask(now, x.RoutineTask.ClientUpdatedAt)))
 				.ToArray();
 			var routineTasks = routineBundles.Select(routineBundle => {
 					var rawRoutineId = ClientRoutineId.UnsafeGetValue(routineBundle.Routine.RoutineId);
-					var anomalyBundles = EnumerateAnomalyRoutineData(x => x.IsActive && x.RoutineId == rawRoutineId && x.AnomalyRoutineType == (int)AnomalyRoutineType.Repeat)
+					var anomalyBundles = EnumerateAnomalyRoutineData(x => x.IsActive && x.RoutineId == rawRoutineId && x.AnomalyRoutineType == (int)AnomalyRoutineType.Task)
 						.Select(x => {
 							var anomalyTask = GetAnomalyTaskDataOrNull(x.AnomalyRoutineId);
 							if (anomalyTask == null) {
@@ -673,7 +673,7 @@ namespace Garvivik.Client.Repositories.Defaults
 					return new AnomalyTaskDataBundle(anomalyRoutine, anomalyTask);
 				})
 				.WhereNotNull()
-				.Where(x => x.AnomalyRoutine.IsActive && x.AnomalyRoutine.AnomalyRoutineType == AnomalyRoutineType.Repeat && x.AnomalyTask.IsActive && !targetRoutineIds.Contains(x.AnomalyRoutine.RoutineId))
+				.Where(x => x.AnomalyRoutine.IsActive && x.AnomalyRoutine.AnomalyRoutineType == AnomalyRoutineType.Task && x.AnomalyTask.IsActive && !targetRoutineIds.Contains(x.AnomalyRoutine.RoutineId))
 				.ToLookup(x => x.AnomalyRoutine.RoutineId)
 				.Select(g => GetOrphanRoutineBundleOrNull(g.Key, g.ToArray()));
 
@@ -723,21 +723,21 @@ namespace Garvivik.Client.Repositories.Defaults
 			// starting any time on the "to" day are included.
 			DateTimeOffset? toDto = RealmConvert.UserDateToDateTimeOffset(to).AddDays(1).AddTicks(-1);
 
-			// Repeat routines whose repetition starts on or before the end of the "to" day.
-			var routineBundles = EnumerateRoutineData(x => x.RoutineType == (int)RoutineType.Repeat && x.RepeatStartsOn <= toDto)
+			// Task routines whose repetition starts on or before the end of the "to" day.
+			var routineBundles = EnumerateRoutineData(x => x.RoutineType == (int)RoutineType.Task && x.RepeatStartsOn <= toDto)
 				.Select(x => {
 					var routineId = x.RoutineId;
 					var routineTask = GetRoutineTaskDataOrNull(routineId);
 
 					return new RoutineTaskDataBundle(x, routineTask);
 				})
-				.Where(x => x.RoutineTask != null && x.RoutineTask.IsActive && (!x.RoutineTask.Attributes.HasFlag(RoutineTaskAttributes.IsHideIfFinished) || TaskHelper.IsVisibleFinishedTask(now, x.RoutineTask.ClientUpdatedAt)))
+				.Where(x => x.RoutineTask != null && x.RoutineTask.IsActive && (!x.RoutineTask.Attributes.HasFlag(RoutineTaskAttributes.Completed) || TaskHelper.IsVisibleFinishedTask(now, x.RoutineTask.ClientUpdatedAt)))
 				.ToArray();
 			var routineTasks = routineBundles.Select(routineBundle => {
 					var rawRoutineId = ClientRoutineId.UnsafeGetValue(routineBundle.Routine.RoutineId);
 					// Occurrences are limited to those starting on or before the same inclusive
 					// bound.
-					var anomalyBundles = EnumerateAnomalyRoutineData(x => x.IsActive && x.RoutineId == rawRoutineId && x.AnomalyRoutineType == (int)AnomalyRoutineType.Repeat && x.StartDate <= toDto)
+					var anomalyBundles = EnumerateAnomalyRoutineData(x => x.IsActive && x.RoutineId == rawRoutineId && x.AnomalyRoutineType == (int)AnomalyRoutineType.Task && x.StartDate <= toDto)
 						.Select(x => {
 							var anomalyTask = GetAnomalyTaskDataOrNull(x.AnomalyRoutineId);
 							if (anomalyTask == null) {
@@ -760,7 +760,7 @@ namespace Garvivik.Client.Repositories.Defaults
 				})
 				.ToArray();
 			var targetRoutineIds = routineBundles.Select(x => x.Routine.RoutineId).ToHashSet();
-			var orphanRoutineTasks = EnumerateAnomalyRoutineData(x => x.IsActive && x.AnomalyRoutineType == (int)AnomalyRoutineType.Repeat && x.StartDate <= toDto)
+			var orphanRoutineTasks = EnumerateAnomalyRoutineData(x => x.IsActive && x.AnomalyRoutineType == (int)AnomalyRoutineType.Task && x.StartDate <= toDto)
 				.Select(x => {
 					var anomalyRoutineId = x.AnomalyRoutineId;
 					var anomalyTask = GetAnomalyTaskDataOrNull(anomalyRoutineId);
@@ -806,7 +806,7 @@ namespace Garvivik.Client.Repositories.Defaults
 		[ItemNotNull]
 		public IReadOnlyList<TaskListRoutineDataBundle> GetRoutinesByQuery([NotNull] [ItemNotNull] IReadOnlyList<string> queryFragments, JstClientDateTime now)
 		{
-			var routineBundles = EnumerateRoutineData(x => x.RoutineType == (int)RoutineType.Repeat)
+			var routineBundles = EnumerateRoutineData(x => x.RoutineType == (int)RoutineType.Task)
 				.Select(x => {
 					var routineId = x.RoutineId;
 					var routineTask = GetRoutineTaskDataOrNull(routineId);
@@ -815,7 +815,7 @@ namespace Garvivik.Client.Repositories.Defaults
 				})
 				.Where(x => {
 					if (x.RoutineTask != null && x.RoutineTask.IsActive) {
-						if (!x.RoutineTask.Attributes.HasFlag(RoutineTaskAttributes.IsHideIfFinished) || TaskHelper.IsVisibleFinishedTask(now, x.RoutineTask.ClientUpdatedAt)) {      // 完了表示中
+						if (!x.RoutineTask.Attributes.HasFlag(RoutineTaskAttributes.Completed) || TaskHelper.IsVisibleFinishedTask(now, x.RoutineTask.ClientUpdatedAt)) {      // 完了表示中
 							// Every fragment must appear in at least one of the three fields. A
 							// null field counts as no match for that fragment.
 							bool isMatch(string title, string comment, string location)
@@ -837,7 +837,7 @@ namespace Garvivik.Client.Repositories.Defaults
 				.ToArray();
 			var routineTasks = routineBundles.Select(routineBundle => {
 					var rawRoutineId = ClientRoutineId.UnsafeGetValue(routineBundle.Routine.RoutineId);
-					var anomalyBundles = EnumerateAnomalyRoutineData(x => x.IsActive && x.RoutineId == rawRoutineId && x.AnomalyRoutineType == (int)AnomalyRoutineType.Repeat)
+					var anomalyBundles = EnumerateAnomalyRoutineData(x => x.IsActive && x.RoutineId == rawRoutineId && x.AnomalyRoutineType == (int)AnomalyRoutineType.Task)
 						.Select(x => {
 							var anomalyTask = GetAnomalyTaskDataOrNull(x.AnomalyRoutineId);
 							if (anomalyTask == null) {
@@ -876,7 +876,7 @@ namespace Garvivik.Client.Repositories.Defaults
 			var targetRoutineIds = routineBundles.Select(x => x.Routine.RoutineId).ToHashSet();
 			// Occurrences are matched only on their own fields, since their routine was not listed
 			// and has no fallback values here.
-			var orphanRoutineTasks = EnumerateAnomalyRoutineData(x => x.IsActive && x.AnomalyRoutineType == (int)AnomalyRoutineType.Repeat)
+			var orphanRoutineTasks = EnumerateAnomalyRoutineData(x => x.IsActive && x.AnomalyRoutineType == (int)AnomalyRoutineType.Task)
 				.Select(x => {
 					var anomalyTask = GetAnomalyTaskDataOrNull(x.AnomalyRoutineId);
 					if (anomalyTask == null) {
@@ -942,7 +942,7 @@ namespace Garvivik.Client.Repositories.Defaults
 					return new RoutineTaskDataBundle(routine, x);
 				})
 				.WhereNotNull()
-				.Where(x => x.Routine.RoutineType == RoutineType.Repeat)
+				.Where(x => x.Routine.RoutineType == RoutineType.Task)
 				.Select(x => GetUserTaskFamilyPositionDataByTaskFamilyTypeAndTaskFamilyIdOrNull(TaskFamilyType.Routine, x.Routine.RoutineId))
 				.WhereNotNull()
 				.ToArray();
@@ -956,7 +956,7 @@ namespace Garvivik.Client.Repositories.Defaults
 					return new AnomalyTaskDataBundle(anomalyRoutine, x);
 				})
 				.WhereNotNull()
-				.Where(x => x.AnomalyRoutine.AnomalyRoutineType == AnomalyRoutineType.Repeat)
+				.Where(x => x.AnomalyRoutine.AnomalyRoutineType == AnomalyRoutineType.Task)
 				.Select(x => GetUserTaskFamilyPositionDataByTaskFamilyTypeAndTaskFamilyIdOrNull(TaskFamilyType.Routine, x.AnomalyRoutine.RoutineId))
 				.WhereNotNull()
 				.ToArray();
