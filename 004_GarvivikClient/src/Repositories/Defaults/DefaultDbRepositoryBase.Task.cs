@@ -165,6 +165,17 @@ namespace Garvivik.Client.Repositories.Defaults
             }
         }
 
+        /// <summary>
+        /// Every given filter applies, as the task list combines its conditions.
+        /// </summary>
+        [System.Runtime.CompilerServices.OverloadResolutionPriority(-1)]
+        protected IEnumerable<TaskData> EnumerateTaskData(
+            IEnumerable<Expression<Func<TaskRealmObjectV1, bool>>> filters,
+            Expression<Func<TaskRealmObjectV1, object>>? orderBy = null,
+            OrderMode orderMode = OrderMode.Ascending,
+            bool ignoreDeleted = true)
+            => QueryRealm(ignoreDeleted ? filters.Append(TaskDeletedAtCheck) : filters, orderBy, orderMode, TaskIdSelector).Select(x => x.ToData());
+
         protected IEnumerable<TaskData> EnumerateTaskDataByProjectId(
             ClientProjectId projectId,
             Expression<Func<TaskRealmObjectV1, bool>>? filter = null,
