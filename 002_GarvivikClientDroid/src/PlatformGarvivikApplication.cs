@@ -653,12 +653,12 @@ namespace Garvivik.Client.Droid
 			var saveStep = (OnboardingStep?)Current.PreferencesStorage.GetInt32(Garvivik.Client.Infrastructures.PreferencesStorage.Key.OnboardingCurrentStep);
 			switch (saveStep)
 			{
-				case OnboardingStep.UiGuidedTour:
+				case OnboardingStep.AppealFreeTheme:
 					step |= PlatformOnboardingSteps.AppealExternalCalendar;
 					break;
-				// NicknameSetup marks both the external calendar and the free theme steps done;
-				// UiGuidedTour marks only the external calendar step.
-				case OnboardingStep.NicknameSetup:
+				// A stored step past both appeals marks the external calendar and the free theme
+				// steps done; one at the free theme appeal marks only the external calendar step.
+				case OnboardingStep.Complete:
 					step |= PlatformOnboardingSteps.AppealExternalCalendar;
 					step |= PlatformOnboardingSteps.AppealFreeTheme;
 					break;

@@ -10,7 +10,14 @@ namespace Garvivik.Client.Droid
     {
         public static TResult Let<T, TResult>(this T self, Func<T, TResult> func) => func(self);
 
-        public static void Let<T>(this T self, Action<T> action) => action(self);
+        /// <summary>
+        /// The action form hands on the receiver, so a chain can go on after it.
+        /// </summary>
+        public static T Let<T>(this T self, Action<T> action)
+        {
+            action(self);
+            return self;
+        }
 
         /// <summary>
         /// Runs the action on the receiver and returns the receiver itself.
