@@ -4,7 +4,7 @@ using Garvivik.Client.Infrastructures;
 using Garvivik.Shared;
 using Garvivik.Shared.Requests;
 
-namespace Garvivik.Client
+namespace Garvivik.Client.Diagnostics
 {
     /// <summary>
     /// Reports a problem that the app survived to the server. Sending runs in the background and
