@@ -14,6 +14,7 @@ using Garvivik.Client.Logics.Procedures.Miscellaneous;
 using Garvivik.Shared;
 using JetBrains.Annotations;
 using Garvivik.Shared.Collections.Generic;
+using Garvivik.Client.Logics.Domains;
 
 namespace Garvivik.Client.Droid.ViewModels
 {

@@ -3,7 +3,7 @@ using JetBrains.Annotations;
 
 namespace Garvivik.Client.Logics.Domains
 {
-    internal static class CollectionHelper
+    public static class CollectionHelper
     {
         /// <summary>
         /// Appends the items in order, as List.AddRange does, to a collection typed only as an
