@@ -21,6 +21,8 @@ namespace Android.App
 
         readonly List<IActivityLifecycleCallbacks> lifecycleCallbacks = new();
         public void RegisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback) => lifecycleCallbacks.Add(callback);
+        public void UnregisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback) => lifecycleCallbacks.Remove(callback);
+        internal void Dispatch(Action<IActivityLifecycleCallbacks> call) { foreach (var c in lifecycleCallbacks.ToArray()) call(c); }
 
         public virtual void OnCreate() { Context ??= this; }
         public virtual void OnLowMemory() { }
@@ -134,9 +136,28 @@ namespace Android.App
         public virtual void RequestPermissions(string[] permissions, int requestCode) => new Handler(Looper.MainLooper).Post(() =>
             OnRequestPermissionsResult(requestCode, permissions, Array.ConvertAll(permissions, p => CheckSelfPermission(p))));
         public virtual bool ShouldShowRequestPermissionRationale(string permission) => false;
+
+        // The steps as the host runner drives them (through HostActivities).
+        internal void HostCreate(Bundle saved) => OnCreate(saved);
+        internal void HostStart(Bundle saved, bool restart)
+        {
+            if (restart) OnRestart();
+            OnStart();
+            if (restart) return;
+            if (saved != null) OnRestoreInstanceState(saved);
+            OnPostCreate(saved);
+        }
+        internal void HostResume() { OnResume(); OnPostResume(); OnWindowFocusChanged(true); }
+        internal void HostPause() { OnWindowFocusChanged(false); OnPause(); }
+        internal void HostStop() => OnStop();
+        internal void HostSave(Bundle outState) => OnSaveInstanceState(outState);
+        internal void HostDestroy() { OnDestroy(); IsDestroyed = true; }
+        internal void HostNewIntent(Intent intent) => OnNewIntent(intent);
+        internal void HostResult(int requestCode, Result resultCode, Intent data) => OnActivityResult(requestCode, resultCode, data);
     }
 
-    /// <summary>The activities the host has made, and what they asked of it.</summary>
+    /// <summary>The activities the host has made, and what they asked of it; the lifecycle steps
+    /// the host runner drives (each calls the activity's own step, then the application's callbacks).</summary>
     public static class HostActivities
     {
         public static readonly List<Activity> Running = new();
@@ -144,6 +165,25 @@ namespace Android.App
         public static event Action<Activity> RecreateRequested;
         internal static void Finished(Activity a) => FinishRequested?.Invoke(a);
         internal static void Recreate(Activity a) => RecreateRequested?.Invoke(a);
+
+        static void Dispatch(Action<Application.IActivityLifecycleCallbacks> call) => (Application.Context as Application)?.Dispatch(call);
+        public static void Create(Activity a, Bundle saved)
+        {
+            a.HostCreate(saved);
+            Dispatch(c => c.OnActivityCreated(a, saved));
+        }
+        public static void Start(Activity a, Bundle saved, bool restart)
+        {
+            a.HostStart(saved, restart);
+            Dispatch(c => c.OnActivityStarted(a));
+        }
+        public static void Resume(Activity a) { a.HostResume(); Dispatch(c => c.OnActivityResumed(a)); }
+        public static void Pause(Activity a) { a.HostPause(); Dispatch(c => c.OnActivityPaused(a)); }
+        public static void Stop(Activity a) { a.HostStop(); Dispatch(c => c.OnActivityStopped(a)); }
+        public static Bundle SaveState(Activity a) { var b = new Bundle(); a.HostSave(b); Dispatch(c => c.OnActivitySaveInstanceState(a, b)); return b; }
+        public static void Destroy(Activity a) { a.HostDestroy(); Dispatch(c => c.OnActivityDestroyed(a)); }
+        public static void NewIntent(Activity a, Intent intent) => a.HostNewIntent(intent);
+        public static void Result(Activity a, int requestCode, Result resultCode, Intent data) => a.HostResult(requestCode, resultCode, data);
     }
 
     public sealed class PersistableBundle : Java.Lang.Object { }

@@ -267,6 +267,8 @@ namespace Android.App
         public Dialog(Context context, int themeResId) { Context = context; Window = new Window(context); }
         protected Dialog(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
+        /// <summary>The dialogs showing now, oldest first (read by the host runner).</summary>
+        public static readonly List<Dialog> Showing = new();
         public Context Context { get; }
         public Window Window { get; }
         public bool IsShowing { get; private set; }
@@ -309,6 +311,7 @@ namespace Android.App
             if (IsShowing) return;
             if (!created) { created = true; OnCreate(null); }
             IsShowing = true;
+            lock (Showing) Showing.Add(this);
             OnStart();
             Window.DecorView.DispatchAttachedToWindow(true);
             showListener?.OnShow(this);
@@ -319,6 +322,7 @@ namespace Android.App
         {
             if (!IsShowing) return;
             IsShowing = false;
+            lock (Showing) Showing.Remove(this);
             Window.DecorView.DispatchAttachedToWindow(false);
             OnStop();
             dismissListener?.OnDismiss(this);

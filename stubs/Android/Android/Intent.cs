@@ -151,6 +151,7 @@ namespace Android.Content
         public IntentFilter() { }
         public IntentFilter(string action) { AddAction(action); }
         public void AddAction(string action) => actions.Add(action);
+        public bool HasAction(string action) => actions.Contains(action);
         public void AddCategory(string category) => categories.Add(category);
         readonly List<string> schemes = new();
         readonly List<(string Host, string Port)> authorities = new();

@@ -62,6 +62,7 @@ namespace Google.Android.Material.Tabs
         public event EventHandler<TabReselectedEventArgs> TabReselected;
 
         public int SelectedTabPosition { get; private set; } = -1;
+        public int TabCount => tabs.Count;
         public ColorStateList TabTextColors { get; set; }
         public void SetSelectedTabIndicatorColor(int color) { }
         public void SetTabTextColors(int normalColor, int selectedColor) => TabTextColors = new ColorStateList(new[] { new[] { 16842913 }, Array.Empty<int>() }, new[] { selectedColor, normalColor });

@@ -1,0 +1,302 @@
+// Stands in for the Android system's part in running an app: it creates the [Application] class,
+// starts activities (with their lifecycle calls and back stack), services and broadcasts as the app
+// asks through HostRequests, and runs the main looper. The app is found by reflection only.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Xml.Linq;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+
+namespace AndroidHost
+{
+    public sealed class Device
+    {
+        enum State { Created, Started, Resumed, Paused, Stopped }
+
+        sealed class Record
+        {
+            public Activity Activity;
+            public State State;
+            public Activity Caller;
+            public int RequestCode = -1;
+            public bool NoHistory;
+        }
+
+        readonly List<Record> stack = new();
+        readonly Queue<Activity> finishing = new();
+        readonly Queue<Activity> recreating = new();
+        readonly Dictionary<Type, Service> services = new();
+        int startId;
+
+        public Assembly App { get; }
+        public Application Application { get; private set; }
+        public Type LauncherActivity { get; }
+        public TextWriter Log { get; set; } = Console.Out;
+
+        /// <summary>Loads the app's resources and manifest package, and readies the main looper on the calling thread.</summary>
+        public Device(Assembly app, string dataDirectory)
+        {
+            App = app;
+            var dir = Path.GetFullPath(dataDirectory);
+            Directory.CreateDirectory(dir);
+            Context.HostDataDirectory = dir;
+            System.Environment.SetEnvironmentVariable("ANDROID_HOST_DATA", dir);
+            var manifest = Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml");
+            if (File.Exists(manifest) && (string)XDocument.Load(manifest).Root?.Attribute("package") is string package)
+                Context.HostPackageName = package;
+            var resource = app.GetTypes().First(t => t.Name == "Resource" && t.GetNestedType("Layout") != null);
+            HostResources.Load(resource, Path.Combine(AppContext.BaseDirectory, "Resources"));
+            LauncherActivity = app.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+
+            Looper.PrepareMainLooper();
+            Looper.MainLooper.RunPending();
+            SynchronizationContext.SetSynchronizationContext(new LooperSynchronizationContext());
+            HostActivities.FinishRequested += a => { lock (finishing) finishing.Enqueue(a); };
+            HostActivities.RecreateRequested += a => { lock (recreating) recreating.Enqueue(a); };
+        }
+
+        public IReadOnlyList<Activity> Activities => stack.Select(r => r.Activity).ToList();
+        public Activity Top => stack.Count == 0 ? null : stack[^1].Activity;
+
+        /// <summary>What Android does when the launcher icon is tapped: the application (once), then the launcher activity.</summary>
+        public void Launch()
+        {
+            if (Application == null)
+            {
+                var type = App.GetTypes().First(t => typeof(Application).IsAssignableFrom(t) && t.GetCustomAttribute<ApplicationAttribute>() != null);
+                Application = (Application)Create(type);
+                Application.Context = Application;
+                Application.OnCreate();
+            }
+            var intent = new Intent(Intent.ActionMain).AddCategory("android.intent.category.LAUNCHER").SetClass(Application, LauncherActivity);
+            intent.AddFlags(ActivityFlags.NewTask);
+            StartActivity(intent, null, -1);
+        }
+
+        static object Create(Type type)
+        {
+            var plain = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes);
+            if (plain != null) return plain.Invoke(null);
+            return Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null,
+                new object[] { IntPtr.Zero, JniHandleOwnership.DoNotTransfer }, null);
+        }
+
+        /// <summary>Runs what is due: looper work, the app's requests, finishes and recreations. Answers how much ran.</summary>
+        public int Pump()
+        {
+            int n = Looper.MainLooper.RunPending();
+            while (HostRequests.Queue.TryDequeue(out var r))
+            {
+                n++;
+                switch (r.Kind)
+                {
+                    case HostRequestKind.StartActivity: StartActivity(r.Intent, r.From as Activity, -1); break;
+                    case HostRequestKind.StartActivityForResult: StartActivity(r.Intent, r.From as Activity, r.RequestCode); break;
+                    case HostRequestKind.StartService: StartService(r.Intent); break;
+                    case HostRequestKind.StopService: StopService(r.Intent); break;
+                    case HostRequestKind.SendBroadcast: SendBroadcast(r.Intent); break;
+                }
+            }
+            while (Take(finishing) is Activity a) { n++; Remove(a); }
+            while (Take(recreating) is Activity a) { n++; Recreate(a); }
+            foreach (var s in services.Where(s => s.Value.Stopped).ToList()) { n++; services.Remove(s.Key); s.Value.OnDestroy(); }
+            return n;
+        }
+
+        static Activity Take(Queue<Activity> q) { lock (q) return q.Count == 0 ? null : q.Dequeue(); }
+
+        /// <summary>The app's component an intent names, or the one whose intent filter takes its action (and data scheme).</summary>
+        public Type Resolve(Intent intent, Type kind)
+        {
+            if (intent.ComponentType != null) return intent.ComponentType;
+            var types = App.GetTypes().Where(t => kind.IsAssignableFrom(t) && !t.IsAbstract);
+            if (intent.Component != null)
+                return types.FirstOrDefault(t => t.FullName == intent.Component.ClassName || ManifestName(t) == intent.Component.ClassName);
+            if (intent.Action == null) return null;
+            var scheme = intent.Data?.Scheme;
+            return types.FirstOrDefault(t => t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.Actions.Contains(intent.Action)
+                && (scheme == null ? f.DataScheme == null && f.DataSchemes == null : f.DataScheme == scheme || f.DataSchemes?.Contains(scheme) == true)));
+        }
+
+        static string ManifestName(Type t) => t.GetCustomAttribute<ActivityAttribute>()?.Name ?? t.GetCustomAttribute<ServiceAttribute>()?.Name
+            ?? t.GetCustomAttribute<BroadcastReceiverAttribute>()?.Name;
+
+        Record Find(Activity a) => stack.FirstOrDefault(r => r.Activity == a);
+
+        void Sync() { HostActivities.Running.Clear(); HostActivities.Running.AddRange(stack.Select(r => r.Activity)); }
+
+        public void StartActivity(Intent intent, Activity caller, int requestCode)
+        {
+            var type = Resolve(intent, typeof(Activity));
+            if (type == null) { Log.WriteLine($"(no activity of the app takes {Describe(intent)})"); return; }
+            var manifest = type.GetCustomAttribute<ActivityAttribute>();
+            var mode = manifest?.LaunchMode ?? Android.Content.PM.LaunchMode.Multiple;
+            var flags = intent.Flags;
+            var replaced = new List<Record>();
+            if (flags.HasFlag(ActivityFlags.NewTask) && flags.HasFlag(ActivityFlags.ClearTask))
+                replaced.AddRange(stack);
+            else
+            {
+                var existing = stack.LastOrDefault(r => r.Activity.GetType() == type && !r.Activity.IsFinishing);
+                if (existing != null && (flags.HasFlag(ActivityFlags.ClearTop) || mode == Android.Content.PM.LaunchMode.SingleTask || mode == Android.Content.PM.LaunchMode.SingleInstance))
+                {
+                    foreach (var above in stack.Skip(stack.IndexOf(existing) + 1).Reverse().ToList()) Remove(above.Activity);
+                    if (flags.HasFlag(ActivityFlags.SingleTop) || mode != Android.Content.PM.LaunchMode.Multiple) { Deliver(existing, intent); return; }
+                    replaced.Add(existing);
+                }
+                else if (existing != null && existing == stack[^1] && (flags.HasFlag(ActivityFlags.SingleTop) || mode == Android.Content.PM.LaunchMode.SingleTop))
+                { Deliver(existing, intent); return; }
+            }
+
+            var previous = stack.Count == 0 ? null : stack[^1];
+            if (previous?.State == State.Resumed) { HostActivities.Pause(previous.Activity); previous.State = State.Paused; }
+            var activity = (Activity)Create(type);
+            activity.Intent = intent;
+            var record = new Record { Activity = activity, Caller = requestCode >= 0 ? caller : null, RequestCode = requestCode,
+                NoHistory = manifest?.NoHistory == true || flags.HasFlag(ActivityFlags.NoHistory) };
+            stack.Add(record);
+            Sync();
+            Log.WriteLine("-> " + type.Name);
+            Run(record, null);
+            if (previous != null && stack.Contains(previous) && !previous.Activity.IsFinishing)
+            {
+                HostActivities.Stop(previous.Activity); previous.State = State.Stopped;
+                if (previous.NoHistory) previous.Activity.Finish();
+            }
+            foreach (var r in replaced) Remove(r.Activity);
+        }
+
+        // create, start, resume: each step only while the activity is not finishing
+        void Run(Record r, Bundle saved)
+        {
+            HostActivities.Create(r.Activity, saved); r.State = State.Created;
+            if (r.Activity.IsFinishing) return;
+            HostActivities.Start(r.Activity, saved, false); r.State = State.Started;
+            if (r.Activity.IsFinishing || r != stack[^1]) return;
+            HostActivities.Resume(r.Activity); r.State = State.Resumed;
+        }
+
+        void Deliver(Record r, Intent intent)
+        {
+            if (r.State == State.Resumed) { HostActivities.Pause(r.Activity); r.State = State.Paused; }
+            HostActivities.NewIntent(r.Activity, intent);
+            Bring(r);
+        }
+
+        void Bring(Record r)
+        {
+            if (r.State == State.Stopped) HostActivities.Start(r.Activity, null, true);
+            HostActivities.Resume(r.Activity); r.State = State.Resumed;
+        }
+
+        /// <summary>Ends an activity: a top one hands its result back and the one below comes forward.</summary>
+        void Remove(Activity a)
+        {
+            var r = Find(a);
+            if (r == null) return;
+            bool wasTop = r == stack[^1];
+            if (r.State == State.Resumed) { HostActivities.Pause(a); r.State = State.Paused; }
+            stack.Remove(r);
+            Sync();
+            if (r.Caller != null && Find(r.Caller) != null) HostActivities.Result(r.Caller, r.RequestCode, a.ResultCode, a.ResultData);
+            if (wasTop && stack.Count > 0 && !stack[^1].Activity.IsFinishing)
+            {
+                Log.WriteLine("<- " + stack[^1].Activity.GetType().Name);
+                Bring(stack[^1]);
+            }
+            if (r.State != State.Stopped && r.State != State.Created) HostActivities.Stop(a);
+            HostActivities.Destroy(a);
+            if (stack.Count == 0) Log.WriteLine("(no activity left: the app is in the background)");
+        }
+
+        void Recreate(Activity a)
+        {
+            var r = Find(a);
+            if (r == null) return;
+            var saved = HostActivities.SaveState(a);
+            if (r.State == State.Resumed) HostActivities.Pause(a);
+            if (r.State != State.Stopped) HostActivities.Stop(a);
+            HostActivities.Destroy(a);
+            r.Activity = (Activity)Create(a.GetType());
+            r.Activity.Intent = a.Intent;
+            Sync();
+            Run(r, saved);
+        }
+
+        public void StartService(Intent intent)
+        {
+            var type = Resolve(intent, typeof(Service));
+            if (type == null) { Log.WriteLine($"(no service of the app takes {Describe(intent)})"); return; }
+            if (!services.TryGetValue(type, out var s))
+            {
+                services[type] = s = (Service)Create(type);
+                s.OnCreate();
+            }
+            s.OnStartCommand(intent, StartCommandFlags.None, ++startId);
+        }
+
+        void StopService(Intent intent)
+        {
+            var type = Resolve(intent, typeof(Service));
+            if (type != null && services.Remove(type, out var s)) s.OnDestroy();
+        }
+
+        /// <summary>Delivers a broadcast to the receiver it names, or to the registered and declared receivers of its action.</summary>
+        public void SendBroadcast(Intent intent)
+        {
+            if (intent.ComponentType != null || intent.Component != null)
+            {
+                var type = Resolve(intent, typeof(BroadcastReceiver));
+                if (type == null) Log.WriteLine($"(no receiver of the app takes {Describe(intent)})");
+                else ((BroadcastReceiver)Create(type)).OnReceive(Application, intent);
+                return;
+            }
+            List<(Context Owner, BroadcastReceiver Receiver, IntentFilter Filter)> registered;
+            lock (HostRequests.Receivers) registered = HostRequests.Receivers.Where(r => r.Filter.HasAction(intent.Action)).ToList();
+            foreach (var r in registered) r.Receiver.OnReceive(r.Owner, intent);
+            foreach (var t in App.GetTypes().Where(t => typeof(BroadcastReceiver).IsAssignableFrom(t) && !t.IsAbstract
+                         && t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.Actions.Contains(intent.Action))))
+                ((BroadcastReceiver)Create(t)).OnReceive(Application, intent);
+        }
+
+        /// <summary>The back key: to the topmost dialog if one shows, else to the top activity.</summary>
+        public void Back()
+        {
+            var dialog = Screen.TopDialog();
+            if (dialog != null)
+            {
+                if (!dialog.DispatchKeyEvent(new Android.Views.KeyEvent(Android.Views.KeyEventActions.Up, Android.Views.Keycode.Back)))
+                    dialog.OnBackPressed();
+                return;
+            }
+            var top = Top;
+            if (top == null) return;
+            if (!top.DispatchKeyEvent(new Android.Views.KeyEvent(Android.Views.KeyEventActions.Down, Android.Views.Keycode.Back)))
+                top.OnBackPressed();
+            top.DispatchKeyEvent(new Android.Views.KeyEvent(Android.Views.KeyEventActions.Up, Android.Views.Keycode.Back));
+        }
+
+        public static string Describe(Intent i) => string.Join(" ", new[] { i.Action, i.Data?.ToString(), i.Component?.ClassName }.Where(s => s != null));
+    }
+
+    /// <summary>The main thread's synchronization context: continuations are posted to the main looper, as on Android.</summary>
+    sealed class LooperSynchronizationContext : SynchronizationContext
+    {
+        readonly Handler handler = new(Looper.MainLooper);
+        public override void Post(SendOrPostCallback d, object state) => handler.Post(() => d(state));
+        public override void Send(SendOrPostCallback d, object state)
+        {
+            if (Looper.MainLooper.IsCurrentThread) { d(state); return; }
+            using var done = new ManualResetEventSlim();
+            handler.Post(() => { try { d(state); } finally { done.Set(); } });
+            done.Wait();
+        }
+        public override SynchronizationContext CreateCopy() => this;
+    }
+}

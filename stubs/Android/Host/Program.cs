@@ -1,0 +1,138 @@
+// Stands in for a phone with the app installed, and the user's finger: starts the app as Android's
+// launcher does (see Device), pumps its main looper, and reads plain commands on standard input.
+//
+//   dotnet run --project stubs/Android/Host -- [--data DIR] [--idle MS]
+//
+// Commands (one a line; each runs once the app has been idle for --idle ms, 1000 by default):
+//   screen                              the top activity's views and the showing dialogs, numbered
+//   click <n | id-name | text>          tap that view, tab, menu item, dialog button or item
+//   type <n | id-name> <text>           put text into that edit field
+//   back                                press the back key
+//   intent <action> [uri] [component] [key=value ...]   start an activity, or broadcast, as Android would
+//   wait <ms>                           let the app run that long before the next command
+//   quit
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Android.Content;
+using Android.Widget;
+
+namespace AndroidHost
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            string data = Environment.GetEnvironmentVariable("ANDROID_HOST_DATA") ?? ".host-data";
+            int idleMs = 1000;
+            for (int i = 0; i + 1 < args.Length; i += 2)
+            {
+                if (args[i] == "--data") data = args[i + 1];
+                else if (args[i] == "--idle") idleMs = int.Parse(args[i + 1]);
+                else { Console.Error.WriteLine("usage: AndroidHost [--data DIR] [--idle MS]"); return 2; }
+            }
+            AppDomain.CurrentDomain.UnhandledException += (s, e) => Crash(e.ExceptionObject);
+
+            var device = new Device(LoadApp(), data);
+            Console.WriteLine($"data folder: {Context.HostDataDirectory}");
+            var commands = new BlockingCollection<string>();
+            new Thread(() =>
+            {
+                for (string line; (line = Console.ReadLine()) != null;) commands.Add(line);
+                commands.CompleteAdding();
+            }) { IsBackground = true }.Start();
+
+            var clock = Stopwatch.StartNew();
+            long busyAt = 0, waitUntil = 0;
+            bool prompted = false;
+            Screen last = null;
+            try
+            {
+                device.Launch();
+                while (true)
+                {
+                    if (device.Pump() > 0 | ReportMessages()) { busyAt = clock.ElapsedMilliseconds; continue; }
+                    var now = clock.ElapsedMilliseconds;
+                    if (now - busyAt < idleMs || now < waitUntil) { Thread.Sleep(5); continue; }
+                    if (!prompted && !Console.IsInputRedirected) { Console.Write("> "); prompted = true; }
+                    if (!commands.TryTake(out var line, 20)) { if (commands.IsCompleted) return 0; continue; }
+                    prompted = false;
+                    var words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+                    if (words.Length == 0) continue;
+                    if (Console.IsInputRedirected) Console.WriteLine("> " + line.Trim());
+                    switch (words[0])
+                    {
+                        case "quit": return 0;
+                        case "screen": last = Screen.Of(device.Top); last.Print(Console.Out); break;
+                        case "back": device.Back(); break;
+                        case "wait": waitUntil = now + (words.Length > 1 ? int.Parse(words[1]) : idleMs); break;
+                        case "click" when words.Length > 1:
+                        {
+                            var t = (last ?? Screen.Of(device.Top)).Find(line.Trim().Substring(6).Trim());
+                            if (t?.Tap == null) Console.WriteLine("(nothing to click there; `screen` lists what is)");
+                            else t.Tap();
+                            last = null;
+                            break;
+                        }
+                        case "type" when words.Length > 2:
+                        {
+                            var t = (last ?? Screen.Of(device.Top)).Find(words[1]);
+                            if (t?.View is not EditText edit) { Console.WriteLine("(no edit field there)"); break; }
+                            edit.RequestFocus();
+                            edit.Text = words[2];
+                            edit.SetSelection(words[2].Length);
+                            last = null;
+                            break;
+                        }
+                        case "intent" when words.Length > 1: StartIntent(device, line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries).Skip(1).ToArray()); last = null; break;
+                        default: Console.WriteLine("commands: screen, click <n|id|text>, type <n|id> <text>, back, intent <action> [uri] [component] [key=value ...], wait <ms>, quit"); break;
+                    }
+                    busyAt = clock.ElapsedMilliseconds;
+                }
+            }
+            catch (Exception e) { Crash(e); return 1; }
+        }
+
+        /// <summary>The app's assembly, named by the project (AssemblyMetadata "AndroidHostApp").</summary>
+        static Assembly LoadApp()
+            => Assembly.Load(typeof(Program).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "AndroidHostApp").Value);
+
+        static void Crash(object e)
+        {
+            Console.WriteLine("crash: the app stopped with an unhandled exception");
+            Console.WriteLine(e);
+            Console.Out.Flush();
+        }
+
+        /// <summary>As a notification's, widget's or link's tap would: an activity if one takes the intent, else a broadcast.</summary>
+        static void StartIntent(Device device, string[] a)
+        {
+            var intent = new Intent(a[0] == "-" ? null : a[0]);
+            foreach (var w in a.Skip(1))
+            {
+                if (intent.Data == null && w.Contains(':') && !w.Contains('=')) intent.SetData(Android.Net.Uri.Parse(w));
+                else if (w.Contains('=')) intent.PutExtra(w.Substring(0, w.IndexOf('=')), w.Substring(w.IndexOf('=') + 1));
+                else intent.SetClassName(Context.HostPackageName, w);
+            }
+            intent.AddFlags(ActivityFlags.NewTask);
+            if (device.Resolve(intent, typeof(Android.App.Activity)) != null) device.StartActivity(intent, null, -1);
+            else if (device.Resolve(intent, typeof(Android.App.Service)) != null && intent.Component != null) device.StartService(intent);
+            else device.SendBroadcast(intent);
+        }
+
+        static Toast lastToast;
+        static Google.Android.Material.Snackbar.Snackbar lastSnackbar;
+
+        /// <summary>Prints a toast or snackbar when one shows.</summary>
+        static bool ReportMessages()
+        {
+            bool any = false;
+            if (Toast.LastShown is Toast t && t != lastToast) { lastToast = t; Console.WriteLine("toast: " + t.Text); any = true; }
+            if (Google.Android.Material.Snackbar.Snackbar.Current is { } s && s != lastSnackbar) { lastSnackbar = s; Console.WriteLine("snackbar: " + s.Text); any = true; }
+            return any;
+        }
+    }
+}

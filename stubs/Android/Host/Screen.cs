@@ -1,0 +1,136 @@
+// Stands in for the phone's screen: what the top activity and its showing dialogs hold, listed as
+// text (views with index, id name, type and text), and the things on it a finger can tap.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Android.App;
+using Android.Content;
+using Android.Content.Res;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+
+namespace AndroidHost
+{
+    public sealed class Screen
+    {
+        /// <summary>One thing on the screen: its line in the listing, its view (if a view), what a tap does.</summary>
+        public sealed record Target(string Line, View View, Action Tap);
+
+        public List<Target> Targets { get; } = new();
+        public string Title { get; private set; }
+
+        public static Dialog TopDialog() { lock (Dialog.Showing) return Dialog.Showing.LastOrDefault(); }
+
+        public static Screen Of(Activity top)
+        {
+            var s = new Screen();
+            if (top != null)
+            {
+                s.Title = top.GetType().Name;
+                s.Add(top.Window.DecorView, 0);
+            }
+            List<Dialog> dialogs;
+            lock (Dialog.Showing) dialogs = Dialog.Showing.ToList();
+            foreach (var d in dialogs) s.AddDialog(d);
+            return s;
+        }
+
+        static string IdName(int id)
+        {
+            if (id == -1 || id == 0) return null;
+            lock (ResourceTable.Names) if (ResourceTable.Names.TryGetValue(id, out var n) && n.StartsWith("id/")) return n.Substring(3);
+            return id == Window.IdAndroidContent ? "content" : null;
+        }
+
+        static string Text(View v) => v switch
+        {
+            EditText e => Quote(e.Text) + (string.IsNullOrEmpty(e.Hint) ? "" : " hint " + Quote(e.Hint)),
+            CompoundButton c => Quote(c.Text) + (c.Checked ? " [x]" : " [ ]"),
+            TextView t => Quote(t.Text),
+            _ => string.IsNullOrEmpty(v.ContentDescription) ? "" : "(" + v.ContentDescription + ")",
+        };
+
+        static string Quote(string s) => string.IsNullOrEmpty(s) ? "" : "\"" + s.Replace("\n", "\\n") + "\"";
+
+        void Add(View v, int depth)
+        {
+            if (v == null || v.Visibility != ViewStates.Visible) return;
+            var id = IdName(v.Id);
+            var text = Text(v);
+            bool tappable = v.HasOnClickListeners || v.Clickable || v is EditText;
+            bool listed = id != null || text != "" || tappable;
+            if (listed)
+            {
+                var line = $"{new string(' ', depth * 2)}[{Targets.Count}] {v.GetType().Name}{(id == null ? "" : " #" + id)} {text}"
+                           + (v.Enabled ? "" : " (disabled)");
+                Targets.Add(new Target(line.TrimEnd(), v, () => v.PerformClick()));
+                depth++;
+            }
+            switch (v)
+            {
+                case Google.Android.Material.Tabs.TabLayout tabs:
+                    for (int i = 0; i < tabs.TabCount; i++)
+                    {
+                        var tab = tabs.GetTabAt(i);
+                        Targets.Add(new Target($"{new string(' ', depth * 2)}[{Targets.Count}] tab {Quote(tab.Text)}{(tab.IsSelected ? " (selected)" : "")}", null, tab.Select));
+                    }
+                    break;
+                case AndroidX.AppCompat.Widget.Toolbar bar:
+                    if (bar.NavigationIcon != null)
+                        Targets.Add(new Target($"{new string(' ', depth * 2)}[{Targets.Count}] navigation button", null, bar.PerformNavigationClick));
+                    AddMenu(bar.Menu, depth, item => bar.PerformMenuItemClick(item));
+                    break;
+                case Google.Android.Material.BottomNavigation.BottomNavigationView nav:
+                    AddMenu(nav.Menu, depth, item => nav.PerformItemSelected(item));
+                    break;
+            }
+            if (v is ViewGroup g)
+                for (int i = 0; i < g.ChildCount; i++) Add(g.GetChildAt(i), depth);
+        }
+
+        void AddMenu(IMenu menu, int depth, Action<IMenuItem> tap)
+        {
+            for (int i = 0; i < menu.Size(); i++)
+            {
+                var item = menu.GetItem(i);
+                if (item.IsVisible)
+                    Targets.Add(new Target($"{new string(' ', depth * 2)}[{Targets.Count}] menu item {Quote(item.TitleFormatted?.ToString())}", null, () => tap(item)));
+            }
+        }
+
+        void AddDialog(Dialog d)
+        {
+            Targets.Add(new Target($"-- dialog {d.GetType().Name} {Quote(d.Title)}".TrimEnd(), null, null));
+            if (d is AndroidX.AppCompat.App.AlertDialog a)
+            {
+                if (!string.IsNullOrEmpty(a.Message)) Targets.Add(new Target("  " + Quote(a.Message), null, null));
+                Add(a.CustomView, 1);
+                for (int i = 0; a.Items != null && i < a.Items.Length; i++)
+                {
+                    var which = i;
+                    Targets.Add(new Target($"  [{Targets.Count}] item {Quote(a.Items[i])}{(a.CheckedItems?[i] == true ? " [x]" : "")}", null, () => a.ClickItem(which)));
+                }
+                foreach (var which in new[] { DialogInterface.ButtonPositive, DialogInterface.ButtonNegative, DialogInterface.ButtonNeutral })
+                    if (a.GetButton(which) is Button b) Targets.Add(new Target($"  [{Targets.Count}] Button {Quote(b.Text)}", b, () => b.PerformClick()));
+            }
+            Add(d.Window.DecorView, 1);
+        }
+
+        public void Print(TextWriter o)
+        {
+            o.WriteLine("== " + (Title ?? "(no activity)"));
+            foreach (var t in Targets) o.WriteLine(t.Line);
+        }
+
+        /// <summary>A target by its index in the listing or by its view's id name (the last such view: dialogs come last).</summary>
+        public Target Find(string key)
+        {
+            if (int.TryParse(key, out var i)) return i >= 0 && i < Targets.Count ? Targets[i] : null;
+            key = key.TrimStart('#');
+            return Targets.LastOrDefault(t => t.View != null && IdName(t.View.Id) == key)
+                ?? Targets.LastOrDefault(t => t.Line.Contains("\"" + key + "\""));
+        }
+    }
+}
