@@ -14,6 +14,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -34,14 +35,20 @@ namespace AndroidHost
                 else if (args[i] == "--idle") idleMs = int.Parse(args[i + 1]);
                 else { Console.Error.WriteLine("usage: AndroidHost [--data DIR] [--idle MS]"); return 2; }
             }
-            AppDomain.CurrentDomain.UnhandledException += (s, e) => Crash(e.ExceptionObject);
+            return Run(LoadApp(), data, idleMs, Console.In, Console.Out);
+        }
 
-            var device = new Device(LoadApp(), data);
-            Console.WriteLine($"data folder: {Context.HostDataDirectory}");
+        /// <summary>Starts the app and serves the commands read from input until it ends or `quit`; answers 1 on a crash.</summary>
+        public static int Run(Assembly app, string data, int idleMs, TextReader input, TextWriter o)
+        {
+            AppDomain.CurrentDomain.UnhandledException += (s, e) => Crash(o, e.ExceptionObject);
+            bool interactive = input == Console.In && !Console.IsInputRedirected;
+            var device = new Device(app, data) { Log = o };
+            o.WriteLine($"data folder: {Context.HostDataDirectory}");
             var commands = new BlockingCollection<string>();
             new Thread(() =>
             {
-                for (string line; (line = Console.ReadLine()) != null;) commands.Add(line);
+                for (string line; (line = input.ReadLine()) != null;) commands.Add(line);
                 commands.CompleteAdding();
             }) { IsBackground = true }.Start();
 
@@ -54,25 +61,25 @@ namespace AndroidHost
                 device.Launch();
                 while (true)
                 {
-                    if (device.Pump() > 0 | ReportMessages()) { busyAt = clock.ElapsedMilliseconds; continue; }
+                    if (device.Pump() > 0 | ReportMessages(o)) { busyAt = clock.ElapsedMilliseconds; continue; }
                     var now = clock.ElapsedMilliseconds;
                     if (now - busyAt < idleMs || now < waitUntil) { Thread.Sleep(5); continue; }
-                    if (!prompted && !Console.IsInputRedirected) { Console.Write("> "); prompted = true; }
+                    if (!prompted && interactive) { o.Write("> "); o.Flush(); prompted = true; }
                     if (!commands.TryTake(out var line, 20)) { if (commands.IsCompleted) return 0; continue; }
                     prompted = false;
                     var words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
                     if (words.Length == 0) continue;
-                    if (Console.IsInputRedirected) Console.WriteLine("> " + line.Trim());
+                    if (!interactive) o.WriteLine("> " + line.Trim());
                     switch (words[0])
                     {
                         case "quit": return 0;
-                        case "screen": last = Screen.Of(device.Top); last.Print(Console.Out); break;
+                        case "screen": last = Screen.Of(device.Top); last.Print(o); break;
                         case "back": device.Back(); break;
                         case "wait": waitUntil = now + (words.Length > 1 ? int.Parse(words[1]) : idleMs); break;
                         case "click" when words.Length > 1:
                         {
                             var t = (last ?? Screen.Of(device.Top)).Find(line.Trim().Substring(6).Trim());
-                            if (t?.Tap == null) Console.WriteLine("(nothing to click there; `screen` lists what is)");
+                            if (t?.Tap == null) o.WriteLine("(nothing to click there; `screen` lists what is)");
                             else t.Tap();
                             last = null;
                             break;
@@ -80,35 +87,35 @@ namespace AndroidHost
                         case "type" when words.Length > 2:
                         {
                             var t = (last ?? Screen.Of(device.Top)).Find(words[1]);
-                            if (t?.View is not EditText edit) { Console.WriteLine("(no edit field there)"); break; }
+                            if (t?.View is not EditText edit) { o.WriteLine("(no edit field there)"); break; }
                             edit.RequestFocus();
                             edit.Text = words[2];
                             edit.SetSelection(words[2].Length);
                             last = null;
                             break;
                         }
-                        case "intent" when words.Length > 1: StartIntent(device, line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries).Skip(1).ToArray()); last = null; break;
-                        default: Console.WriteLine("commands: screen, click <n|id|text>, type <n|id> <text>, back, intent <action> [uri] [component] [key=value ...], wait <ms>, quit"); break;
+                        case "intent" when words.Length > 1: StartIntent(device, o, line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries).Skip(1).ToArray()); last = null; break;
+                        default: o.WriteLine("commands: screen, click <n|id|text>, type <n|id> <text>, back, intent <action> [uri] [component] [key=value ...], wait <ms>, quit"); break;
                     }
                     busyAt = clock.ElapsedMilliseconds;
                 }
             }
-            catch (Exception e) { Crash(e); return 1; }
+            catch (Exception e) { Crash(o, e); return 1; }
         }
 
         /// <summary>The app's assembly, named by the project (AssemblyMetadata "AndroidHostApp").</summary>
         static Assembly LoadApp()
             => Assembly.Load(typeof(Program).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "AndroidHostApp").Value);
 
-        static void Crash(object e)
+        static void Crash(TextWriter o, object e)
         {
-            Console.WriteLine("crash: the app stopped with an unhandled exception");
-            Console.WriteLine(e);
-            Console.Out.Flush();
+            o.WriteLine("crash: the app stopped with an unhandled exception");
+            o.WriteLine(e);
+            o.Flush();
         }
 
         /// <summary>As a notification's, widget's or link's tap would: an activity if one takes the intent, else a broadcast.</summary>
-        static void StartIntent(Device device, string[] a)
+        static void StartIntent(Device device, TextWriter o, string[] a)
         {
             var intent = new Intent(a[0] == "-" ? null : a[0]);
             foreach (var w in a.Skip(1))
@@ -127,11 +134,11 @@ namespace AndroidHost
         static Google.Android.Material.Snackbar.Snackbar lastSnackbar;
 
         /// <summary>Prints a toast or snackbar when one shows.</summary>
-        static bool ReportMessages()
+        static bool ReportMessages(TextWriter o)
         {
             bool any = false;
-            if (Toast.LastShown is Toast t && t != lastToast) { lastToast = t; Console.WriteLine("toast: " + t.Text); any = true; }
-            if (Google.Android.Material.Snackbar.Snackbar.Current is { } s && s != lastSnackbar) { lastSnackbar = s; Console.WriteLine("snackbar: " + s.Text); any = true; }
+            if (Toast.LastShown is Toast t && t != lastToast) { lastToast = t; o.WriteLine("toast: " + t.Text); any = true; }
+            if (Google.Android.Material.Snackbar.Snackbar.Current is { } s && s != lastSnackbar) { lastSnackbar = s; o.WriteLine("snackbar: " + s.Text); any = true; }
             return any;
         }
     }

@@ -41,7 +41,7 @@ namespace AndroidHost
         {
             if (id == -1 || id == 0) return null;
             lock (ResourceTable.Names) if (ResourceTable.Names.TryGetValue(id, out var n) && n.StartsWith("id/")) return n.Substring(3);
-            return id == Window.IdAndroidContent ? "content" : null;
+            return null;
         }
 
         static string Text(View v) => v switch
