@@ -13,7 +13,6 @@ using Android.Provider;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using Android.Widget.Extension;
 using AndroidX.RecyclerView.Widget;
 using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Client.Droid.Interop.Platform;
@@ -77,14 +76,14 @@ namespace Garvivik.Client.Droid.Views
             UrlHelper.RegisterCustomTabsResultAction(this);
 
             // OnComplete handles the sync-failed dialog's result. Cancel does nothing, and the
-            // other button opens the inquiry screen with the Request kind.
+            // other button opens the inquiry screen with the ManualSynchronizationError kind.
             void OnComplete(SyncFailedDialog.Result result)
             {
                 if (result.IsCanceled) {
                     return;
                 }
 
-                StartActivity(new InquiryActivity.Args(Shared.InquiryKind.Request).ToIntent(this));
+                StartActivity(new InquiryActivity.Args(Shared.InquiryKind.ManualSynchronizationError).ToIntent(this));
             }
 
             RegisterOnViewResult<SyncFailedDialog.Result>(async x => OnComplete(x));
@@ -118,7 +117,7 @@ namespace Garvivik.Client.Droid.Views
             yield return new OpenAboutUsListViewItem(GetString(Resource.String.Aboutactivity_aboutGarviVik), ViewModel.VersionNumber);
 
             yield return new ListViewItem.Navigation(GetString(Resource.String.Aboutactivity_inquiry), ViewModel.InquiryId, async () => {
-                StartActivity(new InquiryActivity.Args(Shared.InquiryKind.Inquiry).ToIntent(this));
+                StartActivity(new InquiryActivity.Args(Shared.InquiryKind.LegacyWebQuestion).ToIntent(this));
             });
 
             yield return new ListViewItem.Navigation(GetString(Resource.String.Aboutactivity_twitter), null, () => OpenUrlAsync(_twitterUrl)) { HasDivider = true };

@@ -1,5 +1,4 @@
 using AndroidX.Fragment.App;
-using Com.Google.Android.Material.TextField;
 using Java.Lang;
 using Java.Util.Regex;
 using Garvivik.Client.Droid.Reactive;

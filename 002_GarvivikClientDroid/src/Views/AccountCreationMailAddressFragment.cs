@@ -4,7 +4,6 @@ using Android.Text;
 using Android.Views;
 using Android.Views.InputMethods;
 using Android.Widget;
-using Com.Google.Android.Material.TextField;
 using Java.Util.Regex;
 using Garvivik.Client.Droid.Reactive;
 using Garvivik.Client.Droid.Views.Helpers;

@@ -8,7 +8,6 @@ using Android.Text.Style;
 using Android.Views;
 using Android.Widget;
 using AndroidX.AppCompat.Widget;
-using AndroidX.AppCompat.Widget.Helper;
 using JetBrains.Annotations;
 using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Client.Droid.ViewModels;

@@ -3,7 +3,6 @@ using Android.Content;
 using Android.Text;
 using Android.Views.InputMethods;
 using Android.Widget;
-using Com.Google.Android.Material.TextField;
 using Java.Util.Regex;
 using Garvivik.Client.Droid.Reactive;
 using Garvivik.Client.Droid.Views.Helpers;

@@ -261,8 +261,8 @@ namespace Garvivik.Client.Droid.Views
             public static AccountModifyMailAddressDialog Create(Context context, string emailAddress, string errorMessage) =>
                 Create<AccountModifyMailAddressDialog, Result>(context.GetString(Resource.String.view_miscellaneous_account_edit_smartpass_email),
                     string.Empty, context.GetString(Resource.String.view_miscellaneous_account_edit_smartpass_email_change_after_action),
-                    true, placeholderText: context.GetString(Resource.String.view_miscellaneous_account_edit_smartpass_email_hint),
-                    defaultText: emailAddress, inputType: InputTypes.ClassText | InputTypes.TextVariationEmailAddress, errorMessage: errorMessage);
+                    true, hint: context.GetString(Resource.String.view_miscellaneous_account_edit_smartpass_email_hint),
+                    initialValue: emailAddress, inputTypes: InputTypes.ClassText | InputTypes.TextVariationEmailAddress, errorMessage: errorMessage);
 
             public class Result : AnonymousResult
             {
@@ -275,8 +275,8 @@ namespace Garvivik.Client.Droid.Views
                 Create<AccountModifyUserIdDialog, Result>(context.GetString(Resource.String.view_miscellaneous_account_edit_smartpass_userid),
                     context.GetString(Resource.String.view_miscellaneous_account_edit_smartpass_userid_message),
                     context.GetString(Resource.String.view_miscellaneous_account_edit_smartpass_userid_change_after_action),
-                    true, placeholderText: context.GetString(Resource.String.view_miscellaneous_account_edit_smartpass_userid_hint),
-                    defaultText: userId, inputType: InputTypes.ClassText | InputTypes.TextVariationEmailAddress, errorMessage: errorMessage);
+                    true, hint: context.GetString(Resource.String.view_miscellaneous_account_edit_smartpass_userid_hint),
+                    initialValue: userId, inputTypes: InputTypes.ClassText | InputTypes.TextVariationEmailAddress, errorMessage: errorMessage);
 
             public class Result : AnonymousResult
             {

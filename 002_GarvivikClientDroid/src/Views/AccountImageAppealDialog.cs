@@ -13,10 +13,10 @@ namespace Garvivik.Client.Droid.Views
     public class AccountImageAppealDialog : FeatureAppealDialog
     {
         /// <summary>
-        /// Only accounts registered through Google get this prompt; every other registration type
-        /// returns false.
+        /// Only accounts whose registration is not yet done get this prompt (its OK opens account
+        /// creation); a registered account returns false.
         /// </summary>
-        public static bool NeedsAppealFor(IUserContext userContext) => userContext.RegistrationType.Value == RegistrationType.Google;
+        public static bool NeedsAppealFor(IUserContext userContext) => userContext.RegistrationType.Value == RegistrationType.Unregistered;
 
         /// <summary>
         /// Texts are read from the application context, so they follow the app-wide locale rather

@@ -4,7 +4,6 @@ using Android.Content;
 using Android.OS;
 using Android.Widget;
 using AndroidX.AppCompat.Widget;
-using AndroidX.AppCompat.Widget.Helper;
 using AndroidX.Core.View;
 using JetBrains.Annotations;
 using Garvivik.Client.Droid.Infrastructures;

@@ -109,7 +109,7 @@ namespace Garvivik.Client.Droid.Views
         protected override int LayoutResource => Resource.Layout.activity_inquiry;
 
         /// <inheritdoc />
-        protected override ToolbarType ToolbarType => Arguments?.InquiryKind == InquiryKind.Service
+        protected override ToolbarType ToolbarType => Arguments?.InquiryKind == InquiryKind.ManualSynchronizationError
                                                           ? ToolbarType.Close
                                                           : ToolbarType.Back;
 
@@ -139,10 +139,10 @@ namespace Garvivik.Client.Droid.Views
             // undefined kind value fails here rather than leaving the message blank.
             switch (Arguments.InquiryKind)
             {
-                case InquiryKind.Product:
+                case InquiryKind.LegacyWebQuestion:
                     MessageText.Text = GetString(Resource.String.view_miscellaneous_inquiry_requirement_product_message);
                     break;
-                case InquiryKind.Service:
+                case InquiryKind.ManualSynchronizationError:
                     MessageText.Text = GetString(Resource.String.view_miscellaneous_inquiry_requirement_service_message);
                     break;
                 default:

@@ -1,6 +1,5 @@
 using System;
 using AndroidX.AppCompat.App;
-using AndroidX.Collection;
 using Google.Android.Material.Button;
 using Google.Android.Material.TextField;
 using Garvivik.Client.Droid.ViewModels;

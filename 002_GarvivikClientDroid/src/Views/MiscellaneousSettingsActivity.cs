@@ -22,7 +22,6 @@ using Garvivik.Client.Infrastructures.Tracking.View;
 using Garvivik.Client.Reactive;
 using Garvivik.Shared;
 using Nito.AsyncEx;
-using Xamarin.Google.Android.Material.Dialog;
 using Color = Android.Graphics.Color;
 
 namespace Garvivik.Client.Droid.Views
@@ -39,7 +38,7 @@ namespace Garvivik.Client.Droid.Views
             /// The order here is the order of the dialog rows. Result handlers index this array
             /// with SelectedIndex, so it must stay in step with the shown list.
             /// </summary>
-            private static readonly CalendarBandSize[] _items = { CalendarBandSize.Narrow, CalendarBandSize.Slim, CalendarBandSize.Normal, CalendarBandSize.Wide, CalendarBandSize.Huge };
+            private static readonly CalendarBandSize[] _items = { CalendarBandSize.Small, CalendarBandSize.Medium, CalendarBandSize.Large, CalendarBandSize.ExtraLarge };
 
             public static CalendarBandSizeSelectionDialog Create(Android.Content.Context context, CalendarBandSize selectedBandSize)
                 => Create<CalendarBandSizeSelectionDialog, Result>(_items,
@@ -53,7 +52,7 @@ namespace Garvivik.Client.Droid.Views
 
         public class MonthlyCalendarTypeSelectionDialog : SingleChoiceItemsDialog<IReadOnlyList<MonthlyCalendarType>>
         {
-            private static readonly MonthlyCalendarType[] _items = { MonthlyCalendarType.Circle, MonthlyCalendarType.Line };
+            private static readonly MonthlyCalendarType[] _items = { MonthlyCalendarType.Vertical, MonthlyCalendarType.Horizontal };
 
             public static MonthlyCalendarTypeSelectionDialog Create(Android.Content.Context context, MonthlyCalendarType selectedCalendarType)
                 => Create<MonthlyCalendarTypeSelectionDialog, Result>(_items,
@@ -100,7 +99,7 @@ namespace Garvivik.Client.Droid.Views
 
         public class InitialCalendarTypeSelectionDialog : SingleChoiceItemsDialog<IReadOnlyList<InitialCalendarType>>
         {
-            private static readonly InitialCalendarType[] _items = { InitialCalendarType.Daily, InitialCalendarType.Monthly };
+            private static readonly InitialCalendarType[] _items = { InitialCalendarType.Day, InitialCalendarType.Month };
 
             public static InitialCalendarTypeSelectionDialog Create(Android.Content.Context context, InitialCalendarType selectedInitialCalendarType)
                 => Create<InitialCalendarTypeSelectionDialog, Result>(_items,
@@ -114,7 +113,7 @@ namespace Garvivik.Client.Droid.Views
 
         public class EventAppearanceSelectionDialog : CalendarItemCellSingleChoiceItemsDialog<(IReadOnlyList<CalendarEventAppearance> items, bool isAllday)>
         {
-            private static readonly CalendarEventAppearance[] _items = { CalendarEventAppearance.Plain, CalendarEventAppearance.Bordered };
+            private static readonly CalendarEventAppearance[] _items = { CalendarEventAppearance.TextColored, CalendarEventAppearance.BackgroundColored };
 
             /// <summary>
             /// The dialog parameter carries isAllday so the result handler knows which preference
@@ -126,8 +125,8 @@ namespace Garvivik.Client.Droid.Views
                 return Create<EventAppearanceSelectionDialog, Result>(
                     (_items, isAllday),
                     context.GetString(isAllday ? Resource.String.view_miscellaneous_settings_event_appearance_allday : Resource.String.view_miscellaneous_settings_event_appearance_normal),
-                    messageId: null,
-                    showsBusyIndicatorOnSelection: true,
+                    message: null,
+                    cancelable: true,
                     _items.Select(x => new CalendarItemCellSingleChoiceItemsDialog.Item { Title = context.GetString(Resource.String.view_miscellaneous_settings_event_appearance_title_example), Appearance = x, Color = theme.MainColor }).ToArray(),
                     Array.IndexOf(_items, selection));
             }
@@ -345,7 +344,7 @@ namespace Garvivik.Client.Droid.Views
                 {
                     // The passcode is entered in PasscodeActivity, and this screen does not set
                     // the enabled flag itself.
-                    StartActivity(new PasscodeActivity.Args { Mode = Garvivik.Client.Logics.Domains.PasscodeInput.InputMode.Setting }.ToIntent(this));
+                    StartActivity(new PasscodeActivity.Args { Mode = Garvivik.Client.Logics.Domains.PasscodeInput.InputMode.Enable }.ToIntent(this));
                     return true;
                 }
                 else
@@ -454,8 +453,17 @@ namespace Garvivik.Client.Droid.Views
             /// the holder for this item.
             /// </summary>
             int IListViewItem.ViewType => typeof(CalendarBandListViewItem).GetHashCode();
-            IReadOnlyReactiveProperty<bool> IListViewItem.IsVisible { get; }
-            IReadOnlyReactiveProperty<bool> IListViewItem.Enabled { get; }
+            IReadOnlyReactiveProperty<bool> IListViewItem.IsVisible { get; } = new ReactiveProperty<bool>(true);
+            IReadOnlyReactiveProperty<bool> IListViewItem.Enabled { get; } = new ReactiveProperty<bool>(true);
+
+            public CalendarBandListViewItem(string title, string description, Shared.Media.Color bandColor, IReadOnlyReactiveProperty<CalendarEventAppearance> bandAppearance, Func<Task> onClick)
+            {
+                Title = title;
+                Description = description;
+                BandColor = bandColor;
+                BandAppearance = bandAppearance;
+                _onClick = onClick;
+            }
 
             public string Title { get; }
             public string Description { get; }
@@ -487,12 +495,12 @@ namespace Garvivik.Client.Droid.Views
                 ItemView.ClickAsViewAction(activity, () => activity.OnItemClick(AdapterPosition), ExecutingViewState.KeepCurrent);
 
                 var bandCell = ItemView.FindById<CalendarItemCell>(Resource.Id.bandCell);
-                // The preview is always laid out at Normal band size, whatever size the user has
+                // The preview is always laid out at the default (Large) band size, whatever size the user has
                 // chosen.
                 bandCell.LayoutParameters = new Android.Widget.LinearLayout.LayoutParams(
                     Android.Views.ViewGroup.LayoutParams.WrapContent,
-                    CalendarItemCell.GetAlldayBandHeight(CalendarBandSize.Normal));
-                bandCell.Size = CalendarBandSize.Normal;
+                    CalendarItemCell.GetAlldayBandHeight(CalendarBandSize.Large));
+                bandCell.Size = CalendarBandSize.Large;
                 bandCell.IsSingleLine = true;
             }
 

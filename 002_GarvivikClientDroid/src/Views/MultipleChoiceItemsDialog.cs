@@ -128,6 +128,25 @@ namespace Garvivik.Client.Droid.Views
             }
         }
 
+        protected override void BuildDialog(AlertDialog.Builder builder, Args args)
+        {
+            // The ticked rows start from the stored selection, so a re-created dialog shows the
+            // same ticks.
+            _selectedIndices = new System.Collections.Generic.HashSet<int>(args.SelectedIndices ?? Array.Empty<int>());
+
+            var items = new string[args.Items.Count];
+            var checkedItems = new bool[args.Items.Count];
+            for (var i = 0; i < items.Length; i++)
+            {
+                items[i] = args.Items[i];
+                checkedItems[i] = _selectedIndices.Contains(i);
+            }
+
+            builder.SetPositiveButton(args.PositiveButtonTitle, OnDialogResultClick);
+            builder.SetNegativeButton(args.NegativeButtonTitle, OnNegativeButtonClick);
+            builder.SetMultiChoiceItems(items, checkedItems, OnDialogMultiChoiceClick);
+        }
+
         /// <summary>
         /// The Key numbers are the MessagePack layout of the stored bundle. Changing or reusing one
         /// breaks reading back a saved dialog.

@@ -167,7 +167,7 @@ namespace Garvivik.Client.Droid.Views
                 {
                     // ConfigureAwait(false): everything after this must not touch views directly.
                     var res = await ViewModel.SynchronizeAsync().ConfigureAwait(false);
-                    if(res.IsSucceeded) await res.UpdateStatesAsync(OutboundResultCategory.Auth).ConfigureAwait(false);
+                    if(res.IsSucceeded) await res.UpdateStatesAsync(OutboundResultCategory.UserContext).ConfigureAwait(false);
                 }
                 finally
                 {

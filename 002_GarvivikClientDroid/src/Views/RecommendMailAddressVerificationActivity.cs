@@ -48,7 +48,7 @@ public class RecommendMailAddressVerificationActivity : ViewModelActivityBase<Re
   }
 
   private void ToHome() =>
-    this.BackToHome();
+    ViewHelper.BackToHome(this);
 
   /// <summary>
   /// There is no per-screen state, so the shared EmptyViewModel instance is reused.
@@ -61,6 +61,13 @@ public class RecommendMailAddressVerificationActivity : ViewModelActivityBase<Re
   }
 
   protected override void SetupView(EmptyViewModel viewModel)
+  {
+  }
+
+  /// <summary>
+  /// Nothing is looked up in this screen's layout, so there is nothing to set up.
+  /// </summary>
+  protected override void OnViewCreated()
   {
   }
 

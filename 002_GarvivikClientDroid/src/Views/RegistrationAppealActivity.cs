@@ -49,4 +49,11 @@ public partial class RegistrationAppealActivity : ViewModelActivityBase<Registra
   protected override void SetupView(EmptyViewModel viewModel)
   {
   }
+
+  /// <summary>
+  /// Nothing is looked up in this screen's layout, so there is nothing to set up.
+  /// </summary>
+  protected override void OnViewCreated()
+  {
+  }
 }

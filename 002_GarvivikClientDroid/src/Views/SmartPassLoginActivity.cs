@@ -119,9 +119,9 @@ namespace Garvivik.Client.Droid.Views
             {
                 return OkOnlyDialog.Create<SmartPassErrorResultDialog, Result>(
                         title: context.GetString(Resource.String.view_smartpass_login_error_header),
-                        detail: context.GetString(Resource.String.view_smartpass_login_error_message),
-                        okButtonText: context.GetString(Resource.String.view_common_ok),
-                        insertLineBreak: true);
+                        message: context.GetString(Resource.String.view_smartpass_login_error_message),
+                        positiveButtonTitle: context.GetString(Resource.String.view_common_ok),
+                        cancelable: true);
             }
 
             /// <summary>
@@ -141,9 +141,9 @@ namespace Garvivik.Client.Droid.Views
             {
                 return OkCancelDialog.Create<SmartPassAppealDialog, Result>(
                     title: context.GetString(Resource.String.view_smartpass_login_error_not_member_header),
-                    detail: context.GetString(Resource.String.view_smartpass_login_error_not_member_message),
-                    okButtonText: context.GetString(Resource.String.view_smartpass_login_error_not_member_appeal),
-                    cancelButtonText: context.GetString(Resource.String.view_common_cancel));
+                    message: context.GetString(Resource.String.view_smartpass_login_error_not_member_message),
+                    positiveButtonTitle: context.GetString(Resource.String.view_smartpass_login_error_not_member_appeal),
+                    negativeButtonTitle: context.GetString(Resource.String.view_common_cancel));
             }
 
             public class Result : OkCancelDialog<Unit>.AnonymousResult

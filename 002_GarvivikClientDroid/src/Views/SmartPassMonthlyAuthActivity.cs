@@ -46,7 +46,7 @@ namespace Garvivik.Client.Droid.Views
 				currentStatus = await new GarvivikApiClient(GarvivikApplication.Current.UserContext, null).SmartPass.GetCurrentStatusAsync(new()).ConfigureAwait(false);
 
 				//  アプリの認証からスマートパスの利用が不可になっている場合は再認証を不要とする
-				if (currentStatus.CurrentStatus != SmartPassCurrentStatus.CanUse) return false;
+				if (currentStatus.CurrentStatus != SmartPassCurrentStatus.ValidMember) return false;
 			}
 			catch
 			{

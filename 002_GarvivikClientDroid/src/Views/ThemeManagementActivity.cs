@@ -86,10 +86,10 @@ namespace Garvivik.Client.Droid.Views
 				{
 					switch (state)
 					{
-						case ThemeManagerState.StockInitializing:
-						case ThemeManagerState.Communicating:
+						case ThemeManagerState.Initial:
+						case ThemeManagerState.Loading:
 							// Guards against opening a second dialog when the state moves between
-							// StockInitializing and Communicating, which would leave the first one
+							// Initial and Loading, which would leave the first one
 							// undisposed.
 							if (_loadingIndicator is null)
 							{
@@ -101,7 +101,7 @@ namespace Garvivik.Client.Droid.Views
 							ErrorArea.Visibility = Android.Views.ViewStates.Invisible;
 							break;
 
-						case ThemeManagerState.Initialized:
+						case ThemeManagerState.Loaded:
 							// Reset to null so a later loading state can show a new indicator.
 							_loadingIndicator?.Dispose();
 							_loadingIndicator = null;
@@ -109,7 +109,7 @@ namespace Garvivik.Client.Droid.Views
 							ErrorArea.Visibility = Android.Views.ViewStates.Invisible;
 							break;
 
-						case ThemeManagerState.CommunicationFailure:
+						case ThemeManagerState.Offline:
 							_loadingIndicator?.Dispose();
 							_loadingIndicator = null;
 							RecyclerView.Visibility = Android.Views.ViewStates.Invisible;

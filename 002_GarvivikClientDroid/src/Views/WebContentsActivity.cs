@@ -8,7 +8,6 @@ using Android.Net;
 using Android.Net.Http;
 using Android.OS;
 using Android.Text;
-using Android.Transitions;
 using Android.Views;
 using Android.Webkit;
 using Android.Widget;

@@ -32,7 +32,7 @@ namespace Garvivik.Client.Droid.Interop.Platform {
 
                 // A full member sync must finish before the benefit state is updated, so the local
                 // state follows what the server holds.
-                var syncResult = await new OutboundSynchronizer().RunAsync(OutboundSyncType.EnableSmartPass, fullSync: true).ConfigureAwait(false);
+                var syncResult = await new OutboundSynchronizer().RunAsync(OutboundSyncType.EnableSmartPass, forced: true).ConfigureAwait(false);
                 await syncResult.UpdateStatesAsync(OutboundResultCategory.UserContext).ConfigureAwait(false);
 
                 return LogicResult.Success();
