@@ -22,7 +22,7 @@ using static Garvivik.Client.GarvivikApplication;
 namespace Garvivik.Client.Droid.ViewModels
 {
     /// <summary>カレンダー画面(横スクロールの月版)のビューモデル。</summary>
-    public class HorizontalCalendarViewModel : CalendarPerspectiveViewModelBase<HorizontalCalendarViewModel.SerializableData>, IHorizontalCalendarPageHost
+    public class HorizontalCalendarViewModel : CalendarPerspectiveViewModelBase<HorizontalCalendarViewModel.SerializableData>, IHorizontalCalendarPageHost, ICalendarDrawerViewModel
     {
         private readonly Subject<Unit> _stampDeselectionRequested = new Subject<Unit>();
         private readonly ReactiveProperty<DrawerState> _drawerState = new ReactiveProperty<DrawerState>();

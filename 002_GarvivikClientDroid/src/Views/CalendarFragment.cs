@@ -140,7 +140,7 @@ namespace Garvivik.Client.Droid.Views
             RegisterMenuAction(Resource.Id.calendarSettings, _ =>
             {
                 _hintBalloonPopup?.Dismiss();
-                ViewModel.UpdateTutorialShown(ViewsToShowHint.CalendarSettings);
+                ViewModel.UpdateTutorialShown(ViewsToShowHint.CalendarViewSelection);
                 return CalendarViewSelectionBottomSheetDialog.Create(ViewModel.CurrentPerspectiveType.Value).ShowAsync(this);
             });
         }
@@ -483,9 +483,9 @@ namespace Garvivik.Client.Droid.Views
 
                 using (profilerSession?.Profile("ThemeExpiredNotification", ProfilerCategory.Logics))
 
-                    if (GarvivikApplication.Current.PreferencesStorage.GetBoolean(Key.LastThemeExpired) == true)
+                    if (GarvivikApplication.Current.PreferencesStorage.GetBoolean(Key.ThemeExpiredNotification) == true)
                     {
-                        GarvivikApplication.Current.PreferencesStorage.Remove(Key.LastThemeExpired);
+                        GarvivikApplication.Current.PreferencesStorage.Remove(Key.ThemeExpiredNotification);
 
                         await UIDispatcher.OnMainThread();
                         if (!this.IsAttached("Fragment の SetupView [ThemeExpiredNotification] 実行中にデタッチが検知されました。")) return;
@@ -520,14 +520,14 @@ namespace Garvivik.Client.Droid.Views
             {
                 if (!IsRunning.Value || !this.IsAttached("Fragment がアタッチされていません")) return;
 
-                if (!ViewModel.GetIsTutorialShown(ViewsToShowHint.WelcomeToGarvivik))
+                if (!ViewModel.GetIsTutorialShown(ViewsToShowHint.CalendarFirst))
                 {
-                    ViewModel.UpdateTutorialShown(ViewsToShowHint.WelcomeToGarvivik);
+                    ViewModel.UpdateTutorialShown(ViewsToShowHint.CalendarFirst);
                     return;
                 }
 
                 // 「カレンダーの設定はこちらから」バルーン表示
-                if (ViewModel.GetIsTutorialShown(ViewsToShowHint.CalendarSettings) == false &&
+                if (ViewModel.GetIsTutorialShown(ViewsToShowHint.CalendarViewSelection) == false &&
                     _hintBalloonPopup == null)
                 {
                     UIDispatcher.DispatchAndForget(() =>
@@ -544,9 +544,8 @@ namespace Garvivik.Client.Droid.Views
                                         MainTabActivity?.SupportActionBar.Height ?? 0),
                                     GravityFlags.Bottom | GravityFlags.Left,
                                     GravityFlags.Top | GravityFlags.Right,
-                                    () => ViewModel.UpdateTutorialShown(ViewsToShowHint.CalendarSettings));
-                        },
-                        forceEvenIfViewIsNotAttached: true);
+                                    () => ViewModel.UpdateTutorialShown(ViewsToShowHint.CalendarViewSelection));
+                        });
                 }
             });
         });

@@ -200,7 +200,7 @@ namespace Garvivik.Client.Droid.Views
                 else
                 {
                     // 唯一の削除範囲で削除を行う
-                    var result = await ViewModel.DeleteStampAsync(stampIdKey, RoutineApplicableScope.Single);
+                    var result = await ViewModel.DeleteStampAsync(stampIdKey, RoutineApplicableScope.Only);
 
                     await UIDispatcher.OnMainThread();
                     result.DisplayMessageIfNeeded(this);

@@ -43,6 +43,17 @@ namespace Garvivik.Client.Droid.Views
             return _term;
         }
 
+        public override DayRect GetRect(UserDate date)
+        {
+            // Row and column count from the term's first day; rows outside the grid get the
+            // off-screen rectangles of GetRowTopAndHeight.
+            var offset = date.DayNumber - _term.Start.DayNumber;
+            var row = offset >= 0 ? offset / 7 : (offset - 6) / 7;
+            var (left, width) = DayWidthProvider.GetLeftAndWidth(offset - row * 7);
+            var (top, height) = GetRowTopAndHeight(row);
+            return new DayRect(left, top, width, height, date);
+        }
+
         public override UserDate GetDate(AdornerLocation location)
         {
             var row = GetRow(location.Y);
@@ -64,7 +75,14 @@ namespace Garvivik.Client.Droid.Views
             }
         }
 
+        private UserDate GetDateForIndex(int row, int column)
+        {
+            // Row 0, column 0 is the term's first day; each row adds 7 days.
+            return _term.Start.AddDays(row * 7 + column);
+        }
+
         public int GetMinCellHeight()
+
         {
             return _heightByRow.Values.Min();
         }

@@ -14,7 +14,7 @@ using Android.Widget;
 using AndroidX.Fragment.App;
 using Google.Android.Material.BottomSheet;
 using Garvivik.Client.Diagnostics;
-using static Garvivik.Client.Droid.BroadcastReceivers.OutsiderTransitToMainTab;
+using static Garvivik.Client.Droid.BroadcastReceivers.OutsiderTransitToMainTab.TransitionOptions;
 using Garvivik.Client.Droid.Diagnostics;
 using Garvivik.Client.Droid.Logics.Calendar.Adorner;
 using Garvivik.Client.Droid.Reactive;
@@ -186,8 +186,9 @@ namespace Garvivik.Client.Droid.Views
                         return;
                     }
 
-                    // Without a scope selection, the delete runs with the Omitted scope.
-                    var deleteResult = await ViewModel.DeleteStampAsync(x.Parameter.StampIdKey, RoutineApplicableScope.Omitted);
+                    // Without a scope selection, the delete runs with the Only scope (this stamp alone).
+                    var deleteResult = await ViewModel.DeleteStampAsync(x.Parameter.StampIdKey, RoutineApplicableScope.Only);
+
 
                     await UIDispatcher.OnMainThread();
                     deleteResult.DisplayMessageIfNeeded(this);

@@ -97,7 +97,7 @@ namespace Garvivik.Client.Droid.Views
                     if (headDayOfWeek != _cachedHeadDayOfWeek)
                     {
                         _cachedHeadDayOfWeek = headDayOfWeek;
-                        _cachedFirstDay = Calendar.GetFirstWeek().BeginningDayOfWeek;
+                        _cachedFirstDay = Garvivik.Client.Logics.Domains.Calendar.Calendar.GetFirstWeek().BeginningDayOfWeek;
                     }
                     return _cachedFirstDay;
                 }
