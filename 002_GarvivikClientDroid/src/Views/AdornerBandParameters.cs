@@ -111,25 +111,25 @@ namespace Garvivik.Client.Droid.Views
             var textView = new TextView(context);
             switch (GarvivikApplication.Current.UserContext.UserClientPreference.CalendarBandSize.Value)
             {
-                case CalendarBandSize.S:
+                case CalendarBandSize.Small:
                     BandHeight = context.Resources.GetDimensionPixelSize(Resource.Dimension.calendar_adorner_band_height_s);
                     CheckOnBitmap = context.GetDrawable(Resource.Drawable.ic_check_on_xxs)!.ToBitmap()!;
                     CheckOffBitmap = context.GetDrawable(Resource.Drawable.ic_check_off_xxs)!.ToBitmap()!;
                     textView.SetTextAppearance(Resource.Style.TextAppearance_Body2_s);
                     break;
-                case CalendarBandSize.M:
+                case CalendarBandSize.Medium:
                     BandHeight = context.Resources.GetDimensionPixelSize(Resource.Dimension.calendar_adorner_band_height_m);
                     CheckOnBitmap = context.GetDrawable(Resource.Drawable.ic_check_on_xs)!.ToBitmap()!;
                     CheckOffBitmap = context.GetDrawable(Resource.Drawable.ic_check_off_xs)!.ToBitmap()!;
                     textView.SetTextAppearance(Resource.Style.TextAppearance_Body2_m);
                     break;
-                case CalendarBandSize.L:
+                case CalendarBandSize.Large:
                     BandHeight = context.Resources.GetDimensionPixelSize(Resource.Dimension.calendar_adorner_band_height_l);
                     CheckOnBitmap = context.GetDrawable(Resource.Drawable.ic_check_on_s)!.ToBitmap()!;
                     CheckOffBitmap = context.GetDrawable(Resource.Drawable.ic_check_off_s)!.ToBitmap()!;
                     textView.SetTextAppearance(Resource.Style.TextAppearance_Body2_l);
                     break;
-                case CalendarBandSize.XL:
+                case CalendarBandSize.ExtraLarge:
                     BandHeight = context.Resources.GetDimensionPixelSize(Resource.Dimension.calendar_adorner_band_height_xl);
                     // XL reuses the same check icons as L; only the band height and text
                     // appearance differ.

@@ -79,12 +79,13 @@ namespace Garvivik.Client.Droid.Views
                             parameters.ScheduleTextMarginToRect, parameters.GetTextPaint(band.Color));
                     }
 
-                case CalendarBandType.TaskOn:
-                case CalendarBandType.TaskOff:
+                case CalendarBandType.FinishedTask:
+                case CalendarBandType.IncompletedTask:
                 {
-                    // A TaskOn band shows the checked bitmap and a TaskOff band shows the
-                    // unchecked one. Both types share the same layout.
-                    var checkBitmap = band.Type == CalendarBandType.TaskOn
+                    // A FinishedTask band shows the checked bitmap and an IncompletedTask band
+                    // shows the unchecked one. Both types share the same layout.
+
+                    var checkBitmap = band.Type == CalendarBandType.FinishedTask
                         ? parameters.CheckOnBitmap
                         : parameters.CheckOffBitmap;
 

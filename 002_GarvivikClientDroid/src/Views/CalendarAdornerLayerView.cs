@@ -32,7 +32,13 @@ namespace Garvivik.Client.Droid.Views
 			SetBackgroundColor(Color.Transparent);
 		}
 
+		/// <summary>
+		/// The view redraws on its next frame either way, so isUrgent changes nothing here.
+		/// </summary>
+		public void RequestRedraw(bool isUrgent) => UIDispatcher.DispatchAndForget(Invalidate);
+
 		public LayoutParams GenerateDefaultLayoutParams(int width, int height)
+
 			=> new LayoutParams(width, height);
 
 		protected override void OnDraw(Canvas canvas)

@@ -20,25 +20,26 @@ namespace Garvivik.Client.Droid.Views
             switch (item)
             {
                 case Schedule schedule:
-                    return ScheduleDetailActivity.Args.Create(schedule.Id, isFirstStart: false);
+                    return ScheduleDetailActivity.Args.Create(schedule.Id);
 
                 case RoutineScheduleItem routine:
                     // A routine occurrence is identified by its routine id plus repeat order.
-                    return ScheduleDetailActivity.Args.Create(routine.RoutineId, routine.RepeatOrder, isFirstStart: false);
+                    return ScheduleDetailActivity.Args.Create(routine.RoutineId, routine.RepeatOrder);
 
                 case AnomalySchedule anomaly:
-                    return ScheduleDetailActivity.Args.Create(anomaly.AnomalyRoutineId, isFirstStart: false);
+                    return ScheduleDetailActivity.Args.Create(anomaly.AnomalyRoutineId);
 
                 case ReadOnlySchedule readOnlySchedule:
-                    return ScheduleDetailActivity.Args.Create(readOnlySchedule.Id, isFirstStart: false);
+                    return ScheduleDetailActivity.Args.Create(readOnlySchedule.Id);
 
                 case ReadableCalendarProviderSchedule readableCalendarProviderSchedule:
                     // Only calendar provider schedules pass refetchItemsOnSave on.
-                    return ScheduleDetailActivity.Args.Create(readableCalendarProviderSchedule.InstanceIdentifier, isFirstStart: false, refetchItemsOnSave);
+                    return ScheduleDetailActivity.Args.Create(readableCalendarProviderSchedule.InstanceIdentifier, refetchItemsOnSave: refetchItemsOnSave);
 
                 case ITermedTask termedTask:
-                    // Tasks always ask for a refresh when the detail screen resumes.
-                    return TaskDetailActivity.Args.Create(termedTask.Id, requireRefreshOnResumed: true, isFirstStart: false);
+                    // Tasks opened here are marked as coming from the calendar.
+                    return TaskDetailActivity.Args.Create(termedTask.Id, fromCalendar: true);
+
 
                 default:
                     return null;

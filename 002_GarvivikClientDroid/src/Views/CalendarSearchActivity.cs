@@ -418,7 +418,7 @@ namespace Garvivik.Client.Droid.Views
                 
                 return ViewModel.CurrentState.CombineLatest(ViewModel.ItemsChanged,
                     (state, _) => (state, ViewModel.Items.Count >= 1))
-                    .Where(x => x.state == SearchState.Resulted || x.Item2)
+                    .Where(x => x.state == SearchState.NoData || x.Item2)
                     .Select(x => Unit.Default);
             }
         }
@@ -604,15 +604,17 @@ namespace Garvivik.Client.Droid.Views
         private void UpdateViewByState(SearchState state, bool hasItem)
         {
             // While a query is in flight, existing rows stay visible and the full-screen indicator
-            // appears only when there are none. Resulted maps to the empty message, because once
-            // items exist the list is the visible result.
+            // appears only when there are none. NoData maps to the empty message, Completed (a
+            // finished search with items) to the list.
             var viewState = state switch
             {
-                SearchState.Typing => ViewState.Grayout,
-                SearchState.Awaiting => hasItem ? ViewState.Result : ViewState.GlobalIndicator,
-                SearchState.Querying => hasItem ? ViewState.Result : ViewState.GlobalIndicator,
-                SearchState.Searching => hasItem ? ViewState.Result : ViewState.GlobalIndicator,
-                SearchState.Resulted => ViewState.EmptyResult,
+                SearchState.Canceled => ViewState.Grayout,
+                SearchState.Idle => hasItem ? ViewState.Result : ViewState.GlobalIndicator,
+                SearchState.FirstSearch => hasItem ? ViewState.Result : ViewState.GlobalIndicator,
+                SearchState.Search => hasItem ? ViewState.Result : ViewState.GlobalIndicator,
+                SearchState.NoData => ViewState.EmptyResult,
+                SearchState.Completed => hasItem ? ViewState.Result : ViewState.EmptyResult,
+
                 SearchState.Initial => hasItem ? ViewState.Result : ViewState.GlobalIndicator,
                 _ => LogAndReturn(state)
             };

@@ -229,8 +229,9 @@ namespace Garvivik.Client.Droid.Views
             var activeTerm = new UserTerm(Client.Logics.Domains.Calendar.Calendar.FirstDate, Client.Logics.Domains.Calendar.Calendar.LastDate);
             var selectableTerm = new UserTerm(selectableTermStart, Client.Logics.Domains.Calendar.Calendar.LastDate);
             var color = GarvivikApplication.Current.Theme.Current.MainColor.ToAndroidColor();
-            // In the endless month layout the previous-month button is disabled.
-            var disableLastMonthButton = type == MonthlyCalendarType.Endless;
+            // In the endless (vertical) month layout the previous-month button is disabled.
+            var disableLastMonthButton = type == MonthlyCalendarType.Vertical;
+
 
             return new DatePickerCalendarArgs(activeTerm, headDayOfWeek, selectDate, indicatedDates, canSelectAnyDay,
                 color, disableLastMonthButton, focusDate, selectableTerm);

@@ -193,13 +193,13 @@ namespace Garvivik.Client.Droid.Views
             /// </summary>
             string[] GetRepeatPatternStrings(UserDate date, bool forceReverseAdd)
             {
-                var reverseWeekSettings = new MonthlyReverseDayOfWeekRepeatSettings(interval: 0, date);
+                var reverseWeekSettings = new MonthlyReverseDayOfWeekRepeatSettings(repeatInterval: 0, date);
 
                 string GetDayString() => string.Format(this.GetString(Resource.String.fragment_routine_edit_monthly_item_day_of_month), date.Day.ToString());
 
                 string GetDayOfWeekString()
                 {
-                    var normalSettings = new MonthlyDayOfWeekRepeatSettings(interval: 0, date);
+                    var normalSettings = new MonthlyDayOfWeekRepeatSettings(repeatInterval: 0, date);
                     return string.Format(this.GetString(Resource.String.fragment_routine_edit_monthly_item_day_of_week),
                         normalSettings.Week.ToString(), date.DayOfWeek.ToShortName());
                 }
@@ -356,9 +356,10 @@ namespace Garvivik.Client.Droid.Views
                 return Create<RepeatSettingsSelectDialog, Result>(
                     repeatTypes,
                     parameter, 
-                    singleLine:true,
-                    dispText: dispText,
-                    index: Array.IndexOf(repeatTypes, currentType));
+                    cancelable: true,
+                    items: dispText,
+                    selectedIndex: Array.IndexOf(repeatTypes, currentType));
+
             }
             
             public class Result

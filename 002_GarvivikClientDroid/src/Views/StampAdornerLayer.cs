@@ -90,7 +90,7 @@ namespace Garvivik.Client.Droid.Views
 				StableCompositeDisposable.Create(selectionDisposable, renderingRequestDisposable));
 		}
 
-		protected override void ChangeViewportCore(UserTerm currentViewport) => RequestRedraw();
+		protected override void ChangeViewportCore(UserTerm currentViewport) => RequestRedraw(isUrgent: true);
 
 		protected override void OnDraw(Canvas canvas, UserTerm currentViewport)
 		{
@@ -228,7 +228,7 @@ namespace Garvivik.Client.Droid.Views
 			}
 
 			if (hasChanged)
-				_renderingRequestBuffer?.RequestRendering(Unit.Default);
+				_renderingRequestBuffer?.RequestRendering(Unit.Default, isUrgent: args.IsUrgent);
 		}
 
 		private void HandleSelectedStampUpdated(SelectedStamp? selectedStamp)
@@ -314,7 +314,8 @@ namespace Garvivik.Client.Droid.Views
 				async ValueTask<Bitmap> Loader()
 				{
 					var bitmap = await Helpers.StampHelper.LoadImageAsync(new Stamps.GarvivikStamp(x), Helpers.StampUsage.MonthlyCalendar, null);
-					_renderingRequestBuffer?.RequestRendering(Unit.Default);
+					_renderingRequestBuffer?.RequestRendering(Unit.Default, isUrgent: false);
+
 					return bitmap;
 				}
 

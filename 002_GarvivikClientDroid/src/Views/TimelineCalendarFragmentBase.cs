@@ -331,9 +331,9 @@ namespace Garvivik.Client.Droid.Views
             var alldayBandHeight =
                 context.Resources.GetDimensionPixelSize(GarvivikApplication.Current.UserContext.UserClientPreference.CalendarBandSize.Value switch
                 {
-                    CalendarBandSize.Size100 => Resource.Dimension.alldayband_font_size__100,
-                    CalendarBandSize.Size50 => Resource.Dimension.alldayband_font_size__50,
-                    CalendarBandSize.Size200 => Resource.Dimension.alldayband_font_size__200,
+                    CalendarBandSize.Large => Resource.Dimension.alldayband_font_size__100,
+                    CalendarBandSize.Medium => Resource.Dimension.alldayband_font_size__50,
+                    CalendarBandSize.ExtraLarge => Resource.Dimension.alldayband_font_size__200,
                     _ => Resource.Dimension.alldayband_font_size,
                 });
 

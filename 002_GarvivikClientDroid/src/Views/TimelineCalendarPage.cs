@@ -326,10 +326,9 @@ namespace Garvivik.Client.Droid.Views
 
                     var iconType = band.Type switch
                     {
-                        CalendarBandType.BirthDay => CalendarItemCell.TitleIconType.None,
-                        CalendarBandType.Event => CalendarItemCell.TitleIconType.None,
-                        CalendarBandType.Task => CalendarItemCell.TitleIconType.TaskUnchecked,
-                        CalendarBandType.MultiDayTask => CalendarItemCell.TitleIconType.TaskChecked,
+                        CalendarBandType.Schedule => CalendarItemCell.TitleIconType.None,
+                        CalendarBandType.IncompletedTask => CalendarItemCell.TitleIconType.TaskUnchecked,
+                        CalendarBandType.FinishedTask => CalendarItemCell.TitleIconType.TaskChecked,
                         _ => CalendarItemCell.TitleIconType.None,
                     };
                     var bandWidth = cellWidth * posLength;
@@ -337,7 +336,7 @@ namespace Garvivik.Client.Droid.Views
                     {
                         Title = band.Text,
                         Color = band.Color,
-                        Appearance = CalendarEventAppearance.Border,
+                        Appearance = CalendarEventAppearance.BackgroundColored,
                         TitleIcon = iconType,
                         IsSingleLine = true,
                         PreferredWidth = bandWidth,
@@ -389,12 +388,13 @@ namespace Garvivik.Client.Droid.Views
                 {
                     Title = item.Text,
                     Color = item.Color,
-                    Appearance = CalendarEventAppearance.Border,
+                    Appearance = CalendarEventAppearance.BackgroundColored,
                     TitleIcon = item.Type switch
                     {
-                        CalendarTimelineItemType.Event => CalendarItemCell.TitleIconType.None,
-                        CalendarTimelineItemType.Task => CalendarItemCell.TitleIconType.TaskUnchecked,
-                        CalendarTimelineItemType.CompletedTask => CalendarItemCell.TitleIconType.TaskChecked,
+                        CalendarTimelineItemType.Schedule => CalendarItemCell.TitleIconType.None,
+                        CalendarTimelineItemType.IncompletedTask => CalendarItemCell.TitleIconType.TaskUnchecked,
+                        CalendarTimelineItemType.FinishedTask => CalendarItemCell.TitleIconType.TaskChecked,
+
                         _ => CalendarItemCell.TitleIconType.None
                     },
                     IsSingleLine = false,

@@ -30,7 +30,7 @@ namespace Garvivik.Client.Droid.Views
                     _layerView.AddView(view);
                     return view;
                 }),
-                release: async x => await UIDispatcher.DispatchTaskAsync(() => x.Visibility = ViewStates.Invisible));
+                onAfterRelease: async x => await UIDispatcher.DispatchTaskAsync(() => x.Visibility = ViewStates.Invisible));
         
         public ViewBasedWeeklyAdornerLayer(
             CalendarAdornerLayerView layerSurface,
@@ -54,7 +54,8 @@ namespace Garvivik.Client.Droid.Views
         {
             if (VisibleWeeks.TryGetValue(args.Week, out var weekView))
             {
-                UIDispatcher.DispatchAndForget(() => weekView.UpdateRenderers(args.Renderers, args.Timestamp));
+                UIDispatcher.DispatchAndForget(() => weekView.UpdateRenderers(args.Renderers, args.Timestamp, false));
+
             }
             else
             {
