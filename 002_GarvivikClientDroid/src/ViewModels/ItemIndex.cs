@@ -24,4 +24,8 @@ public readonly partial struct ItemIndex : IEquatable<ItemIndex>, IComparable<It
 	private readonly int _index;
 
 	public int Index => _index;
+
+	public bool Equals(ItemIndex other) => _index == other._index;
+
+	public int CompareTo(ItemIndex other) => _index.CompareTo(other._index);
 }

@@ -61,6 +61,12 @@ public abstract partial class ScheduleFocusDrawerCacheBase : IDisposable
 	/// </summary>
 	public IScheduler Scheduler => CurrentThreadScheduler.Instance;
 
+	public void Dispose()
+	{
+		Dispose(true);
+		GC.SuppressFinalize(this);
+	}
+
 	/// <summary>
 	/// Nothing is released here; derived classes override this to free their own resources.
 	/// </summary>

@@ -23,7 +23,7 @@ public partial class ScheduleFocusDrawerItemHeightCache : ILifecycleOwner, IDisp
 	/// <summary>
 	/// Every cleanable registered here is cleaned up together with this cache.
 	/// </summary>
-	private readonly CompositeCleanable _cleanables = [];
+	private readonly CompositeCleanable _cleanables = new();
 
 	/// <summary>
 	/// Heights are cached per item type, then per pattern, in pixels.
@@ -52,6 +52,16 @@ public partial class ScheduleFocusDrawerItemHeightCache : ILifecycleOwner, IDisp
 		}
 
 		return cleanable;
+	}
+
+	public void Dispose()
+	{
+		lock (_lockObject)
+		{
+			_cleanables.Dispose();
+		}
+
+		_context = null;
 	}
 
 	private partial class DefaultHeightPatternImpl : IHeightPattern

@@ -1,3 +1,4 @@
+using Android.Views;
 using Garvivik.Client.Droid.Views.Components;
 
 namespace Garvivik.Client.Droid.Views;
@@ -7,4 +8,8 @@ namespace Garvivik.Client.Droid.Views;
 /// </summary>
 public class CalendarScheduleFocusDrawerDayHeaderItemHolder : RecyclerViewViewHolder
 {
+    public CalendarScheduleFocusDrawerDayHeaderItemHolder(ILifecycleOwner owner, View itemView)
+        : base(owner, itemView)
+    {
+    }
 }
