@@ -19,6 +19,7 @@ public partial class ScheduleFocusDrawerContainer : IDisposable
 	/// </summary>
 	private readonly CompositeDisposable _disposables;
 	private readonly IScheduleFocusDrawerContainerTerm _term;
+	private readonly ScheduleFocusDrawerDayViewModel[] _days;
 	/// <summary>
 	/// Reflects whether every day in this term has finished loading.
 	/// </summary>
@@ -29,7 +30,7 @@ public partial class ScheduleFocusDrawerContainer : IDisposable
 	/// <summary>
 	/// スケジュール項目選択ドロワーの日付数情報です。
 	/// </summary>
-	public int DayCount => _term.Value.Count.Value;
+	public int DayCount => _term.Value.Count;
 
 	/// <summary>
 	/// スケジュール項目選択ドロワーの項目数情報です。
@@ -40,4 +41,6 @@ public partial class ScheduleFocusDrawerContainer : IDisposable
 	/// 全日付分のデータがロードが済んだかどうかです。
 	/// </summary>
 	public IReadOnlyReactiveProperty<bool> IsDataLoaded => _isDataLoaded;
+
+	public void Dispose() => _disposables.Dispose();
 }

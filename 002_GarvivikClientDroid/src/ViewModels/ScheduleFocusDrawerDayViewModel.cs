@@ -46,4 +46,12 @@ public partial class ScheduleFocusDrawerDayViewModel : IDisposable
 	public ScheduleFocusDrawerDayItems Metadata => _visibleDayItems;
 
 	public IReadOnlyReactiveProperty<bool> IsDataLoaded => _isDataLoaded;
+
+	public void Dispose()
+	{
+		_subscriber.Dispose();
+		_manualUpdateTrigger.Dispose();
+		_isDataLoaded.Dispose();
+		_lock.Dispose();
+	}
 }
