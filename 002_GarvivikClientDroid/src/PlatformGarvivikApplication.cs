@@ -180,6 +180,8 @@ namespace Garvivik.Client.Droid
 
 		public bool SuspendPasscodeLockOnApplicationSwitch { get; set; }
 
+		public ReviewRequestTimingDetector ReviewRequestTimingDetector { get; } = new ReviewRequestTimingDetector();
+
 		PlatformGarvivikApplication([CanBeNull] IProfilerSession initializeProfilerSession)
 			: base(initializeProfilerSession)
 		{

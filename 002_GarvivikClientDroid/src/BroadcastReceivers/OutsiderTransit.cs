@@ -16,5 +16,32 @@ namespace Garvivik.Client.Droid.BroadcastReceivers
         {
             return CreateBroadcast(context, options is null ? OutsiderTransitionArgs.Create(activityArgs) : OutsiderTransitionArgs.Create(activityArgs, options));
         }
+
+        /// <summary>
+        /// The transition's intent, addressed to this receiver.
+        /// </summary>
+        public static Intent CreateBroadcast(Context context, OutsiderTransitionArgs outsiderTransitionArgs)
+        {
+            return outsiderTransitionArgs.ToIntent().SetComponent(new ComponentName(context, Java.Lang.Class.FromType(typeof(OutsiderTransit))));
+        }
+
+        /// <summary>
+        /// Options of this receiver's kind perform the transition their own way; other or no
+        /// options open the screen on top when possible.
+        /// </summary>
+        public override void OnReceive(Context context, Intent intent)
+        {
+            if (context == null || intent == null) return;
+
+            var outsiderTransitionArgs = OutsiderTransitionArgs.FromIntent(intent);
+            if (outsiderTransitionArgs.TransitionOptions is OutsiderTransitionOptions options)
+            {
+                options.HandleTransition(context, outsiderTransitionArgs);
+            }
+            else
+            {
+                outsiderTransitionArgs.TransitIfPossible(context);
+            }
+        }
     }
 }

@@ -38,5 +38,27 @@ namespace Garvivik.Client.Droid.Logics
         /// Null means no reservation duration is pending.
         /// </summary>
         private TimeSpan? _pendingReserveDuration;
+
+        public ReviewRequestTimingDetector()
+        {
+            RequestReview = _requestReview.AsObservable();
+        }
+
+        /// <summary>
+        /// Drops a pending reservation: its timer is stopped and no review is requested for it. A
+        /// suppressed detector stays suppressed.
+        /// </summary>
+        public void CancelReserve()
+        {
+            lock (_lockObject)
+            {
+                _pendingReserveDuration = null;
+                if (_state == State.Reserved)
+                {
+                    _timer.Disposable = null;
+                    _state = State.Stopped;
+                }
+            }
+        }
     }
 }

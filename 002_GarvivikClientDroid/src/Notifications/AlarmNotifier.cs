@@ -108,7 +108,7 @@ namespace Garvivik.Client.Droid.Notifications
                     var intent = entry.ToIntent(context);
                     const PendingIntentFlags intentFlags = PendingIntentFlags.UpdateCurrent;
                     var pendingIntent = PendingIntent.GetBroadcast(Application.Context, index, intent, intentFlags);
-                    _manager.SetExactAndAllowWhileIdle(AlarmType.RtcWakeup, entry.RaiseAt.ToMilliseconds(locale), pendingIntent);
+                    _manager.SetExactAndAllowWhileIdle(Android.App.AlarmType.RtcWakeup, entry.RaiseAt.ToMilliseconds(locale), pendingIntent);
                     entry.SaveToSharedPreferences(sharedPreferenceEditor, index);
                     registerCountThisTime++;
                 }

@@ -183,9 +183,9 @@ namespace Garvivik.Client.Droid.Notifications
         /// </summary>
         private OutsiderTransitionArgs CreateTransitionArgs() => this.OwnerType switch
         {
-            ReminderOwnerObjectType.Schedule => OutsiderTransitionArgs.Create(ScheduleDetailActivity.Args.Create(new ClientScheduleId(this.OwnerId), doneReminder: true)),
-            ReminderOwnerObjectType.RoutineSchedule => OutsiderTransitionArgs.Create(ScheduleDetailActivity.Args.Create(new ClientRoutineId(this.OwnerId), this.OwnerRepeatOrder!.Value, doneReminder: true)),
-            ReminderOwnerObjectType.AnomalySchedule => OutsiderTransitionArgs.Create(ScheduleDetailActivity.Args.Create(new ClientAnomalyRoutineId(this.OwnerId), doneReminder: true)),
+            ReminderOwnerObjectType.Schedule => OutsiderTransitionArgs.Create(ScheduleDetailActivity.Args.Create(new ClientScheduleId(this.OwnerId))),
+            ReminderOwnerObjectType.RoutineSchedule => OutsiderTransitionArgs.Create(ScheduleDetailActivity.Args.Create(new ClientRoutineId(this.OwnerId), this.OwnerRepeatOrder!.Value)),
+            ReminderOwnerObjectType.AnomalySchedule => OutsiderTransitionArgs.Create(ScheduleDetailActivity.Args.Create(new ClientAnomalyRoutineId(this.OwnerId))),
             ReminderOwnerObjectType.ExternalSchedule => this.CreateExternalTransitionArgs(),
             _ => null,
         };
@@ -200,7 +200,7 @@ namespace Garvivik.Client.Droid.Notifications
             var key = new ExternalItemKey(this.OwnerCalendarType!.Value, this.OwnerIdentifier);
             var schedule = GarvivikApplication.Current.ExternalCalendarService.GetScheduleByIdentifier(key);
             if (schedule is Interop.ReadableCalendarProviderSchedule s)
-                return OutsiderTransitionArgs.Create(ScheduleDetailActivity.Args.Create(s.InstanceIdentifier, doneReminder: true));
+                return OutsiderTransitionArgs.Create(ScheduleDetailActivity.Args.Create(s.InstanceIdentifier));
 
             Logger.Warn($"{key.Type} '{key.Identifier}' is not found, or not supported.");
             GarvivikApplication.Current.GarvivikNotification.PushCritical("この通知に対応する予定はすでに削除されています。");

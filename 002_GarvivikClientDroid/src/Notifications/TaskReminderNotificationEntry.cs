@@ -182,9 +182,9 @@ namespace Garvivik.Client.Droid.Notifications
         /// </summary>
         private OutsiderTransitionArgs CreateTransitionArgs() => this.OwnerType switch
         {
-            ReminderOwnerObjectType.Task => OutsiderTransitionArgs.Create(TaskDetailActivity.Args.Create(new ClientTaskId(this.OwnerId), doneReminder: true)),
-            ReminderOwnerObjectType.RoutineTask => OutsiderTransitionArgs.Create(TaskDetailActivity.Args.Create(new ClientRoutineId(this.OwnerId), this.OwnerRepeatOrder!.Value, doneReminder: true)),
-            ReminderOwnerObjectType.AnomalyTask => OutsiderTransitionArgs.Create(TaskDetailActivity.Args.Create(new ClientAnomalyRoutineId(this.OwnerId), doneReminder: true)),
+            ReminderOwnerObjectType.Task => OutsiderTransitionArgs.Create(TaskDetailActivity.Args.Create(new ClientTaskId(this.OwnerId), fromCalendar: false)),
+            ReminderOwnerObjectType.RoutineTask => OutsiderTransitionArgs.Create(TaskDetailActivity.Args.Create(new ClientRoutineId(this.OwnerId), this.OwnerRepeatOrder!.Value, fromCalendar: false)),
+            ReminderOwnerObjectType.AnomalyTask => OutsiderTransitionArgs.Create(TaskDetailActivity.Args.Create(new ClientAnomalyRoutineId(this.OwnerId), fromCalendar: false)),
             _ => null,
         };
 

@@ -74,7 +74,7 @@ namespace Garvivik.Client.Droid.ViewModels
 
                 // A missing preference becomes an empty string, so the inquiry always gets
                 // non-null histories.
-                var lastOperationHistories = sharedPreferences.GetString(Key.LastOperationHistories.ToString(), "") ?? "";
+                var lastOperationHistories = sharedPreferences.GetString(Key.InquiryId.ToString(), "") ?? "";
                 // Always sent as a data deletion request.
                 var result = await Inquiry.SendAsync(emailAddress, Shared.InquiryKind.RequestDataDeletion, null, lastOperationHistories);
 

@@ -88,9 +88,9 @@ namespace Garvivik.Client.Droid.Views
                         await SendCompletionDialog.Create(result.Message, this)
                             .ShowAsync(this);
                     }
-                    else if (result.Description == LogicResultDescription.ParameterError)
+                    else if (result.Description == LogicResultDescription.Error)
                     {
-                        ((INotificationReceiver)this).ShowInAppNotification(new InAppNotificationPayload(NotificationLevel.Error, result.Message));
+                        ((INotificationReceiver)this).ShowInAppNotification(new InAppNotificationPayload(NotificationLevel.Warning, result.Message));
                     }
                     else
                     {

@@ -61,7 +61,7 @@ namespace Garvivik.Client.Droid.Views
                 StickyNotificationBar.SetServiceEnabled(false);
                 // Login restores an existing account, so the last argument here is true while the
                 // new-user path passes false.
-                await PlatformGarvivikApplication.Current.ShowNormalRun(this, useIntroMovie: false, 0, true);
+                await PlatformGarvivikApplication.Current.ShowNormalRun(this, startStickyNotificationBar: false, 0, true);
                 // Finish after the normal run is shown so back does not return to the
                 // introduction.
                 Finish();
@@ -101,7 +101,7 @@ namespace Garvivik.Client.Droid.Views
                     if (result.IsSucceeded)
                     {
                         StickyNotificationBar.SetServiceEnabled(false);
-                        await PlatformGarvivikApplication.Current.ShowNormalRun(this, useIntroMovie: false, 0, false);
+                        await PlatformGarvivikApplication.Current.ShowNormalRun(this, startStickyNotificationBar: false, 0, false);
                         Finish();
                     }
                 }
