@@ -17,8 +17,8 @@ namespace Garvivik.Client.Droid
                     return Application.Context.GetString(Resource.String.note_sort_prefix_last);
                 case NoteSortType.Title:
                     return Application.Context.GetString(Resource.String.note_sort_prefix_name);
-                case NoteSortType.Size:
-                    return Application.Context.GetString(Resource.String.note_sort_prefix_size);
+                case NoteSortType.CreatedAt:
+                    return Application.Context.GetString(Resource.String.note_sort_prefix_created);
                 default:
                     // Any NoteSortType without a label here throws, so a new member needs a case
                     // added.

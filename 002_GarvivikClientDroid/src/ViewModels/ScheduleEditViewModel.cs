@@ -623,14 +623,9 @@ namespace Garvivik.Client.Droid.ViewModels
 		/// </returns>
 		private ScheduleDisplayTexts CreateDisplayTexts()
 		{
-			return new ScheduleDisplayTexts(
-				titleWithoutFocus: GetResourceString(2131755092),
-				titleWithFocus: GetResourceString(2131755091),
-				myScheduleShortName: GetResourceString(2131755085),
-				externalScheduleShortName: GetResourceString(2131755087),
-				myScheduleLongName: GetResourceString(2131755089),
-				externalScheduleLongName: GetResourceString(2131755088),
-				missingCalendarLabel: GetResourceString(2131755084));
+			// 004's ScheduleDisplayTexts holds the field labels of the validation messages only
+			// (no title/calendar-name texts), so the editor takes its defaults, as TaskEditViewModel does.
+			return ScheduleDisplayTexts.Default;
 		}
 
 		/// <summary>

@@ -201,7 +201,7 @@ namespace Garvivik.Client.Droid.Views
                         // here.
                         Logger.Assert(item != null);
                         var view = (OneLineWithCheckBoxItem)holder.ItemView;
-                        view.Title = item.MarginMinutes.ToAlldayMarginString();
+                        view.Title = ReminderHelper.ToAlldayMarginString(item.MarginMinutes);
                         view.Checked = item.IsSelected;
                         view.IconVisibility = ViewStates.Invisible;
                         // Item rows are left inactive while the add row is activated, keeping the

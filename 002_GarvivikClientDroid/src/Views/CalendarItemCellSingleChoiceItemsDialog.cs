@@ -151,17 +151,17 @@ namespace Garvivik.Client.Droid.Views
                 // 一覧で 表示する view を作る、 更新する。
                 typedHolder.Cell.Title = item.Title;
                 typedHolder.Cell.Color = item.Color;
-                // Every row uses band size M, and the height below is computed for the same size.
+                // Every row uses band size Medium, and the height below is computed for the same size.
                 // Change both together.
-                typedHolder.Cell.Size = CalendarBandSize.M;
+                typedHolder.Cell.Size = CalendarBandSize.Medium;
                 typedHolder.Cell.Appearance = item.Appearance;
                 typedHolder.Cell.IsSingleLine = true;
                 typedHolder.Cell.Update();
 
-                // Height is fixed to the all-day band height for size M and centered, so rows line
+                // Height is fixed to the all-day band height for size Medium and centered, so rows line
                 // up regardless of the title.
                 typedHolder.Cell.LayoutParameters = new FrameLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent,
-                    CalendarItemCell.GetAlldayBandHeight(CalendarBandSize.M)) { Gravity = GravityFlags.CenterVertical };
+                    CalendarItemCell.GetAlldayBandHeight(CalendarBandSize.Medium)) { Gravity = GravityFlags.CenterVertical };
 
                 // RadioButton が選択状態かどうか。
                 typedHolder.SelectedIndexListener.Disposable = SelectedIndex.SubscribeWeakWithLogging(x => typedHolder.RadioButton.Checked = position == x);

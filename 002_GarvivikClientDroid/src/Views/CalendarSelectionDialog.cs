@@ -150,11 +150,11 @@ namespace Garvivik.Client.Droid.Views
         private static CalendarSelectionTargets ToCalendarSelectionTarget(
             ExternalCalendarType externalCalendarType)
         {
-            // Only AndroidCalendarProvider maps to a target. Every other type becomes None and is
+            // Only Android (the device calendar provider) maps to a target. Every other type becomes None and is
             // never selectable.
             return externalCalendarType switch
             {
-                ExternalCalendarType.AndroidCalendarProvider => CalendarSelectionTargets.CalendarProvider,
+                ExternalCalendarType.Android => CalendarSelectionTargets.CalendarProvider,
                 _ => CalendarSelectionTargets.None
             };
         }

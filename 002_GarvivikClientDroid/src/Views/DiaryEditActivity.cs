@@ -307,8 +307,7 @@ namespace Garvivik.Client.Droid.Views
                                 return DatePickerBottomSheetDialog.Create(
                                         DatePickerCalendarFragment.Args.Create(
                                             date,
-                                            showsLightDiaryDot: true,
-                                            highlightedDates: ViewModel.DatesHasDiary
+                                            indicatedDates: ViewModel.DatesHasDiary
                                         )
                                     )
                                     .ShowAsync(this);
@@ -322,8 +321,7 @@ namespace Garvivik.Client.Droid.Views
                     await DatePickerBottomSheetDialog.Create(
                             DatePickerCalendarFragment.Args.Create(
                                 date,
-                                showsLightDiaryDot: true,
-                                highlightedDates: ViewModel.DatesHasDiary
+                                indicatedDates: ViewModel.DatesHasDiary
                             )
                         )
                         .ShowAsync(this);

@@ -250,7 +250,7 @@ namespace Garvivik.Client.Droid.Views
             public static ConfirmCloseDialog Create(bool isNew)
             {
                 return Create<ConfirmCloseDialog, Result>(
-                    message: string.Empty,
+                    string.Empty,
                     Android.App.Application.Context.GetString(isNew
                         ? Resource.String.diary_edit_close_title_new
                         : Resource.String.diary_edit_close_title),

@@ -198,7 +198,7 @@ namespace Garvivik.Client.Droid.Views
             // A missing preference gives default, which is the enum's zero value. A stored integer
             // is cast without a range check, and any value that is not a known member ends up on
             // the notebook page.
-            return GarvivikApplication.Current.PreferencesStorage.GetInt32(Key.LastDiaryNoteTabIndex) switch
+            return GarvivikApplication.Current.PreferencesStorage.GetInt32(Key.LastDiaryNoteTab) switch
             {
                 {} intValue => (DiaryNoteTabType)intValue,
                 _ => default,
@@ -216,7 +216,7 @@ namespace Garvivik.Client.Droid.Views
             };
             // The value is stored as the enum's integer, not the page index, so reordering the
             // enum changes how saved values are read.
-            preferences.Set(Key.LastDiaryNoteTabIndex, (int)tabType);
+            preferences.Set(Key.LastDiaryNoteTab, (int)tabType);
         }
 
         #region DiaryNoteFragmentPageAdapter

@@ -217,7 +217,7 @@ namespace Garvivik.Client.Droid.Views
 
         public class NotebookEditDialog : SingleEditableTextDialog
         {
-            public static NotebookEditDialog Create(string name) => Create<NotebookEditDialog, Result>(Application.Context.GetString(Resource.String.notebook_edit_dialog_title), inputType: InputTypes.ClassText, inputHint: Application.Context.GetString(Resource.String.notebook_edit_dialog_input_hint), isFinal: true, defaultInput: name);
+            public static NotebookEditDialog Create(string name) => Create<NotebookEditDialog, Result>(Application.Context.GetString(Resource.String.notebook_edit_dialog_title), null, Application.Context.GetString(Resource.String.common_ok), true, inputTypes: InputTypes.ClassText, hint: Application.Context.GetString(Resource.String.notebook_edit_dialog_input_hint), initialValue: name);
 
             // ReSharper disable once ClassNeverInstantiated.Global
             public class Result : AnonymousResult;
@@ -240,6 +240,18 @@ namespace Garvivik.Client.Droid.Views
         
         public partial class NoteSortDialog : SingleChoiceItemsDialog<IReadOnlyList<NoteSortType>>
         {
+            /// <summary>
+            /// Offers every sort type, with the current one checked; the list is the dialog's
+            /// parameter, so the picked index maps back to a sort type.
+            /// </summary>
+            public static NoteSortDialog Create(NoteSortType current)
+            {
+                var sortTypes = (NoteSortType[])Enum.GetValues(typeof(NoteSortType));
+                return Create<NoteSortDialog, Result>(sortTypes,
+                    Application.Context.GetString(Resource.String.note_sort_dialog_title), true,
+                    Array.ConvertAll(sortTypes, x => x.ToName()), Array.IndexOf(sortTypes, current));
+            }
+
             // ReSharper disable once ClassNeverInstantiated.Global
             public class Result : AnonymousResult;
         }

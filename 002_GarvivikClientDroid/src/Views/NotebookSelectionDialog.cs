@@ -31,7 +31,7 @@ namespace Garvivik.Client.Droid.Views
                     {
                         MainText = x.Data.Name,
                         IconResource =
-                            x.Data.Attributes.HasFlag(NotebookAttributes.Internal)
+                            x.Data.Attributes.HasFlag(NotebookAttributes.Inbox)
                                 ? 2131231162
                                 : 2131231169,
                         IsHighlighted = x.IsSelected

@@ -109,7 +109,7 @@ namespace Garvivik.Client.Droid.Views
 
                                                                 // Without a repeat rule there is nothing to choose,
                                                                 // so only this single occurrence is deleted.
-                                                                await ViewModel.Commands.Delete.ExecuteAsync(RoutineApplicableScope.One);
+                                                                await ViewModel.Commands.Delete.ExecuteAsync(RoutineApplicableScope.Only);
                                                                 await UIDispatcher.OnMainThread();
                                                                 // The appointment no longer exists, so the screen
                                                                 // closes instead of showing stale data.
@@ -255,7 +255,7 @@ namespace Garvivik.Client.Droid.Views
             _attachmentAdapter.AttachmentFileSelected
                               .SubscribeAsViewAction(this, item =>
                                                            {
-                                                               new ImageDetailActivity.Args(ViewModel.AttachmentFiles, item.Index, canControlLifetime: true).ShowActivity(this, item.ImageView);
+                                                               new ImageDetailActivity.Args(ViewModel.AttachmentFiles, item.Index, canEdit: true).ShowActivity(this, item.ImageView);
                                                            })
                               .AddTo(LifetimeCleanable);
             LocationAreaView.ClickAsViewAction(this, async () =>
@@ -562,11 +562,11 @@ namespace Garvivik.Client.Droid.Views
                                                   var item = new Item();
                                                   switch (x)
                                                   {
-                                                  case RoutineApplicableScope.One:
+                                                  case RoutineApplicableScope.Only:
                                                       item.MainText = context.GetString(Resource.String.dialog_scheduleDetail_deleteRoutine_option_only_title);
                                                       item.Description = context.GetString(Resource.String.dialog_scheduleDetail_deleteRoutine_option_only_message);
                                                       break;
-                                                  case RoutineApplicableScope.Following:
+                                                  case RoutineApplicableScope.After:
                                                       item.MainText = context.GetString(Resource.String.dialog_scheduleDetail_deleteRoutine_option_following_title);
                                                       item.Description = context.GetString(Resource.String.dialog_scheduleDetail_deleteRoutine_option_following_message);
                                                       break;

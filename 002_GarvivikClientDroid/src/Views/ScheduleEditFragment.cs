@@ -365,11 +365,11 @@ namespace Garvivik.Client.Droid.Views
             rangedDate.HideEndsAtOnSameValue = false;
             // A tap on the whole date area edits the start date; the finer handlers below pick a
             // specific field.
-            rangedDate.ClickAsViewAction(this, () => { ShowDateTimePicker(EditTarget.StartsAtDate); }, ExecutingViewState.KeepCurrent);
-            rangedDate.StartsAtDateClick += (_, __) => ShowDateTimePicker(EditTarget.StartsAtDate);
-            rangedDate.StartsAtTimeClick += (_, __) => ShowDateTimePicker(EditTarget.StartsAtTime);
-            rangedDate.EndsAtDateClick += (_, __) => ShowDateTimePicker(EditTarget.EndsAtDate);
-            rangedDate.EndsAtTimeClick += (_, __) => ShowDateTimePicker(EditTarget.EndsAtTime);
+            rangedDate.ClickAsViewAction(this, () => { ShowDateTimePicker(EditTarget.StartDate); }, ExecutingViewState.KeepCurrent);
+            rangedDate.StartsAtDateClick += (_, __) => ShowDateTimePicker(EditTarget.StartDate);
+            rangedDate.StartsAtTimeClick += (_, __) => ShowDateTimePicker(EditTarget.StartHours);
+            rangedDate.EndsAtDateClick += (_, __) => ShowDateTimePicker(EditTarget.EndDate);
+            rangedDate.EndsAtTimeClick += (_, __) => ShowDateTimePicker(EditTarget.EndHours);
         }
 
         private void ShowDateTimePicker(EditTarget target)
@@ -415,7 +415,7 @@ namespace Garvivik.Client.Droid.Views
 
             var rangedDate = View.FindById<RangedDate>(Resource.Id.schedule_edit_date);
             viewModel.AvailableProperties
-                .Select(x => x.HasFlag(ScheduleEditProperties.DateTimes).ToViewState())
+                .Select(x => x.HasFlag(ScheduleEditProperties.Date).ToViewState())
                 .SubscribeWeakWithLogging(x =>
                 {
                     View.FindById<View>(Resource.Id.schedule_edit_date_divider).Visibility = rangedDate.Visibility = x;
@@ -835,7 +835,7 @@ namespace Garvivik.Client.Droid.Views
                     }
                     else
                     {
-                        const CalendarSelectionDialog.CalendarSelectionTargets selectionTarget = CalendarSelectionDialog.CalendarSelectionTargets.AllOrItself;
+                        const CalendarSelectionDialog.CalendarSelectionTargets selectionTarget = CalendarSelectionDialog.CalendarSelectionTargets.All;
                         CalendarType apparentCalendarType = calendar.CalendarType;
                         var calendarId = calendar.GetCalendarIdOrNull();
                         if (calendarId is null) throw new InvalidOperationException("未知のカレンダーが指定されました。");
@@ -940,9 +940,9 @@ namespace Garvivik.Client.Droid.Views
                     // The routine editor is given the start date as its anchor and the end date as
                     // the editable date.
                     fragment.StartActivityForResult<RoutineEditActivity>(RoutineEditActivity.Args.Create(
-                        calendarDate: viewModel.DateTimes.Value.StartsAt.Date,
-                        routine: viewModel.Routine.Value,
-                        editableDate: viewModel.DateTimes.Value.EndsAt.Date
+                        date: viewModel.DateTimes.Value.StartsAt.Date,
+                        parameters: viewModel.Routine.Value,
+                        minimumSelectionDate: viewModel.DateTimes.Value.EndsAt.Date
                     ));
 
                     return Task.CompletedTask;
@@ -1006,8 +1006,8 @@ namespace Garvivik.Client.Droid.Views
             {
                 var itemStrings = candidates.Select(x => x switch
                 {
-                    RoutineApplicableScope.Itself => Application.Context.GetString(Resource.String.save_select_scope_title_current_away),
-                    RoutineApplicableScope.Following => Application.Context.GetString(Resource.String.save_select_scope_title_current_and_after),
+                    RoutineApplicableScope.Only => Application.Context.GetString(Resource.String.save_select_scope_title_current_away),
+                    RoutineApplicableScope.After => Application.Context.GetString(Resource.String.save_select_scope_title_current_and_after),
                     RoutineApplicableScope.All => Application.Context.GetString(Resource.String.save_select_scope_title_all),
                     _ => throw new ArgumentOutOfRangeException(nameof(x), x, null),
                 })

@@ -290,8 +290,8 @@ namespace Garvivik.Client.Droid.Views
                 // the previous times so they return when all-day is switched off again.
                 if (!result.IsAllday)
                 {
-                    ViewModel.StartTime.Value = result.Start;
-                    ViewModel.EndTime.Value = result.Due;
+                    ViewModel.StartTime.Value = result.Start.Value;
+                    ViewModel.EndTime.Value = result.Due.Value;
                 }
             });
 
@@ -369,20 +369,20 @@ namespace Garvivik.Client.Droid.Views
             {
                 if (ViewModel.IsAllday == null) return;
                 if (ViewModel.IsAllday.Value) return;
-                ShowRangedTimePicker(EditTarget.Time);
+                ShowRangedTimePicker(EditTarget.StartHours);
             }).AddTo(SetupViewCleanable);
 
             rangedTime.StartTimeClicked.SubscribeAsViewAction(this, _ =>
             {
                 if (ViewModel.IsAllday == null) return;
                 if (ViewModel.IsAllday.Value) return;
-                ShowRangedTimePicker(EditTarget.Time);
+                ShowRangedTimePicker(EditTarget.StartHours);
             }).AddTo(SetupViewCleanable);
             rangedTime.EndTimeClicked.SubscribeAsViewAction(this, _ =>
             {
                 if (ViewModel.IsAllday == null) return;
                 if (ViewModel.IsAllday.Value) return;
-                ShowRangedTimePicker(EditTarget.EndTime);
+                ShowRangedTimePicker(EditTarget.EndHours);
             }).AddTo(SetupViewCleanable);
 
             FindViewById<EditText>(Resource.Id.title_edit).BindTwoWay(viewModel.ScheduleTitle).AddTo(SetupViewCleanable);

@@ -400,7 +400,7 @@ namespace Garvivik.Client.Droid.Views
                                 onDismiss: () => viewModel.UpdateTutorialShown()
                             );
                         },
-                        prioritized: true);
+                        forceDispatch: true);
                 }
             }
             
@@ -735,8 +735,8 @@ namespace Garvivik.Client.Droid.Views
                 var items = new[]
                 {
                     RoutineApplicableScope.All,
-                    RoutineApplicableScope.AfterWithoutNotApplicable,
-                    RoutineApplicableScope.OnlyThis,
+                    RoutineApplicableScope.After,
+                    RoutineApplicableScope.Only,
                 };
 
                 var descriptionItems = items.Select(x =>
@@ -749,12 +749,12 @@ namespace Garvivik.Client.Droid.Views
                             item.Description = context.GetString(2131755822);//なかったことにします
                             break;
 
-                        case RoutineApplicableScope.AfterWithoutNotApplicable:
+                        case RoutineApplicableScope.After:
                             item.MainText = context.GetString(2131755826);// 今後のタスクを削除ラベル
                             item.Description = context.GetString(2131755825);
                             break;
 
-                        case RoutineApplicableScope.OnlyThis:
+                        case RoutineApplicableScope.Only:
                             item.MainText = context.GetString(2131755821);// この日のタスクを削除ラベル
                             // The date text is the year string followed by the short date string,
                             // inserted into the format string.

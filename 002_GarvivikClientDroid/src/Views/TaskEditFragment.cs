@@ -114,14 +114,13 @@ namespace Garvivik.Client.Droid.Views
             public static SelectionSaveDialog Create(
                 IReadOnlyList<RoutineApplicableScope> candidates)
             {
-                // Each scope value maps to a label. Current combined with UnselectableAfter is
-                // shown as "this and later items". Any other combination throws, so the candidates
-                // may hold only these three forms.
+                // Each scope value maps to a label; After is shown as "this and later items".
+                // Any other value throws, so the candidates may hold only these three.
                 var items = candidates.Select(
                                           x => x switch
                                           {
-                                              RoutineApplicableScope.Current => Application.Context.GetString(Resource.String.edit_action_application_current_item_title),
-                                              RoutineApplicableScope.Current | RoutineApplicableScope.UnselectableAfter => Application.Context.GetString(Resource.String.edit_action_application_current_and_after_items_title),
+                                              RoutineApplicableScope.Only => Application.Context.GetString(Resource.String.edit_action_application_current_item_title),
+                                              RoutineApplicableScope.After => Application.Context.GetString(Resource.String.edit_action_application_current_and_after_items_title),
                                               RoutineApplicableScope.All => Application.Context.GetString(Resource.String.edit_action_application_all_items_title),
                                               _ => throw new ArgumentOutOfRangeException(nameof(x), x, null),
                                           })
@@ -1016,8 +1015,8 @@ namespace Garvivik.Client.Droid.Views
                            ? DateTimePickerActivity.Args.CreateUndefined(canChooseUndefined)
                            : DateTimePickerActivity.Args.CreateDefined(
                                isAllday: ViewModel.IsAllday.Value,
-                               start: ViewModel.DateTimes.Value.StartsAt ?? ViewModel.DateTimes.Value.EndsAt ?? now,
-                               due: ViewModel.DateTimes.Value.EndsAt ?? ViewModel.DateTimes.Value.StartsAt ?? now,
+                               startsAt: ViewModel.DateTimes.Value.StartsAt ?? ViewModel.DateTimes.Value.EndsAt ?? now,
+                               endsAt: ViewModel.DateTimes.Value.EndsAt ?? ViewModel.DateTimes.Value.StartsAt ?? now,
                                target: target,
                                canChooseUndefined: canChooseUndefined);
 

@@ -764,7 +764,7 @@ namespace Garvivik.Client.Droid.Views
             // The editor opens only when a NewCommand exists and is shown; the Hidden state or any
             // other command type does nothing.
             if (!(ViewModel.Commands?.New is TaskListViewModel.NewCommand command) ||
-                command.Visibility != TaskListViewModel.CommandVisibility.Shown)
+                command.Visibility != TaskListViewModel.CommandVisibility.Enabled)
             {
                 return;
             }
