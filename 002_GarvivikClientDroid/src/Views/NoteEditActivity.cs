@@ -136,7 +136,7 @@ namespace Garvivik.Client.Droid.Views
 
                 // Once the adapter has the new images, the view scrolls back to the top only if
                 // the body has scrolled past, so the new images come into view.
-                FindViewById<NestedScrollView>(Resource.Id.scroll).NotifyAfterAttached(this, _attachmentsAdapter, scroll => _bodyEditText.Top < scroll.ScrollY, scroll => scroll.SmoothScrollTo(0, 0));
+                this.NotifyAfterAttached(FindViewById<NestedScrollView>(Resource.Id.scroll), _attachmentsAdapter, scroll => _bodyEditText.Top < scroll.ScrollY, scroll => scroll.SmoothScrollTo(0, 0));
                 return Task.CompletedTask;
             });
 

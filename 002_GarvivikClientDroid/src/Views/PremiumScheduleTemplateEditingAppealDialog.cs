@@ -21,8 +21,7 @@ namespace Garvivik.Client.Droid.Views
                 context.GetString(2131755173),
                 context.GetString(2131755170),
                 context.GetString(2131755172),
-                context.GetString(2131755171),
-                isPremiumDialog: true);
+                context.GetString(2131755171));
         }
 
         /// <summary>

@@ -18,7 +18,7 @@ namespace Garvivik.Client.Droid.Views
                 Application.Context.GetString(Resource.String.project_complete_title),
                 Application.Context.GetString(Resource.String.project_complete_message),
                 Application.Context.GetString(Resource.String.project_complete_decide),
-                subject: null);
+                negativeButtonTitle: null);
         }
 
         public class Result : AnonymousResult

@@ -12,13 +12,13 @@ namespace Garvivik.Client.Droid.Views
     {
         public static ProjectDeleteDialog Create()
         {
-            // No subject is passed, so the base's default handling applies; only the title,
+            // No negative title is passed, so the base's default cancel text applies; only the title,
             // message and confirm-button strings differ from the completion dialog.
             return Create<ProjectDeleteDialog, Result>(
                 Application.Context.GetString(Resource.String.project_delete_title),
                 Application.Context.GetString(Resource.String.project_delete_message),
                 Application.Context.GetString(Resource.String.project_delete_decide),
-                subject: null);
+                negativeButtonTitle: null);
         }
 
         public class Result : AnonymousResult

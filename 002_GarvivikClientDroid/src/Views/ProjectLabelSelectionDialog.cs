@@ -26,8 +26,8 @@ namespace Garvivik.Client.Droid.Views
             return Create<ProjectLabelSelectionDialog, Result>(
                 labels.Select(x => x.Data.ProjectGlobalLabelDefinitionId).ToArray(),
                 Android.App.Application.Context.GetString(Resource.String.project_visible_labels),
-                showMultiSelectListButton: true,
-                okButtonText: Android.App.Application.Context.GetString(Resource.String.common_edit),
+                message: null, cancelable: true,
+                positiveButtonTitle: Android.App.Application.Context.GetString(Resource.String.common_edit),
                 items: items);
         }
 

@@ -25,7 +25,7 @@ namespace Garvivik.Client.Droid.Views
             return Create<ProjectSelectionDialog, Result>(
                 items.Select(x => x.Data.ProjectId).ToArray(),
                 Application.Context.GetString(Resource.String.project_selection_title),
-                subject: null,
+                message: null,
                 true,
                 items.Select(x => new DescriptableActionSheetDialog.Item
                 {
