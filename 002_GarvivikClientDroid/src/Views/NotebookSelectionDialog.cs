@@ -26,6 +26,7 @@ namespace Garvivik.Client.Droid.Views
             return Create<NotebookSelectionDialog, Result>(
                 notebooks.Select(x => x.Data.NotebookId).ToArray(),
                 context.Resources.GetString(2131755462),
+                message: null, cancelable: true,
                 items: notebooks
                     .Select(x => new Item
                     {

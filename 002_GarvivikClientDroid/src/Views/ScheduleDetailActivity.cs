@@ -577,7 +577,7 @@ namespace Garvivik.Client.Droid.Views
                                                       item.Description = string.Format(context.GetString(Resource.String.dialog_scheduleDetail_deleteRoutine_option_all_message), startDate.ToYearString() + startDate.ToShortString());
                                                       break;
                                                   default:
-                                                      // Any scope other than One, Following or All in the
+                                                      // Any scope other than Only, After or All in the
                                                       // candidates throws instead of showing an empty
                                                       // option.
                                                       throw new ArgumentOutOfRangeException(nameof(x), x, null);
@@ -589,8 +589,8 @@ namespace Garvivik.Client.Droid.Views
                 return Create<SelectionDeleteDialog, Result>(candidates.ToArray(),
                                                              context.GetString(Resource.String.dialog_scheduleDetail_deleteRoutine_title),
                                                              context.GetString(Resource.String.dialog_scheduleDetail_deleteRoutine_message),
-                                                             isCancelable: true,
-                                                             okText: context.GetString(Resource.String.delete),
+                                                             cancelable: true,
+                                                             positiveButtonTitle: context.GetString(Resource.String.delete),
                                                              items);
             }
 

@@ -1016,8 +1016,9 @@ namespace Garvivik.Client.Droid.Views
                 return Create<SelectionSaveDialog, Result>(
                     parameter: candidates.ToArray(),
                     title: Application.Context.GetString(Resource.String.select_save_method),
-                    hasCancelButton: true,
-                    negativeText: Application.Context.GetString(Resource.String.cancel),
+                    cancelable: true,
+                    positiveButtonTitle: null,
+                    negativeButtonTitle: Application.Context.GetString(Resource.String.cancel),
                     items: itemStrings
                 );
             }

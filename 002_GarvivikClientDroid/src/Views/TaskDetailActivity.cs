@@ -393,10 +393,10 @@ namespace Garvivik.Client.Droid.Views
 
                             _hintBalloonPopup = hintBalloon.Show
                             (
-                                anchorView: FindViewById<View>(2131297440),
-                                offset: new Point((int)48f.DipToPixels(), SupportActionBar!.Height),
-                                balloonGravity: GravityFlags.Left | GravityFlags.Bottom,
-                                arrowGravity: GravityFlags.Right | GravityFlags.Top,
+                                parent: FindViewById<View>(2131297440),
+                                location: new Point((int)48f.DipToPixels(), SupportActionBar!.Height),
+                                balloonAlignment: GravityFlags.Left | GravityFlags.Bottom,
+                                popupGravity: GravityFlags.Right | GravityFlags.Top,
                                 onDismiss: () => viewModel.UpdateTutorialShown()
                             );
                         },
@@ -773,9 +773,10 @@ namespace Garvivik.Client.Droid.Views
                     parameter: items,
                     title: context.GetString(2131755828),// 繰り返しタスクの削除タイトル
                     message: context.GetString(2131755824),// 削除対象を選ぶメッセージ
-                    cancellable: true,
-                    cancelText: context.GetString(2131755827),// 削除をキャンセルボタン
-                    descriptionArray: descriptionItems,
+                    cancelable: true,
+                    positiveButtonTitle: context.GetString(Resource.String.delete),
+                    negativeButtonTitle: context.GetString(2131755827),// 削除をキャンセルボタン
+                    items: descriptionItems,
                     selectedIndex: -1
                 );
             }

@@ -350,7 +350,7 @@ namespace Garvivik.Client.Droid.Views
                     // the all-day flag picks the all-day or the timed picker. Each picker result
                     // is handled by its own result registration in the constructor.
                     switch (type) {
-                        case ReminderEditorType.DateTimeAllday:
+                        case ReminderEditorType.Both:
                             if (allday) {
                                 fragment.StartActivityForResult<AlldayReminderDoubleSelectionActivity>(
                                     new AlldayReminderDoubleSelectionActivity.Args
@@ -367,7 +367,7 @@ namespace Garvivik.Client.Droid.Views
                                     });
                             }
                             break;
-                        case ReminderEditorType.Start:
+                        case ReminderEditorType.StartReminder:
                             if (allday) {
                                 fragment.StartActivityForResult<AlldayReminderSingleSelectionActivity>(
                                     new AlldayReminderSingleSelectionActivity.Args
@@ -384,7 +384,7 @@ namespace Garvivik.Client.Droid.Views
                                     });
                             }
                             break;
-                        case ReminderEditorType.End:
+                        case ReminderEditorType.EndReminder:
                             if (allday) {
                                 fragment.StartActivityForResult<AlldayReminderSingleSelectionActivity>(
                                     new AlldayReminderSingleSelectionActivity.Args
@@ -986,9 +986,9 @@ namespace Garvivik.Client.Droid.Views
             rangedDate.HideEndsAtOnSameValue = true;
             rangedDate.ClickAsViewAction(this, () => ShowDateTimePicker(DateTimeEditor.EditTarget.StartDate));
             rangedDate.StartsAtDateClick += delegate { ShowDateTimePicker(DateTimeEditor.EditTarget.StartDate); };
-            rangedDate.StartsAtTimeClick += delegate { ShowDateTimePicker(DateTimeEditor.EditTarget.StartTime); };
+            rangedDate.StartsAtTimeClick += delegate { ShowDateTimePicker(DateTimeEditor.EditTarget.StartHours); };
             rangedDate.EndsAtDateClick += delegate { ShowDateTimePicker(DateTimeEditor.EditTarget.EndDate); };
-            rangedDate.EndsAtTimeClick += delegate { ShowDateTimePicker(DateTimeEditor.EditTarget.EndTime); };
+            rangedDate.EndsAtTimeClick += delegate { ShowDateTimePicker(DateTimeEditor.EditTarget.EndHours); };
         }
 
         private void ShowDateTimePicker(DateTimeEditor.EditTarget target)
@@ -1051,7 +1051,7 @@ namespace Garvivik.Client.Droid.Views
             rangedDate.HideEndsAtOnSameValue = !ViewModel.FromCalendar;
             // The separator and the date row are shown or hidden together, based on whether the
             // date and time property is available.
-            View.FindById(Resource.Id.separator_2).Visibility = rangedDate.Visibility = viewModel.AvailableProperties.HasFlag(TaskEditProperties.DateTime).ToViewState();
+            View.FindById(Resource.Id.separator_2).Visibility = rangedDate.Visibility = viewModel.AvailableProperties.HasFlag(TaskEditProperties.Date).ToViewState();
             viewModel.DateTimes.SubscribeWeakWithLogging(x =>
                      {
                          rangedDate.StartsAt = x.StartsAt;
