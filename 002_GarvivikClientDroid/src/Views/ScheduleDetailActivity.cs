@@ -109,7 +109,7 @@ namespace Garvivik.Client.Droid.Views
 
                                                                 // Without a repeat rule there is nothing to choose,
                                                                 // so only this single occurrence is deleted.
-                                                                await ViewModel.Commands.Delete.ExecuteAsync(RoutineApplicableScope.One);
+                                                                await ViewModel.Commands.Delete.ExecuteAsync(RoutineApplicableScope.Only);
                                                                 await UIDispatcher.OnMainThread();
                                                                 // The appointment no longer exists, so the screen
                                                                 // closes instead of showing stale data.
@@ -255,7 +255,7 @@ namespace Garvivik.Client.Droid.Views
             _attachmentAdapter.AttachmentFileSelected
                               .SubscribeAsViewAction(this, item =>
                                                            {
-                                                               new ImageDetailActivity.Args(ViewModel.AttachmentFiles, item.Index, canControlLifetime: true).ShowActivity(this, item.ImageView);
+                                                               new ImageDetailActivity.Args(ViewModel.AttachmentFiles, item.Index, canEdit: true).ShowActivity(this, item.ImageView);
                                                            })
                               .AddTo(LifetimeCleanable);
             LocationAreaView.ClickAsViewAction(this, async () =>
@@ -562,11 +562,11 @@ namespace Garvivik.Client.Droid.Views
                                                   var item = new Item();
                                                   switch (x)
                                                   {
-                                                  case RoutineApplicableScope.One:
+                                                  case RoutineApplicableScope.Only:
                                                       item.MainText = context.GetString(Resource.String.dialog_scheduleDetail_deleteRoutine_option_only_title);
                                                       item.Description = context.GetString(Resource.String.dialog_scheduleDetail_deleteRoutine_option_only_message);
                                                       break;
-                                                  case RoutineApplicableScope.Following:
+                                                  case RoutineApplicableScope.After:
                                                       item.MainText = context.GetString(Resource.String.dialog_scheduleDetail_deleteRoutine_option_following_title);
                                                       item.Description = context.GetString(Resource.String.dialog_scheduleDetail_deleteRoutine_option_following_message);
                                                       break;
@@ -577,7 +577,7 @@ namespace Garvivik.Client.Droid.Views
                                                       item.Description = string.Format(context.GetString(Resource.String.dialog_scheduleDetail_deleteRoutine_option_all_message), startDate.ToYearString() + startDate.ToShortString());
                                                       break;
                                                   default:
-                                                      // Any scope other than One, Following or All in the
+                                                      // Any scope other than Only, After or All in the
                                                       // candidates throws instead of showing an empty
                                                       // option.
                                                       throw new ArgumentOutOfRangeException(nameof(x), x, null);
@@ -589,8 +589,8 @@ namespace Garvivik.Client.Droid.Views
                 return Create<SelectionDeleteDialog, Result>(candidates.ToArray(),
                                                              context.GetString(Resource.String.dialog_scheduleDetail_deleteRoutine_title),
                                                              context.GetString(Resource.String.dialog_scheduleDetail_deleteRoutine_message),
-                                                             isCancelable: true,
-                                                             okText: context.GetString(Resource.String.delete),
+                                                             cancelable: true,
+                                                             positiveButtonTitle: context.GetString(Resource.String.delete),
                                                              items);
             }
 
