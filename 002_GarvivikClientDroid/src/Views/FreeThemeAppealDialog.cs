@@ -9,7 +9,6 @@ using Google.Android.Material.Button;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Logics;
-using Lottie.Drawables;
 
 namespace Garvivik.Client.Droid.Views;
 

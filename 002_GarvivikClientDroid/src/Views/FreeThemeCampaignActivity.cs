@@ -107,7 +107,7 @@ namespace Garvivik.Client.Droid.Views
         /// Interaction stays blocked until the list is shown or loading has failed.
         /// </summary>
         protected override IObservable<Unit> BlockInteractionUntilObservable
-            => ViewModel.State.Where(x => x == ThemeShopState.Presenting || x == ThemeShopState.Failure).Select(x => Unit.Default);
+            => ViewModel.State.Where(x => x == ThemeShopState.Loaded || x == ThemeShopState.Offline).Select(x => Unit.Default);
 
         public override IThemeProvider GarvivikTheme => AppPlatformApplication.Current.ThemeProvider.ForceSystem;
 
@@ -166,20 +166,20 @@ namespace Garvivik.Client.Droid.Views
             {
                 switch (state)
                 {
-                    case ThemeShopState.Preparing:
+                    case ThemeShopState.Initial:
                     case ThemeShopState.Loading:
                         if (_loadingIndicator == null) ShowLoadingIndicator();
                         ErrorArea.Visibility = ViewStates.Invisible;
                         RecyclerView.Visibility = ViewStates.Invisible;
                         break;
-                    case ThemeShopState.Presenting:
+                    case ThemeShopState.Loaded:
                         _loadingIndicator?.Dispose();
                         _loadingIndicator = null;
                         ErrorArea.Visibility = ViewStates.Invisible;
                         RecyclerView.Visibility = ViewStates.Visible;
                         _themeAdapter?.NotifyDataSetChanged();
                         break;
-                    case ThemeShopState.Failure:
+                    case ThemeShopState.Offline:
                         _loadingIndicator?.Dispose();
                         _loadingIndicator = null;
                         ErrorArea.Visibility = ViewStates.Visible;

@@ -25,19 +25,20 @@ namespace Garvivik.Client.Droid.Views
                 var item = new DescriptableSingleChoiceItemsDialog.Item();
                 switch (x)
                 {
-                    case (RoutineApplicableScope.OnlyToday):
+                    case (RoutineApplicableScope.Only):
                         item.MainText
                             = Application.Context!.GetString(Resource.String.delete_today_stamp);
                         item.Description
                             = Application.Context!.GetString(Resource.String.delete_today_only);
                         break;
-                    case (RoutineApplicableScope.AllInMonth):
+                    case (RoutineApplicableScope.After):
                         item.MainText
-                            = Application.Context!.GetString(Resource.String.delete_month_stamp);
+                            = Application.Context!.GetString(Resource.String.delete_after_stamp);
                         item.Description
-                            = Application.Context!.GetString(Resource.String.delete_month_in_month);
+                            = string.Format(Application.Context!.GetString(Resource.String.delete_after_from_date),
+                                parameters.OriginDate.ToYearString() + parameters.OriginDate.ToShortString());
                         break;
-                    case (RoutineApplicableScope.AllInRoutine):
+                    case (RoutineApplicableScope.All):
                         item.MainText
                             = Application.Context!.GetString(Resource.String.delete_routine_stamp);
                         // The routine item's description is formatted with the origin date, built

@@ -126,7 +126,7 @@ namespace Garvivik.Client.Droid.Views
             {
                 switch (state)
                 {
-                    case StampManagerState.Initializing:
+                    case StampManagerState.Initial:
                     case StampManagerState.Loading:
                         // The indicator may already be showing from OnViewCreated; showing it
                         // again would leave the first dialog open with no reference to close it.
@@ -149,7 +149,7 @@ namespace Garvivik.Client.Droid.Views
                         RecyclerView.Visibility = ViewStates.Visible;
                         ErrorArea.Visibility = ViewStates.Invisible;
                         break;
-                    case StampManagerState.Error:
+                    case StampManagerState.Offline:
                         _loadingIndicator?.Dispose();
                         _loadingIndicator = null;
 
@@ -289,7 +289,7 @@ namespace Garvivik.Client.Droid.Views
                             var item = GetItemOrNull(x.AdapterPosition);
 
                             return item != null &&
-                                   item.State == StampState.InGame &&
+                                   item.State == StampState.InUse &&
                                    !ViewModel.IsMarkedAsDeleted(item);
                         }));
                 deleteHelper.AttachToRecyclerView(RecyclerView);

@@ -23,9 +23,9 @@ namespace Garvivik.Client.Droid.Views
         {
             var strings = parameters.Scopes.Select(x => x switch
                 {
-                    RoutineApplicableScope.OnlyToday => Application.Context!.GetString(Resource.String.apply_today),
-                    RoutineApplicableScope.AllInMonth => Application.Context!.GetString(Resource.String.apply_month),
-                    RoutineApplicableScope.AllInRoutine => Application.Context!.GetString(Resource.String.apply_routine),
+                    RoutineApplicableScope.Only => Application.Context!.GetString(Resource.String.apply_today),
+                    RoutineApplicableScope.After => Application.Context!.GetString(Resource.String.apply_after),
+                    RoutineApplicableScope.All => Application.Context!.GetString(Resource.String.apply_routine),
                     _ => throw new ArgumentOutOfRangeException(nameof(x), x, null)
                 })
                 .ToArray();

@@ -64,7 +64,7 @@ namespace Garvivik.Client.Droid.Views
         /// </summary>
         protected override IObservable<Unit> BlockInteractionUntilObservable =>
             ViewModel.State
-                .Where(x => x == StampShopState.Ready || x == StampShopState.Error)
+                .Where(x => x == StampShopState.Loaded || x == StampShopState.Offline)
                 .Select(_ => Unit.Default);
 
         public override IThemeProvider GarvivikTheme => PlatformGarvivikApplication.Current.ThemeProvider.ForceSystem;
@@ -140,7 +140,7 @@ namespace Garvivik.Client.Droid.Views
                     {
                         switch (state)
                         {
-                            case StampShopState.NotReady:
+                            case StampShopState.Initial:
                             case StampShopState.Loading:
                                 // 確信が持てた段階で非表示にして初めてロードが始まっていなかったら表示するようにしたいがためのこのif文
                                 if (_loadingIndicator == null && IsRunning.Value)
@@ -149,7 +149,7 @@ namespace Garvivik.Client.Droid.Views
                                 TabLayout.Visibility = ViewStates.Invisible;
                                 ErrorArea.Visibility = ViewStates.Invisible;
                                 break;
-                            case StampShopState.Ready:
+                            case StampShopState.Loaded:
                                 // The indicator is disposed and cleared here and in Error, so a
                                 // later Loading state can show it again.
                                 _loadingIndicator?.Dispose();
@@ -160,7 +160,7 @@ namespace Garvivik.Client.Droid.Views
                                 // items once data is ready.
                                 _stampShopAdapter?.NotifyDataSetChanged();
                                 break;
-                            case StampShopState.Error:
+                            case StampShopState.Offline:
                                 _loadingIndicator?.Dispose();
                                 _loadingIndicator = null;
                                 TabLayout.Visibility = ViewStates.Invisible;
@@ -372,7 +372,7 @@ namespace Garvivik.Client.Droid.Views
 
                     await UIDispatcher.OnMainThread();
                     if (cancellationToken.IsCancellationRequested) return;
-                    var bitmap = await imagePath.LoadBitmapAsync(loadAsMutable: true);
+                    var bitmap = await imagePath.LoadBitmapAsync(true);
                     if (bitmap != null)
                         imageView.SetImageBitmap(bitmap);
                 }
@@ -577,10 +577,10 @@ namespace Garvivik.Client.Droid.Views
                 switch ((ViewType)GetItemViewType(position))
                 {
                     case ViewType.Sales:
-                        GarvivikApplication.Current.AnalyticsTracker.TrackEvent(new Shop(Shop.ShopCategory.Stamp));
+                        GarvivikApplication.Current.AnalyticsTracker.TrackEvent(new Shop(Shop.ShopCategory.StampRanking));
                         break;
                     case ViewType.Release:
-                        GarvivikApplication.Current.AnalyticsTracker.TrackEvent(new Shop(Shop.ShopCategory.Release));
+                        GarvivikApplication.Current.AnalyticsTracker.TrackEvent(new Shop(Shop.ShopCategory.StampNew));
                         break;
                 }
             }

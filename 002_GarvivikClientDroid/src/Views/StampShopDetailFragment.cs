@@ -19,9 +19,11 @@ using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Client.Droid.Reactive;
 using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Droid.Views.Components;
+using Garvivik.Client.Droid.Views.Controls;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Infrastructures.Tracking;
+using Garvivik.Client.Infrastructures.Tracking.View;
 using Garvivik.Client.Logics.Domains.Shop;
 using Garvivik.Client.Reactive;
 using Garvivik.Shared;
@@ -53,7 +55,7 @@ namespace Garvivik.Client.Droid.Views {
         /// Interaction stays blocked until the first load either succeeds or fails.
         /// </summary>
         protected override IObservable<Unit> BlockInteractionUntilObservable => ViewModel.State
-            .Where(x => (x == StampShopDetailState.Loaded) || (x == StampShopDetailState.Failed))
+            .Where(x => (x == StampShopDetailState.Loaded) || (x == StampShopDetailState.Offline))
             .Select(_ => Unit.Default);
 
         public StampShopDetailFragment() {
@@ -137,7 +139,7 @@ namespace Garvivik.Client.Droid.Views {
                         break;
                     }
                     case StampShopDetailState.Loaded: {
-                        // Disposed and nulled together so a later Loading or RequireAuthentication
+                        // Disposed and nulled together so a later Loading or Purchasing
                         // state can show a fresh indicator.
                         _loadingIndicator?.Dispose();
                         _loadingIndicator = null;
@@ -146,7 +148,7 @@ namespace Garvivik.Client.Droid.Views {
                         _viewHolder.ErrorArea.Visibility = ViewStates.Invisible;
                         break;
                     }
-                    case StampShopDetailState.Failed: {
+                    case StampShopDetailState.Offline: {
                         _loadingIndicator?.Dispose();
                         _loadingIndicator = null;
 
@@ -156,9 +158,9 @@ namespace Garvivik.Client.Droid.Views {
                     }
                     // Content and error visibility are left as they are; only the indicator
                     // changes, its kind following whether a purchase is required.
-                    case StampShopDetailState.RequireAuthentication: {
+                    case StampShopDetailState.Purchasing: {
                         if ((_loadingIndicator == null) && IsRunning.Value) {
-                            var progressKind = viewModel.RequirePurchase ? ProgressIndicatorDialog.ProgressKind.Purchase : ProgressIndicatorDialog.ProgressKind.Stamping;
+                            var progressKind = viewModel.RequirePurchase ? ProgressIndicatorDialog.ProgressKind.Purchase : ProgressIndicatorDialog.ProgressKind.Communicating;
                             ShowLoadingIndicator(progressKind);
                         }
 
@@ -183,15 +185,12 @@ namespace Garvivik.Client.Droid.Views {
                     _viewHolder.Description.MovementMethod = AndroidWidgetTextViewExtensions.CreateLinkMovementMethodWithReplaceGarvivikUrlsSupports();
                 }
 
-                _viewHolder.Price.Text = item.DisplayPrice;
-                // Price and validity are shown only when both selling dates exist; otherwise both
-                // views are hidden and the validity text cleared.
-                var canShowPrice = item.SellingStartAt.HasValue && item.SellingEndAt.HasValue;
-                if (canShowPrice) {
-                    _viewHolder.ValidThrough.Text = ViewHelper.ToCommodityValidThrough(item.SellingStartAt.Value, item.SellingEndAt.Value);
-                } else {
-                    _viewHolder.ValidThrough.Text = null;
-                }
+                _viewHolder.Price.Text = item.Price;
+                // Price and validity are shown only when both selling dates exist; the shop detail
+                // carries none (DurationDays only), so both views are hidden and the validity text
+                // cleared.
+                var canShowPrice = false;
+                _viewHolder.ValidThrough.Text = null;
 
                 _viewHolder.ValidThrough.Visibility = ViewHelper.ToViewState(canShowPrice);
                 _viewHolder.Price.Visibility = ViewHelper.ToViewState(canShowPrice);
@@ -200,7 +199,8 @@ namespace Garvivik.Client.Droid.Views {
                 // without it links and stamp images would be appended twice.
                 _viewHolder.ExternalLinkList.RemoveAllViews();
                 foreach (var externalLink in item.ExternalLinks) {
-                    var externalLinkView = ExternalLink.CreateView(this, _viewHolder.ExternalLinkList, externalLink, new ExternalLink.DefaultStyle());
+                    var externalLinkView = new ShopExternalLink(Context);
+                    externalLinkView.Update(externalLink, new ShopExternalLinkOpened("stamp", StampSetId.UnsafeGetValue(item.StampSetId), externalLink.LinkUrl), this, this);
 
                     externalLinkView.LayoutParameters = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent) {
                         BottomMargin = Resources!.GetDimensionPixelOffset(Resource.Dimension.Default02),
@@ -218,18 +218,16 @@ namespace Garvivik.Client.Droid.Views {
                 var cts = new CancellationTokenSource();
                 Disposable.Create(() => cts.Cancel()).AddTo(SetupViewCleanable);
 
-                foreach (var id in item.GetStampSetIdsOrderByPosition()) {
+                foreach (var id in item.StampsContained) {
                     var imageView = new ImageView(Context) {
                         LayoutParameters = new GridLayout.LayoutParams {
                             Width = Resources!.GetDimensionPixelOffset(Resource.Dimension.Default05),
                             Height = Resources!.GetDimensionPixelOffset(Resource.Dimension.Default05),
 
-                            Padding = new Rect(
-                                Resources.GetDimensionPixelOffset(Resource.Dimension.Default01),
-                                Resources.GetDimensionPixelOffset(Resource.Dimension.Default02),
-                                Resources.GetDimensionPixelOffset(Resource.Dimension.Default01),
-                                Resources.GetDimensionPixelOffset(Resource.Dimension.Default01)
-                            ),
+                            LeftMargin = Resources.GetDimensionPixelOffset(Resource.Dimension.Default01),
+                            TopMargin = Resources.GetDimensionPixelOffset(Resource.Dimension.Default02),
+                            RightMargin = Resources.GetDimensionPixelOffset(Resource.Dimension.Default01),
+                            BottomMargin = Resources.GetDimensionPixelOffset(Resource.Dimension.Default01),
                         },
                     };
 
@@ -257,27 +255,27 @@ namespace Garvivik.Client.Droid.Views {
                     _viewHolder.StampImageGrid.AddView(imageView);
                 }
 
-                _viewHolder.Copyright.Text = item.DisplayCopyrights;
+                _viewHolder.Copyright.Text = item.Copyright;
                 _viewHolder.Copyright.LinksClickable = true;
                 _viewHolder.Copyright.MovementMethod = AndroidWidgetTextViewExtensions.CreateLinkMovementMethodWithReplaceGarvivikUrlsSupports();
 
-                _viewHolder.RelatedArea.Visibility = ViewHelper.ToViewState(item.RelatedItems.Count > 0);
+                _viewHolder.RelatedArea.Visibility = ViewHelper.ToViewState(item.RelatedItems.Length > 0);
                 _relatedItemAdapter.UpdateItems(item.RelatedItems.ToArray());
 
                 // Re-evaluated whenever either status stream changes. Order matters: distributed
                 // wins over everything, free items ignore purchase state, then purchased, and only
                 // an unpurchased paid item reaches the purchase button and the plan and notice
                 // areas.
-                Observable.CombineLatest(item.ClientStatus, item.Status, (clientStatus, status) => (clientStatus, status)).SubscribeWeakWithLogging(tuple => {
+                Observable.CombineLatest(item.ItemStatus, item.Status, (clientStatus, status) => (clientStatus, status)).SubscribeWeakWithLogging(tuple => {
                     var (clientStatus, status) = tuple;
 
-                    if (status == StampSetStatus.Distributed) {
+                    if (status == StampSetStatus.NotAvailable) {
                         UpdatePerformButtonBlock(GetString(Resource.String.shop_detail__distributed));
                         return;
                     }
 
-                    var isAlreadyAcquired = status == StampSetStatus.Purchased;
-                    var isStamped = clientStatus.HasFlag(ShopItemClientStatus.Stamped);
+                    var isAlreadyAcquired = status == StampSetStatus.Activated;
+                    var isStamped = clientStatus.HasFlag(ShopItemClientStatus.Downloaded);
 
                     // Hidden up front so that branches returning early never leave plan guidance
                     // or the notice visible from an earlier status.
@@ -419,7 +417,7 @@ namespace Garvivik.Client.Droid.Views {
             public static NotificationDialog Create(string message) {
                 // Uses the application context so the OK label can be read without an attached
                 // fragment.
-                return Create<NotificationDialog, AnonymousResult>(null, message, Android.App.Application.Context.GetString(Resource.String.common__ok));
+                return Create<NotificationDialog, AnonymousResult>(null, message, Android.App.Application.Context.GetString(Resource.String.common__ok), true);
             }
         }
 

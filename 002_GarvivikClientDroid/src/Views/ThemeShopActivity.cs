@@ -524,17 +524,17 @@ namespace Garvivik.Client.Droid.Views
                 {
                     case ThemeShopAdapter.ViewType.Sales:
                         GarvivikApplication.Current.AnalyticsTracker.TrackEvent(
-                            new Shop(Shop.ShopCategory.Sales));
+                            new Shop(Shop.ShopCategory.ThemeRanking));
                         break;
 
                     case ThemeShopAdapter.ViewType.Release:
                         GarvivikApplication.Current.AnalyticsTracker.TrackEvent(
-                            new Shop(Shop.ShopCategory.Release));
+                            new Shop(Shop.ShopCategory.ThemeNew));
                         break;
 
                     case ThemeShopAdapter.ViewType.Free:
                         GarvivikApplication.Current.AnalyticsTracker.TrackEvent(
-                            new Shop(Shop.ShopCategory.Free));
+                            new Shop(Shop.ShopCategory.ThemeFree));
                         break;
                 }
             }
@@ -639,7 +639,7 @@ namespace Garvivik.Client.Droid.Views
         /// </summary>
         protected override IObservable<Unit> BlockInteractionUntilObservable =>
             ViewModel.State
-                .Where(x => x == ThemeShopState.Loaded || x == ThemeShopState.Failed)
+                .Where(x => x == ThemeShopState.Loaded || x == ThemeShopState.Offline)
                 .Select(_ => Unit.Default);
 
         public override IThemeProvider GarvivikTheme =>
@@ -717,8 +717,7 @@ namespace Garvivik.Client.Droid.Views
                         case ThemeSelect select:
                             var args = new ThemeShopDetailActivity.Args(
                                 select.ThemeItem.ThemeCommoditySKUId,
-                                select.ThemeItem.ThemeCommodityId,
-                                ownerAccountVerified: false);
+                                select.ThemeItem.ThemeCommodityId);
 
                             StartActivity(args.ToIntent(this));
                             break;
@@ -736,8 +735,8 @@ namespace Garvivik.Client.Droid.Views
                 {
                     switch (state)
                     {
-                        case ThemeShopState.NotLoaded:
-                        case ThemeShopState.Reloading:
+                        case ThemeShopState.Initial:
+                        case ThemeShopState.Loading:
                             // Shows the indicator only while the activity is running.
                             if (_loadingIndicator == null && IsRunning.Value)
                             {
@@ -760,7 +759,7 @@ namespace Garvivik.Client.Droid.Views
                             _themeShopAdapter?.NotifyDataSetChanged();
                             break;
 
-                        case ThemeShopState.Failed:
+                        case ThemeShopState.Offline:
                             _loadingIndicator?.Dispose();
                             _loadingIndicator = null;
 

@@ -320,12 +320,12 @@ namespace Garvivik.Client.Droid.Views
 
         /// <summary>
         /// Interaction stays blocked until the first load settles, either failed or loaded;
-        /// Initialized, Loading and Closing do not release it.
+        /// Initial, Loading and Purchasing do not release it.
         /// </summary>
         protected override IObservable<Unit> BlockInteractionUntilObservable =>
             ViewModel
                 .State
-                .Where(x => x == ThemeShopDetailState.Failed || x == ThemeShopDetailState.Loaded)
+                .Where(x => x == ThemeShopDetailState.Offline || x == ThemeShopDetailState.Loaded)
                 .Select(x => Unit.Default);
 
         /// <summary>
@@ -538,7 +538,7 @@ namespace Garvivik.Client.Droid.Views
                 {
                     switch (state)
                     {
-                        case ThemeShopDetailState.Initialized:
+                        case ThemeShopDetailState.Initial:
                         case ThemeShopDetailState.Loading:
                             // Opens the indicator only if none is showing and the fragment is
                             // running, so a second state event does not stack dialogs.
@@ -550,27 +550,27 @@ namespace Garvivik.Client.Droid.Views
                             _viewHolder.ErrorArea.Visibility = ViewStates.Invisible;
                             break;
                         case ThemeShopDetailState.Loaded:
-                            // The indicator is disposed and nulled so a later Loading or Closing
+                            // The indicator is disposed and nulled so a later Loading or Purchasing
                             // state can show a new one.
                             _loadingIndicator?.Dispose();
                             _loadingIndicator = null;
                             _viewHolder.Content.Visibility = ViewStates.Visible;
                             _viewHolder.ErrorArea.Visibility = ViewStates.Invisible;
                             break;
-                        case ThemeShopDetailState.Failed:
+                        case ThemeShopDetailState.Offline:
                             _loadingIndicator?.Dispose();
                             _loadingIndicator = null;
                             _viewHolder.Content.Visibility = ViewStates.Invisible;
                             _viewHolder.ErrorArea.Visibility = ViewStates.Visible;
                             break;
-                        // Closing keeps the current content visible and only shows progress,
+                        // Purchasing keeps the current content visible and only shows progress,
                         // labelled purchasing or applying by whether a purchase is required.
-                        case ThemeShopDetailState.Closing:
+                        case ThemeShopDetailState.Purchasing:
                             if (_loadingIndicator == null && IsRunning.Value)
                             {
                                 var progressKind = viewModel.RequirePurchase
                                     ? ProgressIndicatorDialog.ProgressKind.Purchase
-                                    : ProgressIndicatorDialog.ProgressKind.Applying;
+                                    : ProgressIndicatorDialog.ProgressKind.Communicating;
                                 ShowLoadingIndicator(progressKind);
                             }
                             break;
@@ -602,8 +602,8 @@ namespace Garvivik.Client.Droid.Views
                     // Buttons depend on both the client status and the server status, so they are
                     // recomputed whenever either changes.
                     var combinedAsObservable =
-                        item.GetClientStatusAsObservable()
-                            .CombineLatest(item.GetStatusAsObservable(), (clientStatus, status) => (clientStatus, status));
+                        item.ItemStatus
+                            .CombineLatest(item.ThemeStatus, (clientStatus, status) => (clientStatus, status));
                     
                     _itemListener.Disposable = StableCompositeDisposable.Create(
                         Disposable.Create(() =>
@@ -611,25 +611,25 @@ namespace Garvivik.Client.Droid.Views
                             cts.Cancel();
                         }),
                         combinedAsObservable
-                            .ObserveOn(UIDispatcher.Instance.UIThread)
+                            .ObserveOnMainThread()
                             .Subscribe(tuple =>
                             {
                                 var (clientStatus, status) = tuple;
                                 
                                 #region Update buttons and message in displayed information
 
-                                // Private themes get a disabled button here; the branches below
+                                // Unavailable themes get a disabled button here; the branches below
                                 // then set the button again.
-                                if (status == ThemeStatus.Private)
+                                if (status == ThemeStatus.NotAvailable)
                                 {
                                     SetDisabledPerformButton(GetString(Resource.String.miscellaneous_button_private));
                                 }
 
                                 var currentVersionPurchases = status == ThemeStatus.Expired;
 
-                                // Paid and Obsolete are flags and can both be set.
-                                var paid = clientStatus.HasFlag(ShopItemClientStatus.Paid);
-                                var obsolete = clientStatus.HasFlag(ShopItemClientStatus.Obsolete);
+                                // Downloaded and Applied are flags and can both be set.
+                                var paid = clientStatus.HasFlag(ShopItemClientStatus.Downloaded);
+                                var obsolete = clientStatus.HasFlag(ShopItemClientStatus.Applied);
                                 
                                 // Both are hidden first and shown again only for an unpurchased
                                 // paid theme with text to display.

@@ -135,7 +135,7 @@ namespace Garvivik.Client.Droid.Views
                         location,
                         GetPaint(date, date == today),
                         true,
-                        centerAlignToWidth: null);
+                        clippingWidth: null);
 
                     // Today's cell tint and the box behind the day number are painted before the
                     // number so the text stays on top.
@@ -432,7 +432,7 @@ namespace Garvivik.Client.Droid.Views
                 // clockwise from top-left.
                 path.AddRoundRect(
                     new RectF(0, 0, canvas.Width, canvas.Height),
-                    new[]
+                    new float[]
                     {
                         _sizeProvider.HeaderFrameArcSize,
                         _sizeProvider.HeaderFrameArcSize,
@@ -1009,10 +1009,10 @@ namespace Garvivik.Client.Droid.Views
                     CheckOnBitmap.GetScaledWidth(context.Resources.DisplayMetrics),
                     CheckOnBitmap.GetScaledHeight(context.Resources.DisplayMetrics));
                 TaskTextMarginToRect = new AdornerMargin(
-                    marginLeft: checkBoxMarginLeft + checkBoxSize.Width + checkBoxMarginRight,
-                    marginTop: ScheduleTextMarginToRect.Top,
-                    marginRight: ScheduleTextMarginToRect.Right,
-                    marginBottom: ScheduleTextMarginToRect.Bottom
+                    left: checkBoxMarginLeft + checkBoxSize.Width + checkBoxMarginRight,
+                    top: ScheduleTextMarginToRect.Top,
+                    right: ScheduleTextMarginToRect.Right,
+                    bottom: ScheduleTextMarginToRect.Bottom
                 );
                 // Check box is inset by its left margin and centred vertically within the band.
                 TaskCheckTranslate = new AdornerLocation(checkBoxMarginLeft, (BandHeight - checkBoxSize.Height) / 2);

@@ -88,14 +88,13 @@ public abstract class WidgetSettingsBase<TActivity, TActivityArgs, TViewModel, T
         return false;
     }
 
-    protected override Action GetOnBackPressedCallback()
-        => () =>
+    public override void OnBackPressed()
         {
             // The task is moved to the back before finishing, so closing settings returns to the
             // home screen instead of an earlier app screen.
             MoveTaskToBack(true);
             Finish();
-        };
+        }
 }
 
 public abstract class WidgetSettingsBaseArgs<TActivity> : ActivityArgs<TActivity>
