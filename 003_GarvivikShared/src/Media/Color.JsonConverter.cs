@@ -30,6 +30,8 @@ namespace Garvivik.Shared.Media
 
             public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
             {
+                // A Color? sent as null (e.g. a schedule without its own colour) stays null.
+                if (reader.TokenType == JsonToken.Null) return null;
                 // Only a text reader gets a string; any other reader is expected to give the
                 // number itself.
                 if (reader is JsonTextReader)
