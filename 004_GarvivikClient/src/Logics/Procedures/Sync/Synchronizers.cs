@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Threading.Tasks;
 using Garvivik.Client.Infrastructures;
@@ -66,26 +67,24 @@ namespace Garvivik.Client.Logics.Procedures.Sync
             var session = await client.Sync.OpenInboundSessionAsync(new OpenInboundSessionRequest { SyncType = syncType, IsForceSyncRequest = isImpotency }, cancellationToken).ConfigureAwait(false);
             _openSessionId = session.SessionId;
 
+            // Server ids are written onto the records as they are assigned, so collecting,
+            // assigning and building the requests share one write transaction; the assigned ids
+            // stay with their records even if the run fails later.
             SyncRequestCollection collection;
-            using (var repository = DbRepositories.InboundSync())
+            SyncRequest request;
+            using (var repository = DbRepositories.InboundSyncWithTransaction())
             {
                 collection = CollectRequests(repository, sendAll);
-            }
 
-            var requiredIdCount = collection.GetRequiredServerIdCount();
-            if (requiredIdCount > 0)
-            {
-                var ids = await client.Sync.DemandIdsAsync(new DemandIdsRequest { SessionId = session.SessionId, RequiredIdCount = requiredIdCount }, cancellationToken).ConfigureAwait(false);
-                collection.AssignServerId(ids.IssuedIds);
-            }
+                var requiredIdCount = collection.GetRequiredServerIdCount();
+                if (requiredIdCount > 0)
+                {
+                    var ids = await client.Sync.DemandIdsAsync(new DemandIdsRequest { SessionId = session.SessionId, RequiredIdCount = requiredIdCount }, cancellationToken).ConfigureAwait(false);
+                    collection.AssignServerId(ids.IssuedIds);
+                }
 
-            var request = new SyncRequest();
-            var getRequests = typeof(SyncRequestCollection).GetMethod(nameof(SyncRequestCollection.GetRequests));
-            foreach (var property in typeof(SyncRequest).GetProperties().Where(x => x.PropertyType.IsArray && x.CanWrite))
-            {
-                var elementType = property.PropertyType.GetElementType();
-                if (!typeof(SynchronizationRequestBase).IsAssignableFrom(elementType)) continue;
-                property.SetValue(request, getRequests.MakeGenericMethod(elementType).Invoke(collection, null));
+                request = CreateRequest(collection);
+                repository.CompleteTransaction();
             }
 
             await client.Sync.SendRequestPackAsync(new SendRequestPackRequest
@@ -148,6 +147,25 @@ namespace Garvivik.Client.Logics.Procedures.Sync
             }
 
             return collection;
+        }
+
+        /// <summary>
+        /// Every list of the request gets the collected requests of its type; a single-object
+        /// property (UserPreference, UserClient, ...) gets the one collected request of its type.
+        /// </summary>
+        private static SyncRequest CreateRequest(SyncRequestCollection collection)
+        {
+            var request = new SyncRequest();
+            var getRequests = typeof(SyncRequestCollection).GetMethod(nameof(SyncRequestCollection.GetRequests));
+            foreach (var property in typeof(SyncRequest).GetProperties().Where(x => x.CanWrite))
+            {
+                var elementType = property.PropertyType.IsArray ? property.PropertyType.GetElementType() : property.PropertyType;
+                if (!typeof(SynchronizationRequestBase).IsAssignableFrom(elementType)) continue;
+                if (!(getRequests.MakeGenericMethod(elementType).Invoke(collection, null) is Array requests)) continue;
+                property.SetValue(request, property.PropertyType.IsArray ? requests : requests.GetValue(0));
+            }
+
+            return request;
         }
 
         internal static Type FindGenericBase(Type type, Type genericDefinition)
@@ -222,7 +240,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                     var response = Serializer.Deserialize<SyncResponse>(Lz4Helper.DecompressToString(pack.Data));
                     using (var repository = DbRepositories.OutboundSyncWithTransaction())
                     {
-                        if (ApplySyncResponse(response, repository, userId) > 0) result.MarkCalendarUpdated();
+                        ApplySyncResponse(response, repository, userId, result);
                         repository.CompleteTransaction();
                     }
                 }
@@ -254,10 +272,39 @@ namespace Garvivik.Client.Logics.Procedures.Sync
         }
 
         /// <summary>
-        /// Hands every response of the pack to the receptor for its type; returns how many records
-        /// were applied. Runs inside the caller's transaction.
+        /// Parents go first, in this order, because the receptors look the objects a record refers
+        /// to up by their server ids; every other list follows in SyncResponse's order.
         /// </summary>
-        public static int ApplySyncResponse(SyncResponse response, IOutboundSyncRepositoryImpl repository, UserId userId)
+        private static readonly string[] ParentsFirst =
+        {
+            nameof(SyncResponse.AttachmentFileSets), nameof(SyncResponse.AttachmentFiles),
+            nameof(SyncResponse.Diarybooks), nameof(SyncResponse.NoteFolders), nameof(SyncResponse.Notebooks),
+            nameof(SyncResponse.ProjectFolders), nameof(SyncResponse.Projects), nameof(SyncResponse.ProjectGlobalLabelDefinitions),
+            nameof(SyncResponse.Calendars), nameof(SyncResponse.CalendarLabelDefinitions), nameof(SyncResponse.CalendarSets),
+            nameof(SyncResponse.ExternalCalendars),
+            nameof(SyncResponse.Routines), nameof(SyncResponse.AnomalyRoutines), nameof(SyncResponse.ScheduleTemplates),
+            nameof(SyncResponse.Schedules), nameof(SyncResponse.Tasks),
+        };
+
+        /// <summary>
+        /// What the in-memory state must reload when a list brought records.
+        /// </summary>
+        private static readonly Dictionary<string, OutboundSynchronizationResult.Preferences> PreferenceLists = new Dictionary<string, OutboundSynchronizationResult.Preferences>
+        {
+            [nameof(SyncResponse.UserPreference)] = OutboundSynchronizationResult.Preferences.User,
+            [nameof(SyncResponse.UserAppPreference)] = OutboundSynchronizationResult.Preferences.UserApp,
+            [nameof(SyncResponse.UserDefaultAllDayReminderPreferences)] = OutboundSynchronizationResult.Preferences.DefaultReminder,
+            [nameof(SyncResponse.UserDefaultScheduleReminderPreferences)] = OutboundSynchronizationResult.Preferences.DefaultReminder,
+            [nameof(SyncResponse.DailyReminderPreferences)] = OutboundSynchronizationResult.Preferences.DailyReminder,
+            [nameof(SyncResponse.UserDefaultCalendarLabelDefinitionPreferences)] = OutboundSynchronizationResult.Preferences.DefaultCalendarLabelDefinition,
+        };
+
+        /// <summary>
+        /// Hands every record of the pack (each list's Updated records, and the single objects
+        /// such as UserPreference) to the receptor for its type, and marks on the result what the
+        /// in-memory state must reload. Runs inside the caller's transaction.
+        /// </summary>
+        public static void ApplySyncResponse(SyncResponse response, IOutboundSyncRepositoryImpl repository, UserId userId, OutboundSynchronizationResult result)
         {
             var receptors = typeof(SyncResponseReceptorBase).Assembly.GetTypes()
                 .Where(x => !x.IsAbstract && typeof(SyncResponseReceptorBase).IsAssignableFrom(x))
@@ -266,26 +313,40 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 .GroupBy(x => x.baseType.GetGenericArguments()[0])
                 .ToDictionary(g => g.Key, g => g.First().type);
 
-            var applied = 0;
-            foreach (var property in typeof(SyncResponse).GetProperties().Where(x => x.PropertyType.IsArray))
+            var properties = typeof(SyncResponse).GetProperties()
+                .OrderBy(x => Array.IndexOf(ParentsFirst, x.Name) is var i && i >= 0 ? i : ParentsFirst.Length);
+            foreach (var property in properties)
             {
-                if (!(property.GetValue(response) is Array items) || items.Length == 0) continue;
-                if (!receptors.TryGetValue(property.PropertyType.GetElementType(), out var receptorType))
-                {
-                    Logger.Warn($"{property.PropertyType.GetElementType().Name} を受け取るレセプターがありません。");
-                    continue;
-                }
+                var type = property.PropertyType;
+                var isList = type.IsGenericType && type.GetGenericTypeDefinition() == typeof(StandardMultiRecordResponse<>);
+                var itemType = isList ? type.GetGenericArguments()[0] : type;
+                if (!receptors.TryGetValue(itemType, out var receptorType)) continue;
+                var value = property.GetValue(response);
+                var items = value == null ? null
+                    : isList ? (Array)type.GetProperty(nameof(StandardMultiRecordResponse<SynchronizationResponseBase>.Updated)).GetValue(value)
+                    : new[] { value };
+                if (items == null || items.Length == 0) continue;
 
                 var receptor = Activator.CreateInstance(receptorType, userId, repository);
                 var update = receptorType.GetMethod("UpdateBySyncResponse");
+                var applied = 0;
                 foreach (var item in items)
                 {
-                    update.Invoke(receptor, new[] { item });
-                    applied++;
+                    try
+                    {
+                        if (update.Invoke(receptor, new[] { item }) != null) applied++;
+                    }
+                    catch (TargetInvocationException ex) when (ex.InnerException != null)
+                    {
+                        ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
+                    }
                 }
-            }
 
-            return applied;
+                if (applied == 0) continue;
+                result.MarkCalendarUpdated();
+                if (PreferenceLists.TryGetValue(property.Name, out var preferences)) result.MarkUpdated(preferences);
+                if (property.Name == nameof(SyncResponse.UserPreference)) result.MarkUserPreferenceUpdated();
+            }
         }
     }
 }
