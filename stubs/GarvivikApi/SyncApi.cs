@@ -90,7 +90,7 @@ namespace GarvivikApi
                 }
                 catch (Exception ex)
                 {
-                    Console.Error.WriteLine($"Sync/InvokeInboundSync: unreadable request pack: {ex.Message}");
+                    Console.Error.WriteLine($"Sync/InvokeInboundSync: unreadable request pack: {ex}");
                     session.Status = InboundSyncStatus.InvalidRequest;
                     session.Closed = true;
                     return new InvokeInboundSyncResponse();
