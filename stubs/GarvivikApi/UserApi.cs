@@ -4,6 +4,7 @@
 using System;
 using System.Linq;
 using Garvivik.Shared;
+using Garvivik.Shared.Media;
 using Garvivik.Shared.Requests;
 using Garvivik.Shared.Responses;
 using Garvivik.Shared.Responses.Synchronization;
@@ -180,8 +181,24 @@ namespace GarvivikApi
                 UpdatedAt = now,
             };
             store.Clients.Add(client);
+            var reminder = NewDailyReminderPreference(store, client);
+            store.PutObject(userId, 0, nameof(SyncResponse.DailyReminderPreferences), SyncApi.IdText(reminder.DailyReminderPreferenceId), Serializer.Serialize(reminder));
             return client;
         }
+
+        /// <summary>
+        /// Each client of a user has its own daily reminder setting; a new one starts undecided
+        /// (IsEnabled null, i.e. off) with the default margin.
+        /// </summary>
+        private static DailyReminderPreferenceResponse NewDailyReminderPreference(Store store, ClientRecord client) => new DailyReminderPreferenceResponse
+        {
+            DailyReminderPreferenceId = new DailyReminderPreferenceId(store.IssueIds(1)),
+            UserClientId = new UserClientId(client.UserClientId),
+            IsEnabled = null,
+            MarginMinutes = DefaultValues.DailyReminderPreference.MarginMinutes,
+            ClientCreatedAt = Jst(client.CreatedAt),
+            ClientUpdatedAt = Jst(client.CreatedAt),
+        };
 
         public static JstClientDateTime Jst(DateTimeOffset value) => new JstClientDateTime(value);
 
@@ -251,6 +268,33 @@ namespace GarvivikApi
             });
             var diarybook = Stamp(new DiarybookResponse { DiarybookId = new DiarybookId(store.IssueIds(1)), Name = "日記", Attributes = DiarybookAttributes.Inbox });
             var calendarSet = Stamp(new CalendarSetResponse { CalendarSetId = new CalendarSetId(store.IssueIds(1)), Name = "", Attributes = CalendarSetAttributes.DefaultCalendarSet });
+            // The inbox calendar's labels: the inbox label new schedules take, and the label of
+            // schedules made from stamps; both shown in the default calendar set.
+            CalendarLabelDefinitionResponse Label(string name, Color color, CalendarLabelDefinitionAttributes attributes) => Stamp(new CalendarLabelDefinitionResponse
+            {
+                CalendarLabelDefinitionId = new CalendarLabelDefinitionId(store.IssueIds(1)), CalendarId = calendar.CalendarId,
+                Name = name, Color = color, Attributes = attributes,
+            });
+            var labels = new[]
+            {
+                Label(calendar.Name, DefaultValues.CalendarLabelDefinition.InboxCategoryColor, CalendarLabelDefinitionAttributes.Inbox),
+                Label("スタンプ", DefaultValues.InteropCategory.StampCategoryColorId.ToColor(), CalendarLabelDefinitionAttributes.Stamp),
+            };
+            var positions = labels.Select((label, i) => Stamp(new CalendarSetItemPositionResponse
+            {
+                CalendarSetItemPositionId = new CalendarSetItemPositionId(store.IssueIds(1)), CalendarSetId = calendarSet.CalendarSetId,
+                ItemType = CalendarSetItemType.CalendarLabel,
+                ItemId = new AnyOfObjectId<CalendarLabelDefinitionId, ExternalCalendarId, ProjectId, ReadOnlyCalendarId>(label.CalendarLabelDefinitionId),
+                Position = i,
+            })).ToArray();
+            UserDefaultCalendarLabelDefinitionPreferenceResponse Default(DefaultCalendarLabelTarget target, CalendarLabelDefinitionResponse label) => Stamp(new UserDefaultCalendarLabelDefinitionPreferenceResponse
+            {
+                UserDefaultCalendarLabelDefinitionPreferenceId = new UserDefaultCalendarLabelDefinitionPreferenceId(store.IssueIds(1)),
+                DefaultCalendarLabelTarget = target, CalendarLabelDefinitionId = label.CalendarLabelDefinitionId, IsActive = true,
+            });
+            var defaults = new[] { Default(DefaultCalendarLabelTarget.Schedule, labels[0]), Default(DefaultCalendarLabelTarget.StampSchedule, labels[1]) };
+            var reminder = Serializer.Deserialize<DailyReminderPreferenceResponse>(store.Objects.Values.Single(x =>
+                x.Kind == nameof(SyncResponse.DailyReminderPreferences) && x.UserId == user.UserId).Json);
 
             UserSpecialObjectReferenceResponse Reference(SpecialObjectReferenceType type, IObjectId<long> id) => Stamp(new UserSpecialObjectReferenceResponse
             {
@@ -279,6 +323,10 @@ namespace GarvivikApi
                 UserAppPreference = appPreference,
                 UserSpecialObjectReferences = references,
                 Calendars = new[] { calendar },
+                CalendarLabelDefinitions = labels,
+                CalendarSetItemPositions = positions,
+                UserDefaultCalendarLabelDefinitionPreferences = defaults,
+                DailyReminderPreferences = new[] { reminder },
                 CalendarSets = new[] { calendarSet },
                 Diarybooks = new[] { diarybook },
                 Notebooks = new[] { notebook },
@@ -295,6 +343,12 @@ namespace GarvivikApi
             Put(nameof(SyncResponse.Notebooks), notebook.NotebookId, notebook);
             Put(nameof(SyncResponse.Diarybooks), diarybook.DiarybookId, diarybook);
             Put(nameof(SyncResponse.CalendarSets), calendarSet.CalendarSetId, calendarSet);
+            foreach (var label in labels)
+                Put(nameof(SyncResponse.CalendarLabelDefinitions), label.CalendarLabelDefinitionId, label);
+            foreach (var position in positions)
+                Put(nameof(SyncResponse.CalendarSetItemPositions), position.CalendarSetItemPositionId, position);
+            foreach (var labelDefault in defaults)
+                Put(nameof(SyncResponse.UserDefaultCalendarLabelDefinitionPreferences), labelDefault.UserDefaultCalendarLabelDefinitionPreferenceId, labelDefault);
             foreach (var reference in references)
                 Put(nameof(SyncResponse.UserSpecialObjectReferences), reference.UserSpecialObjectReferenceId, reference);
             Put(nameof(SyncResponse.UserPreference), user.UserId, preference);
