@@ -26,12 +26,13 @@ namespace Garvivik.Client.Droid.Views
             return Create<NotebookSelectionDialog, Result>(
                 notebooks.Select(x => x.Data.NotebookId).ToArray(),
                 context.Resources.GetString(2131755462),
+                message: null, cancelable: true,
                 items: notebooks
                     .Select(x => new Item
                     {
                         MainText = x.Data.Name,
                         IconResource =
-                            x.Data.Attributes.HasFlag(NotebookAttributes.Internal)
+                            x.Data.Attributes.HasFlag(NotebookAttributes.Inbox)
                                 ? 2131231162
                                 : 2131231169,
                         IsHighlighted = x.IsSelected

@@ -393,14 +393,14 @@ namespace Garvivik.Client.Droid.Views
 
                             _hintBalloonPopup = hintBalloon.Show
                             (
-                                anchorView: FindViewById<View>(2131297440),
-                                offset: new Point((int)48f.DipToPixels(), SupportActionBar!.Height),
-                                balloonGravity: GravityFlags.Left | GravityFlags.Bottom,
-                                arrowGravity: GravityFlags.Right | GravityFlags.Top,
+                                parent: FindViewById<View>(2131297440),
+                                location: new Point((int)48f.DipToPixels(), SupportActionBar!.Height),
+                                balloonAlignment: GravityFlags.Left | GravityFlags.Bottom,
+                                popupGravity: GravityFlags.Right | GravityFlags.Top,
                                 onDismiss: () => viewModel.UpdateTutorialShown()
                             );
                         },
-                        prioritized: true);
+                        forceDispatch: true);
                 }
             }
             
@@ -735,8 +735,8 @@ namespace Garvivik.Client.Droid.Views
                 var items = new[]
                 {
                     RoutineApplicableScope.All,
-                    RoutineApplicableScope.AfterWithoutNotApplicable,
-                    RoutineApplicableScope.OnlyThis,
+                    RoutineApplicableScope.After,
+                    RoutineApplicableScope.Only,
                 };
 
                 var descriptionItems = items.Select(x =>
@@ -749,12 +749,12 @@ namespace Garvivik.Client.Droid.Views
                             item.Description = context.GetString(2131755822);//なかったことにします
                             break;
 
-                        case RoutineApplicableScope.AfterWithoutNotApplicable:
+                        case RoutineApplicableScope.After:
                             item.MainText = context.GetString(2131755826);// 今後のタスクを削除ラベル
                             item.Description = context.GetString(2131755825);
                             break;
 
-                        case RoutineApplicableScope.OnlyThis:
+                        case RoutineApplicableScope.Only:
                             item.MainText = context.GetString(2131755821);// この日のタスクを削除ラベル
                             // The date text is the year string followed by the short date string,
                             // inserted into the format string.
@@ -773,9 +773,10 @@ namespace Garvivik.Client.Droid.Views
                     parameter: items,
                     title: context.GetString(2131755828),// 繰り返しタスクの削除タイトル
                     message: context.GetString(2131755824),// 削除対象を選ぶメッセージ
-                    cancellable: true,
-                    cancelText: context.GetString(2131755827),// 削除をキャンセルボタン
-                    descriptionArray: descriptionItems,
+                    cancelable: true,
+                    positiveButtonTitle: context.GetString(Resource.String.delete),
+                    negativeButtonTitle: context.GetString(2131755827),// 削除をキャンセルボタン
+                    items: descriptionItems,
                     selectedIndex: -1
                 );
             }

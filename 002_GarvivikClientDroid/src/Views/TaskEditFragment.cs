@@ -114,14 +114,13 @@ namespace Garvivik.Client.Droid.Views
             public static SelectionSaveDialog Create(
                 IReadOnlyList<RoutineApplicableScope> candidates)
             {
-                // Each scope value maps to a label. Current combined with UnselectableAfter is
-                // shown as "this and later items". Any other combination throws, so the candidates
-                // may hold only these three forms.
+                // Each scope value maps to a label; After is shown as "this and later items".
+                // Any other value throws, so the candidates may hold only these three.
                 var items = candidates.Select(
                                           x => x switch
                                           {
-                                              RoutineApplicableScope.Current => Application.Context.GetString(Resource.String.edit_action_application_current_item_title),
-                                              RoutineApplicableScope.Current | RoutineApplicableScope.UnselectableAfter => Application.Context.GetString(Resource.String.edit_action_application_current_and_after_items_title),
+                                              RoutineApplicableScope.Only => Application.Context.GetString(Resource.String.edit_action_application_current_item_title),
+                                              RoutineApplicableScope.After => Application.Context.GetString(Resource.String.edit_action_application_current_and_after_items_title),
                                               RoutineApplicableScope.All => Application.Context.GetString(Resource.String.edit_action_application_all_items_title),
                                               _ => throw new ArgumentOutOfRangeException(nameof(x), x, null),
                                           })
@@ -351,7 +350,7 @@ namespace Garvivik.Client.Droid.Views
                     // the all-day flag picks the all-day or the timed picker. Each picker result
                     // is handled by its own result registration in the constructor.
                     switch (type) {
-                        case ReminderEditorType.DateTimeAllday:
+                        case ReminderEditorType.Both:
                             if (allday) {
                                 fragment.StartActivityForResult<AlldayReminderDoubleSelectionActivity>(
                                     new AlldayReminderDoubleSelectionActivity.Args
@@ -368,7 +367,7 @@ namespace Garvivik.Client.Droid.Views
                                     });
                             }
                             break;
-                        case ReminderEditorType.Start:
+                        case ReminderEditorType.StartReminder:
                             if (allday) {
                                 fragment.StartActivityForResult<AlldayReminderSingleSelectionActivity>(
                                     new AlldayReminderSingleSelectionActivity.Args
@@ -385,7 +384,7 @@ namespace Garvivik.Client.Droid.Views
                                     });
                             }
                             break;
-                        case ReminderEditorType.End:
+                        case ReminderEditorType.EndReminder:
                             if (allday) {
                                 fragment.StartActivityForResult<AlldayReminderSingleSelectionActivity>(
                                     new AlldayReminderSingleSelectionActivity.Args
@@ -987,9 +986,9 @@ namespace Garvivik.Client.Droid.Views
             rangedDate.HideEndsAtOnSameValue = true;
             rangedDate.ClickAsViewAction(this, () => ShowDateTimePicker(DateTimeEditor.EditTarget.StartDate));
             rangedDate.StartsAtDateClick += delegate { ShowDateTimePicker(DateTimeEditor.EditTarget.StartDate); };
-            rangedDate.StartsAtTimeClick += delegate { ShowDateTimePicker(DateTimeEditor.EditTarget.StartTime); };
+            rangedDate.StartsAtTimeClick += delegate { ShowDateTimePicker(DateTimeEditor.EditTarget.StartHours); };
             rangedDate.EndsAtDateClick += delegate { ShowDateTimePicker(DateTimeEditor.EditTarget.EndDate); };
-            rangedDate.EndsAtTimeClick += delegate { ShowDateTimePicker(DateTimeEditor.EditTarget.EndTime); };
+            rangedDate.EndsAtTimeClick += delegate { ShowDateTimePicker(DateTimeEditor.EditTarget.EndHours); };
         }
 
         private void ShowDateTimePicker(DateTimeEditor.EditTarget target)
@@ -1016,8 +1015,8 @@ namespace Garvivik.Client.Droid.Views
                            ? DateTimePickerActivity.Args.CreateUndefined(canChooseUndefined)
                            : DateTimePickerActivity.Args.CreateDefined(
                                isAllday: ViewModel.IsAllday.Value,
-                               start: ViewModel.DateTimes.Value.StartsAt ?? ViewModel.DateTimes.Value.EndsAt ?? now,
-                               due: ViewModel.DateTimes.Value.EndsAt ?? ViewModel.DateTimes.Value.StartsAt ?? now,
+                               startsAt: ViewModel.DateTimes.Value.StartsAt ?? ViewModel.DateTimes.Value.EndsAt ?? now,
+                               endsAt: ViewModel.DateTimes.Value.EndsAt ?? ViewModel.DateTimes.Value.StartsAt ?? now,
                                target: target,
                                canChooseUndefined: canChooseUndefined);
 
@@ -1052,7 +1051,7 @@ namespace Garvivik.Client.Droid.Views
             rangedDate.HideEndsAtOnSameValue = !ViewModel.FromCalendar;
             // The separator and the date row are shown or hidden together, based on whether the
             // date and time property is available.
-            View.FindById(Resource.Id.separator_2).Visibility = rangedDate.Visibility = viewModel.AvailableProperties.HasFlag(TaskEditProperties.DateTime).ToViewState();
+            View.FindById(Resource.Id.separator_2).Visibility = rangedDate.Visibility = viewModel.AvailableProperties.HasFlag(TaskEditProperties.Date).ToViewState();
             viewModel.DateTimes.SubscribeWeakWithLogging(x =>
                      {
                          rangedDate.StartsAt = x.StartsAt;
