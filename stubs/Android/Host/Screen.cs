@@ -30,6 +30,7 @@ namespace AndroidHost
             {
                 s.Title = top.GetType().Name;
                 s.Add(top.Window.DecorView, 0);
+                s.AddOptionsMenu(top);
             }
             List<Dialog> dialogs;
             lock (Dialog.Showing) dialogs = Dialog.Showing.ToList();
@@ -98,6 +99,30 @@ namespace AndroidHost
                 if (item.IsVisible)
                     Targets.Add(new Target($"{new string(' ', depth * 2)}[{Targets.Count}] menu item {Quote(item.TitleFormatted?.ToString())}", null, () => tap(item)));
             }
+        }
+
+        /// <summary>The options menu of an activity with an action bar: the activity's items and its shown fragments'.</summary>
+        void AddOptionsMenu(Activity a)
+        {
+            if (a is not AndroidX.AppCompat.App.AppCompatActivity { SupportActionBar: not null } compat) return;
+            var menu = new HostMenu(a);
+            var fragments = new List<AndroidX.Fragment.App.Fragment>();
+            void Collect(AndroidX.Fragment.App.FragmentManager m)
+            {
+                foreach (var f in m.Fragments.Where(f => f.IsAdded && !f.IsHidden))
+                {
+                    if (f.HasOptionsMenu && f.MenuVisibility) fragments.Add(f);
+                    Collect(f.ChildFragmentManager);
+                }
+            }
+            Collect(compat.SupportFragmentManager);
+            if (!a.OnCreateOptionsMenu(menu)) return;
+            foreach (var f in fragments) f.OnCreateOptionsMenu(menu, a.MenuInflater);
+            a.OnPrepareOptionsMenu(menu);
+            foreach (var f in fragments) f.OnPrepareOptionsMenu(menu);
+            if (!menu.HasVisibleItems) return;
+            Targets.Add(new Target("-- options menu", null, null));
+            AddMenu(menu, 1, item => { if (!a.OnOptionsItemSelected(item)) fragments.Any(f => f.OnOptionsItemSelected(item)); });
         }
 
         void AddDialog(Dialog d)
