@@ -156,8 +156,7 @@ namespace AndroidHost
 
             var previous = stack.Count == 0 ? null : stack[^1];
             if (previous?.State == State.Resumed) { HostActivities.Pause(previous.Activity); previous.State = State.Paused; }
-            var activity = (Activity)Create(type);
-            activity.Intent = intent;
+            var activity = NewActivity(type, intent);
             var record = new Record { Activity = activity, Caller = requestCode >= 0 ? caller : null, RequestCode = requestCode,
                 NoHistory = manifest?.NoHistory == true || flags.HasFlag(ActivityFlags.NoHistory) };
             stack.Add(record);
@@ -170,6 +169,16 @@ namespace AndroidHost
                 if (previous.NoHistory) previous.Activity.Finish();
             }
             foreach (var r in replaced) Remove(r.Activity);
+        }
+
+        /// <summary>The activity, with its intent and the theme the manifest gives it (its own, else the application's).</summary>
+        Activity NewActivity(Type type, Intent intent)
+        {
+            var activity = (Activity)Create(type);
+            activity.Intent = intent;
+            var theme = HostResources.Reference(type.GetCustomAttribute<ActivityAttribute>()?.Theme ?? Application.GetType().GetCustomAttribute<ApplicationAttribute>()?.Theme);
+            if (theme != 0) activity.SetTheme(theme);
+            return activity;
         }
 
         // create, start, resume: each step only while the activity is not finishing
@@ -223,8 +232,7 @@ namespace AndroidHost
             if (r.State == State.Resumed) HostActivities.Pause(a);
             if (r.State != State.Stopped) HostActivities.Stop(a);
             HostActivities.Destroy(a);
-            r.Activity = (Activity)Create(a.GetType());
-            r.Activity.Intent = a.Intent;
+            r.Activity = NewActivity(a.GetType(), a.Intent);
             Sync();
             Run(r, saved);
         }
