@@ -1,13 +1,11 @@
 using Android.Database;
 using Android.Content;
 using System;
-using Garvivik.Client.Droid.Interop.Common;
 using System.Linq.Expressions;
 using Android.Content.PM;
 using System.Reactive.Linq;
 using Android.Provider;
 using Garvivik.Client.Logics.Domains.Calendar;
-using Garvivik.Client.Droid.Platform.Preferences.ValueHolders;
 using Garvivik.Shared;
 using Android.Graphics;
 using EventsStatus = Android.Provider.EventsStatus;
@@ -75,6 +73,21 @@ namespace Garvivik.Client.Droid.Interop
         ContentValues? _changes;
 
         CalendarProviderEventIdentifier _eventId;
+
+        /// <summary>
+        /// Takes the new row's _id from the URI the provider returned, in the stored column and in
+        /// Id alike.
+        /// </summary>
+        public void ApplyResult(Android.Net.Uri result)
+        {
+            var id = ContentUris.ParseId(result);
+            _values.Put(CalendarContract.Events.InterfaceConsts.Id, id);
+            Id = new CalendarProviderEventIdentifier(id);
+        }
+
+        public ContentValues GetChangedValues() => _changes!;
+
+        public void ClearChangedValues() => _changes = new ContentValues();
 
         /// <summary>
         /// Android データベースのフィールドの生データを取得する。

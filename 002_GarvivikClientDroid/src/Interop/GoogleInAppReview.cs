@@ -1,6 +1,5 @@
 using System;
 using Android.Content;
-using Xamarin.Google.Android.Play.Core.Review;
 using Task = System.Threading.Tasks.Task;
 using System.Threading.Tasks;
 using AndroidTask = Xamarin.Google.Android.Play.Core.Tasks.Task;

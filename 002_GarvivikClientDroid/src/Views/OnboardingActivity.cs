@@ -461,7 +461,7 @@ namespace Garvivik.Client.Droid.Views
                     context.GetString(Resource.String.confirm_smartpass_sticky_bar_title),
                     context.GetString(Resource.String.confirm_smartpass_sticky_bar_body),
                     context.GetString(Resource.String.common_ok),
-                    destroyWhenViewResult: true
+                    cancelable: true
                 );
             }
 
@@ -478,7 +478,7 @@ namespace Garvivik.Client.Droid.Views
                     context.GetString(Resource.String.error_unexpected_title),
                     context.GetString(Resource.String.communication_error_result_error),
                     context.GetString(Resource.String.common_ok),
-                    destroyWhenViewResult: true
+                    cancelable: true
                 );
             }
 

@@ -7,7 +7,6 @@ using Garvivik.Client.Droid.Views.Components;
 using Garvivik.Client.Droid.Views.Helpers;
 using Garvivik.Client.Droid.Views.Infrastructures;
 using Garvivik.Client.Logics;
-using Lottie.Drawables;
 
 namespace Garvivik.Client.Droid.Views;
 

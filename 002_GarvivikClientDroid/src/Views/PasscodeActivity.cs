@@ -64,7 +64,7 @@ namespace Garvivik.Client.Droid.Views
         protected override bool RequireApplicationStarted => true;
 
         public override GarvivikActivityBase.IStatusBarSettings StatusBarSettings
-            =>  Arguments?.Mode == PasscodeInput.InputMode.Edit
+            =>  Arguments?.Mode == PasscodeInput.InputMode.Verify
             ?    GarvivikActivityBase.KnownStatusBarSettings.Light
             :    GarvivikActivityBase.KnownStatusBarSettings.Default;
 
@@ -85,7 +85,7 @@ namespace Garvivik.Client.Droid.Views
         {
             var toolbar = FindViewById<ThemeToolbar>(Resource.Id.toolbar);
 
-            if (Arguments?.Mode == PasscodeInput.InputMode.Edit)
+            if (Arguments?.Mode == PasscodeInput.InputMode.Verify)
             {
                 if (toolbar.Parent is LinearLayout parent)
                 {
@@ -145,8 +145,8 @@ namespace Garvivik.Client.Droid.Views
                 title.Text = x.title;
                 title.SetTextColor(mainColor.ToAndroidColor());
 
-                message.Text = x.message;
-                message.SetTextColor((x.isErrorColor ? KnownColors.ErrorText : mainColor).ToAndroidColor());
+                message.Text = x.description;
+                message.SetTextColor((x.hasFatalError ? KnownColors.ErrorText : mainColor).ToAndroidColor());
             }).AddTo(SetupViewCleanable);
 
             viewModel.Completed.SubscribeWeakWithLogging(x =>
@@ -182,7 +182,7 @@ namespace Garvivik.Client.Droid.Views
 
         public override void OnBackPressed()
         {
-            if (Arguments?.Mode != PasscodeInput.InputMode.Edit)
+            if (Arguments?.Mode != PasscodeInput.InputMode.Verify)
             {
                 base.OnBackPressed();
             }
@@ -226,7 +226,7 @@ namespace Garvivik.Client.Droid.Views
         {
             // In Edit mode the Up action is refused so the screen cannot be dismissed without the
             // passcode.
-            if (Arguments?.Mode == PasscodeInput.InputMode.Edit)
+            if (Arguments?.Mode == PasscodeInput.InputMode.Verify)
             {
                 return false;
             }

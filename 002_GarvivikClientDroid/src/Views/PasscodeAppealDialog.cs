@@ -17,9 +17,9 @@ namespace Garvivik.Client.Droid.Views
     public class PasscodeAppealDialog : FeatureAppealDialog
     {
         /// <summary>
-        /// Returns the plan's BasicPasscode flag unchanged. Nothing else about the user is checked.
+        /// True when the current plan lacks the passcode lock. Nothing else about the user is checked.
         /// </summary>
-        public static bool NeedsAppealFor(IUserContext userContext) => userContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.BasicPasscode);
+        public static bool NeedsAppealFor(IUserContext userContext) => !userContext.PlanStatus.CurrentPlan.Value.IsEnabled(PlanFeature.PasscodeLock);
 
         /// <summary>
         /// The caller's context is used for strings, so they resolve against that context's

@@ -103,9 +103,9 @@ namespace Garvivik.Client.Droid.Views
       // If a theme-expiry notice is pending, the flag is removed before showing the dialog, so the
       // notice appears only once. The activity then finishes through the dialog result instead of
       // here.
-      if (GarvivikApplication.Current.PreferencesStorage.GetBoolean(PreferencesStorage.Key.CheckPlanResult) == true)
+      if (GarvivikApplication.Current.PreferencesStorage.GetBoolean(PreferencesStorage.Key.ThemeExpiredNotification) == true)
       {
-        GarvivikApplication.Current.PreferencesStorage.Remove(PreferencesStorage.Key.CheckPlanResult);
+        GarvivikApplication.Current.PreferencesStorage.Remove(PreferencesStorage.Key.ThemeExpiredNotification);
         // The background is hidden so a second tap cannot run Close again while the dialog is
         // open.
         FindViewById<View>(Resource.Id.background_bottom).Visibility = ViewStates.Gone;

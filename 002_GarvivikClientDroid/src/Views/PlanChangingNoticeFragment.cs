@@ -188,7 +188,7 @@ namespace Garvivik.Client.Droid.Views
         /// Key(0) fixes the serialized position of the previous plan id. Renumbering it would break
         /// args that are already stored.
         /// </summary>
-        [MessagePackObject(AllowPrivate = true)]
+        [MessagePackObject]
         public class Args : FragmentArgs<PlanChangingNoticeFragment>
         {
             /// <summary>

@@ -202,7 +202,7 @@ namespace Garvivik.Client.Droid.Views
             if (planStatus != null)
             {
                 // 他デバイスで決済を実施した場合
-                if (planStatus.Reason == PlanAssignmentReason.None)
+                if (planStatus.Reason == default(PlanAssignmentReason))
                 {
                     ErrorDialog
                         .Create(this, string.Empty, GetString(Resource.String.miscellaneous_payment_already_isExist))
@@ -225,7 +225,7 @@ namespace Garvivik.Client.Droid.Views
                         // ・課金プラットフォームが異なる場合
                         // ・有効な新プラン(=Gradeがプレミアム)があり、購入しようとしているプランが旧プランの場合
 
-                        if (currentCommodity.IsObsolete && GarvivikApplication.Current.Plans[commodity.PlanId].Grade == PlanGrade.Premiere)
+                        if (currentCommodity.IsObsolete && GarvivikApplication.Current.Plans[commodity.PlanId].Grade == PlanGrade.Premium)
                         {
                             PremiumPlanChangeDialog
                                 .Create("", String.Format(GetString(Resource.String.runner_modal_premium_plan_change_confirmation_description),

@@ -21,8 +21,7 @@ namespace Garvivik.Client.Droid.Views
                 Application.Context.GetString(2131755169),
                 Application.Context.GetString(2131755166),
                 Application.Context.GetString(2131755168),
-                Application.Context.GetString(2131755167),
-                isPremiumDialog: true);
+                Application.Context.GetString(2131755167));
         }
 
         /// <summary>

@@ -124,7 +124,7 @@ namespace Garvivik.Client.Droid.Views
 
         private GarvivikFragmentBase CreateNewFragment()
         {
-            var fragment = TimeKeyboardFragment.Args.Create(true).CreateFragment();
+            var fragment = TimeKeyboardFragment.Args.Create(true, false).CreateFragment();
             // The keypad reports each key as a numeric string that maps onto a TimeKeyboardInput
             // value; a non-numeric string would make int.Parse throw.
             fragment.TimeSelected.SubscribeWeakWithLogging(x => ViewModel.InputTime((TimeKeyboardInput) int.Parse(x)))

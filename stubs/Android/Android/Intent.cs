@@ -266,6 +266,8 @@ namespace Android.Content
         public int Delete(Android.Net.Uri url, string where, string[] selectionArgs) => provider.Delete(url, where, selectionArgs);
         public bool Release() => true;
         public void Close() { }
+        /// <summary>The query runs at once on the host, so there is nothing for the signal to cancel.</summary>
+        public Android.Database.ICursor Query(Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder, Android.OS.CancellationSignal cancellationSignal) => Query(uri, projection, selection, selectionArgs, sortOrder);
     }
 
     [Register("android/content/ContentProvider", DoNotGenerateAcw = true)]

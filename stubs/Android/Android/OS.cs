@@ -251,4 +251,9 @@ namespace Android.OS
         public Java.IO.FileDescriptor FileDescriptor { get; }
         public void Close() { }
     }
+
+    /// <summary>A cancellation request handed to a content query; the host's queries finish before one could arrive.</summary>
+    public sealed class CancellationSignal : Java.Lang.Object
+    {
+    }
 }
