@@ -74,5 +74,7 @@ namespace Mio
         public static bool operator ==(FilePath left, FilePath right) => left is null ? right is null : left.Equals(right);
 
         public static bool operator !=(FilePath left, FilePath right) => !(left == right);
+
+        public DateTimeOffset GetLastWriteTime() => File.GetLastWriteTime(FullName);
     }
 }

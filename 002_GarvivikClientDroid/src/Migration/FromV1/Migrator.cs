@@ -16,6 +16,7 @@ using System;
 using System.Collections.Generic;
 using System.IO.Compression;
 using System.Linq;
+using System.Net.Http;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
@@ -92,38 +93,21 @@ namespace Garvivik.Client.Droid.Migration.FromV1
             var api = new GarvivikApiClient().V1ToV4Migration;
 
             // データ移行事前処理を依頼する。
-            // この時点ではまだ破壊されていないファイルをアップロードする。
-            string emailAddress;
-            // Uploads the untouched v1 database and preferences. Skipping is accepted only when
-            // the allowed-user list does not include this version code, and a missing list counts
-            // as not included.
+            // The server answers with the guide page shown while the migration runs.
             try
             {
                 var prepare = await api.PrepareAsync(new AndroidV1ToV4MigrationPreparationRequest
-                (
-                    v1ClientVersionCode: BuildConstants.VersionCode,
-                    v1ClientVersionName: BuildConstants.VersionName,
-                    databaseFiles: Locations.OriginalDatabaseFiles.ReadAll(),
-                    sharedPreferences: SharedPreferencesBridge.GetAllValues(PreferencesStorage.PreferencesFileName),
-                    acceptSkip: !(AppConfig.AllowedUsers?.IncludesVersionCode(BuildConstants.VersionCode) ?? false),
-                    emailConfirmedUserEmailAddress: Locations.UserEmailAddressFile.TryReadText()?.TrimLine(),
-                    clientTime: GarvivikApplication.Current.Clock.Now().LocalTime
-                ));
+                {
+                    DeviceAttribute = PlatformGarvivikApplication.Current.GetDeviceAttribute(),
+                });
 
-                Logger.Info($"データ移行の処理前段階が完了しました: {prepare.SessionId.Value}, {prepare.UserId}, {prepare.UserClientId}, {prepare.GarvivikServerOrigin.Value}, {prepare.HasNoDatabaseFiles}, {prepare.AutoSkipRequired}, {prepare.MigrationRequired}");
+                Logger.Info($"データ移行の処理前段階が完了しました: {prepare.GuidePageUrl}");
+                OnStatusChanged(new MigrationStatus.Started(prepare.GuidePageUrl));
+                OnProgress(AndroidV1ToV4MigrationPhase.Started);
 
-                // The session id, user ids and server origin are stored before anything else can
-                // fail, so that ReportError and later requests can refer to this session.
-                MigrationSession.Set(prepare.SessionId);
-                _userId = prepare.UserId;
-                _userClientId = prepare.UserClientId;
-                GarvivikApplication.Current.SetServerOrigin(prepare.GarvivikServerOrigin);
-                emailAddress = prepare.EmailAddress;
-                _emailAddress = emailAddress; // UI に送る用
-
-                // The server may decide that there is nothing to migrate. In that case the v1
-                // files are removed and the run completes without logging in.
-                if (!prepare.MigrationRequired)
+                // Without a v1 database there is nothing to migrate. In that case the v1 files are
+                // removed and the run completes without logging in.
+                if (!Locations.OriginalDatabaseFiles.Exists)
                 {
                     Logger.Info("データ移行は不要です。");
 
@@ -145,7 +129,7 @@ namespace Garvivik.Client.Droid.Migration.FromV1
             }
             catch (Exception exception)
             {
-                ReportError(MigrationUserAction.Unspecified, exception, "データ移行事前処理の依頼に失敗しました。");
+                ReportError(MigrationUserAction.RetryAfterNetworkSetup, exception, "データ移行事前処理の依頼に失敗しました。");
                 return;
             }
 
@@ -159,118 +143,81 @@ namespace Garvivik.Client.Droid.Migration.FromV1
             // has been applied. If copying fails, any partial copies are removed and the user is
             // offered a retry.
             DestructiveFilePath copiedSharedPreferences;
+            var workingDatabasesDirectory = _workingDirectory.ChildDirectory("databases");
+            var workingSharedPreferencesDirectory = _workingDirectory.ChildDirectory("shared_prefs");
             try
             {
-                copiedDatabaseFiles = Locations.OriginalDatabaseFiles.CopyToDirectory(Locations.WorkingDatabasesDirectory);
-                copiedSharedPreferences = Locations.OriginalSharedPreferencesFile.CopyToDirectory(Locations.WorkingSharedPreferencesDirectory);
+                copiedDatabaseFiles = Locations.OriginalDatabaseFiles.CopyTo(workingDatabasesDirectory.EnsureCreated());
+                copiedSharedPreferences = Locations.OriginalSharedPreferencesFile.CopyToDirectory(workingSharedPreferencesDirectory.EnsureCreated());
             }
             catch (Exception exception)
             {
                 // 安全のため、移行は行わず処理を抜ける。
 
                 copiedDatabaseFiles?.Delete();
-                Locations.WorkingSharedPreferencesFile.Delete();
+                workingSharedPreferencesDirectory.ChildFile(Locations.OriginalSharedPreferencesFile.Name).AsDestructive().Delete();
 
-                ReportError(MigrationUserAction.Retry, exception, "データ移行のためのファイルのコピーに失敗しました。");
+                ReportError(MigrationUserAction.RetryAfterStorageSetup, exception, "データ移行のためのファイルのコピーに失敗しました。");
                 return;
             }
 
-            OnProgress(AndroidV1ToV4MigrationPhase.MigrationReady);
+            OnProgress(AndroidV1ToV4MigrationPhase.DatabaseFileCopied);
 
             // ここから先で失敗したら、同セッションを再開できなくなるため、
             // 再度、移行処理を行なってもらうために、事前処理要求からの処理を走り直す。
+            string sessionId;
             try
             {
+                // The copied database files go up as a zip beside the client and the v1
+                // preferences, in one multipart request.
+                var invokeContent = new AndroidV1ToV4MigrationInvokeContent
+                {
+                    Client = PlatformGarvivikApplication.Current.GetDeviceInfo().ToRequest(),
+                    SharedPreferences = SharedPreferencesBridge.GetAllValues(System.IO.Path.GetFileNameWithoutExtension(Locations.OriginalSharedPreferencesFile.Name)),
+                };
+                var request = new MultipartFormDataContent
+                {
+                    { new StringContent(Serializer.Serialize(invokeContent)), "content" },
+                    { new ByteArrayContent(copiedDatabaseFiles.Archive()), "databases", "databases.zip" },
+                };
+                OnProgress(AndroidV1ToV4MigrationPhase.ContentPackaged);
+
                 // Once invoke has been sent, this session cannot be resumed. Any failure from this
                 // point on requires starting again from the prepare request.
-                var inv = await api.InvokeAsync(new AndroidV1ToV4MigrationInvokeRequest());
-                Logger.Info($"データ移行 invoke が完了しました: {inv.SessionId.Value}");
+                var inv = await api.InvokeAsync(request);
+                Logger.Info($"データ移行 invoke が完了しました: {inv.SessionId}");
+                sessionId = inv.SessionId;
+                MigrationSession.SetId(sessionId);
+                OnProgress(AndroidV1ToV4MigrationPhase.Requested);
+                OnStatusChanged(new MigrationStatus.Running());
 
-                // This loop polls until the server reports Success. Each wait uses the
-                // server-suggested interval, and the server-suggested expiry time ends the loop
-                // with a TimeoutException.
+                // This loop polls until the server reports Completed, waiting the polling interval
+                // between polls; a session older than the polling expiry ends the loop with a
+                // TimeoutException.
                 while (true)
                 {
-                    Logger.Info($"データ移行ポーリングを行います: {inv.SessionId.Value}");
+                    Logger.Info($"データ移行ポーリングを行います: {sessionId}");
 
-                    var content = await api.PollingAsync(new AndroidV1ToV4MigrationPollingRequest
-                    (
-                        clientTime: GarvivikApplication.Current.Clock.Now().LocalTime,
-                        email: emailAddress,
-                        skip: false
-                    ));
-                    Logger.Info($"データ移行ポーリングが完了しました: {content.Status}, {content.SessionId.Value}, {content.SuggestedPollingInterval}, {content.SuggestedExpiryDateTime}");
-
-                    switch (content.Status)
+                    var content = await api.PollStatusAsync(new AndroidV1ToV4MigrationPollingRequest
                     {
-                        case AndroidV1ToV4MigrationPollingStatus.Proceeding:
-                        {
-                            // The progress phase is only ever moved forward, so a stale or
-                            // repeated phase in a poll response does not make the UI move
-                            // backwards.
-                            if (_passedPhase < content.CurrentPhase)
-                            {
-                                Logger.Info($"データ移行の進捗状況が変化しました: {_passedPhase}, {content.CurrentPhase}");
-                                OnProgress(content.CurrentPhase);
-                            }
-                            break;
-                        }
-                        case AndroidV1ToV4MigrationPollingStatus.Success:
-                        {
-                            break;
-                        }
-                        // Any status other than Proceeding or Success is treated as a failure, and
-                        // the run is abandoned.
-                        default:
-                        {
-                            throw new InternalException
-                            (
-                                LogMessageFormat.ShouldBeImplemented
-                                (
-                                    "データ移行ポーリングの挙動",
-                                    content.Status
-                                )
-                            );
-                        }
-                    }
+                        SessionId = sessionId,
+                    });
+                    Logger.Info($"データ移行ポーリングが完了しました: {content.Status}, {sessionId}");
 
-                    // The expiry is checked even on a Success response, so a result that arrives
-                    // after the deadline is still rejected.
-                    if (content.SuggestedExpiryDateTime <= GarvivikApplication.Current.Clock.Now())
-                    {
-                        throw new TimeoutException();
-                    }
-
-                    // A Success response can still carry server diagnostics showing it hit its
-                    // time or memory limit. Those cases are turned into exceptions, so the partial
-                    // result is never applied.
-                    if (content.Status == AndroidV1ToV4MigrationPollingStatus.Success && (content.Diagnostics is AndroidV1ToV4MigrationPollingDiagnosableResponse d))
-                    {
-                        if (d.TimeLimit == true)
-                        {
-                            // This converts the duration to hours for the log. For example,
-                            // 5,400,000 ms divided by 3,600,000 gives 1.5 hours.
-                            var hoursPassed = d.DurationMillis.Value / (double)TimeSpan.FromHours(1).TotalMilliseconds;
-                            Logger.Warn($"データ移行のサーバー側作業の制限時間に達しました。途中まで移行したキャッシュを削除し、再度、ファイルを再アップロードを行い終わりからやり直してください。: メモリ {d.MemoryUsage}, 経過 {hoursPassed:F1} [時間] / ({d.DurationMillis.Value:#,0}) [ミリ秒]");
-                            throw new TimeoutException();
-                        }
-                        else if (d.MemoryLimit == true)
-                        {
-                            Logger.Warn($"データ移行のサーバー側作業のメモリーのメモリ上限に達しました。再度、ファイルを再アップロードを行い終わりからやり直してください。: {d.MemoryUsage}, {d.DurationMillis}");
-                            throw new OutOfMemoryException();
-                        }
-                    }
-
-                    if (content.Status == AndroidV1ToV4MigrationPollingStatus.Success)
+                    if (content.Status == AndroidV1ToV4MigrationServerStatus.Completed)
                     {
                         break;
                     }
 
+                    if (MigrationSession.GetElapsedTime() > _pollingExpiry)
+                    {
+                        throw new TimeoutException();
+                    }
+
                     try
                     {
-                        Logger.Info($"次のポーリングまで少し待ちます: {m(content.SuggestedExpiryDateTime)}");
-                        await Task.Delay(content.SuggestedPollingInterval);
-                        string m(DateTime e) => $"{e:F} = {e.ToDateTimeOffsetJst():F} = {e.ToDateTimeOffsetSystemDefault():F} = {e.ToDateTimeOffsetUtc():F}";
+                        Logger.Info($"次のポーリングまで少し待ちます: {_pollingInterval}");
+                        await Task.Delay(_pollingInterval);
                     }
                     catch (TaskCanceledException)
                     {
@@ -280,7 +227,7 @@ namespace Garvivik.Client.Droid.Migration.FromV1
             }
             catch (Exception exception)
             {
-                ReportError(MigrationUserAction.Unspecified, exception, "データ移行ポーリングのいずれかの処理に失敗しました。（1）");
+                ReportError(MigrationUserAction.RetryAfterServerRecovery, exception, "データ移行ポーリングのいずれかの処理に失敗しました。（1）");
 
                 // 安全のため、移行は行わず処理を抜ける。
 
@@ -290,23 +237,28 @@ namespace Garvivik.Client.Droid.Migration.FromV1
                 return;
             }
 
-            OnProgress(AndroidV1ToV4MigrationPhase.DataMigration);
+            OnProgress(AndroidV1ToV4MigrationPhase.CompletedOnServer);
+            OnStatusChanged(new MigrationStatus.Finishing());
 
             try
             {
                 // 共通移行処理を実行する。
                 // 途中で失敗すると、ローカルに残っている失敗データを消しつつ、サーバー側のデータが残ってしまう。
                 AndroidV1ToV4MigrationGetResultResponse result;
-                // This connection is unauthenticated because the user is not logged in until the
+                // The request is unauthenticated because the user is not logged in until the
                 // result has been applied.
-                using (var connection = GarvivikApplication.Current.WebApiConnectionFactory.OpenNonAuthenticated(GarvivikApplication.Current.ServerOrigin))
-                    result = await connection.V1ToV4Migration.GetResultAsync(new AndroidV1ToV4MigrationGetResultRequest());
+                result = await api.GetResultAsync(new AndroidV1ToV4MigrationGetResultRequest { SessionId = sessionId });
 
                 Logger.Info("データ移行結果を取得しました。");
+                OnProgress(AndroidV1ToV4MigrationPhase.Received);
                 // If applying fails here, the server-side migrated data remains while the local
                 // state is cleared, so the user is directed to the support desk instead of a
                 // retry.
-                await ApplyMigrationResult(result.Content);
+                var resultContent = Serializer.Deserialize<AndroidV1ToV4MigrationGetResultContent>(Lz4Helper.DecompressToString(result.Content));
+                _userId = resultContent.Login.User.UserId;
+                _userClientId = resultContent.Login.UserClient.UserClientId;
+                await ApplyMigrationResult(resultContent);
+                OnProgress(AndroidV1ToV4MigrationPhase.Loggedin);
 
                 try
                 {
@@ -323,7 +275,7 @@ namespace Garvivik.Client.Droid.Migration.FromV1
             }
             catch (Exception exception)
             {
-                ReportError(MigrationUserAction.ContactSupportDesk, exception, "データ移行ポーリングのいずれかの処理に失敗しました。（2）");
+                ReportError(MigrationUserAction.Inquiry, exception, "データ移行ポーリングのいずれかの処理に失敗しました。（2）");
                 return;
             }
         }
@@ -355,7 +307,7 @@ namespace Garvivik.Client.Droid.Migration.FromV1
 
                     Logger.Info($"データ移行結果に基づいてログイン (のようなものを) しました: {userId}, {userClientId}");
 
-                    OutboundSynchronizer.ApplySyncResponse(sy, repository, userId, sync);
+                    OutboundSynchronizer.ApplySyncResponse(sy, repository, userId);
                     Logger.Info("データ移行結果に基づいて Outbound 同期を実行しました。");
 
                     var ucp = repository.GetUserClientPreferenceById(userClientId);
@@ -397,7 +349,7 @@ namespace Garvivik.Client.Droid.Migration.FromV1
                 authenticationProvider = new AdHocUserAuthenticationProvider(userId, userClientId, content.Login.UserClient.ClientAuthenticationToken);
 
                 await GarvivikApplication.Current.Initialization.InitializeUserAsync(authenticationProvider);
-                await GarvivikApplication.Current.Initialization.InitializeCalendar(authenticationProvider, skipOutboundSyncing: false);
+                await GarvivikApplication.Current.Initialization.InitializeCalendar(authenticationProvider, syncOnLaunched: true);
                 await GarvivikApplication.Current.Initialization.CalendarInitialized;
 
                 new Miscellaneous().VisitNewVersionAnnouncement();
@@ -440,7 +392,7 @@ namespace Garvivik.Client.Droid.Migration.FromV1
 
             using (var repository = DbRepositories.UserContext())
             {
-                var userClients = repository.GetUserClients(forLoginScreen: true);
+                var userClients = repository.GetUserClients(ignoreDeleted: true);
 
                 return userClients.Any(x => x.UserClientId == prefUserClientId);
             }
@@ -478,7 +430,7 @@ namespace Garvivik.Client.Droid.Migration.FromV1
 
             Safe(error, x => x.Files = Locations.UsedDirectories
                 .Where(y => y.Exists())
-                .SelectMany(y => y.EnumerateAllFiles())
+                .SelectMany(y => y.EnumerateAllFiles("*"))
                 .Select(y => y.AsDestructive())
                 .Select(y => new AndroidV1FileInfo
                 {
@@ -557,7 +509,7 @@ namespace Garvivik.Client.Droid.Migration.FromV1
                 Logger.Error(exception, "v1 関連のファイルの掃除に失敗しました。");
             }
 
-            OnProgress(AndroidV1ToV4MigrationPhase.MigrationSucceeded);
+            OnProgress(AndroidV1ToV4MigrationPhase.Completed);
 
             OnStatusChanged(new MigrationStatus.Completed(loggedIn));
         }
@@ -595,7 +547,7 @@ namespace Garvivik.Client.Droid.Migration.FromV1
                 return;
 
             // Only the listed channels that actually exist are deleted.
-            var manager = (Android.App.NotificationManager)Context.GetSystemService(Context.NotificationService)!;
+            var manager = (Android.App.NotificationManager)Context.GetSystemService(Android.Content.Context.NotificationService)!;
             var channels = ((IEnumerable<Android.App.NotificationChannel>)manager.NotificationChannels).ToDistinctedDictionary(x => x.Id);
 
             if (channels.ContainsKey("general"))
