@@ -562,3 +562,69 @@ namespace Java.Lang
         public IndexOutOfBoundsException(string message) : base(message) { }
     }
 }
+
+namespace Android.Text
+{
+    /// <summary>
+    /// Reads HTML into spanned text: the text between tags is kept with whitespace runs collapsed
+    /// and entities decoded; &lt;a href&gt; becomes a URLSpan, &lt;b&gt;/&lt;strong&gt; and
+    /// &lt;i&gt;/&lt;em&gt; StyleSpans, &lt;br&gt; a line break and the end of &lt;p&gt;/&lt;div&gt;
+    /// (ModeLegacy: two) line breaks. Other tags are dropped, their text kept.
+    /// </summary>
+    public static class Html
+    {
+        public static ISpanned FromHtml(string source, FromHtmlOptions flags)
+        {
+            var sb = new SpannableStringBuilder();
+            var open = new List<(string Tag, int Start, string Href)>();
+            // Spans are set once the text is complete, so later appends cannot stretch them.
+            var spans = new List<(Java.Lang.Object Span, int Start, int End)>();
+            source ??= "";
+            int i = 0;
+            while (i < source.Length)
+            {
+                int lt = source.IndexOf('<', i);
+                int gt = lt < 0 ? -1 : source.IndexOf('>', lt);
+                if (lt < 0 || gt < 0) lt = gt = source.Length;
+                if (lt > i)
+                {
+                    var text = System.Text.RegularExpressions.Regex.Replace(source.Substring(i, lt - i), @"\s+", " ");
+                    sb.Append(System.Net.WebUtility.HtmlDecode(text));
+                }
+                if (lt >= source.Length) break;
+                var body = source.Substring(lt + 1, gt - lt - 1).Trim();
+                i = gt + 1;
+                bool closing = body.StartsWith("/");
+                var name = System.Text.RegularExpressions.Regex.Match(body, @"^/?\s*([A-Za-z0-9]+)").Groups[1].Value.ToLowerInvariant();
+                if (name == "br") { sb.Append("\n"); continue; }
+                if (!closing && !body.EndsWith("/"))
+                {
+                    var href = System.Text.RegularExpressions.Regex.Match(body, "href\\s*=\\s*(?:\"([^\"]*)\"|'([^']*)'|([^\\s>]+))", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                    open.Add((name, sb.Length(), href.Success ? System.Net.WebUtility.HtmlDecode(href.Groups[1].Value + href.Groups[2].Value + href.Groups[3].Value) : null));
+                    continue;
+                }
+                if (!closing) continue;
+                int at = open.FindLastIndex(x => x.Tag == name);
+                if (at < 0) continue;
+                var (tag, start, link) = open[at];
+                open.RemoveAt(at);
+                Java.Lang.Object span = tag switch
+                {
+                    "a" when link != null => new Style.URLSpan(link),
+                    "b" or "strong" => new Style.StyleSpan(TypefaceStyle.Bold),
+                    "i" or "em" => new Style.StyleSpan(TypefaceStyle.Italic),
+                    _ => null,
+                };
+                if (span != null && sb.Length() > start) spans.Add((span, start, sb.Length()));
+                if (tag is "p" or "div") sb.Append(flags == FromHtmlOptions.ModeLegacy ? "\n\n" : "\n");
+            }
+            // Block ends leave trailing line breaks after the last paragraph; Android trims them.
+            int end = sb.Length();
+            while (end > 0 && sb.CharAt(end - 1) == '\n') end--;
+            sb.Delete(end, sb.Length());
+            foreach (var (span, start, stop) in spans)
+                if (start < end) sb.SetSpan(span, start, Math.Min(stop, end), SpanTypes.ExclusiveExclusive);
+            return sb;
+        }
+    }
+}

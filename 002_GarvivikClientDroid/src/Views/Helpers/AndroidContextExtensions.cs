@@ -2,6 +2,7 @@ using Android.Content;
 using Android.Content.Res;
 using Android.Graphics;
 using Android.Graphics.Drawables;
+using Android.Text;
 using AndroidX.Annotations;
 using AndroidX.Core.Content;
 using static AndroidX.Core.Content.Resources.ResourcesCompat;
@@ -52,6 +53,15 @@ namespace Garvivik.Client.Droid.Views.Helpers
         public static Drawable GetDrawableOrTransparent(this Context context, [DrawableRes] int id)
         {
             return context?.GetDrawable(id) ?? new ColorDrawable(Color.Transparent);
+        }
+
+        /// <summary>
+        /// HTML text from the server (shop item descriptions) as styled text with its links; a null
+        /// text reads as empty.
+        /// </summary>
+        public static ISpanned CreateHtmlText(this Context context, string html)
+        {
+            return Html.FromHtml(html ?? string.Empty, FromHtmlOptions.ModeLegacy);
         }
     }
 }
