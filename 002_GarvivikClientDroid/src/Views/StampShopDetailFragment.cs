@@ -262,7 +262,7 @@ namespace Garvivik.Client.Droid.Views {
                 _viewHolder.RelatedArea.Visibility = ViewHelper.ToViewState(item.RelatedItems.Length > 0);
                 _relatedItemAdapter.UpdateItems(item.RelatedItems.ToArray());
 
-                // Re-evaluated whenever either status stream changes. Order matters: distributed
+                // Re-evaluated whenever either status stream changes. Order matters: unavailable
                 // wins over everything, free items ignore purchase state, then purchased, and only
                 // an unpurchased paid item reaches the purchase button and the plan and notice
                 // areas.
