@@ -213,6 +213,16 @@ namespace Garvivik.Client.Droid.Views
             private readonly CalendarItemCreationDefaultsViewModel _viewModel;
             private readonly SerialDisposable _onContentChanged;
 
+            /// <summary>
+            /// Taps go to the activity's OnItemClick, as the standard navigation rows do.
+            /// </summary>
+            public CalendarItemCreationDefaultsViewHolder(CalendarItemCreationDefaultsActivity activity, Components.ILifecycleOwner owner) : base(owner, new TwoLineListItem(activity))
+            {
+                _viewModel = activity.ViewModel;
+                _onContentChanged = new SerialDisposable();
+                EventHandlerHelper.ClickAsViewAction(ItemView, activity, () => activity.OnItemClick(AdapterPosition), ExecutingViewState.KeepCurrent);
+            }
+
             protected override void Bind(CalendarItemCreationDefaultsViewNavigationItem item, ViewStates iconVisibility)
             {
                 // Only Title is set once; Description and Color are subscribed to below.
@@ -264,15 +274,27 @@ namespace Garvivik.Client.Droid.Views
             /// </summary>
             int IListViewItem.ViewType => typeof(CalendarItemCreationDefaultsViewNavigationItem).GetHashCode();
 
-            IReadOnlyReactiveProperty<bool> IListViewItem.IsVisible { get; }
+            IReadOnlyReactiveProperty<bool> IListViewItem.IsVisible { get; } = new ReactiveProperty<bool>(true);
 
-            IReadOnlyReactiveProperty<bool> IListViewItem.Enabled { get; }
+            IReadOnlyReactiveProperty<bool> IListViewItem.Enabled { get; } = new ReactiveProperty<bool>(true);
 
             public string Title { get; }
 
             public IReadOnlyReactiveProperty<string> Description { get; }
 
             public IReadOnlyReactiveProperty<Android.Graphics.Color> Color { get; }
+
+            /// <summary>
+            /// The view model hands its texts and colours as values, so each is wrapped, as
+            /// ListViewItem.Navigation wraps a plain description.
+            /// </summary>
+            public CalendarItemCreationDefaultsViewNavigationItem(string title, string description, Android.Graphics.Color color, Func<Task>? onClick)
+            {
+                Title = title;
+                Description = new ReactiveProperty<string>(description);
+                Color = new ReactiveProperty<Android.Graphics.Color>(color);
+                _onClick = onClick;
+            }
 
             public Task OnClick()
             {
@@ -305,7 +327,7 @@ namespace Garvivik.Client.Droid.Views
 
                 // Only the label ids are passed as the dialog's parameter, so it holds one entry
                 // fewer than the displayed items.
-                return Create<DefaultStampCalendarSelectionDialog, Result>(labels.Select(x => x.Id).ToArray(), context.GetString(Resource.String.miscellaneous_preference_item_calendar_item_creation_defaults_stamp_default_calendar), providedItems: items);
+                return Create<DefaultStampCalendarSelectionDialog, Result>(labels.Select(x => x.Id).ToArray(), context.GetString(Resource.String.miscellaneous_preference_item_calendar_item_creation_defaults_stamp_default_calendar), null, true, items);
             }
 
             public class Result : AnonymousResult
