@@ -106,7 +106,45 @@ namespace AndroidHost
             while (Take(finishing) is Activity a) { n++; Remove(a); }
             while (Take(recreating) is Activity a) { n++; Recreate(a); }
             foreach (var s in services.Where(s => s.Value.Stopped).ToList()) { n++; services.Remove(s.Key); s.Value.OnDestroy(); }
-            return n;
+            return n + FireAlarms() + RunWork();
+        }
+
+        /// <summary>Sends the operations of the alarms that are due; a repeating one is set again.</summary>
+        static int FireAlarms()
+        {
+            List<AlarmManager.Alarm> due;
+            lock (AlarmManager.Alarms)
+            {
+                due = AlarmManager.Alarms.Where(a => a.TriggerAtMillis <= (a.Type is AlarmType.Rtc or AlarmType.RtcWakeup
+                    ? DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() : SystemClock.ElapsedRealtime())).ToList();
+                foreach (var a in due)
+                    if (a.IntervalMillis > 0) a.TriggerAtMillis += a.IntervalMillis;
+                    else AlarmManager.Alarms.Remove(a);
+            }
+            foreach (var a in due) if (!a.Operation.Canceled) a.Operation.Send();
+            return due.Count;
+        }
+
+        /// <summary>Runs the enqueued work that is due on a pool thread, as WorkManager's executor does; periodic work comes again.</summary>
+        static int RunWork()
+        {
+            var manager = AndroidX.Work.WorkManager.Instance;
+            List<(string UniqueName, AndroidX.Work.WorkRequest Request, DateTime DueAt)> due;
+            lock (manager.Enqueued)
+            {
+                due = manager.Enqueued.Where(e => e.DueAt <= DateTime.UtcNow).ToList();
+                foreach (var e in due) manager.Enqueued.Remove(e);
+                foreach (var e in due.Where(e => e.Request is AndroidX.Work.PeriodicWorkRequest))
+                    manager.Enqueued.Add((e.UniqueName, e.Request, DateTime.UtcNow + ((AndroidX.Work.PeriodicWorkRequest)e.Request).RepeatInterval));
+            }
+            foreach (var e in due)
+                System.Threading.Tasks.Task.Run(() =>
+                {
+                    var parameters = new AndroidX.Work.WorkerParameters(e.Request.Id, e.Request.Tags) { InputData = e.Request.InputData };
+                    var worker = (AndroidX.Work.Worker)Activator.CreateInstance(e.Request.WorkerType, Application.Context, parameters);
+                    worker.DoWork();
+                });
+            return due.Count;
         }
 
         static Activity Take(Queue<Activity> q) { lock (q) return q.Count == 0 ? null : q.Dequeue(); }

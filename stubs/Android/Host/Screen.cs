@@ -35,6 +35,7 @@ namespace AndroidHost
             List<Dialog> dialogs;
             lock (Dialog.Showing) dialogs = Dialog.Showing.ToList();
             foreach (var d in dialogs) s.AddDialog(d);
+            s.AddNotifications();
             return s;
         }
 
@@ -123,6 +124,21 @@ namespace AndroidHost
             if (!menu.HasVisibleItems) return;
             Targets.Add(new Target("-- options menu", null, null));
             AddMenu(menu, 1, item => { if (!a.OnOptionsItemSelected(item)) fragments.Any(f => f.OnOptionsItemSelected(item)); });
+        }
+
+        /// <summary>The posted notifications; a tap sends the content intent (and clears an auto-cancel one).</summary>
+        void AddNotifications()
+        {
+            List<KeyValuePair<(string Tag, int Id), Notification>> posted;
+            lock (NotificationManager.Posted) posted = NotificationManager.Posted.ToList();
+            if (posted.Count == 0) return;
+            Targets.Add(new Target("-- notifications", null, null));
+            foreach (var (key, n) in posted)
+                Targets.Add(new Target($"  [{Targets.Count}] notification {Quote(n.Title)} {Quote(n.Text)}".TrimEnd(), null, n.ContentIntent == null ? null : () =>
+                {
+                    if (n.Flags.HasFlag(NotificationFlags.AutoCancel)) lock (NotificationManager.Posted) NotificationManager.Posted.Remove(key);
+                    n.ContentIntent.Send();
+                }));
         }
 
         void AddDialog(Dialog d)
