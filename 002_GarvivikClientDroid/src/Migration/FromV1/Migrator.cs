@@ -307,7 +307,7 @@ namespace Garvivik.Client.Droid.Migration.FromV1
 
                     Logger.Info($"データ移行結果に基づいてログイン (のようなものを) しました: {userId}, {userClientId}");
 
-                    OutboundSynchronizer.ApplySyncResponse(sy, repository, userId);
+                    OutboundSynchronizer.ApplySyncResponse(sy, repository, userId, sync);
                     Logger.Info("データ移行結果に基づいて Outbound 同期を実行しました。");
 
                     var ucp = repository.GetUserClientPreferenceById(userClientId);
