@@ -33,6 +33,8 @@ namespace Android.Graphics.Drawables
         }, frames[current].Duration);
 
         public void Stop() { IsRunning = false; generation++; }
+        public void AddFrame(Drawable frame, int duration) => frames.Add((frame, duration));
+        public int NumberOfFrames => frames.Count;
     }
 
     public class DrawableContainer : Drawable

@@ -70,7 +70,7 @@ namespace Android.OS
     {
         static readonly Looper main = new Looper();
         [ThreadStatic] static Looper current;
-        readonly List<(long When, long Seq, Handler Owner, Action Work, object Token)> queue = new();
+        readonly List<(long When, long Seq, Handler Owner, Action Work, object Token, bool Delayed)> queue = new();
         long seq;
         bool quit;
 
@@ -85,7 +85,7 @@ namespace Android.OS
         {
             lock (queue)
             {
-                queue.Add((SystemClock.UptimeMillis() + Math.Max(0, delayMillis), seq++, owner, work, token));
+                queue.Add((SystemClock.UptimeMillis() + Math.Max(0, delayMillis), seq++, owner, work, token, delayMillis > 0));
                 System.Threading.Monitor.PulseAll(queue);
             }
         }
@@ -95,20 +95,24 @@ namespace Android.OS
             lock (queue) queue.RemoveAll(x => x.Owner == owner && match(x.Work, x.Token));
         }
 
+        /// <summary>How many pieces of work posted without a delay have run (the host runner tells timers and animations from the app's own steps by it).</summary>
+        public long ImmediateWorkRun { get; private set; }
+
         /// <summary>Runs every piece of work that is due now; answers how many ran.</summary>
         public int RunPending()
         {
             Thread ??= System.Threading.Thread.CurrentThread;
             int n = 0;
-            while (TryTakeDue(out var work)) { work(); n++; }
+            while (TryTakeDue(out var work, out var delayed)) { if (!delayed) ImmediateWorkRun++; work(); n++; }
             return n;
         }
 
-        bool TryTakeDue(out Action work)
+        bool TryTakeDue(out Action work, out bool delayed)
         {
             lock (queue)
             {
                 work = null;
+                delayed = false;
                 if (queue.Count == 0) return false;
                 var now = SystemClock.UptimeMillis();
                 int best = -1;
@@ -117,6 +121,7 @@ namespace Android.OS
                         best = i;
                 if (best < 0) return false;
                 work = queue[best].Work;
+                delayed = queue[best].Delayed;
                 queue.RemoveAt(best);
                 return true;
             }

@@ -144,7 +144,7 @@ namespace Android.Runtime
             return null;
         }
 
-        /// <summary>A PNG drawable is loaded; an XML drawable gives its solid colour (a blank placeholder otherwise).</summary>
+        /// <summary>A PNG drawable is loaded; an animation list gives its frames; another XML drawable gives its solid colour (a blank placeholder otherwise).</summary>
         static Drawable LoadDrawable(Context context, int id)
         {
             var file = FileFor("drawable", id) ?? FileFor("mipmap", id);
@@ -153,7 +153,16 @@ namespace Android.Runtime
                 return Drawable.CreateFromPath(file) ?? new ColorDrawable(Color.Transparent);
             try
             {
-                var solid = XDocument.Load(file).Descendants("solid").FirstOrDefault();
+                var xml = XDocument.Load(file);
+                if (xml.Root?.Name.LocalName == "animation-list")
+                {
+                    var animation = new AnimationDrawable { OneShot = (string)xml.Root.Attribute(AndroidNs + "oneshot") == "true" };
+                    foreach (var item in xml.Root.Elements("item"))
+                        animation.AddFrame(LoadDrawable(context, Reference(A(item, "drawable"))) ?? new ColorDrawable(Color.Transparent),
+                            int.TryParse(A(item, "duration"), out var ms) ? ms : 0);
+                    return animation;
+                }
+                var solid = xml.Descendants("solid").FirstOrDefault();
                 var color = (string)solid?.Attribute(AndroidNs + "color");
                 return new ColorDrawable(color != null && ParseValue(color) is Color c ? c : Color.Transparent);
             }
@@ -235,7 +244,7 @@ namespace Android.Runtime
             _ => 0,
         };
 
-        /// <summary>The attributes the app's layouts use: id, size, margins, padding, orientation, text, visibility.</summary>
+        /// <summary>The attributes the app's layouts use: id, size, margins, padding, orientation, text, visibility, image source.</summary>
         static void Apply(Context context, View view, XElement e, ViewGroup parent)
         {
             var id = Reference(A(e, "id"));
@@ -263,6 +272,8 @@ namespace Android.Runtime
                 if (A(e, "text") is string text) tv.Text = Text(context, text);
                 if (A(e, "hint") is string hint) tv.Hint = Text(context, hint);
             }
+            if (view is Android.Widget.ImageView image && A(e, "src") is string src && Reference(src) is int srcId && srcId != 0)
+                image.SetImageResource(srcId);
         }
 
         static string Text(Context context, string v) => v.StartsWith("@string/", StringComparison.Ordinal) && Reference(v) is int id && id != 0 ? context.GetString(id) : v;

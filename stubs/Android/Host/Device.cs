@@ -87,10 +87,13 @@ namespace AndroidHost
                 new object[] { IntPtr.Zero, JniHandleOwnership.DoNotTransfer }, null);
         }
 
-        /// <summary>Runs what is due: looper work, the app's requests, finishes and recreations. Answers how much ran.</summary>
+        /// <summary>Runs what is due: looper work, the app's requests, finishes and recreations, alarms and work.
+        /// Answers how much of it was the app's own steps (delayed looper work, such as animation frames, is not counted).</summary>
         public int Pump()
         {
-            int n = Looper.MainLooper.RunPending();
+            var before = Looper.MainLooper.ImmediateWorkRun;
+            Looper.MainLooper.RunPending();
+            int n = (int)(Looper.MainLooper.ImmediateWorkRun - before);
             while (HostRequests.Queue.TryDequeue(out var r))
             {
                 n++;

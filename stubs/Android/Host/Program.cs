@@ -3,7 +3,7 @@
 //
 //   dotnet run --project stubs/Android/Host -- [--data DIR] [--idle MS]
 //
-// Commands (one a line; each runs once the app has been idle for --idle ms, 1000 by default):
+// Commands (one a line; each runs once the app has been idle for --idle ms, 1000 by default, or after 30 s):
 //   screen                              the top activity's views and the showing dialogs, numbered
 //   click <n | id-name | text>          tap that view, tab, menu item, dialog button or item
 //   type <n | id-name> <text>           put text into that edit field
@@ -25,6 +25,9 @@ namespace AndroidHost
 {
     public static class Program
     {
+        /// <summary>The longest a command waits for the app to become idle.</summary>
+        const int MaxWaitMs = 30000;
+
         public static int Main(string[] args)
         {
             string data = Environment.GetEnvironmentVariable("ANDROID_HOST_DATA") ?? ".host-data";
@@ -53,7 +56,7 @@ namespace AndroidHost
             }) { IsBackground = true }.Start();
 
             var clock = Stopwatch.StartNew();
-            long busyAt = 0, waitUntil = 0;
+            long busyAt = 0, waitUntil = 0, commandAt = 0;
             bool prompted = false;
             Screen last = null;
             try
@@ -63,7 +66,7 @@ namespace AndroidHost
                 {
                     if (device.Pump() > 0 | ReportMessages(o)) { busyAt = clock.ElapsedMilliseconds; continue; }
                     var now = clock.ElapsedMilliseconds;
-                    if (now - busyAt < idleMs || now < waitUntil) { Thread.Sleep(5); continue; }
+                    if ((now - busyAt < idleMs && now - commandAt < MaxWaitMs) || now < waitUntil) { Thread.Sleep(5); continue; }
                     if (!prompted && interactive) { o.Write("> "); o.Flush(); prompted = true; }
                     if (!commands.TryTake(out var line, 20)) { if (commands.IsCompleted) return 0; continue; }
                     prompted = false;
@@ -97,7 +100,7 @@ namespace AndroidHost
                         case "intent" when words.Length > 1: StartIntent(device, o, line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries).Skip(1).ToArray()); last = null; break;
                         default: o.WriteLine("commands: screen, click <n|id|text>, type <n|id> <text>, back, intent <action> [uri] [component] [key=value ...], wait <ms>, quit"); break;
                     }
-                    busyAt = clock.ElapsedMilliseconds;
+                    busyAt = commandAt = clock.ElapsedMilliseconds;
                 }
             }
             catch (Exception e) { Crash(o, e); return 1; }
