@@ -53,6 +53,8 @@ namespace Android.Content.PM
     {
         public static string HostVersionName { get; set; } = "1.0";
         public static int HostVersionCode { get; set; } = 1;
+        /// <summary>Where the app's package (on the host: its assembly) lies; set by the host runner.</summary>
+        public static string HostSourceDir { get; set; } = System.Reflection.Assembly.GetEntryAssembly()?.Location;
         readonly Dictionary<string, ComponentEnabledState> componentStates = new();
 
         public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags) => GetPackageInfo(packageName, (int)flags);
@@ -63,7 +65,7 @@ namespace Android.Content.PM
         }
 
         public ApplicationInfo GetApplicationInfo(string packageName, PackageInfoFlags flags) => GetApplicationInfo(packageName, (int)flags);
-        public ApplicationInfo GetApplicationInfo(string packageName, int flags) => new ApplicationInfo { PackageName = packageName, Name = packageName, DataDir = Context.HostDataDirectory };
+        public ApplicationInfo GetApplicationInfo(string packageName, int flags) => new ApplicationInfo { PackageName = packageName, Name = packageName, DataDir = Context.HostDataDirectory, SourceDir = HostSourceDir };
         public ActivityInfo GetActivityInfo(ComponentName component, PackageInfoFlags flags) => new ActivityInfo { Name = component.ClassName, PackageName = component.PackageName };
         public IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags) => new List<ResolveInfo>();
 

@@ -48,8 +48,15 @@ namespace AndroidHost
             Context.HostDataDirectory = dir;
             System.Environment.SetEnvironmentVariable("ANDROID_HOST_DATA", dir);
             var manifest = Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml");
-            if (File.Exists(manifest) && (string)XDocument.Load(manifest).Root?.Attribute("package") is string package)
-                Context.HostPackageName = package;
+            if (File.Exists(manifest))
+            {
+                var root = XDocument.Load(manifest).Root;
+                XNamespace android = "http://schemas.android.com/apk/res/android";
+                if ((string)root?.Attribute("package") is string package) Context.HostPackageName = package;
+                if ((string)root?.Attribute(android + "versionName") is string versionName) Android.Content.PM.PackageManager.HostVersionName = versionName;
+                if (int.TryParse((string)root?.Attribute(android + "versionCode"), out var versionCode)) Android.Content.PM.PackageManager.HostVersionCode = versionCode;
+            }
+            Android.Content.PM.PackageManager.HostSourceDir = app.Location;
             var resource = app.GetTypes().First(t => t.Name == "Resource" && t.GetNestedType("Layout") != null);
             HostResources.Load(resource, Path.Combine(AppContext.BaseDirectory, "Resources"));
             LauncherActivity = app.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
