@@ -181,19 +181,23 @@ namespace GarvivikApi
                 UpdatedAt = now,
             };
             store.Clients.Add(client);
-            var reminder = NewDailyReminderPreference(store, client);
-            store.PutObject(userId, 0, nameof(SyncResponse.DailyReminderPreferences), SyncApi.IdText(reminder.DailyReminderPreferenceId), Serializer.Serialize(reminder));
+            if (!store.Objects.Values.Any(x => x.Kind == nameof(SyncResponse.DailyReminderPreferences) && x.UserId == userId))
+            {
+                var reminder = NewDailyReminderPreference(store, client);
+                store.PutObject(userId, 0, nameof(SyncResponse.DailyReminderPreferences), SyncApi.IdText(reminder.DailyReminderPreferenceId), Serializer.Serialize(reminder));
+            }
             return client;
         }
 
         /// <summary>
-        /// Each client of a user has its own daily reminder setting; a new one starts undecided
+        /// The user's daily reminder setting, made with the user's first client: the client reads the
+        /// one whose UserClientId is 0 (the user's own, not one client's). It starts undecided
         /// (IsEnabled null, i.e. off) with the default margin.
         /// </summary>
         private static DailyReminderPreferenceResponse NewDailyReminderPreference(Store store, ClientRecord client) => new DailyReminderPreferenceResponse
         {
             DailyReminderPreferenceId = new DailyReminderPreferenceId(store.IssueIds(1)),
-            UserClientId = new UserClientId(client.UserClientId),
+            UserClientId = new UserClientId(0),
             IsEnabled = null,
             MarginMinutes = DefaultValues.DailyReminderPreference.MarginMinutes,
             ClientCreatedAt = Jst(client.CreatedAt),
