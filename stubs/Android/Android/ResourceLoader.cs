@@ -244,7 +244,7 @@ namespace Android.Runtime
             _ => 0,
         };
 
-        /// <summary>The attributes the app's layouts use: id, size, margins, padding, orientation, text, visibility, image source.</summary>
+        /// <summary>The attributes the app's layouts use: id, size, margins, padding, orientation, text, visibility, image source, a coordinator child's behavior.</summary>
         static void Apply(Context context, View view, XElement e, ViewGroup parent)
         {
             var id = Reference(A(e, "id"));
@@ -259,6 +259,12 @@ namespace Android.Runtime
             }
             if (A(e, "layout_weight") is string weight && lp is Android.Widget.LinearLayout.LayoutParams ll)
                 ll.Weight = float.Parse(weight, CultureInfo.InvariantCulture);
+            if (lp is AndroidX.CoordinatorLayout.Widget.CoordinatorLayout.LayoutParams cl
+                && e.Attributes().FirstOrDefault(a => a.Name.LocalName == "layout_behavior" && a.Name.Namespace != AndroidNs) is XAttribute behavior)
+                cl.Behavior = (AndroidX.CoordinatorLayout.Widget.CoordinatorLayout.Behavior)Activator.CreateInstance(
+                    AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(behavior.Value)).FirstOrDefault(t => t != null)
+                        ?? throw new InflateException($"Could not inflate Behavior subclass {behavior.Value}"),
+                    context, new XmlAttributeSet(e));
             view.LayoutParameters = lp;
             if (A(e, "padding") is string pad) { var p = Pixels(context, pad); view.SetPadding(p, p, p, p); }
             if (A(e, "orientation") is string o && view is Android.Widget.LinearLayout lin)

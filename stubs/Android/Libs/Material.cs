@@ -168,7 +168,12 @@ namespace Google.Android.Material.BottomSheet
         int state = StateCollapsed;
 
         public BottomSheetBehavior() { }
-        public BottomSheetBehavior(Context context, global::Android.Util.IAttributeSet attrs) { }
+        /// <summary>From a layout: app:behavior_hideable and app:behavior_skipCollapsed.</summary>
+        public BottomSheetBehavior(Context context, global::Android.Util.IAttributeSet attrs)
+        {
+            Hideable = attrs?.GetAttributeValue(null, "behavior_hideable") == "true";
+            SkipCollapsed = attrs?.GetAttributeValue(null, "behavior_skipCollapsed") == "true";
+        }
 
         public static BottomSheetBehavior From(global::Android.Views.View view)
         {
