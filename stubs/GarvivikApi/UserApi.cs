@@ -316,7 +316,15 @@ namespace GarvivikApi
                 Reference(SpecialObjectReferenceType.InboxDiarybook, diarybook.DiarybookId),
                 Reference(SpecialObjectReferenceType.DefaultCalendarSet, calendarSet.CalendarSetId),
             };
-            var preference = Stamp(new UserPreferenceResponse { HeadDayOfWeek = DayOfWeeks.Sunday, HolidayDayOfWeeks = DayOfWeeks.Sunday | DayOfWeeks.Saturday });
+            // Every enum the client switches on gets a defined value (none of them has a 0 member).
+            var preference = Stamp(new UserPreferenceResponse
+            {
+                HeadDayOfWeek = DayOfWeeks.Sunday, HolidayDayOfWeeks = DayOfWeeks.Sunday | DayOfWeeks.Saturday,
+                InitialCalendarType = InitialCalendarType.Month, MonthlyCalendarType = MonthlyCalendarType.Vertical,
+                DefaultCalendarType = CalendarType.Garvivik, DefaultScheduleType = DefaultScheduleType.Normal,
+                AlldayEventAppearance = CalendarEventAppearance.BackgroundColored, NormalEventAppearance = CalendarEventAppearance.TextColored,
+                StampScheduleShowType = StampScheduleShowType.StampAndSchedule,
+            });
             var appPreference = Stamp(new UserAppPreferenceResponse());
 
             var response = new CreateUserResponse
