@@ -144,7 +144,7 @@ namespace Android.Runtime
             return null;
         }
 
-        /// <summary>A PNG drawable is loaded; an animation list gives its frames; another XML drawable gives its solid colour (a blank placeholder otherwise).</summary>
+        /// <summary>A PNG drawable is loaded; an animation list gives its frames, a layer list its layers (with their ids); another XML drawable gives its solid colour (a blank placeholder otherwise).</summary>
         static Drawable LoadDrawable(Context context, int id)
         {
             var file = FileFor("drawable", id) ?? FileFor("mipmap", id);
@@ -161,6 +161,14 @@ namespace Android.Runtime
                         animation.AddFrame(LoadDrawable(context, Reference(A(item, "drawable"))) ?? new ColorDrawable(Color.Transparent),
                             int.TryParse(A(item, "duration"), out var ms) ? ms : 0);
                     return animation;
+                }
+                if (xml.Root?.Name.LocalName == "layer-list")
+                {
+                    var items = xml.Root.Elements("item").ToList();
+                    var layers = new LayerDrawable(items.Select(i => LoadDrawable(context, Reference(A(i, "drawable"))) ?? new ColorDrawable(Color.Transparent)).ToArray());
+                    for (int i = 0; i < items.Count; i++)
+                        if (Reference(A(items[i], "id")) is int layerId && layerId != 0) layers.SetId(i, layerId);
+                    return layers;
                 }
                 var solid = xml.Descendants("solid").FirstOrDefault();
                 var color = (string)solid?.Attribute(AndroidNs + "color");
