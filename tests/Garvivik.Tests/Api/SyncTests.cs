@@ -22,6 +22,7 @@ namespace Garvivik.Tests.Api
     /// The client's own sign-up, login and sync procedures against the API server stand-in
     /// (stubs/GarvivikApi) on a free loopback port, each device with its own database.
     /// </summary>
+    [Collection(Garvivik.Tests.App.CurrentApplication.Name)]
     public class SyncTests : IAsyncLifetime
     {
         private readonly string _root = Path.Combine(Path.GetTempPath(), $"garvivik-sync-{Guid.NewGuid():N}");

@@ -56,7 +56,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     // Each calendar gets at most one inbox label: Dictionary.Add throws on a
                     // second label with the inbox flag for the same calendar id, which aborts the
                     // whole reload.
-                    if (label.Attributes.HasFlag(CalendarAttributes.Inbox))
+                    if (label.Attributes.HasFlag(CalendarLabelDefinitionAttributes.Inbox))
                     {
                         _inboxCalendarLabelByCalendarId.Add(label.CalendarId, label);
                     }

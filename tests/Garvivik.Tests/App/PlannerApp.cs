@@ -1,0 +1,143 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Reactive.Concurrency;
+using System.Threading;
+using System.Threading.Tasks;
+using Garvivik.Client;
+using Garvivik.Client.Infrastructures;
+using Garvivik.Client.Infrastructures.Tracking;
+using Garvivik.Client.Logics;
+using Garvivik.Client.Logics.Domains.Calendar;
+using Garvivik.Client.Logics.Procedures.Introduction;
+using Garvivik.Client.Logics.Procedures.User;
+using Garvivik.Client.Notifications;
+using Garvivik.Client.Repositories;
+using Garvivik.Client.Repositories.Defaults;
+using Garvivik.Client.Themes;
+using Garvivik.Shared;
+using Garvivik.Shared.Responses;
+using Garvivik.Shared.Responses.Synchronization;
+using Garvivik.Tests.Api;
+using Microsoft.AspNetCore.Builder;
+using Xunit;
+
+namespace Garvivik.Tests.App
+{
+    /// <summary>Every test class that sets GarvivikApplication.Current (one process-wide value) runs in this collection, one at a time.</summary>
+    [CollectionDefinition(Name)]
+    public class CurrentApplication
+    {
+        public const string Name = "GarvivikApplication.Current";
+    }
+
+    /// <summary>
+    /// The client's own GarvivikApplication over a fresh device directory, against the API server stand-in:
+    /// StartAsync signs a new user up through the app's UserCreation, which also runs the app's user and
+    /// calendar initialization, so procedures see a started Calendar and UserContext as on the phone.
+    /// Only the platform's parts are given here (storage in memory, a no-op tracker and notifier).
+    /// </summary>
+    public sealed class PlannerApp : GarvivikApplication, IGarvivikApplication, IAsyncLifetime
+    {
+        private readonly string _root = Path.Combine(Path.GetTempPath(), $"garvivik-app-{Guid.NewGuid():N}");
+        private readonly GarvivikDirectories _directories;
+        private readonly StaticRepositories _repositories;
+        private readonly Initializers _initializers = new Initializers();
+        private WebApplication _server;
+        private string _endpoint;
+
+        public PlannerApp() : base(null)
+        {
+            Mio.DirectoryPath Dir(string name) => new Mio.DirectoryPath(Path.Combine(_root, name));
+            _directories = new GarvivikDirectories(Dir("outbox"), Dir("db"), Dir("prefs"), Dir("logs"), Dir("cache"), Dir("pcache"), Dir("temp"));
+            _directories.EnsureCreated();
+            _repositories = new StaticRepositories(new MasterCacheOperator(new MasterCache()),
+                new DefaultDbRepositoryFactory(new DefaultDbRepositorySettings(_directories), null));
+            // As the platform does at start: the built-in (system) theme is loaded before any other.
+            PackageManager.Load(new BuiltinTheme(DefaultValues.UserClientPreference.ThemeId));
+            PackageManager.NotifyBuiltinThemeLoaded();
+        }
+
+        public async Task InitializeAsync()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            _server = GarvivikApi.ApiServer.Build(new[] { "--urls", $"http://127.0.0.1:{port}" });
+            await _server.StartAsync();
+            _endpoint = $"http://127.0.0.1:{port}/";
+
+            ClientObjectId.Initialize();
+            GarvivikHttpClient.Initialize(() => new HttpClient());
+            Current = this;
+            var created = await new Account().CreateNewUserAsync();
+            Assert.True(created.IsSucceeded, created.Exception?.ToString() ?? created.Message);
+        }
+
+        public async Task DisposeAsync()
+        {
+            await _server.DisposeAsync();
+            Dispose();
+            try { Directory.Delete(_root, recursive: true); } catch (IOException) { }
+        }
+
+        private class Account : UserCreation
+        {
+            protected override void OnUserCreated(UserResponse userResponse, UserClientResponse userClientResponse) { }
+        }
+
+        /// <summary>The master data kept in memory, as the platform keeps it in a file.</summary>
+        private class MasterCache : IMasterCache
+        {
+            private MasterDataResponse _master;
+            public Task<MasterDataResponse> LoadCacheOrNullAsync() => Task.FromResult(_master);
+            public Task SaveCacheAsync(MasterDataResponse master) { _master = master; return Task.CompletedTask; }
+            public ByteSize GetSize() => default;
+            public void DeleteCache() => _master = null;
+        }
+
+        /// <summary>A theme shipped with the app; its metadata is a name only.</summary>
+        public class BuiltinTheme : GarvivikThemeV1Base
+        {
+            public BuiltinTheme(ThemeId id, int assetVersion = 1) : base(id, assetVersion, MetadataLoader.Lazy(() => new SerializedData { Name = $"Theme {id}" })) { }
+            public override bool IsBuiltin => true;
+            public override JstClientDateTime DownloadedAt => default;
+        }
+
+        string IGarvivikApplication.ApiEndpoint => _endpoint;
+        public override AppVersion Version { get; } = new AppVersion(DeviceTypes.Android, "4.0.0");
+        public override StaticRepositories Repositories => _repositories;
+        public override IAnalyticsTracker AnalyticsTracker { get; } = TestApplication.Memory.Create<IAnalyticsTracker>();
+        public override IMetricsCollector MetricsCollector { get; } = TestApplication.Memory.Create<IMetricsCollector>();
+        public override ISystemNotifier SystemNotifier { get; } = TestApplication.Memory.Create<ISystemNotifier>();
+        public override IPreferencesStorage PreferencesStorage { get; } = TestApplication.Memory.Create<IPreferencesStorage>();
+        public override IVolatileStorage VolatileStorage { get; } = TestApplication.Memory.Create<IVolatileStorage>();
+        public override GarvivikDirectories Directories => _directories;
+        public override ICommerceService CommerceService { get; } = TestApplication.Memory.Create<ICommerceService>();
+        protected override Initializers InitializersInstance => _initializers;
+        protected override StartupPerformanceTracer StartupPerformanceTracer => throw new NotSupportedException();
+
+        public override DeviceInfo GetDeviceInfo() => new DeviceInfo(DeviceTypes.Android, default, "Pixel", "test", "Android", "14");
+        public override UserClientId GetValidUserClientId() => PreferencesStorage.GetUserClientId().Value;
+        public override UserCreation CreateUserCreation() => new Account();
+        public override UserClientEdit CreateUserClientEdit() => throw new NotSupportedException();
+        public override IOnboarding CreateOnboarding() => throw new NotSupportedException();
+        protected override IScheduler CreateMainThreadScheduler() => ImmediateScheduler.Instance;
+        protected override void OnCalendarItemSourceManagerInitialized(CalendarItemSourceManager calendarItemSourceManager) { }
+        protected override void ShutdownCore() { }
+        protected override void CleanForLogoutCore() { }
+        protected override IEnumerable<(string physicalPath, string logicalPath)> CreateApplicationDataArchiveForReportCore() => Array.Empty<(string, string)>();
+        public override Task RunBackgroundTaskAsync(string name, Func<CancellationToken, Task> action, TimeSpan estimatedTimeToCancel = default) => action(CancellationToken.None);
+        protected override Task PrepareApplicationAsync() => Task.CompletedTask;
+        protected override Task<StartupState> GetStartupStateCoreAsync() => Task.FromResult(StartupState.Ok);
+        protected override Task FirstRunAsync() => Task.CompletedTask;
+        protected override Task NormalRunAsync() => Task.CompletedTask;
+        protected override Task MigrationFromV3RunAsync() => Task.CompletedTask;
+        protected override Task OnInitializationErrorAsync() => Task.CompletedTask;
+        protected override Task InitializePlatformCalendar() => Task.CompletedTask;
+    }
+}
