@@ -45,7 +45,7 @@ namespace Garvivik.Tests.App
         private readonly string _root = Path.Combine(Path.GetTempPath(), $"garvivik-app-{Guid.NewGuid():N}");
         private readonly GarvivikDirectories _directories;
         private readonly StaticRepositories _repositories;
-        private readonly Initializers _initializers = new Initializers();
+        private readonly Initializers _initializers = new HeldBackInitializers();
         private WebApplication _server;
         private string _endpoint;
 
@@ -57,7 +57,7 @@ namespace Garvivik.Tests.App
             _repositories = new StaticRepositories(new MasterCacheOperator(new MasterCache()),
                 new DefaultDbRepositoryFactory(new DefaultDbRepositorySettings(_directories), null));
             // As the platform does at start: the built-in (system) theme is loaded before any other.
-            PackageManager.Load(new BuiltinTheme(DefaultValues.UserClientPreference.ThemeId));
+            PackageManager.Load(new Theme(DefaultValues.UserClientPreference.ThemeId, isBuiltin: true));
             PackageManager.NotifyBuiltinThemeLoaded();
         }
 
@@ -90,6 +90,21 @@ namespace Garvivik.Tests.App
             protected override void OnUserCreated(UserResponse userResponse, UserClientResponse userClientResponse) { }
         }
 
+        /// <summary>
+        /// The start-up's background refresh of stamp and theme statuses is held back, as the platform does (by 5 s
+        /// there), here past the tests, so that it does not race the statuses a test sets.
+        /// </summary>
+        private class HeldBackInitializers : Initializers
+        {
+            private readonly UserInitializer _userInitializer = new HeldBackUserInitializer();
+            public override UserInitializer UserInitializer => _userInitializer;
+
+            private class HeldBackUserInitializer : UserInitializer
+            {
+                protected override TimeSpan InitializationDelay => TimeSpan.FromHours(1);
+            }
+        }
+
         /// <summary>The master data kept in memory, as the platform keeps it in a file.</summary>
         private class MasterCache : IMasterCache
         {
@@ -100,11 +115,11 @@ namespace Garvivik.Tests.App
             public void DeleteCache() => _master = null;
         }
 
-        /// <summary>A theme shipped with the app; its metadata is a name only.</summary>
-        public class BuiltinTheme : GarvivikThemeV1Base
+        /// <summary>A theme package, shipped with the app (built-in) or downloaded; its metadata is a name only.</summary>
+        public class Theme : GarvivikThemeV1Base
         {
-            public BuiltinTheme(ThemeId id, int assetVersion = 1) : base(id, assetVersion, MetadataLoader.Lazy(() => new SerializedData { Name = $"Theme {id}" })) { }
-            public override bool IsBuiltin => true;
+            public Theme(ThemeId id, bool isBuiltin) : base(id, 1, MetadataLoader.Lazy(() => new SerializedData { Name = $"Theme {id}" })) => IsBuiltin = isBuiltin;
+            public override bool IsBuiltin { get; }
             public override JstClientDateTime DownloadedAt => default;
         }
 
