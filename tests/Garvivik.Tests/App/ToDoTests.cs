@@ -1,7 +1,11 @@
+using System;
 using System.Linq;
 using System.Reactive;
 using Garvivik.Client;
 using Garvivik.Client.Logics.Domains.ToDo;
+using Garvivik.Client.Logics.Procedures.ToDo;
+using Garvivik.Shared;
+using Garvivik.Shared.Logics;
 using Xunit;
 
 namespace Garvivik.Tests.App
@@ -25,6 +29,16 @@ namespace Garvivik.Tests.App
             var listed = Assert.Single(reloaded.Items[Unit.Default]);
             Assert.Equal("Buy milk", listed.Title);
             Assert.True(listed.IsFinished);
+        }
+
+        [Fact]
+        public void Finished_task_stays_listed_until_the_midnight_after_it_was_finished()
+        {
+            static JstClientDateTime At(int day, int hour, int minute) => new JstClientDateTime(new DateTimeOffset(2026, 12, day, hour, minute, 0, DateTimeUtil.JstOffset));
+            var finishedAt = At(5, 10, 0);
+            Assert.True(TaskHelper.IsVisibleFinishedTask(At(5, 23, 59), finishedAt));
+            Assert.True(TaskHelper.IsVisibleFinishedTask(At(6, 0, 0), finishedAt));
+            Assert.False(TaskHelper.IsVisibleFinishedTask(At(6, 0, 1), finishedAt));
         }
     }
 }

@@ -1,0 +1,60 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Garvivik.Client;
+using Garvivik.Client.Logics;
+using Garvivik.Client.Logics.Domains.Calendar;
+using Garvivik.Shared;
+using Garvivik.Shared.Logics;
+using Xunit;
+
+namespace Garvivik.Tests.App
+{
+    /// <summary>A weekly schedule made and edited through the schedule editor, as the schedule screen does.</summary>
+    [Collection(CurrentApplication.Name)]
+    public class RoutineTests : IClassFixture<PlannerApp>
+    {
+        private static readonly ScheduleDisplayTexts Texts = new ScheduleDisplayTexts("Title", "Starts", "Ends", "Label", "Reminder", "Location", "Comment");
+
+        private class Creation : ScheduleEditor.ICreationParameters
+        {
+            public ScheduleDisplayTexts DisplayTexts => Texts;
+            public IReadOnlyDictionary<ExternalCalendarType, IExternalScheduleCreator> ExternalScheduleEditors { get; } = new Dictionary<ExternalCalendarType, IExternalScheduleCreator>();
+        }
+
+        /// <summary>The calendar's routine items in December 2026, by day.</summary>
+        private static RoutineItemBase[] December()
+        {
+            var calendar = GarvivikApplication.Current.Calendar;
+            var labels = calendar.CalendarSetItems.CalendarLabels.Values.Select(x => x.Id).ToArray();
+            return Routine.GetItems(new UserDate(2026, 12, 1), new UserDate(2026, 12, 31), labels, calendar.Objects).RoutineItems
+                .OrderBy(x => x.CalendarTerm[0]).ToArray();
+        }
+
+        private static (int Day, string Title)[] Titles(RoutineItemBase[] items) => items.Select(x => ((int)x.CalendarTerm[0].Day, x.Title)).ToArray();
+
+        [Fact]
+        public async Task Weekly_schedule_repeats_each_week_and_a_this_and_later_edit_changes_only_the_later_ones()
+        {
+            // Tuesdays from 1 December 2026.
+            var editor = ScheduleEditor.Create(false, new EditorScheduleTerm(new UserDateTime(2026, 12, 1, 10, 0), new UserDateTime(2026, 12, 1, 11, 0)), new Creation());
+            editor.Title.Value = "Yoga";
+            var weekly = new WeeklyRepeatSettings(0, DayOfWeeks.Tuesday); // no week skipped
+            Assert.True(editor.ChangeRoutine(new RoutineParameters { IsEnabled = true, Interval = weekly.RepeatInterval, RepeatType = RepeatType.Weekly, RepeatParameter1 = weekly.RepeatParameter1, RepeatParameter2 = weekly.RepeatParameter2 }).IsSucceeded);
+            var created = await Assert.IsType<SimpleScheduleSave>(editor.RequestSave().Data).Execute();
+            Assert.True(created.IsSucceeded, created.Message);
+            var december = December();
+            Assert.Equal(new[] { (1, "Yoga"), (8, "Yoga"), (15, "Yoga"), (22, "Yoga"), (29, "Yoga") }, Titles(december));
+
+            // The third occurrence is renamed for it and every later one.
+            var third = december[2];
+            var edit = ScheduleEditor.Edit(third.RoutineId, third.Key.RepeatOrder, new ScheduleEditingParameters(Texts, attachmentFileFactory: null));
+            edit.Title.Value = "Pilates";
+            var scopes = Assert.IsType<SelectableScheduleSave>(edit.RequestSave().Data);
+            var saved = await scopes.Single(x => x.Scope == RoutineApplicableScope.After).Execute();
+            Assert.True(saved.IsSucceeded, saved.Message);
+            Assert.Equal(new[] { (1, "Yoga"), (8, "Yoga"), (15, "Pilates"), (22, "Pilates"), (29, "Pilates") }, Titles(December()));
+        }
+    }
+}
