@@ -36,7 +36,7 @@ namespace Garvivik.Tests.App
 
     /// <summary>
     /// The client's own GarvivikApplication over a fresh device directory, against the API server stand-in:
-    /// StartAsync signs a new user up through the app's UserCreation, which also runs the app's user and
+    /// InitializeAsync signs a new user up through the app's UserCreation, which also runs the app's user and
     /// calendar initialization, so procedures see a started Calendar and UserContext as on the phone.
     /// Only the platform's parts are given here (storage in memory, a no-op tracker and notifier).
     /// </summary>

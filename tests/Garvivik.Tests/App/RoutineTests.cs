@@ -34,8 +34,18 @@ namespace Garvivik.Tests.App
 
         private static (int Day, string Title)[] Titles(RoutineItemBase[] items) => items.Select(x => ((int)x.CalendarTerm[0].Day, x.Title)).ToArray();
 
+        /// <summary>Renames one occurrence through the editor, saving with the given scope.</summary>
+        private static async Task Rename(RoutineItemBase occurrence, string title, RoutineApplicableScope scope)
+        {
+            var edit = ScheduleEditor.Edit(occurrence.RoutineId, occurrence.Key.RepeatOrder, new ScheduleEditingParameters(Texts, attachmentFileFactory: null));
+            edit.Title.Value = title;
+            var scopes = Assert.IsType<SelectableScheduleSave>(edit.RequestSave().Data);
+            var saved = await scopes.Single(x => x.Scope == scope).Execute();
+            Assert.True(saved.IsSucceeded, saved.Message);
+        }
+
         [Fact]
-        public async Task Weekly_schedule_repeats_each_week_and_a_this_and_later_edit_changes_only_the_later_ones()
+        public async Task Weekly_schedule_repeats_each_week_and_an_edit_applies_to_this_and_later_or_to_this_one_only()
         {
             // Tuesdays from 1 December 2026.
             var editor = ScheduleEditor.Create(false, new EditorScheduleTerm(new UserDateTime(2026, 12, 1, 10, 0), new UserDateTime(2026, 12, 1, 11, 0)), new Creation());
@@ -47,14 +57,12 @@ namespace Garvivik.Tests.App
             var december = December();
             Assert.Equal(new[] { (1, "Yoga"), (8, "Yoga"), (15, "Yoga"), (22, "Yoga"), (29, "Yoga") }, Titles(december));
 
-            // The third occurrence is renamed for it and every later one.
-            var third = december[2];
-            var edit = ScheduleEditor.Edit(third.RoutineId, third.Key.RepeatOrder, new ScheduleEditingParameters(Texts, attachmentFileFactory: null));
-            edit.Title.Value = "Pilates";
-            var scopes = Assert.IsType<SelectableScheduleSave>(edit.RequestSave().Data);
-            var saved = await scopes.Single(x => x.Scope == RoutineApplicableScope.After).Execute();
-            Assert.True(saved.IsSucceeded, saved.Message);
-            Assert.Equal(new[] { (1, "Yoga"), (8, "Yoga"), (15, "Pilates"), (22, "Pilates"), (29, "Pilates") }, Titles(December()));
+            await Rename(december[2], "Pilates", RoutineApplicableScope.After);
+            december = December();
+            Assert.Equal(new[] { (1, "Yoga"), (8, "Yoga"), (15, "Pilates"), (22, "Pilates"), (29, "Pilates") }, Titles(december));
+
+            await Rename(december[3], "Swim", RoutineApplicableScope.Only);
+            Assert.Equal(new[] { (1, "Yoga"), (8, "Yoga"), (15, "Pilates"), (22, "Swim"), (29, "Pilates") }, Titles(December()));
         }
     }
 }
