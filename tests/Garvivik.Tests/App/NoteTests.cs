@@ -21,7 +21,7 @@ namespace Garvivik.Tests.App
 
         private static NoteEdit.Input Input(string title, string body) => new NoteEdit.Input(title, "Title", body, "Body");
 
-        public NoteTests(PlannerApp app)
+        public NoteTests()
         {
             // The note list screen's sort choice. (The API stand-in gives a new user no sort type, which the
             // note reads refuse.)
