@@ -313,7 +313,7 @@ namespace GarvivikApi
                 Reference(SpecialObjectReferenceType.DefaultCalendarSet, calendarSet.CalendarSetId),
             };
             var preference = Stamp(new UserPreferenceResponse { HeadDayOfWeek = DayOfWeeks.Sunday, HolidayDayOfWeeks = DayOfWeeks.Sunday | DayOfWeeks.Saturday });
-            var appPreference = Stamp(new UserAppPreferenceResponse());
+            var appPreference = Stamp(new UserAppPreferenceResponse { NoteSortType = NoteSortType.UpdatedAt });
 
             var response = new CreateUserResponse
             {

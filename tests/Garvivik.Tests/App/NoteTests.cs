@@ -21,13 +21,6 @@ namespace Garvivik.Tests.App
 
         private static NoteEdit.Input Input(string title, string body) => new NoteEdit.Input(title, "Title", body, "Body");
 
-        public NoteTests()
-        {
-            // The note list screen's sort choice. (The API stand-in gives a new user no sort type, which the
-            // note reads refuse.)
-            new NoteList(new TextElements()).UpdateSortType(NoteSortType.UpdatedAt);
-        }
-
         [Fact]
         public async Task Note_written_in_the_inbox_notebook_is_found_by_search_and_its_edit_is_read_back()
         {
