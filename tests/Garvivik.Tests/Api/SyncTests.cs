@@ -1,63 +1,27 @@
 using System;
-using System.IO;
-using System.Net;
-using System.Net.Http;
-using System.Net.Sockets;
 using System.Threading.Tasks;
 using Garvivik.Client;
 using Garvivik.Client.Infrastructures;
 using Garvivik.Client.Logics;
 using Garvivik.Client.Logics.Procedures.Sync;
-using Garvivik.Client.Logics.Procedures.User;
 using Garvivik.Client.Repositories;
 using Garvivik.Shared;
 using Garvivik.Shared.Requests;
-using Garvivik.Shared.Responses.Synchronization;
-using Microsoft.AspNetCore.Builder;
+using Garvivik.Tests.App;
 using Xunit;
 
 namespace Garvivik.Tests.Api
 {
     /// <summary>
-    /// The client's own sign-up, login and sync procedures against the API server stand-in
-    /// (stubs/GarvivikApi) on a free loopback port, each device with its own database.
+    /// The client's own sign-up, login and sync procedures against the API server stand-in,
+    /// each device with its own database: device A is the fixture's app, signed up through UserCreation.
     /// </summary>
-    [Collection(Garvivik.Tests.App.CurrentApplication.Name)]
-    public class SyncTests : IAsyncLifetime
+    [Collection(CurrentApplication.Name)]
+    public class SyncTests : IClassFixture<PlannerApp>
     {
-        private readonly string _root = Path.Combine(Path.GetTempPath(), $"garvivik-sync-{Guid.NewGuid():N}");
-        private WebApplication _server;
-        private TestApplication _app;
+        private readonly PlannerApp _deviceA;
 
-        public async Task InitializeAsync()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-
-            _server = GarvivikApi.ApiServer.Build(new[] { "--urls", $"http://127.0.0.1:{port}" });
-            await _server.StartAsync();
-            GarvivikHttpClient.Initialize(() => new HttpClient());
-            _app = TestApplication.Install($"http://127.0.0.1:{port}/");
-        }
-
-        public async Task DisposeAsync()
-        {
-            await _server.DisposeAsync();
-            if (Directory.Exists(_root)) Directory.Delete(_root, recursive: true);
-        }
-
-        private void UseNewDevice(string name) => _app.Use(new TestApplication.Device(Path.Combine(_root, name)));
-
-        /// <summary>The app's sign-up/login procedures; keeps the credentials they hand the app.</summary>
-        private class Account : UserCreation
-        {
-            public IUserAuthenticationProvider Provider { get; private set; }
-
-            protected override void OnUserCreated(UserResponse userResponse, UserClientResponse userClientResponse)
-                => Provider = new AdHocUserAuthenticationProvider(userResponse.UserId, userClientResponse.UserClientId, userClientResponse.ClientAuthenticationToken);
-        }
+        public SyncTests(PlannerApp deviceA) => _deviceA = deviceA;
 
         private static void Ok(LogicResult result) => Assert.True(result.IsSucceeded, result.Exception?.ToString() ?? result.Message);
 
@@ -70,39 +34,35 @@ namespace Garvivik.Tests.Api
         [Fact]
         public async Task Schedule_made_on_one_device_is_stored_on_the_users_other_device()
         {
-            // Device A signs up (storing the new user's calendar) and registers an account.
-            UseNewDevice("a");
-            var deviceA = _app.Current;
-            var a = new Account();
-            Ok(await a.CreateNewUserAsync());
-            await new GarvivikApiClient(a.Provider).UserAuthentication.RegisterAccountInfoAsync(
+            // Device A, signed up (storing the new user's calendar), registers an account.
+            _deviceA.Use();
+            await new GarvivikApiClient(_deviceA.UserContext).UserAuthentication.RegisterAccountInfoAsync(
                 new RegisterAccountInfoRequest { EmailAddress = "a@example.com", Password = new Password("secret1") });
 
             // Device B logs in to it (the login's outbound sync stores the user's calendar there).
-            UseNewDevice("b");
-            var deviceB = _app.Current;
-            var b = new Account();
-            Ok(await b.LoginAsync("a@example.com", new Password("secret1")));
+            var deviceB = _deviceA.NewDevice();
+            deviceB.Use();
+            Ok(await deviceB.CreateUserCreation().LoginAsync("a@example.com", new Password("secret1")));
             var calendarOfB = TheCalendar();
 
             // A writes a schedule into its own database and sends it.
-            _app.Use(deviceA);
+            _deviceA.Use();
             var now = GarvivikApplication.Current.Clock.Now().ClientDateTime;
             using (var schedules = DbRepositories.CalendarScheduleWithTransaction())
             {
                 schedules.Insert(new ScheduleData
                 {
-                    CalendarId = TheCalendar(), CreatorUserId = a.Provider.GetUserAuthentication().UserId, Title = "Dentist",
+                    CalendarId = TheCalendar(), CreatorUserId = _deviceA.UserContext.UserId, Title = "Dentist",
                     StartsAt = new UserDateTime(2026, 12, 24, 10, 0), EndsAt = new UserDateTime(2026, 12, 24, 11, 0),
                     StampVisibility = true, ClientCreatedAt = now, ClientUpdatedAt = now,
                 });
                 schedules.CompleteTransaction();
             }
-            Assert.True(await new InboundSynchronizer(a.Provider).RunAsync(InboundSyncType.Manual));
+            Assert.True(await new InboundSynchronizer().RunAsync(InboundSyncType.Manual));
 
             // B receives it into its own database, under its own copy of the calendar.
-            _app.Use(deviceB);
-            var outbound = await new OutboundSynchronizer(b.Provider).RunAsync(OutboundSyncType.Manual);
+            deviceB.Use();
+            var outbound = await new OutboundSynchronizer().RunAsync(OutboundSyncType.Manual);
             Assert.True(outbound.IsSucceeded, outbound.Exception?.ToString());
             using (var schedules = DbRepositories.CalendarSchedule())
             {

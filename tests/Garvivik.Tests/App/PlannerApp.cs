@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Reactive.Concurrency;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Garvivik.Client;
@@ -21,7 +23,6 @@ using Garvivik.Client.Themes;
 using Garvivik.Shared;
 using Garvivik.Shared.Responses;
 using Garvivik.Shared.Responses.Synchronization;
-using Garvivik.Tests.Api;
 using Microsoft.AspNetCore.Builder;
 using Xunit;
 
@@ -46,8 +47,10 @@ namespace Garvivik.Tests.App
         private readonly GarvivikDirectories _directories;
         private readonly StaticRepositories _repositories;
         private readonly Initializers _initializers = new HeldBackInitializers();
+        private readonly List<PlannerApp> _otherDevices = new List<PlannerApp>();
         private WebApplication _server;
         private string _endpoint;
+        private bool _ended;
 
         public PlannerApp() : base(null)
         {
@@ -81,8 +84,28 @@ namespace Garvivik.Tests.App
         public async Task DisposeAsync()
         {
             await _server.DisposeAsync();
-            Dispose();
-            try { Directory.Delete(_root, recursive: true); } catch (IOException) { }
+            foreach (var device in _otherDevices.Append(this))
+            {
+                device._ended = true;
+                device.Dispose();
+                try { Directory.Delete(device._root, recursive: true); } catch (IOException) { }
+            }
+        }
+
+        /// <summary>Another device of the same server: its own directories, database and preferences, no user yet; it ends with this one.</summary>
+        public PlannerApp NewDevice()
+        {
+            var device = new PlannerApp { _endpoint = _endpoint };
+            _otherDevices.Add(device);
+            return device;
+        }
+
+        /// <summary>Makes this device GarvivikApplication.Current. The one it replaces is not disposed (as setting Current does) until its fixture ends, so it can be switched back to.</summary>
+        public void Use() => Current = this;
+
+        protected override void Dispose(bool disposing)
+        {
+            if (_ended) base.Dispose(disposing);
         }
 
         private class Account : UserCreation
@@ -123,16 +146,47 @@ namespace Garvivik.Tests.App
             public override JstClientDateTime DownloadedAt => default;
         }
 
+        /// <summary>
+        /// A storage kept in memory: Set(key, value) and SetX(value) store, Get(key) and GetX() read
+        /// back (default when unset), Remove/RemoveAll drop; a method returning Task is done at once.
+        /// </summary>
+        private class Memory : DispatchProxy
+        {
+            private readonly Dictionary<object, object> _values = new Dictionary<object, object>();
+
+            public static T Create<T>() => Create<T, Memory>();
+
+            protected override object Invoke(MethodInfo targetMethod, object[] args)
+            {
+                var name = targetMethod.Name;
+                var returnType = targetMethod.ReturnType;
+                if (name == "Set" && args.Length == 2) _values[args[0]] = args[1];
+                else if (name.StartsWith("Set") && args.Length == 1) _values[name.Substring(3)] = args[0];
+                else if (name == "Remove") _values.Remove(args[0]);
+                else if (name == "RemoveAll")
+                {
+                    var match = (Func<PreferencesStorage.Key, bool>)args[0];
+                    foreach (var key in _values.Keys.OfType<PreferencesStorage.Key>().Where(match).ToList()) _values.Remove(key);
+                }
+                else if (returnType == typeof(Task)) return Task.CompletedTask;
+                else if ((args.Length == 1 ? args[0] : name.StartsWith("Get") ? name.Substring(3) : null) is { } key &&
+                         _values.TryGetValue(key, out var value) && returnType.IsInstanceOfType(value))
+                    return value;
+
+                return returnType.IsValueType && returnType != typeof(void) ? Activator.CreateInstance(returnType) : null;
+            }
+        }
+
         string IGarvivikApplication.ApiEndpoint => _endpoint;
         public override AppVersion Version { get; } = new AppVersion(DeviceTypes.Android, "4.0.0");
         public override StaticRepositories Repositories => _repositories;
-        public override IAnalyticsTracker AnalyticsTracker { get; } = TestApplication.Memory.Create<IAnalyticsTracker>();
-        public override IMetricsCollector MetricsCollector { get; } = TestApplication.Memory.Create<IMetricsCollector>();
-        public override ISystemNotifier SystemNotifier { get; } = TestApplication.Memory.Create<ISystemNotifier>();
-        public override IPreferencesStorage PreferencesStorage { get; } = TestApplication.Memory.Create<IPreferencesStorage>();
-        public override IVolatileStorage VolatileStorage { get; } = TestApplication.Memory.Create<IVolatileStorage>();
+        public override IAnalyticsTracker AnalyticsTracker { get; } = Memory.Create<IAnalyticsTracker>();
+        public override IMetricsCollector MetricsCollector { get; } = Memory.Create<IMetricsCollector>();
+        public override ISystemNotifier SystemNotifier { get; } = Memory.Create<ISystemNotifier>();
+        public override IPreferencesStorage PreferencesStorage { get; } = Memory.Create<IPreferencesStorage>();
+        public override IVolatileStorage VolatileStorage { get; } = Memory.Create<IVolatileStorage>();
         public override GarvivikDirectories Directories => _directories;
-        public override ICommerceService CommerceService { get; } = TestApplication.Memory.Create<ICommerceService>();
+        public override ICommerceService CommerceService { get; } = Memory.Create<ICommerceService>();
         protected override Initializers InitializersInstance => _initializers;
         protected override StartupPerformanceTracer StartupPerformanceTracer => throw new NotSupportedException();
 
