@@ -325,7 +325,7 @@ namespace GarvivikApi
                 AlldayEventAppearance = CalendarEventAppearance.BackgroundColored, NormalEventAppearance = CalendarEventAppearance.TextColored,
                 StampScheduleShowType = StampScheduleShowType.StampAndSchedule,
             });
-            var appPreference = Stamp(new UserAppPreferenceResponse());
+            var appPreference = Stamp(new UserAppPreferenceResponse { NoteSortType = NoteSortType.UpdatedAt });
 
             var response = new CreateUserResponse
             {
