@@ -42,6 +42,11 @@ namespace Android.Runtime
                     lock (ResourceTable.Names) ResourceTable.Names[id] = type + "/" + f.Name;
                 }
             }
+            // the framework colours the app's resources name
+            Put(Android.Resource.Color.Transparent, Color.Transparent);
+            Put(Android.Resource.Color.White, Color.White);
+            Put(Android.Resource.Color.Black, Color.Black);
+            Put(Android.Resource.Color.DarkerGray, Color.ParseColor("#FFAAAAAA"));
             var values = Path.Combine(resourcesDirectory, "values");
             if (Directory.Exists(values))
                 foreach (var file in Directory.GetFiles(values, "*.xml"))
@@ -97,7 +102,8 @@ namespace Android.Runtime
                     case "plurals": Put(Id("plurals", name), e.Elements("item").ToDictionary(i => (string)i.Attribute("quantity"), i => UnescapeString(i.Value))); break;
                     case "style":
                         var style = new Dictionary<int, object>();
-                        var parent = (string)e.Attribute("parent");
+                        // a dotted name without a parent attribute inherits the style its prefix names
+                        var parent = (string)e.Attribute("parent") ?? (name.Contains('.') ? name.Substring(0, name.LastIndexOf('.')) : null);
                         if (parent != null && !parent.StartsWith("@android:", StringComparison.Ordinal)
                             && ResourceTable.Values.TryGetValue(Reference(parent.StartsWith("@") ? parent : "@style/" + parent), out var p) && p is IDictionary<int, object> inherited)
                             foreach (var kv in inherited) style[kv.Key] = kv.Value;
