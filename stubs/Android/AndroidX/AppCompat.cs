@@ -119,7 +119,7 @@ namespace AndroidX.AppCompat.App
         public string Message => message;
         public void SetMessage(string value) => message = value;
         public Android.Views.View CustomView { get; private set; }
-        public void SetView(Android.Views.View view) => CustomView = view;
+        public void SetView(Android.Views.View view) { CustomView = view; SetContentView(view); }
         public string[] Items { get; internal set; }
         public bool[] CheckedItems { get; internal set; }
         internal EventHandler<DialogClickEventArgs> ItemHandler;
