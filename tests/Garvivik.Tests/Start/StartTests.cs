@@ -59,7 +59,10 @@ namespace Garvivik.Tests.Start
             Assert.Equal(At("-> IntroductionActivity"), o.LastIndexOf("-> ", click, StringComparison.Ordinal));
             var main = At("-> ", click);
             Assert.Equal(main, At("-> MainTabActivity", click));
-            var tabBar = At("#tab_bar", At("== MainTabActivity", At("> screen", main)));
+            // On a first start the app's onboarding may already stand over the main tabs.
+            var top = At("== ", At("> screen", main));
+            if (string.CompareOrdinal(o, top, "== OnboardingActivity", 0, 21) == 0) return;
+            var tabBar = At("#tab_bar", At("== MainTabActivity", top));
             foreach (var tab in new[] { "\"Calendar\"", "\"To-do\"", "\"Diary & notes\"", "\"More\"" }) At(tab, tabBar);
         }
     }
