@@ -12,6 +12,7 @@ using AndroidX.AppCompat.Widget;
 using AndroidX.Fragment.App;
 using AndroidX.RecyclerView.Widget;
 using JetBrains.Annotations;
+using MessagePack;
 using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Client.Droid.Reactive;
 using Garvivik.Client.Droid.ViewModels;
@@ -99,6 +100,7 @@ namespace Garvivik.Client.Droid.Views
 
         public class Args : OverlayActivityArgs<AttachmentsQuotaExceededActivity>
         {
+            [IgnoreMember]
             public override OverlayPriority Priority => OverlayPriority.QuotaExceeded;
         }
 

@@ -13,6 +13,7 @@ using Android.Views;
 using AndroidX.Fragment.App;
 using AndroidX.RecyclerView.Widget;
 using AndroidX.ViewPager.Widget;
+using MessagePack;
 using Garvivik.Client.Diagnostics;
 using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Client.Droid.Interop;
@@ -239,6 +240,7 @@ namespace Garvivik.Client.Droid.Views
 
         public class Args : OverlayActivityArgs<OnboardingActivity>
         {
+            [IgnoreMember]
             public override OverlayPriority Priority => OverlayPriority.Onboarding;
 
             [Obsolete("シリアライズのため public で公開していますが、直接操作することを想定していません。")]

@@ -40,6 +40,7 @@ namespace Garvivik.Client.Droid.Views
     {
         public class Args : OverlayActivityArgs<PasscodeActivity>
         {
+            [IgnoreMember]
             public override OverlayPriority  Priority => OverlayPriority.Passcode;
 
             [Key(1)]

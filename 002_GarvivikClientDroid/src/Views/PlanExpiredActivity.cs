@@ -11,6 +11,7 @@ using AndroidX.AppCompat.Widget;
 using AndroidX.Fragment.App;
 using AndroidX.Transitions;
 using JetBrains.Annotations;
+using MessagePack;
 using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Client.Droid.Reactive;
 using Garvivik.Client.Droid.ViewModels;
@@ -44,6 +45,7 @@ namespace Garvivik.Client.Droid.Views
 
         public class Args : OverlayActivityArgs<PlanExpiredActivity>
         {
+            [IgnoreMember]
             public override OverlayPriority Priority => OverlayPriority.PlanExpired;
         }
 
