@@ -120,6 +120,8 @@ namespace AndroidX.AppCompat.App
         public void SetMessage(string value) => message = value;
         public Android.Views.View CustomView { get; private set; }
         public void SetView(Android.Views.View view) => CustomView = view;
+        /// <summary>As Android's AlertDialog installs its content on create, the custom view goes into the window, where FindViewById finds it.</summary>
+        protected override void OnCreate(Bundle savedInstanceState) { base.OnCreate(savedInstanceState); if (CustomView != null && CustomView.Parent == null) Window.SetContentView(CustomView); }
         public string[] Items { get; internal set; }
         public bool[] CheckedItems { get; internal set; }
         internal EventHandler<DialogClickEventArgs> ItemHandler;
