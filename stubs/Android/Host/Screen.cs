@@ -56,6 +56,14 @@ namespace AndroidHost
 
         static string Quote(string s) => string.IsNullOrEmpty(s) ? "" : "\"" + s.Replace("\n", "\\n") + "\"";
 
+        /// <summary>The view a tap lands on: as a touch does, one that takes no clicks hands it to its nearest ancestor that does.</summary>
+        static View Touched(View v)
+        {
+            for (var p = v; p != null; p = p.Parent as View)
+                if (p.HasOnClickListeners || p.Clickable || p is EditText) return p;
+            return v;
+        }
+
         void Add(View v, int depth)
         {
             if (v == null || v.Visibility != ViewStates.Visible) return;
@@ -67,7 +75,7 @@ namespace AndroidHost
             {
                 var line = $"{new string(' ', depth * 2)}[{Targets.Count}] {v.GetType().Name}{(id == null ? "" : " #" + id)} {text}"
                            + (v.Enabled ? "" : " (disabled)");
-                Targets.Add(new Target(line.TrimEnd(), v, () => v.PerformClick()));
+                Targets.Add(new Target(line.TrimEnd(), v, () => Touched(v).PerformClick()));
                 depth++;
             }
             switch (v)
