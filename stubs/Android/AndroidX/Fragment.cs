@@ -148,6 +148,8 @@ namespace AndroidX.Fragment.App
         void Run(FragmentTransaction tx)
         {
             var removed = new List<Fragment>();
+            // As on Android, a fragment a back-stack transaction takes away keeps its instance (its view goes), to come back on pop.
+            bool keep = tx.BackStackName != null || tx.AddedToBackStack;
             foreach (var op in tx.Ops)
             {
                 var f = op.Fragment;
@@ -155,10 +157,10 @@ namespace AndroidX.Fragment.App
                 {
                     case OpKind.Add: Add(f, op.ContainerId, op.Tag); break;
                     case OpKind.Replace:
-                        foreach (var old in added.ToArray()) if (old.Id == op.ContainerId && op.ContainerId != 0) { Remove(old); removed.Add(old); }
+                        foreach (var old in added.ToArray()) if (old.Id == op.ContainerId && op.ContainerId != 0) { Remove(old, keep); removed.Add(old); }
                         Add(f, op.ContainerId, op.Tag);
                         break;
-                    case OpKind.Remove: Remove(f); removed.Add(f); break;
+                    case OpKind.Remove: Remove(f, keep); removed.Add(f); break;
                     case OpKind.Detach: f.IsDetached = true; MoveTo(f, FragmentState.Created); break;
                     case OpKind.Attach: f.IsDetached = false; MoveTo(f, Target(f)); break;
                     case OpKind.Show: if (f.IsHidden) { f.IsHidden = false; if (f.View != null) f.View.Visibility = ViewStates.Visible; f.OnHiddenChanged(false); } break;
@@ -180,11 +182,11 @@ namespace AndroidX.Fragment.App
             MoveTo(f, Target(f));
         }
 
-        void Remove(Fragment f)
+        void Remove(Fragment f, bool keep = false)
         {
             if (!added.Remove(f)) return;
             f.IsRemoving = true;
-            MoveTo(f, FragmentState.None);
+            MoveTo(f, keep ? FragmentState.Created : FragmentState.None);
             if (PrimaryNavigationFragment == f) PrimaryNavigationFragment = null;
         }
 
@@ -196,6 +198,7 @@ namespace AndroidX.Fragment.App
             HostState = state;
             if (state >= FragmentState.Created) ExecutePendingTransactions();
             foreach (var f in added.ToArray()) MoveTo(f, Target(f));
+            if (state == FragmentState.None) foreach (var entry in backStack) foreach (var f in entry.Item2) MoveTo(f, FragmentState.None);
             if (state == FragmentState.None) IsDestroyed = true;
         }
 
