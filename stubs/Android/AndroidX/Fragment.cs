@@ -288,6 +288,11 @@ namespace AndroidX.Fragment.App
 
         public void PopBackStack() => new Handler(Looper.MainLooper).Post(() => PopBackStackImmediate());
 
+        internal bool CanPopForBack => backStack.Count > 0 || (PrimaryNavigationFragment?.ChildFragmentManager.CanPopForBack ?? false);
+
+        /// <summary>Back: the primary navigation fragment's children pop first, then this manager's own back stack.</summary>
+        internal bool PopForBack() => (PrimaryNavigationFragment?.ChildFragmentManager.PopForBack() ?? false) || PopBackStackImmediate();
+
         /// <summary>Undoes the last back-stack transaction: its added fragments go, its removed ones return.</summary>
         public bool PopBackStackImmediate()
         {
@@ -359,8 +364,17 @@ namespace AndroidX.Fragment.App
         FragmentManager fragments;
         readonly List<(int Code, Fragment Fragment)> fragmentRequests = new();
 
-        public FragmentActivity() { }
-        protected FragmentActivity(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        public FragmentActivity() { OnBackPressedDispatcher.AddCallback(new BackStackCallback(this)); }
+        protected FragmentActivity(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { OnBackPressedDispatcher.AddCallback(new BackStackCallback(this)); }
+
+        /// <summary>As on Android, the fragment manager takes back (before the activity, after callbacks added later) while it or its primary navigation fragment's children have a back stack.</summary>
+        sealed class BackStackCallback : AndroidX.Activity.OnBackPressedCallback
+        {
+            readonly FragmentActivity activity;
+            public BackStackCallback(FragmentActivity activity) : base(true) { this.activity = activity; }
+            public override bool Enabled { get => base.Enabled && activity.SupportFragmentManager.CanPopForBack; set => base.Enabled = value; }
+            public override void HandleOnBackPressed() => activity.SupportFragmentManager.PopForBack();
+        }
 
         public FragmentManager SupportFragmentManager => fragments ??= new FragmentManager(new FragmentManager.FragmentHost(this));
 

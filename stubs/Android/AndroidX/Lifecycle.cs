@@ -98,7 +98,8 @@ namespace AndroidX.Activity
     public abstract class OnBackPressedCallback : Java.Lang.Object
     {
         protected OnBackPressedCallback(bool enabled) { Enabled = enabled; }
-        public bool Enabled { get; set; }
+        bool enabled;
+        public virtual bool Enabled { get => enabled; set => enabled = value; }
         public abstract void HandleOnBackPressed();
         internal OnBackPressedDispatcher Dispatcher;
         public void Remove() => Dispatcher?.Remove(this);
