@@ -77,7 +77,7 @@ namespace AndroidHost
                     {
                         case "quit": return 0;
                         case "screen": last = Screen.Of(device.Top); last.Print(o); break;
-                        case "back": device.Back(); break;
+                        case "back": device.Back(); last = null; break;
                         case "wait": waitUntil = now + (words.Length > 1 ? int.Parse(words[1]) : idleMs); break;
                         case "click" when words.Length > 1:
                         {

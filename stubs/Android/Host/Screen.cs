@@ -179,6 +179,7 @@ namespace AndroidHost
             if (int.TryParse(key, out var i)) return i >= 0 && i < Targets.Count ? Targets[i] : null;
             key = key.TrimStart('#');
             return Targets.LastOrDefault(t => t.View != null && IdName(t.View.Id) == key)
+                ?? Targets.LastOrDefault(t => t.Line.Contains("\"" + key + "\"") && !t.Line.Contains("hint \"" + key + "\""))
                 ?? Targets.LastOrDefault(t => t.Line.Contains("\"" + key + "\""));
         }
     }
