@@ -324,6 +324,8 @@ namespace GarvivikApi
                 DefaultCalendarType = CalendarType.Garvivik, DefaultScheduleType = DefaultScheduleType.Normal,
                 AlldayEventAppearance = CalendarEventAppearance.BackgroundColored, NormalEventAppearance = CalendarEventAppearance.TextColored,
                 StampScheduleShowType = StampScheduleShowType.StampAndSchedule,
+                // The starred list's name is never null on the client (UserPreferenceData); a new user's is the starred list's own name.
+                StarredTaskListName = "スター付き",
             });
             var appPreference = Stamp(new UserAppPreferenceResponse { NoteSortType = NoteSortType.UpdatedAt });
 
