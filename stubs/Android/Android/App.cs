@@ -138,6 +138,8 @@ namespace Android.App
         public virtual bool ShouldShowRequestPermissionRationale(string permission) => false;
 
         // The steps as the host runner drives them (through HostActivities).
+        // As Android gives an activity its platform context (attachBaseContext) before onCreate.
+        internal void HostAttach() => AttachBaseContext(new HostBaseContext());
         internal void HostCreate(Bundle saved) => OnCreate(saved);
         internal void HostStart(Bundle saved, bool restart)
         {
@@ -170,6 +172,7 @@ namespace Android.App
         static void Dispatch(Action<Application.IActivityLifecycleCallbacks> call) => (Application.Context as Application)?.Dispatch(call);
         public static void Create(Activity a, Bundle saved)
         {
+            if (a.BaseContext == null) a.HostAttach();
             a.HostCreate(saved);
             Dispatch(c => c.OnActivityCreated(a, saved));
         }
@@ -362,4 +365,7 @@ namespace Android.Content
         public Context BaseContext { get; private set; }
         protected virtual void AttachBaseContext(Context @base) { BaseContext = @base; }
     }
+
+    /// <summary>The platform context under an activity (Android's ContextImpl): resources, services and storage, as every context here has them.</summary>
+    internal sealed class HostBaseContext : Context { }
 }
