@@ -148,6 +148,8 @@ namespace AndroidX.Fragment.App
         void Run(FragmentTransaction tx)
         {
             var removed = new List<Fragment>();
+            // As on Android, a fragment a back-stack transaction takes away keeps its instance (its view goes), to come back on pop.
+            bool keep = tx.BackStackName != null || tx.AddedToBackStack;
             foreach (var op in tx.Ops)
             {
                 var f = op.Fragment;
@@ -155,10 +157,10 @@ namespace AndroidX.Fragment.App
                 {
                     case OpKind.Add: Add(f, op.ContainerId, op.Tag); break;
                     case OpKind.Replace:
-                        foreach (var old in added.ToArray()) if (old.Id == op.ContainerId && op.ContainerId != 0) { Remove(old); removed.Add(old); }
+                        foreach (var old in added.ToArray()) if (old.Id == op.ContainerId && op.ContainerId != 0) { Remove(old, keep); removed.Add(old); }
                         Add(f, op.ContainerId, op.Tag);
                         break;
-                    case OpKind.Remove: Remove(f); removed.Add(f); break;
+                    case OpKind.Remove: Remove(f, keep); removed.Add(f); break;
                     case OpKind.Detach: f.IsDetached = true; MoveTo(f, FragmentState.Created); break;
                     case OpKind.Attach: f.IsDetached = false; MoveTo(f, Target(f)); break;
                     case OpKind.Show: if (f.IsHidden) { f.IsHidden = false; if (f.View != null) f.View.Visibility = ViewStates.Visible; f.OnHiddenChanged(false); } break;
@@ -180,11 +182,11 @@ namespace AndroidX.Fragment.App
             MoveTo(f, Target(f));
         }
 
-        void Remove(Fragment f)
+        void Remove(Fragment f, bool keep = false)
         {
             if (!added.Remove(f)) return;
             f.IsRemoving = true;
-            MoveTo(f, FragmentState.None);
+            MoveTo(f, keep ? FragmentState.Created : FragmentState.None);
             if (PrimaryNavigationFragment == f) PrimaryNavigationFragment = null;
         }
 
@@ -196,6 +198,7 @@ namespace AndroidX.Fragment.App
             HostState = state;
             if (state >= FragmentState.Created) ExecutePendingTransactions();
             foreach (var f in added.ToArray()) MoveTo(f, Target(f));
+            if (state == FragmentState.None) foreach (var entry in backStack) foreach (var f in entry.Item2) MoveTo(f, FragmentState.None);
             if (state == FragmentState.None) IsDestroyed = true;
         }
 
@@ -285,6 +288,11 @@ namespace AndroidX.Fragment.App
 
         public void PopBackStack() => new Handler(Looper.MainLooper).Post(() => PopBackStackImmediate());
 
+        internal bool CanPopForBack => backStack.Count > 0 || (PrimaryNavigationFragment?.ChildFragmentManager.CanPopForBack ?? false);
+
+        /// <summary>Back: the primary navigation fragment's children pop first, then this manager's own back stack.</summary>
+        internal bool PopForBack() => (PrimaryNavigationFragment?.ChildFragmentManager.PopForBack() ?? false) || PopBackStackImmediate();
+
         /// <summary>Undoes the last back-stack transaction: its added fragments go, its removed ones return.</summary>
         public bool PopBackStackImmediate()
         {
@@ -356,8 +364,17 @@ namespace AndroidX.Fragment.App
         FragmentManager fragments;
         readonly List<(int Code, Fragment Fragment)> fragmentRequests = new();
 
-        public FragmentActivity() { }
-        protected FragmentActivity(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        public FragmentActivity() { OnBackPressedDispatcher.AddCallback(new BackStackCallback(this)); }
+        protected FragmentActivity(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { OnBackPressedDispatcher.AddCallback(new BackStackCallback(this)); }
+
+        /// <summary>As on Android, the fragment manager takes back (before the activity, after callbacks added later) while it or its primary navigation fragment's children have a back stack.</summary>
+        sealed class BackStackCallback : AndroidX.Activity.OnBackPressedCallback
+        {
+            readonly FragmentActivity activity;
+            public BackStackCallback(FragmentActivity activity) : base(true) { this.activity = activity; }
+            public override bool Enabled { get => base.Enabled && activity.SupportFragmentManager.CanPopForBack; set => base.Enabled = value; }
+            public override void HandleOnBackPressed() => activity.SupportFragmentManager.PopForBack();
+        }
 
         public FragmentManager SupportFragmentManager => fragments ??= new FragmentManager(new FragmentManager.FragmentHost(this));
 

@@ -56,6 +56,14 @@ namespace AndroidHost
 
         static string Quote(string s) => string.IsNullOrEmpty(s) ? "" : "\"" + s.Replace("\n", "\\n") + "\"";
 
+        /// <summary>The view a tap lands on: as a touch does, one that takes no clicks hands it to its nearest ancestor that does.</summary>
+        static View Touched(View v)
+        {
+            for (var p = v; p != null; p = p.Parent as View)
+                if (p.HasOnClickListeners || p.Clickable || p is EditText) return p;
+            return v;
+        }
+
         void Add(View v, int depth)
         {
             if (v == null || v.Visibility != ViewStates.Visible) return;
@@ -67,7 +75,7 @@ namespace AndroidHost
             {
                 var line = $"{new string(' ', depth * 2)}[{Targets.Count}] {v.GetType().Name}{(id == null ? "" : " #" + id)} {text}"
                            + (v.Enabled ? "" : " (disabled)");
-                Targets.Add(new Target(line.TrimEnd(), v, () => v.PerformClick()));
+                Targets.Add(new Target(line.TrimEnd(), v, () => Touched(v).PerformClick()));
                 depth++;
             }
             switch (v)
@@ -147,7 +155,7 @@ namespace AndroidHost
             if (d is AndroidX.AppCompat.App.AlertDialog a)
             {
                 if (!string.IsNullOrEmpty(a.Message)) Targets.Add(new Target("  " + Quote(a.Message), null, null));
-                Add(a.CustomView, 1);
+                if (a.CustomView?.Parent == null) Add(a.CustomView, 1);
                 for (int i = 0; a.Items != null && i < a.Items.Length; i++)
                 {
                     var which = i;
@@ -171,6 +179,7 @@ namespace AndroidHost
             if (int.TryParse(key, out var i)) return i >= 0 && i < Targets.Count ? Targets[i] : null;
             key = key.TrimStart('#');
             return Targets.LastOrDefault(t => t.View != null && IdName(t.View.Id) == key)
+                ?? Targets.LastOrDefault(t => t.Line.Contains("\"" + key + "\"") && !t.Line.Contains("hint \"" + key + "\""))
                 ?? Targets.LastOrDefault(t => t.Line.Contains("\"" + key + "\""));
         }
     }
