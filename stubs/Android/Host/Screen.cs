@@ -67,7 +67,7 @@ namespace AndroidHost
             {
                 var line = $"{new string(' ', depth * 2)}[{Targets.Count}] {v.GetType().Name}{(id == null ? "" : " #" + id)} {text}"
                            + (v.Enabled ? "" : " (disabled)");
-                Targets.Add(new Target(line.TrimEnd(), v, () => v.PerformClick()));
+                Targets.Add(new Target(line.TrimEnd(), v, () => Tap(v)));
                 depth++;
             }
             switch (v)
@@ -90,6 +90,19 @@ namespace AndroidHost
             }
             if (v is ViewGroup g)
                 for (int i = 0; i < g.ChildCount; i++) Add(g.GetChildAt(i), depth);
+        }
+
+        /// <summary>A tap: the view's click; when nothing takes the click, a touch (down, up) goes to the view
+        /// and then, as on a phone, up to the first parent that takes it (views that read taps from touches).</summary>
+        static void Tap(View v)
+        {
+            if (v.PerformClick()) return;
+            for (var t = v; t != null; t = t.Parent as View)
+            {
+                if (!t.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, 0, 0, 0))) continue;
+                t.DispatchTouchEvent(MotionEvent.Obtain(0, 50, MotionEventActions.Up, 0, 0, 0));
+                return;
+            }
         }
 
         void AddMenu(IMenu menu, int depth, Action<IMenuItem> tap)
