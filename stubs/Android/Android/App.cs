@@ -138,7 +138,8 @@ namespace Android.App
         public virtual bool ShouldShowRequestPermissionRationale(string permission) => false;
 
         // The steps as the host runner drives them (through HostActivities).
-        internal void HostCreate(Bundle saved) => OnCreate(saved);
+        /// <summary>Android gives an activity its base context before onCreate; here that is the application.</summary>
+        internal void HostCreate(Bundle saved) { if (BaseContext == null) AttachBaseContext(Application.Context); OnCreate(saved); }
         internal void HostStart(Bundle saved, bool restart)
         {
             if (restart) OnRestart();
