@@ -94,8 +94,19 @@ namespace AndroidX.RecyclerView.Widget
 
         internal void OnChanged() => Rebuild();
         internal void OnRangeChanged(int start, int count) { for (int i = start; i < start + count && i < holders.Count; i++) Bind(holders[i], i); }
-        internal void OnRangeInserted(int start, int count) { for (int i = 0; i < count; i++) Insert(start + i); }
-        internal void OnRangeRemoved(int start, int count) { for (int i = 0; i < count && start < holders.Count; i++) Remove(start); }
+        // As RecyclerView lays out the adapter's items as they are at layout time, the rows never
+        // outnumber or fall short of the adapter's count: a notice that leaves them out of step
+        // (the adapter changed before its notices came) rebuilds the rows from the adapter.
+        internal void OnRangeInserted(int start, int count)
+        {
+            for (int i = 0; i < count && start + i <= holders.Count && start + i < adapter.ItemCount; i++) Insert(start + i);
+            if (holders.Count != adapter.ItemCount) Rebuild();
+        }
+        internal void OnRangeRemoved(int start, int count)
+        {
+            for (int i = 0; i < count && start < holders.Count; i++) Remove(start);
+            if (holders.Count != adapter.ItemCount) Rebuild();
+        }
         internal void OnRangeMoved(int from, int to)
         {
             var h = holders[from];
