@@ -56,14 +56,6 @@ namespace AndroidHost
 
         static string Quote(string s) => string.IsNullOrEmpty(s) ? "" : "\"" + s.Replace("\n", "\\n") + "\"";
 
-        /// <summary>The view a tap lands on: as a touch does, one that takes no clicks hands it to its nearest ancestor that does.</summary>
-        static View Touched(View v)
-        {
-            for (var p = v; p != null; p = p.Parent as View)
-                if (p.HasOnClickListeners || p.Clickable || p is EditText) return p;
-            return v;
-        }
-
         void Add(View v, int depth)
         {
             if (v == null || v.Visibility != ViewStates.Visible) return;
@@ -75,7 +67,7 @@ namespace AndroidHost
             {
                 var line = $"{new string(' ', depth * 2)}[{Targets.Count}] {v.GetType().Name}{(id == null ? "" : " #" + id)} {text}"
                            + (v.Enabled ? "" : " (disabled)");
-                Targets.Add(new Target(line.TrimEnd(), v, () => Touched(v).PerformClick()));
+                Targets.Add(new Target(line.TrimEnd(), v, () => Tap(v)));
                 depth++;
             }
             switch (v)
@@ -98,6 +90,19 @@ namespace AndroidHost
             }
             if (v is ViewGroup g)
                 for (int i = 0; i < g.ChildCount; i++) Add(g.GetChildAt(i), depth);
+        }
+
+        /// <summary>A tap: the view's click; when nothing takes the click, a touch (down, up) goes to the view
+        /// and then, as on a phone, up to the first parent that takes it (views that read taps from touches).</summary>
+        static void Tap(View v)
+        {
+            if (v.PerformClick()) return;
+            for (var t = v; t != null; t = t.Parent as View)
+            {
+                if (!t.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, 0, 0, 0))) continue;
+                t.DispatchTouchEvent(MotionEvent.Obtain(0, 50, MotionEventActions.Up, 0, 0, 0));
+                return;
+            }
         }
 
         void AddMenu(IMenu menu, int depth, Action<IMenuItem> tap)
