@@ -99,6 +99,7 @@ namespace Garvivik.Client.Droid.Views
 
         public class Args : OverlayActivityArgs<AttachmentsQuotaExceededActivity>
         {
+            [global::MessagePack.IgnoreMember]
             public override OverlayPriority Priority => OverlayPriority.QuotaExceeded;
         }
 

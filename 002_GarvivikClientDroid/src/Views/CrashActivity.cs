@@ -104,6 +104,7 @@ namespace Garvivik.Client.Droid.Views
             /// <summary>
             /// Uses crash priority when this overlay is compared with other overlays.
             /// </summary>
+            [IgnoreMember]
             public override OverlayPriority Priority => OverlayPriority.Crash;
         }
     }

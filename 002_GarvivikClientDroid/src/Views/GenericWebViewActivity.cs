@@ -102,6 +102,7 @@ namespace Garvivik.Client.Droid.Views
         public class Args : OverlayActivityArgs<GenericWebViewActivity>, IOutsider
         {
             /// <inheritdoc />
+            [IgnoreMember]
             public override OverlayPriority Priority => OverlayPriority.GenericWebView;
 
             [Key(1)] public WebContentsViewModel.IWebContents WebContents { get; set; }

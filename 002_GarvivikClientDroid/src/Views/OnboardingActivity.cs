@@ -239,6 +239,7 @@ namespace Garvivik.Client.Droid.Views
 
         public class Args : OverlayActivityArgs<OnboardingActivity>
         {
+            [global::MessagePack.IgnoreMember]
             public override OverlayPriority Priority => OverlayPriority.Onboarding;
 
             [Obsolete("シリアライズのため public で公開していますが、直接操作することを想定していません。")]

@@ -45,6 +45,7 @@ namespace Garvivik.Client.Droid.Views
         public class Args : OverlayActivityArgs<PasswordPromptActivity>
         {
             /// <inheritdoc />
+            [IgnoreMember]
             public override OverlayPriority Priority => OverlayPriority.PasswordPrompt;
             /// <inheritdoc />
             public override OutsiderTransitionPermission CanTransitToOutsider(OutsiderTransitionArgs args)

@@ -44,6 +44,7 @@ namespace Garvivik.Client.Droid.Views
 
         public class Args : OverlayActivityArgs<PlanExpiredActivity>
         {
+            [global::MessagePack.IgnoreMember]
             public override OverlayPriority Priority => OverlayPriority.PlanExpired;
         }
 

@@ -126,6 +126,7 @@ namespace Garvivik.Client.Droid.Views
 
 		public class Args : OverlayActivityArgs<SmartPassMonthlyAuthActivity>
 		{
+			[IgnoreMember]
 			public override OverlayPriority Priority => OverlayPriority.SmartPassMonthlyAuth;
 		}
 
