@@ -119,8 +119,7 @@ namespace AndroidX.AppCompat.App
         public string Message => message;
         public void SetMessage(string value) => message = value;
         public Android.Views.View CustomView { get; private set; }
-        /// <summary>The custom view fills the dialog's window, so the dialog's FindViewById finds its views.</summary>
-        public void SetView(Android.Views.View view) { CustomView = view; if (view != null) Window.SetContentView(view); }
+        public void SetView(Android.Views.View view) => CustomView = view;
         public string[] Items { get; internal set; }
         public bool[] CheckedItems { get; internal set; }
         internal EventHandler<DialogClickEventArgs> ItemHandler;
