@@ -119,7 +119,8 @@ namespace AndroidX.AppCompat.App
         public string Message => message;
         public void SetMessage(string value) => message = value;
         public Android.Views.View CustomView { get; private set; }
-        public void SetView(Android.Views.View view) => CustomView = view;
+        /// <summary>The custom view goes into the dialog's window, so the dialog's FindViewById finds its views.</summary>
+        public void SetView(Android.Views.View view) { CustomView = view; if (view != null && view.Parent == null) SetContentView(view); }
         public string[] Items { get; internal set; }
         public bool[] CheckedItems { get; internal set; }
         internal EventHandler<DialogClickEventArgs> ItemHandler;

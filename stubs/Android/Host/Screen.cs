@@ -147,7 +147,6 @@ namespace AndroidHost
             if (d is AndroidX.AppCompat.App.AlertDialog a)
             {
                 if (!string.IsNullOrEmpty(a.Message)) Targets.Add(new Target("  " + Quote(a.Message), null, null));
-                Add(a.CustomView, 1);
                 for (int i = 0; a.Items != null && i < a.Items.Length; i++)
                 {
                     var which = i;
