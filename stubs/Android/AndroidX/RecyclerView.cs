@@ -94,8 +94,25 @@ namespace AndroidX.RecyclerView.Widget
 
         internal void OnChanged() => Rebuild();
         internal void OnRangeChanged(int start, int count) { for (int i = start; i < start + count && i < holders.Count; i++) Bind(holders[i], i); }
-        internal void OnRangeInserted(int start, int count) { for (int i = 0; i < count; i++) Insert(start + i); }
-        internal void OnRangeRemoved(int start, int count) { for (int i = 0; i < count && start < holders.Count; i++) Remove(start); }
+        internal void OnRangeInserted(int start, int count) { for (int i = 0; i < count && start + i < adapter.ItemCount; i++) Insert(start + i); LayoutSoon(); }
+        internal void OnRangeRemoved(int start, int count) { for (int i = 0; i < count && start < holders.Count; i++) Remove(start); LayoutSoon(); }
+
+        bool layoutPending;
+        /// <summary>As Android's next layout pass does, leaves as many item views as the adapter has items
+        /// (after inserts or removes announced without a matching change of its count): views past the end go,
+        /// missing ones at the end are made.</summary>
+        void LayoutSoon()
+        {
+            if (layoutPending) return;
+            layoutPending = true;
+            new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(() =>
+            {
+                layoutPending = false;
+                if (adapter == null) return;
+                while (holders.Count > adapter.ItemCount) Remove(holders.Count - 1);
+                while (holders.Count < adapter.ItemCount) Insert(holders.Count);
+            });
+        }
         internal void OnRangeMoved(int from, int to)
         {
             var h = holders[from];
