@@ -147,11 +147,12 @@ namespace Android.App
             if (saved != null) OnRestoreInstanceState(saved);
             OnPostCreate(saved);
         }
-        internal void HostResume() { OnResume(); OnPostResume(); OnWindowFocusChanged(true); }
+        // As Android adds the window's decor view to the window manager after the first resume (and removes it after destroy), its views are attached to the window from then on.
+        internal void HostResume() { OnResume(); OnPostResume(); Window.DecorView.DispatchAttachedToWindow(true); OnWindowFocusChanged(true); }
         internal void HostPause() { OnWindowFocusChanged(false); OnPause(); }
         internal void HostStop() => OnStop();
         internal void HostSave(Bundle outState) => OnSaveInstanceState(outState);
-        internal void HostDestroy() { OnDestroy(); IsDestroyed = true; }
+        internal void HostDestroy() { OnDestroy(); IsDestroyed = true; Window.DecorView.DispatchAttachedToWindow(false); }
         internal void HostNewIntent(Intent intent) => OnNewIntent(intent);
         internal void HostResult(int requestCode, Result resultCode, Intent data) => OnActivityResult(requestCode, resultCode, data);
     }
