@@ -146,6 +146,7 @@ namespace Garvivik.Client.Droid.BroadcastReceivers
             [MessagePackObject(false)]
             public class CalendarTransitionOptions : TransitionOptions
             {
+                [IgnoreMember]
                 public override MainTabContentKind ContentKind => MainTabContentKind.Calendar;
 
                 /// <summary>
@@ -170,12 +171,14 @@ namespace Garvivik.Client.Droid.BroadcastReceivers
             [MessagePackObject(false)]
             public class ToDoTransitionOptions : TransitionOptions
             {
+                [IgnoreMember]
                 public override MainTabContentKind ContentKind => MainTabContentKind.ToDo;
             }
 
             [MessagePackObject(false)]
             public class DiaryNoteTransitionOptions : TransitionOptions
             {
+                [IgnoreMember]
                 public override MainTabContentKind ContentKind => MainTabContentKind.DiaryNote;
 
                 [Key(0)]
@@ -193,6 +196,7 @@ namespace Garvivik.Client.Droid.BroadcastReceivers
             [MessagePackObject(false)]
             public class MiscellaneousTransitionOptions : TransitionOptions
             {
+                [IgnoreMember]
                 public override MainTabContentKind ContentKind => MainTabContentKind.Miscellaneous;
             }
         }

@@ -679,12 +679,15 @@ namespace Garvivik.Client.Droid.ViewModels
             public class NormalTaskCopyForTaskEdit : NormalTaskCopyBase, ITaskEditEditorParameters
             {
                 /// <summary>カレンダー上で表示している予定からの遷移であるかを示す値を取得します。</summary>
+                [IgnoreMember]
                 public override bool CallFromCalendar => false;
 
                 /// <summary>編集モードを取得します。</summary>
+                [IgnoreMember]
                 public override EditorType EditorType => EditorType.TaskEdit;
 
                 /// <summary>入力にフォーカスを当てる操作を取得します。</summary>
+                [IgnoreMember]
                 public override CalendarItemCreationFocusOperation InitialFocusOperation => CalendarItemCreationFocusOperation.ClearFocus;
 
                 /// <summary>デフォルトコンストラクター。</summary>
@@ -708,12 +711,15 @@ namespace Garvivik.Client.Droid.ViewModels
             public class NormalTaskCopyForCreation : NormalTaskCopyBase, ICalendarItemCreationEditorParameters
             {
                 /// <summary>カレンダー上で表示している予定からの遷移であるかを示す値を取得します。</summary>
+                [IgnoreMember]
                 public override bool CallFromCalendar => true;
 
                 /// <summary>編集モードを取得します。</summary>
+                [IgnoreMember]
                 public override EditorType EditorType => EditorType.CalendarItemCreation;
 
                 /// <summary>入力にフォーカスを当てる操作を取得します。</summary>
+                [IgnoreMember]
                 public override CalendarItemCreationFocusOperation InitialFocusOperation => CalendarItemCreationFocusOperation.ClearFocus;
 
                 /// <summary>デフォルトコンストラクター。</summary>
@@ -790,12 +796,15 @@ namespace Garvivik.Client.Droid.ViewModels
             public class RoutineTaskCopyForTaskEdit : RoutineTaskCopyBase, ITaskEditEditorParameters
             {
                 /// <summary>カレンダー上で表示している予定からの遷移であるかを示す値を取得します。</summary>
+                [IgnoreMember]
                 public override bool CallFromCalendar => false;
 
                 /// <summary>編集モードを取得します。</summary>
+                [IgnoreMember]
                 public override EditorType EditorType => EditorType.TaskEdit;
 
                 /// <summary>入力にフォーカスを当てる操作を取得します。</summary>
+                [IgnoreMember]
                 public override CalendarItemCreationFocusOperation InitialFocusOperation => CalendarItemCreationFocusOperation.ClearFocus;
 
                 /// <summary>デフォルトコンストラクター。</summary>
@@ -820,12 +829,15 @@ namespace Garvivik.Client.Droid.ViewModels
             public class RoutineTaskCopyForCreation : RoutineTaskCopyBase, ICalendarItemCreationEditorParameters
             {
                 /// <summary>カレンダー上で表示している予定からの遷移であるかを示す値を取得します。</summary>
+                [IgnoreMember]
                 public override bool CallFromCalendar => true;
 
                 /// <summary>編集モードを取得します。</summary>
+                [IgnoreMember]
                 public override EditorType EditorType => EditorType.CalendarItemCreation;
 
                 /// <summary>入力にフォーカスを当てる操作を取得します。</summary>
+                [IgnoreMember]
                 public override CalendarItemCreationFocusOperation InitialFocusOperation => CalendarItemCreationFocusOperation.ClearFocus;
 
                 /// <summary>デフォルトコンストラクター。</summary>
@@ -897,12 +909,15 @@ namespace Garvivik.Client.Droid.ViewModels
             public class AnomalyTaskCopyForTaskEdit : AnomalyTaskCopyBase, ITaskEditEditorParameters
             {
                 /// <summary>カレンダー上で表示している予定からの遷移であるかを示す値を取得します。</summary>
+                [IgnoreMember]
                 public override bool CallFromCalendar => false;
 
                 /// <summary>編集モードを取得します。</summary>
+                [IgnoreMember]
                 public override EditorType EditorType => EditorType.TaskEdit;
 
                 /// <summary>入力にフォーカスを当てる操作を取得します。</summary>
+                [IgnoreMember]
                 public override CalendarItemCreationFocusOperation InitialFocusOperation => CalendarItemCreationFocusOperation.ClearFocus;
 
                 /// <summary>デフォルトコンストラクター。</summary>
@@ -926,12 +941,15 @@ namespace Garvivik.Client.Droid.ViewModels
             public class AnomalyTaskCopyForCreation : AnomalyTaskCopyBase, ICalendarItemCreationEditorParameters
             {
                 /// <summary>カレンダー上で表示している予定からの遷移であるかを示す値を取得します。</summary>
+                [IgnoreMember]
                 public override bool CallFromCalendar => true;
 
                 /// <summary>編集モードを取得します。</summary>
+                [IgnoreMember]
                 public override EditorType EditorType => EditorType.CalendarItemCreation;
 
                 /// <summary>入力にフォーカスを当てる操作を取得します。</summary>
+                [IgnoreMember]
                 public override CalendarItemCreationFocusOperation InitialFocusOperation => CalendarItemCreationFocusOperation.ClearFocus;
 
                 /// <summary>デフォルトコンストラクター。</summary>

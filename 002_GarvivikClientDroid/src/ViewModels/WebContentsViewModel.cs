@@ -190,6 +190,7 @@ namespace Garvivik.Client.Droid.ViewModels
         [MessagePackObject]
         public class UpdateInfoContents : WebContents
         {
+            [IgnoreMember]
             public override bool IsAdHidden => true;
 
             public override string GetModalTitle() => Application.Context.GetString(Resource.String.help_update_info_static);
@@ -240,10 +241,13 @@ namespace Garvivik.Client.Droid.ViewModels
         [MessagePackObject]
         public class PlanCancelSurveyContents : WebContents
         {
+            [IgnoreMember]
             public override bool IsAdHidden => true;
 
+            [IgnoreMember]
             public override bool CanCloseManually => true;
 
+            [IgnoreMember]
             public override bool IsBackToHome => true;
 
             [Key(1)]
@@ -267,10 +271,13 @@ namespace Garvivik.Client.Droid.ViewModels
         [MessagePackObject]
         public class SmartPassLoginContents : WebContents
         {
+            [IgnoreMember]
             public override bool IsAdHidden => true;
 
+            [IgnoreMember]
             public override bool CanCloseManually => true;
 
+            [IgnoreMember]
             public override bool IsBackToHome => false;
 
             /// <summary>
@@ -315,8 +322,10 @@ namespace Garvivik.Client.Droid.ViewModels
         [MessagePackObject]
         public class SmartPassAppealContents : WebContents
         {
+            [IgnoreMember]
             public override bool IsAdHidden => true;
 
+            [IgnoreMember]
             public override bool CanCloseManually => true;
 
             [UsedImplicitly]
