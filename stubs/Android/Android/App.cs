@@ -178,13 +178,11 @@ namespace Android.App
             a.HostStart(saved, restart);
             Dispatch(c => c.OnActivityStarted(a));
         }
-        /// <summary>As Android adds an activity's window to the window manager after its first resume, its views are
-        /// attached to the window from then until it is destroyed.</summary>
-        public static void Resume(Activity a) { a.HostResume(); a.Window.DecorView.DispatchAttachedToWindow(true); Dispatch(c => c.OnActivityResumed(a)); }
+        public static void Resume(Activity a) { a.HostResume(); Dispatch(c => c.OnActivityResumed(a)); }
         public static void Pause(Activity a) { a.HostPause(); Dispatch(c => c.OnActivityPaused(a)); }
         public static void Stop(Activity a) { a.HostStop(); Dispatch(c => c.OnActivityStopped(a)); }
         public static Bundle SaveState(Activity a) { var b = new Bundle(); a.HostSave(b); Dispatch(c => c.OnActivitySaveInstanceState(a, b)); return b; }
-        public static void Destroy(Activity a) { a.HostDestroy(); a.Window.DecorView.DispatchAttachedToWindow(false); Dispatch(c => c.OnActivityDestroyed(a)); }
+        public static void Destroy(Activity a) { a.HostDestroy(); Dispatch(c => c.OnActivityDestroyed(a)); }
         public static void NewIntent(Activity a, Intent intent) => a.HostNewIntent(intent);
         public static void Result(Activity a, int requestCode, Result resultCode, Intent data) => a.HostResult(requestCode, resultCode, data);
     }
