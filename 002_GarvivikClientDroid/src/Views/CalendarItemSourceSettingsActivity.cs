@@ -174,7 +174,10 @@ namespace Garvivik.Client.Droid.Views
         /// </summary>
         public override void Finish()
         {
-            FinishWithResult(new Result());
+            // FinishWithResult calls Finish again, so the result is set here and the base finishes.
+            var result = new Result();
+            SetResult(result.Result, result.ToIntent());
+            base.Finish();
         }
     }
 }
