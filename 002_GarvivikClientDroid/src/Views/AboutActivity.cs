@@ -273,9 +273,9 @@ namespace Garvivik.Client.Droid.Views
 
             bool IListViewItem.HasDivider { get; }
 
-            IReadOnlyReactiveProperty<bool> IListViewItem.IsVisible { get; }
+            IReadOnlyReactiveProperty<bool> IListViewItem.IsVisible { get; } = new ReactiveProperty<bool>(true);
 
-            IReadOnlyReactiveProperty<bool> IListViewItem.Enabled { get; }
+            IReadOnlyReactiveProperty<bool> IListViewItem.Enabled { get; } = new ReactiveProperty<bool>(true);
 
             public string Title { get; }
 
