@@ -57,7 +57,8 @@ namespace Android.Webkit
         public string OriginalUrl { get; private set; }
         public string LoadedData { get; private set; }
 
-        public virtual void LoadUrl(string url) { Url = OriginalUrl = url; LoadedData = null; }
+        /// <summary>Keeps the URL; as a page load ends, the client is told the page finished (posted to the main looper).</summary>
+        public virtual void LoadUrl(string url) { Url = OriginalUrl = url; LoadedData = null; new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(() => WebViewClient?.OnPageFinished(this, url)); }
         public virtual void LoadUrl(string url, IDictionary<string, string> additionalHttpHeaders) => LoadUrl(url);
         public virtual void LoadData(string data, string mimeType, string encoding) { LoadedData = data; Url = "about:blank"; }
         public virtual void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl) { LoadedData = data; Url = baseUrl; }
