@@ -64,15 +64,21 @@ namespace Garvivik.Tests.App
             PackageManager.NotifyBuiltinThemeLoaded();
         }
 
-        public async Task InitializeAsync()
+        /// <summary>The API server stand-in, started on a free loopback port; returns it with its address.</summary>
+        internal static async Task<(WebApplication Server, string Endpoint)> StartServerAsync()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             var port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            _server = GarvivikApi.ApiServer.Build(new[] { "--urls", $"http://127.0.0.1:{port}" });
-            await _server.StartAsync();
-            _endpoint = $"http://127.0.0.1:{port}/";
+            var server = GarvivikApi.ApiServer.Build(new[] { "--urls", $"http://127.0.0.1:{port}" });
+            await server.StartAsync();
+            return (server, $"http://127.0.0.1:{port}/");
+        }
+
+        public async Task InitializeAsync()
+        {
+            (_server, _endpoint) = await StartServerAsync();
 
             ClientObjectId.Initialize();
             GarvivikHttpClient.Initialize(() => new HttpClient());

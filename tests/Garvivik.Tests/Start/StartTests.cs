@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using Garvivik.Tests.App;
@@ -21,12 +19,8 @@ namespace Garvivik.Tests.Start
         [Fact]
         public async Task First_start_shows_the_introduction_and_a_new_user_opens_the_main_tabs()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            await using var server = GarvivikApi.ApiServer.Build(new[] { "--urls", $"http://127.0.0.1:{port}" });
-            await server.StartAsync();
+            var (server, endpoint) = await PlannerApp.StartServerAsync();
+            await using var _ = server;
             var data = Directory.CreateTempSubdirectory("garvivik-start-").FullName;
             string o;
             try
@@ -34,8 +28,8 @@ namespace Garvivik.Tests.Start
                 var start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet")
                     { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
                 foreach (var arg in new[] { Path.Combine(AppContext.BaseDirectory, "AndroidHost.dll"), "--data", data }) start.ArgumentList.Add(arg);
-                start.Environment["GARVIVIK_API_ENDPOINT"] = $"http://127.0.0.1:{port}/";
-                start.Environment["GARVIVIK_STATIC_ASSETS_ENDPOINT"] = $"http://127.0.0.1:{port}/Static/";
+                start.Environment["GARVIVIK_API_ENDPOINT"] = endpoint;
+                start.Environment["GARVIVIK_STATIC_ASSETS_ENDPOINT"] = endpoint + "Static/";
                 using var host = Process.Start(start);
                 var output = host.StandardOutput.ReadToEndAsync();
                 var errors = host.StandardError.ReadToEndAsync();
