@@ -300,19 +300,22 @@ namespace Garvivik.Client.Logics.Procedures.Sync
         };
 
         /// <summary>
+        /// The concrete receptor for each response type, found once.
+        /// </summary>
+        private static readonly Dictionary<Type, Type> Receptors = typeof(SyncResponseReceptorBase).Assembly.GetTypes()
+            .Where(x => !x.IsAbstract && typeof(SyncResponseReceptorBase).IsAssignableFrom(x))
+            .Select(x => (type: x, baseType: InboundSynchronizer.FindGenericBase(x, typeof(SyncResponseReceptorBase<,>))))
+            .Where(x => x.baseType != null && x.type.GetConstructor(new[] { typeof(UserId), typeof(IOutboundSyncRepositoryImpl) }) != null)
+            .GroupBy(x => x.baseType.GetGenericArguments()[0])
+            .ToDictionary(g => g.Key, g => g.First().type);
+
+        /// <summary>
         /// Hands every record of the pack (each list's Updated records, and the single objects
         /// such as UserPreference) to the receptor for its type, and marks on the result what the
         /// in-memory state must reload. Runs inside the caller's transaction.
         /// </summary>
         public static void ApplySyncResponse(SyncResponse response, IOutboundSyncRepositoryImpl repository, UserId userId, OutboundSynchronizationResult result)
         {
-            var receptors = typeof(SyncResponseReceptorBase).Assembly.GetTypes()
-                .Where(x => !x.IsAbstract && typeof(SyncResponseReceptorBase).IsAssignableFrom(x))
-                .Select(x => (type: x, baseType: InboundSynchronizer.FindGenericBase(x, typeof(SyncResponseReceptorBase<,>))))
-                .Where(x => x.baseType != null && x.type.GetConstructor(new[] { typeof(UserId), typeof(IOutboundSyncRepositoryImpl) }) != null)
-                .GroupBy(x => x.baseType.GetGenericArguments()[0])
-                .ToDictionary(g => g.Key, g => g.First().type);
-
             var properties = typeof(SyncResponse).GetProperties()
                 .OrderBy(x => Array.IndexOf(ParentsFirst, x.Name) is var i && i >= 0 ? i : ParentsFirst.Length);
             foreach (var property in properties)
@@ -320,7 +323,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 var type = property.PropertyType;
                 var isList = type.IsGenericType && type.GetGenericTypeDefinition() == typeof(StandardMultiRecordResponse<>);
                 var itemType = isList ? type.GetGenericArguments()[0] : type;
-                if (!receptors.TryGetValue(itemType, out var receptorType)) continue;
+                if (!Receptors.TryGetValue(itemType, out var receptorType)) continue;
                 var value = property.GetValue(response);
                 var items = value == null ? null
                     : isList ? (Array)type.GetProperty(nameof(StandardMultiRecordResponse<SynchronizationResponseBase>.Updated)).GetValue(value)
