@@ -71,7 +71,7 @@ namespace GarvivikApi
             var data = new ShippedData(Path.Combine(AppContext.BaseDirectory, "Data"));
 
             UserApi.Map(app, store);
-            SyncApi.Map(app, store);
+            SyncApi.Map(app, store, data);
             ApplicationApi.Map(app, store, data);
             AttachmentApi.Map(app, store, data);
             CommerceApi.Map(app, store, data);

@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using Garvivik.Shared.Serialization;
 using Newtonsoft.Json;
 
 namespace GarvivikApi
@@ -144,6 +145,14 @@ namespace GarvivikApi
                 UserId = userId, Kind = kind, Id = id, Json = json, Seq = ++NextSeq, WriterClientId = writerClientId,
             };
         }
+
+        /// <summary>
+        /// The statuses a user holds (plan, stamp set, theme), kept as objects of the kind named
+        /// after the sync reply's list (SyncResponse.UserThemeStatuses, ...), oldest first.
+        /// </summary>
+        public T[] Statuses<T>(long userId, string kind)
+            => Objects.Values.Where(x => x.UserId == userId && x.Kind == kind).OrderBy(x => x.Seq)
+                .Select(x => Serializer.Deserialize<T>(x.Json)).ToArray();
 
         public void Record(string kind, long? userId, string content)
         {

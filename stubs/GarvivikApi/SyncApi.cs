@@ -38,7 +38,7 @@ namespace GarvivikApi
             public long MaxSeq;
         }
 
-        public static void Map(WebApplication app, Store store)
+        public static void Map(WebApplication app, Store store, ShippedData data)
         {
             var inbound = new Dictionary<Guid, InboundSession>();
             var outbound = new Dictionary<Guid, OutboundSession>();
@@ -126,7 +126,7 @@ namespace GarvivikApi
             app.Post<QueryUpdatesRequest, QueryUpdatesResponse>(store, "Sync/QueryUpdates", call =>
             {
                 var session = Outbound(call, call.Request.SessionId);
-                var response = BuildResponse(store, call.RequireClient(), call.Request.ForceGetAll, call.Request.Options, out session.MaxSeq);
+                var response = BuildResponse(store, data, call.RequireClient(), call.Request.ForceGetAll, call.Request.Options, out session.MaxSeq);
                 session.Packs = new List<byte[]> { Lz4Helper.Compress(Serializer.Serialize(response)) };
                 return new QueryUpdatesResponse { PackCount = session.Packs.Count };
             });
@@ -340,7 +340,7 @@ namespace GarvivikApi
 
         // ---- handing objects out -----------------------------------------------------------------
 
-        private static SyncResponse BuildResponse(Store store, ClientRecord client, bool all, OutboundSyncOptions options, out long maxSeq)
+        private static SyncResponse BuildResponse(Store store, ShippedData data, ClientRecord client, bool all, OutboundSyncOptions options, out long maxSeq)
         {
             var records = store.Objects.Values.Where(x => x.UserId == client.UserId && !x.Kind.EndsWith(":Received")).ToList();
             maxSeq = records.Select(x => x.Seq).DefaultIfEmpty(0).Max();
@@ -369,11 +369,15 @@ namespace GarvivikApi
             response.UserAppPreference = Single<UserAppPreferenceResponse>(nameof(SyncResponse.UserAppPreference));
             response.User = UserApi.ToResponse(store.FindUser(client.UserId));
             response.AttachmentFileQuota = AttachmentApi.Quota(store, client.UserId);
-            // No request can make a plan paid, so a user has no valid paid plan.
-            response.UserPlanStatus = new UserPlanStatusResponse { ValidPlans = Array.Empty<PlanStatusResponse>() };
-            response.BuiltinStampSets = Array.Empty<BuiltinStampSetStatusResponse>();
-            response.UserStampSetStatuses = Array.Empty<StampSetStatusResponse>();
-            response.UserThemeStatuses = Array.Empty<ThemeStatusResponse>();
+            // Statuses go out whole in every reply: the client replaces its own with them.
+            response.UserPlanStatus = new UserPlanStatusResponse { ValidPlans = store.Statuses<PlanStatusResponse>(client.UserId, nameof(SyncResponse.UserPlanStatus)) };
+            response.UserStampSetStatuses = store.Statuses<StampSetStatusResponse>(client.UserId, nameof(SyncResponse.UserStampSetStatuses));
+            response.UserThemeStatuses = store.Statuses<ThemeStatusResponse>(client.UserId, nameof(SyncResponse.UserThemeStatuses));
+            // The built-in sets come with the app: every user holds them from its creation.
+            var createdAt = UserApi.JstServer(store.FindUser(client.UserId).CreatedAt);
+            response.BuiltinStampSets = (data.Read<CommerceCatalogue>("commerce.json")?.BuiltinStampSets ?? Array.Empty<GetBuiltinStampSetDetailsResponse>())
+                .Select(x => new BuiltinStampSetStatusResponse { StampSetId = x.StampSetId, Name = x.Name, ActivatedAt = createdAt, Status = StampSetStatus.Activated })
+                .ToArray();
             return response;
         }
     }
