@@ -311,11 +311,30 @@ namespace Garvivik.Client.Logics.Procedures.Sync
 
         /// <summary>
         /// Hands every record of the pack (each list's Updated records, and the single objects
-        /// such as UserPreference) to the receptor for its type, and marks on the result what the
-        /// in-memory state must reload. Runs inside the caller's transaction.
+        /// such as UserPreference) to the receptor for its type, and the plan, theme and stamp set
+        /// statuses to their appliers, and marks on the result what the in-memory state must
+        /// reload. Runs inside the caller's transaction.
         /// </summary>
-        public static void ApplySyncResponse(SyncResponse response, IOutboundSyncRepositoryImpl repository, UserId userId, OutboundSynchronizationResult result)
+        public static void ApplySyncResponse(SyncResponse response, IOutboundSyncRepository repository, UserId userId, OutboundSynchronizationResult result)
         {
+            if (response.UserPlanStatus != null)
+            {
+                UserPlanStatus.SetOutboundSyncResult(repository, response.UserPlanStatus, userId);
+                result.AddPostprocessAction(() => GarvivikApplication.Current.UserContext.PlanStatus.Refresh(), OutboundResultCategory.UserContext);
+            }
+
+            if (response.UserThemeStatuses != null)
+            {
+                UserThemeStatus.UpdateWith(repository, response.UserThemeStatuses, userId);
+                result.MarkThemeUpdated();
+            }
+
+            if (response.UserStampSetStatuses != null)
+            {
+                UserStampSetStatus.UpdateWith(repository, response.UserStampSetStatuses, response.BuiltinStampSets, userId);
+                result.MarkStampSetStatusUpdated();
+            }
+
             var properties = typeof(SyncResponse).GetProperties()
                 .OrderBy(x => Array.IndexOf(ParentsFirst, x.Name) is var i && i >= 0 ? i : ParentsFirst.Length);
             foreach (var property in properties)
