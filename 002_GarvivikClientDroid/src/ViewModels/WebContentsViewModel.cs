@@ -151,6 +151,7 @@ namespace Garvivik.Client.Droid.ViewModels
         [MessagePackObject]
         public class HowToUseContents : PredefinedWebContents
         {
+            [IgnoreMember]
             protected override PredefinedContentType ContentType => PredefinedContentType.HowToUse;
             public override string GetModalTitle() => Application.Context.GetString(Resource.String.help_how_to_use_static);
         }
@@ -158,6 +159,7 @@ namespace Garvivik.Client.Droid.ViewModels
         [MessagePackObject]
         public class InformationContents : PredefinedWebContents
         {
+            [IgnoreMember]
             protected override PredefinedContentType ContentType => PredefinedContentType.Information;
 
             public override string GetModalTitle() => Application.Context.GetString(Resource.String.help_information_static);
@@ -166,6 +168,7 @@ namespace Garvivik.Client.Droid.ViewModels
         [MessagePackObject]
         public class FaqContents : PredefinedWebContents
         {
+            [IgnoreMember]
             protected override PredefinedContentType ContentType => PredefinedContentType.Faq;
 
             public override string GetModalTitle() => Application.Context.GetString(Resource.String.help_faq_static);
@@ -174,6 +177,7 @@ namespace Garvivik.Client.Droid.ViewModels
         [MessagePackObject]
         public class FaqPastEventsContents : PredefinedWebContents
         {
+            [IgnoreMember]
             protected override PredefinedContentType ContentType => PredefinedContentType.FaqPastEvents;
 
             public override string GetModalTitle() => Application.Context.GetString(Resource.String.help_faq_past_events_static);
@@ -182,6 +186,7 @@ namespace Garvivik.Client.Droid.ViewModels
         [MessagePackObject]
         public class FaqPlanExpiryContents : PredefinedWebContents
         {
+            [IgnoreMember]
             protected override PredefinedContentType ContentType => PredefinedContentType.FaqPlanExpiry;
 
             public override string GetModalTitle() => Application.Context.GetString(Resource.String.help_faq_plan_expiry_static);
@@ -233,6 +238,7 @@ namespace Garvivik.Client.Droid.ViewModels
             /// Uses the plan-expiry content type, so it opens the same page as
             /// FaqPlanExpiryContents under a different title.
             /// </summary>
+            [IgnoreMember]
             protected override PredefinedContentType ContentType => PredefinedContentType.FaqPlanExpiry;
 
             public override string GetModalTitle() => Application.Context.GetString(Resource.String.help_inquiry_static);
