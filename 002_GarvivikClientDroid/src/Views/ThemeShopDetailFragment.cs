@@ -595,6 +595,18 @@ namespace Garvivik.Client.Droid.Views
                 .WhereNotNull()
                 .SubscribeWeakWithLogging(item =>
                 {
+                    _viewHolder.Name.Text = item.Name;
+                    _viewHolder.Description.TextFormatted = AndroidContextExtensions.CreateHtmlText(Context, item.Description);
+                    _viewHolder.Description.LinksClickable = true;
+                    _viewHolder.Description.MovementMethod = AndroidWidgetTextViewExtensions.CreateLinkMovementMethodWithReplaceGarvivikUrlsSupports();
+                    _viewHolder.Price.Text = item.Price;
+                    // The theme detail carries no selling period, so there is no validity to show.
+                    _viewHolder.ValidThrough.Text = null;
+                    _viewHolder.ValidThrough.Visibility = ViewStates.Gone;
+                    _viewHolder.Copyright.Text = item.Copyright;
+                    _viewHolder.Copyright.LinksClickable = true;
+                    _viewHolder.Copyright.MovementMethod = AndroidWidgetTextViewExtensions.CreateLinkMovementMethodWithReplaceGarvivikUrlsSupports();
+
                     // Cancelled when this item is replaced or the view is torn down, so a late
                     // thumbnail of an older item is not set.
                     var cts =
