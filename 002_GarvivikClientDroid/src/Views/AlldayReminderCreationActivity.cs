@@ -88,7 +88,7 @@ namespace Garvivik.Client.Droid.Views
             this._singleTime = FindViewById<Controls.SingleTime>(Resource.Id.SingleTime);
             // The picker is bound to the view model's Time here, after the control is found; later
             // changes reach it through the subscription set up in SetupView.
-            this._singleTime.SetupPicker(this, Resource.Style.NumberPickerInAlldayReminderCreation, this.ViewModel.Time);
+            this._singleTime.SetupPicker(this, Resource.String.view_common_reminder, this.ViewModel.Time);
         }
 
         /// <summary>
