@@ -77,14 +77,44 @@ namespace AndroidX.Lifecycle
         }
     }
 
-    /// <summary>The whole app's lifecycle; the host runner moves it.</summary>
-    public sealed class ProcessLifecycleOwner : Java.Lang.Object, ILifecycleOwner
+    /// <summary>The whole app's lifecycle, moved by its activities (the host runner attaches it to the application):
+    /// ON_START/ON_RESUME when the first activity starts/resumes; ON_PAUSE 700 ms after the last one pauses (so a
+    /// switch between activities passes unseen), then ON_STOP once none is started.</summary>
+    public sealed class ProcessLifecycleOwner : Java.Lang.Object, ILifecycleOwner, Android.App.Application.IActivityLifecycleCallbacks
     {
         public static ILifecycleOwner Get() => Instance;
         public static ProcessLifecycleOwner Instance { get; } = new ProcessLifecycleOwner();
-        ProcessLifecycleOwner() { Registry = new LifecycleRegistry(this); }
+        ProcessLifecycleOwner() { Registry = new LifecycleRegistry(this); delayedPause = () => { DispatchPauseIfNeeded(); DispatchStopIfNeeded(); }; }
         public LifecycleRegistry Registry { get; }
         public Lifecycle Lifecycle => Registry;
+
+        int started, resumed;
+        bool pauseSent = true, stopSent = true;
+        Handler handler;
+        readonly Action delayedPause;
+
+        public static void Attach(Android.App.Application application)
+        {
+            Instance.handler = new Handler(Looper.MainLooper);
+            application.RegisterActivityLifecycleCallbacks(Instance);
+            Instance.Registry.HandleLifecycleEvent(Lifecycle.Event.OnCreate);
+        }
+
+        void DispatchPauseIfNeeded() { if (resumed == 0) { pauseSent = true; Registry.HandleLifecycleEvent(Lifecycle.Event.OnPause); } }
+        void DispatchStopIfNeeded() { if (started == 0 && pauseSent) { Registry.HandleLifecycleEvent(Lifecycle.Event.OnStop); stopSent = true; } }
+
+        public void OnActivityStarted(Android.App.Activity activity) { if (++started == 1 && stopSent) { Registry.HandleLifecycleEvent(Lifecycle.Event.OnStart); stopSent = false; } }
+        public void OnActivityResumed(Android.App.Activity activity)
+        {
+            if (++resumed != 1) return;
+            if (pauseSent) { Registry.HandleLifecycleEvent(Lifecycle.Event.OnResume); pauseSent = false; }
+            else handler.RemoveCallbacks(delayedPause);
+        }
+        public void OnActivityPaused(Android.App.Activity activity) { if (--resumed == 0) handler.PostDelayed(delayedPause, 700); }
+        public void OnActivityStopped(Android.App.Activity activity) { started--; DispatchStopIfNeeded(); }
+        public void OnActivityCreated(Android.App.Activity activity, Bundle savedInstanceState) { }
+        public void OnActivitySaveInstanceState(Android.App.Activity activity, Bundle outState) { }
+        public void OnActivityDestroyed(Android.App.Activity activity) { }
     }
 
     public class ViewModelStore : Java.Lang.Object { public void Clear() { } }

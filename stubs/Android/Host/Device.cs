@@ -79,6 +79,7 @@ namespace AndroidHost
                 var type = App.GetTypes().First(t => typeof(Application).IsAssignableFrom(t) && t.GetCustomAttribute<ApplicationAttribute>() != null);
                 Application = (Application)Create(type);
                 Application.Context = Application;
+                AndroidX.Lifecycle.ProcessLifecycleOwner.Attach(Application);
                 Application.OnCreate();
             }
             var intent = new Intent(Intent.ActionMain).AddCategory("android.intent.category.LAUNCHER").SetClass(Application, LauncherActivity);
@@ -125,8 +126,7 @@ namespace AndroidHost
             List<AlarmManager.Alarm> due;
             lock (AlarmManager.Alarms)
             {
-                due = AlarmManager.Alarms.Where(a => a.TriggerAtMillis <= (a.Type is AlarmType.Rtc or AlarmType.RtcWakeup
-                    ? DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() : SystemClock.ElapsedRealtime())).ToList();
+                due = AlarmManager.Alarms.Where(a => a.TriggerAtMillis <= Now(a)).ToList();
                 foreach (var a in due)
                     if (a.IntervalMillis > 0) a.TriggerAtMillis += a.IntervalMillis;
                     else AlarmManager.Alarms.Remove(a);
@@ -135,8 +135,24 @@ namespace AndroidHost
             return due.Count;
         }
 
+        /// <summary>The time on the alarm's own clock (wall clock or time since boot).</summary>
+        static long Now(AlarmManager.Alarm a) => a.Type is AlarmType.Rtc or AlarmType.RtcWakeup ? DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() : SystemClock.ElapsedRealtime();
+
+        /// <summary>Lists the alarms set, soonest first; with fireNext, the soonest comes due now (the next pump sends it).</summary>
+        public void Alarms(bool fireNext)
+        {
+            lock (AlarmManager.Alarms)
+            {
+                var set = AlarmManager.Alarms.OrderBy(a => a.TriggerAtMillis - Now(a)).ToList();
+                if (fireNext && set.Count > 0) set[0].TriggerAtMillis = Now(set[0]);
+                foreach (var a in fireNext ? set.Take(1) : set)
+                    Log.WriteLine($"alarm {DateTimeOffset.Now.AddMilliseconds(a.TriggerAtMillis - Now(a)):yyyy-MM-dd HH:mm zzz} {Describe(a.Operation.Intent)}");
+                if (set.Count == 0) Log.WriteLine("(no alarm set)");
+            }
+        }
+
         /// <summary>Runs the enqueued work that is due on a pool thread, as WorkManager's executor does; periodic work comes again.</summary>
-        static int RunWork()
+        int RunWork()
         {
             var manager = AndroidX.Work.WorkManager.Instance;
             List<(string UniqueName, AndroidX.Work.WorkRequest Request, DateTime DueAt)> due;
@@ -152,7 +168,7 @@ namespace AndroidHost
                 {
                     var parameters = new AndroidX.Work.WorkerParameters(e.Request.Id, e.Request.Tags) { InputData = e.Request.InputData };
                     var worker = (AndroidX.Work.Worker)Activator.CreateInstance(e.Request.WorkerType, Application.Context, parameters);
-                    worker.DoWork();
+                    Log.WriteLine($"work {e.Request.WorkerType.Name}: {worker.DoWork().GetType().Name}");
                 });
             return due.Count;
         }
@@ -168,6 +184,7 @@ namespace AndroidHost
                 return types.FirstOrDefault(t => t.FullName == intent.Component.ClassName || ManifestName(t) == intent.Component.ClassName);
             if (intent.Action == null) return null;
             var scheme = intent.Data?.Scheme;
+            if (intent.Action == Intent.ActionMain && kind.IsAssignableFrom(LauncherActivity)) return LauncherActivity;
             return types.FirstOrDefault(t => t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.Actions.Contains(intent.Action)
                 && (scheme == null ? f.DataScheme == null && f.DataSchemes == null : f.DataScheme == scheme || f.DataSchemes?.Contains(scheme) == true)));
         }
@@ -181,8 +198,15 @@ namespace AndroidHost
 
         public void StartActivity(Intent intent, Activity caller, int requestCode)
         {
+            if (intent.Categories.Contains(Intent.CategoryHome)) { Home(); return; }
             var type = Resolve(intent, typeof(Activity));
             if (type == null) { Log.WriteLine($"(no activity of the app takes {Describe(intent)})"); return; }
+            if (type == LauncherActivity && intent.Action == Intent.ActionMain && stack.Count > 0)
+            {   // the launcher icon brings the app's task forward as it was
+                Log.WriteLine("<- " + stack[^1].Activity.GetType().Name);
+                if (stack[^1].State != State.Resumed) Bring(stack[^1]);
+                return;
+            }
             var manifest = type.GetCustomAttribute<ActivityAttribute>();
             var mode = manifest?.LaunchMode ?? Android.Content.PM.LaunchMode.Multiple;
             var flags = intent.Flags;
@@ -237,6 +261,16 @@ namespace AndroidHost
             HostActivities.Start(r.Activity, saved, false); r.State = State.Started;
             if (r.Activity.IsFinishing || r != stack[^1]) return;
             HostActivities.Resume(r.Activity); r.State = State.Resumed;
+        }
+
+        /// <summary>The home key (or the app asking for the home screen): the top activity pauses and stops, the process stays.</summary>
+        public void Home()
+        {
+            var r = stack.LastOrDefault();
+            if (r == null || r.State is State.Stopped or State.Created) return;
+            if (r.State == State.Resumed) HostActivities.Pause(r.Activity);
+            HostActivities.Stop(r.Activity); r.State = State.Stopped;
+            Log.WriteLine("(home screen: the app is in the background)");
         }
 
         void Deliver(Record r, Intent intent)

@@ -8,6 +8,8 @@
 //   click <n | id-name | text>          tap that view, tab, menu item, dialog button or item
 //   type <n | id-name> <text>           put text into that edit field
 //   back                                press the back key
+//   home                                press the home key (the app goes to the background; `intent android.intent.action.MAIN` brings it back)
+//   alarms [next]                       list the alarms set; `next` fires the soonest now
 //   intent <action> [uri] [component] [key=value ...]   start an activity, or broadcast, as Android would
 //   wait <ms>                           let the app run that long before the next command
 //   quit
@@ -78,6 +80,8 @@ namespace AndroidHost
                         case "quit": return 0;
                         case "screen": last = Screen.Of(device.Top); last.Print(o); break;
                         case "back": device.Back(); last = null; break;
+                        case "home": device.Home(); last = null; break;
+                        case "alarms": device.Alarms(words.Length > 1 && words[1] == "next"); break;
                         case "wait": waitUntil = now + (words.Length > 1 ? int.Parse(words[1]) : idleMs); break;
                         case "click" when words.Length > 1:
                         {
