@@ -48,6 +48,9 @@ namespace Garvivik.Client.Droid
             // BootstrapActivity reads GarvivikApplication.Current at once, so creation is awaited here.
             PlatformGarvivikApplication.Register(PlatformGarvivikApplication.CreateForAndroidApplicationAsync(this, Task.CompletedTask, null).GetAwaiter().GetResult());
             PlatformGarvivikApplication.Current.ObserveCurrentActivity(this);
+            // The observer subscribes before the notification starts, so messages held until now are shown.
+            PlatformGarvivikApplication.Current.NotificationObserver.Start();
+            PlatformGarvivikApplication.Current.GarvivikNotification.Start();
         }
     }
 }
