@@ -3,6 +3,8 @@ using System.Threading.Tasks;
 using Android.App;
 using Android.Runtime;
 using AndroidX.Lifecycle;
+using AndroidX.Work;
+using Garvivik.Client.Droid.Workers;
 
 namespace Garvivik.Client.Droid
 {
@@ -35,7 +37,7 @@ namespace Garvivik.Client.Droid
     [MetaData("com.google.android.gms.ads.APPLICATION_ID", Value = "ca-app-pub-0000000000000000~0000000000")]
     // Ad Manager向けにアプリを設定する(Rubicon遅延ロードを使用しているため必要)
     [MetaData("com.google.android.gms.ads.AD_MANAGER_APP", Value = "true")]
-    public class AndroidApplication : Application, ILifecycleObserver
+    public class AndroidApplication : Application, ILifecycleEventObserver
     {
         public AndroidApplication(IntPtr javaReference, JniHandleOwnership transfer)
             : base(javaReference, transfer)
@@ -51,6 +53,22 @@ namespace Garvivik.Client.Droid
             // The observer subscribes before the notification starts, so messages held until now are shown.
             PlatformGarvivikApplication.Current.NotificationObserver.Start();
             PlatformGarvivikApplication.Current.GarvivikNotification.Start();
+            ProcessLifecycleOwner.Get().Lifecycle.AddObserver(this);
+        }
+
+        /// <summary>The whole app comes to the foreground (ON_START) or goes to the background (ON_STOP).</summary>
+        public void OnStateChanged(ILifecycleOwner source, Lifecycle.Event e)
+        {
+            var app = PlatformGarvivikApplication.Current;
+            if (e == Lifecycle.Event.OnStart)
+                app.SystemNotifier.PrepareForForeground();
+            else if (e == Lifecycle.Event.OnStop)
+            {
+                app.SystemNotifier.PrepareForBackground();
+                if (!app.SuspendSyncOnApplicationSwitch)
+                    WorkManager.GetInstance(this).EnqueueUniqueWork(nameof(OnEnterBackgroundWorker), ExistingWorkPolicy.Keep,
+                        OneTimeWorkRequest.Builder.From<OnEnterBackgroundWorker>().Build());
+            }
         }
     }
 }
