@@ -316,6 +316,9 @@ namespace Garvivik.Client.Droid
                 // while the version check or announcement is still pending or has failed.
                 ShowModalsAsync().Forget();
 
+                // Server directives (e.g. check the password) for the application's lifetime; it adds itself to LifetimeDisposable.
+                application.RegisterServerDirectivesNotation();
+
                 // 容量オーバーのアラート系
                 application.AttachmentFileOperator.QuotaExceeded
                     .SubscribeWeakWithLogging(_ =>
