@@ -16,7 +16,7 @@ namespace Garvivik.Client.Droid.Migration.FromV1
         /// <summary>
         /// 0系において利用可能な状態にあるローデータのルートディレクトリ。
         /// </summary>
-        public static DirectoryPath RawDataDirectory => new DirectoryPath($"/data/data/{Application.Context.PackageName}");
+        public static DirectoryPath RawDataDirectory => DataDirectory;
 
         /// <summary>
         /// 0系において利用可能な状態にあるデータの格納されているルートディレクトリ。
