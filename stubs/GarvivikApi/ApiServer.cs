@@ -75,6 +75,7 @@ namespace GarvivikApi
             ApplicationApi.Map(app, store, data);
             AttachmentApi.Map(app, store, data);
             CommerceApi.Map(app, store, data);
+            SmartPassApi.Map(app, store);
             return app;
         }
 
