@@ -76,6 +76,7 @@ namespace GarvivikApi
             AttachmentApi.Map(app, store, data);
             CommerceApi.Map(app, store, data);
             SmartPassApi.Map(app, store);
+            MigrationApi.Map(app, store);
             return app;
         }
 

@@ -340,7 +340,7 @@ namespace GarvivikApi
 
         // ---- handing objects out -----------------------------------------------------------------
 
-        private static SyncResponse BuildResponse(Store store, ClientRecord client, bool all, OutboundSyncOptions options, out long maxSeq)
+        internal static SyncResponse BuildResponse(Store store, ClientRecord client, bool all, OutboundSyncOptions options, out long maxSeq)
         {
             var records = store.Objects.Values.Where(x => x.UserId == client.UserId && !x.Kind.EndsWith(":Received")).ToList();
             maxSeq = records.Select(x => x.Seq).DefaultIfEmpty(0).Max();

@@ -19,18 +19,8 @@ namespace GarvivikApi
         {
             app.Post<CreateUserRequest, CreateUserResponse>(store, "UserAuthentication/CreateUser", call =>
             {
-                var now = DateTimeOffset.UtcNow;
-                var user = new UserRecord
-                {
-                    UserId = store.IssueIds(1),
-                    RegistrationType = (int)RegistrationType.Unregistered,
-                    CreatedAt = now,
-                    UpdatedAt = now,
-                };
-                store.Users.Add(user);
                 var r = call.Request;
-                var client = NewClient(store, user.UserId, r.DeviceType, r.DeviceAttribute, r.DeviceName, r.OS, r.OSVersion, r.AppVersion);
-                return CreateInitialObjects(store, user, client);
+                return NewUser(store, r.DeviceType, r.DeviceAttribute, r.DeviceName, r.OS, r.OSVersion, r.AppVersion);
             });
 
             app.Post<LoginRequest, LoginResponse>(store, "UserAuthentication/Login", call =>
@@ -144,6 +134,23 @@ namespace GarvivikApi
                 client.UpdatedAt = DateTimeOffset.UtcNow;
                 return new RegisterPushNotificationTokenResponse();
             });
+        }
+
+        /// <summary>An anonymous user with its first client and starting objects.</summary>
+        public static CreateUserResponse NewUser(Store store, DeviceTypes deviceType, DeviceAttribute deviceAttribute,
+            DeviceName deviceName, string os, string osVersion, string appVersion)
+        {
+            var now = DateTimeOffset.UtcNow;
+            var user = new UserRecord
+            {
+                UserId = store.IssueIds(1),
+                RegistrationType = (int)RegistrationType.Unregistered,
+                CreatedAt = now,
+                UpdatedAt = now,
+            };
+            store.Users.Add(user);
+            var client = NewClient(store, user.UserId, deviceType, deviceAttribute, deviceName, os, osVersion, appVersion);
+            return CreateInitialObjects(store, user, client);
         }
 
         private static void RequireEmailAvailable(Store store, string email, UserRecord self)
