@@ -1,12 +1,16 @@
 // Stands in for the app's API server: the Commerce area. Catalogues (plans, ad removal, stamp
 // sets, themes, shops, banners) come from Data/commerce.json. There is no store here to verify a
 // purchase with, so every plan and purchase answer is unpaid: no request can make anything paid.
+// A free theme (one without a billing product) is given to whoever claims it; the first-run present
+// shop is open until a theme of it is claimed.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Garvivik.Shared;
 using Garvivik.Shared.Requests.Commerce;
 using Garvivik.Shared.Responses.Commerce;
+using Garvivik.Shared.Responses.Synchronization;
+using Garvivik.Shared.Serialization;
 using Microsoft.AspNetCore.Builder;
 
 namespace GarvivikApi
@@ -18,7 +22,6 @@ namespace GarvivikApi
         public GetPlanCommoditiesResponse PlanCommodities { get; set; }
         public GetContinuousPlanCommodityResponse ContinuousPlanCommodity { get; set; }
         public GetAdRemovalCommoditiesResponse AdRemovalCommodities { get; set; }
-        public GetAvailableThemeShopsResponse AvailableThemeShops { get; set; }
         /// <summary>Stamp shops by StampShopType name.</summary>
         public Dictionary<string, GetStampSetCommoditiesResponse> StampShops { get; set; }
         /// <summary>Theme shops by ThemeShopType name.</summary>
@@ -49,7 +52,12 @@ namespace GarvivikApi
             app.Post<GetAdRemovalCommoditiesRequest, GetAdRemovalCommoditiesResponse>(store, "Commerce/GetAdRemovalCommodities", call =>
                 Catalogue().AdRemovalCommodities ?? new GetAdRemovalCommoditiesResponse { Commodities = Array.Empty<GetAdRemovalCommoditiesResponse.CommodityEntry>() });
             app.Post<GetAvailableThemeShopsRequest, GetAvailableThemeShopsResponse>(store, "Commerce/GetAvailableThemeShops", call =>
-                Catalogue().AvailableThemeShops ?? new GetAvailableThemeShopsResponse { AvailableShops = new[] { ThemeShopType.Default } });
+            {
+                var held = ThemeStatuses(store, call.RequireClient().UserId);
+                var present = Catalogue().ThemeShops?.GetValueOrDefault(nameof(ThemeShopType.FirstRunPresent))?.Commodities;
+                var claimed = present == null || present.Any(x => held.Any(y => y.ThemeCommodityId.Equals(x.ThemeCommodityId)));
+                return new GetAvailableThemeShopsResponse { AvailableShops = claimed ? new[] { ThemeShopType.Default } : new[] { ThemeShopType.Default, ThemeShopType.FirstRunPresent } };
+            });
 
             app.Post<GetStampSetCommoditiesRequest, GetStampSetCommoditiesResponse>(store, "Commerce/GetStampSetCommodities", call =>
                 Catalogue().StampShops?.GetValueOrDefault(call.Request.Type.ToString()) ?? throw NotFound());
@@ -61,9 +69,9 @@ namespace GarvivikApi
             app.Post<GetStampSetCommodityDetailsBySKURequest, GetStampSetCommodityDetailsResponse>(store, "Commerce/GetStampSetCommodityDetailsBySKU", call =>
                 Unowned(Catalogue().StampSetDetails?.FirstOrDefault(x => x.StampSetCommoditySKUId.Equals(call.Request.StampSetCommoditySKUId)) ?? throw NotFound()));
             app.Post<GetThemeCommodityDetailsRequest, GetThemeCommodityDetailsResponse>(store, "Commerce/GetThemeCommodityDetails", call =>
-                Unowned(Catalogue().ThemeDetails?.FirstOrDefault(x => x.ThemeCommodityId.Equals(call.Request.ThemeCommodityId)) ?? throw NotFound()));
+                Held(store, call.Client, Catalogue().ThemeDetails?.FirstOrDefault(x => x.ThemeCommodityId.Equals(call.Request.ThemeCommodityId)) ?? throw NotFound()));
             app.Post<GetThemeCommodityDetailsBySKURequest, GetThemeCommodityDetailsResponse>(store, "Commerce/GetThemeCommodityDetailsBySKU", call =>
-                Unowned(Catalogue().ThemeDetails?.FirstOrDefault(x => x.ThemeCommoditySKUId.Equals(call.Request.ThemeCommoditySKUId)) ?? throw NotFound()));
+                Held(store, call.Client, Catalogue().ThemeDetails?.FirstOrDefault(x => x.ThemeCommoditySKUId.Equals(call.Request.ThemeCommoditySKUId)) ?? throw NotFound()));
             app.Post<GetBuiltinStampSetDetailsRequest, GetBuiltinStampSetDetailsResponse>(store, "Commerce/GetBuiltinStampSetDetails", call =>
                 Catalogue().BuiltinStampSets?.FirstOrDefault(x => x.StampSetId.Equals(call.Request.StampSetId)) ?? throw NotFound());
 
@@ -72,7 +80,7 @@ namespace GarvivikApi
             app.Post<GetThemeShopBannerRequest, GetThemeShopBannerResponse>(store, "Commerce/GetThemeShopBanner", call =>
                 Catalogue().ThemeShopBanner ?? new GetThemeShopBannerResponse());
 
-            // What the user holds: only the built-in stamp sets, which come with the app.
+            // What the user holds: the built-in stamp sets, which come with the app, and the free themes claimed.
             app.Post<GetCurrentPlansRequest, GetCurrentPlansResponse>(store, "Commerce/GetCurrentPlans", call =>
             {
                 call.RequireClient();
@@ -92,10 +100,7 @@ namespace GarvivikApi
                 };
             });
             app.Post<GetThemeStatusesRequest, GetThemeStatusesResponse>(store, "Commerce/GetThemeStatuses", call =>
-            {
-                call.RequireClient();
-                return new GetThemeStatusesResponse { Statuses = Array.Empty<ThemeStatusResponse>() };
-            });
+                new GetThemeStatusesResponse { Statuses = ThemeStatuses(store, call.RequireClient().UserId) });
 
             app.Post<GoogleGetPlanGuidancePageRequest, GetPlanGuidancePageResponse>(store, "Commerce/Google/GetPlanGuidancePage", call =>
                 new GetPlanGuidancePageResponse { Location = Catalogue().PlanGuidanceLocation ?? "PlanGuidance/index.html", TrackingCategory = "default" });
@@ -117,8 +122,20 @@ namespace GarvivikApi
             });
             app.Post<GoogleThemeCommodityPurchasedRequest, GoogleThemeCommodityPurchasedResponse>(store, "Commerce/Google/ThemeCommodityPurchased", call =>
             {
-                store.Record("UnverifiedPurchase", call.RequireClient().UserId, "Theme " + call.Request.ThemeCommoditySKUId);
-                throw Unverified();
+                var client = call.RequireClient();
+                var theme = Catalogue().ThemeDetails?.FirstOrDefault(x => x.ThemeCommoditySKUId.Equals(call.Request.ThemeCommoditySKUId)) ?? throw NotFound();
+                if (theme.BillingProductId != null)
+                {
+                    store.Record("UnverifiedPurchase", client.UserId, "Theme " + call.Request.ThemeCommoditySKUId);
+                    throw Unverified();
+                }
+                var status = new ThemeStatusResponse
+                {
+                    ThemeId = theme.ThemeId, Reason = ThemeAssignmentReason.ThemeCommodityActivated, ThemeCommodityId = theme.ThemeCommodityId,
+                    ThemeCommoditySKUId = theme.ThemeCommoditySKUId, ActivatedAt = UserApi.JstServer(DateTimeOffset.UtcNow), Name = theme.Name, Status = ThemeStatus.Activated,
+                };
+                store.PutObject(client.UserId, client.UserClientId, nameof(SyncResponse.UserThemeStatuses), client.UserId + "/" + SyncApi.IdText(theme.ThemeId), Serializer.Serialize(status));
+                return new GoogleThemeCommodityPurchasedResponse { ThemeStatuses = ThemeStatuses(store, client.UserId) };
             });
             app.Post<AppleChangePlanRequest, AppleChangePlanResponse>(store, "Commerce/Apple/ChangePlan", call =>
             {
@@ -144,9 +161,15 @@ namespace GarvivikApi
             return x;
         }
 
-        private static GetThemeCommodityDetailsResponse Unowned(GetThemeCommodityDetailsResponse x)
+        /// <summary>The themes a user holds, kept in the store under the sync reply's name for them.</summary>
+        public static ThemeStatusResponse[] ThemeStatuses(Store store, long userId) => store.Objects.Values
+            .Where(x => x.UserId == userId && x.Kind == nameof(SyncResponse.UserThemeStatuses))
+            .Select(x => Serializer.Deserialize<ThemeStatusResponse>(x.Json)).ToArray();
+
+        /// <summary>A theme is activated for the user who holds it; anyone else can activate it (claim it, or buy it from billing).</summary>
+        private static GetThemeCommodityDetailsResponse Held(Store store, ClientRecord client, GetThemeCommodityDetailsResponse x)
         {
-            x.Status = ThemeStatus.NotAvailable;
+            x.Status = client != null && ThemeStatuses(store, client.UserId).Any(y => y.ThemeId.Equals(x.ThemeId)) ? ThemeStatus.Activated : ThemeStatus.CanActivate;
             return x;
         }
     }
