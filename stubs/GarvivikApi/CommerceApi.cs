@@ -6,12 +6,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using Garvivik.Shared;
 using Garvivik.Shared.Requests.Commerce;
+using Garvivik.Shared.Responses;
 using Garvivik.Shared.Responses.Commerce;
 using Garvivik.Shared.Responses.Synchronization;
 using Garvivik.Shared.Serialization;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
 
 namespace GarvivikApi
 {
@@ -102,8 +105,20 @@ namespace GarvivikApi
             app.Post<GetThemeStatusesRequest, GetThemeStatusesResponse>(store, "Commerce/GetThemeStatuses", call =>
                 new GetThemeStatusesResponse { Statuses = ThemeStatuses(store, call.RequireClient().UserId) });
 
+            var guidance = Catalogue().PlanGuidanceLocation ?? "PlanGuidance/index.html";
             app.Post<GoogleGetPlanGuidancePageRequest, GetPlanGuidancePageResponse>(store, "Commerce/Google/GetPlanGuidancePage", call =>
-                new GetPlanGuidancePageResponse { Location = Catalogue().PlanGuidanceLocation ?? "PlanGuidance/index.html", TrackingCategory = "default" });
+                new GetPlanGuidancePageResponse { Location = guidance, TrackingCategory = "default" });
+            // The guidance page under the static assets endpoint: each plan of the master data with its
+            // commodities as the purchase links the app's web view takes (garvivik-purchase-plan://<commodity id>).
+            app.MapGet("/Static/" + guidance, () =>
+            {
+                var commodities = Catalogue().PlanCommodities?.Commodities ?? Array.Empty<GetPlanCommoditiesResponse.CommodityEntry>();
+                var plans = (data.Read<MasterDataResponse>("master-data.json")?.Plans ?? Array.Empty<PlanMasterResponse>()).Select(plan =>
+                    $"<h2>{WebUtility.HtmlEncode(plan.Name)}</h2><ul>" + string.Concat(commodities.Where(x => x.PlanId.Equals(plan.PlanId)).Select(x =>
+                        $"<li><a href=\"garvivik-purchase-plan://{PlanCommodityId.UnsafeGetValue(x.PlanCommodityId)}\">{WebUtility.HtmlEncode(x.Price)} / {x.Duration.ToDisplayName()}</a></li>")) + "</ul>");
+                return Results.Content("<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>プランのご案内</title></head><body><h1>プランのご案内</h1>" +
+                    string.Concat(plans) + "</body></html>", "text/html; charset=utf-8");
+            });
 
             app.Post<GooglePlanCommodityPurchasedRequest, GooglePlanCommodityPurchasedResponse>(store, "Commerce/Google/PlanCommodityPurchased", call =>
             {
