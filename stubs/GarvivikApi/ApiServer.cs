@@ -75,6 +75,8 @@ namespace GarvivikApi
             ApplicationApi.Map(app, store, data);
             AttachmentApi.Map(app, store, data);
             CommerceApi.Map(app, store, data);
+            SmartPassApi.Map(app, store);
+            MigrationApi.Map(app, store, data);
             return app;
         }
 
