@@ -1,6 +1,6 @@
 // Stands in for AndroidX RecyclerView (AndroidX.RecyclerView.Widget). Plain: the recycler view
 // makes and binds one view holder per adapter item and keeps them as its children (no recycling);
-// adapter notifications rebuild the affected holders. DiffUtil computes real list differences.
+// adapter notifications rebuild the affected holders (a changed data set at the next looper turn). DiffUtil computes real list differences.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -57,13 +57,23 @@ namespace AndroidX.RecyclerView.Widget
 
         internal IReadOnlyList<ViewHolder> Holders => holders;
 
+        // The rows are made from the adapter as it is while they are made: notices the adapter
+        // sends meanwhile (or while a rebuild waits) change nothing the rebuild won't make anew.
+        bool rebuilding, rebuildPosted;
+        bool Stale => rebuilding || rebuildPosted;
+
         void Rebuild()
         {
-            foreach (var h in holders) { adapter?.OnViewRecycled(h); h.Owner = null; }
-            holders.Clear();
-            RemoveAllViews();
-            if (adapter == null) return;
-            for (int i = 0; i < adapter.ItemCount; i++) Insert(i);
+            rebuildPosted = false;
+            rebuilding = true;
+            try
+            {
+                foreach (var h in holders) { adapter?.OnViewRecycled(h); h.Owner = null; }
+                holders.Clear();
+                RemoveAllViews();
+                for (int i = 0; adapter != null && i < adapter.ItemCount; i++) Insert(i);
+            }
+            finally { rebuilding = false; }
         }
 
         void Insert(int position)
@@ -92,23 +102,32 @@ namespace AndroidX.RecyclerView.Widget
             h.Owner = null;
         }
 
-        internal void OnChanged() => Rebuild();
-        internal void OnRangeChanged(int start, int count) { for (int i = start; i < start + count && i < holders.Count; i++) Bind(holders[i], i); }
+        // As on Android, a changed data set is read again at the next layout, after what runs now.
+        internal void OnChanged()
+        {
+            if (Stale) return;
+            rebuildPosted = true;
+            Post(() => { if (rebuildPosted) Rebuild(); });
+        }
+        internal void OnRangeChanged(int start, int count) { if (Stale) return; for (int i = start; i < start + count && i < holders.Count; i++) Bind(holders[i], i); }
         // As RecyclerView lays out the adapter's items as they are at layout time, the rows never
         // outnumber or fall short of the adapter's count: a notice that leaves them out of step
         // (the adapter changed before its notices came) rebuilds the rows from the adapter.
         internal void OnRangeInserted(int start, int count)
         {
+            if (Stale) return;
             for (int i = 0; i < count && start + i <= holders.Count && start + i < adapter.ItemCount; i++) Insert(start + i);
             if (holders.Count != adapter.ItemCount) Rebuild();
         }
         internal void OnRangeRemoved(int start, int count)
         {
+            if (Stale) return;
             for (int i = 0; i < count && start < holders.Count; i++) Remove(start);
             if (holders.Count != adapter.ItemCount) Rebuild();
         }
         internal void OnRangeMoved(int from, int to)
         {
+            if (Stale) return;
             var h = holders[from];
             holders.RemoveAt(from); holders.Insert(to, h);
             RemoveView(h.ItemView); AddView(h.ItemView, to);
