@@ -29,7 +29,7 @@ namespace Android.Graphics.Drawables
         int[] state = Array.Empty<int>();
         public ICallback Callback { get; set; }
         public virtual bool IsStateful => false;
-        public virtual ConstantState GetConstantState() => null;
+        public virtual ConstantState GetConstantState() => new CopyState(this);
         public int ChangingConfigurations { get; set; }
 
         public void SetBounds(int left, int top, int right, int bottom)
@@ -81,6 +81,22 @@ namespace Android.Graphics.Drawables
             public abstract Drawable NewDrawable();
             public virtual Drawable NewDrawable(Resources res) => NewDrawable();
             public virtual int ChangingConfigurations => 0;
+        }
+
+        /// <summary>Makes drawables of the source's kind and settings, each with its own bounds, no callback and its own peer.</summary>
+        sealed class CopyState : ConstantState
+        {
+            readonly Drawable source;
+            internal CopyState(Drawable source) { this.source = source; }
+            public override Drawable NewDrawable()
+            {
+                var d = (Drawable)source.MemberwiseClone();
+                d.Bounds = new Rect();
+                d.Callback = null;
+                d.SetHandle(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
+                HandleTable.RegisterPeer(source.Handle, source);   // the copy's new handle let go of the source's
+                return d;
+            }
         }
     }
 
