@@ -134,7 +134,7 @@ namespace Android.Content
         public void ReadFromParcel(Parcel @in)
         {
             if (@in.ReadValue() is not Intent o) return;
-            Action = o.Action; Data = o.Data; Type = o.Type; Flags = o.Flags; Package = o.Package; Component = o.Component; ComponentType = o.ComponentType;
+            Action = o.Action; Data = o.Data; Type = o.Type; Flags = o.Flags; Package = o.Package; Component = o.Component; ComponentType = o.ComponentType; ClipData = o.ClipData;
             categories.Clear(); categories.AddRange(o.categories);
             extras = o.extras == null ? null : new Bundle(o.extras);
         }
@@ -366,6 +366,9 @@ namespace Android.OS
     {
         readonly List<object> values = new();
         int read;
+        // Marshalled bytes hold text as text; other values (an intent) stay in the process and the
+        // bytes name them, so the process that marshalled a parcel reads it back whole.
+        static readonly List<object> kept = new();
         Parcel() { }
         public static Parcel Obtain() => new Parcel();
         public void Recycle() { values.Clear(); read = 0; }
@@ -376,10 +379,12 @@ namespace Android.OS
         public void Unmarshall(byte[] data, int offset, int length)
         {
             values.Clear(); read = 0;
-            var list = System.Text.Json.JsonSerializer.Deserialize<List<string>>(System.Text.Encoding.UTF8.GetString(data, offset, length));
-            if (list != null) values.AddRange(list);
+            using var doc = System.Text.Json.JsonDocument.Parse(new ReadOnlyMemory<byte>(data, offset, length));
+            foreach (var e in doc.RootElement.EnumerateArray())
+                lock (kept) values.Add(e.ValueKind == System.Text.Json.JsonValueKind.Number ? kept[e.GetInt32()] : e.GetString());
         }
-        public byte[] Marshall() => System.Text.Encoding.UTF8.GetBytes(System.Text.Json.JsonSerializer.Serialize(values.ConvertAll(v => v?.ToString())));
+        public byte[] Marshall() => System.Text.Json.JsonSerializer.SerializeToUtf8Bytes(values.ConvertAll(v => v is null or string ? v : Keep(v)));
+        static object Keep(object v) { lock (kept) { kept.Add(v); return kept.Count - 1; } }
     }
 }
 
