@@ -43,7 +43,7 @@ namespace Android.Content.Res
 
         T Value<T>(int id) => Value(id) is T t ? t : throw new NotFoundException($"Resource ID #0x{id:x} type mismatch");
 
-        public string GetString(int id) => Value(id)?.ToString();
+        public string GetString(int id) => Value(id) as string ?? throw new NotFoundException($"String resource ID #0x{id:x}");
         public string GetString(int id, params Java.Lang.Object[] formatArgs) => Util.JavaFormat.Format(GetString(id), formatArgs);
         public string GetText(int id) => GetString(id);
         public Java.Lang.ICharSequence GetTextFormatted(int id) => new Java.Lang.String(GetString(id));
