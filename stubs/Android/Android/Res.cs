@@ -72,7 +72,7 @@ namespace Android.Content.Res
         public int GetDimensionPixelOffset(int id) => (int)GetDimension(id);
         public int GetInteger(int id) => Convert.ToInt32(Value(id));
         public bool GetBoolean(int id) => Convert.ToBoolean(Value(id));
-        public float GetFloat(int id) => Convert.ToSingle(Value(id));
+        public float GetFloat(int id) => Value<float>(id);
         public float GetFraction(int id, int @base, int pbase) => Convert.ToSingle(Value(id)) * @base;
 
         public Color GetColor(int id) => GetColor(id, null);

@@ -99,6 +99,10 @@ namespace Android.Runtime
                     case "bool": Put(Id("bool", name), bool.Parse(e.Value.Trim())); break;
                     case "string-array": Put(Id("array", name), e.Elements("item").Select(i => UnescapeString(i.Value)).ToArray()); break;
                     case "integer-array": Put(Id("array", name), e.Elements("item").Select(i => int.Parse(i.Value.Trim(), CultureInfo.InvariantCulture)).ToArray()); break;
+                    case "item" when (string)e.Attribute("type") is string type && type != "id":
+                        var value = type == "string" ? UnescapeString(e.Value) : ParseValue(e.Value.Trim());
+                        Put(Id(type, name), (string)e.Attribute("format") == "float" && value is int n ? (float)n : value);
+                        break;
                     case "plurals": Put(Id("plurals", name), e.Elements("item").ToDictionary(i => (string)i.Attribute("quantity"), i => UnescapeString(i.Value))); break;
                     case "style":
                         var style = new Dictionary<int, object>();
