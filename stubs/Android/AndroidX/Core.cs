@@ -49,7 +49,7 @@ namespace AndroidX.Core.Content.Resources
         public static Drawable GetDrawable(Android.Content.Res.Resources res, int id, Android.Content.Res.Resources.Theme theme) => res.GetDrawable(id, theme);
         public static Color GetColor(Android.Content.Res.Resources res, int id, Android.Content.Res.Resources.Theme theme) => res.GetColor(id, theme);
         public static ColorStateList GetColorStateList(Android.Content.Res.Resources res, int id, Android.Content.Res.Resources.Theme theme) => res.GetColorStateList(id, theme);
-        public static float GetFloat(Android.Content.Res.Resources res, int id) => res.GetFraction(id, 1, 1);
+        public static float GetFloat(Android.Content.Res.Resources res, int id) => res.GetFloat(id);
     }
 }
 
