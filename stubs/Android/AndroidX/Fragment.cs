@@ -3,6 +3,7 @@
 // fragment's lifecycle up to its host's state; views go into the container the transaction names.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Android.Content;
 using Android.OS;
 using Android.Runtime;
@@ -38,6 +39,10 @@ namespace AndroidX.Fragment.App
         public FragmentManager ChildFragmentManager => childManager ??= new FragmentManager(new FragmentManager.FragmentHost(this));
         internal FragmentManager.FragmentHost Host => ParentFragmentManager?.Hosting;
         internal FragmentState State { get; set; }
+        /// <summary>The instance's unique key (Android's mWho), by which PutFragment/GetFragment name it.</summary>
+        internal string Who { get; } = Guid.NewGuid().ToString();
+        /// <summary>The view hierarchy's state, saved when the view goes and handed to the next view made.</summary>
+        internal Android.Util.SparseArray SavedViewState { get; set; }
         public bool IsAdded => State >= FragmentState.Attached && !IsRemoving;
         public bool IsDetached { get; internal set; }
         public bool IsRemoving { get; internal set; }
@@ -126,8 +131,15 @@ namespace AndroidX.Fragment.App
         public Fragment FindFragmentById(int id) => added.FindLast(f => f.Id == id);
         public void AddFragmentOnAttachListener(IFragmentOnAttachListener listener) => attachListeners.Add(listener);
         public Fragment.SavedState SaveFragmentInstanceState(Fragment f) { var b = new Bundle(); f.OnSaveInstanceState(b); return new Fragment.SavedState(b); }
-        public void PutFragment(Bundle bundle, string key, Fragment fragment) => bundle.PutString(key, fragment.Tag);
-        public Fragment GetFragment(Bundle bundle, string key) => FindFragmentByTag(bundle.GetString(key));
+        public void PutFragment(Bundle bundle, string key, Fragment fragment) => bundle.PutString(key, fragment.Who);
+
+        public Fragment GetFragment(Bundle bundle, string key)
+        {
+            var who = bundle.GetString(key);
+            if (who == null) return null;
+            var f = added.Find(x => x.Who == who) ?? backStack.SelectMany(e => e.Removed).FirstOrDefault(x => x.Who == who);
+            return f ?? throw new Java.Lang.IllegalStateException("Fragment no longer exists for key " + key + ": unique id " + who);
+        }
 
         internal void Enqueue(FragmentTransaction tx)
         {
@@ -232,6 +244,8 @@ namespace AndroidX.Fragment.App
                             if (f.IsHidden) view.Visibility = ViewStates.Gone;
                         }
                         f.OnActivityCreated(null);
+                        if (view != null && f.SavedViewState != null) view.RestoreHierarchyState(f.SavedViewState);
+                        f.SavedViewState = null;
                         f.OnViewStateRestored(null);
                         f.ChildFragmentManager.DispatchState(FragmentState.ViewCreated);
                         break;
@@ -267,6 +281,7 @@ namespace AndroidX.Fragment.App
                         break;
                     case FragmentState.ViewCreated:
                         f.ChildFragmentManager.DispatchState(FragmentState.Created);
+                        if (f.View != null) { f.SavedViewState = new Android.Util.SparseArray(); f.View.SaveHierarchyState(f.SavedViewState); }
                         f.OnDestroyView();
                         if (f.View?.Parent is ViewGroup p) p.RemoveView(f.View);
                         f.View = null;

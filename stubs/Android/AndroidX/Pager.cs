@@ -32,12 +32,16 @@ namespace AndroidX.ViewPager.Widget
         public virtual void NotifyDataSetChanged() { foreach (var o in observers.ToArray()) o.OnChanged(); }
     }
 
-    /// <summary>Pages made by the adapter for the current item and its neighbours (within the offscreen limit).</summary>
+    /// <summary>Pages made by the adapter for the current item and its neighbours (within the offscreen limit),
+    /// first at the pager's first layout (the next turn of the main looper), as on Android; its saved state
+    /// hands the adapter's state back to the adapter, so a fragment's new view finds its old pages.</summary>
     public class ViewPager : ViewGroup
     {
         public const int ScrollStateIdle = 0, ScrollStateDragging = 1, ScrollStateSettling = 2;
         PagerAdapter adapter;
         int current;
+        bool laidOut, layoutPosted;
+        SavedState restored;
         readonly Dictionary<int, Java.Lang.Object> items = new();
         readonly List<IOnPageChangeListener> listeners = new();
         readonly Observer observer;
@@ -59,6 +63,7 @@ namespace AndroidX.ViewPager.Widget
                 if (adapter != null) { adapter.UnregisterDataSetObserver(observer); DestroyAll(); }
                 adapter = value;
                 current = 0;
+                if (adapter != null && restored != null) { adapter.RestoreState(restored.AdapterState, null); current = restored.Position; restored = null; }
                 if (adapter != null) { adapter.RegisterDataSetObserver(observer); Populate(); }
                 foreach (var l in adapterChangeListeners.ToArray()) l.OnAdapterChanged(this, null, value);
             }
@@ -94,6 +99,11 @@ namespace AndroidX.ViewPager.Widget
 
         void Populate()
         {
+            if (!laidOut)
+            {
+                if (!layoutPosted) { layoutPosted = true; Post(() => { laidOut = true; if (adapter != null) Populate(); }); }
+                return;
+            }
             adapter.StartUpdate(this);
             int lo = Math.Max(0, current - OffscreenPageLimit), hi = Math.Min(adapter.Count - 1, current + OffscreenPageLimit);
             foreach (var k in new List<int>(items.Keys)) if (k < lo || k > hi) { adapter.DestroyItem(this, k, items[k]); items.Remove(k); }
@@ -111,6 +121,22 @@ namespace AndroidX.ViewPager.Widget
             }
             if (adapter.Count > 0) current = Math.Clamp(current, 0, adapter.Count - 1);
             Populate();
+        }
+
+        protected override IParcelable OnSaveInstanceState() => new SavedState { Position = current, AdapterState = adapter?.SaveState() };
+
+        protected override void OnRestoreInstanceState(IParcelable state)
+        {
+            if (state is not SavedState s) return;
+            if (adapter == null) { restored = s; return; }
+            adapter.RestoreState(s.AdapterState, null);
+            SetCurrentItem(s.Position, false);
+        }
+
+        sealed class SavedState : Java.Lang.Object, IParcelable
+        {
+            public int Position;
+            public IParcelable AdapterState;
         }
 
         /// <summary>A swipe reported by the host runner.</summary>
