@@ -62,7 +62,7 @@ namespace Android.Content
             lock (preferences)
             {
                 if (!preferences.TryGetValue(name, out var p))
-                    preferences[name] = p = new FileSharedPreferences(Path.Combine(Dir("shared_prefs").Path, name + ".json"));
+                    preferences[name] = p = new FileSharedPreferences(Path.Combine(Dir("shared_prefs").Path, name + ".xml"));
                 return p;
             }
         }
@@ -72,7 +72,7 @@ namespace Android.Content
             lock (preferences)
             {
                 preferences.Remove(name);
-                var f = Path.Combine(Dir("shared_prefs").Path, name + ".json");
+                var f = Path.Combine(Dir("shared_prefs").Path, name + ".xml");
                 if (!File.Exists(f)) return false;
                 File.Delete(f);
                 return true;

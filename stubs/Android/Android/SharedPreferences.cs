@@ -1,10 +1,12 @@
 // Stands in for the Android host: the shared preferences store behind Context.GetSharedPreferences,
-// kept as a JSON file of typed values in the host's data folder.
+// kept as Android keeps it: an XML map of typed values (shared_prefs/<name>.xml) in the host's data folder.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Text.Json;
+using System.Text;
+using System.Xml.Linq;
 
 namespace Android.Content
 {
@@ -22,34 +24,40 @@ namespace Android.Content
 
         void Load()
         {
-            using var doc = JsonDocument.Parse(File.ReadAllText(path));
-            foreach (var p in doc.RootElement.EnumerateObject())
+            foreach (var e in XDocument.Load(path).Root.Elements())
             {
-                var type = p.Value.GetProperty("t").GetString();
-                var v = p.Value.GetProperty("v");
-                values[p.Name] = type switch
+                var v = (string)e.Attribute("value");
+                values[(string)e.Attribute("name")] = e.Name.LocalName switch
                 {
-                    "b" => v.GetBoolean(),
-                    "i" => v.GetInt32(),
-                    "l" => v.GetInt64(),
-                    "f" => v.GetSingle(),
-                    "set" => (object)v.EnumerateArray().Select(e => e.GetString()).ToList(),
-                    _ => v.GetString(),
+                    "boolean" => bool.Parse(v),
+                    "int" => int.Parse(v, CultureInfo.InvariantCulture),
+                    "long" => long.Parse(v, CultureInfo.InvariantCulture),
+                    "float" => float.Parse(v, CultureInfo.InvariantCulture),
+                    "set" => e.Elements("string").Select(x => x.Value).ToList(),
+                    _ => (object)e.Value,
                 };
             }
         }
 
         void Save()
         {
-            var o = new Dictionary<string, object>();
+            var map = new XElement("map");
             foreach (var kv in values)
             {
-                var t = kv.Value switch { bool => "b", int => "i", long => "l", float => "f", string => "s", _ => "set" };
-                o[kv.Key] = new Dictionary<string, object> { ["t"] = t, ["v"] = kv.Value };
+                var name = new XAttribute("name", kv.Key);
+                map.Add(kv.Value switch
+                {
+                    string s => new XElement("string", name, s),
+                    List<string> set => new XElement("set", name, set.Select(x => new XElement("string", x))),
+                    bool b => new XElement("boolean", name, new XAttribute("value", b ? "true" : "false")),
+                    _ => new XElement(kv.Value switch { int => "int", long => "long", _ => "float" }, name,
+                        new XAttribute("value", Convert.ToString(kv.Value, CultureInfo.InvariantCulture))),
+                });
             }
             Directory.CreateDirectory(System.IO.Path.GetDirectoryName(path));
             var tmp = path + ".tmp";
-            File.WriteAllText(tmp, JsonSerializer.Serialize(o));
+            using (var w = new StreamWriter(tmp, false, new UTF8Encoding(false)))
+                new XDocument(new XDeclaration("1.0", "utf-8", "yes"), map).Save(w);
             File.Move(tmp, path, true);
         }
 
