@@ -30,6 +30,9 @@ namespace AndroidHost
 
         public static int Main(string[] args)
         {
+            // The phone stands in Japan: the process's local zone is Tokyo's before anything reads the time.
+            Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+            TimeZoneInfo.ClearCachedData();
             string data = Environment.GetEnvironmentVariable("ANDROID_HOST_DATA") ?? ".host-data";
             int idleMs = 1000;
             for (int i = 0; i + 1 < args.Length; i += 2)
