@@ -96,7 +96,10 @@ namespace AndroidHost
         /// and then, as on a phone, up to the first parent that takes it (views that read taps from touches).</summary>
         static void Tap(View v)
         {
-            if (v.PerformClick()) return;
+            // a switch or check box takes the tap in its click, which toggles it (one tap, one toggle); one that
+            // takes no clicks leaves the touch to its row
+            if (v is CompoundButton c) { if (c.Clickable) { if (c.Enabled) c.PerformClick(); return; } }
+            else if (v.PerformClick()) return;
             for (var t = v; t != null; t = t.Parent as View)
             {
                 if (!t.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, 0, 0, 0))) continue;
