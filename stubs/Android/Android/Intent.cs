@@ -81,11 +81,12 @@ namespace Android.Content
         public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
         public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
         public Intent SetPackage(string packageName) { Package = packageName; return this; }
-        public Intent SetComponent(ComponentName component) { Component = component; return this; }
+        /// <summary>Names the component, replacing any an earlier SetClass named.</summary>
+        public Intent SetComponent(ComponentName component) { Component = component; if (component?.ClassName != ComponentType?.FullName) ComponentType = null; return this; }
         public Intent SetClass(Context packageContext, Type type) { ComponentType = type; Component = new ComponentName(packageContext?.PackageName ?? Context.HostPackageName, type.FullName); return this; }
         public Intent SetClass(Context packageContext, Java.Lang.Class cls) => SetClass(packageContext, cls.Type);
-        public Intent SetClassName(Context packageContext, string className) { Component = new ComponentName(packageContext.PackageName, className); return this; }
-        public Intent SetClassName(string packageName, string className) { Component = new ComponentName(packageName, className); return this; }
+        public Intent SetClassName(Context packageContext, string className) => SetComponent(new ComponentName(packageContext.PackageName, className));
+        public Intent SetClassName(string packageName, string className) => SetComponent(new ComponentName(packageName, className));
         public Intent AddCategory(string category) { if (!categories.Contains(category)) categories.Add(category); return this; }
         public bool HasExtra(string name) => extras != null && extras.ContainsKey(name);
 
