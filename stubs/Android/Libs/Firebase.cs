@@ -1,6 +1,7 @@
 // Stands in for Firebase (Firebase.*) and the Google Play services task API (Android.Gms.Tasks,
 // Android.Gms.Extensions). Analytics events, traces and crash reports are kept in memory and
-// logged; nothing is sent. Messaging has no server: no token, no messages.
+// logged; nothing is sent. Messaging has no server: no token; a message comes as the
+// MESSAGING_EVENT intent Play services would send the app's messaging service.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -134,30 +135,47 @@ namespace Firebase.Messaging
 
     public class FirebaseMessagingService : Android.App.Service
     {
+        /// <summary>A MESSAGING_EVENT intent's extras are the message handed to OnMessageReceived, on a worker thread as Firebase does.</summary>
+        public override Android.App.StartCommandResult OnStartCommand(Intent intent, Android.App.StartCommandFlags flags, int startId)
+        {
+            if (intent?.Action == "com.google.firebase.MESSAGING_EVENT")
+                new System.Threading.Thread(() => { OnMessageReceived(new RemoteMessage(intent.Extras ?? new Bundle())); StopSelf(startId); }) { IsBackground = true }.Start();
+            return Android.App.StartCommandResult.NotSticky;
+        }
+
         public virtual void OnMessageReceived(RemoteMessage message) { }
         public virtual void OnNewToken(string token) { }
         public override IBinder OnBind(Intent intent) => null;
     }
 
+    /// <summary>A message over the extras it came with: the sender's data, and Firebase's own google.* and gcm.* keys.</summary>
     public sealed class RemoteMessage : Java.Lang.Object
     {
-        public RemoteMessage(IDictionary<string, string> data, Notification notification = null) { Data = data ?? new Dictionary<string, string>(); notificationValue = notification; }
-        readonly Notification notificationValue;
-        public IDictionary<string, string> Data { get; }
-        public string From { get; init; }
-        public string MessageId { get; init; }
-        public long SentTime { get; init; }
-        public Notification GetNotification() => notificationValue;
-
-        /// <summary>The message as the launcher intent the system would build (data as string extras).</summary>
-        public Intent ToIntent()
+        readonly Bundle bundle;
+        public RemoteMessage(Bundle bundle) { this.bundle = bundle; }
+        public IDictionary<string, string> Data
         {
-            var i = new Intent();
-            foreach (var kv in Data) i.PutExtra(kv.Key, kv.Value);
-            if (From != null) i.PutExtra("from", From);
-            if (MessageId != null) i.PutExtra("google.message_id", MessageId);
-            return i;
+            get
+            {
+                var data = new Dictionary<string, string>();
+                foreach (var k in bundle.KeySet())
+                    if (!k.StartsWith("google.") && !k.StartsWith("gcm.") && k is not ("from" or "message_type" or "collapse_key") && bundle.GetString(k) is string v) data[k] = v;
+                return data;
+            }
         }
+        public string From => bundle.GetString("from");
+        public string MessageId => bundle.GetString("google.message_id") ?? bundle.GetString("message_id");
+        public long SentTime => bundle.GetLong("google.sent_time", long.TryParse(bundle.GetString("google.sent_time"), out var t) ? t : 0);
+        /// <summary>The notification part of a notification message (gcm.n.e = 1), from its gcm.n.* (or gcm.notification.*) keys.</summary>
+        public Notification GetNotification() => N("e") != "1" ? null : new Notification
+        {
+            Title = N("title"), Body = N("body"), Icon = N("icon"), ClickAction = N("click_action"), ChannelId = N("android_channel_id"),
+            ImageUrl = N("image") is string image ? Android.Net.Uri.Parse(image) : null,
+        };
+        string N(string key) => bundle.GetString("gcm.n." + key) ?? bundle.GetString("gcm.notification." + key);
+
+        /// <summary>The message as an intent: all its extras.</summary>
+        public Intent ToIntent() => new Intent().PutExtras(bundle);
 
         public sealed class Notification : Java.Lang.Object
         {
