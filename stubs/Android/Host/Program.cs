@@ -19,6 +19,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using Android.Content;
+using Android.Views.InputMethods;
 using Android.Widget;
 
 namespace AndroidHost
@@ -97,6 +98,16 @@ namespace AndroidHost
                             edit.RequestFocus();
                             edit.Text = words[2];
                             edit.SetSelection(words[2].Length);
+                            last = null;
+                            break;
+                        }
+                        case "ime" when words.Length > 1:
+                        {
+                            var t = (last ?? Screen.Of(device.Top)).Find(words[1]);
+                            if (t?.View is not EditText edit) { o.WriteLine("(no edit field there)"); break; }
+                            // the field's own action, else Done, as a single-line field gives the keyboard
+                            var action = words.Length > 2 ? Enum.Parse<ImeAction>(words[2], true) : edit.ImeOptions & ImeAction.ImeMaskAction;
+                            edit.OnEditorAction(action > ImeAction.None ? action : ImeAction.Done);
                             last = null;
                             break;
                         }
