@@ -34,6 +34,9 @@ namespace AndroidHost
         readonly Dictionary<Type, Service> services = new();
         int startId;
 
+        /// <summary>The device the runner plays (the launcher and the screen reach it here).</summary>
+        public static Device Current { get; private set; }
+
         public Assembly App { get; }
         public Application Application { get; private set; }
         public Type LauncherActivity { get; }
@@ -43,6 +46,7 @@ namespace AndroidHost
         public Device(Assembly app, string dataDirectory)
         {
             App = app;
+            Current = this;
             var dir = Path.GetFullPath(dataDirectory);
             Directory.CreateDirectory(dir);
             Context.HostDataDirectory = dir;
@@ -86,7 +90,7 @@ namespace AndroidHost
             StartActivity(intent, null, -1);
         }
 
-        static object Create(Type type)
+        internal static object Create(Type type)
         {
             var plain = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes);
             if (plain != null) return plain.Invoke(null);

@@ -111,6 +111,7 @@ namespace AndroidHost
                             last = null;
                             break;
                         }
+                        case "widget" when words.Length > 1: Launcher.Place(device, o, words[1]); last = null; break;
                         case "intent" when words.Length > 1: StartIntent(device, o, line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries).Skip(1).ToArray()); last = null; break;
                         default: o.WriteLine("commands: screen, click <n|id|text>, type <n|id> <text>, back, intent <action> [uri] [component] [key=value ...], wait <ms>, quit"); break;
                     }
@@ -138,13 +139,28 @@ namespace AndroidHost
             foreach (var w in a.Skip(1))
             {
                 if (intent.Data == null && w.Contains(':') && !w.Contains('=')) intent.SetData(Android.Net.Uri.Parse(w));
-                else if (w.Contains('=')) intent.PutExtra(w.Substring(0, w.IndexOf('=')), w.Substring(w.IndexOf('=') + 1));
+                else if (w.Contains('=')) PutExtra(intent, w.Substring(0, w.IndexOf('=')), w.Substring(w.IndexOf('=') + 1));
                 else intent.SetClassName(Context.HostPackageName, w);
             }
             intent.AddFlags(ActivityFlags.NewTask);
             if (device.Resolve(intent, typeof(Android.App.Activity)) != null) device.StartActivity(intent, null, -1);
             else if (device.Resolve(intent, typeof(Android.App.Service)) != null && intent.Component != null) device.StartService(intent);
             else device.SendBroadcast(intent);
+        }
+
+        /// <summary>An extra as text, or typed as the app reads it: name:int=5, name:long=5, name:bool=true, name:int[]=1,2.</summary>
+        static void PutExtra(Intent intent, string key, string value)
+        {
+            var type = key.Contains(':') ? key.Substring(key.LastIndexOf(':') + 1) : null;
+            var name = type == null ? key : key.Substring(0, key.LastIndexOf(':'));
+            switch (type)
+            {
+                case "int": intent.PutExtra(name, int.Parse(value)); break;
+                case "long": intent.PutExtra(name, long.Parse(value)); break;
+                case "bool": intent.PutExtra(name, bool.Parse(value)); break;
+                case "int[]": intent.PutExtra(name, value.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray()); break;
+                default: intent.PutExtra(key, value); break;
+            }
         }
 
         static Toast lastToast;

@@ -13,7 +13,7 @@ using Android.Widget;
 
 namespace AndroidHost
 {
-    public sealed class Screen
+    public sealed partial class Screen
     {
         /// <summary>One thing on the screen: its line in the listing, its view (if a view), what a tap does.</summary>
         public sealed record Target(string Line, View View, Action Tap);
@@ -36,6 +36,7 @@ namespace AndroidHost
             lock (Dialog.Showing) dialogs = Dialog.Showing.ToList();
             foreach (var d in dialogs) s.AddDialog(d);
             s.AddNotifications();
+            s.AddWidgets();
             return s;
         }
 
@@ -61,6 +62,7 @@ namespace AndroidHost
             if (v == null || v.Visibility != ViewStates.Visible) return;
             var id = IdName(v.Id);
             var text = Text(v);
+            if (images.TryGetValue(v, out var image)) text = $"{text} ({image})".TrimStart();
             bool tappable = v.HasOnClickListeners || v.Clickable || v is EditText;
             bool listed = id != null || text != "" || tappable;
             if (listed)
@@ -150,11 +152,14 @@ namespace AndroidHost
             if (posted.Count == 0) return;
             Targets.Add(new Target("-- notifications", null, null));
             foreach (var (key, n) in posted)
+            {
                 Targets.Add(new Target($"  [{Targets.Count}] notification {Quote(n.Title)} {Quote(n.Text)}".TrimEnd(), null, n.ContentIntent == null ? null : () =>
                 {
                     if (n.Flags.HasFlag(NotificationFlags.AutoCancel)) lock (NotificationManager.Posted) NotificationManager.Posted.Remove(key);
                     n.ContentIntent.Send();
                 }));
+                if (n.ContentView != null) Add(Apply(n.ContentView, new Drawn()), 2);
+            }
         }
 
         void AddDialog(Dialog d)
