@@ -161,5 +161,22 @@ namespace AndroidHost
             while (!rows.Wait(5)) Looper.MainLooper.RunPending();
             return rows.Result;
         }
+
+        /// <summary>A menu item's line and tap: one with an action view is that view's clickable part, enabled or not.</summary>
+        Target MenuItem(IMenuItem item, int depth, Action<IMenuItem> tap)
+        {
+            var view = item.ActionView == null ? null : ClickablePart(item.ActionView);
+            var enabled = item.IsEnabled && (item.ActionView == null || view?.Enabled == true);
+            return new Target($"{new string(' ', depth * 2)}[{Targets.Count}] menu item {Quote(item.TitleFormatted?.ToString())}{(enabled ? "" : " (disabled)")}", view,
+                !enabled ? null : view != null ? () => Tap(view) : () => tap(item));
+        }
+
+        static View ClickablePart(View v)
+        {
+            if (v.Clickable || v.HasOnClickListeners) return v;
+            for (int i = 0; v is ViewGroup g && i < g.ChildCount; i++)
+                if (ClickablePart(g.GetChildAt(i)) is View c) return c;
+            return null;
+        }
     }
 }

@@ -115,8 +115,7 @@ namespace AndroidHost
             for (int i = 0; i < menu.Size(); i++)
             {
                 var item = menu.GetItem(i);
-                if (item.IsVisible)
-                    Targets.Add(new Target($"{new string(' ', depth * 2)}[{Targets.Count}] menu item {Quote(item.TitleFormatted?.ToString())}", null, () => tap(item)));
+                if (item.IsVisible) Targets.Add(MenuItem(item, depth, tap));
             }
         }
 
