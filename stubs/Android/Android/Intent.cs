@@ -219,7 +219,7 @@ namespace Android.Content
     /// <summary>Providers answer through the host's registered content providers; none answers, so queries return no cursor.</summary>
     public class ContentResolver : Java.Lang.Object
     {
-        public static readonly Dictionary<string, ContentProvider> Providers = new();
+        public static readonly Dictionary<string, ContentProvider> Providers = new() { [Android.Provider.MediaStore.Authority] = new MediaStoreProvider() };
 
         ContentProvider Find(Android.Net.Uri uri) { lock (Providers) return uri?.Host != null && Providers.TryGetValue(uri.Host, out var p) ? p : null; }
 
@@ -231,9 +231,9 @@ namespace Android.Content
         public string GetType(Android.Net.Uri url) => Find(url)?.GetType(url);
 
         public System.IO.Stream OpenInputStream(Android.Net.Uri uri)
-            => uri?.Scheme == "file" ? System.IO.File.OpenRead(uri.Path) : throw new Java.IO.FileNotFoundException(uri?.ToString());
+            => System.IO.File.OpenRead(uri?.Scheme == "file" ? uri.Path : OpenFileDescriptor(uri, "r").FileDescriptor.Path);
         public System.IO.Stream OpenOutputStream(Android.Net.Uri uri)
-            => uri?.Scheme == "file" ? System.IO.File.Create(uri.Path) : throw new Java.IO.FileNotFoundException(uri?.ToString());
+            => System.IO.File.Create(uri?.Scheme == "file" ? uri.Path : OpenFileDescriptor(uri, "w").FileDescriptor.Path);
 
         readonly List<(Android.Net.Uri Uri, bool Descendants, Android.Database.ContentObserver Observer)> observers = new();
         public void RegisterContentObserver(Android.Net.Uri uri, bool notifyForDescendants, Android.Database.ContentObserver observer) { lock (observers) observers.Add((uri, notifyForDescendants, observer)); }
@@ -253,8 +253,10 @@ namespace Android.Content
         public ContentProviderClient AcquireContentProviderClient(Android.Net.Uri uri) { var p = Find(uri); return p == null ? null : new ContentProviderClient(p); }
         public ContentProviderClient AcquireUnstableContentProviderClient(string name) => AcquireContentProviderClient(name);
         public ContentProviderClient AcquireUnstableContentProviderClient(Android.Net.Uri uri) => AcquireContentProviderClient(uri);
+        /// <summary>A file: URI's file, or what the provider of a content: URI opens.</summary>
         public Android.OS.ParcelFileDescriptor OpenFileDescriptor(Android.Net.Uri uri, string mode)
-            => uri?.Scheme == "file" && System.IO.File.Exists(uri.Path) ? new Android.OS.ParcelFileDescriptor(uri.Path) : throw new Java.IO.FileNotFoundException(uri?.ToString());
+            => uri?.Scheme == "file" && System.IO.File.Exists(uri.Path) ? new Android.OS.ParcelFileDescriptor(uri.Path)
+                : uri?.Scheme == "content" && Find(uri) is ContentProvider p ? p.OpenFile(uri, mode) : throw new Java.IO.FileNotFoundException(uri?.ToString());
         public ContentProviderClient AcquireContentProviderClient(string name) { lock (Providers) return Providers.TryGetValue(name, out var p) ? new ContentProviderClient(p) : null; }
     }
 
@@ -283,6 +285,25 @@ namespace Android.Content
         public abstract Android.Net.Uri Insert(Android.Net.Uri uri, ContentValues values);
         public abstract int Delete(Android.Net.Uri uri, string selection, string[] selectionArgs);
         public abstract int Update(Android.Net.Uri uri, ContentValues values, string selection, string[] selectionArgs);
+        public virtual Android.OS.ParcelFileDescriptor OpenFile(Android.Net.Uri uri, string mode) => throw new Java.IO.FileNotFoundException("No files supported by provider at " + uri);
+    }
+
+    /// <summary>The system's media store (authority "media"): the pictures put in it (by the host runner's gallery), by id.</summary>
+    public sealed class MediaStoreProvider : ContentProvider
+    {
+        static readonly List<string> files = new();
+        /// <summary>Puts a picture in the store; answers its content URI.</summary>
+        public static Android.Net.Uri Add(string path) { lock (files) { files.Add(path); return ContentUris.WithAppendedId(Android.Provider.MediaStore.Images.Media.ExternalContentUri, files.Count); } }
+        static string PathOf(Android.Net.Uri uri) { var id = ContentUris.ParseId(uri); lock (files) return id > 0 && id <= files.Count ? files[(int)id - 1] : null; }
+        public override bool OnCreate() => true;
+        public override string GetType(Android.Net.Uri uri)
+            => PathOf(uri) is string p ? Android.Webkit.MimeTypeMap.Singleton.GetMimeTypeFromExtension(System.IO.Path.GetExtension(p).TrimStart('.').ToLowerInvariant()) : null;
+        public override Android.OS.ParcelFileDescriptor OpenFile(Android.Net.Uri uri, string mode)
+            => PathOf(uri) is string p && System.IO.File.Exists(p) ? new Android.OS.ParcelFileDescriptor(p) : throw new Java.IO.FileNotFoundException(uri.ToString());
+        public override Android.Database.ICursor Query(Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder) => null;
+        public override Android.Net.Uri Insert(Android.Net.Uri uri, ContentValues values) => null;
+        public override int Delete(Android.Net.Uri uri, string selection, string[] selectionArgs) => 0;
+        public override int Update(Android.Net.Uri uri, ContentValues values, string selection, string[] selectionArgs) => 0;
     }
 
     public static class ContentUris

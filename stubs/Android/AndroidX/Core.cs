@@ -36,6 +36,12 @@ namespace AndroidX.Core.Content
         public override bool OnCreate() => true;
         public override Android.Database.ICursor Query(Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder) => null;
         public override string GetType(Android.Net.Uri uri) => "application/octet-stream";
+        /// <summary>The file under the data folder that the URI names, as GetUriForFile made it.</summary>
+        public override Android.OS.ParcelFileDescriptor OpenFile(Android.Net.Uri uri, string mode)
+        {
+            var path = System.IO.Path.Combine(Context.HostDataDirectory, uri.Path.TrimStart('/'));
+            return mode == "r" && !System.IO.File.Exists(path) ? throw new Java.IO.FileNotFoundException(uri.ToString()) : new Android.OS.ParcelFileDescriptor(path);
+        }
         public override Android.Net.Uri Insert(Android.Net.Uri uri, ContentValues values) => null;
         public override int Delete(Android.Net.Uri uri, string selection, string[] selectionArgs) => 0;
         public override int Update(Android.Net.Uri uri, ContentValues values, string selection, string[] selectionArgs) => 0;

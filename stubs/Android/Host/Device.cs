@@ -33,6 +33,7 @@ namespace AndroidHost
         readonly Queue<Activity> recreating = new();
         readonly Dictionary<Type, Service> services = new();
         int startId;
+        (Record Caller, int RequestCode, Intent Intent)? outside;
 
         /// <summary>The device the runner plays (the launcher and the screen reach it here).</summary>
         public static Device Current { get; private set; }
@@ -83,11 +84,25 @@ namespace AndroidHost
                 var type = App.GetTypes().First(t => typeof(Application).IsAssignableFrom(t) && t.GetCustomAttribute<ApplicationAttribute>() != null);
                 Application = (Application)Create(type);
                 Application.Context = Application;
+                AddProviders();
                 Application.OnCreate();
             }
             var intent = new Intent(Intent.ActionMain).AddCategory("android.intent.category.LAUNCHER").SetClass(Application, LauncherActivity);
             intent.AddFlags(ActivityFlags.NewTask);
             StartActivity(intent, null, -1);
+        }
+
+        /// <summary>The app's content providers, each under its authorities, made before the application's OnCreate as Android does.</summary>
+        void AddProviders()
+        {
+            foreach (var t in App.GetTypes().Where(t => typeof(ContentProvider).IsAssignableFrom(t) && !t.IsAbstract && t.GetCustomAttribute<ContentProviderAttribute>() != null))
+            {
+                var p = (ContentProvider)Create(t);
+                p.Context = Application;
+                p.OnCreate();
+                lock (ContentResolver.Providers)
+                    foreach (var a in t.GetCustomAttribute<ContentProviderAttribute>().Authorities) ContentResolver.Providers[a.Replace("${applicationId}", Context.HostPackageName)] = p;
+            }
         }
 
         internal static object Create(Type type)
@@ -186,6 +201,7 @@ namespace AndroidHost
         public void StartActivity(Intent intent, Activity caller, int requestCode)
         {
             var type = Resolve(intent, typeof(Activity));
+            if (type == null && requestCode >= 0 && Find(caller) is Record waiting) { Await(waiting, requestCode, intent); return; }
             if (type == null) { Log.WriteLine($"(no activity of the app takes {Describe(intent)})"); return; }
             var manifest = type.GetCustomAttribute<ActivityAttribute>();
             var mode = manifest?.LaunchMode ?? Android.Content.PM.LaunchMode.Multiple;
@@ -221,6 +237,40 @@ namespace AndroidHost
                 if (previous.NoHistory) previous.Activity.Finish();
             }
             foreach (var r in replaced) Remove(r.Activity);
+        }
+
+        /// <summary>Another app's activity started for a result (a gallery, a camera): it covers the caller until it answers.</summary>
+        void Await(Record caller, int requestCode, Intent intent)
+        {
+            outside = (caller, requestCode, intent);
+            Log.WriteLine($"-> (another app: {Describe(intent)}{(intent.Type == null ? "" : " " + intent.Type)}; `answer <file>` or `back`)");
+            if (caller.State == State.Resumed) { HostActivities.Pause(caller.Activity); caller.State = State.Paused; }
+            if (caller.State != State.Stopped) { HostActivities.Stop(caller.Activity); caller.State = State.Stopped; }
+        }
+
+        /// <summary>What the other app that covers the app was asked, if one does.</summary>
+        public string Waiting => outside is var (_, _, i) ? Describe(i) : null;
+
+        /// <summary>The other app's answer: the gallery gives the content URI of the picture, the camera writes it to the
+        /// output URI the app passed; no file (or the back key) cancels. The caller then has its result and comes back.</summary>
+        public void Answer(string file)
+        {
+            if (outside is not var (caller, code, intent)) { Log.WriteLine("(no other app is waiting to answer)"); return; }
+            Intent data = null;
+            if (file != null && !File.Exists(file)) { Log.WriteLine($"(no file {file})"); return; }
+            if (file != null && intent.Action == Intent.ActionGetContent) data = new Intent().SetData(MediaStoreProvider.Add(Path.GetFullPath(file)));
+            else if (file != null && intent.Action == Android.Provider.MediaStore.ActionImageCapture)
+            {
+                using (var to = Application.ContentResolver.OpenOutputStream((Android.Net.Uri)intent.GetParcelableExtra(Android.Provider.MediaStore.ExtraOutput)))
+                using (var from = File.OpenRead(file)) from.CopyTo(to);
+                data = new Intent();
+            }
+            else if (file != null) { Log.WriteLine($"(the other app takes no file: {Describe(intent)})"); return; }
+            outside = null;
+            if (Find(caller.Activity) == null) return;
+            Log.WriteLine("<- " + caller.Activity.GetType().Name);
+            HostActivities.Result(caller.Activity, code, data == null ? Result.Canceled : Result.Ok, data);
+            if (caller == stack[^1]) Bring(caller);
         }
 
         /// <summary>The activity, with its intent and the theme the manifest gives it (its own, else the application's).</summary>
@@ -328,6 +378,7 @@ namespace AndroidHost
         /// <summary>The back key: to the topmost dialog if one shows, else to the top activity.</summary>
         public void Back()
         {
+            if (outside != null) { Answer(null); return; }
             var dialog = Screen.TopDialog();
             if (dialog != null)
             {

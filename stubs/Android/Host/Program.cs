@@ -80,7 +80,10 @@ namespace AndroidHost
                     switch (words[0])
                     {
                         case "quit": return 0;
-                        case "screen": last = Screen.Of(device.Top); last.Print(o); break;
+                        case "screen":
+                            last = Screen.Of(device.Top); last.Print(o);
+                            if (device.Waiting != null) o.WriteLine($"-- another app is open over the app: {device.Waiting} (`answer <file>` or `back`)");
+                            break;
                         case "back": device.Back(); last = null; break;
                         case "wait": waitUntil = now + (words.Length > 1 ? int.Parse(words[1]) : idleMs); break;
                         case "click" when words.Length > 1:
@@ -111,6 +114,7 @@ namespace AndroidHost
                             last = null;
                             break;
                         }
+                        case "answer": device.Answer(words.Length > 1 ? line.Trim().Substring(6).Trim() : null); last = null; break;
                         case "widget" when words.Length > 1: Launcher.Place(device, o, words[1]); last = null; break;
                         case "intent" when words.Length > 1: StartIntent(device, o, line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries).Skip(1).ToArray()); last = null; break;
                         default: o.WriteLine("commands: screen, click <n|id|text>, type <n|id> <text>, back, intent <action> [uri] [component] [key=value ...], wait <ms>, quit"); break;
