@@ -4,11 +4,17 @@
 //   dotnet run --project stubs/Android/Host -- [--data DIR] [--idle MS]
 //
 // Commands (one a line; each runs once the app has been idle for --idle ms, 1000 by default, or after 30 s):
-//   screen                              the top activity's views and the showing dialogs, numbered
-//   click <n | id-name | text>          tap that view, tab, menu item, dialog button or item
+//   screen                              the top activity's views and the showing dialogs, numbered, the
+//                                       notifications and the home screen's widgets (their remote views)
+//   click <n | id-name | text>          tap that view, tab, menu item, dialog button or item, widget view, link
 //   type <n | id-name> <text>           put text into that edit field
+//   ime <n | id-name> [done|go|send|next|search]   press the keyboard's action key in that edit field
 //   back                                press the back key
-//   intent <action> [uri] [component] [key=value ...]   start an activity, or broadcast, as Android would
+//   answer [file]                       the gallery or camera the app opened for a result gives that picture
+//                                       (none: cancelled)
+//   widget <provider>                   place a widget of the app's provider on the home screen
+//   intent <action> [uri] [component] [key=value | key:int|long|bool|int[]=value ...]   start an activity,
+//                                       service or broadcast, as Android would
 //   wait <ms>                           let the app run that long before the next command
 //   quit
 using System;
@@ -117,7 +123,7 @@ namespace AndroidHost
                         case "answer": device.Answer(words.Length > 1 ? line.Trim().Substring(6).Trim() : null); last = null; break;
                         case "widget" when words.Length > 1: Launcher.Place(device, o, words[1]); last = null; break;
                         case "intent" when words.Length > 1: StartIntent(device, o, line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries).Skip(1).ToArray()); last = null; break;
-                        default: o.WriteLine("commands: screen, click <n|id|text>, type <n|id> <text>, back, intent <action> [uri] [component] [key=value ...], wait <ms>, quit"); break;
+                        default: o.WriteLine("commands: screen, click <n|id|text>, type <n|id> <text>, ime <n|id> [action], back, answer [file], widget <provider>, intent <action> [uri] [component] [key[:type]=value ...], wait <ms>, quit"); break;
                     }
                     busyAt = commandAt = clock.ElapsedMilliseconds;
                 }
