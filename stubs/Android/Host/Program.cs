@@ -4,13 +4,19 @@
 //   dotnet run --project stubs/Android/Host -- [--data DIR] [--idle MS]
 //
 // Commands (one a line; each runs once the app has been idle for --idle ms, 1000 by default, or after 30 s):
-//   screen                              the top activity's views and the showing dialogs, numbered
-//   click <n | id-name | text>          tap that view, tab, menu item, dialog button or item
+//   screen                              the top activity's views and the showing dialogs, numbered, the
+//                                       notifications and the home screen's widgets (their remote views)
+//   click <n | id-name | text>          tap that view, tab, menu item, dialog button or item, widget view, link
 //   type <n | id-name> <text>           put text into that edit field
+//   ime <n | id-name> [done|go|send|next|search]   press the keyboard's action key in that edit field
 //   back                                press the back key
 //   home                                press the home key (the app goes to the background; `intent android.intent.action.MAIN` brings it back)
 //   alarms [next]                       list the alarms set; `next` fires the soonest now
-//   intent <action> [uri] [component] [key=value ...]   start an activity, or broadcast, as Android would
+//   answer [file]                       the gallery or camera the app opened for a result gives that picture
+//                                       (none: cancelled)
+//   widget <provider>                   place a widget of the app's provider on the home screen
+//   intent <action> [uri] [component] [key=value | key:int|long|bool|int[]=value ...]   start an activity,
+//                                       service or broadcast, as Android would
 //   wait <ms>                           let the app run that long before the next command
 //   quit
 using System;
@@ -21,6 +27,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using Android.Content;
+using Android.Views.InputMethods;
 using Android.Widget;
 
 namespace AndroidHost
@@ -32,6 +39,9 @@ namespace AndroidHost
 
         public static int Main(string[] args)
         {
+            // The phone stands in Japan: the process's local zone is Tokyo's before anything reads the time.
+            Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+            TimeZoneInfo.ClearCachedData();
             string data = Environment.GetEnvironmentVariable("ANDROID_HOST_DATA") ?? ".host-data";
             int idleMs = 1000;
             for (int i = 0; i + 1 < args.Length; i += 2)
@@ -78,7 +88,10 @@ namespace AndroidHost
                     switch (words[0])
                     {
                         case "quit": return 0;
-                        case "screen": last = Screen.Of(device.Top); last.Print(o); break;
+                        case "screen":
+                            last = Screen.Of(device.Top); last.Print(o);
+                            if (device.Waiting != null) o.WriteLine($"-- another app is open over the app: {device.Waiting} (`answer <file>` or `back`)");
+                            break;
                         case "back": device.Back(); last = null; break;
                         case "home": device.Home(); last = null; break;
                         case "alarms": device.Alarms(words.Length > 1 && words[1] == "next"); break;
@@ -101,8 +114,20 @@ namespace AndroidHost
                             last = null;
                             break;
                         }
+                        case "ime" when words.Length > 1:
+                        {
+                            var t = (last ?? Screen.Of(device.Top)).Find(words[1]);
+                            if (t?.View is not EditText edit) { o.WriteLine("(no edit field there)"); break; }
+                            // the field's own action, else Done, as a single-line field gives the keyboard
+                            var action = words.Length > 2 ? Enum.Parse<ImeAction>(words[2], true) : edit.ImeOptions & ImeAction.ImeMaskAction;
+                            edit.OnEditorAction(action > ImeAction.None ? action : ImeAction.Done);
+                            last = null;
+                            break;
+                        }
+                        case "answer": device.Answer(words.Length > 1 ? line.Trim().Substring(6).Trim() : null); last = null; break;
+                        case "widget" when words.Length > 1: Launcher.Place(device, o, words[1]); last = null; break;
                         case "intent" when words.Length > 1: StartIntent(device, o, line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries).Skip(1).ToArray()); last = null; break;
-                        default: o.WriteLine("commands: screen, click <n|id|text>, type <n|id> <text>, back, intent <action> [uri] [component] [key=value ...], wait <ms>, quit"); break;
+                        default: o.WriteLine("commands: screen, click <n|id|text>, type <n|id> <text>, ime <n|id> [action], back, answer [file], widget <provider>, intent <action> [uri] [component] [key[:type]=value ...], wait <ms>, quit"); break;
                     }
                     busyAt = commandAt = clock.ElapsedMilliseconds;
                 }
@@ -128,13 +153,28 @@ namespace AndroidHost
             foreach (var w in a.Skip(1))
             {
                 if (intent.Data == null && w.Contains(':') && !w.Contains('=')) intent.SetData(Android.Net.Uri.Parse(w));
-                else if (w.Contains('=')) intent.PutExtra(w.Substring(0, w.IndexOf('=')), w.Substring(w.IndexOf('=') + 1));
+                else if (w.Contains('=')) PutExtra(intent, w.Substring(0, w.IndexOf('=')), w.Substring(w.IndexOf('=') + 1));
                 else intent.SetClassName(Context.HostPackageName, w);
             }
             intent.AddFlags(ActivityFlags.NewTask);
             if (device.Resolve(intent, typeof(Android.App.Activity)) != null) device.StartActivity(intent, null, -1);
             else if (device.Resolve(intent, typeof(Android.App.Service)) != null && intent.Component != null) device.StartService(intent);
             else device.SendBroadcast(intent);
+        }
+
+        /// <summary>An extra as text, or typed as the app reads it: name:int=5, name:long=5, name:bool=true, name:int[]=1,2.</summary>
+        static void PutExtra(Intent intent, string key, string value)
+        {
+            var type = key.Contains(':') ? key.Substring(key.LastIndexOf(':') + 1) : null;
+            var name = type == null ? key : key.Substring(0, key.LastIndexOf(':'));
+            switch (type)
+            {
+                case "int": intent.PutExtra(name, int.Parse(value)); break;
+                case "long": intent.PutExtra(name, long.Parse(value)); break;
+                case "bool": intent.PutExtra(name, bool.Parse(value)); break;
+                case "int[]": intent.PutExtra(name, value.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray()); break;
+                default: intent.PutExtra(key, value); break;
+            }
         }
 
         static Toast lastToast;

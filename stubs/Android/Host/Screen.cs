@@ -13,7 +13,7 @@ using Android.Widget;
 
 namespace AndroidHost
 {
-    public sealed class Screen
+    public sealed partial class Screen
     {
         /// <summary>One thing on the screen: its line in the listing, its view (if a view), what a tap does.</summary>
         public sealed record Target(string Line, View View, Action Tap);
@@ -36,6 +36,7 @@ namespace AndroidHost
             lock (Dialog.Showing) dialogs = Dialog.Showing.ToList();
             foreach (var d in dialogs) s.AddDialog(d);
             s.AddNotifications();
+            s.AddWidgets();
             return s;
         }
 
@@ -61,6 +62,7 @@ namespace AndroidHost
             if (v == null || v.Visibility != ViewStates.Visible) return;
             var id = IdName(v.Id);
             var text = Text(v);
+            if (images.TryGetValue(v, out var image)) text = $"{text} ({image})".TrimStart();
             bool tappable = v.HasOnClickListeners || v.Clickable || v is EditText;
             bool listed = id != null || text != "" || tappable;
             if (listed)
@@ -87,6 +89,7 @@ namespace AndroidHost
                 case Google.Android.Material.BottomNavigation.BottomNavigationView nav:
                     AddMenu(nav.Menu, depth, item => nav.PerformItemSelected(item));
                     break;
+                case Android.Webkit.WebView web: AddLinks(web, depth); break;
             }
             if (v is ViewGroup g)
                 for (int i = 0; i < g.ChildCount; i++) Add(g.GetChildAt(i), depth);
@@ -96,7 +99,10 @@ namespace AndroidHost
         /// and then, as on a phone, up to the first parent that takes it (views that read taps from touches).</summary>
         static void Tap(View v)
         {
-            if (v.PerformClick()) return;
+            // a switch or check box takes the tap in its click, which toggles it (one tap, one toggle); one that
+            // takes no clicks leaves the touch to its row
+            if (v is CompoundButton c) { if (c.Clickable) { if (c.Enabled) c.PerformClick(); return; } }
+            else if (v.PerformClick()) return;
             for (var t = v; t != null; t = t.Parent as View)
             {
                 if (!t.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, 0, 0, 0))) continue;
@@ -110,8 +116,7 @@ namespace AndroidHost
             for (int i = 0; i < menu.Size(); i++)
             {
                 var item = menu.GetItem(i);
-                if (item.IsVisible)
-                    Targets.Add(new Target($"{new string(' ', depth * 2)}[{Targets.Count}] menu item {Quote(item.TitleFormatted?.ToString())}", null, () => tap(item)));
+                if (item.IsVisible) Targets.Add(MenuItem(item, depth, tap));
             }
         }
 
@@ -147,11 +152,14 @@ namespace AndroidHost
             if (posted.Count == 0) return;
             Targets.Add(new Target("-- notifications", null, null));
             foreach (var (key, n) in posted)
+            {
                 Targets.Add(new Target($"  [{Targets.Count}] notification {Quote(n.Title)} {Quote(n.Text)}".TrimEnd(), null, n.ContentIntent == null ? null : () =>
                 {
                     if (n.Flags.HasFlag(NotificationFlags.AutoCancel)) lock (NotificationManager.Posted) NotificationManager.Posted.Remove(key);
                     n.ContentIntent.Send();
                 }));
+                if (n.ContentView != null) Add(Apply(n.ContentView, new Drawn()), 2);
+            }
         }
 
         void AddDialog(Dialog d)
