@@ -49,7 +49,9 @@ namespace Garvivik.Client.Reactive
         private ObserverNode<T>? _root;
         private ObserverNode<T>? _last;
 
+        /// <summary>Holds default(T) from the start, so a subscriber (a CombineLatest of the editor's properties) gets it at once.</summary>
         public ReactiveProperty()
+            : this(default)
         {
         }
 
