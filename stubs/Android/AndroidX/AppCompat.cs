@@ -48,7 +48,12 @@ namespace AndroidX.AppCompat.App
         public override Android.Views.View CustomView => customView;
         Android.Views.View customView;
         public bool HomeAsUp { get; private set; }
-        public override void SetDisplayHomeAsUpEnabled(bool showHomeAsUp) => HomeAsUp = showHomeAsUp;
+        /// <summary>The up button shows the theme's back arrow (a blank drawable here) unless an indicator was set.</summary>
+        public override void SetDisplayHomeAsUpEnabled(bool showHomeAsUp)
+        {
+            HomeAsUp = showHomeAsUp;
+            if (showHomeAsUp) toolbar.NavigationIcon ??= new ColorDrawable(Android.Graphics.Color.Transparent);
+        }
         public override void SetDisplayShowTitleEnabled(bool showTitle) { }
         public override void SetDisplayShowHomeEnabled(bool showHome) { }
         public override void SetDisplayShowCustomEnabled(bool showCustom) { }
