@@ -1,4 +1,5 @@
 using AndroidX.RecyclerView.Widget;
+using Android.Content;
 using Android.Graphics;
 using Android.Runtime;
 using Android.Util;
@@ -76,6 +77,22 @@ namespace Garvivik.Client.Droid.Views.Controls
                 }
                 DateSelectedSubject.OnNext((result, selectedDate));
             }).AddTo(Cleanables);
+        }
+
+        /// <inheritdoc />
+        public override void SetUpView(Context context, in DatePickerCalendarArgs args)
+        {
+            base.SetUpView(context, args);
+
+            _adapter.Setup(args.Term, args.FocusDate);
+            _recyclerView.SetAdapter(_adapter);
+            _recyclerView.HasFixedSize = true;
+            _dayOfWeek = args.DayOfWeek;
+            // Rows are weeks counted from the term's first week, as the adapter makes them.
+            _startWeekNumber = UserWeek.FromDate(args.Term.Start, _dayOfWeek).WeekNumber;
+
+            ScrollTo(args.FocusDate);
+            _recyclerView.SetLayoutManager(_layoutManager);
         }
 
         protected override void ScrollTo(UserDate targetDate)
