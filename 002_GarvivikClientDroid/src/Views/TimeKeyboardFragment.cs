@@ -64,7 +64,7 @@ namespace Garvivik.Client.Droid.Views
         /// <summary>選択された時刻</summary>
         public IObservable<string> TimeSelected => _timeSelected.AsObservable();
         
-        protected override int LayoutResource => Resource.Layout.time_keyboard;
+        protected override int LayoutResource => Resource.Layout.fragment_time_keyboard;
 
         /// <summary>
         /// False lets the keypad open before the application has finished starting.
