@@ -46,7 +46,7 @@ namespace Garvivik.Client.Droid.Views
         {
             // The view pager is looked up from the parent so each zoomable image can work with the
             // pager, which it is constructed with.
-            var viewPager = parent.FindById<LockableViewPager>(Resource.Id.ReceivingImagePageViewPager);
+            var viewPager = parent.FindById<LockableViewPager>(Resource.Id.vpg_images);
             return new ImageViewHolder(this, viewPager);
         }
 
