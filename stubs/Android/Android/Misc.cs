@@ -25,6 +25,7 @@ namespace Android
 
         public static class Animation { public const int FadeIn = 17432576, FadeOut = 17432577; }
         public static class Color { public const int Transparent = 17170445, White = 17170443, Black = 17170444, DarkerGray = 17170432; }
+        public static class Drawable { public const int IcDialogInfo = 17301659; }
         public static class Style { }
     }
 }

@@ -47,6 +47,8 @@ namespace Android.Runtime
             Put(Android.Resource.Color.White, Color.White);
             Put(Android.Resource.Color.Black, Color.Black);
             Put(Android.Resource.Color.DarkerGray, Color.ParseColor("#FFAAAAAA"));
+            // and the framework drawables it names, blank as missing art is
+            Put(Android.Resource.Drawable.IcDialogInfo, Color.Transparent);
             var values = Path.Combine(resourcesDirectory, "values");
             if (Directory.Exists(values))
                 foreach (var file in Directory.GetFiles(values, "*.xml"))
