@@ -335,6 +335,20 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 result.MarkStampSetStatusUpdated();
             }
 
+            // The account as the server holds it (an address or name changed on another device).
+            if (response.User != null)
+            {
+                var user = repository.GetUserById(userId);
+                user.EmailAddress = response.User.EmailAddress;
+                user.ScreenName = response.User.ScreenName;
+                user.Name = response.User.Name;
+                user.RegistrationType = response.User.RegistrationType;
+                user.IsAdHidden = response.User.IsAdHidden;
+                user.ClientUpdatedAt = response.User.ClientUpdatedAt;
+                repository.Update(user);
+                result.AddPostprocessAction(() => GarvivikApplication.Current.UserContext.Refresh(), OutboundResultCategory.UserContext);
+            }
+
             var properties = typeof(SyncResponse).GetProperties()
                 .OrderBy(x => Array.IndexOf(ParentsFirst, x.Name) is var i && i >= 0 ? i : ParentsFirst.Length);
             foreach (var property in properties)
