@@ -1,7 +1,9 @@
 // Stands in for the Android host: Android.Webkit of Mono.Android. A WebView keeps the URL or
-// content it was asked to load and its clients; there is no browser engine, nothing is fetched.
+// content it was asked to load and its clients; there is no browser engine: an http(s) page is
+// fetched and shown as its text and links (child text views, a link's tap goes to the client).
 using System;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using Android.Content;
 using Android.Runtime;
 
@@ -57,8 +59,58 @@ namespace Android.Webkit
         public string OriginalUrl { get; private set; }
         public string LoadedData { get; private set; }
 
-        /// <summary>Keeps the URL; as a page load ends, the client is told the page finished (posted to the main looper).</summary>
-        public virtual void LoadUrl(string url) { Url = OriginalUrl = url; LoadedData = null; new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(() => WebViewClient?.OnPageFinished(this, url)); }
+        static readonly System.Net.Http.HttpClient http = new() { Timeout = TimeSpan.FromSeconds(10) };
+
+        /// <summary>Keeps the URL; an http(s) page is fetched and shown (nothing when it can't be had); as the load
+        /// ends, the client is told the page finished (posted to the main looper).</summary>
+        public virtual void LoadUrl(string url)
+        {
+            Url = OriginalUrl = url; LoadedData = null;
+            var main = new Android.OS.Handler(Android.OS.Looper.MainLooper);
+            if (!(url ?? "").StartsWith("http", StringComparison.OrdinalIgnoreCase)) { main.Post(() => WebViewClient?.OnPageFinished(this, url)); return; }
+            System.Threading.Tasks.Task.Run(async () =>
+            {
+                string html = null;
+                try { html = await http.GetStringAsync(url); } catch (Exception e) when (e is System.Net.Http.HttpRequestException or System.Threading.Tasks.TaskCanceledException) { }
+                main.Post(() => { if (Url == url) Show(html); WebViewClient?.OnPageFinished(this, url); });
+            });
+        }
+
+        /// <summary>The page's body as text views, a block (paragraph, item, heading) each; a link is a view of its own.</summary>
+        void Show(string html)
+        {
+            RemoveAllViews();
+            var body = Regex.Replace(html ?? "", @"^.*<body[^>]*>|</body>.*$|<(head|script|style)\b.*?</\1>", "", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+            foreach (var part in Regex.Split(body, @"(<a\s[^>]*>.*?</a>)|</?(?:p|div|li|tr|h\d|br)\b[^>]*>", RegexOptions.Singleline | RegexOptions.IgnoreCase))
+            {
+                var text = System.Net.WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(part, "<[^>]+>", " "), @"\s+", " ")).Trim();
+                if (text.Length == 0) continue;
+                var view = new Android.Widget.TextView(Context) { Text = text };
+                if (Regex.Match(part, @"^<a\s[^>]*href=[""']([^""']*)", RegexOptions.IgnoreCase) is { Success: true } link)
+                    view.Click += (_, _) => Open(System.Net.WebUtility.HtmlDecode(link.Groups[1].Value));
+                AddView(view);
+            }
+        }
+
+        /// <summary>A tapped link: the client may take it (by the request, as from API 24, where its client has that
+        /// form), else the page it names loads.</summary>
+        void Open(string href)
+        {
+            var url = System.Uri.TryCreate(href, UriKind.Absolute, out _) ? href : new System.Uri(new System.Uri(Url), href).ToString();
+            var taken = WebViewClient is AndroidX.WebKit.WebViewClientCompat compat
+                ? compat.ShouldOverrideUrlLoading(this, new ResourceRequest(url))
+                : WebViewClient?.ShouldOverrideUrlLoading(this, url) == true;
+            if (!taken) LoadUrl(url);
+        }
+
+        sealed class ResourceRequest : Java.Lang.Object, IWebResourceRequest
+        {
+            public ResourceRequest(string url) => Url = Android.Net.Uri.Parse(url);
+            public Android.Net.Uri Url { get; }
+            public bool IsForMainFrame => true;
+            public string Method => "GET";
+            public IDictionary<string, string> RequestHeaders { get; } = new Dictionary<string, string>();
+        }
         public virtual void LoadUrl(string url, IDictionary<string, string> additionalHttpHeaders) => LoadUrl(url);
         public virtual void LoadData(string data, string mimeType, string encoding) { LoadedData = data; Url = "about:blank"; }
         public virtual void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl) { LoadedData = data; Url = baseUrl; }
