@@ -1,6 +1,6 @@
 // Stands in for the Android host: Android.Webkit of Mono.Android. A WebView keeps the URL or
-// content it was asked to load and its clients; there is no browser engine: an http(s) page is
-// fetched and shown as its text and links (child text views, a link's tap goes to the client).
+// content it was asked to load and its clients; there is no browser engine: an http(s) or asset page,
+// or loaded data, is shown as its text and links (child text views, a link's tap goes to the client).
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
@@ -67,11 +67,14 @@ namespace Android.Webkit
         {
             Url = OriginalUrl = url; LoadedData = null;
             var main = new Android.OS.Handler(Android.OS.Looper.MainLooper);
-            if (!(url ?? "").StartsWith("http", StringComparison.OrdinalIgnoreCase)) { main.Post(() => WebViewClient?.OnPageFinished(this, url)); return; }
+            const string assets = "file:///android_asset/";
+            if (!(url ?? "").StartsWith("http", StringComparison.OrdinalIgnoreCase) && !(url ?? "").StartsWith(assets))
+            { main.Post(() => WebViewClient?.OnPageFinished(this, url)); return; }
             System.Threading.Tasks.Task.Run(async () =>
             {
                 string html = null;
-                try { html = await http.GetStringAsync(url); } catch (Exception e) when (e is System.Net.Http.HttpRequestException or System.Threading.Tasks.TaskCanceledException) { }
+                try { html = url.StartsWith(assets) ? await new System.IO.StreamReader(Context.Assets.Open(url.Substring(assets.Length))).ReadToEndAsync() : await http.GetStringAsync(url); }
+                catch (Exception e) when (e is System.Net.Http.HttpRequestException or System.Threading.Tasks.TaskCanceledException or System.IO.IOException) { }
                 main.Post(() => { if (Url == url) Show(html); WebViewClient?.OnPageFinished(this, url); });
             });
         }
@@ -97,9 +100,7 @@ namespace Android.Webkit
         void Open(string href)
         {
             var url = System.Uri.TryCreate(href, UriKind.Absolute, out _) ? href : new System.Uri(new System.Uri(Url), href).ToString();
-            var taken = WebViewClient is AndroidX.WebKit.WebViewClientCompat compat
-                ? compat.ShouldOverrideUrlLoading(this, new ResourceRequest(url))
-                : WebViewClient?.ShouldOverrideUrlLoading(this, url) == true;
+            var taken = WebViewClient?.ShouldOverrideUrlLoading(this, new ResourceRequest(url)) == true;
             if (!taken) LoadUrl(url);
         }
 
@@ -112,8 +113,8 @@ namespace Android.Webkit
             public IDictionary<string, string> RequestHeaders { get; } = new Dictionary<string, string>();
         }
         public virtual void LoadUrl(string url, IDictionary<string, string> additionalHttpHeaders) => LoadUrl(url);
-        public virtual void LoadData(string data, string mimeType, string encoding) { LoadedData = data; Url = "about:blank"; }
-        public virtual void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl) { LoadedData = data; Url = baseUrl; }
+        public virtual void LoadData(string data, string mimeType, string encoding) { LoadedData = data; Url = "about:blank"; Show(data); }
+        public virtual void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl) { LoadedData = data; Url = baseUrl; Show(data); }
         public WebSettings Settings { get; } = new WebSettings();
         public WebViewClient WebViewClient { get; private set; }
         public WebChromeClient WebChromeClient { get; private set; }
@@ -166,6 +167,8 @@ namespace Android.Webkit
     public class WebViewClient : Java.Lang.Object
     {
         public virtual bool ShouldOverrideUrlLoading(WebView view, string url) => false;
+        /// <summary>The request form (API 24): by default the URL form decides.</summary>
+        public virtual bool ShouldOverrideUrlLoading(WebView view, IWebResourceRequest request) => ShouldOverrideUrlLoading(view, request.Url?.ToString());
         public virtual void OnPageFinished(WebView view, string url) { }
         public virtual void OnReceivedError(WebView view, IWebResourceRequest request, WebResourceError error) { }
         public virtual void OnReceivedSslError(WebView view, SslErrorHandler handler, Android.Net.Http.SslError error) => handler.Cancel();

@@ -411,7 +411,6 @@ namespace AndroidX.WebKit
     {
         public virtual void OnReceivedError(Android.Webkit.WebView view, Android.Webkit.IWebResourceRequest request, WebResourceErrorCompat error) { }
         public virtual void OnReceivedHttpError(Android.Webkit.WebView view, Android.Webkit.IWebResourceRequest request, Android.Webkit.WebResourceResponse errorResponse) { }
-        public virtual bool ShouldOverrideUrlLoading(Android.Webkit.WebView view, Android.Webkit.IWebResourceRequest request) => false;
     }
 }
 

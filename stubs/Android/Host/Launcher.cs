@@ -7,17 +7,14 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using System.Text.RegularExpressions;
 using Android.App;
 using Android.Appwidget;
 using Android.Content;
 using Android.Content.Res;
 using Android.OS;
 using Android.Views;
-using Android.Webkit;
 using Android.Widget;
 
 namespace AndroidHost
@@ -163,47 +160,6 @@ namespace AndroidHost
             });
             while (!rows.Wait(5)) Looper.MainLooper.RunPending();
             return rows.Result;
-        }
-
-        /// <summary>The links of the page a web view has loaded (its data, or the page fetched from its http(s) URL);
-        /// a tap on one goes to the web view's client first, as a tap on a link does, and else loads it.</summary>
-        void AddLinks(WebView web, int depth)
-        {
-            string html;
-            try
-            {
-                html = web.LoadedData ?? (web.Url?.StartsWith("http") == true ? new HttpClient().GetStringAsync(web.Url).GetAwaiter().GetResult()
-                    : web.Url?.StartsWith("file:///android_asset/") == true ? File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Assets", web.Url.Substring(22))) : null);
-            }
-            catch (Exception e) when (e is HttpRequestException or IOException) { Targets.Add(new Target($"{new string(' ', depth * 2)}(page not loaded: {e.Message})", null, null)); return; }
-            if (html == null) return;
-            foreach (Match m in Regex.Matches(html, "<a\\s[^>]*href\\s*=\\s*[\"']([^\"']*)[\"'][^>]*>(.*?)</a>", RegexOptions.IgnoreCase | RegexOptions.Singleline))
-            {
-                var href = System.Net.WebUtility.HtmlDecode(m.Groups[1].Value);
-                var url = Uri.TryCreate(href, UriKind.Absolute, out _) ? href
-                    : Uri.TryCreate(web.Url, UriKind.Absolute, out var b) && Uri.TryCreate(b, href, out var r) ? r.ToString() : href;
-                var text = System.Net.WebUtility.HtmlDecode(Regex.Replace(m.Groups[2].Value, "<[^>]*>", "")).Trim();
-                Targets.Add(new Target($"{new string(' ', depth * 2)}[{Targets.Count}] link {Quote(text)} {url}", null, () => OpenLink(web, url)));
-            }
-        }
-
-        static void OpenLink(WebView web, string url)
-        {
-            var client = web.WebViewClient;
-            if (client == null) { web.Context.StartActivity(new Intent(Intent.ActionView, Android.Net.Uri.Parse(url)).AddFlags(ActivityFlags.NewTask)); return; }
-            // the client's request overload, as Android 7+ calls it, where it has one
-            var request = client.GetType().GetMethod(nameof(WebViewClient.ShouldOverrideUrlLoading), new[] { typeof(WebView), typeof(IWebResourceRequest) });
-            var handled = request != null ? (bool)request.Invoke(client, new object[] { web, new LinkRequest(Android.Net.Uri.Parse(url)) }) : client.ShouldOverrideUrlLoading(web, url);
-            if (!handled) web.LoadUrl(url);
-        }
-
-        sealed class LinkRequest : Java.Lang.Object, IWebResourceRequest
-        {
-            public LinkRequest(Android.Net.Uri url) { Url = url; }
-            public Android.Net.Uri Url { get; }
-            public bool IsForMainFrame => true;
-            public string Method => "GET";
-            public IDictionary<string, string> RequestHeaders { get; } = new Dictionary<string, string>();
         }
 
         /// <summary>A menu item's line and tap: one with an action view is that view's clickable part, enabled or not.</summary>

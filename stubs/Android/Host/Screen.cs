@@ -89,7 +89,6 @@ namespace AndroidHost
                 case Google.Android.Material.BottomNavigation.BottomNavigationView nav:
                     AddMenu(nav.Menu, depth, item => nav.PerformItemSelected(item));
                     break;
-                case Android.Webkit.WebView web: AddLinks(web, depth); break;
             }
             if (v is ViewGroup g)
                 for (int i = 0; i < g.ChildCount; i++) Add(g.GetChildAt(i), depth);
