@@ -219,7 +219,13 @@ namespace Android.OS
     public static class Process
     {
         public static int MyPid() => System.Environment.ProcessId;
-        public static void KillProcess(int pid) { if (pid == MyPid()) System.Environment.Exit(0); }
+        /// <summary>Ends the host's process; Android would start the app again in a new one for an activity started just before, here the runner is started again.</summary>
+        public static void KillProcess(int pid)
+        {
+            if (pid != MyPid()) return;
+            System.Console.WriteLine("(the app's process was killed: start the runner again, as Android starts the app in a new process)");
+            System.Environment.Exit(0);
+        }
     }
 
     public interface IBinder : IJavaObject { }
