@@ -49,7 +49,9 @@ namespace AndroidHost
 
         static string Text(View v) => v switch
         {
-            EditText e => Quote(e.Text) + (string.IsNullOrEmpty(e.Hint) ? "" : " hint " + Quote(e.Hint)),
+            EditText e => Quote(e.Text) + (string.IsNullOrEmpty(e.Hint) ? "" : " hint " + Quote(e.Hint))
+                + (string.IsNullOrEmpty(e.Error) ? "" : " error " + Quote(e.Error)),
+            Google.Android.Material.TextField.TextInputLayout l when !string.IsNullOrEmpty(l.Error) => "error " + Quote(l.Error),
             CompoundButton c => Quote(c.Text) + (c.Checked ? " [x]" : " [ ]"),
             TextView t => Quote(t.Text),
             _ => string.IsNullOrEmpty(v.ContentDescription) ? "" : "(" + v.ContentDescription + ")",
