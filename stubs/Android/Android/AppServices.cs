@@ -24,7 +24,7 @@ namespace Android.App
                 HostServices.Factories[Context.AlarmService] = c => new AlarmManager();
                 HostServices.Factories[Context.WindowService] = c => new HostWindowManager();
                 HostServices.Factories[Context.InputMethodService] = c => new Android.Views.InputMethods.InputMethodManager();
-                HostServices.Factories[Context.ClipboardService] = c => new ClipboardManager();
+                HostServices.Factories[Context.ClipboardService] = c => new Android.Content.ClipboardManager();
                 HostServices.Factories[Context.ActivityService] = c => new ActivityManager();
             }
         }
