@@ -61,8 +61,8 @@ namespace Android.Webkit
 
         static readonly System.Net.Http.HttpClient http = new() { Timeout = TimeSpan.FromSeconds(10) };
 
-        /// <summary>Keeps the URL; an http(s) page is fetched and shown (nothing when it can't be had); as the load
-        /// ends, the client is told the page finished (posted to the main looper).</summary>
+        /// <summary>Keeps the URL; an http(s) or asset page is fetched and shown (the client gets an error when it can't be
+        /// had); as the load ends, the client is told the page finished (posted to the main looper).</summary>
         public virtual void LoadUrl(string url)
         {
             Url = OriginalUrl = url; LoadedData = null;
@@ -75,7 +75,12 @@ namespace Android.Webkit
                 string html = null;
                 try { html = url.StartsWith(assets) ? await new System.IO.StreamReader(Context.Assets.Open(url.Substring(assets.Length))).ReadToEndAsync() : await http.GetStringAsync(url); }
                 catch (Exception e) when (e is System.Net.Http.HttpRequestException or System.Threading.Tasks.TaskCanceledException or System.IO.IOException) { }
-                main.Post(() => { if (Url == url) Show(html); WebViewClient?.OnPageFinished(this, url); });
+                main.Post(() =>
+                {
+                    if (Url == url) Show(html);
+                    if (html == null) WebViewClient?.OnReceivedError(this, new ResourceRequest(url), new LoadError());
+                    WebViewClient?.OnPageFinished(this, url);
+                });
             });
         }
 
@@ -102,6 +107,13 @@ namespace Android.Webkit
             var url = System.Uri.TryCreate(href, UriKind.Absolute, out _) ? href : new System.Uri(new System.Uri(Url), href).ToString();
             var taken = WebViewClient?.ShouldOverrideUrlLoading(this, new ResourceRequest(url)) == true;
             if (!taken) LoadUrl(url);
+        }
+
+        /// <summary>A page that could not be had, as a failed connection.</summary>
+        sealed class LoadError : WebResourceError
+        {
+            public override ClientError ErrorCode => ClientError.Connect;
+            public override Java.Lang.ICharSequence Description => new Java.Lang.String("net::ERR_CONNECTION_REFUSED");
         }
 
         sealed class ResourceRequest : Java.Lang.Object, IWebResourceRequest

@@ -409,6 +409,16 @@ namespace AndroidX.WebKit
 
     public class WebViewClientCompat : Android.Webkit.WebViewClient
     {
+        /// <summary>The platform's error is handed to the compat form, as AndroidX does.</summary>
+        public override void OnReceivedError(Android.Webkit.WebView view, Android.Webkit.IWebResourceRequest request, Android.Webkit.WebResourceError error)
+            => OnReceivedError(view, request, new ErrorCompat(error));
+        sealed class ErrorCompat : WebResourceErrorCompat
+        {
+            readonly Android.Webkit.WebResourceError error;
+            public ErrorCompat(Android.Webkit.WebResourceError error) => this.error = error;
+            public override int ErrorCode => (int)error.ErrorCode;
+            public override Java.Lang.ICharSequence Description => error.Description;
+        }
         public virtual void OnReceivedError(Android.Webkit.WebView view, Android.Webkit.IWebResourceRequest request, WebResourceErrorCompat error) { }
         public virtual void OnReceivedHttpError(Android.Webkit.WebView view, Android.Webkit.IWebResourceRequest request, Android.Webkit.WebResourceResponse errorResponse) { }
     }
