@@ -205,7 +205,9 @@ namespace AndroidHost
             var scheme = intent.Data?.Scheme;
             if (intent.Action == Intent.ActionMain && kind.IsAssignableFrom(LauncherActivity)) return LauncherActivity;
             return types.FirstOrDefault(t => t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.Actions.Contains(intent.Action)
-                && (scheme == null ? f.DataScheme == null && f.DataSchemes == null : f.DataScheme == scheme || f.DataSchemes?.Contains(scheme) == true)));
+                && (scheme == null ? f.DataScheme == null && f.DataSchemes == null : f.DataScheme == scheme || f.DataSchemes?.Contains(scheme) == true)
+                && (f.DataHosts == null || f.DataHosts.Contains(intent.Data?.Host))
+                && (f.DataPathPattern == null || System.Text.RegularExpressions.Regex.IsMatch(intent.Data?.Path ?? "", "^" + f.DataPathPattern + "$"))));
         }
 
         static string ManifestName(Type t) => t.GetCustomAttribute<ActivityAttribute>()?.Name ?? t.GetCustomAttribute<ServiceAttribute>()?.Name
