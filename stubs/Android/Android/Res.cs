@@ -249,10 +249,10 @@ namespace Android.Content.Res
         public UiMode UiMode { get; set; } = UiMode.TypeNormal | UiMode.NightNo;
         public Orientation Orientation { get; set; } = Orientation.Portrait;
         public float FontScale { get; set; } = 1;
-        public int ScreenWidthDp { get; set; } = 411;
-        public int ScreenHeightDp { get; set; } = 820;
-        public int SmallestScreenWidthDp { get; set; } = 411;
-        public int DensityDpi { get; set; } = 420;
+        public int ScreenWidthDp { get; set; } = 360;
+        public int ScreenHeightDp { get; set; } = 640;
+        public int SmallestScreenWidthDp { get; set; } = 360;
+        public int DensityDpi { get; set; } = 480;
         public Java.Util.Locale Locale { get; set; } = Java.Util.Locale.Default;
         public Android.OS.LocaleList Locales => new Android.OS.LocaleList(Locale);
     }
@@ -313,13 +313,14 @@ namespace Android.Util
 
     public class DisplayMetrics : Java.Lang.Object
     {
-        public float Density = 2.625f;
-        public DisplayMetricsDensity DensityDpi = (DisplayMetricsDensity)420;
-        public float ScaledDensity = 2.625f;
+        // a phone's screen: 1080x1920 pixels at density 3 (xxhdpi)
+        public float Density = 3;
+        public DisplayMetricsDensity DensityDpi = DisplayMetricsDensity.Xxhigh;
+        public float ScaledDensity = 3;
         public int WidthPixels = 1080;
-        public int HeightPixels = 2154;
-        public float Xdpi = 420;
-        public float Ydpi = 420;
+        public int HeightPixels = 1920;
+        public float Xdpi = 480;
+        public float Ydpi = 480;
         public void SetTo(DisplayMetrics o) { Density = o.Density; DensityDpi = o.DensityDpi; ScaledDensity = o.ScaledDensity; WidthPixels = o.WidthPixels; HeightPixels = o.HeightPixels; Xdpi = o.Xdpi; Ydpi = o.Ydpi; }
     }
 

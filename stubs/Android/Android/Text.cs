@@ -206,12 +206,12 @@ namespace Android.Text
     {
         protected readonly List<(int Start, int End)> Lines = new();
 
-        protected Layout(Java.Lang.ICharSequence text, TextPaint paint, int width, Alignment align, float spacingMult, float spacingAdd)
+        protected Layout(Java.Lang.ICharSequence text, TextPaint paint, int width, Alignment align, float spacingMult, float spacingAdd, bool wraps = true)
         {
-            Text = text; Paint = paint; Width = width; spacing = (spacingMult, spacingAdd);
+            Text = text; Paint = paint; Width = width; spacing = (spacingMult, spacingAdd); alignment = align;
             var s = text?.ToString() ?? "";
             float adv = paint.MeasureText("x");
-            int perLine = adv <= 0 || width <= 0 ? int.MaxValue : Math.Max(1, (int)(width / adv));
+            int perLine = adv <= 0 || width <= 0 || !wraps ? int.MaxValue : Math.Max(1, (int)(width / adv));
             int i = 0;
             while (i <= s.Length)
             {
@@ -225,6 +225,7 @@ namespace Android.Text
         }
 
         readonly (float Mult, float Add) spacing;
+        readonly Alignment alignment;
         public Java.Lang.ICharSequence Text { get; }
         public TextPaint Paint { get; }
         public int Width { get; }
@@ -239,7 +240,19 @@ namespace Android.Text
         public int GetOffsetForHorizontal(int line, float horiz) => Math.Clamp(Lines[line].Start + (int)(horiz / Math.Max(0.01f, Paint.MeasureText("x"))), Lines[line].Start, Lines[line].End);
         public float GetLineWidth(int line) => Paint.MeasureText(Text.ToString(), Lines[line].Start, Lines[line].End);
         public int GetEllipsisStart(int line) => 0;
-        public virtual void Draw(Canvas canvas) { }
+        /// <summary>Draws each line at its baseline, placed by the alignment.</summary>
+        public virtual void Draw(Canvas canvas)
+        {
+            var s = Text?.ToString() ?? "";
+            for (int i = 0; i < LineCount; i++)
+            {
+                var (start, end) = Lines[i];
+                if (end > start && s[end - 1] == '\n') end--;
+                float w = Paint.MeasureText(s, start, end);
+                float x = alignment == Alignment.AlignCenter ? (Width - w) / 2 : alignment == Alignment.AlignOpposite ? Width - w : 0;
+                canvas.DrawText(s, start, end, x, GetLineTop(i) - Paint.Ascent(), Paint);
+            }
+        }
         public static float GetDesiredWidth(Java.Lang.ICharSequence source, TextPaint paint) => paint.MeasureText(source?.ToString());
         public static float GetDesiredWidth(string source, TextPaint paint) => paint.MeasureText(source);
 
@@ -271,7 +284,7 @@ namespace Android.Text
     public class BoringLayout : Layout
     {
         BoringLayout(Java.Lang.ICharSequence source, TextPaint paint, int outerwidth, Alignment align, float spacingMult, float spacingAdd)
-            : base(source, paint, outerwidth, align, spacingMult, spacingAdd) { }
+            : base(source, paint, outerwidth, align, spacingMult, spacingAdd, false) { }
 
         public static Metrics IsBoring(Java.Lang.ICharSequence text, TextPaint paint) => IsBoring(text?.ToString(), paint);
 

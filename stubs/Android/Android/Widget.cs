@@ -1,5 +1,6 @@
 // Stands in for the Android host: Android.Widget of Mono.Android. Widgets keep their state
-// (text, checked, selection, ...) and their listeners; nothing is drawn.
+// (text, checked, selection, ...) and their listeners, and measure and lay out as Android's do in
+// plain form (text by the paint's fixed advance, images by their drawable); nothing is drawn.
 using System;
 using Android.Content;
 using Android.Runtime;
@@ -102,7 +103,7 @@ namespace Android.Widget
         public void SetHintTextColor(Color color) => HintTextColors = ColorStateList.ValueOf(color);
         public void SetHintTextColor(ColorStateList colors) => HintTextColors = colors;
         public ColorStateList LinkTextColors { get; private set; }
-        public TextPaint Paint { get; } = new TextPaint { TextSize = 14 * 2.625f };
+        public TextPaint Paint { get; } = new TextPaint { TextSize = 14 * 3 };
         public float TextSize { get => Paint.TextSize; set => SetTextSize(Util.ComplexUnitType.Sp, value); }
         public void SetTextSize(Util.ComplexUnitType unit, float size) { Paint.TextSize = Util.TypedValue.ApplyDimension(unit, size, Resources?.DisplayMetrics ?? new Util.DisplayMetrics()); layout = null; RequestLayout(); }
         public Typeface Typeface { get => Paint.Typeface; set => Paint.Typeface = value; }
@@ -152,6 +153,20 @@ namespace Android.Widget
         public Layout Layout => layout ??= Width <= 0 ? null : new StaticLayout(text, Paint, Math.Max(0, Width - PaddingLeft - PaddingRight), Android.Text.Layout.Alignment.AlignNormal, LineSpacingMultiplier, LineSpacingExtra, IncludeFontPadding);
         public int LineCount => Layout?.LineCount ?? 0;
         protected override void OnSizeChanged(int w, int h, int oldw, int oldh) { layout = null; base.OnSizeChanged(w, h, oldw, oldh); }
+
+        /// <summary>As wide as its longest line (or the spec), as tall as its lines at that width, within the padding and compound drawables.</summary>
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            var shown = text.Length() > 0 ? text : HintFormatted ?? text;
+            int side = TotalPaddingLeft + PaddingRight + (compound[2] != null ? compound[2].Bounds.Width() + CompoundDrawablePadding : 0);
+            int upDown = PaddingTop + PaddingBottom + (compound[1]?.Bounds.Height() ?? 0) + (compound[3]?.Bounds.Height() ?? 0);
+            float longest = 0;
+            foreach (var line in shown.ToString().Split('\n')) longest = Math.Max(longest, Paint.MeasureText(line));
+            int w = ResolveSize(Math.Max((int)MathF.Ceiling(longest) + side, MinimumWidth), widthMeasureSpec);
+            int lines = Math.Clamp(new StaticLayout(shown, Paint, Math.Max(1, w - side), Android.Text.Layout.Alignment.AlignNormal, 1, 0, true).LineCount, Math.Max(1, MinLines), Math.Max(1, MaxLines));
+            int content = Math.Max(lines * LineHeight, Math.Max(compound[0]?.Bounds.Height() ?? 0, compound[2]?.Bounds.Height() ?? 0));
+            SetMeasuredDimension(w, ResolveSize(Math.Max(content + upDown, MinimumHeight), heightMeasureSpec));
+        }
 
         public override bool OnTouchEvent(MotionEvent e)
         {
@@ -302,14 +317,19 @@ namespace Android.Widget
         public int ImageAlpha { get; set; } = 255;
         public Matrix ImageMatrix { get; set; } = new Matrix();
         public ColorFilter ColorFilter { get; private set; }
-        public virtual void SetImageDrawable(Drawable drawable) { Drawable = drawable; ImageResource = 0; }
-        public virtual void SetImageResource(int resId) { Drawable = resId == 0 ? null : Context.GetDrawable(resId); ImageResource = resId; }
+        public virtual void SetImageDrawable(Drawable drawable) { Drawable = drawable; ImageResource = 0; RequestLayout(); }
+        public virtual void SetImageResource(int resId) { Drawable = resId == 0 ? null : Context.GetDrawable(resId); ImageResource = resId; RequestLayout(); }
         public virtual void SetImageBitmap(Bitmap bm) => SetImageDrawable(bm == null ? null : new BitmapDrawable(Resources, bm));
         public void SetColorFilter(ColorFilter cf) => ColorFilter = cf;
         public void SetImageAlpha(int alpha) => ImageAlpha = alpha;
         public void SetColorFilter(Color color, PorterDuff.Mode mode) => ColorFilter = new PorterDuffColorFilter(color, mode);
         public void SetColorFilter(Color color) => SetColorFilter(color, PorterDuff.Mode.SrcAtop);
         public void ClearColorFilter() => ColorFilter = null;
+
+        /// <summary>As large as its drawable, within the padding.</summary>
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+            => SetMeasuredDimension(ResolveSize(Math.Max(Math.Max(0, Drawable?.IntrinsicWidth ?? 0) + PaddingLeft + PaddingRight, MinimumWidth), widthMeasureSpec),
+                ResolveSize(Math.Max(Math.Max(0, Drawable?.IntrinsicHeight ?? 0) + PaddingTop + PaddingBottom, MinimumHeight), heightMeasureSpec));
 
         public sealed class ScaleType : Java.Lang.Object
         {
@@ -344,6 +364,88 @@ namespace Android.Widget
         public GravityFlags Gravity { get; set; }
         public void SetGravity(GravityFlags gravity) => Gravity = gravity;
         public ShowDividers ShowDividers { get; set; }
+        protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams()
+            => new LayoutParams(Orientation == Orientation.Vertical ? ViewGroup.LayoutParams.MatchParent : ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
+
+        /// <summary>Children one after another along the orientation; weighted children share what is left of an exact size.</summary>
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            bool vertical = Orientation == Orientation.Vertical;
+            int mainSpec = vertical ? heightMeasureSpec : widthMeasureSpec, crossSpec = vertical ? widthMeasureSpec : heightMeasureSpec;
+            int mainPad = vertical ? PaddingTop + PaddingBottom : PaddingLeft + PaddingRight, crossPad = vertical ? PaddingLeft + PaddingRight : PaddingTop + PaddingBottom;
+            bool exact = MeasureSpec.GetMode(mainSpec) == MeasureSpecMode.Exactly;
+            var shown = new List<View>();
+            for (int i = 0; i < ChildCount; i++) if (GetChildAt(i).Visibility != ViewStates.Gone) shown.Add(GetChildAt(i));
+            (int Main, int Cross, int MainDim, int CrossDim, float Weight) Of(View c)
+            {
+                var m = Margins(c); var lp = c.LayoutParameters ?? GenerateDefaultLayoutParams();
+                return vertical ? (m.Top + m.Bottom, m.Left + m.Right, lp.Height, lp.Width, (lp as LayoutParams)?.Weight ?? 0)
+                    : (m.Left + m.Right, m.Top + m.Bottom, lp.Width, lp.Height, (lp as LayoutParams)?.Weight ?? 0);
+            }
+            void Measure(View c, int ms, int cs) => c.Measure(vertical ? cs : ms, vertical ? ms : cs);
+            int MainOf(View c) => vertical ? c.MeasuredHeight : c.MeasuredWidth;
+            float totalWeight = 0;
+            foreach (var c in shown) totalWeight += Of(c).Weight;
+            int used = 0;
+            foreach (var c in shown)
+            {
+                var o = Of(c);
+                if (o.Weight > 0 && o.MainDim == 0 && exact) { used += o.Main; continue; }
+                int dim = o.Weight > 0 && o.MainDim == 0 ? ViewGroup.LayoutParams.WrapContent : o.MainDim;
+                Measure(c, GetChildMeasureSpec(mainSpec, mainPad + o.Main + (totalWeight == 0 ? used : 0), dim), GetChildMeasureSpec(crossSpec, crossPad + o.Cross, o.CrossDim));
+                used += MainOf(c) + o.Main;
+            }
+            int main = ResolveSize(Math.Max(used + mainPad, vertical ? MinimumHeight : MinimumWidth), mainSpec);
+            int left = main - mainPad - used;
+            if (totalWeight > 0 && left != 0)
+                foreach (var c in shown)
+                {
+                    var o = Of(c);
+                    if (o.Weight <= 0) continue;
+                    int share = (int)(o.Weight * left / totalWeight);
+                    left -= share; totalWeight -= o.Weight;
+                    int size = Math.Max(0, (o.MainDim == 0 && exact ? 0 : MainOf(c)) + share);
+                    Measure(c, MeasureSpec.MakeMeasureSpec(size, MeasureSpecMode.Exactly), GetChildMeasureSpec(crossSpec, crossPad + o.Cross, o.CrossDim));
+                }
+            int cross = 0;
+            foreach (var c in shown) cross = Math.Max(cross, (vertical ? c.MeasuredWidth : c.MeasuredHeight) + Of(c).Cross);
+            cross = ResolveSize(Math.Max(cross + crossPad, vertical ? MinimumWidth : MinimumHeight), crossSpec);
+            // children that match a group not given its cross size get the size it took
+            if (MeasureSpec.GetMode(crossSpec) != MeasureSpecMode.Exactly)
+                foreach (var c in shown)
+                    if (Of(c).CrossDim == ViewGroup.LayoutParams.MatchParent)
+                        Measure(c, MeasureSpec.MakeMeasureSpec(MainOf(c), MeasureSpecMode.Exactly), MeasureSpec.MakeMeasureSpec(Math.Max(0, cross - crossPad - Of(c).Cross), MeasureSpecMode.Exactly));
+            SetMeasuredDimension(vertical ? cross : main, vertical ? main : cross);
+        }
+
+        protected override void OnLayout(bool changed, int l, int t, int r, int b)
+        {
+            bool vertical = Orientation == Orientation.Vertical;
+            int total = 0;
+            for (int i = 0; i < ChildCount; i++)
+                if (GetChildAt(i) is View c && c.Visibility != ViewStates.Gone) { var m = Margins(c); total += vertical ? c.MeasuredHeight + m.Top + m.Bottom : c.MeasuredWidth + m.Left + m.Right; }
+            int pos = vertical ? Place(Gravity & GravityFlags.VerticalGravityMask, GravityFlags.CenterVertical, GravityFlags.Bottom, PaddingTop, b - t - PaddingBottom, total)
+                : Place(Gravity & GravityFlags.HorizontalGravityMask, GravityFlags.CenterHorizontal, GravityFlags.Right, PaddingLeft, r - l - PaddingRight, total);
+            for (int i = 0; i < ChildCount; i++)
+            {
+                var c = GetChildAt(i);
+                if (c.Visibility == ViewStates.Gone) continue;
+                var m = Margins(c);
+                var g = c.LayoutParameters is LayoutParams lp && (int)lp.Gravity != -1 ? lp.Gravity : Gravity;
+                if (vertical)
+                {
+                    int x = Place(g & GravityFlags.HorizontalGravityMask, GravityFlags.CenterHorizontal, GravityFlags.Right, PaddingLeft + m.Left, r - l - PaddingRight - m.Right, c.MeasuredWidth);
+                    c.Layout(x, pos + m.Top, x + c.MeasuredWidth, pos + m.Top + c.MeasuredHeight);
+                    pos += m.Top + c.MeasuredHeight + m.Bottom;
+                }
+                else
+                {
+                    int y = Place(g & GravityFlags.VerticalGravityMask, GravityFlags.CenterVertical, GravityFlags.Bottom, PaddingTop + m.Top, b - t - PaddingBottom - m.Bottom, c.MeasuredHeight);
+                    c.Layout(pos + m.Left, y, pos + m.Left + c.MeasuredWidth, y + c.MeasuredHeight);
+                    pos += m.Left + c.MeasuredWidth + m.Right;
+                }
+            }
+        }
 
         public new class LayoutParams : MarginLayoutParams
         {
@@ -397,6 +499,43 @@ namespace Android.Widget
         public void SmoothScrollBy(int dx, int dy) => ScrollBy(dx, dy);
         public bool FullScroll(FocusSearchDirection direction) { ScrollTo(0, direction == FocusSearchDirection.Down ? Math.Max(0, (GetChildAt(0)?.Height ?? 0) - Height) : 0); return true; }
         public override bool CanScrollVertically(int direction) => direction < 0 ? ScrollY > 0 : ScrollY < Math.Max(0, (GetChildAt(0)?.Height ?? 0) - Height);
+        protected override void MeasureChildWithMargins(View child, int parentWidthMeasureSpec, int widthUsed, int parentHeightMeasureSpec, int heightUsed)
+            => Scrolling.MeasureChild(this, child, parentWidthMeasureSpec, widthUsed, parentHeightMeasureSpec, heightUsed, true);
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec) { base.OnMeasure(widthMeasureSpec, heightMeasureSpec); Scrolling.FillViewport(this, FillViewport, heightMeasureSpec, true); }
+        protected override void OnLayout(bool changed, int l, int t, int r, int b) { base.OnLayout(changed, l, t, r, b); ScrollTo(ScrollX, ScrollY); }
+        /// <summary>As Android's: the scroll stays within the child (none before it is laid out).</summary>
+        public override void ScrollTo(int x, int y) { var (cx, cy) = Scrolling.Clamp(this, x, y); base.ScrollTo(cx, cy); }
+    }
+
+    /// <summary>What the scroll views share: the child measured unbounded along the scroll, the viewport filled, the scroll kept within the child.</summary>
+    static class Scrolling
+    {
+        public static void MeasureChild(ViewGroup parent, View child, int widthSpec, int widthUsed, int heightSpec, int heightUsed, bool vertical)
+        {
+            var lp = child.LayoutParameters ?? new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
+            var m = ViewGroup.Margins(child);
+            var free = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+            child.Measure(vertical ? ViewGroup.GetChildMeasureSpec(widthSpec, parent.PaddingLeft + parent.PaddingRight + m.Left + m.Right + widthUsed, lp.Width) : free,
+                vertical ? free : ViewGroup.GetChildMeasureSpec(heightSpec, parent.PaddingTop + parent.PaddingBottom + m.Top + m.Bottom + heightUsed, lp.Height));
+        }
+
+        public static void FillViewport(ViewGroup parent, bool fill, int spec, bool vertical)
+        {
+            var child = parent.GetChildAt(0);
+            if (!fill || child == null || View.MeasureSpec.GetMode(spec) == MeasureSpecMode.Unspecified) return;
+            int viewport = vertical ? parent.MeasuredHeight - parent.PaddingTop - parent.PaddingBottom : parent.MeasuredWidth - parent.PaddingLeft - parent.PaddingRight;
+            if ((vertical ? child.MeasuredHeight : child.MeasuredWidth) >= viewport) return;
+            var exact = View.MeasureSpec.MakeMeasureSpec(viewport, MeasureSpecMode.Exactly);
+            child.Measure(vertical ? View.MeasureSpec.MakeMeasureSpec(child.MeasuredWidth, MeasureSpecMode.Exactly) : exact, vertical ? exact : View.MeasureSpec.MakeMeasureSpec(child.MeasuredHeight, MeasureSpecMode.Exactly));
+        }
+
+        public static (int X, int Y) Clamp(ViewGroup v, int x, int y)
+        {
+            var c = v.GetChildAt(0);
+            if (c == null) return (x, y);
+            static int One(int n, int viewport, int content) => viewport >= content || n < 0 ? 0 : viewport + n > content ? content - viewport : n;
+            return (One(x, v.Width - v.PaddingLeft - v.PaddingRight, c.Width), One(y, v.Height - v.PaddingTop - v.PaddingBottom, c.Height));
+        }
     }
 
     public class HorizontalScrollView : FrameLayout
@@ -406,6 +545,8 @@ namespace Android.Widget
         public HorizontalScrollView(Context context, Util.IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
         protected HorizontalScrollView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
         public void SmoothScrollTo(int x, int y) => ScrollTo(x, y);
+        protected override void MeasureChildWithMargins(View child, int parentWidthMeasureSpec, int widthUsed, int parentHeightMeasureSpec, int heightUsed)
+            => Scrolling.MeasureChild(this, child, parentWidthMeasureSpec, widthUsed, parentHeightMeasureSpec, heightUsed, false);
     }
 
     public class ProgressBar : View

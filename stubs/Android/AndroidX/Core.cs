@@ -223,6 +223,12 @@ namespace AndroidX.Core.Widget
         public void SmoothScrollBy(int dx, int dy) => ScrollBy(dx, dy);
         public bool FullScroll(FocusSearchDirection direction) { ScrollTo(0, direction == FocusSearchDirection.Down ? Math.Max(0, (GetChildAt(0)?.Height ?? 0) - Height) : 0); return true; }
         public override bool CanScrollVertically(int direction) => direction < 0 ? ScrollY > 0 : ScrollY < Math.Max(0, (GetChildAt(0)?.Height ?? 0) - Height);
+        protected override void MeasureChildWithMargins(Android.Views.View child, int parentWidthMeasureSpec, int widthUsed, int parentHeightMeasureSpec, int heightUsed)
+            => Scrolling.MeasureChild(this, child, parentWidthMeasureSpec, widthUsed, parentHeightMeasureSpec, heightUsed, true);
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec) { base.OnMeasure(widthMeasureSpec, heightMeasureSpec); Scrolling.FillViewport(this, FillViewport, heightMeasureSpec, true); }
+        protected override void OnLayout(bool changed, int l, int t, int r, int b) { base.OnLayout(changed, l, t, r, b); ScrollTo(ScrollX, ScrollY); }
+        /// <summary>As Android's: the scroll stays within the child (none before it is laid out).</summary>
+        public override void ScrollTo(int x, int y) { var (cx, cy) = Scrolling.Clamp(this, x, y); base.ScrollTo(cx, cy); }
 
         IOnScrollChangeListener nestedScrollChangeListener;
         public void SetOnScrollChangeListener(IOnScrollChangeListener listener) => nestedScrollChangeListener = listener;

@@ -75,6 +75,7 @@ namespace AndroidX.ViewPager.Widget
             bool changed = item != current;
             current = item;
             Populate();
+            RequestLayout();
             if (changed)
             {
                 foreach (var l in listeners.ToArray()) l.OnPageSelected(item);
@@ -83,6 +84,20 @@ namespace AndroidX.ViewPager.Widget
         }
 
         public void AddOnPageChangeListener(IOnPageChangeListener l) => listeners.Add(l);
+
+        /// <summary>As ViewPager's: page n lies n widths along, and the pager is scrolled to the current one.</summary>
+        protected override void OnLayout(bool changed, int l, int t, int r, int b)
+        {
+            int w = r - l;
+            for (int i = 0; i < ChildCount; i++)
+            {
+                var c = GetChildAt(i);
+                int page = 0;
+                foreach (var kv in items) if (adapter.IsViewFromObject(c, kv.Value)) page = kv.Key;
+                c.Layout(page * w + PaddingLeft, PaddingTop, page * w + PaddingLeft + c.MeasuredWidth, PaddingTop + c.MeasuredHeight);
+            }
+            ScrollTo(current * w, 0);
+        }
 
         void DestroyAll()
         {
@@ -286,8 +301,12 @@ namespace AndroidX.ViewPager2.Widget
             item = Math.Clamp(item, 0, count - 1);
             if (item == current) return;
             current = item;
+            RequestLayout();
             foreach (var c in callbacks.ToArray()) c.OnPageSelected(item);
         }
+
+        /// <summary>The pages lie side by side in the recycler view, scrolled to the current one.</summary>
+        protected override void OnLayout(bool changed, int l, int t, int r, int b) { base.OnLayout(changed, l, t, r, b); recycler.ScrollTo(current * recycler.Width, 0); }
 
 
         public abstract class OnPageChangeCallback : Java.Lang.Object
@@ -344,6 +363,14 @@ namespace AndroidX.CoordinatorLayout.Widget
         public CoordinatorLayout(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
         protected CoordinatorLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
+        /// <summary>Children stack as in a FrameLayout; each shown child's behavior is then told of its layout, as Android's onLayoutChild.</summary>
+        protected override void OnLayout(bool changed, int l, int t, int r, int b)
+        {
+            base.OnLayout(changed, l, t, r, b);
+            for (int i = 0; i < ChildCount; i++)
+                if (GetChildAt(i) is { Visibility: not ViewStates.Gone, LayoutParameters: LayoutParams { Behavior: { } behavior } } c) behavior.OnLayoutChild(this, c, 0);
+        }
+
         public new class LayoutParams : MarginLayoutParams
         {
             public LayoutParams(int width, int height) : base(width, height) { }
@@ -360,6 +387,7 @@ namespace AndroidX.CoordinatorLayout.Widget
             public virtual bool OnStartNestedScroll(CoordinatorLayout coordinatorLayout, Java.Lang.Object child, View directTargetChild, View target, int axes, int type) => OnStartNestedScroll(coordinatorLayout, child, directTargetChild, target, axes);
             public virtual bool OnStartNestedScroll(CoordinatorLayout coordinatorLayout, Java.Lang.Object child, View directTargetChild, View target, int axes) => false;
             public virtual bool OnInterceptTouchEvent(CoordinatorLayout parent, Java.Lang.Object child, MotionEvent ev) => false;
+            public virtual bool OnLayoutChild(CoordinatorLayout parent, Java.Lang.Object child, int layoutDirection) => false;
             public virtual bool OnTouchEvent(CoordinatorLayout parent, Java.Lang.Object child, MotionEvent ev) => false;
         }
     }

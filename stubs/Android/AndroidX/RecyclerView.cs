@@ -48,7 +48,7 @@ namespace AndroidX.RecyclerView.Widget
         }
 
         public LayoutManager GetLayoutManager() => layoutManager;
-        public void SetLayoutManager(LayoutManager value) { layoutManager = value; if (value != null) value.RecyclerView = this; }
+        public void SetLayoutManager(LayoutManager value) { layoutManager = value; if (value != null) value.RecyclerView = this; RequestLayout(); }
 
         public void AddItemDecoration(ItemDecoration decor) => decorations.Add(decor);
         public void AddItemDecoration(ItemDecoration decor, int index) => decorations.Insert(index, decor);
@@ -142,6 +142,68 @@ namespace AndroidX.RecyclerView.Widget
         public virtual void SmoothScrollToPosition(int position) => ScrollToPosition(position);
         public virtual void SmoothScrollBy(int dx, int dy) => ScrollBy(dx, dy);
         public int ComputeVerticalScrollRange() { int h = 0; foreach (var x in holders) h += x.ItemView.Height; return h; }
+
+        // Measuring and laying out as LinearLayoutManager (GridLayoutManager: SpanCount rows to a line) does,
+        // every row one after another along the orientation, offset by the decorations; no recycling.
+        bool IsVertical => layoutManager is not LinearLayoutManager l || l.Orientation == Vertical;
+        int Spans => layoutManager is GridLayoutManager g ? Math.Max(1, g.SpanCount) : 1;
+
+        Rect Offsets(View child)
+        {
+            var r = new Rect();
+            foreach (var d in decorations) { var o = new Rect(); d.GetItemOffsets(o, child, this, new State { ItemCount = adapter?.ItemCount ?? 0 }); r.Set(r.Left + o.Left, r.Top + o.Top, r.Right + o.Right, r.Bottom + o.Bottom); }
+            return r;
+        }
+
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            bool vertical = IsVertical;
+            int mainSpec = vertical ? heightMeasureSpec : widthMeasureSpec, crossSpec = vertical ? widthMeasureSpec : heightMeasureSpec;
+            int crossPad = vertical ? PaddingLeft + PaddingRight : PaddingTop + PaddingBottom, mainPad = vertical ? PaddingTop + PaddingBottom : PaddingLeft + PaddingRight;
+            bool crossKnown = MeasureSpec.GetMode(crossSpec) != MeasureSpecMode.Unspecified;
+            int cell = crossKnown ? Math.Max(0, MeasureSpec.GetSize(crossSpec) - crossPad) / Spans : 0;
+            int main = 0, cross = 0, line = 0;
+            for (int i = 0; i < ChildCount; i++)
+            {
+                var c = GetChildAt(i);
+                var lp = c.LayoutParameters ?? GenerateDefaultLayoutParams();
+                var o = Offsets(c);
+                int mainDim = vertical ? lp.Height : lp.Width, crossInset = vertical ? o.Left + o.Right : o.Top + o.Bottom;
+                int cs = crossKnown ? GetChildMeasureSpec(MeasureSpec.MakeMeasureSpec(cell, MeasureSpecMode.Exactly), crossInset, vertical ? lp.Width : lp.Height) : MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+                int ms = mainDim >= 0 ? MeasureSpec.MakeMeasureSpec(mainDim, MeasureSpecMode.Exactly)
+                    : mainDim == LayoutParams.MatchParent && MeasureSpec.GetMode(mainSpec) != MeasureSpecMode.Unspecified ? MeasureSpec.MakeMeasureSpec(Math.Max(0, MeasureSpec.GetSize(mainSpec) - mainPad), MeasureSpec.GetMode(mainSpec))
+                    : MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+                c.Measure(vertical ? cs : ms, vertical ? ms : cs);
+                line = Math.Max(line, (vertical ? c.MeasuredHeight + o.Top + o.Bottom : c.MeasuredWidth + o.Left + o.Right));
+                cross = Math.Max(cross, (vertical ? c.MeasuredWidth : c.MeasuredHeight) + crossInset);
+                if (i % Spans == Spans - 1 || i == ChildCount - 1) { main += line; line = 0; }
+            }
+            main = ResolveSize(main + mainPad, mainSpec);
+            cross = ResolveSize(cross * Spans + crossPad, crossSpec);
+            SetMeasuredDimension(vertical ? cross : main, vertical ? main : cross);
+        }
+
+        protected override void OnLayout(bool changed, int l, int t, int r, int b)
+        {
+            bool vertical = IsVertical;
+            int cell = ((vertical ? r - l - PaddingLeft - PaddingRight : b - t - PaddingTop - PaddingBottom)) / Spans;
+            int pos = vertical ? PaddingTop : PaddingLeft, line = 0;
+            for (int i = 0; i < ChildCount; i++)
+            {
+                var c = GetChildAt(i);
+                var o = Offsets(c);
+                int across = (i % Spans) * cell + (vertical ? PaddingLeft : PaddingTop);
+                int x = vertical ? across + o.Left : pos + o.Left, y = vertical ? pos + o.Top : across + o.Top;
+                c.Layout(x, y, x + c.MeasuredWidth, y + c.MeasuredHeight);
+                line = Math.Max(line, vertical ? c.MeasuredHeight + o.Top + o.Bottom : c.MeasuredWidth + o.Left + o.Right);
+                if (i % Spans == Spans - 1 || i == ChildCount - 1) { pos += line; line = 0; }
+            }
+            (layoutManager as LinearLayoutManager)?.ScrollToPending();
+        }
+
+        /// <summary>The decorations draw under the rows and over them, as RecyclerView's draw does.</summary>
+        protected override void OnDraw(Canvas c) { base.OnDraw(c); foreach (var d in decorations.ToArray()) d.OnDraw(c, this, new State { ItemCount = adapter?.ItemCount ?? 0 }); }
+        public override void Draw(Canvas c) { base.Draw(c); var owner = c.Owner; c.Owner = this; foreach (var d in decorations.ToArray()) d.OnDrawOver(c, this, new State { ItemCount = adapter?.ItemCount ?? 0 }); c.Owner = owner; }
         public int ComputeVerticalScrollOffset() => ScrollY;
 
         protected override void OnScrollChanged(int l, int t, int oldl, int oldt)
@@ -297,14 +359,23 @@ namespace AndroidX.RecyclerView.Widget
         public override bool CanScrollHorizontally() => Orientation == Horizontal;
         public override void ScrollToPosition(int position) => ScrollToPositionWithOffset(position, 0);
 
-        /// <summary>Scrolls so the item's view starts at the offset (children laid out one after another).</summary>
+        /// <summary>As Android's: the scroll waits for the next layout, which puts the item's view at the offset (within the rows' extent).</summary>
         public void ScrollToPositionWithOffset(int position, int offset)
         {
-            ScrollTargetPosition = position;
-            var v = FindViewByPosition(position);
-            if (v == null || RecyclerView == null) return;
-            if (Orientation == Vertical) RecyclerView.ScrollTo(RecyclerView.ScrollX, Math.Max(0, v.Top - offset));
-            else RecyclerView.ScrollTo(Math.Max(0, v.Left - offset), RecyclerView.ScrollY);
+            ScrollTargetPosition = position; pendingOffset = offset;
+            RecyclerView?.RequestLayout();
+        }
+        int pendingOffset;
+
+        internal void ScrollToPending()
+        {
+            var rv = RecyclerView;
+            var v = ScrollTargetPosition == RecyclerView.NoPosition ? null : FindViewByPosition(ScrollTargetPosition);
+            if (v == null || rv == null) return;
+            ScrollTargetPosition = RecyclerView.NoPosition;
+            var last = GetChildAt(ChildCount - 1);
+            if (Orientation == Vertical) rv.ScrollTo(rv.ScrollX, Math.Clamp(v.Top - pendingOffset, 0, Math.Max(0, last.Bottom + rv.PaddingBottom - rv.Height)));
+            else rv.ScrollTo(Math.Clamp(v.Left - pendingOffset, 0, Math.Max(0, last.Right + rv.PaddingRight - rv.Width)), rv.ScrollY);
         }
 
         bool Visible(View v, bool complete)
