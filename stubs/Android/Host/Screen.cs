@@ -1,5 +1,5 @@
 // Stands in for the phone's screen: what the top activity and its showing dialogs hold, listed as
-// text (views with index, id name, type and text), and the things on it a finger can tap.
+// text (views with index, id name, type and text, and the text a view drew), and the things on it a finger can tap.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -62,13 +62,16 @@ namespace AndroidHost
             var id = IdName(v.Id);
             var text = Text(v);
             bool tappable = v.HasOnClickListeners || v.Clickable || v is EditText;
-            bool listed = id != null || text != "" || tappable;
+            bool listed = id != null || text != "" || tappable || v.HostDrawnText.Count > 0;
             if (listed)
             {
                 var line = $"{new string(' ', depth * 2)}[{Targets.Count}] {v.GetType().Name}{(id == null ? "" : " #" + id)} {text}"
                            + (v.Enabled ? "" : " (disabled)");
                 Targets.Add(new Target(line.TrimEnd(), v, () => Tap(v)));
                 depth++;
+                // the text the view drew in the last draw pass, where it shows in the window; a tap touches it there
+                foreach (var (drawn, x, y) in v.HostDrawnText)
+                    Targets.Add(new Target($"{new string(' ', depth * 2)}[{Targets.Count}] drawn {Quote(drawn)} at {x:0},{y:0}", null, () => TouchAt(v.RootView, x + 1, y - 1)));
             }
             switch (v)
             {
@@ -103,6 +106,13 @@ namespace AndroidHost
                 t.DispatchTouchEvent(MotionEvent.Obtain(0, 50, MotionEventActions.Up, 0, 0, 0));
                 return;
             }
+        }
+
+        /// <summary>A touch (down, up) at a point of the window, given to its root view as the screen gives it.</summary>
+        static void TouchAt(View root, float x, float y)
+        {
+            root.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, x, y, 0));
+            root.DispatchTouchEvent(MotionEvent.Obtain(0, 50, MotionEventActions.Up, x, y, 0));
         }
 
         void AddMenu(IMenu menu, int depth, Action<IMenuItem> tap)
