@@ -144,16 +144,9 @@ namespace AndroidX.RecyclerView.Widget
         public int ComputeVerticalScrollRange() { int h = 0; foreach (var x in holders) h += x.ItemView.Height; return h; }
 
         // Measuring and laying out as LinearLayoutManager (GridLayoutManager: SpanCount rows to a line) does,
-        // every row one after another along the orientation, offset by the decorations; no recycling.
+        // every row one after another along the orientation; no recycling, no decorations' offsets.
         bool IsVertical => layoutManager is not LinearLayoutManager l || l.Orientation == Vertical;
         int Spans => layoutManager is GridLayoutManager g ? Math.Max(1, g.SpanCount) : 1;
-
-        Rect Offsets(View child)
-        {
-            var r = new Rect();
-            foreach (var d in decorations) { var o = new Rect(); d.GetItemOffsets(o, child, this, new State { ItemCount = adapter?.ItemCount ?? 0 }); r.Set(r.Left + o.Left, r.Top + o.Top, r.Right + o.Right, r.Bottom + o.Bottom); }
-            return r;
-        }
 
         protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {
@@ -167,15 +160,14 @@ namespace AndroidX.RecyclerView.Widget
             {
                 var c = GetChildAt(i);
                 var lp = c.LayoutParameters ?? GenerateDefaultLayoutParams();
-                var o = Offsets(c);
-                int mainDim = vertical ? lp.Height : lp.Width, crossInset = vertical ? o.Left + o.Right : o.Top + o.Bottom;
-                int cs = crossKnown ? GetChildMeasureSpec(MeasureSpec.MakeMeasureSpec(cell, MeasureSpecMode.Exactly), crossInset, vertical ? lp.Width : lp.Height) : MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+                int mainDim = vertical ? lp.Height : lp.Width;
+                int cs = crossKnown ? GetChildMeasureSpec(MeasureSpec.MakeMeasureSpec(cell, MeasureSpecMode.Exactly), 0, vertical ? lp.Width : lp.Height) : MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
                 int ms = mainDim >= 0 ? MeasureSpec.MakeMeasureSpec(mainDim, MeasureSpecMode.Exactly)
                     : mainDim == LayoutParams.MatchParent && MeasureSpec.GetMode(mainSpec) != MeasureSpecMode.Unspecified ? MeasureSpec.MakeMeasureSpec(Math.Max(0, MeasureSpec.GetSize(mainSpec) - mainPad), MeasureSpec.GetMode(mainSpec))
                     : MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
                 c.Measure(vertical ? cs : ms, vertical ? ms : cs);
-                line = Math.Max(line, (vertical ? c.MeasuredHeight + o.Top + o.Bottom : c.MeasuredWidth + o.Left + o.Right));
-                cross = Math.Max(cross, (vertical ? c.MeasuredWidth : c.MeasuredHeight) + crossInset);
+                line = Math.Max(line, vertical ? c.MeasuredHeight : c.MeasuredWidth);
+                cross = Math.Max(cross, vertical ? c.MeasuredWidth : c.MeasuredHeight);
                 if (i % Spans == Spans - 1 || i == ChildCount - 1) { main += line; line = 0; }
             }
             main = ResolveSize(main + mainPad, mainSpec);
@@ -191,19 +183,15 @@ namespace AndroidX.RecyclerView.Widget
             for (int i = 0; i < ChildCount; i++)
             {
                 var c = GetChildAt(i);
-                var o = Offsets(c);
                 int across = (i % Spans) * cell + (vertical ? PaddingLeft : PaddingTop);
-                int x = vertical ? across + o.Left : pos + o.Left, y = vertical ? pos + o.Top : across + o.Top;
+                int x = vertical ? across : pos, y = vertical ? pos : across;
                 c.Layout(x, y, x + c.MeasuredWidth, y + c.MeasuredHeight);
-                line = Math.Max(line, vertical ? c.MeasuredHeight + o.Top + o.Bottom : c.MeasuredWidth + o.Left + o.Right);
+                line = Math.Max(line, vertical ? c.MeasuredHeight : c.MeasuredWidth);
                 if (i % Spans == Spans - 1 || i == ChildCount - 1) { pos += line; line = 0; }
             }
             (layoutManager as LinearLayoutManager)?.ScrollToPending();
         }
 
-        /// <summary>The decorations draw under the rows and over them, as RecyclerView's draw does.</summary>
-        protected override void OnDraw(Canvas c) { base.OnDraw(c); foreach (var d in decorations.ToArray()) d.OnDraw(c, this, new State { ItemCount = adapter?.ItemCount ?? 0 }); }
-        public override void Draw(Canvas c) { base.Draw(c); var owner = c.Owner; c.Owner = this; foreach (var d in decorations.ToArray()) d.OnDrawOver(c, this, new State { ItemCount = adapter?.ItemCount ?? 0 }); c.Owner = owner; }
         public int ComputeVerticalScrollOffset() => ScrollY;
 
         protected override void OnScrollChanged(int l, int t, int oldl, int oldt)
