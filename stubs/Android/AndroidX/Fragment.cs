@@ -162,6 +162,7 @@ namespace AndroidX.Fragment.App
             var removed = new List<Fragment>();
             // As on Android, a fragment a back-stack transaction takes away keeps its instance (its view goes), to come back on pop.
             bool keep = tx.BackStackName != null || tx.AddedToBackStack;
+            foreach (var op in tx.Ops) if (op.Kind == OpKind.SetPrimaryNav) PrimaryNavigationFragment = op.Fragment;
             foreach (var op in tx.Ops)
             {
                 var f = op.Fragment;
