@@ -183,6 +183,8 @@ namespace Google.Android.Material.BottomSheet
             return b;
         }
 
+        public override bool OnLayoutChild(CoordinatorLayout parent, Java.Lang.Object child, int layoutDirection) { sheet = (global::Android.Views.View)child; return false; }
+
         public int PeekHeight { get; set; } = PeekHeightAuto;
         public bool Hideable { get; set; }
         public bool SkipCollapsed { get; set; }
