@@ -15,6 +15,7 @@
 //   answer [file]                       the gallery or camera the app opened for a result gives that picture
 //                                       (none: cancelled)
 //   widget <provider>                   place a widget of the app's provider on the home screen
+//   drag <n | id-name> <drawn text>     hold that view and drop what it drags on that drawn text
 //   intent <action> [uri] [component] [key=value | key:int|long|bool|int[]=value ...]   start an activity,
 //                                       service or broadcast, as Android would
 //   wait <ms>                           let the app run that long before the next command
@@ -126,6 +127,20 @@ namespace AndroidHost
                         }
                         case "answer": device.Answer(words.Length > 1 ? line.Trim().Substring(6).Trim() : null); last = null; break;
                         case "widget" when words.Length > 1: Launcher.Place(device, o, words[1]); last = null; break;
+                        case "drag" when words.Length > 2:
+                        {
+                            var sc = last ?? Screen.Of(device.Top);
+                            var from = sc.Find(words[1]); var to = sc.Find(words[2]);
+                            var m = System.Text.RegularExpressions.Regex.Match(to?.Line ?? "", @" at (-?\d+),(-?\d+)$");
+                            if (from?.View == null || !m.Success) { o.WriteLine("(drag: from a view to a drawn text)"); break; }
+                            from.View.DispatchTouchEvent(Android.Views.MotionEvent.Obtain(0, 0, Android.Views.MotionEventActions.Down, 0, 0, 0));
+                            var until = clock.ElapsedMilliseconds + 1000;
+                            while (clock.ElapsedMilliseconds < until && !Android.Views.View.HostIsDragging) { device.Pump(); Thread.Sleep(5); }
+                            o.WriteLine(Android.Views.View.HostIsDragging ? "(dragging)" : "(no drag started)");
+                            Android.Views.View.HostDrop(int.Parse(m.Groups[1].Value) + 1, int.Parse(m.Groups[2].Value) - 1);
+                            last = null;
+                            break;
+                        }
                         case "intent" when words.Length > 1: StartIntent(device, o, line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries).Skip(1).ToArray()); last = null; break;
                         default: o.WriteLine("commands: screen, click <n|id|text>, type <n|id> <text>, ime <n|id> [action], back, answer [file], widget <provider>, intent <action> [uri] [component] [key[:type]=value ...], wait <ms>, quit"); break;
                     }
