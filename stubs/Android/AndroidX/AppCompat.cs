@@ -3,6 +3,7 @@
 // AppCompat widget classes (plain subclasses of the framework widgets).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Android.Content;
 using Android.Graphics.Drawables;
 using Android.OS;
@@ -77,8 +78,16 @@ namespace AndroidX.AppCompat.App
         public void SetSupportActionBar(AndroidX.AppCompat.Widget.Toolbar toolbar)
         {
             actionBar = toolbar == null ? null : new ToolbarActionBar(toolbar);
-            if (toolbar != null) toolbar.NavigationClick += (s, e) => { if (!OnSupportNavigateUp()) OnBackPressed(); };
+            // As AppCompat, the up button is the home menu item: the activity's OnOptionsItemSelected, its shown fragments', then up.
+            if (toolbar != null) toolbar.NavigationClick += (s, e) =>
+            {
+                var home = new HostMenuItem(this, 0, Android.Resource.Id.Home, 0, null);
+                if (!OnOptionsItemSelected(home) && !ItemSelected(SupportFragmentManager, home) && !OnSupportNavigateUp()) OnBackPressed();
+            };
         }
+
+        static bool ItemSelected(AndroidX.Fragment.App.FragmentManager m, IMenuItem item) => m.Fragments.Any(f => !f.IsHidden
+            && (f.HasOptionsMenu && f.MenuVisibility && f.OnOptionsItemSelected(item) || ItemSelected(f.ChildFragmentManager, item)));
 
         public virtual bool OnSupportNavigateUp() { var up = SupportParentActivityIntent; if (up == null) return false; Finish(); return true; }
         public virtual Intent SupportParentActivityIntent => null;
