@@ -49,11 +49,13 @@ namespace AndroidX.AppCompat.App
         public override Android.Views.View CustomView => customView;
         Android.Views.View customView;
         public bool HomeAsUp { get; private set; }
-        /// <summary>The up button shows the theme's back arrow (a blank drawable here) unless an indicator was set.</summary>
+        Drawable hiddenIcon;
+        /// <summary>The up button shows the theme's back arrow (a blank drawable here) unless an indicator was set; turned off, it goes until turned on again.</summary>
         public override void SetDisplayHomeAsUpEnabled(bool showHomeAsUp)
         {
             HomeAsUp = showHomeAsUp;
-            if (showHomeAsUp) toolbar.NavigationIcon ??= new ColorDrawable(Android.Graphics.Color.Transparent);
+            if (showHomeAsUp) toolbar.NavigationIcon ??= hiddenIcon ?? new ColorDrawable(Android.Graphics.Color.Transparent);
+            else if (toolbar.NavigationIcon != null) { hiddenIcon = toolbar.NavigationIcon; toolbar.NavigationIcon = null; }
         }
         public override void SetDisplayShowTitleEnabled(bool showTitle) { }
         public override void SetDisplayShowHomeEnabled(bool showHome) { }
