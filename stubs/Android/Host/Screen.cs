@@ -176,7 +176,7 @@ namespace AndroidHost
                     Targets.Add(new Target($"  [{Targets.Count}] item {Quote(a.Items[i])}{(a.CheckedItems?[i] == true ? " [x]" : "")}", null, () => a.ClickItem(which)));
                 }
                 foreach (var which in new[] { DialogInterface.ButtonPositive, DialogInterface.ButtonNegative, DialogInterface.ButtonNeutral })
-                    if (a.GetButton(which) is Button b) Targets.Add(new Target($"  [{Targets.Count}] Button {Quote(b.Text)}", b, () => b.PerformClick()));
+                    if (a.GetButton(which) is Button b) Targets.Add(new Target($"  [{Targets.Count}] Button {Quote(b.Text)}{(b.Enabled ? "" : " (disabled)")}", b, () => b.PerformClick()));
             }
             Add(d.Window.DecorView, 1);
         }
