@@ -98,11 +98,26 @@ namespace Google.Android.Material.Tabs
         public void SetupWithViewPager(AndroidX.ViewPager.Widget.ViewPager viewPager, bool autoRefresh)
         {
             pager = viewPager;
+            if (!Populate(viewPager)) return;
+            // As on Android, with autoRefresh the tabs are made again from the adapter's titles when its data set changes.
+            if (autoRefresh) viewPager.Adapter.RegisterDataSetObserver(new TabsObserver(() => { if (pager == viewPager) Populate(viewPager); }));
+            viewPager.PageSelected += (s, e) => { if (pager == viewPager && e.Position != SelectedTabPosition) SelectTab(GetTabAt(e.Position)); };
+        }
+
+        bool Populate(AndroidX.ViewPager.Widget.ViewPager viewPager)
+        {
             RemoveAllTabs();
-            if (viewPager?.Adapter == null) return;
+            if (viewPager?.Adapter == null) return false;
             for (int i = 0; i < viewPager.Adapter.Count; i++) AddTab(NewTab().SetText(viewPager.Adapter.GetPageTitle(i)), false);
             if (tabs.Count > 0) SelectTab(GetTabAt(Math.Min(viewPager.CurrentItem, tabs.Count - 1)));
-            viewPager.PageSelected += (s, e) => { if (pager == viewPager && e.Position != SelectedTabPosition) SelectTab(GetTabAt(e.Position)); };
+            return true;
+        }
+
+        sealed class TabsObserver : global::Android.Database.DataSetObserver
+        {
+            readonly Action changed;
+            public TabsObserver(Action changed) { this.changed = changed; }
+            public override void OnChanged() => changed();
         }
 
         /// <summary>The view of one tab; a click selects it.</summary>
