@@ -3,6 +3,7 @@
 // AppCompat widget classes (plain subclasses of the framework widgets).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Android.Content;
 using Android.Graphics.Drawables;
 using Android.OS;
@@ -48,11 +49,13 @@ namespace AndroidX.AppCompat.App
         public override Android.Views.View CustomView => customView;
         Android.Views.View customView;
         public bool HomeAsUp { get; private set; }
-        /// <summary>The up button shows the theme's back arrow (a blank drawable here) unless an indicator was set.</summary>
+        Drawable hiddenIcon;
+        /// <summary>The up button shows the theme's back arrow (a blank drawable here) unless an indicator was set; turned off, it goes until turned on again.</summary>
         public override void SetDisplayHomeAsUpEnabled(bool showHomeAsUp)
         {
             HomeAsUp = showHomeAsUp;
-            if (showHomeAsUp) toolbar.NavigationIcon ??= new ColorDrawable(Android.Graphics.Color.Transparent);
+            if (showHomeAsUp) toolbar.NavigationIcon ??= hiddenIcon ?? new ColorDrawable(Android.Graphics.Color.Transparent);
+            else if (toolbar.NavigationIcon != null) { hiddenIcon = toolbar.NavigationIcon; toolbar.NavigationIcon = null; }
         }
         public override void SetDisplayShowTitleEnabled(bool showTitle) { }
         public override void SetDisplayShowHomeEnabled(bool showHome) { }
@@ -77,8 +80,16 @@ namespace AndroidX.AppCompat.App
         public void SetSupportActionBar(AndroidX.AppCompat.Widget.Toolbar toolbar)
         {
             actionBar = toolbar == null ? null : new ToolbarActionBar(toolbar);
-            if (toolbar != null) toolbar.NavigationClick += (s, e) => { if (!OnSupportNavigateUp()) OnBackPressed(); };
+            // As AppCompat, the up button is the home menu item: the activity's OnOptionsItemSelected, its shown fragments', then up.
+            if (toolbar != null) toolbar.NavigationClick += (s, e) =>
+            {
+                var home = new HostMenuItem(this, 0, Android.Resource.Id.Home, 0, null);
+                if (!OnOptionsItemSelected(home) && !ItemSelected(SupportFragmentManager, home) && !OnSupportNavigateUp()) OnBackPressed();
+            };
         }
+
+        static bool ItemSelected(AndroidX.Fragment.App.FragmentManager m, IMenuItem item) => m.Fragments.Any(f => !f.IsHidden
+            && (f.HasOptionsMenu && f.MenuVisibility && f.OnOptionsItemSelected(item) || ItemSelected(f.ChildFragmentManager, item)));
 
         public virtual bool OnSupportNavigateUp() { var up = SupportParentActivityIntent; if (up == null) return false; Finish(); return true; }
         public virtual Intent SupportParentActivityIntent => null;
