@@ -637,7 +637,7 @@ namespace Garvivik.Client.Droid.Views
                                     SetDisabledPerformButton(GetString(Resource.String.miscellaneous_button_private));
                                 }
 
-                                var currentVersionPurchases = status == ThemeStatus.Expired;
+                                var currentVersionPurchases = status == ThemeStatus.Activated;
 
                                 // Downloaded and Applied are flags and can both be set.
                                 var paid = clientStatus.HasFlag(ShopItemClientStatus.Downloaded);

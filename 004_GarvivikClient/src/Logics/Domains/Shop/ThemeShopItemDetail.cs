@@ -95,9 +95,9 @@ namespace Garvivik.Client.Logics.Domains.Shop
 
         public override async Task<IShopItemPurchaseResult> PurchaseAndDownloadAsync()
         {
-            // Activated or NotAvailable themes are rejected up front, so only CanActivate themes reach
-            // activation and other states go straight to download and apply.
-            if (ThemeStatus.Value == Shared.ThemeStatus.Activated ||
+            // Expired or NotAvailable themes are rejected up front, so only CanActivate themes reach
+            // activation and Activated ones go straight to download and apply.
+            if (ThemeStatus.Value == Shared.ThemeStatus.Expired ||
                 ThemeStatus.Value == Shared.ThemeStatus.NotAvailable)
             {
                 return ShopItemPurchaseResult.Failure;
