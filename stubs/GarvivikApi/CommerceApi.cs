@@ -170,9 +170,10 @@ namespace GarvivikApi
             });
         }
 
+        /// <summary>Nobody holds a shop stamp set (none can be bought here), so anyone can activate it (buy it from billing).</summary>
         private static GetStampSetCommodityDetailsResponse Unowned(GetStampSetCommodityDetailsResponse x)
         {
-            x.Status = StampSetStatus.NotAvailable;
+            x.Status = StampSetStatus.CanActivate;
             return x;
         }
 
