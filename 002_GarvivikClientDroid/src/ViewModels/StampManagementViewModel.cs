@@ -72,9 +72,9 @@ namespace Garvivik.Client.Droid.ViewModels
                     .CombineLatest(isReordering, (state, reordering) => (state, reordering))
                     .SubscribeWeakWithLogging(tuple =>
                     {
-                        // Items are rebuilt only while the manager reports Loading. Any other
+                        // Items are rebuilt only when the manager reports Loaded. Any other
                         // state empties the list.
-                        if (tuple.state != StampManagerState.Loading)
+                        if (tuple.state != StampManagerState.Loaded)
                         {
                             // A reset is sent only if something was actually shown.
                             if (_items.Any())
