@@ -370,6 +370,9 @@ namespace AndroidX.CoordinatorLayout.Widget
         public CoordinatorLayout(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
         protected CoordinatorLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
+        /// <summary>A child's behavior lays the child out (here as soon as it is added), so the behavior knows its view.</summary>
+        public override void OnViewAdded(View child) => (child.LayoutParameters as LayoutParams)?.Behavior?.OnLayoutChild(this, child, 0);
+
         public new class LayoutParams : MarginLayoutParams
         {
             public LayoutParams(int width, int height) : base(width, height) { }
@@ -387,6 +390,7 @@ namespace AndroidX.CoordinatorLayout.Widget
             public virtual bool OnStartNestedScroll(CoordinatorLayout coordinatorLayout, Java.Lang.Object child, View directTargetChild, View target, int axes) => false;
             public virtual bool OnInterceptTouchEvent(CoordinatorLayout parent, Java.Lang.Object child, MotionEvent ev) => false;
             public virtual bool OnTouchEvent(CoordinatorLayout parent, Java.Lang.Object child, MotionEvent ev) => false;
+            public virtual bool OnLayoutChild(CoordinatorLayout parent, Java.Lang.Object child, int layoutDirection) => false;
         }
     }
 }

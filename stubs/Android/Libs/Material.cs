@@ -183,6 +183,13 @@ namespace Google.Android.Material.BottomSheet
             return b;
         }
 
+        /// <summary>Its parent lays the sheet out: from then on the behavior knows it, as From() tells it.</summary>
+        public override bool OnLayoutChild(AndroidX.CoordinatorLayout.Widget.CoordinatorLayout parent, Java.Lang.Object child, int layoutDirection)
+        {
+            sheet = (global::Android.Views.View)child;
+            return false;
+        }
+
         public int PeekHeight { get; set; } = PeekHeightAuto;
         public bool Hideable { get; set; }
         public bool SkipCollapsed { get; set; }
