@@ -95,14 +95,34 @@ namespace Google.Android.Material.Tabs
         }
 
         public void SetupWithViewPager(AndroidX.ViewPager.Widget.ViewPager viewPager) => SetupWithViewPager(viewPager, true);
+        /// <summary>With autoRefresh the tabs are made again whenever the adapter tells its data changed.</summary>
         public void SetupWithViewPager(AndroidX.ViewPager.Widget.ViewPager viewPager, bool autoRefresh)
         {
             pager = viewPager;
-            RemoveAllTabs();
+            observed?.UnregisterDataSetObserver(adapterObserver);
+            observed = autoRefresh ? viewPager?.Adapter : null;
+            observed?.RegisterDataSetObserver(adapterObserver ??= new AdapterObserver(this));
+            PopulateFromPagerAdapter();
             if (viewPager?.Adapter == null) return;
-            for (int i = 0; i < viewPager.Adapter.Count; i++) AddTab(NewTab().SetText(viewPager.Adapter.GetPageTitle(i)), false);
-            if (tabs.Count > 0) SelectTab(GetTabAt(Math.Min(viewPager.CurrentItem, tabs.Count - 1)));
             viewPager.PageSelected += (s, e) => { if (pager == viewPager && e.Position != SelectedTabPosition) SelectTab(GetTabAt(e.Position)); };
+        }
+
+        AndroidX.ViewPager.Widget.PagerAdapter observed;
+        AdapterObserver adapterObserver;
+
+        void PopulateFromPagerAdapter()
+        {
+            RemoveAllTabs();
+            if (pager?.Adapter == null) return;
+            for (int i = 0; i < pager.Adapter.Count; i++) AddTab(NewTab().SetText(pager.Adapter.GetPageTitle(i)), false);
+            if (tabs.Count > 0) SelectTab(GetTabAt(Math.Min(pager.CurrentItem, tabs.Count - 1)));
+        }
+
+        sealed class AdapterObserver : global::Android.Database.DataSetObserver
+        {
+            readonly TabLayout owner;
+            public AdapterObserver(TabLayout owner) { this.owner = owner; }
+            public override void OnChanged() => owner.PopulateFromPagerAdapter();
         }
 
         /// <summary>The view of one tab; a click selects it.</summary>
