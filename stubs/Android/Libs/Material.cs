@@ -95,29 +95,34 @@ namespace Google.Android.Material.Tabs
         }
 
         public void SetupWithViewPager(AndroidX.ViewPager.Widget.ViewPager viewPager) => SetupWithViewPager(viewPager, true);
+        /// <summary>With autoRefresh the tabs are made again whenever the adapter tells its data changed.</summary>
         public void SetupWithViewPager(AndroidX.ViewPager.Widget.ViewPager viewPager, bool autoRefresh)
         {
             pager = viewPager;
-            if (!Populate(viewPager)) return;
-            // As on Android, with autoRefresh the tabs are made again from the adapter's titles when its data set changes.
-            if (autoRefresh) viewPager.Adapter.RegisterDataSetObserver(new TabsObserver(() => { if (pager == viewPager) Populate(viewPager); }));
+            observed?.UnregisterDataSetObserver(adapterObserver);
+            observed = autoRefresh ? viewPager?.Adapter : null;
+            observed?.RegisterDataSetObserver(adapterObserver ??= new AdapterObserver(this));
+            PopulateFromPagerAdapter();
+            if (viewPager?.Adapter == null) return;
             viewPager.PageSelected += (s, e) => { if (pager == viewPager && e.Position != SelectedTabPosition) SelectTab(GetTabAt(e.Position)); };
         }
 
-        bool Populate(AndroidX.ViewPager.Widget.ViewPager viewPager)
+        AndroidX.ViewPager.Widget.PagerAdapter observed;
+        AdapterObserver adapterObserver;
+
+        void PopulateFromPagerAdapter()
         {
             RemoveAllTabs();
-            if (viewPager?.Adapter == null) return false;
-            for (int i = 0; i < viewPager.Adapter.Count; i++) AddTab(NewTab().SetText(viewPager.Adapter.GetPageTitle(i)), false);
-            if (tabs.Count > 0) SelectTab(GetTabAt(Math.Min(viewPager.CurrentItem, tabs.Count - 1)));
-            return true;
+            if (pager?.Adapter == null) return;
+            for (int i = 0; i < pager.Adapter.Count; i++) AddTab(NewTab().SetText(pager.Adapter.GetPageTitle(i)), false);
+            if (tabs.Count > 0) SelectTab(GetTabAt(Math.Min(pager.CurrentItem, tabs.Count - 1)));
         }
 
-        sealed class TabsObserver : global::Android.Database.DataSetObserver
+        sealed class AdapterObserver : global::Android.Database.DataSetObserver
         {
-            readonly Action changed;
-            public TabsObserver(Action changed) { this.changed = changed; }
-            public override void OnChanged() => changed();
+            readonly TabLayout owner;
+            public AdapterObserver(TabLayout owner) { this.owner = owner; }
+            public override void OnChanged() => owner.PopulateFromPagerAdapter();
         }
 
         /// <summary>The view of one tab; a click selects it.</summary>
@@ -198,7 +203,12 @@ namespace Google.Android.Material.BottomSheet
             return b;
         }
 
-        public override bool OnLayoutChild(CoordinatorLayout parent, Java.Lang.Object child, int layoutDirection) { sheet = (global::Android.Views.View)child; return false; }
+        /// <summary>Its parent lays the sheet out: from then on the behavior knows it, as From() tells it.</summary>
+        public override bool OnLayoutChild(AndroidX.CoordinatorLayout.Widget.CoordinatorLayout parent, Java.Lang.Object child, int layoutDirection)
+        {
+            sheet = (global::Android.Views.View)child;
+            return false;
+        }
 
         public int PeekHeight { get; set; } = PeekHeightAuto;
         public bool Hideable { get; set; }
