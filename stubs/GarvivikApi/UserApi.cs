@@ -331,6 +331,8 @@ namespace GarvivikApi
                 DefaultCalendarType = CalendarType.Garvivik, DefaultScheduleType = DefaultScheduleType.Normal,
                 AlldayEventAppearance = CalendarEventAppearance.BackgroundColored, NormalEventAppearance = CalendarEventAppearance.TextColored,
                 StampScheduleShowType = StampScheduleShowType.StampAndSchedule,
+                // The client only toggles the finished flag (Settings); incomplete tasks show in the calendar from the start.
+                TasksVisibility = TasksVisibility.Incomplete,
                 // The starred list's name is never null on the client (UserPreferenceData); a new user's is the starred list's own name.
                 StarredTaskListName = "スター付き",
             });
