@@ -292,6 +292,7 @@ namespace Android.Runtime
             if (A(e, "visibility") is string vis)
                 view.Visibility = vis switch { "gone" => ViewStates.Gone, "invisible" => ViewStates.Invisible, _ => ViewStates.Visible };
             if (A(e, "enabled") is string en) view.Enabled = en != "false";
+            if (A(e, "clickable") is string clickable) view.Clickable = clickable != "false";
             if (A(e, "tag") is string tag) view.Tag = tag;
             if (view is Android.Widget.TextView tv)
             {
