@@ -265,7 +265,8 @@ namespace Google.Android.Material.Snackbar
         Snackbar(global::Android.Views.View parent, string text, int duration)
         {
             ParentView = parent; Text = text; Duration = duration;
-            View = new FrameLayout(parent.Context);
+            // as on Android, the bar's view comes with the layout params of the parent it is shown in (margins)
+            View = new FrameLayout(parent.Context) { LayoutParameters = new FrameLayout.LayoutParams(-1, -2) };
         }
 
         public static Snackbar Make(global::Android.Views.View view, string text, int duration) => new Snackbar(view, text, duration);
