@@ -288,7 +288,7 @@ namespace Android.Content
         public virtual Android.OS.ParcelFileDescriptor OpenFile(Android.Net.Uri uri, string mode) => throw new Java.IO.FileNotFoundException("No files supported by provider at " + uri);
     }
 
-    /// <summary>The system's media store (authority "media"): the pictures put in it (by the host runner's gallery), by id.</summary>
+    /// <summary>The system's media store (authority "media"): the pictures put in it (by the host runner's gallery, or saved by the app), by id.</summary>
     public sealed class MediaStoreProvider : ContentProvider
     {
         static readonly List<string> files = new();
@@ -301,9 +301,20 @@ namespace Android.Content
         public override Android.OS.ParcelFileDescriptor OpenFile(Android.Net.Uri uri, string mode)
             => PathOf(uri) is string p && System.IO.File.Exists(p) ? new Android.OS.ParcelFileDescriptor(p) : throw new Java.IO.FileNotFoundException(uri.ToString());
         public override Android.Database.ICursor Query(Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder) => null;
-        public override Android.Net.Uri Insert(Android.Net.Uri uri, ContentValues values) => null;
+        /// <summary>A picture an app saves: an empty file at the path it names, else under shared storage at its
+        /// relative path and display name; answers its content URI, which the app then opens to write.</summary>
+        public override Android.Net.Uri Insert(Android.Net.Uri uri, ContentValues values)
+        {
+            var path = values.GetAsString(Android.Provider.MediaStore.IMediaColumns.Data) ?? System.IO.Path.Combine(
+                Android.OS.Environment.GetExternalStoragePublicDirectory(null).Path,
+                values.GetAsString(Android.Provider.MediaStore.IMediaColumns.RelativePath) ?? Android.OS.Environment.DirectoryPictures,
+                values.GetAsString(Android.Provider.MediaStore.IMediaColumns.DisplayName));
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(path));
+            if (!System.IO.File.Exists(path)) System.IO.File.Create(path).Dispose();
+            return Add(path);
+        }
         public override int Delete(Android.Net.Uri uri, string selection, string[] selectionArgs) => 0;
-        public override int Update(Android.Net.Uri uri, ContentValues values, string selection, string[] selectionArgs) => 0;
+        public override int Update(Android.Net.Uri uri, ContentValues values, string selection, string[] selectionArgs) => PathOf(uri) == null ? 0 : 1;
     }
 
     public static class ContentUris
