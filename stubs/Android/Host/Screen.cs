@@ -54,6 +54,7 @@ namespace AndroidHost
             Google.Android.Material.TextField.TextInputLayout l when !string.IsNullOrEmpty(l.Error) => "error " + Quote(l.Error),
             CompoundButton c => Quote(c.Text) + (c.Checked ? " [x]" : " [ ]"),
             TextView t => Quote(t.Text),
+            ImageView { Drawable: Android.Graphics.Drawables.BitmapDrawable { Bitmap: { } b } } => $"(bitmap {b.Width}x{b.Height})",
             _ => string.IsNullOrEmpty(v.ContentDescription) ? "" : "(" + v.ContentDescription + ")",
         };
 
