@@ -35,7 +35,9 @@ namespace AndroidX.Core.Content
 
         public override bool OnCreate() => true;
         public override Android.Database.ICursor Query(Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder) => null;
-        public override string GetType(Android.Net.Uri uri) => "application/octet-stream";
+        /// <summary>As AndroidX's: the type its file name's extension maps to, else application/octet-stream.</summary>
+        public override string GetType(Android.Net.Uri uri)
+            => Android.Webkit.MimeTypeMap.Singleton.GetMimeTypeFromExtension(System.IO.Path.GetExtension(uri.Path).TrimStart('.').ToLowerInvariant()) ?? "application/octet-stream";
         /// <summary>The file under the data folder that the URI names, as GetUriForFile made it.</summary>
         public override Android.OS.ParcelFileDescriptor OpenFile(Android.Net.Uri uri, string mode)
         {
