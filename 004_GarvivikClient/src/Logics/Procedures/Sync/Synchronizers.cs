@@ -312,8 +312,8 @@ namespace Garvivik.Client.Logics.Procedures.Sync
         /// <summary>
         /// Hands every record of the pack (each list's Updated records, and the single objects
         /// such as UserPreference) to the receptor for its type, and the plan, theme and stamp set
-        /// statuses to their appliers, and marks on the result what the in-memory state must
-        /// reload. Runs inside the caller's transaction.
+        /// statuses to their appliers, the attachment quota to the attachment operator, and marks
+        /// on the result what the in-memory state must reload. Runs inside the caller's transaction.
         /// </summary>
         public static void ApplySyncResponse(SyncResponse response, IOutboundSyncRepository repository, UserId userId, OutboundSynchronizationResult result)
         {
@@ -333,6 +333,12 @@ namespace Garvivik.Client.Logics.Procedures.Sync
             {
                 UserStampSetStatus.UpdateWith(repository, response.UserStampSetStatuses, response.BuiltinStampSets, userId);
                 result.MarkStampSetStatusUpdated();
+            }
+
+            // The month's attachment quota: used, total and the next reset date.
+            if (response.AttachmentFileQuota is { } quota)
+            {
+                result.AddPostprocessAction(() => GarvivikApplication.Current.AttachmentFileOperator.UpdateQuota(quota.UsedSizeInMonth, quota.QuotaSizeInMonth, quota.NextQuotaResetDate), OutboundResultCategory.PreferenceStorage);
             }
 
             // The account as the server holds it (an address or name changed on another device).
