@@ -98,11 +98,28 @@ namespace Google.Android.Material.Tabs
         public void SetupWithViewPager(AndroidX.ViewPager.Widget.ViewPager viewPager, bool autoRefresh)
         {
             pager = viewPager;
+            // as on Android, auto refresh makes the tabs again (their titles) whenever the adapter tells of a change
+            if (observed != null) { observed.UnregisterDataSetObserver(refresher); observed = null; }
+            if (autoRefresh && viewPager?.Adapter != null) (observed = viewPager.Adapter).RegisterDataSetObserver(refresher ??= new Refresher(this));
+            Populate();
+            if (viewPager != null) viewPager.PageSelected += (s, e) => { if (pager == viewPager && e.Position != SelectedTabPosition) SelectTab(GetTabAt(e.Position)); };
+        }
+
+        AndroidX.ViewPager.Widget.PagerAdapter observed;
+        Refresher refresher;
+        sealed class Refresher : global::Android.Database.DataSetObserver
+        {
+            readonly TabLayout tabs;
+            public Refresher(TabLayout tabs) { this.tabs = tabs; }
+            public override void OnChanged() => tabs.Populate();
+        }
+
+        void Populate()
+        {
             RemoveAllTabs();
-            if (viewPager?.Adapter == null) return;
-            for (int i = 0; i < viewPager.Adapter.Count; i++) AddTab(NewTab().SetText(viewPager.Adapter.GetPageTitle(i)), false);
-            if (tabs.Count > 0) SelectTab(GetTabAt(Math.Min(viewPager.CurrentItem, tabs.Count - 1)));
-            viewPager.PageSelected += (s, e) => { if (pager == viewPager && e.Position != SelectedTabPosition) SelectTab(GetTabAt(e.Position)); };
+            if (pager?.Adapter == null) return;
+            for (int i = 0; i < pager.Adapter.Count; i++) AddTab(NewTab().SetText(pager.Adapter.GetPageTitle(i)), false);
+            if (tabs.Count > 0) SelectTab(GetTabAt(Math.Min(pager.CurrentItem, tabs.Count - 1)));
         }
 
         /// <summary>The view of one tab; a click selects it.</summary>
