@@ -89,6 +89,15 @@ namespace AndroidX.ViewPager.Widget
 
         public void AddOnPageChangeListener(IOnPageChangeListener l) => listeners.Add(l);
 
+        /// <summary>Whether a child is one of the pages the adapter made for the pager: Android lays out only
+        /// those (another child, such as a fragment added to the pager outside its pages, gets no room), and
+        /// the host runner shows only those.</summary>
+        public bool IsPage(View child)
+        {
+            foreach (var item in items.Values) if (adapter.IsViewFromObject(child, item)) return true;
+            return false;
+        }
+
         void DestroyAll()
         {
             adapter.StartUpdate(this);

@@ -94,7 +94,8 @@ namespace AndroidHost
                     break;
             }
             if (v is ViewGroup g)
-                for (int i = 0; i < g.ChildCount; i++) Add(g.GetChildAt(i), depth);
+                for (int i = 0; i < g.ChildCount; i++)
+                    if (g is not AndroidX.ViewPager.Widget.ViewPager pager || pager.IsPage(g.GetChildAt(i))) Add(g.GetChildAt(i), depth);
         }
 
         /// <summary>A tap: the view's click; when nothing takes the click, a touch (down, up) goes to the view
