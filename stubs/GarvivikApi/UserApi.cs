@@ -331,6 +331,8 @@ namespace GarvivikApi
                 DefaultCalendarType = CalendarType.Garvivik, DefaultScheduleType = DefaultScheduleType.Normal,
                 AlldayEventAppearance = CalendarEventAppearance.BackgroundColored, NormalEventAppearance = CalendarEventAppearance.TextColored,
                 StampScheduleShowType = StampScheduleShowType.StampAndSchedule,
+                // The calendar shows a new user's unfinished tasks (the settings only switch finished ones on and off).
+                TasksVisibility = TasksVisibility.Incomplete,
                 // The starred list's name is never null on the client (UserPreferenceData); a new user's is the starred list's own name.
                 StarredTaskListName = "スター付き",
             });
