@@ -54,6 +54,7 @@ namespace AndroidHost
             Google.Android.Material.TextField.TextInputLayout l when !string.IsNullOrEmpty(l.Error) => "error " + Quote(l.Error),
             CompoundButton c => Quote(c.Text) + (c.Checked ? " [x]" : " [ ]"),
             TextView t => Quote(t.Text),
+            ImageView { Drawable: Android.Graphics.Drawables.BitmapDrawable { Bitmap: { } b } } => $"(bitmap {b.Width}x{b.Height})",
             _ => string.IsNullOrEmpty(v.ContentDescription) ? "" : "(" + v.ContentDescription + ")",
         };
 
@@ -96,7 +97,8 @@ namespace AndroidHost
                     break;
             }
             if (v is ViewGroup g)
-                for (int i = 0; i < g.ChildCount; i++) Add(g.GetChildAt(i), depth);
+                for (int i = 0; i < g.ChildCount; i++)
+                    if (g is not AndroidX.ViewPager.Widget.ViewPager pager || pager.IsPage(g.GetChildAt(i))) Add(g.GetChildAt(i), depth);
         }
 
         /// <summary>A tap: the view's click; when nothing takes the click, a touch (down, up) goes to the view
