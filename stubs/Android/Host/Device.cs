@@ -253,6 +253,7 @@ namespace AndroidHost
                 NoHistory = manifest?.NoHistory == true || flags.HasFlag(ActivityFlags.NoHistory) };
             stack.Add(record);
             Sync();
+            HostActivities.Running.RemoveAll(a => replaced.Any(r => r.Activity == a)); // gone from the task before the new one is made
             Log.WriteLine("-> " + type.Name);
             Run(record, null);
             if (previous != null && stack.Contains(previous) && !previous.Activity.IsFinishing)
