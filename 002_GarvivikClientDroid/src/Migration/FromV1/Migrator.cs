@@ -275,6 +275,7 @@ namespace Garvivik.Client.Droid.Migration.FromV1
             }
             catch (Exception exception)
             {
+                _emailAddress = await GetEmailAddressAsync(sessionId);
                 ReportError(MigrationUserAction.Inquiry, exception, "データ移行ポーリングのいずれかの処理に失敗しました。（2）");
                 return;
             }
