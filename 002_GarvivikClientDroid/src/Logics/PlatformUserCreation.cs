@@ -94,7 +94,7 @@ namespace Garvivik.Client.Droid.Logics
                 {
                     throw new InvalidOperationException("Outbound 同期に失敗しました。", outboundResult.Exception);
                 }
-                await outboundResult.UpdateStatesAsync().ConfigureAwait(false);
+                await outboundResult.UpdateStatesAsync(OutboundResultCategory.PreferenceStorage).ConfigureAwait(false);
 
                 var newAuthentication = newAuthenticationProvider.GetUserAuthentication();
 
@@ -130,7 +130,7 @@ namespace Garvivik.Client.Droid.Logics
                 ApplyLoginResponseToPreference(backupLoginResponse);
 
                 // States are updated a second time, after the preferences have been written.
-                await outboundResult.UpdateStatesAsync();
+                await outboundResult.UpdateStatesAsync(OutboundResultCategory.PreferenceStorage);
                 
                 // Clears the cached initialization, so the next initialization runs against the
                 // new user.
