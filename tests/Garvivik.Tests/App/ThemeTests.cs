@@ -1,5 +1,9 @@
+using System.Linq;
+using System.Threading.Tasks;
 using Garvivik.Client;
 using Garvivik.Client.Infrastructures;
+using Garvivik.Client.Logics.Procedures.Sync;
+using Garvivik.Client.Repositories;
 using Garvivik.Shared;
 using Garvivik.Shared.Responses.Commerce;
 using Xunit;
@@ -34,6 +38,25 @@ namespace Garvivik.Tests.App
             ServerSays(ThemeStatus.Expired);
             Assert.Equal(app.Theme.System.Id, app.Theme.Current.Id);
             Assert.True(app.PreferencesStorage.GetBoolean(PreferencesStorage.Key.ThemeExpiredNotification));
+        }
+
+        /// <summary>The theme the shop applies is sent with the next sync, which marks it sent.</summary>
+        [Fact]
+        public async Task Applied_theme_is_sent_with_the_next_sync()
+        {
+            var app = GarvivikApplication.Current;
+            Assert.True(await new InboundSynchronizer().RunAsync(InboundSyncType.Manual));
+            using (var repo = DbRepositories.SettingsWithTransaction())
+            {
+                repo.UpdateApplyingTheme(app.UserContext.UserClientId, Forest, app.Clock.Now().ClientDateTime);
+                repo.CompleteTransaction();
+            }
+
+            using (var repo = DbRepositories.InboundSync())
+                Assert.Equal(Forest, new UserClientPreferenceRequestCollector(repo).CollectRequestProviders(false).Single().CreateRequestOrNull().ThemeId.Value);
+            Assert.True(await new InboundSynchronizer().RunAsync(InboundSyncType.Manual));
+            using (var repo = DbRepositories.InboundSync())
+                Assert.Empty(new UserClientPreferenceRequestCollector(repo).CollectRequestProviders(false));
         }
     }
 }

@@ -269,9 +269,9 @@ namespace Garvivik.Client.Repositories.Defaults
             current.ClientUpdatedAt = data.ClientUpdatedAt.JstClientDateTimeToDateTimeOffset();
             current.ClientDeletedAt = data.ClientDeletedAt?.JstClientDateTimeToDateTimeOffset();
 
-            // Every successful update marks the row Synchronized. This includes updates where
-            // nothing actually changed.
-            current.SynchronizationState = (int)SynchronizationState.Synchronized;
+            // Every successful update marks the row Modified, so the next sync sends it. This
+            // includes updates where nothing actually changed.
+            current.SynchronizationState = (int)SynchronizationState.Modified;
         }
         #endregion Update Operations
 
