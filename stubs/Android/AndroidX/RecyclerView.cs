@@ -1,6 +1,8 @@
-// Stands in for AndroidX RecyclerView (AndroidX.RecyclerView.Widget). Plain: the recycler view
-// makes and binds one view holder per adapter item and keeps them as its children (no recycling);
-// adapter notifications rebuild the affected holders (a changed data set at the next looper turn). DiffUtil computes real list differences.
+// Stands in for AndroidX RecyclerView (AndroidX.RecyclerView.Widget). Plain: bounded along its
+// orientation, the recycler view makes and binds the rows that fill it from its first visible one
+// (and one screen more) as its children, binding others as a scroll brings them in; measured
+// unbounded (in a scroll view), every row. No pool: rows going out are recycled and dropped.
+// Adapter notifications rebuild the affected rows (a changed data set at the next looper turn). DiffUtil computes real list differences.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -45,35 +47,44 @@ namespace AndroidX.RecyclerView.Widget
             adapter = value;
             if (adapter != null) { adapter.RegisterAdapterDataObserver(observer); adapter.OnAttachedToRecyclerView(this); }
             Rebuild();
+            first = offset = 0;
         }
 
         public LayoutManager GetLayoutManager() => layoutManager;
-        public void SetLayoutManager(LayoutManager value) { layoutManager = value; if (value != null) value.RecyclerView = this; RequestLayout(); }
+        public void SetLayoutManager(LayoutManager value) { Clear(); first = offset = 0; layoutManager = value; if (value != null) value.RecyclerView = this; RequestLayout(); }
 
         public void AddItemDecoration(ItemDecoration decor) => decorations.Add(decor);
         public void AddItemDecoration(ItemDecoration decor, int index) => decorations.Insert(index, decor);
         public void AddOnScrollListener(OnScrollListener listener) => scrollListeners.Add(listener);
         public void RemoveOnScrollListener(OnScrollListener listener) => scrollListeners.Remove(listener);
 
-        internal IReadOnlyList<ViewHolder> Holders => holders;
+        // The rows shown, as Android's layout keeps them: holders[k] is the adapter's item first + k, the
+        // first row's line starting offset pixels past the padding (<= 0 when scrolled into it). Bounded
+        // along its orientation the view holds the rows from its first visible one that fill it and a
+        // phone's screen more; measured unbounded (in a scroll view) it holds every row.
+        int first, offset, viewport, known, laidFirst = NoPosition, laidCount;
+        int mainSpec, crossSpec;
+        bool windowed;
 
         // The rows are made from the adapter as it is while they are made: notices the adapter
         // sends meanwhile (or while a rebuild waits) change nothing the rebuild won't make anew.
         bool rebuilding, rebuildPosted;
         bool Stale => rebuilding || rebuildPosted;
 
+        /// <summary>Drops the rows; the next layout makes them again from the adapter.</summary>
         void Rebuild()
         {
             rebuildPosted = false;
-            rebuilding = true;
-            try
-            {
-                foreach (var h in holders) { adapter?.OnViewRecycled(h); h.Owner = null; }
-                holders.Clear();
-                RemoveAllViews();
-                for (int i = 0; adapter != null && i < adapter.ItemCount; i++) Insert(i);
-            }
-            finally { rebuilding = false; }
+            Clear();
+            known = adapter?.ItemCount ?? 0;
+            RequestLayout();
+        }
+
+        void Clear()
+        {
+            foreach (var h in holders) { adapter?.OnViewRecycled(h); h.Owner = null; }
+            holders.Clear();
+            RemoveAllViews();
         }
 
         void Insert(int position)
@@ -82,10 +93,12 @@ namespace AndroidX.RecyclerView.Widget
             var h = adapter.OnCreateViewHolder(this, type);
             h.ItemViewType = type;
             h.Owner = this;
-            holders.Insert(position, h);
-            AddView(h.ItemView, position);
+            holders.Insert(position - first, h);
+            AddView(h.ItemView, position - first);
             Bind(h, position);
         }
+
+        void Make(int position) { Insert(position); MeasureRow(holders[position - first].ItemView); }
 
         void Bind(ViewHolder h, int position)
         {
@@ -93,10 +106,10 @@ namespace AndroidX.RecyclerView.Widget
             adapter.OnBindViewHolder(h, position);
         }
 
-        void Remove(int position)
+        void Remove(int index)
         {
-            var h = holders[position];
-            holders.RemoveAt(position);
+            var h = holders[index];
+            holders.RemoveAt(index);
             RemoveView(h.ItemView);
             adapter.OnViewRecycled(h);
             h.Owner = null;
@@ -109,33 +122,46 @@ namespace AndroidX.RecyclerView.Widget
             rebuildPosted = true;
             Post(() => { if (rebuildPosted) Rebuild(); });
         }
-        internal void OnRangeChanged(int start, int count) { if (Stale) return; for (int i = start; i < start + count && i < holders.Count; i++) Bind(holders[i], i); }
-        // As RecyclerView lays out the adapter's items as they are at layout time, the rows never
-        // outnumber or fall short of the adapter's count: a notice that leaves them out of step
-        // (the adapter changed before its notices came) rebuilds the rows from the adapter.
+        internal void OnRangeChanged(int start, int count) { if (Stale) return; for (int p = Math.Max(start, first); p < start + count && p < first + holders.Count; p++) Bind(holders[p - first], p); }
+        // As RecyclerView lays out the adapter's items as they are at layout time, the rows follow the
+        // adapter's count: a notice that leaves the count they know out of step with it (the adapter
+        // changed before its notices came) rebuilds the rows from the adapter. Items put in or taken
+        // out before the first row shown move the rows' positions, not the rows; items put in where
+        // no row is shown yet wait for the layout.
         internal void OnRangeInserted(int start, int count)
         {
             if (Stale) return;
-            for (int i = 0; i < count && start + i <= holders.Count && start + i < adapter.ItemCount; i++) Insert(start + i);
-            if (holders.Count != adapter.ItemCount) Rebuild();
+            known += count;
+            int k = start - first, room = windowed || holders.Count == 0 ? holders.Count - k : count;
+            if (k < 0) first += count;
+            else for (int i = 0; i < count && i < room && k + i <= holders.Count && start + i < adapter.ItemCount; i++) Insert(start + i);
+            if (known != adapter.ItemCount) Rebuild(); else RequestLayout();
         }
         internal void OnRangeRemoved(int start, int count)
         {
             if (Stale) return;
-            for (int i = 0; i < count && start < holders.Count; i++) Remove(start);
-            if (holders.Count != adapter.ItemCount) Rebuild();
+            known -= count;
+            int from = Math.Max(start, first) - first, to = Math.Min(start + count, first + holders.Count) - first;
+            for (int i = from; i < to; i++) Remove(from);
+            first -= Math.Clamp(first - start, 0, count);
+            if (known != adapter.ItemCount) Rebuild(); else RequestLayout();
         }
         internal void OnRangeMoved(int from, int to)
         {
             if (Stale) return;
-            var h = holders[from];
-            holders.RemoveAt(from); holders.Insert(to, h);
-            RemoveView(h.ItemView); AddView(h.ItemView, to);
+            int a = from - first, b = to - first, n = holders.Count;
+            if (a >= 0 && a < n && b >= 0 && b < n)
+            {
+                var h = holders[a];
+                holders.RemoveAt(a); holders.Insert(b, h);
+                RemoveView(h.ItemView); AddView(h.ItemView, b);
+            }
+            else if (a >= 0 && a < n || b >= 0 && b < n || (a < 0) != (b < 0)) { Clear(); RequestLayout(); }
         }
 
-        internal int PositionOf(ViewHolder h) => holders.IndexOf(h);
+        internal int PositionOf(ViewHolder h) => holders.IndexOf(h) is var i && i >= 0 ? first + i : NoPosition;
 
-        public ViewHolder FindViewHolderForAdapterPosition(int position) => position >= 0 && position < holders.Count ? holders[position] : null;
+        public ViewHolder FindViewHolderForAdapterPosition(int position) => position >= first && position < first + holders.Count ? holders[position - first] : null;
         public ViewHolder GetChildViewHolder(View child) => holders.Find(h => h.ItemView == child);
         public int GetChildAdapterPosition(View child) => GetChildViewHolder(child)?.AdapterPosition ?? NoPosition;
         public void GetDecoratedBoundsWithMargins(View view, Rect outBounds)
@@ -160,45 +186,142 @@ namespace AndroidX.RecyclerView.Widget
         public virtual void ScrollToPosition(int position) => layoutManager?.ScrollToPosition(position);
         public virtual void SmoothScrollToPosition(int position) => ScrollToPosition(position);
         public virtual void SmoothScrollBy(int dx, int dy) => ScrollBy(dx, dy);
-        public int ComputeVerticalScrollRange() { int h = 0; foreach (var x in holders) h += x.ItemView.Height; return h; }
+
+        /// <summary>As Android's: the rows move by the distance, within their extent; rows coming in are made and
+        /// bound, rows going out recycled, and the scroll listeners told how far they moved.</summary>
+        public override void ScrollBy(int x, int y)
+        {
+            int d = IsVertical ? y : x;
+            if (!windowed || d == 0) return;
+            offset -= d;
+            d -= Fill();
+            LayoutRows();
+            Invalidate();
+            if (d != 0) DispatchScrolled(IsVertical ? 0 : d, IsVertical ? d : 0);
+        }
+        public override bool CanScrollVertically(int direction) => IsVertical && CanScroll(direction);
+        public override bool CanScrollHorizontally(int direction) => !IsVertical && CanScroll(direction);
+        bool CanScroll(int direction) => windowed && (direction < 0 ? first > 0 || offset < 0 : first + holders.Count < (adapter?.ItemCount ?? 0) || offset + Extent() > Fit);
+
+        // As LinearLayoutManager estimates them: the rows shown, their mean size taken for every row.
+        float LineMean => holders.Count == 0 ? 0 : (float)Extent() / ((holders.Count + Spans - 1) / Spans);
+        public int ComputeVerticalScrollRange() => IsVertical ? (int)(((adapter?.ItemCount ?? 0) + Spans - 1) / Spans * LineMean) : 0;
+        public int ComputeVerticalScrollOffset() => IsVertical && holders.Count > 0 ? (int)Math.Round(first / Spans * LineMean - offset) : 0;
 
         // Measuring and laying out as LinearLayoutManager (GridLayoutManager: SpanCount rows to a line) does,
-        // every row one after another along the orientation; no recycling, no decorations' offsets.
+        // the rows one after another along the orientation; no decorations' offsets.
         bool IsVertical => layoutManager is not LinearLayoutManager l || l.Orientation == Vertical;
         int Spans => layoutManager is GridLayoutManager g ? Math.Max(1, g.SpanCount) : 1;
+        int MainSize(View c) => IsVertical ? c.MeasuredHeight : c.MeasuredWidth;
+        int LineSize(int line) { int size = 0; for (int i = line * Spans; i < (line + 1) * Spans && i < holders.Count; i++) size = Math.Max(size, MainSize(holders[i].ItemView)); return size; }
+        int Lines => (holders.Count + Spans - 1) / Spans;
+        // A view its layout gives no room keeps the rows of a phone's screen, so they can still be listed and tapped.
+        int Fit => viewport > 0 ? viewport : Screen;
+        int Screen => IsVertical ? new Android.Util.DisplayMetrics().HeightPixels : new Android.Util.DisplayMetrics().WidthPixels;
+        int Extent() { int e = 0; for (int l = 0; l < Lines; l++) e += LineSize(l); return e; }
+
+        void MeasureRow(View c)
+        {
+            bool vertical = IsVertical;
+            int crossPad = vertical ? PaddingLeft + PaddingRight : PaddingTop + PaddingBottom;
+            bool crossKnown = MeasureSpec.GetMode(crossSpec) != MeasureSpecMode.Unspecified;
+            int cell = crossKnown ? Math.Max(0, MeasureSpec.GetSize(crossSpec) - crossPad) / Spans : 0;
+            var lp = c.LayoutParameters ?? GenerateDefaultLayoutParams();
+            int mainDim = vertical ? lp.Height : lp.Width;
+            int cs = crossKnown ? GetChildMeasureSpec(MeasureSpec.MakeMeasureSpec(cell, MeasureSpecMode.Exactly), 0, vertical ? lp.Width : lp.Height) : MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+            int ms = mainDim >= 0 ? MeasureSpec.MakeMeasureSpec(mainDim, MeasureSpecMode.Exactly)
+                : mainDim == LayoutParams.MatchParent && windowed ? MeasureSpec.MakeMeasureSpec(viewport, MeasureSpec.GetMode(mainSpec))
+                : MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+            c.Measure(vertical ? cs : ms, vertical ? ms : cs);
+        }
+
+        /// <summary>Makes and binds the rows that fill the viewport from the first row's line and a phone's screen more
+        /// (every row when unbounded), recycles those out of it, and keeps the rows within their extent;
+        /// answers how far that kept them.</summary>
+        int Fill()
+        {
+            int s = Spans, kept = 0, n = adapter?.ItemCount ?? 0, limit = windowed ? viewport + Screen : int.MaxValue;
+            if (!windowed) offset = 0;
+            if (!windowed && first != 0 || first % s != 0 || first > 0 && first >= n) { Clear(); first = windowed ? Math.Max(0, Math.Min(first, n - 1)) / s * s : 0; }
+            rebuilding = true;
+            try
+            {
+                while (true)
+                {
+                    for (; offset > 0 && first > 0; offset -= LineSize(0)) { first -= s; for (int i = 0; i < s; i++) Make(first + i); }
+                    if (first == 0 && offset > 0) { kept -= offset; offset = 0; }
+                    while (holders.Count > 0 && offset < 0 && offset + LineSize(0) <= 0 && (holders.Count > s || first + holders.Count < n))
+                    {
+                        offset += LineSize(0);
+                        for (int i = 0; i < s && holders.Count > 0; i++) Remove(0);
+                        first += s;
+                    }
+                    int end = offset + Extent();
+                    while (end < limit && first + holders.Count < (n = adapter?.ItemCount ?? 0))
+                    {
+                        int line = holders.Count / s, before = LineSize(line);
+                        do Make(first + holders.Count); while (holders.Count % s != 0 && first + holders.Count < n);
+                        end += LineSize(line) - before;
+                    }
+                    if (!windowed || end >= Fit || first + holders.Count < n || first == 0 && offset == 0) break;
+                    kept += Fit - end; offset += Fit - end;
+                }
+                while (windowed && Lines > 1 && offset + Extent() - LineSize(Lines - 1) >= limit)
+                    for (int c = holders.Count - (Lines - 1) * s; c > 0; c--) Remove(holders.Count - 1);
+            }
+            finally { rebuilding = false; }
+            known = n;
+            return kept;
+        }
 
         protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {
             bool vertical = IsVertical;
-            int mainSpec = vertical ? heightMeasureSpec : widthMeasureSpec, crossSpec = vertical ? widthMeasureSpec : heightMeasureSpec;
+            mainSpec = vertical ? heightMeasureSpec : widthMeasureSpec; crossSpec = vertical ? widthMeasureSpec : heightMeasureSpec;
             int crossPad = vertical ? PaddingLeft + PaddingRight : PaddingTop + PaddingBottom, mainPad = vertical ? PaddingTop + PaddingBottom : PaddingLeft + PaddingRight;
-            bool crossKnown = MeasureSpec.GetMode(crossSpec) != MeasureSpecMode.Unspecified;
-            int cell = crossKnown ? Math.Max(0, MeasureSpec.GetSize(crossSpec) - crossPad) / Spans : 0;
-            int main = 0, cross = 0, line = 0;
-            for (int i = 0; i < ChildCount; i++)
-            {
-                var c = GetChildAt(i);
-                var lp = c.LayoutParameters ?? GenerateDefaultLayoutParams();
-                int mainDim = vertical ? lp.Height : lp.Width;
-                int cs = crossKnown ? GetChildMeasureSpec(MeasureSpec.MakeMeasureSpec(cell, MeasureSpecMode.Exactly), 0, vertical ? lp.Width : lp.Height) : MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-                int ms = mainDim >= 0 ? MeasureSpec.MakeMeasureSpec(mainDim, MeasureSpecMode.Exactly)
-                    : mainDim == LayoutParams.MatchParent && MeasureSpec.GetMode(mainSpec) != MeasureSpecMode.Unspecified ? MeasureSpec.MakeMeasureSpec(Math.Max(0, MeasureSpec.GetSize(mainSpec) - mainPad), MeasureSpec.GetMode(mainSpec))
-                    : MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-                c.Measure(vertical ? cs : ms, vertical ? ms : cs);
-                line = Math.Max(line, vertical ? c.MeasuredHeight : c.MeasuredWidth);
-                cross = Math.Max(cross, vertical ? c.MeasuredWidth : c.MeasuredHeight);
-                if (i % Spans == Spans - 1 || i == ChildCount - 1) { main += line; line = 0; }
-            }
-            main = ResolveSize(main + mainPad, mainSpec);
+            windowed = MeasureSpec.GetMode(mainSpec) != MeasureSpecMode.Unspecified;
+            viewport = Math.Max(0, MeasureSpec.GetSize(mainSpec) - mainPad);
+            if (rebuildPosted) Rebuild();
+            foreach (var h in holders) MeasureRow(h.ItemView);
+            ScrollToPending();
+            Fill();
+            int cross = 0;
+            foreach (var h in holders) cross = Math.Max(cross, vertical ? h.ItemView.MeasuredWidth : h.ItemView.MeasuredHeight);
+            int main = ResolveSize(Math.Max(0, offset + Extent()) + mainPad, mainSpec);
             cross = ResolveSize(cross * Spans + crossPad, crossSpec);
             SetMeasuredDimension(vertical ? cross : main, vertical ? main : cross);
         }
 
         protected override void OnLayout(bool changed, int l, int t, int r, int b)
         {
+            int laid = laidFirst, count = laidCount;
+            viewport = Math.Max(0, IsVertical ? b - t - PaddingTop - PaddingBottom : r - l - PaddingLeft - PaddingRight);
+            ScrollToPending();
+            Fill();
+            LayoutRows();
+            // as Android's layout, a change of the rows shown is told to the scroll listeners (after the layout here)
+            if (laid != first || count != holders.Count) Post(() => DispatchScrolled(0, 0));
+        }
+
+        /// <summary>A scroll LinearLayoutManager was asked for waits for a layout with items; it puts the item at the offset.</summary>
+        void ScrollToPending()
+        {
+            if (layoutManager is not LinearLayoutManager lm || lm.ScrollTargetPosition == NoPosition || (adapter?.ItemCount ?? 0) == 0) return;
+            if (windowed && lm.ScrollTargetPosition >= 0 && lm.ScrollTargetPosition < adapter.ItemCount)
+            {
+                int position = lm.ScrollTargetPosition - lm.ScrollTargetPosition % Spans, k = position - first;
+                if (k < 0 || k >= holders.Count) Clear();
+                else for (int i = 0; i < k; i++) Remove(0);
+                first = position; offset = lm.PendingOffset;
+            }
+            lm.ScrollTargetPosition = NoPosition;
+        }
+
+        void LayoutRows()
+        {
             bool vertical = IsVertical;
-            int cell = ((vertical ? r - l - PaddingLeft - PaddingRight : b - t - PaddingTop - PaddingBottom)) / Spans;
-            int pos = vertical ? PaddingTop : PaddingLeft, line = 0;
+            int cell = (vertical ? Width - PaddingLeft - PaddingRight : Height - PaddingTop - PaddingBottom) / Spans;
+            int pos = (vertical ? PaddingTop : PaddingLeft) + offset, line = 0;
             for (int i = 0; i < ChildCount; i++)
             {
                 var c = GetChildAt(i);
@@ -208,16 +331,15 @@ namespace AndroidX.RecyclerView.Widget
                 line = Math.Max(line, vertical ? c.MeasuredHeight : c.MeasuredWidth);
                 if (i % Spans == Spans - 1 || i == ChildCount - 1) { pos += line; line = 0; }
             }
-            (layoutManager as LinearLayoutManager)?.ScrollToPending();
+            laidFirst = first; laidCount = holders.Count;
         }
 
-        public int ComputeVerticalScrollOffset() => ScrollY;
-
-        protected override void OnScrollChanged(int l, int t, int oldl, int oldt)
+        /// <summary>As Android's dispatchOnScrolled: the view's scroll-change listeners (its scroll stays 0, 0), then the scroll listeners.</summary>
+        void DispatchScrolled(int dx, int dy)
         {
-            base.OnScrollChanged(l, t, oldl, oldt);
-            foreach (var s in scrollListeners.ToArray()) s.OnScrolled(this, l - oldl, t - oldt);
-            ScrollEvent?.Invoke(this, new ScrollEventArgs(l - oldl, t - oldt));
+            base.OnScrollChanged(ScrollX, ScrollY, ScrollX, ScrollY);
+            foreach (var s in scrollListeners.ToArray()) s.OnScrolled(this, dx, dy);
+            ScrollEvent?.Invoke(this, new ScrollEventArgs(dx, dy));
         }
 
         /// <summary>Scroll state as the host runner reports it.</summary>
@@ -361,7 +483,7 @@ namespace AndroidX.RecyclerView.Widget
         public LinearLayoutManager(Context context, int orientation, bool reverseLayout) { Orientation = orientation; ReverseLayout = reverseLayout; }
         public int Orientation { get; set; }
         public bool ReverseLayout { get; set; }
-        public int ScrollTargetPosition { get; private set; } = RecyclerView.NoPosition;
+        public int ScrollTargetPosition { get; internal set; } = RecyclerView.NoPosition;
         public override bool CanScrollVertically() => Orientation == Vertical;
         public override bool CanScrollHorizontally() => Orientation == Horizontal;
         public override void ScrollToPosition(int position) => ScrollToPositionWithOffset(position, 0);
@@ -369,29 +491,18 @@ namespace AndroidX.RecyclerView.Widget
         /// <summary>As Android's: the scroll waits for the next layout, which puts the item's view at the offset (within the rows' extent).</summary>
         public void ScrollToPositionWithOffset(int position, int offset)
         {
-            ScrollTargetPosition = position; pendingOffset = offset;
+            ScrollTargetPosition = position; PendingOffset = offset;
             RecyclerView?.RequestLayout();
         }
-        int pendingOffset;
+        internal int PendingOffset;
 
-        internal void ScrollToPending()
-        {
-            var rv = RecyclerView;
-            var v = ScrollTargetPosition == RecyclerView.NoPosition ? null : FindViewByPosition(ScrollTargetPosition);
-            if (v == null || rv == null) return;
-            ScrollTargetPosition = RecyclerView.NoPosition;
-            var last = GetChildAt(ChildCount - 1);
-            if (Orientation == Vertical) rv.ScrollTo(rv.ScrollX, Math.Clamp(v.Top - pendingOffset, 0, Math.Max(0, last.Bottom + rv.PaddingBottom - rv.Height)));
-            else rv.ScrollTo(Math.Clamp(v.Left - pendingOffset, 0, Math.Max(0, last.Right + rv.PaddingRight - rv.Width)), rv.ScrollY);
-        }
-
+        /// <summary>Whether the row's view shows (wholly) between the recycler view's paddings.</summary>
         bool Visible(View v, bool complete)
         {
             var rv = RecyclerView;
-            int start = Orientation == Vertical ? v.Top - rv.ScrollY : v.Left - rv.ScrollX;
-            int end = Orientation == Vertical ? v.Bottom - rv.ScrollY : v.Right - rv.ScrollX;
-            int size = Orientation == Vertical ? rv.Height : rv.Width;
-            return complete ? start >= 0 && end <= size : end > 0 && start < size;
+            int start = Orientation == Vertical ? v.Top : v.Left, end = Orientation == Vertical ? v.Bottom : v.Right;
+            int from = Orientation == Vertical ? rv.PaddingTop : rv.PaddingLeft, to = Orientation == Vertical ? rv.Height - rv.PaddingBottom : rv.Width - rv.PaddingRight;
+            return complete ? start >= from && end <= to : end > from && start < to;
         }
 
         int Find(bool first, bool complete)
@@ -400,9 +511,8 @@ namespace AndroidX.RecyclerView.Widget
             int n = ChildCount;
             for (int k = 0; k < n; k++)
             {
-                int i = first ? k : n - 1 - k;
-                var v = GetChildAt(i);
-                if (Visible(v, complete)) return i;
+                var v = GetChildAt(first ? k : n - 1 - k);
+                if (Visible(v, complete)) return GetPosition(v);
             }
             return RecyclerView.NoPosition;
         }
