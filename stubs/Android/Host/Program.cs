@@ -9,6 +9,8 @@
 //   click <n | id-name | text>          tap that view, tab, menu item, dialog button or item, widget view, link
 //   type <n | id-name> <text>           put text into that edit field
 //   ime <n | id-name> [done|go|send|next|search]   press the keyboard's action key in that edit field
+//   scroll <n | id-name> <dy>           drag that scrolling view (or the nearest one holding that view) dy pixels
+//                                       on (negative: back), as a finger does: a list binds the rows coming in
 //   back                                press the back key
 //   home                                press the home key (the app goes to the background; `intent android.intent.action.MAIN` brings it back)
 //   alarms [next]                       list the alarms set; `next` fires the soonest now
@@ -125,6 +127,18 @@ namespace AndroidHost
                             last = null;
                             break;
                         }
+                        case "scroll" when words.Length > 2 && int.TryParse(words[2], out var dy) && dy != 0:
+                        {
+                            var v = (last ?? Screen.Of(device.Top)).Find(words[1])?.View;
+                            while (v != null && !v.CanScrollVertically(dy) && !v.CanScrollHorizontally(dy)) v = v.Parent as Android.Views.View;
+                            if (v == null) { o.WriteLine("(nothing there scrolls that way)"); break; }
+                            var list = v as AndroidX.RecyclerView.Widget.RecyclerView;
+                            list?.DispatchScrollState(AndroidX.RecyclerView.Widget.RecyclerView.ScrollStateDragging);
+                            if (v.CanScrollVertically(dy)) v.ScrollBy(0, dy); else v.ScrollBy(dy, 0);
+                            list?.DispatchScrollState(AndroidX.RecyclerView.Widget.RecyclerView.ScrollStateIdle);
+                            last = null;
+                            break;
+                        }
                         case "answer": device.Answer(words.Length > 1 ? line.Trim().Substring(6).Trim() : null); last = null; break;
                         case "widget" when words.Length > 1: Launcher.Place(device, o, words[1]); last = null; break;
                         case "drag" when words.Length > 2:
@@ -142,7 +156,7 @@ namespace AndroidHost
                             break;
                         }
                         case "intent" when words.Length > 1: StartIntent(device, o, line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries).Skip(1).ToArray()); last = null; break;
-                        default: o.WriteLine("commands: screen, click <n|id|text>, type <n|id> <text>, ime <n|id> [action], back, answer [file], widget <provider>, intent <action> [uri] [component] [key[:type]=value ...], wait <ms>, quit"); break;
+                        default: o.WriteLine("commands: screen, click <n|id|text>, type <n|id> <text>, ime <n|id> [action], scroll <n|id> <dy>, back, answer [file], widget <provider>, intent <action> [uri] [component] [key[:type]=value ...], wait <ms>, quit"); break;
                     }
                     busyAt = commandAt = clock.ElapsedMilliseconds;
                 }
