@@ -133,7 +133,8 @@ namespace AndroidHost
                             var from = sc.Find(words[1]); var to = sc.Find(words[2]);
                             var m = System.Text.RegularExpressions.Regex.Match(to?.Line ?? "", @" at (-?\d+),(-?\d+)$");
                             if (from?.View == null || !m.Success) { o.WriteLine("(drag: from a view to a drawn text)"); break; }
-                            from.View.DispatchTouchEvent(Android.Views.MotionEvent.Obtain(0, 0, Android.Views.MotionEventActions.Down, 0, 0, 0));
+                            // the finger goes down on the view; one that takes no touch leaves it to its nearest parent that does
+                            for (var t = from.View; t != null && !t.DispatchTouchEvent(Android.Views.MotionEvent.Obtain(0, 0, Android.Views.MotionEventActions.Down, 0, 0, 0)); t = t.Parent as Android.Views.View) { }
                             var until = clock.ElapsedMilliseconds + 1000;
                             while (clock.ElapsedMilliseconds < until && !Android.Views.View.HostIsDragging) { device.Pump(); Thread.Sleep(5); }
                             o.WriteLine(Android.Views.View.HostIsDragging ? "(dragging)" : "(no drag started)");
