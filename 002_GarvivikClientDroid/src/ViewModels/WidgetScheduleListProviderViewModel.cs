@@ -72,9 +72,10 @@ namespace Garvivik.Client.Droid.ViewModels
 
             static WidgetScheduleItem[] toScheduleItem(CalendarDay day)
             {
-                // Birthday calendar schedules are dropped; schedules that are not ReadOnlySchedule
-                // are always kept, because the null check yields a non-Birthday result.
-                var targets = day.Schedules.Where(x => (x as ReadOnlySchedule)?.GetCalendar().CalendarType != ReadOnlyCalendarType.Birthday)
+                // Holiday calendar schedules are dropped, as the daily notification drops them;
+                // schedules that are not ReadOnlySchedule are always kept, because the null check
+                // yields a non-Holiday result.
+                var targets = day.Schedules.Where(x => (x as ReadOnlySchedule)?.GetCalendar().CalendarType != ReadOnlyCalendarType.Holiday)
                                            .Cast<ICalendarItem>().Concat(day.Tasks)
                                            .ToArray();
                 if (!targets.Any())
