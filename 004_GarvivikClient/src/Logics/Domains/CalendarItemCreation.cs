@@ -88,6 +88,6 @@ namespace Garvivik.Client.Logics.Domains
         /// </summary>
         private static bool IsAlldayUserDefault
             => GarvivikApplication.Current.UserContext.UserPreference.DefaultScheduleType.Value ==
-               DefaultScheduleType.Normal;
+               DefaultScheduleType.AllDay;
     }
 }
