@@ -48,7 +48,7 @@ namespace AndroidHost
     {
         /// <summary>The list widgets' factories, by widget and list view, kept as the launcher keeps them bound.</summary>
         static readonly Dictionary<(int Widget, int View), RemoteViewsService.IRemoteViewsFactory> factories = new();
-        /// <summary>The pictures remote views put in their image views, listed with the views.</summary>
+        /// <summary>The drawable resources remote views put in their image views, listed with the views (a bitmap screen lists itself).</summary>
         static readonly ConditionalWeakTable<View, string> images = new();
 
         /// <summary>What applying remote views leaves to do: the lists' click templates and adapters.</summary>
@@ -100,7 +100,7 @@ namespace AndroidHost
                 {
                     case "setText": ((TextView)v).Text = (string)value; break;
                     case "setImageResource": ((ImageView)v).SetImageResource((int)value); images.AddOrUpdate(v, ResourceName((int)value)); break;
-                    case "setImageBitmap": ((ImageView)v).SetImageBitmap((Android.Graphics.Bitmap)value); images.AddOrUpdate(v, value is Android.Graphics.Bitmap b ? $"bitmap {b.Width}x{b.Height}" : null); break;
+                    case "setImageBitmap": ((ImageView)v).SetImageBitmap((Android.Graphics.Bitmap)value); images.Remove(v); break; // screen shows an image view's bitmap
                     case "setVisibility": v.Visibility = (ViewStates)value; break;
                     case "setContentDescription": v.ContentDescription = (string)value; break;
                     case "setOnClickPendingIntent": v.Click += (_, _) => Send((PendingIntent)value, null); break;
