@@ -209,6 +209,12 @@ namespace Garvivik.Client.Droid
 
 					AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
 					LifetimeDisposable.Add(Disposable.Create(() => AppDomain.CurrentDomain.UnhandledException -= CurrentDomain_UnhandledException));
+
+					// Crash reporting: a fault is collected for the next start's ReportError; an unobserved task fault is rethrown to reach it.
+					TaskScheduler.UnobservedTaskException += OnTaskScheduler_UnobservedTaskException;
+					LifetimeDisposable.Add(Disposable.Create(() => TaskScheduler.UnobservedTaskException -= OnTaskScheduler_UnobservedTaskException));
+					AppDomain.CurrentDomain.UnhandledException += OnAppDomain_UnhandledException;
+					LifetimeDisposable.Add(Disposable.Create(() => AppDomain.CurrentDomain.UnhandledException -= OnAppDomain_UnhandledException));
 				});
 		}
 

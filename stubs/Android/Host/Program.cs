@@ -91,6 +91,7 @@ namespace AndroidHost
                     switch (words[0])
                     {
                         case "quit": return 0;
+                        case "crash": throw new InvalidOperationException("crash induced on the main thread (as `adb shell am crash`)");
                         case "screen":
                             last = Screen.Of(device.Top); last.Print(o);
                             if (device.Waiting != null) o.WriteLine($"-- another app is open over the app: {device.Waiting} (`answer <file>` or `back`)");
@@ -162,7 +163,8 @@ namespace AndroidHost
                     busyAt = commandAt = clock.ElapsedMilliseconds;
                 }
             }
-            catch (Exception e) { Crash(o, e); return 1; }
+            // as Android: an exception on the main thread raises the app's unhandled-exception handlers (and Crash), then the process ends
+            catch (Exception e) { System.Runtime.ExceptionServices.ExceptionHandling.RaiseAppDomainUnhandledExceptionEvent(e); return 1; }
         }
 
         /// <summary>The app's assembly, named by the project (AssemblyMetadata "AndroidHostApp").</summary>
