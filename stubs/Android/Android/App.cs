@@ -231,7 +231,7 @@ namespace Android.App
         public virtual void OnCreate() { }
         public virtual StartCommandResult OnStartCommand(Intent intent, StartCommandFlags flags, int startId) => StartCommandResult.Sticky;
         public abstract IBinder OnBind(Intent intent);
-        public virtual void OnDestroy() { }
+        public virtual void OnDestroy() => StopForeground(true);
         public virtual void OnTaskRemoved(Intent rootIntent) { }
         public virtual void OnLowMemory() { }
         public virtual void OnTrimMemory(TrimMemory level) { }
@@ -239,10 +239,13 @@ namespace Android.App
         public void StopSelf() => Stopped = true;
         public void StopSelf(int startId) => Stopped = true;
         public Notification ForegroundNotification { get; private set; }
-        public void StartForeground(int id, Notification notification) => ForegroundNotification = notification;
-        public void StartForeground(int id, Notification notification, Content.PM.ForegroundService type) => ForegroundNotification = notification;
-        public void StopForeground(bool removeNotification) => ForegroundNotification = null;
-        public void StopForeground(StopForegroundFlags flags) => ForegroundNotification = null;
+        int foregroundId;
+        // As the system does: a foreground service's notification is posted under its id (the app's Notify of that id
+        // updates it), and is removed by StopForeground(remove) or when the service is destroyed.
+        public void StartForeground(int id, Notification notification) { ForegroundNotification = notification; foregroundId = id; NotificationManager.FromContext(this).Notify(id, notification); }
+        public void StartForeground(int id, Notification notification, Content.PM.ForegroundService type) => StartForeground(id, notification);
+        public void StopForeground(bool removeNotification) { if (removeNotification && ForegroundNotification != null) NotificationManager.FromContext(this).Cancel(foregroundId); ForegroundNotification = null; }
+        public void StopForeground(StopForegroundFlags flags) => StopForeground(flags.HasFlag(StopForegroundFlags.Remove));
     }
 
     public enum StartCommandResult { StickyCompatibility = 0, Sticky = 1, NotSticky = 2, RedeliverIntent = 3 }
