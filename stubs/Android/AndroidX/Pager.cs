@@ -90,6 +90,16 @@ namespace AndroidX.ViewPager.Widget
 
         public void AddOnPageChangeListener(IOnPageChangeListener l) => listeners.Add(l);
 
+        /// <summary>As ViewPager's: the pager takes the room it is given, whatever its pages hold, and each child is
+        /// measured to exactly that room within the padding.</summary>
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            SetMeasuredDimension(GetDefaultSize(0, widthMeasureSpec), GetDefaultSize(0, heightMeasureSpec));
+            int w = MeasureSpec.MakeMeasureSpec(Math.Max(0, MeasuredWidth - PaddingLeft - PaddingRight), MeasureSpecMode.Exactly);
+            int h = MeasureSpec.MakeMeasureSpec(Math.Max(0, MeasuredHeight - PaddingTop - PaddingBottom), MeasureSpecMode.Exactly);
+            for (int i = 0; i < ChildCount; i++) if (GetChildAt(i).Visibility != ViewStates.Gone) GetChildAt(i).Measure(w, h);
+        }
+
         /// <summary>As ViewPager's: page n lies n widths along, and the pager is scrolled to the current one.</summary>
         protected override void OnLayout(bool changed, int l, int t, int r, int b)
         {
