@@ -228,7 +228,7 @@ namespace AndroidX.RecyclerView.Widget
             int cell = crossKnown ? Math.Max(0, MeasureSpec.GetSize(crossSpec) - crossPad) / Spans : 0;
             var lp = c.LayoutParameters ?? GenerateDefaultLayoutParams();
             int mainDim = vertical ? lp.Height : lp.Width;
-            int cs = crossKnown ? GetChildMeasureSpec(MeasureSpec.MakeMeasureSpec(cell, MeasureSpecMode.Exactly), 0, vertical ? lp.Width : lp.Height) : MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+            int cs = GetChildMeasureSpec(crossKnown ? MeasureSpec.MakeMeasureSpec(cell, MeasureSpecMode.Exactly) : crossSpec, 0, vertical ? lp.Width : lp.Height);
             int ms = mainDim >= 0 ? MeasureSpec.MakeMeasureSpec(mainDim, MeasureSpecMode.Exactly)
                 : mainDim == LayoutParams.MatchParent && windowed ? MeasureSpec.MakeMeasureSpec(viewport, MeasureSpec.GetMode(mainSpec))
                 : MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
