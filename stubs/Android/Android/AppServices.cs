@@ -308,7 +308,7 @@ namespace Android.App
 
         public virtual void Show()
         {
-            if (IsShowing) return;
+            if (IsShowing) { Window.DecorView.Visibility = ViewStates.Visible; return; } // shown again after Hide, as Android's
             if (!created) { created = true; OnCreate(null); }
             IsShowing = true;
             lock (Showing) Showing.Add(this);

@@ -228,7 +228,9 @@ namespace Android.Content
         public Android.Net.Uri Insert(Android.Net.Uri url, ContentValues values) => Find(url)?.Insert(url, values);
         public int Update(Android.Net.Uri uri, ContentValues values, string where, string[] selectionArgs) => Find(uri)?.Update(uri, values, where, selectionArgs) ?? 0;
         public int Delete(Android.Net.Uri url, string where, string[] selectionArgs) => Find(url)?.Delete(url, where, selectionArgs) ?? 0;
-        public string GetType(Android.Net.Uri url) => Find(url)?.GetType(url);
+        /// <summary>The provider's type of the URI; the device's calendar provider (not here to query) types its events as Android's does.</summary>
+        public string GetType(Android.Net.Uri url) => Find(url)?.GetType(url) ?? (url?.Host != Android.Provider.CalendarContract.Authority ? null
+            : url.Path == "/events" ? "vnd.android.cursor.dir/event" : System.Text.RegularExpressions.Regex.IsMatch(url.Path ?? "", @"^/events/\d+$") ? "vnd.android.cursor.item/event" : null);
 
         public System.IO.Stream OpenInputStream(Android.Net.Uri uri)
             => System.IO.File.OpenRead(uri?.Scheme == "file" ? uri.Path : OpenFileDescriptor(uri, "r").FileDescriptor.Path);

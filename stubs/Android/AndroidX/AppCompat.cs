@@ -99,7 +99,16 @@ namespace AndroidX.AppCompat.App
             if (!callback.OnCreateActionMode(mode, mode.Menu)) return null;
             callback.OnPrepareActionMode(mode, mode.Menu);
             OnSupportActionModeStarted(mode);
-            return mode;
+            return HostActionMode = mode;
+        }
+        internal AndroidX.AppCompat.View.ActionMode HostActionMode;
+
+        /// <summary>As AppCompat's: the back key ends an action mode before it reaches the activity.</summary>
+        public override bool DispatchKeyEvent(KeyEvent e)
+        {
+            if (e.KeyCode != Keycode.Back || HostActionMode == null) return base.DispatchKeyEvent(e);
+            if (e.Action == KeyEventActions.Up) HostActionMode.Finish();
+            return true;
         }
         public virtual void OnSupportActionModeStarted(AndroidX.AppCompat.View.ActionMode mode) { }
         public virtual void OnSupportActionModeFinished(AndroidX.AppCompat.View.ActionMode mode) { }
@@ -267,6 +276,7 @@ namespace AndroidX.AppCompat.View
         {
             if (finished) return;
             finished = true;
+            if (activity.HostActionMode == this) activity.HostActionMode = null;
             callback.OnDestroyActionMode(this);
             activity.OnSupportActionModeFinished(this);
         }

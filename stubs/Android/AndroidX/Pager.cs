@@ -97,20 +97,52 @@ namespace AndroidX.ViewPager.Widget
             for (int i = 0; i < ChildCount; i++)
             {
                 var c = GetChildAt(i);
-                int page = 0;
-                foreach (var kv in items) if (adapter.IsViewFromObject(c, kv.Value)) page = kv.Key;
+                int page = Math.Max(0, PageOf(c));
                 c.Layout(page * w + PaddingLeft, PaddingTop, page * w + PaddingLeft + c.MeasuredWidth, PaddingTop + c.MeasuredHeight);
             }
             ScrollTo(current * w, 0);
         }
 
-        /// <summary>Whether a child is one of the pages the adapter made for the pager: Android lays out only
+        /// <summary>Which of the pages the adapter made for the pager a child is (-1: none): Android lays out only
         /// those (another child, such as a fragment added to the pager outside its pages, gets no room), and
         /// the host runner shows only those.</summary>
-        public bool IsPage(View child)
+        public int PageOf(View child)
         {
-            foreach (var item in items.Values) if (adapter.IsViewFromObject(child, item)) return true;
-            return false;
+            foreach (var kv in items) if (adapter.IsViewFromObject(child, kv.Value)) return kv.Key;
+            return -1;
+        }
+
+        /// <summary>As ViewPager's: there is a page that way.</summary>
+        public override bool CanScrollHorizontally(int direction) => adapter != null && (direction < 0 ? current > 0 : direction > 0 && current < adapter.Count - 1);
+
+        float downX;
+        bool dragging;
+        float Dp => Resources.DisplayMetrics.Density;
+
+        /// <summary>As ViewPager's: a finger moving sideways past the touch slop (8dp) drags the pager, not its page's views.</summary>
+        public override bool OnInterceptTouchEvent(MotionEvent ev)
+        {
+            if (ev.Action == MotionEventActions.Down) { downX = ev.GetX(); dragging = false; }
+            return dragging || ev.Action == MotionEventActions.Move && Math.Abs(downX - ev.GetX()) > 8 * Dp;
+        }
+
+        /// <summary>As ViewPager's: the drag, and on letting go after a swipe past the fling distance (25dp) the pager
+        /// settles on the page that way (a short one settles back).</summary>
+        public override bool OnTouchEvent(MotionEvent e)
+        {
+            if (adapter == null || adapter.Count == 0) return false;
+            float dx = downX - e.GetX();
+            if (e.Action == MotionEventActions.Down) downX = e.GetX();
+            else if (e.Action == MotionEventActions.Move && !dragging && Math.Abs(dx) > 8 * Dp) { dragging = true; DispatchPageScrollState(ScrollStateDragging); }
+            else if (e.Action == MotionEventActions.Up && dragging)
+            {
+                dragging = false;
+                DispatchPageScrollState(ScrollStateSettling);
+                SetCurrentItem(Math.Abs(dx) > 25 * Dp ? current + Math.Sign(dx) : current, true);
+                DispatchPageScrolled(current, 0, 0);
+                DispatchPageScrollState(ScrollStateIdle);
+            }
+            return true;
         }
 
         void DestroyAll()
@@ -163,7 +195,6 @@ namespace AndroidX.ViewPager.Widget
             public IParcelable AdapterState;
         }
 
-        /// <summary>A swipe reported by the host runner.</summary>
         public void DispatchPageScrolled(int position, float offset, int offsetPixels)
         {
             foreach (var l in listeners.ToArray()) l.OnPageScrolled(position, offset, offsetPixels);

@@ -194,7 +194,8 @@ namespace AndroidHost
 
         static Activity Take(Queue<Activity> q) { lock (q) return q.Count == 0 ? null : q.Dequeue(); }
 
-        /// <summary>The app's component an intent names, or the one whose intent filter takes its action (and data scheme).</summary>
+        /// <summary>The app's component an intent names, or the one whose intent filter takes its action and data, as Android
+        /// matches them: the scheme (host, path) and the type (the intent's, or a content URI's from its provider).</summary>
         public Type Resolve(Intent intent, Type kind)
         {
             if (intent.ComponentType != null) return intent.ComponentType;
@@ -203,9 +204,12 @@ namespace AndroidHost
                 return types.FirstOrDefault(t => t.FullName == intent.Component.ClassName || ManifestName(t) == intent.Component.ClassName);
             if (intent.Action == null) return null;
             var scheme = intent.Data?.Scheme;
+            var type = intent.Type ?? (scheme == "content" ? Application.ContentResolver.GetType(intent.Data) : null);
             if (intent.Action == Intent.ActionMain && kind.IsAssignableFrom(LauncherActivity)) return LauncherActivity;
             return types.FirstOrDefault(t => t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.Actions.Contains(intent.Action)
-                && (scheme == null ? f.DataScheme == null && f.DataSchemes == null : f.DataScheme == scheme || f.DataSchemes?.Contains(scheme) == true)
+                && (f.DataScheme == null && f.DataSchemes == null ? (f.DataMimeTypes == null ? scheme == null : scheme is null or "content" or "file")
+                    : f.DataScheme == scheme || f.DataSchemes?.Contains(scheme) == true)
+                && (f.DataMimeTypes == null ? type == null : f.DataMimeTypes.Any(m => m == type || m.EndsWith("/*") && type?.StartsWith(m[..^1]) == true))
                 && (f.DataHosts == null || f.DataHosts.Contains(intent.Data?.Host))
                 && (f.DataPathPattern == null || System.Text.RegularExpressions.Regex.IsMatch(intent.Data?.Path ?? "", "^" + f.DataPathPattern + "$"))));
         }
@@ -416,7 +420,7 @@ namespace AndroidHost
         public void Back()
         {
             if (outside != null) { Answer(null); return; }
-            var dialog = Screen.TopDialog();
+            var dialog = Screen.TopDialog(Top);
             if (dialog != null)
             {
                 if (!dialog.DispatchKeyEvent(new Android.Views.KeyEvent(Android.Views.KeyEventActions.Up, Android.Views.Keycode.Back)))

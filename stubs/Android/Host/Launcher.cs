@@ -9,6 +9,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Xml.Linq;
 using Android.App;
 using Android.Appwidget;
 using Android.Content;
@@ -39,6 +40,21 @@ namespace AndroidHost
                 manager.Widgets[id] = provider;
             }
             o.WriteLine($"(widget {id} placed: {type.Name})");
+            // placed in the fewest cells of the home screen's grid (4 x 5 cells of 90 x 100 dp on its 360 x 640 dp) that hold the
+            // provider's least size (its appwidget-provider's minWidth, minHeight): that size is the widget's options, in dp
+            var info = type.GetCustomAttributes<MetaDataAttribute>().FirstOrDefault(m => m.Name == "android.appwidget.provider")?.Resource;
+            if (info != null)
+            {
+                XNamespace android = "http://schemas.android.com/apk/res/android";
+                var xml = XDocument.Load(Path.Combine(AppContext.BaseDirectory, "Resources", "xml", info.Substring(info.IndexOf('/') + 1) + ".xml")).Root;
+                int Cells(string name, int cell) => (int)Math.Ceiling(int.Parse(((string)xml.Attribute(android + name)).Replace("dp", "")) / (double)cell) * cell;
+                int width = Cells("minWidth", 90), height = Cells("minHeight", 100);
+                var options = new Bundle();
+                foreach (var (key, size) in new[] { (AppWidgetManager.OptionAppwidgetMinWidth, width), (AppWidgetManager.OptionAppwidgetMaxWidth, width),
+                             (AppWidgetManager.OptionAppwidgetMinHeight, height), (AppWidgetManager.OptionAppwidgetMaxHeight, height) })
+                    options.PutInt(key, size);
+                lock (manager.Widgets) manager.Options[id] = options;
+            }
             if (first) device.SendBroadcast(new Intent(AppWidgetManager.ActionAppwidgetEnabled).SetClass(device.Application, type));
             device.SendBroadcast(new Intent(AppWidgetManager.ActionAppwidgetUpdate).SetClass(device.Application, type).PutExtra(AppWidgetManager.ExtraAppwidgetIds, new[] { id }));
         }

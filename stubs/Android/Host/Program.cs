@@ -7,10 +7,11 @@
 //   screen                              the top activity's views and the showing dialogs, numbered, the
 //                                       notifications and the home screen's widgets (their remote views)
 //   click <n | id-name | text>          tap that view, tab, menu item, dialog button or item, widget view, link
-//   type <n | id-name> <text>           put text into that edit field
+//   type <n | id-name> [text]           put text into that edit field (no text: clear it)
 //   ime <n | id-name> [done|go|send|next|search]   press the keyboard's action key in that edit field
 //   scroll <n | id-name> <dy>           drag that scrolling view (or the nearest one holding that view) dy pixels
-//                                       on (negative: back), as a finger does: a list binds the rows coming in
+//                                       on (negative: back), as a finger does: a list binds the rows coming in; a pager
+//                                       is swiped, past 25dp to its next page (negative: the one before)
 //   back                                press the back key
 //   home                                press the home key (the app goes to the background; `intent android.intent.action.MAIN` brings it back)
 //   alarms [next]                       list the alarms set; `next` fires the soonest now
@@ -18,8 +19,8 @@
 //                                       (none: cancelled)
 //   widget <provider>                   place a widget of the app's provider on the home screen
 //   drag <n | id-name> <drawn text>     hold that view and drop what it drags on that drawn text
-//   intent <action> [uri] [component] [key=value | key:int|long|bool|int[]=value ...]   start an activity,
-//                                       service or broadcast, as Android would
+//   intent <action> [uri] [mime/type] [component] [key=value | key:int|long|bool|int[]=value ...]   start an activity,
+//                                       service or broadcast, as Android would ("..." quotes a word with spaces)
 //   wait <ms>                           let the app run that long before the next command
 //   quit
 using System;
@@ -107,13 +108,14 @@ namespace AndroidHost
                             last = null;
                             break;
                         }
-                        case "type" when words.Length > 2:
+                        case "type" when words.Length > 1:
                         {
                             var t = (last ?? Screen.Of(device.Top)).Find(words[1]);
                             if (t?.View is not EditText edit) { o.WriteLine("(no edit field there)"); break; }
+                            var text = words.Length > 2 ? words[2] : "";
                             edit.RequestFocus();
-                            edit.Text = words[2];
-                            edit.SetSelection(words[2].Length);
+                            edit.Text = text;
+                            edit.SetSelection(text.Length);
                             last = null;
                             break;
                         }
@@ -132,6 +134,14 @@ namespace AndroidHost
                             var v = (last ?? Screen.Of(device.Top)).Find(words[1])?.View;
                             while (v != null && !v.CanScrollVertically(dy) && !v.CanScrollHorizontally(dy)) v = v.Parent as Android.Views.View;
                             if (v == null) { o.WriteLine("(nothing there scrolls that way)"); break; }
+                            if (v is AndroidX.ViewPager.Widget.ViewPager)
+                            {   // a pager pages by a finger's swipe across it
+                                float x = v.Width / 2f, y = v.Height / 2f;
+                                foreach (var (action, ms, dx) in new[] { (Android.Views.MotionEventActions.Down, 0, 0), (Android.Views.MotionEventActions.Move, 20, dy / 2), (Android.Views.MotionEventActions.Up, 40, dy) })
+                                    v.DispatchTouchEvent(Android.Views.MotionEvent.Obtain(0, ms, action, x - dx, y, 0));
+                                last = null;
+                                break;
+                            }
                             var list = v as AndroidX.RecyclerView.Widget.RecyclerView;
                             list?.DispatchScrollState(AndroidX.RecyclerView.Widget.RecyclerView.ScrollStateDragging);
                             if (v.CanScrollVertically(dy)) v.ScrollBy(0, dy); else v.ScrollBy(dy, 0);
@@ -156,8 +166,11 @@ namespace AndroidHost
                             last = null;
                             break;
                         }
-                        case "intent" when words.Length > 1: StartIntent(device, o, line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries).Skip(1).ToArray()); last = null; break;
-                        default: o.WriteLine("commands: screen, click <n|id|text>, type <n|id> <text>, ime <n|id> [action], scroll <n|id> <dy>, back, answer [file], widget <provider>, intent <action> [uri] [component] [key[:type]=value ...], wait <ms>, quit"); break;
+                        case "intent" when words.Length > 1:
+                            StartIntent(device, o, System.Text.RegularExpressions.Regex.Matches(line, "(?:\"[^\"]*\"|[^\\s\"])+").Select(m => m.Value.Replace("\"", "")).Skip(1).ToArray());
+                            last = null;
+                            break;
+                        default: o.WriteLine("commands: screen, click <n|id|text>, type <n|id> [text], ime <n|id> [action], scroll <n|id> <dy>, back, answer [file], widget <provider>, intent <action> [uri] [mime/type] [component] [key[:type]=value ...], wait <ms>, quit"); break;
                     }
                     busyAt = commandAt = clock.ElapsedMilliseconds;
                 }
@@ -176,7 +189,7 @@ namespace AndroidHost
             o.Flush();
         }
 
-        /// <summary>As a notification's, widget's or link's tap would: an activity if one takes the intent, else a broadcast.</summary>
+        /// <summary>As a notification's, widget's, link's or another app's tap would: an activity if one takes the intent, else a broadcast.</summary>
         static void StartIntent(Device device, TextWriter o, string[] a)
         {
             var intent = new Intent(a[0] == "-" ? null : a[0]);
@@ -184,6 +197,7 @@ namespace AndroidHost
             {
                 if (intent.Data == null && w.Contains(':') && !w.Contains('=')) intent.SetData(Android.Net.Uri.Parse(w));
                 else if (w.Contains('=')) PutExtra(intent, w.Substring(0, w.IndexOf('=')), w.Substring(w.IndexOf('=') + 1));
+                else if (w.Contains('/')) intent.Type = w;
                 else intent.SetClassName(Context.HostPackageName, w);
             }
             intent.AddFlags(ActivityFlags.NewTask);

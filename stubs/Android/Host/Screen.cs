@@ -15,13 +15,22 @@ namespace AndroidHost
 {
     public sealed partial class Screen
     {
-        /// <summary>One thing on the screen: its line in the listing, its view (if a view), what a tap does.</summary>
-        public sealed record Target(string Line, View View, Action Tap);
+        /// <summary>One thing on the screen: its line in the listing, its view (if a view), what a tap does, and why a finger
+        /// can't reach it now (none: it can).</summary>
+        public sealed record Target(string Line, View View, Action Tap) { public string Covered { get; init; } }
 
         public List<Target> Targets { get; } = new();
         public string Title { get; private set; }
+        /// <summary>Where the top dialog's lines begin and end: it takes every touch, the lines before it get none.</summary>
+        (int From, int To) modal;
 
-        public static Dialog TopDialog() { lock (Dialog.Showing) return Dialog.Showing.LastOrDefault(); }
+        /// <summary>The topmost dialog showing over the activity (a dialog of another activity, or hidden, is not on the screen).</summary>
+        public static Dialog TopDialog(Activity top)
+        {
+            lock (Dialog.Showing)
+                return Dialog.Showing.LastOrDefault(d => top != null && d.Window.DecorView.Visibility == ViewStates.Visible
+                    && (d.Context == top || (d.Context as ContextWrapper)?.BaseContext == top));
+        }
 
         public static Screen Of(Activity top)
         {
@@ -34,7 +43,14 @@ namespace AndroidHost
             }
             List<Dialog> dialogs;
             lock (Dialog.Showing) dialogs = Dialog.Showing.ToList();
-            foreach (var d in dialogs) s.AddDialog(d);
+            var modal = TopDialog(top);
+            foreach (var d in dialogs)
+            {
+                if (d == modal) s.modal.From = s.Targets.Count;
+                s.AddDialog(d);
+                if (d == modal) s.modal.To = s.Targets.Count;
+            }
+            for (int i = 0; i < s.modal.From; i++) s.Targets[i] = s.Targets[i] with { Covered = "the dialog showing over it takes the touch" };
             s.AddNotifications();
             s.AddWidgets();
             return s;
@@ -77,6 +93,10 @@ namespace AndroidHost
                 // the text the view drew in the last draw pass, where it shows in the window; a tap touches it there
                 foreach (var (drawn, x, y) in v.HostDrawnText)
                     Targets.Add(new Target($"{new string(' ', depth * 2)}[{Targets.Count}] drawn {Quote(drawn)} at {x:0},{y:0}", null, () => TouchAt(v.RootView, x + 1, y - 1)));
+                // the text drawn on an image view's bitmap, where on the bitmap; a tap is the image view's
+                if (v is ImageView { Drawable: Android.Graphics.Drawables.BitmapDrawable { Bitmap: { } bitmap } })
+                    foreach (var (drawn, x, y) in bitmap.HostDrawnText)
+                        Targets.Add(new Target($"{new string(' ', depth * 2)}[{Targets.Count}] drawn {Quote(drawn)} at {x:0},{y:0} on the bitmap", null, () => Tap(v)));
             }
             switch (v)
             {
@@ -96,9 +116,18 @@ namespace AndroidHost
                     AddMenu(nav.Menu, depth, item => nav.PerformItemSelected(item));
                     break;
             }
-            if (v is ViewGroup g)
-                for (int i = 0; i < g.ChildCount; i++)
-                    if (g is not AndroidX.ViewPager.Widget.ViewPager pager || pager.IsPage(g.GetChildAt(i))) Add(g.GetChildAt(i), depth);
+            var pager = v as AndroidX.ViewPager.Widget.ViewPager;
+            for (int i = 0; v is ViewGroup g && i < g.ChildCount; i++)
+            {
+                // a pager shows only its pages, the one showing marked
+                int page = pager?.PageOf(g.GetChildAt(i)) ?? -2;
+                if (page == -1) continue;
+                if (page >= 0) Targets.Add(new Target($"{new string(' ', depth * 2)}-- page {page + 1} of {pager.Adapter.Count}{(page == pager.CurrentItem ? " (showing)" : "")}", null, null));
+                int from = Targets.Count;
+                Add(g.GetChildAt(i), depth);
+                for (int j = from; page >= 0 && page != pager.CurrentItem && j < Targets.Count; j++)
+                    Targets[j] = Targets[j] with { Covered = "that page is not showing: `scroll` the pager to it" };
+            }
         }
 
         /// <summary>A tap: the view's click; when nothing takes the click, a touch (down, up) goes to the view
@@ -199,14 +228,21 @@ namespace AndroidHost
             foreach (var t in Targets) o.WriteLine(t.Line);
         }
 
-        /// <summary>A target by its index in the listing or by its view's id name (the last such view: dialogs come last).</summary>
+        /// <summary>A target by its index in the listing or by its view's id name or text (the last such, in the top dialog
+        /// first, then one a finger reaches); none that a finger can't reach (beneath the top dialog, on a page not showing).</summary>
         public Target Find(string key)
         {
-            if (int.TryParse(key, out var i)) return i >= 0 && i < Targets.Count ? Targets[i] : null;
-            key = key.TrimStart('#');
-            return Targets.LastOrDefault(t => t.View != null && IdName(t.View.Id) == key)
-                ?? Targets.LastOrDefault(t => t.Line.Contains("\"" + key + "\"") && !t.Line.Contains("hint \"" + key + "\""))
-                ?? Targets.LastOrDefault(t => t.Line.Contains("\"" + key + "\""));
+            var t = int.TryParse(key, out var i) ? (i >= 0 && i < Targets.Count ? Targets[i] : null)
+                : Match(Targets.Skip(modal.From).Take(modal.To - modal.From), key.TrimStart('#'))
+                  ?? Match(Targets.Where(t => t.Covered == null), key.TrimStart('#')) ?? Match(Targets, key.TrimStart('#'));
+            if (t?.Covered == null) return t;
+            Device.Current.Log.WriteLine($"({t.Covered})");
+            return null;
         }
+
+        static Target Match(IEnumerable<Target> targets, string key)
+            => targets.LastOrDefault(t => t.View != null && IdName(t.View.Id) == key)
+                ?? targets.LastOrDefault(t => t.Line.Contains("\"" + key + "\"") && !t.Line.Contains("hint \"" + key + "\""))
+                ?? targets.LastOrDefault(t => t.Line.Contains("\"" + key + "\""));
     }
 }
