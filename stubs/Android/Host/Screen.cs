@@ -130,18 +130,29 @@ namespace AndroidHost
             }
         }
 
-        /// <summary>A tap: the view's click; when nothing takes the click, a touch (down, up) goes to the view
-        /// and then, as on a phone, up to the first parent that takes it (views that read taps from touches).</summary>
+        /// <summary>A tap: the view's click; when nothing takes the click, a touch (down, up) at the middle of its shown part
+        /// goes to the view and then, as on a phone, up to the first parent that takes it (views that read taps from touches).</summary>
         static void Tap(View v)
         {
             // a switch or check box takes the tap in its click, which toggles it (one tap, one toggle); one that
             // takes no clicks leaves the touch to its row
             if (v is CompoundButton c) { if (c.Clickable) { if (c.Enabled) c.PerformClick(); return; } }
             else if (v.PerformClick()) return;
+            // the finger lands at the middle of the part of the view the screen shows (its parents clip it, a scroll view
+            // to what is scrolled into sight), in each view's own coordinates
+            var at = new int[2]; v.GetLocationInWindow(at);
+            float l = at[0], t0 = at[1], r = l + v.Width, b = t0 + v.Height;
+            for (var p = v.Parent as View; p != null; p = p.Parent as View)
+            {
+                p.GetLocationInWindow(at);
+                l = Math.Max(l, at[0]); t0 = Math.Max(t0, at[1]); r = Math.Min(r, at[0] + p.Width); b = Math.Min(b, at[1] + p.Height);
+            }
+            float x = (l + r) / 2, y = (t0 + b) / 2;
             for (var t = v; t != null; t = t.Parent as View)
             {
-                if (!t.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, 0, 0, 0))) continue;
-                t.DispatchTouchEvent(MotionEvent.Obtain(0, 50, MotionEventActions.Up, 0, 0, 0));
+                t.GetLocationInWindow(at);
+                if (!t.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, x - at[0], y - at[1], 0))) continue;
+                t.DispatchTouchEvent(MotionEvent.Obtain(0, 50, MotionEventActions.Up, x - at[0], y - at[1], 0));
                 return;
             }
         }
