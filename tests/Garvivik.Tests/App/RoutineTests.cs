@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Garvivik.Client;
 using Garvivik.Client.Logics;
 using Garvivik.Client.Logics.Domains.Calendar;
+using Garvivik.Client.Logics.Procedures.Calendar;
 using Garvivik.Shared;
 using Garvivik.Shared.Logics;
 using Xunit;
@@ -63,6 +64,40 @@ namespace Garvivik.Tests.App
 
             await Rename(december[3], "Swim", RoutineApplicableScope.Only);
             Assert.Equal(new[] { (1, "Yoga"), (8, "Yoga"), (15, "Pilates"), (22, "Swim"), (29, "Pilates") }, Titles(December()));
+        }
+
+        [Fact]
+        public async Task Weekly_schedule_shows_the_label_it_was_made_with_and_the_one_it_is_changed_to()
+        {
+            ClientCalendarLabelDefinitionId NewLabel(string name)
+            {
+                var edit = new CalendarLabelEdit(null);
+                edit.Initialize();
+                edit.CurrentName.Value = name;
+                var saved = edit.Save();
+                Assert.True(saved.IsSucceeded, saved.Message);
+                return saved.Data;
+            }
+            string[] Labels() => December().Where(x => x.Title == "Piano lesson").Select(x => ((RoutineScheduleItem)x).GetLabel().Name).ToArray();
+
+            var health = NewLabel("Health");
+            var work = NewLabel("Work");
+            // Wednesdays from 2 December 2026, labelled Health.
+            var editor = ScheduleEditor.Create(false, new EditorScheduleTerm(new UserDateTime(2026, 12, 2, 17, 0), new UserDateTime(2026, 12, 2, 18, 0)), new Creation());
+            editor.Title.Value = "Piano lesson";
+            Assert.True(editor.ChangeLabel(health).IsSucceeded);
+            var weekly = new WeeklyRepeatSettings(0, DayOfWeeks.Wednesday);
+            Assert.True(editor.ChangeRoutine(new RoutineParameters { IsEnabled = true, Interval = weekly.RepeatInterval, RepeatType = RepeatType.Weekly, RepeatParameter1 = weekly.RepeatParameter1, RepeatParameter2 = weekly.RepeatParameter2 }).IsSucceeded);
+            var created = await Assert.IsType<SimpleScheduleSave>(editor.RequestSave().Data).Execute();
+            Assert.True(created.IsSucceeded, created.Message);
+            Assert.Equal(new[] { "Health", "Health", "Health", "Health", "Health" }, Labels());
+
+            var first = December().First(x => x.Title == "Piano lesson");
+            var change = ScheduleEditor.Edit(first.RoutineId, first.Key.RepeatOrder, new ScheduleEditingParameters(Texts, attachmentFileFactory: null));
+            Assert.True(change.ChangeLabel(work).IsSucceeded);
+            var saved = await Assert.IsType<SelectableScheduleSave>(change.RequestSave().Data).Single(x => x.Scope == RoutineApplicableScope.All).Execute();
+            Assert.True(saved.IsSucceeded, saved.Message);
+            Assert.Equal(new[] { "Work", "Work", "Work", "Work", "Work" }, Labels());
         }
     }
 }

@@ -663,7 +663,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
             var scheduleLabel = new ScheduleFamilyLabelData
             {
-                ScheduleFamilyType = ScheduleFamilyType.Normal,
+                ScheduleFamilyType = ScheduleFamilyType.Routine,
                 ScheduleFamilyId = new AnyOfObjectId<ClientScheduleId, ClientRoutineId, ClientAnomalyRoutineId>(routine.RoutineId),
                 CalendarLabelDefinitionId = edited.LabelId.Value,
                 IsActive = true,
@@ -804,7 +804,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     {
                         newScheduleLabel = new ScheduleFamilyLabelData
                         {
-                            ScheduleFamilyType = ScheduleFamilyType.Normal,
+                            ScheduleFamilyType = ScheduleFamilyType.Routine,
                             ScheduleFamilyId = new AnyOfObjectId<ClientScheduleId, ClientRoutineId, ClientAnomalyRoutineId>(routineId),
                             CalendarLabelDefinitionId = parameters.LabelId.Value,
                             IsActive = true,
