@@ -78,7 +78,7 @@ namespace Garvivik.Client.Droid.Views
             AccountDetailActivity.AccountModifyMailAddressDialog.Create(this, viewModel.EmailAddress, "").ShowAsync(this).Forget();
         }
 
-        public class Args : ActivityArgs<AccountModifyPasswordActivity>, IOutsider
+        public class Args : ActivityArgs<AccountModifyMailAddressActivity>, IOutsider
         {
             /// <inheritdoc />
             [IgnoreMember] OutsiderType IOutsider.OutsiderType => OutsiderType.AccountModifyMailAddress;
