@@ -138,6 +138,17 @@ namespace Garvivik.Client.Droid
             public class Result : AnonymousResult { }
         }
 
+        /// <summary>The server's notice that the user is logged out; closing it logs out and restarts the app (GarvivikActivityBase).</summary>
+        public class ServerDirectiveForceLogoutDialog : OkOnlyDialog
+        {
+            public static ServerDirectiveForceLogoutDialog Create(Context context, string title, string message)
+            {
+                return Create<ServerDirectiveForceLogoutDialog, Result>(title, message, context.GetString(Resource.String.generic_ok), cancelable: true);
+            }
+
+            public class Result : AnonymousResult { }
+        }
+
         public class ServerDirectiveChangeEmailAddressDialog : OkCancelDialog
         {
             public static ServerDirectiveChangeEmailAddressDialog Create(Context context, string title, string message)

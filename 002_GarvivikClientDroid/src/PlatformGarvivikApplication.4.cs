@@ -120,28 +120,23 @@ public partial class PlatformGarvivikApplication : GarvivikApplication
                                     .Start(activity);
                                 break;
                             case ForceLogoutServerDirective force:
-                                PlatformGarvivikApplication.Current.CleanForLogout();
-                                // Cleanup runs before the restart, so the relaunched app starts
-                                // from a logged-out state.
-                                await RestartAsync();
                                 // The dialog is shown only when both Title and Content are
                                 // non-empty. Otherwise the logout happens silently.
                                 if (!string.IsNullOrEmpty(force.Title) && 
-                                    !string.IsNullOrEmpty(force.Content))
+                                    !string.IsNullOrEmpty(force.Content) &&
+                                    CurrentActivity.Value is GarvivikActivityBase logoutHost)
                                 {
-                                    // The alert cannot be shown on the activity that is going
-                                    // away. It is deferred until the restarted app has launched
-                                    // and is shown on whichever GarvivikActivityBase is current
-                                    // then.
-                                    PlatformGarvivikApplication.Current.Initialization.RegisterHandlerOnLaunched(() =>
-                                    {
-                                        if (CurrentActivity.Value is not GarvivikActivityBase launchedActivity)
-                                            return;
-                                        ServerDirectiveAlertDialog.Create(
-                                            launchedActivity, force.Title, force.Content)
-                                            .ShowAsync(launchedActivity).Forget();
-                                    });
+                                    // The screens behind it still show the user's data, so the
+                                    // logout below runs when it is closed (GarvivikActivityBase).
+                                    await ServerDirectiveForceLogoutDialog.Create(
+                                            logoutHost, force.Title, force.Content)
+                                        .ShowAsync(logoutHost);
+                                    break;
                                 }
+                                PlatformGarvivikApplication.Current.CleanForLogout();
+                                // Cleanup runs before the restart, so the relaunched app starts
+                                // from a logged-out state, as after the user's own logout.
+                                PlatformGarvivikApplication.Current.ShutdownAndRestart();
                                 break;
                             case RequestChangeEmailAddressServerDirective req:
                                 switch (req.Type)

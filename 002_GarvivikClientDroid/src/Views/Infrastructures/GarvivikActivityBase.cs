@@ -99,6 +99,14 @@ namespace Garvivik.Client.Droid.Views.Infrastructures
                 args.TransitIfPossible(this);
             });
 
+            // The server logs the user out once its notice is closed: the app starts again from
+            // its launcher, as after the user's own logout.
+            RegisterOnViewResult<PlatformGarvivikApplication.ServerDirectiveForceLogoutDialog.Result>(_ =>
+            {
+                PlatformGarvivikApplication.Current.CleanForLogout();
+                PlatformGarvivikApplication.Current.ShutdownAndRestart();
+            });
+
             RegisterOnViewResult<PlatformGarvivikApplication.VersionControlSuggestUpdateDialog.Result>(result =>
             {
                 // A cancelled suggestion is dropped; the forced-update handler below has no such
