@@ -1,6 +1,7 @@
 // Stands in for the app's API server: the Application area (master data and announcement from
 // the files it ships, generic alerts, server directives, error and problem reports, inquiries,
-// log and data uploads, which are all stored) and the static files and web pages the client opens.
+// log and data uploads, which are all stored) and the static files and web pages the client opens;
+// also the operator's request that queues a server directive for a user's clients.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -54,6 +55,25 @@ namespace GarvivikApi
             {
                 call.RequireClient();
                 return new PleaseDirectionResponse();
+            });
+
+            // The operator's request (not the app's): the body, one directive as the app parses it
+            // ("GenericNotification Warning <base64 text>"), is queued for every client of the user
+            // named by ?user= (its id or e-mail address). The server listens on 127.0.0.1 only.
+            app.MapPost("/Operator/Directive", async (HttpContext http, string user) =>
+            {
+                string directive;
+                using (var reader = new StreamReader(http.Request.Body, System.Text.Encoding.UTF8))
+                    directive = (await reader.ReadToEndAsync()).Trim();
+                lock (store)
+                {
+                    var target = store.Users.FirstOrDefault(x => x.UserId.ToString() == user || x.EmailAddress == user);
+                    if (target == null || directive.Length == 0) return Results.NotFound();
+                    var clients = store.Clients.Where(x => x.UserId == target.UserId && !x.Revoked).ToList();
+                    clients.ForEach(x => x.PendingDirectives.Add(directive));
+                    store.Save();
+                    return Results.Text($"queued for {clients.Count} client(s)\n");
+                }
             });
 
             app.Post<ReportErrorsRequest, ReportErrorsResponse>(store, "Application/ReportErrors", call =>
