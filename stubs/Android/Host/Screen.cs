@@ -51,6 +51,12 @@ namespace AndroidHost
                 if (d == modal) s.modal.To = s.Targets.Count;
             }
             for (int i = 0; i < s.modal.From; i++) s.Targets[i] = s.Targets[i] with { Covered = "the dialog showing over it takes the touch" };
+            // a snackbar showing on the top activity, and its action button when it has one
+            if (Google.Android.Material.Snackbar.Snackbar.Current is { } bar && top != null && bar.ParentView.RootView == top.Window.DecorView)
+            {
+                s.Targets.Add(new Target($"-- snackbar {Quote(bar.Text)}", null, null));
+                if (bar.ActionText != null) s.Targets.Add(new Target($"  [{s.Targets.Count}] snackbar action {Quote(bar.ActionText)}", null, bar.PerformAction));
+            }
             s.AddNotifications();
             s.AddWidgets();
             return s;
