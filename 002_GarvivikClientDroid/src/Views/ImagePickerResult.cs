@@ -94,12 +94,13 @@ namespace Garvivik.Client.Droid.Views
         /// <param name="context">コンテキスト.</param>
         public static DeleteDialog Create(Android.Content.Context context)
         {
-            // The two button labels are passed as cancel and then delete, so their order sets
-            // which button confirms the delete.
+            // The question is the title, with no message; Delete confirms, Cancel is the
+            // negative button.
             return Create<DeleteDialog, Result>(
                 context.GetString(Resource.String.Dialog_PostPicturesConfirmation),
-                context.GetString(Resource.String.Common_Cancel),
-                context.GetString(Resource.String.Dialog_Delete));
+                null,
+                context.GetString(Resource.String.Dialog_Delete),
+                context.GetString(Resource.String.Common_Cancel));
         }
 
         /// <summary>
