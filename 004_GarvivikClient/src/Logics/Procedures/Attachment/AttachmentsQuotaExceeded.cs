@@ -50,6 +50,7 @@ namespace Garvivik.Client.Logics.Procedures.Attachment
                     // after the transaction completes, so a failed commit leaves no row pointing
                     // at a missing file.
                     repo.Delete(fileToRemove.AttachmentFileId, clock.ClientDateTime);
+                    calendarUpdater.MarkAsAffected(file.AttachmentFileSetId.Value);
                     repo.RegisterAfterCompleteTransactionAction(
                         () => GarvivikApplication.Current.AttachmentFileOperator.Delete(fileToRemove));
                 }
