@@ -68,6 +68,8 @@ namespace Garvivik.Client.Droid
                 if (!app.SuspendSyncOnApplicationSwitch)
                     WorkManager.GetInstance(this).EnqueueUniqueWork(nameof(OnEnterBackgroundWorker), ExistingWorkPolicy.Keep,
                         OneTimeWorkRequest.Builder.From<OnEnterBackgroundWorker>().Build());
+                // The suspension covers only this switch to the camera or picker.
+                app.SuspendSyncOnApplicationSwitch = false;
             }
         }
     }
