@@ -127,7 +127,9 @@ namespace Garvivik.Client.Droid.ViewModels
 
         public void UpdateDrawerVisibility(DrawerVisibility visibility)
         {
-            _drawerState.Value = _drawerState.Value.WithVisibility(visibility);
+            // A hidden drawer has no selected date (as DrawerState.Hidden), else the date's
+            // subscription shows the drawer again at once.
+            _drawerState.Value = visibility == DrawerVisibility.Hidden ? ViewModels.DrawerState.Hidden : _drawerState.Value.WithVisibility(visibility);
         }
 
         public void UpdateDrawerState(DrawerState state)
