@@ -201,7 +201,8 @@ public static class FirebaseMessaging
                 {
                     var intent = ToOutsiderTransitionIntent(argument);
 
-                    return (actionType: IntentActionType.BroadCast, intent);
+                    // A link the app does not know gives no intent, and the tap does nothing.
+                    return intent == null ? nothingTuple : (actionType: IntentActionType.BroadCast, intent);
                 }
 
                 case ActionType.InAppWeb:
@@ -217,7 +218,7 @@ public static class FirebaseMessaging
                     var uriString = $"https://app.example/L/inappweb/{argument.Substring("https://".Length)}";
                     var intent = ToOutsiderTransitionIntent(uriString);
 
-                    return (actionType: IntentActionType.BroadCast, intent);
+                    return intent == null ? nothingTuple : (actionType: IntentActionType.BroadCast, intent);
                 }
 
                 case ActionType.OpenUrl:
