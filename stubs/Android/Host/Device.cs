@@ -226,6 +226,11 @@ namespace AndroidHost
             if (intent.Categories.Contains(Intent.CategoryHome)) { Home(); return; }
             var type = Resolve(intent, typeof(Activity));
             if (type == null && requestCode >= 0 && Find(caller) is Record waiting) { Await(waiting, requestCode, intent); return; }
+            if (type == null && intent.Action == Intent.ActionChooser && intent.GetParcelableExtra(Intent.ExtraIntent) is Intent shared)
+            {   // the share sheet: what it would hand to the app the user picks; no other app is here to take it
+                Log.WriteLine($"(share sheet \"{intent.GetStringExtra(Intent.ExtraTitle)}\": {shared.Action} {shared.Type} subject \"{shared.GetStringExtra(Intent.ExtraSubject)}\" text \"{shared.GetStringExtra(Intent.ExtraText)?.Replace("\n", "\\n")}\"; no other app here takes it)");
+                return;
+            }
             if (type == null) { Log.WriteLine($"(no activity of the app takes {Describe(intent)})"); return; }
             if (type == LauncherActivity && intent.Action == Intent.ActionMain && stack.Count > 0)
             {   // the launcher icon brings the app's task forward as it was

@@ -126,6 +126,10 @@ namespace AndroidHost
                     case "setEmptyView": drawn.EmptyViews[id] = (int)value; break;
                     case "addView": ((ViewGroup)v).AddView(Apply((RemoteViews)value, drawn)); break;
                     case "removeAllViews": ((ViewGroup)v).RemoveAllViews(); break;
+                    // a method called by name (setInt, ...) that the view's class lacks: a phone can't apply the views
+                    case "setColorFilter" or "setImageAlpha" when v is not ImageView:
+                    case "setTextColor" or "setTextSize" when v is not TextView:
+                        Device.Current.Log.WriteLine($"(bad remote views: {v.GetType().Name} #{IdName(id)} has no {method}; a phone can't show them)"); break;
                 }
             }
             return root;

@@ -155,11 +155,13 @@ namespace AndroidHost
                         case "drag" when words.Length > 2:
                         {
                             var sc = last ?? Screen.Of(device.Top);
-                            var from = sc.Find(words[1]); var to = sc.Find(words[2]);
+                            // the drop's place: a text the screen drew (the first so drawn), else the line of that index
+                            var from = sc.Find(words[1]);
+                            var to = sc.Targets.FirstOrDefault(t => t.Covered == null && t.Line.Contains($"] drawn \"{words[2]}\" at ")) ?? sc.Find(words[2]);
                             var m = System.Text.RegularExpressions.Regex.Match(to?.Line ?? "", @" at (-?\d+),(-?\d+)$");
                             if (from?.View == null || !m.Success) { o.WriteLine("(drag: from a view to a drawn text)"); break; }
                             // the finger goes down on the view; one that takes no touch leaves it to its nearest parent that does
-                            for (var t = from.View; t != null && !t.DispatchTouchEvent(Android.Views.MotionEvent.Obtain(0, 0, Android.Views.MotionEventActions.Down, 0, 0, 0)); t = t.Parent as Android.Views.View) { }
+                            Screen.FingerDown(from.View);
                             var until = clock.ElapsedMilliseconds + 1000;
                             while (clock.ElapsedMilliseconds < until && !Android.Views.View.HostIsDragging) { device.Pump(); Thread.Sleep(5); }
                             o.WriteLine(Android.Views.View.HostIsDragging ? "(dragging)" : "(no drag started)");

@@ -144,8 +144,15 @@ namespace AndroidHost
             // takes no clicks leaves the touch to its row
             if (v is CompoundButton c) { if (c.Clickable) { if (c.Enabled) c.PerformClick(); return; } }
             else if (v.PerformClick()) return;
-            // the finger lands at the middle of the part of the view the screen shows (its parents clip it, a scroll view
-            // to what is scrolled into sight), in each view's own coordinates
+            var t = FingerDown(v);
+            if (t.View != null) t.View.DispatchTouchEvent(MotionEvent.Obtain(0, 50, MotionEventActions.Up, t.X, t.Y, 0));
+        }
+
+        /// <summary>A finger put down at the middle of the part of the view the screen shows (its parents clip it, a scroll
+        /// view to what is scrolled into sight): the touch goes to the view, then up to the first parent that takes it,
+        /// in each one's own coordinates; which one took it, and where.</summary>
+        public static (View View, float X, float Y) FingerDown(View v)
+        {
             var at = new int[2]; v.GetLocationInWindow(at);
             float l = at[0], t0 = at[1], r = l + v.Width, b = t0 + v.Height;
             for (var p = v.Parent as View; p != null; p = p.Parent as View)
@@ -157,10 +164,9 @@ namespace AndroidHost
             for (var t = v; t != null; t = t.Parent as View)
             {
                 t.GetLocationInWindow(at);
-                if (!t.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, x - at[0], y - at[1], 0))) continue;
-                t.DispatchTouchEvent(MotionEvent.Obtain(0, 50, MotionEventActions.Up, x - at[0], y - at[1], 0));
-                return;
+                if (t.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, x - at[0], y - at[1], 0))) return (t, x - at[0], y - at[1]);
             }
+            return (null, 0, 0);
         }
 
         /// <summary>A touch (down, up) at a point of the window, given to its root view as the screen gives it.</summary>
