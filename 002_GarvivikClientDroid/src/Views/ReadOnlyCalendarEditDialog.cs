@@ -25,7 +25,7 @@ namespace Garvivik.Client.Droid.Views
         {
             // The final argument is true here and false for device calendars; that flag is the
             // only difference between the two dialogs.
-            return Create<ReadOnlyCalendarEditDialog, Result>(id, name, KnownColors.StandardColors, color, colorsUsed, Android.App.Application.Context.GetString(Resource.String.common_ok), Android.App.Application.Context.GetString(Resource.String.common_cancel), Android.App.Application.Context.GetString(Resource.String.view_calendar_subscription_edit_name_message), true);
+            return Create<ReadOnlyCalendarEditDialog, Result>(id, name, KnownColors.StandardColors, color, colorsUsed, null, Android.App.Application.Context.GetString(Resource.String.common_ok), Android.App.Application.Context.GetString(Resource.String.view_calendar_subscription_edit_name_message), true);
         }
 
         public class Result : SingleTextColorSelectorDialog<ReadOnlyCalendarId>.AnonymousResult
@@ -43,7 +43,7 @@ namespace Garvivik.Client.Droid.Views
         public static CalendarProviderCalendarEditDialog Create(Interop.CalendarProviderCalendarIdentifier id, string? name, Color color, IReadOnlyList<Color> colorsUsed)
         {
             // Passes false as the final flag where the read-only variant passes true.
-            return Create<CalendarProviderCalendarEditDialog, Result>(id, name, KnownColors.StandardColors, color, colorsUsed, Android.App.Application.Context.GetString(Resource.String.common_ok), Android.App.Application.Context.GetString(Resource.String.common_cancel), Android.App.Application.Context.GetString(Resource.String.view_calendar_subscription_edit_name_message), false);
+            return Create<CalendarProviderCalendarEditDialog, Result>(id, name, KnownColors.StandardColors, color, colorsUsed, null, Android.App.Application.Context.GetString(Resource.String.common_ok), Android.App.Application.Context.GetString(Resource.String.view_calendar_subscription_edit_name_message), false);
         }
 
         public class Result : SingleTextColorSelectorDialog<Interop.CalendarProviderCalendarIdentifier>.AnonymousResult
