@@ -163,6 +163,8 @@ namespace AndroidX.RecyclerView.Widget
 
         public ViewHolder FindViewHolderForAdapterPosition(int position) => position >= first && position < first + holders.Count ? holders[position - first] : null;
         public ViewHolder GetChildViewHolder(View child) => holders.Find(h => h.ItemView == child);
+        /// <summary>The touch helpers attached to the list, for the host runner's swipe.</summary>
+        public List<ItemTouchHelper> HostTouchHelpers { get; } = new();
         public int GetChildAdapterPosition(View child) => GetChildViewHolder(child)?.AdapterPosition ?? NoPosition;
         public void GetDecoratedBoundsWithMargins(View view, Rect outBounds)
         {
@@ -619,7 +621,22 @@ namespace AndroidX.RecyclerView.Widget
         public ItemTouchHelper(Callback callback) { CallbackValue = callback; }
         public Callback CallbackValue { get; }
         public RecyclerView AttachedTo { get; private set; }
-        public void AttachToRecyclerView(RecyclerView recyclerView) => AttachedTo = recyclerView;
+        public void AttachToRecyclerView(RecyclerView recyclerView) { AttachedTo?.HostTouchHelpers.Remove(this); AttachedTo = recyclerView; recyclerView?.HostTouchHelpers.Add(this); }
+
+        /// <summary>A finger swiping a row away that way (Left, Right), as the host runner gives it: taken when the callback
+        /// lets that row swipe so (Start and End are Left and Right, the layout being left to right).</summary>
+        public bool HostSwipe(RecyclerView.ViewHolder holder, int direction)
+        {
+            int dirs = CallbackValue.GetMovementFlags(AttachedTo, holder) >> 8 & 0xff;
+            if ((dirs & Start) != 0) dirs |= Left;
+            if ((dirs & End) != 0) dirs |= Right;
+            if (!CallbackValue.IsItemViewSwipeEnabled || (dirs & direction) == 0) return false;
+            CallbackValue.OnSelectedChanged(holder, ActionStateSwipe);
+            CallbackValue.OnSwiped(holder, direction);
+            CallbackValue.OnSelectedChanged(null, ActionStateIdle);
+            CallbackValue.ClearView(AttachedTo, holder);
+            return true;
+        }
         public void StartDrag(RecyclerView.ViewHolder viewHolder) => CallbackValue.OnSelectedChanged(viewHolder, ActionStateDrag);
 
         public abstract class Callback : Java.Lang.Object

@@ -12,6 +12,7 @@
 //   scroll <n | id-name> <dy>           drag that scrolling view (or the nearest one holding that view) dy pixels
 //                                       on (negative: back), as a finger does: a list binds the rows coming in; a pager
 //                                       is swiped, past 25dp to its next page (negative: the one before)
+//   swipe <n | id-name> <left|right>    swipe that list row (or the row holding that view) sideways, as its touch helper takes it
 //   back                                press the back key
 //   home                                press the home key (the app goes to the background; `intent android.intent.action.MAIN` brings it back)
 //   alarms [next]                       list the alarms set; `next` fires the soonest now
@@ -22,6 +23,7 @@
 //   intent <action> [uri] [mime/type] [component] [key=value | key:int|long|bool|int[]=value ...]   start an activity,
 //                                       service or broadcast, as Android would ("..." quotes a word with spaces)
 //   wait <ms>                           let the app run that long before the next command
+//   crash                               make the app fault on its main thread
 //   quit
 using System;
 using System.Collections.Concurrent;
@@ -150,6 +152,18 @@ namespace AndroidHost
                             last = null;
                             break;
                         }
+                        case "swipe" when words.Length > 2 && line.Trim().Split(' ')[^1] is "left" or "right":
+                        {   // a finger swiping a list's row sideways, as its touch helper takes it (swipe to delete)
+                            var side = line.Trim().Split(' ')[^1];
+                            var v = (last ?? Screen.Of(device.Top)).Find(line.Trim()[5..^side.Length].Trim())?.View;
+                            while (v != null && v.Parent is not AndroidX.RecyclerView.Widget.RecyclerView) v = v.Parent as Android.Views.View;
+                            var rv = v?.Parent as AndroidX.RecyclerView.Widget.RecyclerView;
+                            var holder = rv?.GetChildViewHolder(v);
+                            int dir = side == "left" ? AndroidX.RecyclerView.Widget.ItemTouchHelper.Left : AndroidX.RecyclerView.Widget.ItemTouchHelper.Right;
+                            if (holder == null || !rv.HostTouchHelpers.ToArray().Any(h => h.HostSwipe(holder, dir))) o.WriteLine("(nothing there swipes that way)");
+                            last = null;
+                            break;
+                        }
                         case "answer": device.Answer(words.Length > 1 ? line.Trim().Substring(6).Trim() : null); last = null; break;
                         case "widget" when words.Length > 1: Launcher.Place(device, o, words[1]); last = null; break;
                         case "drag" when words.Length > 2:
@@ -173,7 +187,7 @@ namespace AndroidHost
                             StartIntent(device, o, System.Text.RegularExpressions.Regex.Matches(line, "(?:\"[^\"]*\"|[^\\s\"])+").Select(m => m.Value.Replace("\"", "")).Skip(1).ToArray());
                             last = null;
                             break;
-                        default: o.WriteLine("commands: screen, click <n|id|text>, type <n|id> [text], ime <n|id> [action], scroll <n|id> <dy>, back, answer [file], widget <provider>, intent <action> [uri] [mime/type] [component] [key[:type]=value ...], wait <ms>, quit"); break;
+                        default: o.WriteLine("commands: screen, click <n|id|text>, type <n|id> [text], ime <n|id> [action], scroll <n|id> <dy>, swipe <n|id> <left|right>, back, home, alarms [next], answer [file], widget <provider>, drag <n|id> <drawn text>, intent <action> [uri] [mime/type] [component] [key[:type]=value ...], wait <ms>, crash, quit"); break;
                     }
                     busyAt = commandAt = clock.ElapsedMilliseconds;
                 }
