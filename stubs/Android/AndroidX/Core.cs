@@ -2,6 +2,7 @@
 // stand-ins, the notification builder, window insets and the nested scroll view.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Android.App;
 using Android.Content;
 using Android.Content.Res;
@@ -24,13 +25,30 @@ namespace AndroidX.Core.Content
         public static Java.Lang.Object GetSystemService(Context context, Java.Lang.Class serviceClass) => context.GetSystemService(serviceClass);
     }
 
-    /// <summary>Content URIs for app files: content://authority/path-under-data.</summary>
+    /// <summary>Content URIs for the files under the roots that the provider's paths XML (its android.support.FILE_PROVIDER_PATHS
+    /// meta-data) names: content://authority/root-name/path-under-root. A file under none of them is refused.</summary>
     public class FileProvider : ContentProvider
     {
         public static Android.Net.Uri GetUriForFile(Context context, string authority, Java.IO.File file)
         {
-            var rel = System.IO.Path.GetRelativePath(Context.HostDataDirectory, file.AbsolutePath).Replace('\\', '/');
-            return Android.Net.Uri.Parse("content://" + authority + "/" + Uri.EscapeDataString(rel).Replace("%2F", "/"));
+            var path = file.CanonicalPath;
+            var (name, root) = Roots(authority).Where(r => path.StartsWith(r.Path + "/", StringComparison.Ordinal)).OrderByDescending(r => r.Path.Length).FirstOrDefault();
+            if (name == null) throw new Java.Lang.IllegalArgumentException("Failed to find configured root that contains " + path);
+            return Android.Net.Uri.Parse("content://" + authority + "/" + Uri.EscapeDataString(name) + "/" + Uri.EscapeDataString(path.Substring(root.Length + 1)).Replace("%2F", "/"));
+        }
+
+        /// <summary>The roots of the authority's provider: its paths XML's files-path and cache-path, each under the app's files or cache folder.</summary>
+        static IEnumerable<(string Name, string Path)> Roots(string authority)
+        {
+            ContentProvider provider;
+            lock (ContentResolver.Providers) ContentResolver.Providers.TryGetValue(authority, out provider);
+            var xml = provider?.GetType().GetCustomAttributes(typeof(MetaDataAttribute), true).Cast<MetaDataAttribute>().FirstOrDefault(m => m.Name == "android.support.FILE_PROVIDER_PATHS")?.Resource
+                ?? throw new Java.Lang.IllegalArgumentException("Couldn't find meta-data for provider with authority " + authority);
+            foreach (var e in System.Xml.Linq.XDocument.Load(System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", "xml", xml.Substring(xml.IndexOf('/') + 1) + ".xml")).Root.Elements())
+            {
+                var dir = e.Name.LocalName switch { "files-path" => provider.Context.FilesDir, "cache-path" => provider.Context.CacheDir, _ => null };
+                if (dir != null) yield return ((string)e.Attribute("name"), new Java.IO.File(dir, (string)e.Attribute("path") ?? "").CanonicalPath.TrimEnd('/'));
+            }
         }
 
         public override bool OnCreate() => true;
@@ -38,10 +56,12 @@ namespace AndroidX.Core.Content
         /// <summary>As AndroidX's: the type its file name's extension maps to, else application/octet-stream.</summary>
         public override string GetType(Android.Net.Uri uri)
             => Android.Webkit.MimeTypeMap.Singleton.GetMimeTypeFromExtension(System.IO.Path.GetExtension(uri.Path).TrimStart('.').ToLowerInvariant()) ?? "application/octet-stream";
-        /// <summary>The file under the data folder that the URI names, as GetUriForFile made it.</summary>
+        /// <summary>The file under the root that the URI's first segment names, as GetUriForFile made it.</summary>
         public override Android.OS.ParcelFileDescriptor OpenFile(Android.Net.Uri uri, string mode)
         {
-            var path = System.IO.Path.Combine(Context.HostDataDirectory, uri.Path.TrimStart('/'));
+            var segments = uri.Path.TrimStart('/').Split('/', 2);
+            var root = Roots(uri.Host).FirstOrDefault(r => r.Name == segments[0]).Path ?? throw new Java.Lang.IllegalArgumentException("Unable to find configured root for " + uri);
+            var path = System.IO.Path.Combine(root, segments.Length > 1 ? segments[1] : "");
             return mode == "r" && !System.IO.File.Exists(path) ? throw new Java.IO.FileNotFoundException(uri.ToString()) : new Android.OS.ParcelFileDescriptor(path);
         }
         public override Android.Net.Uri Insert(Android.Net.Uri uri, ContentValues values) => null;
