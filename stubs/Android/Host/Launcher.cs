@@ -22,7 +22,7 @@ namespace AndroidHost
 {
     public static class Launcher
     {
-        /// <summary>Places a widget of the app's provider: a new id in AppWidgetManager, then ENABLED (the provider's
+        /// <summary>Places a widget of the app's provider: a new id (never one given before) in AppWidgetManager, then ENABLED (the provider's
         /// first) and UPDATE with the ids, sent to the provider as the launcher does.</summary>
         public static void Place(Device device, TextWriter o, string name)
         {
@@ -33,10 +33,13 @@ namespace AndroidHost
             var provider = new ComponentName(device.Application, Java.Lang.Class.FromType(type));
             int id;
             bool first;
+            // Android never hands out a widget id twice, not in a later run either: the next id is kept in the data folder
+            var next = Path.Combine(Context.HostDataDirectory, "appwidget-next-id");
             lock (manager.Widgets)
             {
                 first = !manager.Widgets.ContainsValue(provider);
-                id = manager.Widgets.Keys.DefaultIfEmpty(0).Max() + 1;
+                id = File.Exists(next) ? int.Parse(File.ReadAllText(next)) : 1;
+                File.WriteAllText(next, (id + 1).ToString());
                 manager.Widgets[id] = provider;
             }
             o.WriteLine($"(widget {id} placed: {type.Name})");

@@ -18,7 +18,7 @@
 //   alarms [next]                       list the alarms set; `next` fires the soonest now
 //   answer [file]                       the gallery or camera the app opened for a result gives that picture
 //                                       (none: cancelled)
-//   widget <provider>                   place a widget of the app's provider on the home screen
+//   widget <provider>                   place a widget of the app's provider on the home screen (a new id each time, across runs)
 //   drag <n | id-name> <drawn text>     hold that view and drop what it drags on that drawn text
 //   intent <action> [uri] [mime/type] [component] [key=value | key:int|long|bool|int[]=value ...]   start an activity,
 //                                       service or broadcast, as Android would ("..." quotes a word with spaces)
