@@ -281,7 +281,7 @@ namespace Google.Android.Material.Button
 
 namespace Google.Android.Material.Snackbar
 {
-    /// <summary>A snackbar: text, action and callbacks; showing records it as the shown one.</summary>
+    /// <summary>A snackbar: text, action and callbacks; showing records it as the shown one until it is dismissed, replaced or times out.</summary>
     public class Snackbar : Java.Lang.Object
     {
         public const int LengthIndefinite = -2, LengthShort = -1, LengthLong = 0;
@@ -328,6 +328,10 @@ namespace Google.Android.Material.Snackbar
             Current?.Dismiss(Callback.DismissEventConsecutive);
             Current = this;
             foreach (var c in callbacks.ToArray()) c.OnShown(this);
+            // as Material's manager: a bar not indefinite times out on the main looper after its duration
+            if (Duration != LengthIndefinite)
+                new global::Android.OS.Handler(global::Android.OS.Looper.MainLooper).PostDelayed(() => Dismiss(Callback.DismissEventTimeout),
+                    Duration == LengthShort ? 1500 : Duration == LengthLong ? 2750 : Duration);
         }
 
         public void Dismiss() => Dismiss(Callback.DismissEventManual);
