@@ -54,6 +54,7 @@ namespace Android.Text
     {
         IEditable Append(string text);
         IEditable Append(Java.Lang.ICharSequence text);
+        IEditable Append(char text);
         IEditable Insert(int where, string text);
         IEditable Replace(int st, int en, string text);
         IEditable Delete(int st, int en);
@@ -152,6 +153,7 @@ namespace Android.Text
         public SpannableStringBuilder(Java.Lang.ICharSequence text) : base(text) { }
 
         public IEditable Append(string text) => Replace(Chars.Length, Chars.Length, text);
+        public IEditable Append(char text) => Append(text.ToString());
 
         public IEditable Append(Java.Lang.ICharSequence text)
         {
