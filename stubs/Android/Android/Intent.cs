@@ -216,7 +216,7 @@ namespace Android.Content
         internal IReadOnlyDictionary<string, object> Values => values;
     }
 
-    /// <summary>Providers answer through the host's registered content providers; none answers, so queries return no cursor.</summary>
+    /// <summary>Providers answer through the host's registered content providers (the media store, the app's own); a URI of none gets no cursor.</summary>
     public class ContentResolver : Java.Lang.Object
     {
         public static readonly Dictionary<string, ContentProvider> Providers = new() { [Android.Provider.MediaStore.Authority] = new MediaStoreProvider() };

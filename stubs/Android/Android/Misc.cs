@@ -32,7 +32,7 @@ namespace Android
 
 namespace Android.Provider
 {
-    /// <summary>The media provider's names. No media provider is registered on the host unless the runner adds one.</summary>
+    /// <summary>The media provider's names. The host registers a media provider (ContentResolver.Providers).</summary>
     public static class MediaStore
     {
         public const string Authority = "media";
