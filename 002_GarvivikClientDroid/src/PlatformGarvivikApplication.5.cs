@@ -129,6 +129,9 @@ namespace Garvivik.Client.Droid
                     Initialization.RegisterHandlerOnLaunched(() =>
                     {
                         InitializationError.EndDetect(Directories);
+                        // On a cold start the process's ON_START comes before the user context
+                        // exists, so the alarms of the last run are cancelled here, once it does.
+                        SystemNotifier.PrepareForForeground();
                         ReportError();
                         Task.Run(() => Logger.FlushLog()).Forget();
                     });
