@@ -12,12 +12,13 @@ namespace Garvivik.Client.Droid.Notifications
     public class NotificationChannelFactory
     {
         /// <summary>
-        /// Maps a channel id from a remote message to a known factory; unknown ids give null.
+        /// Maps a channel id, or the name of the topic a remote message came from, to a known
+        /// factory; unknown ids and topics give null.
         /// </summary>
         public static NotificationChannelFactory GetForRemoteNotification(string remoteChannelId) => remoteChannelId switch
         {
-            "garvivik_announcement" => NotificationChannelFactory.RemoteAnnouncement,
-            "garvivik_promotion" => NotificationChannelFactory.RemotePromotion,
+            "garvivik_announcement" or "announcement" => NotificationChannelFactory.RemoteAnnouncement,
+            "garvivik_promotion" or "promotion" => NotificationChannelFactory.RemotePromotion,
             _ => null,
         };
 
