@@ -218,7 +218,7 @@ namespace AndroidHost
             Targets.Add(new Target("-- notifications", null, null));
             foreach (var (key, n) in posted)
             {
-                Targets.Add(new Target($"  [{Targets.Count}] notification {Quote(n.Title)} {Quote(n.Text)}".TrimEnd(), null, n.ContentIntent == null ? null : () =>
+                Targets.Add(new Target($"  [{Targets.Count}] notification {Quote(n.Title)} {Quote(n.Text)}".TrimEnd() + (n.ChannelId == null ? "" : $" (channel {n.ChannelId})"), null, n.ContentIntent == null ? null : () =>
                 {
                     if (n.Flags.HasFlag(NotificationFlags.AutoCancel)) lock (NotificationManager.Posted) NotificationManager.Posted.Remove(key);
                     n.ContentIntent.Send();
