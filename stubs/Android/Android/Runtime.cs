@@ -1,6 +1,7 @@
 // Stands in for the Android host: Android.Runtime of Mono.Android (JNI environment, handles,
-// registration attributes, Java collections). There is no JVM: method calls answer defaults;
-// strings, arrays and managed peers passed as handles round-trip through a handle table.
+// registration attributes, Java collections). There is no JVM: method calls answer defaults (but
+// where the host stands in for the Java side, Java.Interop.JavaSide); strings, arrays and managed
+// peers passed as handles round-trip through a handle table.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -66,6 +67,8 @@ namespace Android.Runtime
         public JValue(double value) : this() { real = value; }
         public JValue(IntPtr value) : this() { this.value = (long)value; }
         public JValue(IJavaObject value) : this() { this.value = value == null ? 0 : (long)value.Handle; }
+
+        internal IntPtr Handle => (IntPtr)value;
     }
 
     /// <summary>The host's handle table: every managed peer, string or array passed as a handle.</summary>
@@ -159,7 +162,7 @@ namespace Android.Runtime
         public static string GetClassNameFromInstance(IntPtr handle) => HandleTable.Get(handle)?.GetType().FullName;
         public static bool IsInstanceOf(IntPtr handle, IntPtr klass) => handle != IntPtr.Zero;
 
-        public static IntPtr GetMethodID(IntPtr klass, string name, string signature) => IntPtr.Zero;
+        public static IntPtr GetMethodID(IntPtr klass, string name, string signature) => JavaSide.MethodId(name, signature);
         public static IntPtr GetStaticMethodID(IntPtr klass, string name, string signature) => IntPtr.Zero;
         public static IntPtr GetStaticFieldID(IntPtr klass, string name, string signature) => IntPtr.Zero;
         public static IntPtr GetStaticObjectField(IntPtr klass, IntPtr field) => IntPtr.Zero;
@@ -168,22 +171,34 @@ namespace Android.Runtime
         public static IntPtr StartCreateInstance(Type type, string signature, params JValue[] args) => IntPtr.Zero;
         public static void FinishCreateInstance(IntPtr instance, string signature, params JValue[] args) { }
 
-        public static void CallVoidMethod(IntPtr obj, IntPtr method) { }
-        public static void CallVoidMethod(IntPtr obj, IntPtr method, JValue* args) { }
-        public static void CallVoidMethod(IntPtr obj, IntPtr method, JValue[] args) { }
-        public static bool CallBooleanMethod(IntPtr obj, IntPtr method) => false;
-        public static bool CallBooleanMethod(IntPtr obj, IntPtr method, JValue* args) => false;
-        public static int CallIntMethod(IntPtr obj, IntPtr method) => 0;
-        public static int CallIntMethod(IntPtr obj, IntPtr method, JValue* args) => 0;
-        public static IntPtr CallObjectMethod(IntPtr obj, IntPtr method) => IntPtr.Zero;
-        public static IntPtr CallObjectMethod(IntPtr obj, IntPtr method, JValue* args) => IntPtr.Zero;
+        // A method the host stands in for the Java side of runs (JavaSide); others answer the default.
+        static object Call(IntPtr obj, IntPtr method, JValue* args)
+        {
+            var member = JavaSide.Member(method);
+            if (member == null) return null;
+            var values = new IntPtr[JavaSide.CountParameters(member)];
+            for (int i = 0; i < values.Length; i++) values[i] = args[i].Handle;
+            return JavaSide.Invoke(HandleTable.Get(obj), member, values);
+        }
 
-        public static void CallNonvirtualVoidMethod(IntPtr obj, IntPtr klass, IntPtr method) { }
-        public static void CallNonvirtualVoidMethod(IntPtr obj, IntPtr klass, IntPtr method, JValue* args) { }
-        public static bool CallNonvirtualBooleanMethod(IntPtr obj, IntPtr klass, IntPtr method) => false;
-        public static bool CallNonvirtualBooleanMethod(IntPtr obj, IntPtr klass, IntPtr method, JValue* args) => false;
-        public static IntPtr CallNonvirtualObjectMethod(IntPtr obj, IntPtr klass, IntPtr method) => IntPtr.Zero;
-        public static IntPtr CallNonvirtualObjectMethod(IntPtr obj, IntPtr klass, IntPtr method, JValue* args) => IntPtr.Zero;
+        static IntPtr Reference(object value) => JavaSide.Reference(value).Handle;
+
+        public static void CallVoidMethod(IntPtr obj, IntPtr method) => Call(obj, method, null);
+        public static void CallVoidMethod(IntPtr obj, IntPtr method, JValue* args) => Call(obj, method, args);
+        public static void CallVoidMethod(IntPtr obj, IntPtr method, JValue[] args) { fixed (JValue* a = args) Call(obj, method, a); }
+        public static bool CallBooleanMethod(IntPtr obj, IntPtr method) => Call(obj, method, null) is true;
+        public static bool CallBooleanMethod(IntPtr obj, IntPtr method, JValue* args) => Call(obj, method, args) is true;
+        public static int CallIntMethod(IntPtr obj, IntPtr method) => Call(obj, method, null) is int i ? i : 0;
+        public static int CallIntMethod(IntPtr obj, IntPtr method, JValue* args) => Call(obj, method, args) is int i ? i : 0;
+        public static IntPtr CallObjectMethod(IntPtr obj, IntPtr method) => Reference(Call(obj, method, null));
+        public static IntPtr CallObjectMethod(IntPtr obj, IntPtr method, JValue* args) => Reference(Call(obj, method, args));
+
+        public static void CallNonvirtualVoidMethod(IntPtr obj, IntPtr klass, IntPtr method) => Call(obj, method, null);
+        public static void CallNonvirtualVoidMethod(IntPtr obj, IntPtr klass, IntPtr method, JValue* args) => Call(obj, method, args);
+        public static bool CallNonvirtualBooleanMethod(IntPtr obj, IntPtr klass, IntPtr method) => Call(obj, method, null) is true;
+        public static bool CallNonvirtualBooleanMethod(IntPtr obj, IntPtr klass, IntPtr method, JValue* args) => Call(obj, method, args) is true;
+        public static IntPtr CallNonvirtualObjectMethod(IntPtr obj, IntPtr klass, IntPtr method) => Reference(Call(obj, method, null));
+        public static IntPtr CallNonvirtualObjectMethod(IntPtr obj, IntPtr klass, IntPtr method, JValue* args) => Reference(Call(obj, method, args));
 
         public static IntPtr CallStaticObjectMethod(IntPtr klass, IntPtr method) => IntPtr.Zero;
         public static IntPtr CallStaticObjectMethod(IntPtr klass, IntPtr method, JValue* args) => IntPtr.Zero;

@@ -142,9 +142,13 @@ namespace Java.Lang
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => value.GetEnumerator();
     }
 
+    [Register("java/lang/Enum", DoNotGenerateAcw = true)]
     public abstract class Enum : Object, IComparable
     {
         protected Enum(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        /// <summary>The constant's name, where the host made the constant (Java.Interop.JavaSide).</summary>
+        internal string ConstantName;
+        public override string ToString() => ConstantName ?? base.ToString();
         public virtual string Name() => ToString();
         public virtual int Ordinal() => 0;
         public int CompareTo(Object o) => Ordinal() - ((o as Enum)?.Ordinal() ?? 0);

@@ -1,9 +1,14 @@
 // Stands in for Google Mobile Ads (Android.Gms.Ads) and Lottie (Com.Airbnb.Lottie): an ad view
 // that shows nothing, and an animation view that keeps its settings and never plays frames.
+// Also for the Java side of the three ad SDKs the app binds (005 AdGeneration's ADG, 006 Amazon's
+// TAM, 007 Five), which answer "no ad": no ad network is reached from here, so each ad the app asks
+// for fails through the callback or listener it gave, on the main thread, as an SDK tells of a load
+// that found no ad. Their other calls answer the JNI defaults.
 using System;
 using Android.Content;
 using Android.Runtime;
 using Android.Views;
+using Java.Interop;
 
 namespace Android.Gms.Ads
 {
@@ -16,6 +21,58 @@ namespace Android.Gms.Ads
         public void Destroy() { }
     }
 
+    static class AdNetworks
+    {
+        const string Adg = "com/socdm/d/adgeneration/ADG";
+        const string Five = "com/five_corp/ad/FiveAdCustomLayout";
+
+        static void Post(Action action) => new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(action);
+
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void Define()
+        {
+            // TAM: a bid request finds no bid (no fill).
+            JavaSide.Define("com/amazon/device/ads/DTBAdRequest", "loadAd.(Lcom/amazon/device/ads/DTBAdCallback;)V", (self, args) =>
+            {
+                var callback = HandleTable.Get(args[0]);
+                var error = JavaSide.New("com/amazon/device/ads/AdError");
+                JavaSide.Fields(error)["code"] = JavaSide.Constant("com/amazon/device/ads/AdError$ErrorCode", "NO_FILL");
+                JavaSide.Fields(error)["message"] = "No bid for this slot";
+                if (callback != null) Post(() => JavaSide.Call(callback, "onFailure", "(Lcom/amazon/device/ads/AdError;)V", error));
+                return null;
+            });
+            JavaSide.Define("com/amazon/device/ads/AdError", "getCode.()Lcom/amazon/device/ads/AdError$ErrorCode;", (self, args) => JavaSide.Fields(self)["code"]);
+            JavaSide.Define("com/amazon/device/ads/AdError", "getMessage.()Ljava/lang/String;", (self, args) => JavaSide.Fields(self)["message"]);
+
+            // ADG: the view keeps its listener; started, its request finds no ad.
+            JavaSide.Define(Adg, "setAdListener.(Lcom/socdm/d/adgeneration/ADGListener;)V", (self, args) =>
+            {
+                JavaSide.Fields(self)["listener"] = HandleTable.Get(args[0]);
+                return null;
+            });
+            JavaSide.Define(Adg, "start.()V", (self, args) =>
+            {
+                if (JavaSide.Fields(self).TryGetValue("listener", out var listener) && listener != null)
+                    Post(() => JavaSide.Call(listener, "onFailedToReceiveAd", "(Lcom/socdm/d/adgeneration/ADGConsts$ADGErrorCode;)V",
+                        JavaSide.Constant("com/socdm/d/adgeneration/ADGConsts$ADGErrorCode", "NO_AD")));
+                return null;
+            });
+
+            // Five: the layout keeps its listener; its load finds no ad (no fill).
+            JavaSide.Define(Five, "setListener.(Lcom/five_corp/ad/FiveAdListener;)V", (self, args) =>
+            {
+                JavaSide.Fields(self)["listener"] = HandleTable.Get(args[0]);
+                return null;
+            });
+            JavaSide.Define(Five, "loadAdAsync.()V", (self, args) =>
+            {
+                if (JavaSide.Fields(self).TryGetValue("listener", out var listener) && listener != null)
+                    Post(() => JavaSide.Call(listener, "onFiveAdError", "(Lcom/five_corp/ad/FiveAdInterface;Lcom/five_corp/ad/FiveAdListener$ErrorCode;)V",
+                        self, JavaSide.Constant("com/five_corp/ad/FiveAdListener$ErrorCode", "NO_FILL")));
+                return null;
+            });
+        }
+    }
 }
 
 namespace Com.Airbnb.Lottie
