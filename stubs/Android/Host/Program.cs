@@ -22,6 +22,7 @@
 //   drag <n | id-name> <drawn text>     hold that view and drop what it drags on that drawn text
 //   intent <action> [uri] [mime/type] [component] [key=value | key:int|long|bool|int[]=value ...]   start an activity,
 //                                       service or broadcast, as Android would ("..." quotes a word with spaces)
+//   log [text]                          the app's own log entries (its log file's) holding that text, or from that file
 //   wait <ms>                           let the app run that long before the next command
 //   crash                               make the app fault on its main thread
 //   quit
@@ -102,6 +103,11 @@ namespace AndroidHost
                         case "back": device.Back(); last = null; break;
                         case "home": device.Home(); last = null; break;
                         case "alarms": device.Alarms(words.Length > 1 && words[1] == "next"); break;
+                        case "log":
+                            // The app's own log (what its log file gets), entries holding the text given.
+                            foreach (var e in Garvivik.Client.Logger.Buffer.ToArray().Where(e => e.Message?.Contains(line.Trim().Substring(3).Trim()) == true || (e.Path ?? "").Contains(line.Trim().Substring(3).Trim())))
+                                o.WriteLine($"log {e.Timestamp:HH:mm:ss.fff} {e.Level} {Path.GetFileNameWithoutExtension(e.Path)} {e.MemberName} | {e.Message}");
+                            break;
                         case "wait": waitUntil = now + (words.Length > 1 ? int.Parse(words[1]) : idleMs); break;
                         case "click" when words.Length > 1:
                         {

@@ -77,6 +77,7 @@ namespace AndroidHost
             CompoundButton c => Quote(c.Text) + (c.Checked ? " [x]" : " [ ]"),
             TextView t => Quote(t.Text),
             ImageView { Drawable: Android.Graphics.Drawables.BitmapDrawable { Bitmap: { } b } } => $"(bitmap {b.Width}x{b.Height})",
+            ImageView { Drawable: Android.Graphics.Drawables.ColorDrawable { Color.A: > 0 } c } => $"(colour #{c.Color.ToArgb():X8})",
             _ => string.IsNullOrEmpty(v.ContentDescription) ? "" : "(" + v.ContentDescription + ")",
         };
 
