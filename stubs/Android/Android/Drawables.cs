@@ -196,11 +196,14 @@ namespace Android.Graphics.Drawables
         public override void Draw(Canvas canvas) { var d = Current; if (d != null) { d.Bounds = Bounds; d.Draw(canvas); } }
     }
 
+    /// <summary>Draws its drawable in its own bounds less the insets.</summary>
     public class InsetDrawable : Drawable
     {
-        public InsetDrawable(Drawable drawable, int inset) { Drawable = drawable; }
-        public InsetDrawable(Drawable drawable, int insetLeft, int insetTop, int insetRight, int insetBottom) { Drawable = drawable; }
+        readonly int left, top, right, bottom;
+        public InsetDrawable(Drawable drawable, int inset) : this(drawable, inset, inset, inset, inset) { }
+        public InsetDrawable(Drawable drawable, int insetLeft, int insetTop, int insetRight, int insetBottom) { Drawable = drawable; left = insetLeft; top = insetTop; right = insetRight; bottom = insetBottom; }
         public Drawable Drawable { get; }
+        protected override void OnBoundsChange(Rect bounds) => Drawable?.SetBounds(bounds.Left + left, bounds.Top + top, bounds.Right - right, bounds.Bottom - bottom);
         public override void Draw(Canvas canvas) => Drawable?.Draw(canvas);
     }
 

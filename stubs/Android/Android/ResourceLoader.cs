@@ -156,7 +156,7 @@ namespace Android.Runtime
             return null;
         }
 
-        /// <summary>A PNG drawable is loaded; an animation list gives its frames, a layer list its layers (with their ids); another XML drawable gives its solid colour (a blank placeholder otherwise).</summary>
+        /// <summary>A PNG drawable is loaded; an animation list gives its frames, a layer list its layers (with their ids); another XML drawable gives its solid colour (a blank placeholder otherwise), a shape with a size that size.</summary>
         static Drawable LoadDrawable(Context context, int id)
         {
             var file = FileFor("drawable", id) ?? FileFor("mipmap", id);
@@ -184,7 +184,16 @@ namespace Android.Runtime
                 }
                 var solid = xml.Descendants("solid").FirstOrDefault();
                 var color = (string)solid?.Attribute(AndroidNs + "color");
-                return new ColorDrawable(color != null && ParseValue(color) is Color c ? c : Color.Transparent);
+                var fill = color != null && ParseValue(color) is Color c ? c : Color.Transparent;
+                // a shape with a <size> has that intrinsic size, as Android's GradientDrawable has
+                if (xml.Root?.Name.LocalName == "shape" && xml.Root.Element("size") is XElement size)
+                {
+                    var shape = new GradientDrawable();
+                    shape.SetColor(fill.ToArgb());
+                    shape.SetSize(Pixels(context, A(size, "width")), Pixels(context, A(size, "height")));
+                    return shape;
+                }
+                return new ColorDrawable(fill);
             }
             catch (System.Xml.XmlException) { return new ColorDrawable(Color.Transparent); }
         }
@@ -264,7 +273,7 @@ namespace Android.Runtime
             _ => 0,
         };
 
-        /// <summary>The attributes the app's layouts use: id, size, margins, padding, orientation, text, visibility, image source, a coordinator child's behavior.</summary>
+        /// <summary>The attributes the app's layouts use: id, size, margins, padding, orientation, text, a top compound drawable, visibility, image source, a coordinator child's behavior.</summary>
         static void Apply(Context context, View view, XElement e, ViewGroup parent)
         {
             var id = Reference(A(e, "id"));
@@ -298,6 +307,8 @@ namespace Android.Runtime
             {
                 if (A(e, "text") is string text) tv.Text = Text(context, text);
                 if (A(e, "hint") is string hint) tv.Hint = Text(context, hint);
+                if (A(e, "drawableTop") is string top && Reference(top) is int topId && topId != 0)
+                    tv.SetCompoundDrawablesWithIntrinsicBounds(0, topId, 0, 0);
             }
             if (view is Android.Widget.ImageView image && A(e, "src") is string src && Reference(src) is int srcId && srcId != 0)
                 image.SetImageResource(srcId);
