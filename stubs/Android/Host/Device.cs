@@ -269,7 +269,8 @@ namespace AndroidHost
             Run(record, null);
             if (previous != null && stack.Contains(previous) && !previous.Activity.IsFinishing)
             {
-                HostActivities.Stop(previous.Activity); previous.State = State.Stopped;
+                // one already stopped (the app in the background, started from a notification) is not stopped twice
+                if (previous.State != State.Stopped) { HostActivities.Stop(previous.Activity); previous.State = State.Stopped; }
                 if (previous.NoHistory) previous.Activity.Finish();
             }
             foreach (var r in replaced) Remove(r.Activity);
