@@ -78,6 +78,7 @@ namespace AndroidHost
             TextView t => Quote(t.Text),
             ImageView { Drawable: Android.Graphics.Drawables.BitmapDrawable { Bitmap: { } b } } => $"(bitmap {b.Width}x{b.Height})",
             ImageView { Drawable: Android.Graphics.Drawables.ColorDrawable { Color.A: > 0 } c } => $"(colour #{c.Color.ToArgb():X8})",
+            ImageView { Drawable: Android.Graphics.Drawables.GradientDrawable { ColorList: { DefaultColor: not 0 } l } } => $"(colour #{l.DefaultColor:X8})",
             _ => string.IsNullOrEmpty(v.ContentDescription) ? "" : "(" + v.ContentDescription + ")",
         };
 
