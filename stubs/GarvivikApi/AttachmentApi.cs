@@ -51,7 +51,12 @@ namespace GarvivikApi
                 var quota = Quota(store, client.UserId);
                 var wanted = files.Sum(x => FileSize.GetRawValue(x.FileSize));
                 if (FileSize.GetRawValue(quota.UsedSizeInMonth) + wanted > MonthlyQuota)
+                {
+                    // The refused demand still opens the upload, with no file to take, so its completion
+                    // notice (no files) is answered with the quota the client shows.
+                    store.PendingUploads.Add(new PendingUpload { Key = Store.NewToken(), UserClientId = client.UserClientId, Index = -1 });
                     return new DemandUploadResponse { QuotaExceeded = true, Uploads = Array.Empty<DemandUploadResponse.FileUpload>() };
+                }
 
                 var uploads = files.Select((file, index) =>
                 {
