@@ -48,6 +48,10 @@ namespace Garvivik.Client.Reactive
         private bool _isDisposed;
         private ObserverNode<T>? _root;
         private ObserverNode<T>? _last;
+        // Values are set from worker threads while the UI subscribes: a subscriber gets the current
+        // value and joins the list in one step, and a change is stored with the list it goes to, so
+        // no change falls between the two.
+        private readonly object _gate = new object();
 
         /// <summary>Holds default(T) from the start, so a subscriber (a CombineLatest of the editor's properties) gets it at once.</summary>
         public ReactiveProperty()
@@ -77,10 +81,14 @@ namespace Garvivik.Client.Reactive
 
         public void SetValueAndForceNotify(T value)
         {
-            _latestValue = value;
-            _hasValue = true;
-            if (_isDisposed) return;
-            var node = _root;
+            ObserverNode<T>? node;
+            lock (_gate)
+            {
+                _latestValue = value;
+                _hasValue = true;
+                if (_isDisposed) return;
+                node = _root;
+            }
             while (node != null)
             {
                 var next = node.Next;
@@ -97,18 +105,21 @@ namespace Garvivik.Client.Reactive
                 return Disposable.Empty;
             }
 
-            if (_hasValue) observer.OnNext(_latestValue);
-
             var node = new ObserverNode<T>(this, observer);
-            if (_root == null)
+            lock (_gate)
             {
-                _root = _last = node;
-            }
-            else
-            {
-                _last!.Next = node;
-                node.Previous = _last;
-                _last = node;
+                if (_hasValue) observer.OnNext(_latestValue);
+
+                if (_root == null)
+                {
+                    _root = _last = node;
+                }
+                else
+                {
+                    _last!.Next = node;
+                    node.Previous = _last;
+                    _last = node;
+                }
             }
 
             return node;
@@ -116,10 +127,13 @@ namespace Garvivik.Client.Reactive
 
         void IObserverLinkedList<T>.UnsubscribeNode(ObserverNode<T> node)
         {
-            if (node == _root) _root = node.Next;
-            if (node == _last) _last = node.Previous;
-            if (node.Previous != null) node.Previous.Next = node.Next;
-            if (node.Next != null) node.Next.Previous = node.Previous;
+            lock (_gate)
+            {
+                if (node == _root) _root = node.Next;
+                if (node == _last) _last = node.Previous;
+                if (node.Previous != null) node.Previous.Next = node.Next;
+                if (node.Next != null) node.Next.Previous = node.Previous;
+            }
         }
 
         public void Dispose()
