@@ -45,30 +45,28 @@ namespace Android.Gms.Ads
             JavaSide.Define("com/amazon/device/ads/AdError", "getMessage.()Ljava/lang/String;", (self, args) => JavaSide.Fields(self)["message"]);
 
             // ADG: the view keeps its listener; started, its request finds no ad.
-            JavaSide.Define(Adg, "setAdListener.(Lcom/socdm/d/adgeneration/ADGListener;)V", (self, args) =>
-            {
-                JavaSide.Fields(self)["listener"] = HandleTable.Get(args[0]);
-                return null;
-            });
-            JavaSide.Define(Adg, "start.()V", (self, args) =>
-            {
-                if (JavaSide.Fields(self).TryGetValue("listener", out var listener) && listener != null)
-                    Post(() => JavaSide.Call(listener, "onFailedToReceiveAd", "(Lcom/socdm/d/adgeneration/ADGConsts$ADGErrorCode;)V",
-                        JavaSide.Constant("com/socdm/d/adgeneration/ADGConsts$ADGErrorCode", "NO_AD")));
-                return null;
-            });
+            NoAdThroughListener(Adg, "setAdListener.(Lcom/socdm/d/adgeneration/ADGListener;)V", "start.()V", (self, listener) =>
+                JavaSide.Call(listener, "onFailedToReceiveAd", "(Lcom/socdm/d/adgeneration/ADGConsts$ADGErrorCode;)V",
+                    JavaSide.Constant("com/socdm/d/adgeneration/ADGConsts$ADGErrorCode", "NO_AD")));
 
             // Five: the layout keeps its listener; its load finds no ad (no fill).
-            JavaSide.Define(Five, "setListener.(Lcom/five_corp/ad/FiveAdListener;)V", (self, args) =>
+            NoAdThroughListener(Five, "setListener.(Lcom/five_corp/ad/FiveAdListener;)V", "loadAdAsync.()V", (self, listener) =>
+                JavaSide.Call(listener, "onFiveAdError", "(Lcom/five_corp/ad/FiveAdInterface;Lcom/five_corp/ad/FiveAdListener$ErrorCode;)V",
+                    self, JavaSide.Constant("com/five_corp/ad/FiveAdListener$ErrorCode", "NO_FILL")));
+        }
+
+        /// <summary>The Java class keeps the listener its setter is given; its load tells that listener of no ad, on the main thread.</summary>
+        static void NoAdThroughListener(string javaClass, string setListener, string load, Action<object, object> fail)
+        {
+            JavaSide.Define(javaClass, setListener, (self, args) =>
             {
                 JavaSide.Fields(self)["listener"] = HandleTable.Get(args[0]);
                 return null;
             });
-            JavaSide.Define(Five, "loadAdAsync.()V", (self, args) =>
+            JavaSide.Define(javaClass, load, (self, args) =>
             {
                 if (JavaSide.Fields(self).TryGetValue("listener", out var listener) && listener != null)
-                    Post(() => JavaSide.Call(listener, "onFiveAdError", "(Lcom/five_corp/ad/FiveAdInterface;Lcom/five_corp/ad/FiveAdListener$ErrorCode;)V",
-                        self, JavaSide.Constant("com/five_corp/ad/FiveAdListener$ErrorCode", "NO_FILL")));
+                    Post(() => fail(self, listener));
                 return null;
             });
         }
