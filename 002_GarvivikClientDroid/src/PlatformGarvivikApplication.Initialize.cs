@@ -122,6 +122,7 @@ namespace Garvivik.Client.Droid
 
         protected override async Task OnBeforeStartAsync()
         {
+            ApplicationUpdater.RegisterOperations(_updateOperations, DeviceTypes.Android);
             await base.OnBeforeStartAsync().ConfigureAwait(false);
             await _analyticsTracker.ConfigureAwait(false);
         }
