@@ -67,7 +67,10 @@ namespace Android.Content.PM
         public ApplicationInfo GetApplicationInfo(string packageName, PackageInfoFlags flags) => GetApplicationInfo(packageName, (int)flags);
         public ApplicationInfo GetApplicationInfo(string packageName, int flags) => new ApplicationInfo { PackageName = packageName, Name = packageName, DataDir = Context.HostDataDirectory, SourceDir = HostSourceDir };
         public ActivityInfo GetActivityInfo(ComponentName component, PackageInfoFlags flags) => new ActivityInfo { Name = component.ClassName, PackageName = component.PackageName };
-        public IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags) => new List<ResolveInfo>();
+        /// <summary>Google Play's store app, which the phone the app is made for has; no other app is here.</summary>
+        public const string StorePackage = "com.android.vending";
+        public IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags) => intent.Package == StorePackage
+            ? new List<ResolveInfo> { new() { ActivityInfo = new ActivityInfo { Name = StorePackage, PackageName = StorePackage } } } : new List<ResolveInfo>();
 
         public class NameNotFoundException : Android.Util.AndroidException
         {
