@@ -67,10 +67,14 @@ namespace Android.Content.PM
         public ApplicationInfo GetApplicationInfo(string packageName, PackageInfoFlags flags) => GetApplicationInfo(packageName, (int)flags);
         public ApplicationInfo GetApplicationInfo(string packageName, int flags) => new ApplicationInfo { PackageName = packageName, Name = packageName, DataDir = Context.HostDataDirectory, SourceDir = HostSourceDir };
         public ActivityInfo GetActivityInfo(ComponentName component, PackageInfoFlags flags) => new ActivityInfo { Name = component.ClassName, PackageName = component.PackageName };
-        /// <summary>Google Play's store app, which the phone the app is made for has; no other app is here.</summary>
+        /// <summary>The phone's own apps that the app pins or looks for: Google Play's store app and a maps app (geo: links);
+        /// no other app is here.</summary>
         public const string StorePackage = "com.android.vending";
-        public IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags) => intent.Package == StorePackage
-            ? new List<ResolveInfo> { new() { ActivityInfo = new ActivityInfo { Name = StorePackage, PackageName = StorePackage } } } : new List<ResolveInfo>();
+        public const string MapsPackage = "com.google.android.apps.maps";
+        public static string PhoneAppFor(Intent intent) => intent.Package == StorePackage ? StorePackage
+            : intent.Package == null && intent.Action == Intent.ActionView && intent.Data?.Scheme == "geo" ? MapsPackage : null;
+        public IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags) => PhoneAppFor(intent) is string app
+            ? new List<ResolveInfo> { new() { ActivityInfo = new ActivityInfo { Name = app, PackageName = app } } } : new List<ResolveInfo>();
 
         public class NameNotFoundException : Android.Util.AndroidException
         {

@@ -225,7 +225,7 @@ namespace AndroidHost
         {
             if (intent.Categories.Contains(Intent.CategoryHome)) { Home(); return; }
             var type = Resolve(intent, typeof(Activity));
-            if (type == null && (requestCode >= 0 || intent.Package == Android.Content.PM.PackageManager.StorePackage) && Find(caller) is Record waiting) { Await(waiting, requestCode, intent); return; }
+            if (type == null && (requestCode >= 0 || Android.Content.PM.PackageManager.PhoneAppFor(intent) != null) && Find(caller) is Record waiting) { Await(waiting, requestCode, intent); return; }
             if (type == null && intent.Action == Intent.ActionChooser && intent.GetParcelableExtra(Intent.ExtraIntent) is Intent shared)
             {   // the share sheet: what it would hand to the app the user picks; no other app is here to take it
                 Log.WriteLine($"(share sheet \"{intent.GetStringExtra(Intent.ExtraTitle)}\": {shared.Action} {shared.Type} subject \"{shared.GetStringExtra(Intent.ExtraSubject)}\" text \"{shared.GetStringExtra(Intent.ExtraText)?.Replace("\n", "\\n")}\"; no other app here takes it)");
@@ -276,7 +276,7 @@ namespace AndroidHost
             foreach (var r in replaced) Remove(r.Activity);
         }
 
-        /// <summary>Another app's activity started for a result (a gallery, a camera), or the store app: it covers the caller until it answers.</summary>
+        /// <summary>Another app's activity started for a result (a gallery, a camera), or the store or maps app: it covers the caller until it answers.</summary>
         void Await(Record caller, int requestCode, Intent intent)
         {
             outside = (caller, requestCode, intent);
