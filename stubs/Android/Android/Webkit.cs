@@ -61,9 +61,18 @@ namespace Android.Webkit
 
         static readonly System.Net.Http.HttpClient http = new() { Timeout = TimeSpan.FromSeconds(10) };
 
-        /// <summary>Keeps the URL; an http(s) or asset page is fetched and shown (the client gets an error when it can't be
+        /// <summary>Keeps the URL (the back list gets it); an http(s) or asset page is fetched and shown (the client gets an error when it can't be
         /// had); as the load ends, the client is told the page finished (posted to the main looper).</summary>
         public virtual void LoadUrl(string url)
+        {
+            if (history.Count == 0 || history[^1] != url) history.Add(url);
+            Load(url);
+        }
+
+        /// <summary>The URLs loaded, oldest first (the page showing last), as the back list of a WebView.</summary>
+        readonly List<string> history = new();
+
+        void Load(string url)
         {
             Url = OriginalUrl = url; LoadedData = null;
             var main = new Android.OS.Handler(Android.OS.Looper.MainLooper);
@@ -133,8 +142,8 @@ namespace Android.Webkit
         public void SetWebViewClient(WebViewClient client) => WebViewClient = client;
         public string Title { get; private set; }
         public int Progress { get; private set; }
-        public bool CanGoBack() => false;
-        public void GoBack() { }
+        public bool CanGoBack() => history.Count > 1;
+        public void GoBack() { if (CanGoBack()) { history.RemoveAt(history.Count - 1); Load(history[^1]); } }
         public void Reload() { }
         public void Destroy() { }
         public void ClearCache(bool includeDiskFiles) { }
