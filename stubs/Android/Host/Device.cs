@@ -276,7 +276,7 @@ namespace AndroidHost
             foreach (var r in replaced) Remove(r.Activity);
         }
 
-        /// <summary>Another app's activity started for a result (a gallery, a camera), or the store or maps app: it covers the caller until it answers.</summary>
+        /// <summary>Another app's activity started for a result (a gallery, a camera), or the store, maps or browser app: it covers the caller until it answers.</summary>
         void Await(Record caller, int requestCode, Intent intent)
         {
             outside = (caller, requestCode, intent);
