@@ -211,7 +211,8 @@ namespace AndroidHost
             AddMenu(menu, 1, item => { if (!a.OnOptionsItemSelected(item)) fragments.Any(f => f.OnOptionsItemSelected(item)); });
         }
 
-        /// <summary>The posted notifications; a tap sends the content intent (and clears an auto-cancel one).</summary>
+        /// <summary>The posted notifications; a tap sends the content intent (and clears an auto-cancel one); a cancelled
+        /// one is not sent, as the status bar logs it and goes on.</summary>
         void AddNotifications()
         {
             List<KeyValuePair<(string Tag, int Id), Notification>> posted;
@@ -223,7 +224,8 @@ namespace AndroidHost
                 Targets.Add(new Target($"  [{Targets.Count}] notification {Quote(n.Title)} {Quote(n.Text)}".TrimEnd() + (n.ChannelId == null ? "" : $" (channel {n.ChannelId})"), null, n.ContentIntent == null ? null : () =>
                 {
                     if (n.Flags.HasFlag(NotificationFlags.AutoCancel)) lock (NotificationManager.Posted) NotificationManager.Posted.Remove(key);
-                    n.ContentIntent.Send();
+                    if (n.ContentIntent.Canceled) Device.Current.Log.WriteLine("(the pending intent is gone)");
+                    else n.ContentIntent.Send();
                 }));
                 if (n.ContentView != null) Add(Apply(n.ContentView, new Drawn()), 2);
             }
