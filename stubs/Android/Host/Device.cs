@@ -225,7 +225,10 @@ namespace AndroidHost
         {
             if (intent.Categories.Contains(Intent.CategoryHome)) { Home(); return; }
             var type = Resolve(intent, typeof(Activity));
-            if (type == null && (requestCode >= 0 || Android.Content.PM.PackageManager.PhoneAppFor(intent) != null) && Find(caller) is Record waiting) { Await(waiting, requestCode, intent); return; }
+            var phoneApp = type == null ? Android.Content.PM.PackageManager.PhoneAppFor(intent) : null;
+            // the phone's own app opens over the app's top screen also when a notification or the application starts it
+            if (type == null && (requestCode >= 0 || phoneApp != null) && (Find(caller) ?? (caller == null && phoneApp != null ? stack.LastOrDefault(r => !r.Activity.IsFinishing) : null)) is Record waiting)
+            { Await(waiting, requestCode, intent); return; }
             if (type == null && intent.Action == Intent.ActionChooser && intent.GetParcelableExtra(Intent.ExtraIntent) is Intent shared)
             {   // the share sheet: what it would hand to the app the user picks; no other app is here to take it
                 Log.WriteLine($"(share sheet \"{intent.GetStringExtra(Intent.ExtraTitle)}\": {shared.Action} {shared.Type} subject \"{shared.GetStringExtra(Intent.ExtraSubject)}\" text \"{shared.GetStringExtra(Intent.ExtraText)?.Replace("\n", "\\n")}\"; no other app here takes it)");
@@ -363,7 +366,7 @@ namespace AndroidHost
             stack.Remove(r);
             Sync();
             if (r.Caller != null && Find(r.Caller) != null) HostActivities.Result(r.Caller, r.RequestCode, a.ResultCode, a.ResultData);
-            if (wasTop && stack.Count > 0 && !stack[^1].Activity.IsFinishing)
+            if (wasTop && stack.Count > 0 && !stack[^1].Activity.IsFinishing && outside?.Caller != stack[^1]) // not over another app
             {
                 Log.WriteLine("<- " + stack[^1].Activity.GetType().Name);
                 Bring(stack[^1]);
