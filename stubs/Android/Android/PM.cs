@@ -67,13 +67,15 @@ namespace Android.Content.PM
         public ApplicationInfo GetApplicationInfo(string packageName, PackageInfoFlags flags) => GetApplicationInfo(packageName, (int)flags);
         public ApplicationInfo GetApplicationInfo(string packageName, int flags) => new ApplicationInfo { PackageName = packageName, Name = packageName, DataDir = Context.HostDataDirectory, SourceDir = HostSourceDir };
         public ActivityInfo GetActivityInfo(ComponentName component, PackageInfoFlags flags) => new ActivityInfo { Name = component.ClassName, PackageName = component.PackageName };
-        /// <summary>The phone's own apps that the app pins or looks for: Google Play's store app, a maps app (geo: links)
-        /// and a browser (web links); no other app is here.</summary>
+        /// <summary>The phone's own apps that the app pins or looks for: Google Play's store app, a maps app (geo: links),
+        /// a browser (web links) and the system settings; no other app is here.</summary>
         public const string StorePackage = "com.android.vending";
         public const string MapsPackage = "com.google.android.apps.maps";
         public const string BrowserPackage = "com.android.chrome";
+        public const string SettingsPackage = "com.android.settings";
         public static string PhoneAppFor(Intent intent) => intent.Package == StorePackage ? StorePackage
-            : intent.Package != null || intent.Action != Intent.ActionView ? null
+            : intent.Package != null ? null : intent.Action?.StartsWith("android.settings.") == true ? SettingsPackage
+            : intent.Action != Intent.ActionView ? null
             : intent.Data?.Scheme == "geo" ? MapsPackage : intent.Data?.Scheme is "http" or "https" ? BrowserPackage : null;
         public IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags) => PhoneAppFor(intent) is string app
             ? new List<ResolveInfo> { new() { ActivityInfo = new ActivityInfo { Name = app, PackageName = app } } } : new List<ResolveInfo>();

@@ -226,7 +226,7 @@ namespace AndroidHost
             if (intent.Categories.Contains(Intent.CategoryHome)) { Home(); return; }
             var type = Resolve(intent, typeof(Activity));
             var phoneApp = type == null ? Android.Content.PM.PackageManager.PhoneAppFor(intent) : null;
-            // the phone's own app opens over the app's top screen also when a notification or the application starts it
+            // the phone's own app (store, maps, browser, settings) opens over the app's top screen also when a notification or the application starts it
             if (type == null && (requestCode >= 0 || phoneApp != null) && (Find(caller) ?? (caller == null && phoneApp != null ? stack.LastOrDefault(r => !r.Activity.IsFinishing) : null)) is Record waiting)
             { Await(waiting, requestCode, intent); return; }
             if (type == null && intent.Action == Intent.ActionChooser && intent.GetParcelableExtra(Intent.ExtraIntent) is Intent shared)
@@ -279,7 +279,7 @@ namespace AndroidHost
             foreach (var r in replaced) Remove(r.Activity);
         }
 
-        /// <summary>Another app's activity started for a result (a gallery, a camera), or the store, maps or browser app: it covers the caller until it answers.</summary>
+        /// <summary>Another app's activity started for a result (a gallery, a camera), or the store, maps, browser or settings app: it covers the caller until it answers.</summary>
         void Await(Record caller, int requestCode, Intent intent)
         {
             outside = (caller, requestCode, intent);
