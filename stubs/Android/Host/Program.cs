@@ -170,6 +170,18 @@ namespace AndroidHost
                             last = null;
                             break;
                         }
+                        case "hold" when words.Length > 2 && int.TryParse(line.Trim().Split(' ')[^1], out var holdMs):
+                        {   // a finger kept down on a view (as a tap's goes down) while the app runs for ms, then lifted
+                            var ms = line.Trim().Split(' ')[^1];
+                            var v = (last ?? Screen.Of(device.Top)).Find(line.Trim()[4..^ms.Length].Trim())?.View;
+                            var t = v == null ? default : Screen.FingerDown(v);
+                            if (t.View == null) { o.WriteLine("(nothing there takes a touch; `screen` lists what is)"); break; }
+                            var until = clock.ElapsedMilliseconds + holdMs;
+                            while (clock.ElapsedMilliseconds < until) { device.Pump(); Thread.Sleep(5); }
+                            t.View.DispatchTouchEvent(Android.Views.MotionEvent.Obtain(0, holdMs, Android.Views.MotionEventActions.Up, t.X, t.Y, 0));
+                            last = null;
+                            break;
+                        }
                         case "answer": device.Answer(words.Length > 1 ? line.Trim().Substring(6).Trim() : null); last = null; break;
                         case "widget" when words.Length > 1: Launcher.Place(device, o, words[1]); last = null; break;
                         case "drag" when words.Length > 2:
@@ -193,7 +205,7 @@ namespace AndroidHost
                             StartIntent(device, o, System.Text.RegularExpressions.Regex.Matches(line, "(?:\"[^\"]*\"|[^\\s\"])+").Select(m => m.Value.Replace("\"", "")).Skip(1).ToArray());
                             last = null;
                             break;
-                        default: o.WriteLine("commands: screen, click <n|id|text>, type <n|id> [text], ime <n|id> [action], scroll <n|id> <dy>, swipe <n|id> <left|right>, back, home, alarms [next], answer [file], widget <provider>, drag <n|id> <drawn text>, intent <action> [uri] [mime/type] [component] [key[:type]=value ...], wait <ms>, crash, quit"); break;
+                        default: o.WriteLine("commands: screen, click <n|id|text>, type <n|id> [text], ime <n|id> [action], scroll <n|id> <dy>, swipe <n|id> <left|right>, hold <n|id> <ms>, back, home, alarms [next], answer [file], widget <provider>, drag <n|id> <drawn text>, intent <action> [uri] [mime/type] [component] [key[:type]=value ...], wait <ms>, crash, quit"); break;
                     }
                     busyAt = commandAt = clock.ElapsedMilliseconds;
                 }
