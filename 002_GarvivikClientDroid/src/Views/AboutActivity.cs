@@ -312,6 +312,21 @@ namespace Garvivik.Client.Droid.Views
             {
                 _viewModel = activity.ViewModel;
                 _onContentChanged = new SerialDisposable();
+                // Holding the row for the long tap's duration opens the about-us screen; lifting the
+                // finger (or a cancelled touch) before then stops it.
+                ItemView.Touch += (_, e) => {
+                    switch (e.Event.ActionMasked) {
+                        case MotionEventActions.Down:
+                            _longTap?.Cancel();
+                            _longTap = new LongTap(() => activity.StartActivity(new AboutUsActivity.Args().ToIntent(activity)));
+                            break;
+                        case MotionEventActions.Up:
+                        case MotionEventActions.Cancel:
+                            _longTap?.Cancel();
+                            _longTap = null;
+                            break;
+                    }
+                };
             }
 
             protected override void Bind(OpenAboutUsListViewItem viewItem, ViewStates iconVisibility)

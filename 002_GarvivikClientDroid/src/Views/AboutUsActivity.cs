@@ -94,9 +94,9 @@ namespace Garvivik.Client.Droid.Views
 
                 int IListViewItem.ViewType => typeof(AboutUs).GetHashCode();
 
-                Garvivik.Client.Reactive.IReadOnlyReactiveProperty<bool> IListViewItem.IsVisible => null;
+                Garvivik.Client.Reactive.IReadOnlyReactiveProperty<bool> IListViewItem.IsVisible { get; } = new Garvivik.Client.Reactive.ReactiveProperty<bool>(true);
 
-                Garvivik.Client.Reactive.IReadOnlyReactiveProperty<bool> IListViewItem.Enabled => null;
+                Garvivik.Client.Reactive.IReadOnlyReactiveProperty<bool> IListViewItem.Enabled { get; } = new Garvivik.Client.Reactive.ReactiveProperty<bool>(true);
 
                 public bool HasDivider { get; }
 
