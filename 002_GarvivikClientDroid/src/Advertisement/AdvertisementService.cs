@@ -180,6 +180,7 @@ namespace Garvivik.Client.Droid.Advertisement
             lock (_lockObject)
             {
                 _adRotation.Disposable = null;
+                _providerListener.Disposable = null;
 
                 var now = GarvivikApplication.Current.Clock.Now().DateTimeOffset;
                 _delayForNextRefresh = _nextRefresh - now;
@@ -199,7 +200,8 @@ namespace Garvivik.Client.Droid.Advertisement
                 // The remaining time is reset because it has now been handed to the timer.
                 _delayForNextRefresh = TimeSpan.Zero;
                 _nextRefresh = GarvivikApplication.Current.Clock.Now().DateTimeOffset.Add(delay);
-                _adRotation.Disposable = Observable.Timer(delay).SubscribeWeakWithLogging(_ => RefreshAdvertisement());
+                _adRotation.Disposable = Observable.Timer(delay).SubscribeWeakWithLogging(_ =>
+                    UIDispatcher.DispatchAndForget(() => RefreshAdvertisement()));
             }
         }
 
