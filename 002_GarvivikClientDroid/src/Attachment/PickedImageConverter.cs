@@ -42,6 +42,7 @@ namespace Garvivik.Client.Droid.Attachment
                     var filePath = GarvivikApplication.Current.Directories.Temp.ChildDirectory("ImagePicker").EnsureCreated().ChildFile(fileName)
                                                       .AsDestructive();
 
+                    Android.OS.ParcelFileDescriptor pfd = null;
                     try
                     {
                         var imageMimeType = contentResolver.GetType(pickedUri);
@@ -51,7 +52,7 @@ namespace Garvivik.Client.Droid.Attachment
                             return null;
                         }
 
-                        var pfd = contentResolver.OpenFileDescriptor(pickedUri, "r");
+                        pfd = contentResolver.OpenFileDescriptor(pickedUri, "r");
                         if (pfd?.FileDescriptor == null)
                         {
                             Logger.Warn($"{pickedUri} の {"FileDescriptor"} を開けませんでした。");
@@ -127,6 +128,10 @@ namespace Garvivik.Client.Droid.Attachment
                         }
 
                         return null;
+                    }
+                    finally
+                    {
+                        pfd?.Close();
                     }
                 }
             );
