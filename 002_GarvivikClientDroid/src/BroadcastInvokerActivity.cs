@@ -59,7 +59,7 @@ namespace Garvivik.Client.Droid
         {
             var activityIntent = new Intent(context, typeof(BroadcastInvokerActivity));
 
-            activityIntent.PutExtra(_classNameKey, originalIntent.Class.Name);
+            activityIntent.PutExtra(_classNameKey, originalIntent.Component?.PackageName == context.PackageName ? originalIntent.Component?.ClassName : null);
             var action = originalIntent.Action;
             if (action != null)
             {
