@@ -126,9 +126,10 @@ namespace Garvivik.Client.Droid.Interop {
                         this.Interval = int.Parse(value);
                         break;
                     case "UNTIL":
-                        // Only the exact listed forms are accepted. A trailing 'Z' is matched but
-                        // the result is not marked as UTC, so its Kind is Unspecified either way.
-                        this.Until = DateTime.ParseExact(value, new[] { "yyyyMMdd'T'HHmmss", "yyyyMMdd'T'HHmmss'Z'", "yyyyMMdd" }, null, DateTimeStyles.None);
+                        // Only the exact listed forms are accepted. A trailing 'Z' marks the result
+                        // as UTC; otherwise its Kind is Unspecified.
+                        this.Until = DateTime.ParseExact(value, new[] { "yyyyMMdd'T'HHmmss", "yyyyMMdd'T'HHmmss'Z'", "yyyyMMdd" }, null,
+                            value.EndsWith("Z", StringComparison.Ordinal) ? DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal : DateTimeStyles.None);
                         break;
                     case "BYDAY":
                         this.ByDay = value.Split(',').Select(x => new NthDayOfWeek(x)).ToArray();
