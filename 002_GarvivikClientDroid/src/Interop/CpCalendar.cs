@@ -75,7 +75,7 @@ namespace Garvivik.Client.Droid.Interop {
         private ExternalCalendarToken? _token = null;
 
         /// <summary>
-        /// Swallows only Java-side exceptions so that gathering diagnostic context never throws out
+        /// Swallows only Java-side and disposal exceptions so that gathering diagnostic context never throws out
         /// of the failure handler; a failed read yields an empty string. T is unused.
         /// </summary>
         private static string UnwrapGetException<T>(Func<string> internalGetter)
@@ -85,6 +85,10 @@ namespace Garvivik.Client.Droid.Interop {
                 return internalGetter();
             }
             catch (Java.Lang.Exception)
+            {
+                return "";
+            }
+            catch (ObjectDisposedException)
             {
                 return "";
             }
@@ -165,8 +169,8 @@ namespace Garvivik.Client.Droid.Interop {
         /// </summary>
         public int CalendarColor
         {
-            // The colour column may arrive as a Java string or a Java long depending on how the
-            // row was filled, so both are accepted; any other type gives 0.
+            // The colour column may arrive as a Java string, integer or long depending on how the
+            // row was filled, so all three are accepted; any other type gives 0.
             get =>
                 GetWithSuppressObjectDisposedException(CalendarContract.Calendars.InterfaceConsts.CalendarColor, 0,
                     (values, key) =>
@@ -179,6 +183,8 @@ namespace Garvivik.Client.Droid.Interop {
                                 // only ObjectDisposedException is caught by the wrapper, so that
                                 // exception reaches the caller.
                                 return int.Parse(javaString.ToString());
+                            case Java.Lang.Integer javaInt:
+                                return javaInt.IntValue();
                             case Java.Lang.Long javaLong:
                                 // IntValue keeps the low 32 bits, which holds a packed ARGB colour
                                 // that was stored as a long.
@@ -270,7 +276,8 @@ namespace Garvivik.Client.Droid.Interop {
                 bool? containsKey = null;
                 try {
                     containsKey = _values.ContainsKey(key);
-                } catch (Java.Lang.Exception) {}
+                } catch (Java.Lang.Exception) {
+                } catch (ObjectDisposedException) {}
 
                 var accountName = UnwrapGetException<T>(() => _values.GetAsString(CalendarContract.Calendars.InterfaceConsts.AccountName) ?? "");
                 var accountType = UnwrapGetException<T>(() => _values.GetAsString(CalendarContract.Calendars.InterfaceConsts.AccountType) ?? "");

@@ -122,6 +122,9 @@ namespace Garvivik.Client.Droid.Interop {
             catch (Java.Lang.Exception) {
                 return "";
             }
+            catch (ObjectDisposedException) {
+                return "";
+            }
         }
 
         /// <summary>
@@ -531,7 +534,8 @@ namespace Garvivik.Client.Droid.Interop {
                 bool? containsKey = null;
                 try {
                     containsKey = _values.ContainsKey(key);
-                } catch (Java.Lang.Exception) {}
+                } catch (Java.Lang.Exception) {
+                } catch (ObjectDisposedException) {}
 
                 var accountName = UnwrapGetException<T>(() => _values.GetAsString(CalendarContract.Events.InterfaceConsts.AccountName) ?? "");
                 var accountType = UnwrapGetException<T>(() => _values.GetAsString(CalendarContract.Events.InterfaceConsts.AccountType) ?? "");
