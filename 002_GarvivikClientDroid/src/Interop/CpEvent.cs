@@ -495,9 +495,13 @@ namespace Garvivik.Client.Droid.Interop {
         /// TimeSpanをRFC2445形式のdurationに変換します。
         /// </summary>
         private static string ToDurationString(TimeSpan duration) {
-            // Only positive parts are written, so a negative span yields just "P", and a zero span
-            // also yields "P".
-            var builder = new System.Text.StringBuilder("P");
+            // A negative span is written as its magnitude with a leading minus, and a zero span
+            // yields "PT0S".
+            var isNegative = duration < TimeSpan.Zero;
+            if (isNegative) {
+                duration = duration.Negate();
+            }
+            var builder = new System.Text.StringBuilder(isNegative ? "-P" : "P");
             if (duration.Days > 0) {
                 builder.Append(duration.Days).Append("D");
             }
@@ -515,6 +519,9 @@ namespace Garvivik.Client.Droid.Interop {
             }
             if (duration.Seconds > 0) {
                 builder.Append(duration.Seconds).Append("S");
+            }
+            if (builder[builder.Length - 1] == 'P') {
+                builder.Append("T0S");
             }
             return builder.ToString();
         }
