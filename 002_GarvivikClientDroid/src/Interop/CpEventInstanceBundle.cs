@@ -29,7 +29,7 @@ namespace Garvivik.Client.Droid.Interop {
         /// <summary>
         /// The search text is appended as one more path segment after the range.
         /// </summary>
-        public static CalendarProviderUri ContentUriForSearch(DateTimeOffset begin, DateTimeOffset end, string searchString) => ContentUriForTerm(begin, end).AppendPath(searchString);
+        public static CalendarProviderUri ContentUriForSearch(DateTimeOffset begin, DateTimeOffset end, string searchString) => new CalendarProviderUri(CalendarContract.Instances.ContentSearchUri).AppendId(begin.ToUnixTimeMilliseconds()).AppendId(end.ToUnixTimeMilliseconds()).AppendPath(searchString);
 
         /// <summary>
         /// InstancesとEventsのProjectionを連結したものです。

@@ -29,7 +29,7 @@ namespace Garvivik.Client.Droid.Interop {
         /// </summary>
         public static CalendarProviderUri ContentUriForTerm(System.DateTimeOffset begin, System.DateTimeOffset end) => ContentUri.AppendId(begin.ToUnixTimeMilliseconds()).AppendId(end.ToUnixTimeMilliseconds());
 
-        public static CalendarProviderUri ContentUriForSearch(System.DateTimeOffset begin, System.DateTimeOffset end, string searchString) => ContentUriForTerm(begin, end).AppendPath(searchString);
+        public static CalendarProviderUri ContentUriForSearch(System.DateTimeOffset begin, System.DateTimeOffset end, string searchString) => new CalendarProviderUri(CalendarContract.Instances.ContentSearchUri).AppendId(begin.ToUnixTimeMilliseconds()).AppendId(end.ToUnixTimeMilliseconds()).AppendPath(searchString);
 
         public const string TableName = "Instances";
 

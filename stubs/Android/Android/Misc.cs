@@ -96,6 +96,7 @@ namespace Android.Provider
         public static class Instances
         {
             public static Android.Net.Uri ContentUri { get; } = Android.Net.Uri.Parse("content://" + Authority + "/instances/when");
+            public static Android.Net.Uri ContentSearchUri { get; } = Android.Net.Uri.Parse("content://" + Authority + "/instances/search");
             public static class InterfaceConsts { public const string EventId = "event_id", Begin = "begin", End = "end", StartDay = "startDay", EndDay = "endDay"; }
         }
 
