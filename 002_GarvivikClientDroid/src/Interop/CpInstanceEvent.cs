@@ -139,6 +139,7 @@ namespace Garvivik.Client.Droid.Interop
                     containsKey = _values.ContainsKey(key);
                 }
                 catch (Java.Lang.Exception) { }
+                catch (ObjectDisposedException) { }
 
                 string getAccountName()
                     => _values.GetAsString("account_name") ?? "";
@@ -158,6 +159,10 @@ namespace Garvivik.Client.Droid.Interop
                         return internalGetter();
                     }
                     catch (Java.Lang.Exception)
+                    {
+                        return "";
+                    }
+                    catch (ObjectDisposedException)
                     {
                         return "";
                     }
