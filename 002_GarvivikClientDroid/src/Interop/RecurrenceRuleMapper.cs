@@ -72,7 +72,9 @@ namespace Garvivik.Client.Droid.Interop {
                         param.RepeatType = RepeatType.MonthlyDay;
                         // Only the first BYMONTHDAY value is used. If it is absent, the day of the
                         // month of the event start is used.
-                        param.RepeatParameter1 = rRule.ByMonthDay?.FirstOrDefault() ?? start.Day;
+                        // The last day of the month (-1) is read back as the 31st.
+                        var monthDay = rRule.ByMonthDay?.FirstOrDefault();
+                        param.RepeatParameter1 = monthDay == -1 ? 31 : monthDay ?? start.Day;
                         param.RepeatParameter2 = null;
                     }
                     break;
