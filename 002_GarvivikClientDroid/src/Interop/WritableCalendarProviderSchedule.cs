@@ -375,9 +375,9 @@ namespace Garvivik.Client.Droid.Interop
 				var calcStartsAt = isAllday ? originalDate : new DateTime(originalDate.Year, originalDate.Month, originalDate.Day, startsAt.Hour, startsAt.Minute, startsAt.Second);
 				var calcEndsAt = isAllday ? calcStartsAt : new DateTime(calcStartsAt.Year, calcStartsAt.Month, calcStartsAt.Day, endsAt.Hour, endsAt.Minute, endsAt.Second);
 
-				// Multi-day spans are kept by adding the whole-day part of the edited length.
-				// Example: a 2-day-and-3-hour range adds 2 days to calcEndsAt.
-				var definitiveEndsAt = calcEndsAt.AddDays((endsAt - startsAt).Days);
+				// Timed events keep the full edited length from calcStartsAt; all-day spans add the
+				// whole-day part. Example: a 2-day all-day range adds 2 days to calcEndsAt.
+				var definitiveEndsAt = isAllday ? calcEndsAt.AddDays((endsAt - startsAt).Days) : calcStartsAt.Add(endsAt - startsAt);
 
 				return GetCalendar()?.CreateSchedule(title, isAllday, new(calcStartsAt), new(definitiveEndsAt), location, comment, routineParameters, reminderMarginMinutes, repo);
 			}
@@ -457,10 +457,10 @@ namespace Garvivik.Client.Droid.Interop
 				{
 					var rootCalendarProviderEvent = RootCalendarProviderEvent;
 					var newRoutineParameters = RoutineParameters.Clone();
-					// The old series is cut to end the day before the new start, so the recreated
-					// series takes over from there. Example: startsAt of the 10th gives
-					// RepeatEndsOn of the 9th.
-					newRoutineParameters.RepeatEndsOn = startsAt.Add(TimeSpan.FromDays(-1)).Date;
+					// The old series is cut to end the day before the edited occurrence's original
+					// date, so the recreated series takes over from there. Example: an original
+					// start of the 10th gives RepeatEndsOn of the 9th.
+					newRoutineParameters.RepeatEndsOn = originalStartsAt.Add(TimeSpan.FromDays(-1)).Date;
 
 					// A new CpEvent with only the root id and the new recurrence rule is built, so
 					// the update is meant to change that rule alone.
