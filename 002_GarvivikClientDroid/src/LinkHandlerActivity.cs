@@ -140,6 +140,7 @@ namespace Garvivik.Client.Droid
             var result = ViewResult.FromIntent<ActionSendSelectionDialog.Result>(data);
             if (result.IsCanceled)
             {
+                Finish();
                 return;
             }
 
