@@ -104,10 +104,12 @@ namespace Garvivik.Client.Droid.Migration.FromV1
 
                         case DirectoryPath directory:
                             // The directory is cleaned recursively with the same excludes first;
-                            // DeleteAll follows, so an excluded file inside a subdirectory is
-                            // still removed at that point.
+                            // it is removed only when nothing remains in it afterwards.
                             Clean(directory, excludes);
-                            directory.AsDestructive().DeleteAll();
+                            if (!directory.EnumerateFiles("*").Any() && !directory.EnumerateDirectories("*").Any())
+                            {
+                                directory.AsDestructive().DeleteAll();
+                            }
                             break;
                     }
                 }
