@@ -306,16 +306,16 @@ namespace Garvivik.Client.Droid.Notifications
         }
 
         /// <summary>
-        /// Stores the visibility it computes, so older versions and later reads agree with the
-        /// channel state. Returns false whenever the service is disabled.
+        /// Stores the visibility it computes while the service is enabled, so older versions and
+        /// later reads agree with the channel state. Returns false whenever the service is disabled.
         /// </summary>
         public bool RefreshVisibility()
         {
             var visibility = GetVisibility();
-            PlatformGarvivikApplication.Current.PlatformVolatileStorage.Set(PlatformVolatileStorage.Key.StickyNotificationBarVisibility, visibility);
 
             if (ServiceEnabled)
             {
+                PlatformGarvivikApplication.Current.PlatformVolatileStorage.Set(PlatformVolatileStorage.Key.StickyNotificationBarVisibility, visibility);
                 if (visibility)
                 {
                     StartOrUpdateService(Args.Default);
@@ -339,6 +339,7 @@ namespace Garvivik.Client.Droid.Notifications
                 // afterwards Android keeps the user's setting, and the stored flag is still
                 // written below.
                 channel.Importance = visible ? NotificationChannelFactory.StickyBar.Importance : NotificationImportance.None;
+                manager.CreateNotificationChannel(channel);
             }
 
             PlatformGarvivikApplication.Current.PlatformVolatileStorage.Set(PlatformVolatileStorage.Key.StickyNotificationBarVisibility, visible);
