@@ -28,7 +28,7 @@ namespace Garvivik.Client.Droid.Notifications
                 .Select(_ =>
                 {
                     var day = GarvivikApplication.Current.Calendar.GetDay(today);
-                    return day.Updated.Select(__ => (day.Date, GetEvents(
+                    return day.Updated.Select(x => x.Day).Prepend(day).Select(__ => (day.Date, GetEvents(
                         day,
                         GarvivikApplication.Current.Clock.Now().UserDateTime)));
                 })
@@ -69,7 +69,7 @@ namespace Garvivik.Client.Droid.Notifications
                     // replay on subscribe.
                     return events
                         .Select(x => Observable.Timer(UserDateTime.ToDateTimeOffset(x.startTime)).Select(_ => x))
-                        .Merge();
+                        .Concat();
                 });
         }
 
