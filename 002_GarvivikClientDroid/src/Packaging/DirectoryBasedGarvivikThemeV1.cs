@@ -63,6 +63,7 @@ namespace Garvivik.Client.Droid.Packaging
                 var bitmap = BitmapFactory.DecodeStream(assetStream);
                 // Density 160 per scale step, e.g. 2x becomes 320 dpi, so Android scales the
                 // bitmap correctly for the screen.
+                if (bitmap == null) return null;
                 bitmap.Density = 160 * effectiveScaling;
                 return bitmap;
             }
