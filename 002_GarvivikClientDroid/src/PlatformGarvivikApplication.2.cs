@@ -395,7 +395,7 @@ namespace Garvivik.Client.Droid
                 // the dictionary.
                 FilePath filePath = _fileNamesByType[type];
                 TMessagePackObject[] messagePackObjects = MasterDataSerializer.Deserialize<TMessagePackObject[]>(await filePath.AsDestructive().ReadContentsAsync());
-                return messagePackObjects.Select(messagePackObject => converter(messagePackObject)).ToArray();
+                return messagePackObjects?.Select(messagePackObject => converter(messagePackObject)).ToArray();
             }
 
             private async Task SaveCacheAsync<TResponse, TMessagePackObject>(TResponse[] responses, Func<TResponse, TMessagePackObject> converter)
