@@ -99,6 +99,7 @@ namespace Garvivik.Client.Droid
                     // a browser; if that package is absent, StartActivity fails with no fallback
                     // here.
                     writeReviewIntent.SetPackage(_playStorePackage);
+                    writeReviewIntent.AddFlags(ActivityFlags.NewTask);
                     writeReviewIntent.SetData(Android.Net.Uri.Parse(_playStoreUrl + Application.Context.PackageName));
                     Application.Context.StartActivity(writeReviewIntent);
                     return true;
