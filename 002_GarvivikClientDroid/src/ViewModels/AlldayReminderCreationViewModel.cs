@@ -71,8 +71,8 @@ namespace Garvivik.Client.Droid.ViewModels
         public static (int Date, UserTime Time) FromMarginMinutes(MarginMinutes marginMinutes)
         {
             var minutes = MarginMinutes.UnsafeGetValue(marginMinutes);
-            // The reverse split; for example 1800 gives date 1 and 360 minutes.
-            return (minutes / 1440, new UserTime(minutes % 1440));
+            // The reverse split; for example 1800 gives date 1 and 18:00 (1080 minutes).
+            return ((minutes - 1) / 1440, new UserTime((1439 - (minutes - 1) % 1440) * 60));
         }
 
         [MessagePackObject]
