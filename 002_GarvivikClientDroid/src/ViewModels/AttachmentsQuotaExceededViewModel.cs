@@ -3,6 +3,7 @@ using Garvivik.Client.Logics.Procedures.Attachment;
 using Garvivik.Client.Droid.Diagnostics;
 using Garvivik.Client.Droid.Infrastructures;
 using Garvivik.Shared;
+using Garvivik.Shared.Disposables;
 using MessagePack;
 using System;
 using System.Collections.Generic;
@@ -24,15 +25,19 @@ public class AttachmentsQuotaExceededViewModel : MessagePackViewModelBase<Unit>
 {
     private readonly AttachmentsQuotaExceeded _model = new AttachmentsQuotaExceeded();
 
+    private IReadOnlyReactiveProperty<string>? _quotaSizeDescription;
+
+    private IReadOnlyReactiveProperty<string>? _quotaTermDescription;
+
     public IReadOnlyList<AttachmentFileListItem> RemovingAttachmentFiles { get; private set; } = Array.Empty<AttachmentFileListItem>();
 
     public IReadOnlyReactiveProperty<string> QuotaSizeDescription
     {
         get
         {
-            // Each read of this property builds a new pipeline over the quota and used-size
-            // streams.
-            return GarvivikApplication.Current.AttachmentFileOperator.QuotaSizeInMonth.CombineLatest(
+            // The first read of this property builds one pipeline over the quota and used-size
+            // streams, and later reads return the same one; it is released with the view model.
+            return _quotaSizeDescription ??= GarvivikApplication.Current.AttachmentFileOperator.QuotaSizeInMonth.CombineLatest(
                 GarvivikApplication.Current.AttachmentFileOperator.UsedSizeInMonth, (x, y) =>
             {
                 var quotaSize = ByteSize.FromFileSize(x);
@@ -41,7 +46,7 @@ public class AttachmentsQuotaExceededViewModel : MessagePackViewModelBase<Unit>
                 // Remaining size is clamped to zero when usage exceeds the quota. It is formatted
                 // in the quota's largest whole unit, so both values read in the same unit.
                 return (quotaSize < usedSize ? ByteSize.FromBytes(0) : quotaSize - usedSize).ToString("0.0#" + symbol) + " / " + quotaSize.ToString("#");
-            }).ToReadOnlyReactiveProperty()!;
+            }).ToReadOnlyReactiveProperty().AddTo(Disposables)!;
         }
     }
 
@@ -51,11 +56,11 @@ public class AttachmentsQuotaExceededViewModel : MessagePackViewModelBase<Unit>
         {
             // StartWith supplies today's date at once, so the day count appears without waiting
             // for a date change and updates each time the date changes.
-            return GarvivikApplication.Current.AttachmentFileOperator.NextQuotaResetDate.CombineLatest(GarvivikApplication.Current.Clock.DateChanged.StartWith(GarvivikApplication.Current.Clock.Now()),
+            return _quotaTermDescription ??= GarvivikApplication.Current.AttachmentFileOperator.NextQuotaResetDate.CombineLatest(GarvivikApplication.Current.Clock.DateChanged.StartWith(GarvivikApplication.Current.Clock.Now()),
                 GarvivikApplication.Current.AttachmentFileOperator.QuotaSizeInMonth, (x, y, z) =>
                 {
                     return string.Format(GetResourceString(2131755573), new UserDate(x.Year, x.Month, x.Day) - y.UserDate, ByteSize.FromFileSize(z));
-                }).ToReadOnlyReactiveProperty()!;
+                }).ToReadOnlyReactiveProperty().AddTo(Disposables)!;
         }
     }
 
