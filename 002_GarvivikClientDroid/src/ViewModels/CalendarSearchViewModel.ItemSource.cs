@@ -173,7 +173,7 @@ namespace Garvivik.Client.Droid.ViewModels
                                 assertedIndexes.Add(assertedIndex);
                             }
                             
-                            foreach (var notator in ToRangeNotations(assertedIndexes))
+                            foreach (var notator in ToRangeNotations(assertedIndexes).OrderByDescending(x => x.start))
                             {
                                 itemsChangedArgs.Add(new ItemsRemovedArgs(notator.start, notator.count));
                             }
