@@ -54,7 +54,7 @@ namespace Garvivik.Client.Droid.ViewModels
         {
             return new SerializableData()
             {
-                SelectId = SelectId,
+                SelectId = SelectedPosition >= 0 ? SelectId : default(ClientDiaryId),
                 TargetIds = TargetIds?.ToArray(),
                 IdsToView = IdsToView
             };
