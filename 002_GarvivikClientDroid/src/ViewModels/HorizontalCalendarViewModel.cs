@@ -58,7 +58,7 @@ namespace Garvivik.Client.Droid.ViewModels
         {
             var data = new SerializableData
             {
-                CurrentPageInfo = HorizontalCalendarPageInfo.FromMonth(Current.Clock.Now().UserDate.ToMonth()),
+                CurrentPageInfo = HorizontalCalendarPageInfo.FromMonth(initialDate.ToMonth()),
                 SelectedDate = drawerVisibility != DrawerVisibility.Hidden ? initialDate : (UserDate?)null,
                 DrawerVisibility = drawerVisibility,
             };
