@@ -107,8 +107,11 @@ namespace Garvivik.Client.Droid.ViewModels
         {
             // Notes is the full list minus the pending deletions; it is rebuilt on every mark,
             // unmark and commit.
-            Notes= NoteListViewItem.CreateItems(
-                _allNotes.Where(x => !_idsToDelete.Contains(x.Note.NoteId)));
+            lock (_idsToDelete)
+            {
+                Notes= NoteListViewItem.CreateItems(
+                    _allNotes.Where(x => !_idsToDelete.Contains(x.Note.NoteId)));
+            }
         }
 
         /// <summary>
@@ -116,18 +119,24 @@ namespace Garvivik.Client.Droid.ViewModels
         /// </summary>
         public void MarkAsDeleted(IEnumerable<ClientNoteId> ids)
         {
-            foreach (var id in ids)
+            lock (_idsToDelete)
             {
-                _idsToDelete.Add(id);
+                foreach (var id in ids)
+                {
+                    _idsToDelete.Add(id);
+                }
             }
             UpdateNotes();
         }
 
         public void UnmarkAsDeleted(IEnumerable<ClientNoteId> ids)
         {
-            foreach (var id in ids)
+            lock (_idsToDelete)
             {
-                _idsToDelete.Remove(id);
+                foreach (var id in ids)
+                {
+                    _idsToDelete.Remove(id);
+                }
             }
             UpdateNotes();
         }
@@ -142,11 +151,14 @@ namespace Garvivik.Client.Droid.ViewModels
             {
                 // ToArray copies the matches first, because the loop removes from the set it is
                 // reading.
-                foreach (var id in _idsToDelete.Intersect(ids).ToArray())
+                lock (_idsToDelete)
                 {
-                    _noteList.Delete(id);
-                    _idsToDelete.Remove(id);
+                    foreach (var id in _idsToDelete.Intersect(ids).ToArray())
+                    {
+                        _noteList.Delete(id);
+                        _idsToDelete.Remove(id);
 
+                    }
                 }
 
                 // Reads the notes again after deleting so that Notes matches storage.
