@@ -142,7 +142,7 @@ namespace Garvivik.Client.Droid.ViewModels
             }
 
             // Committed ids are dropped from the pending set; other marks stay pending.
-            _idsToDelete.Value = currentIdsToDelete.Except(idsToDelete);
+            _idsToDelete.Value = _idsToDelete.Value.Except(idsToDelete);
 
             // Cache is bypassed so deleted notes do not come back from cached results.
             Update(QueryString.Value, invalidateCache: true);
