@@ -168,11 +168,14 @@ namespace Garvivik.Client.Droid.ViewModels
 		bool ICalendarItemCreationTargetViewModel.HasTitleFocused => HasTitleFocused.Value;
 
 		/// <summary>
-		/// The target is ignored and this view model's own editor is returned, so the caller takes
-		/// over the same instance rather than a copy.
+		/// The state of this view model's editor is restored onto the given target, so the caller
+		/// keeps its own instance rather than sharing this one.
 		/// </summary>
 		ScheduleEditor ICalendarItemCreationTargetViewModel.CopyTo(ScheduleEditor target)
-			=> _editor;
+		{
+			IntermediateData.FromEditor(_editor).RestoreToEditor(target);
+			return target;
+		}
 
 		/// <summary>
 		/// A task editor cannot take a schedule editor's place, so the shared fields are copied
@@ -761,7 +764,7 @@ namespace Garvivik.Client.Droid.ViewModels
 					_editor = await CreateEditorAsync(editorParameters);
 				}
 
-				// For a schedule source this replaces _editor with the source's own instance; for
+				// For a schedule source the source's state is restored onto the existing editor; for
 				// a task source the shared fields are copied into the existing editor.
 				_editor = from.CopyTo(_editor);
 				// The snapshot is kept so a later InitializeAsync can restore the copied state

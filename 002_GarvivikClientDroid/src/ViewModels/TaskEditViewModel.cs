@@ -1614,8 +1614,8 @@ namespace Garvivik.Client.Droid.ViewModels
                 }
 
                 // The source decides what the result is. The TaskEditor overload of CopyTo on
-                // another TaskEditViewModel returns that view model's own editor instance, so both
-                // view models then share one editor object.
+                // another TaskEditViewModel restores that view model's state onto the existing
+                // editor, so each view model keeps its own editor object.
                 _taskEditor = from.CopyTo(_taskEditor);
                 // This snapshot is what the next InitializeAsync restores through
                 // PrepareCoreAsync. Without it, that call would rebuild the editor from the
@@ -1647,9 +1647,10 @@ namespace Garvivik.Client.Droid.ViewModels
 
         TaskEditor ICalendarItemCreationTargetViewModel.CopyTo(TaskEditor target)
         {
-            // The target argument is not used. The caller receives this view model's editor itself
-            // rather than the target filled with copied values.
-            return _taskEditor;
+            // The state of this view model's editor is restored onto the target, so the caller
+            // keeps its own instance rather than sharing this one.
+            IntermediateData.FromEditor(_taskEditor).RestoreToEditor(target);
+            return target;
         }
     }
 }
