@@ -252,6 +252,7 @@ namespace Garvivik.Client.Droid.ViewModels
 					Parameters = editorParameters,
 					IntermediateData = _preloadedData,
 				});
+				_preloadedData = null;
 			}
 			finally
 			{

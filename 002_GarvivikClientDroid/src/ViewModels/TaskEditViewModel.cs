@@ -1161,6 +1161,7 @@ namespace Garvivik.Client.Droid.ViewModels
                     EditorParameters = editorParameters,
                     IntermediateData = _preloadedData,
                 });
+                _preloadedData = null;
             }
             finally
             {
