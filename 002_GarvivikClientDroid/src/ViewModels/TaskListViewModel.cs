@@ -1884,11 +1884,12 @@ namespace Garvivik.Client.Droid.ViewModels
 
                             var sectionIndex = GetSectionHeaderIndex(replaceItemsEvent.Key.Value);
                             // The row position is the count of non-deleted items before ItemIndex
-                            // plus the header index. For example, with a header at 4 and two
-                            // surviving items before it, the row goes in at 6.
-                            var index = _rawItems[replaceItemsEvent.Key.Value].Take(replaceItemsEvent.ItemIndex).Count(x => !_idsToDelete.Contains(x.Id)) + sectionIndex;
+                            // plus the header index plus one. For example, with a header at 4 and two
+                            // surviving items before it, the row goes in at 7.
+                            var index = _rawItems[replaceItemsEvent.Key.Value].Take(replaceItemsEvent.ItemIndex).Count(x => !_idsToDelete.Contains(x.Id)) + sectionIndex + 1;
                             var viewModelItem = CreateViewModelItem(replaceItemsEvent.NewItem, replaceItemsEvent.Key.Value);
                             VisibleItems.Insert(index, viewModelItem);
+                            _itemsInserted.OnNext(new ItemsInsertedArgs(index, 1));
 
                             return;
                         }
@@ -1917,12 +1918,13 @@ namespace Garvivik.Client.Droid.ViewModels
 
                         var sourceIndex = GetTaskItemIndex(moveItemsEvent.OldKey.Value, moveItemsEvent.Item);
 
-                        // The destination is computed against the new section the same way as for
-                        // a replace, skipping items that are pending deletion.
-                        var targetIndex = _rawItems[moveItemsEvent.NewKey.Value].Take(moveItemsEvent.NewItemIndex).Count(x => !_idsToDelete.Contains(x.Id)) + GetSectionHeaderIndex(moveItemsEvent.NewKey.Value);
-
                         var targetItem = VisibleItems[sourceIndex];
                         VisibleItems.RemoveAt(sourceIndex);
+
+                        // The destination is computed against the new section the same way as for
+                        // a replace, skipping items that are pending deletion. It is taken after the
+                        // removal, so the header index already reflects it.
+                        var targetIndex = _rawItems[moveItemsEvent.NewKey.Value].Take(moveItemsEvent.NewItemIndex).Count(x => !_idsToDelete.Contains(x.Id)) + GetSectionHeaderIndex(moveItemsEvent.NewKey.Value) + 1;
                         VisibleItems.Insert(targetIndex, targetItem);
 
                         _itemMoved.OnNext(new ItemMovedArgs(sourceIndex, targetIndex));
@@ -2047,8 +2049,8 @@ namespace Garvivik.Client.Droid.ViewModels
                 // ルーチンの場合は前後のタグを含める
                 if (selectedTask.Item.RoutineId != null)
                 {
-                    // The backward scan starts at the selected index itself, so the selected task
-                    // is added first, followed by its predecessors in reverse order.
+                    // The backward scan starts at the selected index itself, and each row is put
+                    // at the front, so the group stays in list order.
                     for (var i = selectedTask.Index; i >= 0; i--)
                     {
                         var item = VisibleItems[i];
@@ -2062,7 +2064,7 @@ namespace Garvivik.Client.Droid.ViewModels
                             break;
                         }
 
-                        separated.Add(task);
+                        separated.Insert(0, task);
                     }
 
                     for (var i = selectedTask.Index + 1; i < VisibleItems.Count; i++)
