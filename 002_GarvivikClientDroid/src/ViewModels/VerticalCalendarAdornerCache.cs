@@ -115,6 +115,7 @@ namespace Garvivik.Client.Droid.ViewModels
                     if (container != null)
                     {
                         var id = container.Id;
+                        DisposeContainer(container);
                         _containers[i] = CreateContainer(id, maxBandSteps);
                     }
                 }
