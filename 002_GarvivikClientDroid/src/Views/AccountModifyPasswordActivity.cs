@@ -21,7 +21,7 @@ namespace Garvivik.Client.Droid.Views
     /// fields and nothing else.
     /// </summary>
     [Activity(Label = "@string/view_miscellaneous_account_modify_password", WindowSoftInputMode = SoftInput.StateVisible, ScreenOrientation = ScreenOrientation.Portrait)]
-    public class AccountModifyPasswordActivity : ViewModelActivityBase<AccountDetailActivity.Args, AccountModifyPasswordViewModel>
+    public class AccountModifyPasswordActivity : ViewModelActivityBase<AccountModifyPasswordActivity.Args, AccountModifyPasswordViewModel>
     {
         private TextView? _currentEdit;
         private TextView? _newEdit;
@@ -38,7 +38,7 @@ namespace Garvivik.Client.Droid.Views
         /// The view model is initialised fire-and-forget; any failure inside InitializeAsync is
         /// handled by Forget rather than by this method.
         /// </summary>
-        protected override void InitializeViewModel(AccountModifyPasswordViewModel viewModel, AccountDetailActivity.Args args)
+        protected override void InitializeViewModel(AccountModifyPasswordViewModel viewModel, Args args)
         {
             viewModel.InitializeAsync().Forget();
         }
