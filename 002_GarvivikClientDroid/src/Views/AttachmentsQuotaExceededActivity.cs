@@ -51,9 +51,9 @@ namespace Garvivik.Client.Droid.Views
             SetSupportActionBar(toolbar);
 
             var upgradeButton = FindViewById<TextView>(Resource.Id.QuotaTermDescription);
-            // The drawable is cloned before tinting so the shared drawable used elsewhere keeps
+            // The drawable is mutated before tinting so the shared drawable used elsewhere keeps
             // its colour.
-            var icon = GetDrawable(Resource.Drawable.ic_arrow_right).Clone();
+            var icon = GetDrawable(Resource.Drawable.ic_arrow_right).Mutate();
             icon.SetTint(GetColor(Resource.Color.age_color_maple));
             upgradeButton.SetCompoundDrawablesWithIntrinsicBounds(icon, null, null, null);
 
