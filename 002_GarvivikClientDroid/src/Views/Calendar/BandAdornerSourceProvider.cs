@@ -46,10 +46,10 @@ namespace Garvivik.Client.Droid.Views.Calendar
                 var week = weeks[weekIndex];
                 // Terms are owned by this provider and released with it through _disposables.
                 var term = GarvivikApplication.Current.Calendar.GetTerm(week.Term, bandCapacityInCell, options).AddTo(_disposables);
-                // weekIndex, not UserWeek.WeekNumber, is passed as the number, and these updates
+                // UserWeek.WeekNumber is passed as the number, and these updates
                 // are marked urgent.
                 term.Updated
-                    .Select(x => new BandAdornerData(weekIndex, new WeekBandData(week , term.Bands, term.Days.Values.All(day => day.IsDataLoaded)), true))
+                    .Select(x => new BandAdornerData(week.WeekNumber, new WeekBandData(week , term.Bands, term.Days.Values.All(day => day.IsDataLoaded)), true))
                     .Subscribe(_source)
                     .AddTo(_disposables);
                 terms[weekIndex] = term;
