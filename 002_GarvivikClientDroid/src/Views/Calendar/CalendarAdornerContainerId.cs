@@ -52,9 +52,9 @@ namespace Garvivik.Client.Droid.Views.Calendar
         public CalendarAdornerContainerId(int weekNumber, DayOfWeek headDayOfWeek)
         {
             _headDayOfWeek = headDayOfWeek;
-            // Rounds down to the block start, e.g. week 37 gives 30; integer division truncates
-            // toward zero, so week -7 gives 0, not -15.
-            _weekNumber = weekNumber / _weeksInContainer * _weeksInContainer;
+            // Rounds down to the block start, e.g. week 37 gives 30; negative weeks also round
+            // down, so week -7 gives -15.
+            _weekNumber = weekNumber - ((weekNumber % _weeksInContainer) + _weeksInContainer) % _weeksInContainer;
             _weeks = null;
         }
 
