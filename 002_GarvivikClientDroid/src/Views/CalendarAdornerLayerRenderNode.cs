@@ -22,6 +22,8 @@ namespace Garvivik.Client.Droid.Views
 
         private readonly RenderNode _renderNode;
 
+        private readonly object _recordingLock = new object();
+
         /// <remarks>
         /// <see cref="OnDrawAsObservable"/> を使用した描画は <see cref="RenderNode"/> に記録されるので、常に <c>true</c> です。
         /// </remarks>
@@ -91,6 +93,8 @@ namespace Garvivik.Client.Droid.Views
 
         public void RequestRedrawCore(bool isUrgent)
         {
+            lock (_recordingLock)
+            {
             // RenderNode の中身を記録します
             var recordingCanvas = _renderNode.BeginRecording();
             // EndRecording must always pair with BeginRecording even if a subscriber throws, or
@@ -104,6 +108,7 @@ namespace Garvivik.Client.Droid.Views
             {
                 // 記録を終了する
                 _renderNode.EndRecording();
+            }
             }
             
             // 描画が行われたことを通知する。
