@@ -45,15 +45,16 @@ namespace Garvivik.Client.Droid.Views
             public IObservable<AttachmentFileSelectedArgs> AttachmentFileSelected => _attachmentFileSelected;
 
             private IReadOnlyList<AttachmentFileListItem> _items = Array.Empty<AttachmentFileListItem>();
-            private readonly Lazy<int> _height;
+            private Lazy<int> _height;
+            private readonly int _targetWidth;
 
             private RecyclerView? _recyclerView;
 
             public Adapter(ILifecycleOwner owner, int width) : base(owner)
             {
-                // The height is computed once, on first bind, from the items present at that
-                // moment. Later UpdateItems calls do not change it, so every page in this strip
-                // keeps that first height.
+                // The height is computed on first bind from the items present at that moment.
+                // UpdateItems recomputes it for each new list, and all pages in this strip share it.
+                _targetWidth = width;
                 _height = new(() => DetermineHeight(_items, width));
             }
 
@@ -68,13 +69,16 @@ namespace Garvivik.Client.Droid.Views
             public void UpdateItems(IReadOnlyList<AttachmentFileListItem> newItems)
             {
                 var oldItems = _items;
+                var oldHeight = _height.IsValueCreated ? _height.Value : -1;
                 // The diff must run against the old list before _items is swapped. Updates are
                 // dispatched only after the swap, so ItemCount and OnBindViewHolder already see
                 // the new list when the RecyclerView reacts.
                 var diffResult = DiffUtil.CalculateDiff(new AttachmentFileListItemDiffCallBack(ref oldItems, ref newItems));
                 _items = newItems;
+                _height = new(() => DetermineHeight(_items, _targetWidth));
 
                 diffResult.DispatchUpdatesTo(this);
+                if (oldHeight >= 0 && oldHeight != _height.Value) NotifyItemRangeChanged(0, _items.Count);
             }
 
             public override RecyclerView.ViewHolder OnCreateViewHolder(AViewGroup parent, int viewType)
