@@ -61,11 +61,16 @@ namespace Garvivik.Client.Droid.Views
                 {
                     var view = (ImageView)holder.ItemView;
                     view.SetImageResource(Android.Resource.Color.Transparent);
-                    view.SetImageBitmap(await _stampImageTasks[position]);
+                    var bitmap = await _stampImageTasks[position];
+                    if (holder.AdapterPosition != position)
+                    {
+                        return;
+                    }
+                    view.SetImageBitmap(bitmap);
                 }
 
-                // Binding does not wait for the image. A cell rebound during the await can still
-                // be given this earlier bitmap after it completes.
+                // Binding does not wait for the image. A cell rebound during the await keeps
+                // the image of its newer bind.
                 BindAsync().Forget();
             }
         }
