@@ -173,7 +173,8 @@ namespace Garvivik.Client.Droid.Views
 
                 // Reads AdapterPosition at click time instead of capturing it, because holders are
                 // reused for other positions.
-                viewHolder.ItemView.Click += (sender, e) => { _selectedIndex.Value = viewHolder.AdapterPosition; };
+                // Forced, so a tap on the already selected row is reported too.
+                viewHolder.ItemView.Click += (sender, e) => { _selectedIndex.SetValueAndForceNotify(viewHolder.AdapterPosition); };
 
                 return viewHolder;
             }
