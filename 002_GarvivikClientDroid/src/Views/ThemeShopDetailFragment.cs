@@ -192,7 +192,8 @@ namespace Garvivik.Client.Droid.Views
                 {
                     // AdapterPosition is read at click time rather than captured at creation,
                     // because the holder is recycled across positions.
-                    _itemSelected.OnNext(Items[viewHolder.AdapterPosition]);
+                    var position = viewHolder.AdapterPosition;
+                    if (position != RecyclerView.NoPosition) _itemSelected.OnNext(Items[position]);
                 };
                 return viewHolder;
             }
@@ -289,7 +290,8 @@ namespace Garvivik.Client.Droid.Views
                 {
                     // AdapterPosition is read at click time because the holder is reused for other
                     // positions after recycling.
-                    _itemSelected.OnNext(Items[viewHolder.AdapterPosition]);
+                    var position = viewHolder.AdapterPosition;
+                    if (position != RecyclerView.NoPosition) _itemSelected.OnNext(Items[position]);
                 };
 
                 return viewHolder;

@@ -75,8 +75,10 @@ namespace Garvivik.Client.Droid.Views.Components
             // is reused for many positions.
             viewHolder.Thumbnail.Click += (sender, e) =>
             {
-                var item = _items[viewHolder.AdapterPosition];
-                _attachmentFileSelected.OnNext(new AttachmentFileSelectedArgs(viewHolder.AdapterPosition, item, viewHolder.Thumbnail));
+                var position = viewHolder.AdapterPosition;
+                if (position == RecyclerView.NoPosition) return;
+                var item = _items[position];
+                _attachmentFileSelected.OnNext(new AttachmentFileSelectedArgs(position, item, viewHolder.Thumbnail));
             };
 
             return viewHolder;

@@ -63,8 +63,10 @@ namespace Garvivik.Client.Droid.Views.Components
             {
                 // The list is read live at click time, so the index and the item come from the
                 // current view model state.
-                var item = _attachmentFiles(ViewModel)[viewHolder.AdapterPosition];
-                _attachmentFileSelected.OnNext(new AttachmentFileSelectedArgs(viewHolder.AdapterPosition, item, viewHolder.Thumbnail));
+                var position = viewHolder.AdapterPosition;
+                if (position == RecyclerView.NoPosition) return;
+                var item = _attachmentFiles(ViewModel)[position];
+                _attachmentFileSelected.OnNext(new AttachmentFileSelectedArgs(position, item, viewHolder.Thumbnail));
             };
 
             return viewHolder;
