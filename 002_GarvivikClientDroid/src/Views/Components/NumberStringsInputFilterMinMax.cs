@@ -74,7 +74,7 @@ namespace Garvivik.Client.Droid.Views.Components
                 var original = dest?.ToString() ?? "";
                 // The text is checked as it would read after the edit, for example "1" typed after
                 // "2" gives "21".
-                var modified = original.Insert(destStart, sourceString);
+                var modified = original.Remove(destStart, destEnd - destStart).Insert(destStart, sourceString);
                 var inputNumber = int.Parse(modified);
 
                 /// 指定した範囲はOK
