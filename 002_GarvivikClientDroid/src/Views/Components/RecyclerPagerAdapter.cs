@@ -98,8 +98,6 @@ namespace Garvivik.Client.Droid.Views.Components
 
         public override void NotifyDataSetChanged()
         {
-            base.NotifyDataSetChanged();
-
             /*
             再度OnInstantiatedItem()が呼ばれるか、
             ItemPositionUnchangedがなるべく返されるようにする
@@ -135,6 +133,8 @@ namespace Garvivik.Client.Droid.Views.Components
             // Saved states belong to old positions and would no longer match after the data
             // change.
             _savedStates.Clear();
+
+            base.NotifyDataSetChanged();
         }
 
         public sealed override int GetItemPosition(Java.Lang.Object @object)
@@ -185,7 +185,10 @@ namespace Garvivik.Client.Droid.Views.Components
             container.RemoveView(holder.ItemView);
             OnUnbindViewHolder(holder);
 
-            _visibleHolders.Remove(position);
+            if (_visibleHolders.TryGetValue(position, out var current) && current == holder)
+            {
+                _visibleHolders.Remove(position);
+            }
             // The holder is pooled, not cleaned up; it is cleaned only when the owner is cleaned.
             ReturnViewHolder(holder);
         }
