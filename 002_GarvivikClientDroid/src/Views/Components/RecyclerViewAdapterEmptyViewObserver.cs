@@ -94,15 +94,18 @@ namespace Garvivik.Client.Droid.Views.Components
          /// </summary>
          internal static void ChangeVisibilityIfNeeded(View targetView, ViewStates targetVisibility)
         {
-            var currentVisibility = targetView.Visibility;
+            ViewCompat.Animate(targetView).Cancel();
 
-            if (currentVisibility == targetVisibility)
+            var currentVisibility = targetView.Visibility;
+            var toAlpha = targetVisibility == ViewStates.Visible ? 1f : 0f;
+
+            if (currentVisibility == targetVisibility
+                && (currentVisibility != ViewStates.Visible || targetView.Alpha == toAlpha))
             {
                 return;
             }
 
             var fromAlpha = currentVisibility == ViewStates.Visible ? 1f : 0f;
-            var toAlpha = targetVisibility == ViewStates.Visible ? 1f : 0f;
 
             // The view is made visible at its starting alpha so the fade can be seen; the final
             // visibility is applied only when the animation ends.
