@@ -65,11 +65,15 @@ namespace Garvivik.Client.Droid.Views.Components
             var viewHolder = new AttachmentViewHolder(this, parent);
             // The position is read at click time, not captured at creation, because holders are
             // reused for other items.
-            viewHolder.Thumbnail.Click += (sender, e)
-                => _attachmentFileSelected.OnNext(new AttachmentFileSelectedArgs(
-                    viewHolder.BindingAdapterPosition,
-                    _updater.Items[viewHolder.BindingAdapterPosition],
+            viewHolder.Thumbnail.Click += (sender, e) =>
+            {
+                var position = viewHolder.BindingAdapterPosition;
+                if (position < 0) return;
+                _attachmentFileSelected.OnNext(new AttachmentFileSelectedArgs(
+                    position,
+                    _updater.Items[position],
                     viewHolder.Thumbnail));
+            };
             return viewHolder;
         }
 
