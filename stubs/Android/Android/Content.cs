@@ -187,4 +187,10 @@ namespace Android.Content
         ISharedPreferencesEditor PutStringSet(string key, ICollection<string> values);
         ISharedPreferencesEditor Remove(string key);
     }
+
+    /// <summary>No activity on the phone takes the intent (Android throws it from StartActivity).</summary>
+    public class ActivityNotFoundException : Java.Lang.RuntimeException
+    {
+        public ActivityNotFoundException(string message) : base(message) { }
+    }
 }

@@ -82,7 +82,15 @@ namespace Garvivik.Client.Droid.Views.Components
                     intent.SetPackage(_playStorePackage);
                     intent.SetData(global::Android.Net.Uri.Parse(_playStoreUrl + _activity.PackageName));
 
-                    _activity.StartActivity(intent);
+                    try
+                    {
+                        _activity.StartActivity(intent);
+                    }
+                    catch (ActivityNotFoundException)
+                    {
+                        intent.SetPackage(null);
+                        _activity.StartActivity(intent);
+                    }
                     return true;
 
                 case WebContentsAction.InAppWebContentsAction inAppWebAction:
