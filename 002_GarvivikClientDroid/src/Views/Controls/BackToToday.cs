@@ -173,7 +173,10 @@ namespace Garvivik.Client.Droid.Views.Controls
             }
             else
             {
+                ViewCompat.Animate(this).Cancel();
                 Visibility = ViewStates.Visible;
+                Alpha = 1f;
+                _clickableView.Clickable = true;
             }
         }
 
