@@ -165,9 +165,9 @@ namespace Garvivik.Client.Droid.Views
                             GarvivikApplication.Current.CreateOnboarding().MigrationCompleted();
                         }
                         Action onTransition = completed.LoggedIn ? TransitionToMainWindow : TransitionToIntroductionWindow;
-                        // The returned disposable is not kept in the serial holder, so the
-                        // completed action stays wired until the screen goes away.
-                        UpdateWithAction(Resource.String.view_datamigration_fromv1_completed, KnownColors.Blue, onTransition);
+                        // The returned disposable is kept in the serial holder, so any earlier
+                        // action is unwired and only the completed action stays wired.
+                        buttonAction.Disposable = UpdateWithAction(Resource.String.view_datamigration_fromv1_completed, KnownColors.Blue, onTransition);
                         break;
                     case MigrationStatus.Error error:
                         switch (error.UserAction)
