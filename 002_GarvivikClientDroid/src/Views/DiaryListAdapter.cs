@@ -82,6 +82,7 @@ namespace Garvivik.Client.Droid.Views
                             // time, so clicks still hit the right item after the list changes. A
                             // holder that has already been removed reports -1.
                             var position = viewHolder.AdapterPosition;
+                            if (position < 0) return;
                             var item = this[position];
                             if (item is DiaryListViewItem.Diary diaryItem)
                             {
@@ -91,7 +92,9 @@ namespace Garvivik.Client.Droid.Views
 
                         viewHolder.Thumbnail.Click += (_, _) =>
                         {
-                            var item = this[viewHolder.AdapterPosition];
+                            var thumbnailPosition = viewHolder.AdapterPosition;
+                            if (thumbnailPosition < 0) return;
+                            var item = this[thumbnailPosition];
                             if(item is DiaryListViewItem.Diary diaryItem)
                             {
                                 _attachmentFileSelected.OnNext((diaryItem, viewHolder.Thumbnail));
