@@ -376,7 +376,7 @@ namespace Garvivik.Client.Droid.Views
                     if (cancellationToken.IsCancellationRequested) return;
                     await UIDispatcher.OnMainThread();
                     if (cancellationToken.IsCancellationRequested) return;
-                    if (await imagePath.LoadBitmapAsync(true) is { } bitmap) imageView.SetImageBitmap(bitmap);
+                    if (await imagePath.LoadBitmapAsync(true) is { } bitmap && !cancellationToken.IsCancellationRequested) imageView.SetImageBitmap(bitmap);
                 }
                 Load(cts.Token).Forget();
                 // Disposing only requests cancellation; a bitmap load already running still

@@ -373,12 +373,12 @@ namespace Garvivik.Client.Droid.Views
                     await UIDispatcher.OnMainThread();
                     if (cancellationToken.IsCancellationRequested) return;
                     var bitmap = await imagePath.LoadBitmapAsync(true);
-                    if (bitmap != null)
+                    if (bitmap != null && !cancellationToken.IsCancellationRequested)
                         imageView.SetImageBitmap(bitmap);
                 }
                 LoadImageAsync(cts.Token).Forget();
                 // Disposing the returned handle only cancels the token; an image already being
-                // decoded may still be set if it passed the last check.
+                // decoded still finishes but is not set once canceled.
                 return Disposable.Create(() => cts.Cancel());
             }
 
