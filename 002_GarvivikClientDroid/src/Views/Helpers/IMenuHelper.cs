@@ -4,6 +4,7 @@ using System.Linq;
 using Android.App;
 using Android.Views;
 using AndroidX.Fragment.App;
+using Fragment = AndroidX.Fragment.App.Fragment;
 
 namespace Garvivik.Client.Droid.Views.Helpers
 {
