@@ -11,7 +11,8 @@ namespace Garvivik.Client.Droid.Views.Helpers
         {
             // The value is clamped to 0..1. If the child is no taller than the view, the divisor
             // is zero or negative and the result clamps to an edge.
-            return new NormalizedScrollPosition(MathF.Max(0, MathF.Min((float)y / (scrollView.GetChildAt(0).Height - scrollView.Height), 1)));
+            var ratio = (float)y / (scrollView.GetChildAt(0).Height - scrollView.Height);
+            return new NormalizedScrollPosition(float.IsNaN(ratio) ? 0 : MathF.Max(0, MathF.Min(ratio, 1)));
         }
 
         public static int Denormalize(this NormalizedScrollPosition y, ScrollView scrollView)
