@@ -201,20 +201,27 @@ namespace Garvivik.Client.Droid.Views
                            .FirstAsync()
                            .ToTask()
                            .ConfigureAwait(false);
+            await UIDispatcher.OnMainThread();
             if (token.IsCancellationRequested) return;
 
-            _adornerDecorator = await HorizontalCalendarAdornerDecorator.CreateAsync(ViewModel,
+            var adornerDecorator = await HorizontalCalendarAdornerDecorator.CreateAsync(ViewModel,
                 new FixedScrollViewer(),
                 _layerSurfaceContainer,
                 SizeProvider, _bandParameter).ConfigureAwait(false);
-            if (token.IsCancellationRequested) return;
+            await UIDispatcher.OnMainThread();
+            if (token.IsCancellationRequested)
+            {
+                adornerDecorator.Dispose();
+                return;
+            }
+            _adornerDecorator = adornerDecorator;
 
             // Decorator events are hooked only after the balloon subscriptions exist, so a handler
             // can never run before they are in place.
             await subscriptionTask;
             if (token.IsCancellationRequested) return;
 
-            _adornerDecorator.EventOccured
+            adornerDecorator.EventOccured
                      .SubscribeWeakWithLogging(x => x.HandleAsync(this).Forget())
                      .AddTo(bindingDisposable);
 
