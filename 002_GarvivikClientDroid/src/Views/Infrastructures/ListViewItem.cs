@@ -41,6 +41,7 @@ namespace Garvivik.Client.Droid.Views.Infrastructures
                 // that changes live.
                 Description = new ReactiveProperty<string>(description ?? "");
                 IsVisible = new ReactiveProperty<bool>(true);
+                Enabled = new ReactiveProperty<bool>(true);
             }
             public Text
             (
