@@ -85,9 +85,9 @@ namespace Garvivik.Client.Droid.Views.Infrastructures
 
             if(args.PendingArgs == null)
             {
-                // The current screen's args go last in the queue, so it comes back once the new
-                // screen and its own queue are done.
-                args.PendingArgs = new OverlayActivityArgs[] { currentArgs }.ToReadOnlyAbstractList();
+                // This screen's queues and then the current screen's args go last in the queue, so
+                // it comes back once the new screen and its own queue are done.
+                args.PendingArgs = GetPendingArgs().Concat(new OverlayActivityArgs[] { currentArgs }).ToReadOnlyAbstractList();
             }
             else
             {
@@ -110,9 +110,9 @@ namespace Garvivik.Client.Droid.Views.Infrastructures
                 }
             }
 
-            // Finish runs before StartActivity, so the overridden Finish may itself start the top
-            // queued screen as well.
-            Finish();
+            // The base Finish is used because the queue has already moved to the new screen, so
+            // no queued screen is started here.
+            base.Finish();
 
             StartActivity(intent);
 
