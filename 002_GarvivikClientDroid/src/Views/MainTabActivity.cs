@@ -415,7 +415,7 @@ namespace Garvivik.Client.Droid.Views
                 // HasMiscellaneousNewIcon feeds in only as a trigger, so toggling the badge
                 // reapplies the whole tab bar appearance.
                 GarvivikTheme.Current.CombineLatest(ViewModel.HasMiscellaneousNewIcon, (theme, _) => (IPlatformGarvivikTheme)theme)
-                    .SubscribeWeakWithLogging(x => SetTabBarAppearance(x))
+                    .SubscribeWeakWithLogging(x => UIDispatcher.DispatchAndForget(() => SetTabBarAppearance(x), false))
                     .AddTo(SetupViewCleanable);
             }).Forget();
         }
