@@ -88,16 +88,23 @@ namespace Garvivik.Client.Droid.Views
             {
                 // A prefetched page is always used. Without one, a page is built only when the
                 // child manager holds none, so a restored page is not replaced.
-                if (_prefetchTask != null || NavigationService.Current == null)
+                var navigationService = NavigationService;
+                var prefetchTask = _prefetchTask;
+                _prefetchTask = null;
+                if (prefetchTask != null || navigationService.Current == null)
                 {
-                    Fragment fragment = _prefetchTask switch
+                    Fragment fragment = prefetchTask switch
                     {
                         null => CreateInitialContentFragment(TypedArguments.InitialContentArgs),
-                        _ => await _prefetchTask,
+                        _ => await prefetchTask,
                     };
+                    if (NavigationService != navigationService)
+                    {
+                        return;
+                    }
                     // Runs after the await on the calling context, so the fragment transaction
                     // happens on the UI thread.
-                    NavigationService.SetFragment(fragment);
+                    navigationService.SetFragment(fragment);
 
                     (fragment as IMainTabContentFragment)?.ReserveApplyAppearanceToMainTab();
                 }
