@@ -81,14 +81,14 @@ namespace Garvivik.Client.Droid.Views
 					var header = x.View.FindById<View>(Resource.Id.header);
 					
 					// Pads the header by the top system inset so its content sits below the status
-					// bar. This subscription lives with the fragment lifetime, not the view.
+					// bar. This subscription is tied to the view, so it ends when the view is destroyed.
 					OnApplyWindowInsets
 						.SubscribeWeakWithLogging(insets =>
 						{
 							header.SetPadding(0, insets.SystemWindowInsetTop,
 								0, 0);
 						})
-						.AddTo(LifetimeCleanable);
+						.AddTo(ViewCleanable);
 
 					var account = x.View.FindById<AppCompatButton>(
 						Resource.Id.miscAccount);
