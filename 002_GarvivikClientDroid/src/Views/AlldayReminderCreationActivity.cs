@@ -206,6 +206,8 @@ namespace Garvivik.Client.Droid.Views
                 {
                     // The position is read at click time from the holder, because a recycled
                     // holder may now show a different row than when it was created.
+                    if (holder.AdapterPosition < 0)
+                        return;
                     var item = ViewModel.SelectableDates[holder.AdapterPosition];
                     // Only the clicked item is set here; clearing the others is left to the view
                     // model.

@@ -103,6 +103,7 @@ namespace Garvivik.Client.Droid.Views
 						// holders are recycled and rows move.
 						viewHolder.ItemView.Click += (sender, args) =>
 						{
+							if (viewHolder.AdapterPosition < 0) return;
 							var item = (CalendarItemSourceListViewModelItem.Command) GetItemFromPosition(viewHolder.AdapterPosition);
 							_commandSelected.OnNext(item);
 						};
@@ -358,6 +359,7 @@ namespace Garvivik.Client.Droid.Views
 				var viewHolder = RecyclerViewViewHolder.FromView(this, new CalendarItemSourceListItem(parent.Context));
 				viewHolder.ItemView.Click += (sender, args) =>
 				{
+					if (viewHolder.AdapterPosition < 0) return;
 					var item = (CalendarItemSourceListViewModelItem.Source) GetItemFromPosition(viewHolder.AdapterPosition);
 					_sourceSelected.OnNext(item);
 				};

@@ -82,12 +82,20 @@ namespace Garvivik.Client.Droid.Views
             // The position is read at click time, not bind time, so clicks still hit the right
             // item after rows above it are added or removed.
             viewHolder.ItemView.Click += (sender, e) =>
-                _itemSelected.OnNext(this[viewHolder.AdapterPosition]);
+            {
+                var position = viewHolder.AdapterPosition;
+                if (position >= 0)
+                    _itemSelected.OnNext(this[position]);
+            };
 
             // The thumbnail view is passed along so the caller can animate from it into the image
             // viewer.
             viewHolder.Thumbnail.Click += (sender, e) =>
-                _attachmentFileSelected.OnNext((this[viewHolder.AdapterPosition], viewHolder.Thumbnail));
+            {
+                var position = viewHolder.AdapterPosition;
+                if (position >= 0)
+                    _attachmentFileSelected.OnNext((this[position], viewHolder.Thumbnail));
+            };
 
             return viewHolder;
         }

@@ -71,6 +71,7 @@ namespace Garvivik.Client.Droid.Views
                 // time, so it follows the item even after the holder is reused.
                 itemView.Click += (sender, e) =>
                 {
+                    if (viewHolder.AdapterPosition < 0) return;
                     // 選択上限チェック
                     var data = GetItemFromPosition(viewHolder.AdapterPosition);
                     // Deselecting is always allowed; only a new selection is blocked once the view

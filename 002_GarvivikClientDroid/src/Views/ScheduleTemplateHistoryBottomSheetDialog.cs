@@ -303,7 +303,9 @@ namespace Garvivik.Client.Droid.Views
                         {
                             // AdapterPosition is read at click time so recycled holders resolve to
                             // the template they currently show.
-                            _templateSelected.OnNext(_templateItems[GetTemplateIndex(viewHolder.AdapterPosition)]);
+                            var index = GetTemplateIndex(viewHolder.AdapterPosition);
+                            if (index >= 0)
+                                _templateSelected.OnNext(_templateItems[index]);
                         };
 
                         return viewHolder;
@@ -333,7 +335,9 @@ namespace Garvivik.Client.Droid.Views
                             // AdapterPosition is read at click time rather than captured at
                             // creation time, so a recycled holder or a row moved by a swipe-delete
                             // still resolves to the item it currently shows.
-                            _historySelected.OnNext(_historyItems[GetHistoryIndex(viewHolder.AdapterPosition)]);
+                            var index = GetHistoryIndex(viewHolder.AdapterPosition);
+                            if (index >= 0)
+                                _historySelected.OnNext(_historyItems[index]);
                         };
 
                         return viewHolder;

@@ -335,8 +335,11 @@ namespace Garvivik.Client.Droid.Views
                     default:
                         var itemHolder = new StampItemHolder(this, parent);
                         itemHolder.ItemView.Click += (sender, e) =>
-                            _itemSelected.OnNext(new StampSelect(
-                                GetItem(itemHolder.AdapterPosition)));
+                        {
+                            if (itemHolder.AdapterPosition >= 0)
+                                _itemSelected.OnNext(new StampSelect(
+                                    GetItem(itemHolder.AdapterPosition)));
+                        };
                         return itemHolder;
                 }
             }
