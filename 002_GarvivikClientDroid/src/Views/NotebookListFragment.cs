@@ -131,8 +131,12 @@ namespace Garvivik.Client.Droid.Views
                     RecyclerViewViewHolder.FromView(this, new OneLineWithCountListItem(parent.Context));
                 // AdapterPosition is read at click time, not captured at creation, because a
                 // recycled holder is rebound to other positions; a click during a pending layout
-                // can yield NO_POSITION (-1), which would throw on the indexer.
-                viewHolder.ItemView.Click += (_, _) => _itemSelected.OnNext(this[viewHolder.AdapterPosition]);
+                // can yield NO_POSITION (-1), so such a click is ignored.
+                viewHolder.ItemView.Click += (_, _) =>
+                {
+                    var position = viewHolder.AdapterPosition;
+                    if (position != RecyclerView.NoPosition) _itemSelected.OnNext(this[position]);
+                };
                 return viewHolder;
             }
 
