@@ -207,7 +207,7 @@ namespace Garvivik.Client.Droid.Views
                 .Select((_, i) => i)
                 .SubscribeWeakWithLogging(x =>
                 {
-                    dots.Text = new string('.', (x % 3) + 1);
+                    UIDispatcher.DispatchAndForget(() => dots.Text = new string('.', (x % 3) + 1), false);
                 });
 
             var img = view.FindById<Android.Widget.ImageView>(Resource.Id.progress_image);
