@@ -64,7 +64,7 @@ namespace Garvivik.Client.Droid.Views
                 }
             }).SubscribeWeakWithLogging(_ =>
             {
-                Invalidate();
+                PostInvalidate();
             }).AddTo(_listeners);
 
             // Seeds both groups so that each GroupBy branch exists before any layer reports a
