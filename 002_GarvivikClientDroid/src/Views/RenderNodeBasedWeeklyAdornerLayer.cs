@@ -26,9 +26,9 @@ namespace Garvivik.Client.Droid.Views
 
         protected override void OnRenderingRequested(WeeklyLayerRenderRequestArgs args, UserTerm currentViewport, bool isUrgent)
         {
-            // Updates a week that is already shown or that starts inside the viewport, and ignores
+            // Updates a week that is already shown or that overlaps the viewport, and ignores
             // the rest, which get rendered when they scroll in.
-            if (VisibleWeeks.ContainsKey(args.Week) || currentViewport.Contains(args.Week.BeginningDayOfWeek))
+            if (VisibleWeeks.ContainsKey(args.Week) || TermToWeeks(currentViewport).Contains(args.Week))
             {
                 ShowOrUpdateWeek(args.Week, args.Renderers, args.Timestamp, isUrgent);
             }

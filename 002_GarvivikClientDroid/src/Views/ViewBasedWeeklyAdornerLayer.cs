@@ -48,7 +48,7 @@ namespace Garvivik.Client.Droid.Views
 
         /// <summary>
         /// A week already on screen just gets its renderers swapped; an unseen week is shown only
-        /// if its first day lies inside the viewport, so work for scrolled-away weeks is dropped.
+        /// if it overlaps the viewport, so work for scrolled-away weeks is dropped.
         /// </summary>
         protected override void OnRenderingRequested(WeeklyLayerRenderRequestArgs args, UserTerm currentViewport, bool isUrgent)
         {
@@ -59,7 +59,7 @@ namespace Garvivik.Client.Droid.Views
             }
             else
             {
-                if (currentViewport.Contains(args.Week.BeginningDayOfWeek))
+                if (TermToWeeks(currentViewport).Contains(args.Week))
                     ShowAdornerBandWeekAsync(args.Week, args.Renderers, args.Timestamp).Forget();
             }
         }
