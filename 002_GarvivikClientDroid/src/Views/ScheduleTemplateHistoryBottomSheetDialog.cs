@@ -419,10 +419,11 @@ namespace Garvivik.Client.Droid.Views
                 // above as long as nothing changes the list in between.
                 _historyItems.RemoveRange(GetHistoryIndex(position), range);
                 // Removing the last history entry brings the count to zero.
-                // GetHistoryViewItemCount still reports one body row, yet only a removal is
-                // notified, so the empty-state row is not announced to the RecyclerView as a
-                // change.
+                // GetHistoryViewItemCount still reports one body row, so the empty-state row is
+                // announced to the RecyclerView as an insertion after the removal.
                 NotifyItemRangeRemoved(position, range);
+                if (_historyItems.Count == 0)
+                    NotifyItemInserted(position);
 
                 return Task.CompletedTask;
             }
