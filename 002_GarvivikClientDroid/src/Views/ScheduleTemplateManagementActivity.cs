@@ -318,7 +318,12 @@ namespace Garvivik.Client.Droid.Views
                                 {
                                     return;
                                 }
-                                _itemSelected.OnNext(ViewModel.Items[viewHolder.AdapterPosition]);
+                                var position = viewHolder.AdapterPosition;
+                                if (position < 0 || position >= ViewModel.Items.Count)
+                                {
+                                    return;
+                                }
+                                _itemSelected.OnNext(ViewModel.Items[position]);
                             };
 
                             item.ReorderArea.Touch += (_, __) =>
@@ -341,7 +346,12 @@ namespace Garvivik.Client.Droid.Views
 
                             item.Click += (_, __) =>
                             {
-                                _itemSelected.OnNext(ViewModel.Items[viewHolder.AdapterPosition]);
+                                var position = viewHolder.AdapterPosition;
+                                if (position < 0 || position >= ViewModel.Items.Count)
+                                {
+                                    return;
+                                }
+                                _itemSelected.OnNext(ViewModel.Items[position]);
                             };
                             return viewHolder;
                         }
