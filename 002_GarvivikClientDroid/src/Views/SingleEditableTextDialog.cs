@@ -153,9 +153,9 @@ namespace Garvivik.Client.Droid.Views
                     {
                         // Falls back to a transparent drawable if the id cannot be resolved.
                         var icon = Context.GetDrawableOrTransparent(ErrorIconDrawableId);
-                        // The icon's side is FontScale truncated to an int, for example 1.0 gives
-                        // 1; 52 is used only when Resources or Configuration is null.
-                        var size = (int)(Resources?.Configuration?.FontScale ?? 52f);
+                        // The icon's side is 52 multiplied by FontScale; a scale of 1 is used when
+                        // Resources or Configuration is null.
+                        var size = (int)((Resources?.Configuration?.FontScale ?? 1f) * 52f);
                         icon.SetBounds(0, 0, size, size);
                         icon.SetTint(KnownColors.ErrorText.ToAndroidColor());
                         _input.SetError(args.ErrorMessage, icon);
