@@ -271,8 +271,8 @@ namespace Garvivik.Client.Droid.Views
 			if (selectedStamp != null)
 			{
 				// Searches the snapshot, so the target's old renderer is the one before the
-				// clearing step; if both are the same stamp, Remove finds nothing and the list
-				// ends up with two renderers.
+				// clearing step; renderers are removed by stamp id so the one added by the
+				// clearing step is replaced too.
 				var targetStamp = knownStamps
 					.Where(x => x.Item2.Stamp.GetId() == selectedStamp.Value.Stamp.GetId())
 					.FirstOrNull();
@@ -290,7 +290,7 @@ namespace Garvivik.Client.Droid.Views
 					{
 						lock (known)
 						{
-							known.Remove(targetStamp.Value.Item2);
+							known.RemoveAll(x => x.Stamp.GetId() == stamp.GetId());
 							known.Add(newStamp);
 						}
 
