@@ -97,7 +97,7 @@ namespace Garvivik.Client.Droid.Views
                 // top, so the covered part stays reachable. For example, a target ending at 1800
                 // with the sheet top at 1500 gets 300 of bottom padding; a negative overlap is
                 // clamped to 0.
-                adjustTarget.SetPadding(0, 0, 0, Math.Max(0, adjustTargetRect.Bottom - bottomSheet.Top));
+                adjustTarget.SetPadding(0, 0, 0, Math.Max(0, adjustTargetRect.Bottom - bottomSheetRect.Top));
             }
         }
 
@@ -499,7 +499,7 @@ namespace Garvivik.Client.Droid.Views
                                .StampSets
                                ?.IndexOf(
                                    selectableStampSetId.Id.Value,
-                                   (x, y) => x.Id == y) is int index ? index + 1 : -1;
+                                   (x, y) => x.Id == y) is int index && index != -1 ? index + 1 : -1;
                 }
 
                 return 0;
