@@ -487,7 +487,12 @@ namespace Garvivik.Client.Droid.Views {
 
                 // Reads AdapterPosition at click time rather than capturing the bound position, so
                 // the selection follows the item currently shown in this recycled holder.
-                viewHolder.ItemView.Click += (_, _) => _itemSelected.OnNext(Items[viewHolder.AdapterPosition]);
+                viewHolder.ItemView.Click += (_, _) => {
+                    var position = viewHolder.AdapterPosition;
+                    if (position != RecyclerView.NoPosition) {
+                        _itemSelected.OnNext(Items[position]);
+                    }
+                };
 
                 return viewHolder;
             }
