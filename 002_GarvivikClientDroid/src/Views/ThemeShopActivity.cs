@@ -305,6 +305,11 @@ namespace Garvivik.Client.Droid.Views
                     }
 
                     var image = await imagePath.LoadBitmapAsync();
+                    if (cancellationToken.IsCancellationRequested)
+                    {
+                        return;
+                    }
+
                     if (image != null)
                     {
                         imageView.SetImageBitmap(image);
