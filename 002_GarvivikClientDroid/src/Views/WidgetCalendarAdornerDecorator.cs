@@ -774,7 +774,7 @@ namespace Garvivik.Client.Droid.Views
                 DrawText(
                     monthNumberText,
                     textColor,
-                    _sizeProvider.HeaderTextLarge,
+                    _sizeProvider.HeaderTextMedium,
                     TypefaceStyle.Bold,
                     currentX,
                     _sizeProvider.HeaderHeight);
@@ -791,14 +791,14 @@ namespace Garvivik.Client.Droid.Views
                     _sizeProvider.HeaderHeight - _sizeProvider.HeaderSmallTextMarginBottom);
             }
 
-            // The day number is drawn at the large size, though its width was measured at the
-            // medium size.
+            // The day number is drawn at the medium size, the same size its width was measured
+            // at.
             void DrawDayNumber()
             {
                 DrawText(
                     dayText,
                     textColor,
-                    _sizeProvider.HeaderTextLarge,
+                    _sizeProvider.HeaderTextMedium,
                     TypefaceStyle.Bold,
                     currentX,
                     _sizeProvider.HeaderHeight);
