@@ -144,7 +144,8 @@ namespace Garvivik.Shared
         private static (ushort, ushort, ushort?, ushort?)? TryParse(string version)
         {
             // RemoveEmptyEntries drops empty parts, so "1..2" and "1.2." both count as two parts.
-            var split = version.Split(_separators, StringSplitOptions.RemoveEmptyEntries);
+            var split = (version.StartsWith("v", StringComparison.Ordinal) ? version.Substring(1) : version)
+                .Split(_separators, StringSplitOptions.RemoveEmptyEntries);
             if (split.Length < 2 || 4 < split.Length)
                 return null;
 
