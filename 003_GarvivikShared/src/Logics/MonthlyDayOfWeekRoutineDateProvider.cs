@@ -69,8 +69,8 @@ namespace Garvivik.Shared.Logics
             if (!StartMonth.HasValue) return null;
             var sm = StartMonth.Value;
 
-            // Counts months from the start month to UserDate.MaxValue, not to maxDate.
-            return RepeatCount.CreateOrNull(((UserDate.MaxValue.Year - sm.Year) * 12 + (UserDate.MaxValue.Month - sm.Month)) / (TypedRepeatSettings.RepeatInterval + 1) + 1);
+            // Counts months from the start month to maxDate.
+            return RepeatCount.CreateOrNull(((maxDate.Year - sm.Year) * 12 + (maxDate.Month - sm.Month)) / (TypedRepeatSettings.RepeatInterval + 1) + 1);
         }
 
         private UserDate? GetDateInMonth(UserMonth targetMonth)
