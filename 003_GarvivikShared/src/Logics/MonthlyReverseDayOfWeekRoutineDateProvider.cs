@@ -64,8 +64,14 @@ namespace Garvivik.Shared.Logics
             if (!StartMonth.HasValue) return null;
             var sm = StartMonth.Value;
 
-            // Counts months up to UserDate.MaxValue, not to maxDate.
-            return RepeatCount.CreateOrNull(((UserDate.MaxValue.Year - sm.Year) * 12 + (UserDate.MaxValue.Month - sm.Month)) / (TypedRepeatSettings.RepeatInterval + 1) + 1);
+            // Counts months up to maxDate; the last month counts only if its date is not after maxDate.
+            var step = TypedRepeatSettings.RepeatInterval + 1;
+            var months = (maxDate.Year - sm.Year) * 12 + (maxDate.Month - sm.Month);
+            if (months < 0) return null;
+            var n = months / step;
+            var last = GetDateInMonth(sm.AddMonths(n * step));
+            if (last.HasValue && last.Value.Year == maxDate.Year && last.Value.Month == maxDate.Month && last.Value.Day > maxDate.Day) n--;
+            return RepeatCount.CreateOrNull(n + 1);
         }
 
         private UserDate? GetDateInMonth(UserMonth targetMonth)
