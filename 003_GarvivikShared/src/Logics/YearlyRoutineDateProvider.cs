@@ -73,9 +73,12 @@ namespace Garvivik.Shared.Logics
             if (StartMonth == null)
                 return null;
             var startMonth = StartMonth.Value;
-            // Counts the yearly steps up to MaxValue's year and ignores maxDate; a finish date
-            // still applies later through the base class.
-            return RepeatCount.CreateOrNull((int)System.Math.Ceiling((UserDate.MaxValue.Year - startMonth.Year + 1) / (TypedRepeatSettings.RepeatInterval + 1f)));
+            // Counts the yearly steps up to the last year whose date is not after maxDate.
+            var maxDaysInMonth = System.DateTime.DaysInMonth(maxDate.Year, TypedRepeatSettings.Month);
+            var lastYear = new UserDate(maxDate.Year, TypedRepeatSettings.Month, System.Math.Min(TypedRepeatSettings.Day, maxDaysInMonth)) <= maxDate ?
+                maxDate.Year :
+                maxDate.Year - 1;
+            return RepeatCount.CreateOrNull((int)System.Math.Ceiling((lastYear - startMonth.Year + 1) / (TypedRepeatSettings.RepeatInterval + 1f)));
         }
     }
 }
