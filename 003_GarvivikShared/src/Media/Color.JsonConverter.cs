@@ -32,9 +32,9 @@ namespace Garvivik.Shared.Media
             {
                 // A Color? sent as null (e.g. a schedule without its own colour) stays null.
                 if (reader.TokenType == JsonToken.Null) return null;
-                // Only a text reader gets a string; any other reader is expected to give the
+                // A string value is parsed as hex; any other value is expected to be the
                 // number itself.
-                if (reader is JsonTextReader)
+                if (reader.Value is string)
                 {
                     var (a, hex) = ExtractColorParameters((string)reader.Value);
                     // Throws on characters that are not hex.
@@ -50,8 +50,8 @@ namespace Garvivik.Shared.Media
                             ? Convert.ToByte(a, 16)
                             : (byte)((value >> 0x18) & 0xFF));
                 }
-                // Casts the token value straight to uint.
-                return Color.FromUInt32((uint)reader.Value);
+                // Converts the token value to uint.
+                return Color.FromUInt32(Convert.ToUInt32(reader.Value));
             }
             #endregion
 
