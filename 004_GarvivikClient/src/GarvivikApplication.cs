@@ -312,7 +312,7 @@ namespace Garvivik.Client
             // The archive leaves outputStream open, so the stream can still be read after the
             // archive is disposed. ToArray is called after the archive closes so the complete zip,
             // including its directory, is captured.
-            using (ZipArchive archiver = new ZipArchive(outputStream, ZipArchiveMode.Create, true))
+            using (ZipArchive archiver = new ZipArchive(outputStream, ZipArchiveMode.Update, true))
             {
                 var entries = CreateApplicationDataArchiveForReportCore();
                 foreach ((string physicalFilePath, string logicalFilePath) in entries)
