@@ -156,6 +156,14 @@ namespace Garvivik.Client.Infrastructures
                 catch (Exception ex)
                 {
                     Logger.Error(ex);
+                    // Remaining queued jobs continue in a new runner.
+                    Func<CancellationToken, Task<Unit>> nextAction = null;
+                    lock (this._lock)
+                    {
+                        if (this._queue.Count > 0) nextAction = this._queue.Dequeue();
+                        else this._isRunning.Value = false;
+                    }
+                    if (nextAction != null) this.Fire(nextAction);
                     // Rethrown on the main thread. ExceptionDispatchInfo keeps the original stack
                     // trace.
                     GarvivikApplication.Current.Schedulers.MainThread.Schedule(() => ExceptionDispatchInfo.Capture(ex).Throw());
