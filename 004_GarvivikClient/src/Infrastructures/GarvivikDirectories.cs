@@ -84,7 +84,14 @@ namespace Garvivik.Client.Infrastructures
             // EXPERIMENTAL: 本体と lock がないのに managemnt だけあるということもあったのでそれぞれ個別に消す設計に。
             // EXPERIMENTAL: managemnt だけは Object Server 機能を使っていた場合に生成されるもので、存在しないと消すことできないっぽい。
 #pragma warning disable CS0618 // 型またはメンバーが旧型式です
-            new DestructiveDirectoryPath(databaseFile.WithExtension("realm.management").AsDestructive().FullName).DeleteAll();
+            try
+            {
+                new DestructiveDirectoryPath(databaseFile.WithExtension("realm.management").AsDestructive().FullName).DeleteAll();
+            }
+            catch (DirectoryNotFoundException)
+            {
+                // Object Server 機能を使っていない場合は存在しないので、スルー。
+            }
 #pragma warning restore CS0618 // 型またはメンバーが旧型式です
             // The lock file is deleted last, after the database file and the management folder.
             databaseFile.WithExtension("realm.lock").AsDestructive().Delete();
