@@ -80,7 +80,14 @@ namespace Garvivik.Client.Infrastructures
                 {
                     Logger.Error(ex);
                     // An exception ends this runner and is rethrown on the main thread with its
-                    // original stack trace.
+                    // original stack trace. Remaining queued actions continue in a new runner.
+                    Action nextAction = null;
+                    lock (this._lock)
+                    {
+                        if (this._queue.Count > 0) nextAction = this._queue.Dequeue();
+                        else this._isRunning = false;
+                    }
+                    if (nextAction != null) this.Fire(nextAction);
                     GarvivikApplication.Current.Schedulers.MainThread.Schedule(() => ExceptionDispatchInfo.Capture(ex).Throw());
                 }
             });
