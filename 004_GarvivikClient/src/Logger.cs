@@ -117,8 +117,12 @@ namespace Garvivik.Client
 
         public static void Log(LogEntry entry)
         {
+            lock (_fileGate)
             lock (_entryGate)
             {
+                // Numbered here, under the same lock that adds it to the buffer, so ids rise in
+                // buffer order.
+                entry.SerialId = LogEntry.NextSerialId();
                 // Sink failures go to the console so that logging never throws back into the
                 // caller.
                 try { _log(entry); }
@@ -248,10 +252,12 @@ namespace Garvivik.Client
         public class LogEntry
         {
             /// <summary>
-            /// Starts at 1 so that no entry has id 0, the initial _lastFlushedId; the increment is
-            /// not atomic and relies on the constructor being called under _entryGate.
+            /// Starts at 1 so that no entry has id 0, the initial _lastFlushedId; ids are taken in
+            /// Log under _entryGate.
             /// </summary>
             private static ulong _lastSerialId = 1;
+
+            internal static ulong NextSerialId() => _lastSerialId++;
 
             public ulong SerialId { get; set; }
             public DateTimeOffset Timestamp { get; set; }
@@ -264,7 +270,6 @@ namespace Garvivik.Client
             public LogEntry(LogLevel level, string message, [CallerFilePath] string callerFilePath = "",
                 [CallerMemberName] string memberName = "", [CallerLineNumber] int lineNumberNumber = 0)
             {
-                SerialId = _lastSerialId++;
                 Timestamp = JstNow();
                 Level = level;
                 Message = message?.Trim() ?? string.Empty;
