@@ -317,8 +317,8 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
             var attachmentFileEdit = AttachmentFileEdit.CreateInstance();
 
-            // Assumes StartsAt has a value. A null StartsAt throws here.
-            var applyDate = edited.StartsAt.Value.Date;
+            // With no edited start date, the routine is cut off at this occurrence's start.
+            var applyDate = edited.StartsAt?.Date ?? CalendarTerm.Start;
 
             routineTask.Terminate(applyDate, RepeatOrder, updater);
 
@@ -1504,12 +1504,12 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
                 var anomalyAttachmentFileSetId = _anomalyTaskData.AttachmentFileSetId;
 
-                // The filter keeps only this occurrence and reads schedule rows rather than task
-                // rows. This differs from the sibling checks elsewhere in this class.
+                // True only when no sibling occurrence's task row points at the same set, as in
+                // the sibling checks elsewhere in this class.
                 var hasReference = attachmentIndependent && anomalyAttachmentFileSetId != null &&
                                    updater.Repository.GetAnomalyRoutines(routineId)
-                                          .Where(x => x.AnomalyRoutineId == AnomalyRoutineId)
-                                          .All(x => updater.Repository.GetAnomalyScheduleOrNull(x.AnomalyRoutineId)
+                                          .Where(x => x.AnomalyRoutineId != AnomalyRoutineId)
+                                          .All(x => updater.Repository.GetAnomalyTaskOrNull(x.AnomalyRoutineId)
                                                            ?.AttachmentFileSetId !=
                                                     anomalyAttachmentFileSetId);
 

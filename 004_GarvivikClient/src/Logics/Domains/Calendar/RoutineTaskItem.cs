@@ -217,7 +217,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             var attachmentFileEdit = AttachmentFileEdit.CreateInstance();
 
             // この日を起点にして終了する
-            var date = edited.StartsAt.Value.Date;
+            var date = edited.StartsAt?.Date ?? CalendarTerm.Start;
             RoutineTask.Terminate(date, RepeatOrder, updater);
 
             // リストは末尾に追加する
