@@ -247,7 +247,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 return Task.CompletedTask;
 
             return CalendarSetItems.ReloadAsync()
-                .ContinueWith(_ => StartAsync(initializeCurrentRanges: true));
+                .ContinueWith(_ => StartAsync(initializeCurrentRanges: true)).Unwrap();
         }
 
 
