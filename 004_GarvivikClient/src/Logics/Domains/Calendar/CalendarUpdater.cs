@@ -150,7 +150,12 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     _pool.AddOrUpdate(stamp);
                     // The stamp sits on its OriginDate only, which need not be one of the
                     // schedule's term dates.
-                    _pool.GetFetchedDay(((StampSchedule)schedule).Stamp.OriginDate)?.AddOrUpdate(stamp);
+                    var stampDay = _pool.GetFetchedDay(((StampSchedule)schedule).Stamp.OriginDate);
+                    if (stampDay != null)
+                    {
+                        stampDay.AddOrUpdate(stamp);
+                        MarkAsUpdated(stampDay.Date);
+                    }
                 }
                 _pool.AddOrUpdate(schedule);
 
@@ -177,14 +182,24 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     // The old stamp is always removed first, so a changed stamp id or origin date
                     // leaves no stale stamp behind.
                     var id = ((StampSchedule)oldSchedule).Stamp.GetId();
-                    _pool.GetFetchedDay(((StampSchedule)oldSchedule).Stamp.OriginDate)?.Remove(id);
+                    var oldStampDay = _pool.GetFetchedDay(((StampSchedule)oldSchedule).Stamp.OriginDate);
+                    if (oldStampDay != null)
+                    {
+                        oldStampDay.Remove(id);
+                        MarkAsUpdated(oldStampDay.Date);
+                    }
                     _pool.Remove(id);
                 }
                 if (nextScheduleIsStamp)
                 {
                     var stamp = ((StampSchedule)schedule).Stamp;
                     _pool.AddOrUpdate(stamp);
-                    _pool.GetFetchedDay(((StampSchedule) schedule).Stamp.OriginDate)?.AddOrUpdate(stamp);
+                    var stampDay = _pool.GetFetchedDay(((StampSchedule) schedule).Stamp.OriginDate);
+                    if (stampDay != null)
+                    {
+                        stampDay.AddOrUpdate(stamp);
+                        MarkAsUpdated(stampDay.Date);
+                    }
                 }
 
                 var oldDates = oldSchedule.Term.Dates;
@@ -626,7 +641,12 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             if (schedule is StampSchedule stampSchedule)
             {
                 var stampId = stampSchedule.Stamp.GetId();
-                _pool.GetFetchedDay(((StampSchedule)schedule).Stamp.OriginDate)?.Remove(stampId);
+                var stampDay = _pool.GetFetchedDay(stampSchedule.Stamp.OriginDate);
+                if (stampDay != null)
+                {
+                    stampDay.Remove(stampId);
+                    MarkAsUpdated(stampDay.Date);
+                }
                 _pool.Remove(stampId);
             }
             
