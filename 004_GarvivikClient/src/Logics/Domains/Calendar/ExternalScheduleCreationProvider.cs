@@ -97,11 +97,17 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                         var externalCalendarId = id.Cast(ClientObjectId.ExternalCalendar);
                         if (GarvivikApplication.Current.Calendar.CalendarSetItems.TryGetExternalCalendar<IWritableExternalCalendar>(externalCalendarId)
                             is var externalCalendar
-                            && externalCalendar != null)
+                            && externalCalendar != null
+                            && Context.ExternalScheduleEditors.ContainsKey(externalCalendar.ExternalCalendarType))
                         {
-                            // Only the calendar changes. The same creator instance is kept even if
-                            // the new calendar has a different external type.
+                            // Only the calendar changes while the external type stays the same. A
+                            // different external type gets a new provider with its own creator.
+                            var previousType = (Status.Calendar.Value as IWritableExternalCalendar)?.ExternalCalendarType;
                             Status.Calendar.Value = externalCalendar;
+                            if (previousType != externalCalendar.ExternalCalendarType)
+                            {
+                                RaiseProviderChanged(new ExternalScheduleCreationProvider(Editor, Context, externalCalendar));
+                            }
                             return LogicResult.Success();
                         }
 
