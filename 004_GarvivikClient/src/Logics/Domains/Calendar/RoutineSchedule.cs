@@ -869,6 +869,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     }
                     else
                     {
+                        oldStamp.StampId = newStamp.StampId;
                         oldStamp.PositionX = newStamp.Position.X;
                         oldStamp.PositionY = newStamp.Position.Y;
                         oldStamp.PlacedAt = newStamp.IsPositionChanged ? updater.Now : newStamp.OriginalPlacedAt;
