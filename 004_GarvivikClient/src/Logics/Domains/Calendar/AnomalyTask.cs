@@ -1628,6 +1628,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 {
                     var labelData = labelDict[x];
                     labelData.IsActive = false;
+                    labelData.ClientUpdatedAt = updater.Now;
 
                     updater.Repository.Update(labelData);
                 }

@@ -1226,6 +1226,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 {
                     var item = rels[id];
                     item.IsActive = false;
+                    item.ClientUpdatedAt = updater.Now;
 
                     updater.Repository.Update(item);
                 }
