@@ -261,7 +261,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     if (isStarred)
                     {
                         repo.Insert(
-                            new UserTaskPreferenceData()
+                            taskPreferenceData = new UserTaskPreferenceData()
                             {
                                 UserId = userId,
                                 TaskId = this.Id,
@@ -290,8 +290,8 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                 repo.CompleteTransaction();
             }
 
-            // When no row existed, this passes null, so the calendar entry is rebuilt without a
-            // preference even if a starred row was just inserted.
+            // When no row existed and the task was unstarred, this passes null, so the calendar
+            // entry is rebuilt without a preference.
             UpdateCalendar(taskPreferenceData);
         }
 
@@ -533,7 +533,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             else
             {
                 updater.Repository.Insert(
-                    new UserTaskPreferenceData()
+                    preference = new UserTaskPreferenceData()
                     {
                         UserId = userId,
                         TaskId = this.Id,
