@@ -447,17 +447,14 @@ namespace Garvivik.Client.Logics.Procedures.Attachment
                 return true;
             }
 
-            // Equal counts plus every source id present in the destination means the same set of
-            // ids. Order is not compared, so a pure re-order reports not dirty and Update never
-            // runs for it.
+            // Equal counts plus the same ids in the same order means nothing changed. Order is
+            // compared, so a pure re-order reports dirty and Update applies it.
             if (sourceAttachmentFileIds.Count != destinationAttachmentFiles.Count)
             {
                 return true;
             }
 
-            var attachmentFileIds = destinationAttachmentFiles.ToHashSet(x => x.AttachmentFileId.Value);
-
-            return sourceAttachmentFileIds.Any(sourceAttachmentFileId => !attachmentFileIds.Contains(sourceAttachmentFileId));
+            return !sourceAttachmentFileIds.SequenceEqual(destinationAttachmentFiles.Select(x => x.AttachmentFileId.Value));
         }
 
         private CreateResult Create(AttachmentTargetType targetType, IReadOnlyList<IAttachmentFile> attachmentFiles, JstClientDateTime now,
