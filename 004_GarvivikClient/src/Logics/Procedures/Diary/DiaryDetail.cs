@@ -167,6 +167,8 @@ namespace Garvivik.Client.Logics.Procedures.Diary
         {
             private readonly bool isAllDeleted;
 
+            public bool IsAllDeleted => isAllDeleted;
+
             public DeleteAttachmentFileResult(bool isAllDeleted)
             {
                 this.isAllDeleted = isAllDeleted;
