@@ -138,7 +138,7 @@ namespace Garvivik.Client.Logics.Procedures.Note
 
 					// Counts are taken from the raw input title, so an empty title reports zero
 					// even though the stored default is not empty.
-					trackEvent = new NoteCreated(input.Title.Length, input.Body.Length, attachmentFiles.Count);
+					trackEvent = new NoteCreated(input.Title?.Length ?? 0, input.Body.Length, attachmentFiles.Count);
 				}
 				else
 				{
