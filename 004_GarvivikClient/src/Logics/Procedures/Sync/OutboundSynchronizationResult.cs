@@ -112,7 +112,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
             if ((targetCategory & OutboundResultCategory.Calendar) == OutboundResultCategory.Calendar)
             {
                 // A full reset supersedes the queued edits, which are then skipped.
-                if (_calendarUpdated)
+                if (_calendarUpdated || _userPreferenceUpdated)
                 {
                     using (profilerSession?.Profile("Calendar.ResetAllAsync", ProfilerCategory.Logics))
                     {
