@@ -32,13 +32,13 @@ namespace Garvivik.Tests.App
         }
 
         [Fact]
-        public void Finished_task_stays_listed_until_the_midnight_after_it_was_finished()
+        public void Finished_task_stays_listed_until_midnight_after_the_day_after_it_was_finished()
         {
             static JstClientDateTime At(int day, int hour, int minute) => new JstClientDateTime(new DateTimeOffset(2026, 12, day, hour, minute, 0, DateTimeUtil.JstOffset));
             var finishedAt = At(5, 10, 0);
-            Assert.True(TaskHelper.IsVisibleFinishedTask(At(5, 23, 59), finishedAt));
-            Assert.True(TaskHelper.IsVisibleFinishedTask(At(6, 0, 0), finishedAt));
-            Assert.False(TaskHelper.IsVisibleFinishedTask(At(6, 0, 1), finishedAt));
+            Assert.True(TaskHelper.IsVisibleFinishedTask(At(6, 0, 1), finishedAt));
+            Assert.True(TaskHelper.IsVisibleFinishedTask(At(7, 0, 0), finishedAt));
+            Assert.False(TaskHelper.IsVisibleFinishedTask(At(7, 0, 1), finishedAt));
         }
     }
 }

@@ -19,7 +19,7 @@ namespace Garvivik.Client.Logics.Procedures.ToDo
         /// </summary>
         public static bool IsVisibleFinishedTask(JstClientDateTime now, JstClientDateTime statusChangedAt)
         {
-            return now <= statusChangedAt.Add(TimeSpan.FromDays(1)).GetDate();
+            return now <= statusChangedAt.Add(TimeSpan.FromDays(2)).GetDate();
         }
 
         /// <summary>
