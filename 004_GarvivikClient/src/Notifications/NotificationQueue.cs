@@ -18,6 +18,7 @@ namespace Garvivik.Client.Notifications
     {
         private readonly SerialDisposable _calendarRangeSubscription;
         private readonly SerialDisposable _resetTriggerSubscription;
+        private IDisposable _raiseTimerSubscription;
         /// <summary>
         /// Holds the day array of the current range so it stays referenced while its Updated
         /// streams are merged.
@@ -55,7 +56,7 @@ namespace Garvivik.Client.Notifications
                 // The first check runs five seconds after start, then on every whole minute,
                 // counted from the next minute boundary after the current time with its seconds
                 // trimmed.
-                Observable.Concat(
+                _raiseTimerSubscription = Observable.Concat(
                         Observable.Timer(TimeSpan.FromSeconds(5)),
                         Observable.Timer(
                             UserDateTime.ToDateTimeOffset(first.TrimSeconds().Add(TimeSpan.FromMinutes(1))),
@@ -198,6 +199,7 @@ namespace Garvivik.Client.Notifications
 
         public void Dispose()
         {
+            _raiseTimerSubscription?.Dispose();
             _listenDays = null;
             _entries.Dispose();
             _calendarRangeSubscription.Dispose();
