@@ -231,8 +231,8 @@ namespace Garvivik . Client . Packaging
         {
             // Built-in packages have no cache directory and are never removed.
             if(package.IsBuiltin) return;
-            // Uses Version, whereas install and lookup use AssetVersion for the cache path.
-            using (var dir = GarvivikApplication.Current.Directories.GetPackageCache(package.PackageId, package.Version))
+            // Uses AssetVersion for the cache path, as install and lookup do.
+            using (var dir = GarvivikApplication.Current.Directories.GetPackageCache(package.PackageId, package.AssetVersion))
             {
                 dir . PackageDirectory.AsDestructive().DeleteAll();
             }
