@@ -189,6 +189,13 @@ namespace Garvivik.Client.Reactive
         {
             // Later subscribers get the last value, if there is one, and then completion.
             _isSourceCompleted = true;
+            var node = _root;
+            while (node != null)
+            {
+                node.OnCompleted();
+                node = node.Next;
+            }
+
             _root = _last = null;
         }
 
