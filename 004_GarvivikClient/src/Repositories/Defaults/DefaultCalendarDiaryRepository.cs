@@ -34,8 +34,8 @@ namespace Garvivik.Client.Repositories.Defaults
             toExclusive = toExclusive.AddDays(1);
             var toDt = toExclusive.AddTicks(-1);
 
-            // The query filters on the inbox diarybook of the current user context.
-            var rawDiarybookId = ClientDiarybookId.UnsafeGetValue(GarvivikApplication.Current!.UserContext.SpecialObjectIds.InboxDiarybookId);
+            // The query filters on the requested diarybook.
+            var rawDiarybookId = ClientDiarybookId.UnsafeGetValue(diarybookId);
 
             return this.EnumerateDiaryData(x => x.DiarybookId == rawDiarybookId && x.Date >= fromDt && x.Date <= toDt)
                 .ToArray();
