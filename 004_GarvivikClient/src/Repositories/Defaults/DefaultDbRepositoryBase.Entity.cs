@@ -103,6 +103,7 @@ namespace Garvivik.Client.Repositories.Defaults
             IQueryable<TRealm> collection = Realm.All<TRealm>();
             foreach (var filter in filters)
             {
+                if (filter == null) continue;
                 collection = collection.Where(filter);
             }
 
