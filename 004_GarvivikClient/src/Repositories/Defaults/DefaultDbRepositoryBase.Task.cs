@@ -68,12 +68,12 @@ namespace Garvivik.Client.Repositories.Defaults
                 taskRealmObjectV1.ClientDeletedAt = data.ClientDeletedAt.HasValue ?
                     RealmConvert.JstClientDateTimeToDateTimeOffset(data.ClientDeletedAt.Value) : (DateTimeOffset?)null;
 
-                // The uniqueness check runs after the fields are written, so the lookup sees this
-                // task's own row with its new AttachmentFileSetId; a match on the same TaskId is
-                // therefore expected and only a different task counts as a conflict.
+                // The uniqueness check runs after the fields are written, so the query leaves out
+                // this task's own row; only a different task counts as a conflict.
+                var attachmentFileSetId_ = taskRealmObjectV1.AttachmentFileSetId;
+                var taskId_ = taskRealmObjectV1.TaskId;
                 if (data.AttachmentFileSetId.HasValue &&
-                    GetTaskDataByAttachmentFileSetIdOrNull(data.AttachmentFileSetId.Value)?.TaskId is { } anotherTaskId &&
-                    anotherTaskId != data.TaskId)
+                    CountTaskData(x => x.AttachmentFileSetId == attachmentFileSetId_ && x.TaskId != taskId_) > 0)
                 {
                     // Throwing here leaves the fields above already assigned; whether they persist
                     // depends on the caller's write transaction being rolled back.
