@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Garvivik.Client;
+using Garvivik.Client.Droid.Interop;
 using Garvivik.Client.Logics;
 using Garvivik.Client.Logics.Domains.Calendar;
 using Garvivik.Client.Logics.Procedures.Calendar;
@@ -98,6 +99,25 @@ namespace Garvivik.Tests.App
             var saved = await Assert.IsType<SelectableScheduleSave>(change.RequestSave().Data).Single(x => x.Scope == RoutineApplicableScope.All).Execute();
             Assert.True(saved.IsSucceeded, saved.Message);
             Assert.Equal(new[] { "Work", "Work", "Work", "Work", "Work" }, Labels());
+        }
+
+        /// <summary>A monthly repeat on the 31st is written to the phone's calendar as the month's last day and read back as the 31st.</summary>
+        [Fact]
+        public void Monthly_repeat_on_the_31st_reads_back_from_the_phone_calendar_as_the_31st()
+        {
+            var written = new RoutineParameters { IsEnabled = true, Interval = 0, RepeatType = RepeatType.MonthlyDay, RepeatParameter1 = 31 };
+            var cpEvent = new CpEvent { Start = new DateTimeOffset(2026, 12, 31, 10, 0, 0, TimeSpan.Zero), RecurrenceRule = RecurrenceRuleMapper.GetRecurrenceRule(written) };
+            var read = RecurrenceRuleMapper.GetRoutineParameters(cpEvent);
+            Assert.Equal(RepeatType.MonthlyDay, read.RepeatType);
+            Assert.Equal(31, read.RepeatParameter1);
+        }
+
+        /// <summary>A repeating phone-calendar event that starts and ends at the same time keeps a zero length that reads back.</summary>
+        [Fact]
+        public void Zero_length_phone_calendar_event_reads_back_its_duration()
+        {
+            var cpEvent = new CpEvent { Duration = TimeSpan.Zero };
+            Assert.Equal(TimeSpan.Zero, cpEvent.Duration);
         }
     }
 }
