@@ -1,3 +1,10 @@
+using System;
+using System.Reactive.Linq;
+using System.Threading.Tasks;
+using Android.OS;
+using Garvivik.Client.Diagnostics;
+using Garvivik.Client.Droid.Infrastructures;
+using Garvivik.Client.Droid.ViewModels;
 using Garvivik.Client.Logics.Domains;
 using Garvivik.Client.Logics.Procedures.Miscellaneous;
 using Xunit;
@@ -23,6 +30,28 @@ namespace Garvivik.Tests.App
 
             defaults.UpdateDefaultScheduleType(preferAllday: false);
             Assert.False(CalendarItemCreation.Default().IsAllday);
+        }
+
+        private sealed class ScreenLifecycle : IViewStateLifecycle
+        {
+            public string StateHolderKey => "test";
+            public IObservable<Bundle> SaveInstanceState => Observable.Never<Bundle>();
+            public IObservable<Bundle> RestoreInstanceState => Observable.Never<Bundle>();
+            public IProfilerSession ProfilerSession => null;
+            public string Resolve(int stringResourceId) => string.Empty;
+        }
+
+        /// <summary>The monthly calendar opened for a date shows that date's month, not today's.</summary>
+        [Fact]
+        public async Task Monthly_calendar_opened_for_a_date_shows_the_month_of_that_date()
+        {
+            _app.Use();
+            var date = _app.Clock.Now().UserDate.AddDays(100);
+            using var viewModel = new HorizontalCalendarViewModel(new ScreenLifecycle());
+
+            await viewModel.InitializeAsync(date, DrawerVisibility.Hidden);
+
+            Assert.Equal(date.ToMonth(), viewModel.CurrentPageInfo.Value.GetMonth());
         }
     }
 }
