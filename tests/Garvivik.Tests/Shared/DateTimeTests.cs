@@ -78,5 +78,31 @@ namespace Garvivik.Tests.Shared
             Assert.Throws<ArgumentNullException>(() => RepeatSettingsBase.FromRepeatSettings(0, RepeatType.MonthlyDayOfWeek, 5, null));
             Assert.Throws<ArgumentOutOfRangeException>(() => RepeatSettingsBase.FromRepeatSettings(10001, RepeatType.Daily, null, null));
         }
+
+        /// <summary>
+        /// A yearly routine with an end date stops at the last yearly date on or before it.
+        /// </summary>
+        [Fact]
+        public void YearlyRoutineLastDateStaysWithinTheEndDate()
+        {
+            var settings = RepeatSettingsBase.FromRepeatSettings(0, RepeatType.Yearly, 3, 15);
+            var provider = settings.ToDateProvider(new UserDate(2026, 1, 1), new RoutineFinishSettings(RepeatFinishType.Date, null, new UserDate(2030, 3, 10)));
+
+            Assert.Equal((new UserDate(2029, 3, 15), new RepeatCount(4)), provider.LastValidDate);
+            Assert.Throws<ArgumentOutOfRangeException>(() => provider.GetDate(new RepeatCount(5)));
+        }
+
+        /// <summary>
+        /// A monthly "2nd Monday" routine with an end date has its last date in the end month.
+        /// </summary>
+        [Fact]
+        public void MonthlyDayOfWeekRoutineLastDateStaysWithinTheEndDate()
+        {
+            var settings = RepeatSettingsBase.FromRepeatSettings(0, RepeatType.MonthlyDayOfWeek, 2, (int)DayOfWeeks.Monday);
+            var provider = settings.ToDateProvider(new UserDate(2026, 1, 1), new RoutineFinishSettings(RepeatFinishType.Date, null, new UserDate(2026, 4, 30)));
+
+            Assert.Equal((new UserDate(2026, 4, 13), new RepeatCount(4)), provider.LastValidDate);
+            Assert.Throws<ArgumentOutOfRangeException>(() => provider.GetDate(new RepeatCount(5)));
+        }
     }
 }
