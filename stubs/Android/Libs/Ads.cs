@@ -1,7 +1,7 @@
 // Stands in for Google Mobile Ads (Android.Gms.Ads) and Lottie (Com.Airbnb.Lottie): an ad view
 // that shows nothing, and an animation view that keeps its settings and never plays frames.
-// Also for the Java side of the three ad SDKs the app binds (005 AdGeneration's ADG, 006 Amazon's
-// TAM, 007 Five), which answer "no ad": no ad network is reached from here, so each ad the app asks
+// Also for the Java side of the three ad SDKs the app binds (AdGeneration's ADG, Amazon's
+// TAM, Five), which answer "no ad": no ad network is reached from here, so each ad the app asks
 // for fails through the callback or listener it gave, on the main thread, as an SDK tells of a load
 // that found no ad. Their other calls answer the JNI defaults.
 using System;

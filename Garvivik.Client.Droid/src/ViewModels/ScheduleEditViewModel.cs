@@ -627,7 +627,7 @@ namespace Garvivik.Client.Droid.ViewModels
 		/// </returns>
 		private ScheduleDisplayTexts CreateDisplayTexts()
 		{
-			// 004's ScheduleDisplayTexts holds the field labels of the validation messages only
+			// Garvivik.Client's ScheduleDisplayTexts holds the field labels of the validation messages only
 			// (no title/calendar-name texts), so the editor takes its defaults, as TaskEditViewModel does.
 			return ScheduleDisplayTexts.Default;
 		}
