@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Garvivik.Client;
 using Garvivik.Client.Infrastructures;
 using Garvivik.Client.Logics;
+using Garvivik.Client.Logics.Procedures.Calendar;
 using Garvivik.Client.Logics.Procedures.Sync;
 using Garvivik.Client.Repositories;
 using Garvivik.Shared;
@@ -71,6 +72,29 @@ namespace Garvivik.Tests.Api
                 Assert.Equal(new UserDateTime(2026, 12, 24, 10, 0), received.StartsAt);
                 Assert.Equal(calendarOfB, received.CalendarId);
             }
+        }
+
+        [Fact]
+        public async Task Label_deleted_on_the_device_stays_one_row_after_a_full_sync()
+        {
+            // Device A makes a label and sends it, then deletes it and sends the deletion.
+            _deviceA.Use();
+            var edit = new CalendarLabelEdit(null);
+            edit.Initialize();
+            edit.CurrentName.Value = "Errands";
+            var saved = edit.Save();
+            Assert.True(saved.IsSucceeded, saved.Message);
+            Assert.True(await new InboundSynchronizer().RunAsync(InboundSyncType.Manual));
+            var deletion = new CalendarLabelEdit(saved.Data);
+            deletion.Initialize();
+            deletion.Delete();
+            Assert.True(await new InboundSynchronizer().RunAsync(InboundSyncType.Manual));
+
+            // A full sync hands the deleted label back: it updates the deleted row, adding none.
+            var outbound = await new OutboundSynchronizer().RunAsync(OutboundSyncType.Manual, forced: true);
+            Assert.True(outbound.IsSucceeded, outbound.Exception?.ToString());
+            using var sync = DbRepositories.InboundSync();
+            Assert.Single(sync.GetAllCalendarLabelDefinitionRealmObjects(), x => x.Name == "Errands");
         }
 
         [Fact]

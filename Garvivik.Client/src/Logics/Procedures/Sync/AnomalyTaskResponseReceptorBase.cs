@@ -116,10 +116,9 @@ namespace Garvivik.Client.Logics.Procedures.Sync
             ClientProjectId? projectId,
             ClientAttachmentFileSetId? attachmentFileSetId)
         {
-            // Soft-deleted rows are excluded, so a task deleted locally gets inserted again as a
-            // new row. The project and attachment set ids go unused here, but overrides can use
-            // them.
-            return Repository.GetAnomalyTaskDataOrNull(anomalyRoutineId, ignoreDeleted: true);
+            // Soft-deleted rows are matched too, so a task deleted locally is updated in place.
+            // The project and attachment set ids go unused here, but overrides can use them.
+            return Repository.GetAnomalyTaskDataOrNull(anomalyRoutineId, ignoreDeleted: false);
         }
 
         protected virtual OperationResult<ClientAnomalyRoutineId> ResolveAnomalyRoutineIdOrNull(AnomalyTaskResponse response)

@@ -91,8 +91,8 @@ namespace Garvivik.Client.Logics.Procedures.Sync
             ClientAttachmentFileSetId? attachmentFileSetId)
         {
             // The resolved set id is unused here but passed so overrides can use it. Soft-deleted
-            // files are not matched.
-            return Repository.GetAttachmentFileDataOrNull(response.AttachmentFileId, ignoreDeleted: true);
+            // files are matched too.
+            return Repository.GetAttachmentFileDataOrNull(response.AttachmentFileId, ignoreDeleted: false);
         }
 
         protected virtual OperationResult<ClientAttachmentFileSetId?> ResolveAttachmentFileSetIdOrNull(AttachmentFileResponse response)

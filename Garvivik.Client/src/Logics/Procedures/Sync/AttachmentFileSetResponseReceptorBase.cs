@@ -26,7 +26,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 return null;
             }
 
-            // A missing or soft-deleted local set leads to an insert, not an update.
+            // Only a missing local set leads to an insert; a soft-deleted one is updated.
             var originalData = GetOriginalDataOrNull(response);
 
             // Only TargetType, IsActive and the client timestamps come from the reply, and the
@@ -72,7 +72,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
         protected virtual AttachmentFileSetData? GetOriginalDataOrNull(
             AttachmentFileSetResponse response)
         {
-            return Repository.GetAttachmentFileSetDataOrNull(response.AttachmentFileSetId, ignoreDeleted: true);
+            return Repository.GetAttachmentFileSetDataOrNull(response.AttachmentFileSetId, ignoreDeleted: false);
         }
     }
 }

@@ -87,7 +87,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
             CalendarLabelDefinitionResponse response,
             ClientCalendarId calendarId)
         {
-            return Repository.GetCalendarLabelDefinitionDataOrNull(response.CalendarLabelDefinitionId, ignoreDeleted: true);
+            return Repository.GetCalendarLabelDefinitionDataOrNull(response.CalendarLabelDefinitionId, ignoreDeleted: false);
         }
 
         protected virtual OperationResult<ClientCalendarId> ResolveCalendarIdOrNull(CalendarLabelDefinitionResponse response)

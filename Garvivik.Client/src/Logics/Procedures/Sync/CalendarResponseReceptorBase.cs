@@ -73,8 +73,8 @@ namespace Garvivik.Client.Logics.Procedures.Sync
         protected virtual CalendarData? GetOriginalDataOrNull(
             CalendarResponse response)
         {
-            // Soft-deleted calendars are skipped, so a reply for one is inserted as a new row.
-            return Repository.GetCalendarDataOrNull(response.CalendarId, ignoreDeleted: true);
+            // Soft-deleted calendars are matched too, so a reply for one updates its row.
+            return Repository.GetCalendarDataOrNull(response.CalendarId, ignoreDeleted: false);
         }
     }
 }

@@ -25,8 +25,8 @@ namespace Garvivik.Client.Logics.Procedures.Sync
                 return null;
             }
 
-            // The set is looked up by the reply's CalendarSetId, and soft-deleted rows are not
-            // matched.
+            // The set is looked up by the reply's CalendarSetId, and soft-deleted rows are
+            // matched too.
             var originalData = GetOriginalDataOrNull(response);
 
             var updatedData = originalData?.ShallowClone() ?? new();
@@ -73,7 +73,7 @@ namespace Garvivik.Client.Logics.Procedures.Sync
         protected virtual CalendarSetData? GetOriginalDataOrNull(
             CalendarSetResponse response)
         {
-            return Repository.GetCalendarSetDataOrNull(response.CalendarSetId, ignoreDeleted: true);
+            return Repository.GetCalendarSetDataOrNull(response.CalendarSetId, ignoreDeleted: false);
         }
     }
 }
