@@ -30,10 +30,10 @@ namespace Garvivik.Client.Droid.Views.Components
 
         public override void NotifyDataSetChanged()
         {
-            base.NotifyDataSetChanged();
-
             // Positions are computed before clearing, since GetItemPosition is asked about each
-            // fragment while it is still tracked under its old key.
+            // fragment while it is still tracked under its old key. The map is remapped before the
+            // pager is notified, because the pager re-creates pages during that call and those
+            // must be tracked under their new keys.
             var newItemPositions = _visibleFragments
                 .Select(x => (oldPosition: x.Key, newPosition: GetItemPosition(x.Value), x.Value))
                 .ToArray();
@@ -49,6 +49,8 @@ namespace Garvivik.Client.Droid.Views.Components
                 var position = newPosition == PositionUnchanged ? oldPosition : newPosition;
                 _visibleFragments[position] = fragment;
             }
+
+            base.NotifyDataSetChanged();
         }
 
         public sealed override int GetItemPosition(Java.Lang.Object @object)
@@ -96,8 +98,10 @@ namespace Garvivik.Client.Droid.Views.Components
         public override void DestroyItem(ViewGroup container, int position, Java.Lang.Object @object)
         {
             var fragment = (Fragment) @object;
-            // No state is saved; the page comes back fresh from GetItem.
-            _visibleFragments.Remove(position);
+            // No state is saved; the page comes back fresh from GetItem. The pager names the
+            // position it knew, so only this fragment's entry goes, not one remapped there.
+            if (_visibleFragments.TryGetValue(position, out var tracked) && tracked == fragment)
+                _visibleFragments.Remove(position);
             GetOrBeginFragmentTransaction()
                 .Remove(fragment);
         }
