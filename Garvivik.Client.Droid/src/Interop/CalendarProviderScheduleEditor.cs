@@ -98,6 +98,11 @@ namespace Garvivik.Client.Droid.Interop
                     return true;
                 }
 
+                if (!Status.Routine.Value.IsSameParameters(_schedule.RoutineParameters))
+                {
+                    return true;
+                }
+
                 var writableCalendarProviderCalendar = _schedule.GetCalendar();
                 // A calendar that is not from the Calendar Provider, or a schedule whose calendar
                 // cannot be resolved, always counts as changed.
