@@ -1198,9 +1198,11 @@ namespace Garvivik.Client.Droid.Views
                     dragTarget.SetShowBorder(false);
                     break;
                 case DragAction.Started:
-                    // A new drag starts by clearing any current selection, then immediately
-                    // evaluates the border at the start position.
-                    ViewModel.UpdateSelectedStamp(null);
+                    // A new drag starts by clearing any current selection, except the Drag
+                    // selection StartStampDraggingAsync has just set for this drag, then
+                    // immediately evaluates the border at the start position.
+                    if (ViewModel.SelectedStamp.Value?.SelectionType != StampSelectionType.Drag)
+                        ViewModel.UpdateSelectedStamp(null);
                     Procedure();
                     break;
                 case DragAction.Location:
