@@ -639,18 +639,19 @@ namespace Garvivik.Client.Droid.ViewModels
         }
 
         /// <summary>
-        /// The ids are captured before work moves off the calling thread. The lock makes
-        /// overlapping commits run one after another. Marks are cleared first and the sets are then
-        /// removed from the model, whose remove event drops any matching entries from the list.
+        /// The ids are captured and their marks cleared on the calling (main) thread, which alone
+        /// reads and writes the marks; then work moves off it. The lock makes overlapping commits
+        /// run one after another. The sets are removed from the model, whose remove event drops
+        /// any matching entries from the list.
         /// </summary>
         public Task CommitDeletionAsync(IReadOnlyList<ItemWithIndex<StampItem>> removedItems)
         {
             var targetIds = removedItems.Select(x => x.Item.Id).ToImmutableHashSet();
+            Item.RemoveIdsToDelete(targetIds);
             return Task.Run(() =>
             {
                 lock (_commitDeletionLockObject)
                 {
-                    Item.RemoveIdsToDelete(targetIds);
                     _model.RemoveAll(targetIds);
                 }
             });
