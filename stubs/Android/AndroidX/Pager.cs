@@ -180,12 +180,19 @@ namespace AndroidX.ViewPager.Widget
 
         internal void DataSetChanged()
         {
-            foreach (var k in new List<int>(items.Keys))
+            // As Android's: a page the adapter drops is destroyed, a page it moves goes to its new position (the current one too).
+            var kept = new Dictionary<int, Java.Lang.Object>();
+            var newCurrent = current;
+            foreach (var (k, o) in items)
             {
-                var pos = adapter.GetItemPosition(items[k]);
-                if (pos == PagerAdapter.PositionNone) { adapter.DestroyItem(this, k, items[k]); items.Remove(k); }
+                var pos = adapter.GetItemPosition(o);
+                if (pos == PagerAdapter.PositionNone) { adapter.DestroyItem(this, k, o); continue; }
+                if (pos != PagerAdapter.PositionUnchanged && k == current) newCurrent = pos;
+                kept[pos == PagerAdapter.PositionUnchanged ? k : pos] = o;
             }
-            if (adapter.Count > 0) current = Math.Clamp(current, 0, adapter.Count - 1);
+            items.Clear();
+            foreach (var (k, o) in kept) items[k] = o;
+            if (adapter.Count > 0) current = Math.Clamp(newCurrent, 0, adapter.Count - 1);
             Populate();
         }
 
