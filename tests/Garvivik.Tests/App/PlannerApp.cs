@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -74,6 +75,36 @@ namespace Garvivik.Tests.App
             var server = GarvivikApi.ApiServer.Build(new[] { "--urls", $"http://127.0.0.1:{port}" });
             await server.StartAsync();
             return (server, $"http://127.0.0.1:{port}/");
+        }
+
+        /// <summary>
+        /// The app's start as the README gives it: the host runner in its own process (the app's API endpoint is read once per
+        /// process, the main looper and crash handling are process-wide), over a fresh data folder, pointed at a new API server
+        /// stand-in and fed these commands, one a line, then quit; returns what it printed and its exit code.
+        /// </summary>
+        internal static async Task<(string Output, int ExitCode)> RunHostAsync(params string[] commands)
+        {
+            var (server, endpoint) = await StartServerAsync();
+            await using var _ = server;
+            var data = Directory.CreateTempSubdirectory("garvivik-host-").FullName;
+            try
+            {
+                var start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet")
+                    { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+                foreach (var arg in new[] { Path.Combine(AppContext.BaseDirectory, "AndroidHost.dll"), "--data", data }) start.ArgumentList.Add(arg);
+                start.Environment["GARVIVIK_API_ENDPOINT"] = endpoint;
+                start.Environment["GARVIVIK_STATIC_ASSETS_ENDPOINT"] = endpoint + "Static/";
+                using var host = Process.Start(start);
+                var output = host.StandardOutput.ReadToEndAsync();
+                var errors = host.StandardError.ReadToEndAsync();
+                await host.StandardInput.WriteAsync(string.Join("\n", commands.Append("quit").Append("")));
+                host.StandardInput.Close();
+                using (var timeout = new CancellationTokenSource(TimeSpan.FromMinutes(2)))
+                    try { await host.WaitForExitAsync(timeout.Token); }
+                    catch (OperationCanceledException) { host.Kill(entireProcessTree: true); host.WaitForExit(); }
+                return (await output + await errors, host.ExitCode);
+            }
+            finally { Directory.Delete(data, recursive: true); }
         }
 
         public async Task InitializeAsync()

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Garvivik.Client;
@@ -121,33 +119,13 @@ namespace Garvivik.Tests.App
         [Fact]
         public async Task Repeat_typed_after_the_repeat_screen_comes_back_from_home_is_the_one_returned()
         {
-            var (server, endpoint) = await PlannerApp.StartServerAsync();
-            await using var _ = server;
-            var data = Directory.CreateTempSubdirectory("garvivik-routine-").FullName;
-            try
-            {
-                var start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet")
-                    { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
-                foreach (var arg in new[] { Path.Combine(AppContext.BaseDirectory, "AndroidHost.dll"), "--data", data }) start.ArgumentList.Add(arg);
-                start.Environment["GARVIVIK_API_ENDPOINT"] = endpoint;
-                start.Environment["GARVIVIK_STATIC_ASSETS_ENDPOINT"] = endpoint + "Static/";
-                using var host = Process.Start(start);
-                var output = host.StandardOutput.ReadToEndAsync();
-                var errors = host.StandardError.ReadToEndAsync();
-                // The onboarding's three questions are answered "Not now"; the new schedule's repeat is set to every 3 days.
-                await host.StandardInput.WriteAsync(string.Join("\n", "click begin_new_button", "click Not now", "click Not now", "click Not now",
-                    "click button_new", "click Does not repeat", "click Daily", "type item_routine_interval_edit 3", "back",
-                    "click 3日ごと", "home", "intent android.intent.action.MAIN", "type item_routine_interval_edit 5", "back", "screen", "quit", ""));
-                host.StandardInput.Close();
-                using (var timeout = new System.Threading.CancellationTokenSource(TimeSpan.FromMinutes(2)))
-                    try { await host.WaitForExitAsync(timeout.Token); }
-                    catch (OperationCanceledException) { host.Kill(entireProcessTree: true); host.WaitForExit(); }
-                var o = await output + await errors;
-                var screen = o.LastIndexOf("== CalendarItemCreationActivity", StringComparison.Ordinal);
-                Assert.True(screen >= 0, o);
-                Assert.Contains("\"5日ごと\"", o.Substring(screen));
-            }
-            finally { Directory.Delete(data, recursive: true); }
+            // The onboarding's three questions are answered "Not now"; the new schedule's repeat is set to every 3 days.
+            var (o, _) = await PlannerApp.RunHostAsync("click begin_new_button", "click Not now", "click Not now", "click Not now",
+                "click button_new", "click Does not repeat", "click Daily", "type item_routine_interval_edit 3", "back",
+                "click 3日ごと", "home", "intent android.intent.action.MAIN", "type item_routine_interval_edit 5", "back", "screen");
+            var screen = o.LastIndexOf("== CalendarItemCreationActivity", StringComparison.Ordinal);
+            Assert.True(screen >= 0, o);
+            Assert.Contains("\"5日ごと\"", o.Substring(screen));
         }
 
         /// <summary>A repeating phone-calendar event that starts and ends at the same time keeps a zero length that reads back.</summary>
