@@ -101,6 +101,31 @@ namespace Garvivik.Tests.App
             Assert.Equal(new[] { "Work", "Work", "Work", "Work", "Work" }, Labels());
         }
 
+        /// <summary>An occurrence edited on its own and then stretched over two days becomes a single schedule and leaves the repeat.</summary>
+        [Fact]
+        public async Task Occurrence_turned_into_a_two_day_schedule_leaves_the_repeat()
+        {
+            var calendar = GarvivikApplication.Current.Calendar;
+            RoutineItemBase[] January() => Routine.GetItems(new UserDate(2027, 1, 1), new UserDate(2027, 1, 31), calendar.CalendarSetItems.CalendarLabels.Values.Select(x => x.Id).ToArray(), calendar.Objects)
+                .RoutineItems.Where(x => x.Title is "Choir" or "Concert").OrderBy(x => x.CalendarTerm[0]).ToArray();
+
+            // Fridays from 1 January 2027.
+            var editor = ScheduleEditor.Create(false, new EditorScheduleTerm(new UserDateTime(2027, 1, 1, 19, 0), new UserDateTime(2027, 1, 1, 20, 0)), new Creation());
+            editor.Title.Value = "Choir";
+            var weekly = new WeeklyRepeatSettings(0, DayOfWeeks.Friday);
+            Assert.True(editor.ChangeRoutine(new RoutineParameters { IsEnabled = true, Interval = weekly.RepeatInterval, RepeatType = RepeatType.Weekly, RepeatParameter1 = weekly.RepeatParameter1, RepeatParameter2 = weekly.RepeatParameter2 }).IsSucceeded);
+            var created = await Assert.IsType<SimpleScheduleSave>(editor.RequestSave().Data).Execute();
+            Assert.True(created.IsSucceeded, created.Message);
+            await Rename(January()[1], "Concert", RoutineApplicableScope.Only);
+
+            var concert = (AnomalySchedule)January()[1];
+            var edit = ScheduleEditor.Edit(concert.AnomalyRoutineId, new ScheduleEditingParameters(Texts, attachmentFileFactory: null));
+            Assert.True(edit.ChangeDateTimes(false, new EditorScheduleTerm(new UserDateTime(2027, 1, 8, 19, 0), new UserDateTime(2027, 1, 9, 1, 0))).IsSucceeded);
+            var saved = await Assert.IsType<SimpleScheduleSave>(edit.RequestSave().Data).Execute();
+            Assert.True(saved.IsSucceeded, saved.Message);
+            Assert.Equal(new[] { (1, "Choir"), (15, "Choir"), (22, "Choir"), (29, "Choir") }, Titles(January()));
+        }
+
         /// <summary>A monthly repeat on the 31st is written to the phone's calendar as the month's last day and read back as the 31st.</summary>
         [Fact]
         public void Monthly_repeat_on_the_31st_reads_back_from_the_phone_calendar_as_the_31st()

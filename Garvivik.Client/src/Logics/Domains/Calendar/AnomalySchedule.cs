@@ -265,10 +265,11 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
             updater.CalendarUpdater.MarkAsAffected(RoutineId); // 他要素にも更新があるので更新を委ねる
 
-            // The routine stays as it is; this occurrence is detached so later cascades leave it
-            // alone, and the new standalone schedule gets a cloned set.
+            // The routine stays as it is; this occurrence is detached and cancelled, so later
+            // cascades leave it alone and the new standalone schedule takes its place on the
+            // calendar with a cloned set.
             var anomalyRoutine = AnomalyRoutineData.ShallowClone(); // update にするので Id は取る
-            anomalyRoutine.Attributes |= AnomalyRoutineAttributes.Independent;
+            anomalyRoutine.Attributes |= AnomalyRoutineAttributes.Independent | AnomalyRoutineAttributes.Cancelled;
             anomalyRoutine.ClientUpdatedAt = updater.Now;
             updater.Repository.Update(anomalyRoutine);
 

@@ -269,8 +269,8 @@ namespace Garvivik.Client.Logics.Domains.Calendar
         }
 
         /// <summary>
-        /// Marks this occurrence Independent and creates a separate task, leaving the series itself
-        /// unchanged.
+        /// Marks this occurrence Independent and cancelled and creates a separate task in its place,
+        /// leaving the series itself unchanged.
         /// </summary>
         private LogicResult<ClientTaskId?> ConvertToTaskOnly(
             UserId userId, EditedTask edited, IHappySet<ICalendarRoutineRepository> updater)
@@ -281,8 +281,8 @@ namespace Garvivik.Client.Logics.Domains.Calendar
 
             var anomalyRoutineData = AnomalyRoutineData.ShallowClone();
             // The Independent flag makes later series-wide updates skip this occurrence, as the cascade
-            // loops in UpdateAll and UpdateAfter do.
-            anomalyRoutineData.Attributes |= AnomalyRoutineAttributes.Independent;
+            // loops in UpdateAll and UpdateAfter do; Cancelled hides it, as the new task replaces it.
+            anomalyRoutineData.Attributes |= AnomalyRoutineAttributes.Independent | AnomalyRoutineAttributes.Cancelled;
             anomalyRoutineData.ClientUpdatedAt = updater.Now;
 
             updater.Repository.Update(anomalyRoutineData);
