@@ -837,7 +837,7 @@ namespace Garvivik.Client.Logics.Domains.Calendar
             updater.CalendarUpdater.MarkAsAffected(RoutineId);
 
             // The current label id is read before any change, so it can be compared against the
-            // edit and used to find the anomaly's existing label row.
+            // edit.
             var currentLabelId = GetLabel().Id;
 
             var attachmentFileEditor = AttachmentFileEdit.CreateInstance();
@@ -917,10 +917,10 @@ namespace Garvivik.Client.Logics.Domains.Calendar
                     }
                 }
 
-                // The lookup is by the current label id. A row found there is reactivated;
+                // The lookup is by the edited label id. A row found there is reactivated;
                 // otherwise a row with the edited label is inserted.
                 var labelData =
-                    updater.Repository.GetLabelOrNull(anomalyRoutineId, currentLabelId);
+                    updater.Repository.GetLabelOrNull(anomalyRoutineId, edited.LabelId.Value);
                 if (labelData == null)
                 {
                     labelData = new ScheduleFamilyLabelData
