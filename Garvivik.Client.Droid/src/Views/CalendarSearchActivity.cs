@@ -123,7 +123,8 @@ namespace Garvivik.Client.Droid.Views
                     // An empty list before this batch, or a reset inside it, means there is no
                     // meaningful old scroll position, so the view jumps near today instead of
                     // restoring the anchor.
-                    var isUpdatedFromEmpty = Items.IsEmpty();
+                    var isUpdatedFromEmpty = Items.Count == argsArray.OfType<CalendarSearchViewModel.ItemsInsertedArgs>().Sum(x => x.Count)
+                        - argsArray.OfType<CalendarSearchViewModel.ItemsRemovedArgs>().Sum(x => x.Count);
 
                     var scrollShouldBeAdjusted = false;
                     foreach (var args in argsArray)
