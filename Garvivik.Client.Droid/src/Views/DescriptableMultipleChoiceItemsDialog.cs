@@ -180,6 +180,7 @@ namespace Garvivik.Client.Droid.Views
             public Adapter(ILifecycleOwner owner, IReadOnlyList<DescriptableMultipleChoiceItemsDialog.Item> items) : base(owner)
             {
                 _items = items;
+                _selectedIndices.UnionWith(Enumerable.Range(0, items.Count).Where(x => items[x].IsSelected));
             }
 
             private readonly IReadOnlyList<DescriptableMultipleChoiceItemsDialog.Item> _items;
@@ -216,7 +217,7 @@ namespace Garvivik.Client.Droid.Views
                 switch (holder)
                 {
                     case OneLineCheckableItemViewHolder checkableItemHolder:
-                        checkableItemHolder.Bind(checkableItemHolder.ItemView.Context!.GetGarvivikTheme(), item);
+                        checkableItemHolder.Bind(checkableItemHolder.ItemView.Context!.GetGarvivikTheme(), item, _selectedIndices.Contains(position));
                         break;
                     // Only "create new" rows use this holder. Activated marks them, and Selected
                     // carries the highlight.
@@ -247,8 +248,8 @@ namespace Garvivik.Client.Droid.Views
                     var viewHolder = new OneLineCheckableItemViewHolder(this, parent);
                     viewHolder.SetThemeAppearance(parent.Context!.GetGarvivikTheme());
                     // Keyed by the holder's current position at the moment of the change. Setting
-                    // Checked during Bind fires this too when the value differs, which is how
-                    // IsSelected items are first recorded.
+                    // Checked during Bind fires this too when the value differs, but Bind sets the
+                    // state already recorded for that position, so nothing changes.
                     viewHolder.CheckBox.CheckedChange += (sender, e) =>
                     {
                         if (e.IsChecked) _selectedIndices.Add(viewHolder.AdapterPosition);
@@ -273,11 +274,11 @@ namespace Garvivik.Client.Droid.Views
                     CheckBox = ItemView.FindById<CheckBox>(Android.Resource.Id.Checkbox)!;
                 }
 
-                public void Bind(Themes.IGarvivikTheme theme, DescriptableMultipleChoiceItemsDialog.Item item)
+                public void Bind(Themes.IGarvivikTheme theme, DescriptableMultipleChoiceItemsDialog.Item item, bool isChecked)
                 {
                     // Zero leaves the icon view with no image.
                     var icon = item.IconResource ?? (item.IsCreateNew ? Resource.Drawable.adecorationic_add_multi : 0);
-                    CheckBox.Checked = item.IsSelected;
+                    CheckBox.Checked = isChecked;
                     Title.Text = item.MainText;
                     // An empty description is hidden even though it still chose this view type.
                     Description.Visibility = (!string.IsNullOrEmpty(item.Description)).ToViewState();
