@@ -320,6 +320,14 @@ namespace Garvivik.Client.Droid.Views
             _allDayLabel = FindViewById<TextView>(Resource.Id.allDayLabel);
 
             InitTextView();
+
+            // Pickers the fragment manager restored after recreation have none of this instance's
+            // handlers, so they are removed and SetupBottomArea adds ones that have them.
+            foreach (var kind in new[] { PickerKind.Date, PickerKind.Time })
+            {
+                var restoredPicker = SupportFragmentManager.FindFragmentByTag($"{nameof(DateTimePickerActivity)}_{(int) kind}");
+                if (restoredPicker != null) SupportFragmentManager.BeginTransaction().Remove(restoredPicker).CommitNow();
+            }
         }
 
         protected override void SetupView(DateTimePickerViewModel viewModel)

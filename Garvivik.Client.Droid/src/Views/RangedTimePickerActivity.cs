@@ -223,6 +223,10 @@ namespace Garvivik.Client.Droid.Views
 
             this.InitTextView();
 
+            // A keypad the fragment manager restored after recreation has none of this instance's
+            // handlers, so it is removed and SetupBottomArea adds one that has them.
+            var restoredKeypad = this.SupportFragmentManager.FindFragmentByTag( $"{nameof(DateTimePickerActivity)}_{(int) PickerKind.Time}" );
+            if (restoredKeypad != null) this.SupportFragmentManager.BeginTransaction().Remove( restoredKeypad ).CommitNow();
         }
 
         protected override void SetupView( RangedTimePickerViewModel viewModel )

@@ -67,6 +67,10 @@ namespace Garvivik.Client.Droid.Views
                 headerArea.PaddingEnd, headerArea.PaddingBottom);
 
             InitTextView();
+            // A keypad the fragment manager restored after recreation has none of this instance's
+            // handlers, so it is removed and SetupBottomArea adds one that has them.
+            var restoredKeypad = SupportFragmentManager.FindFragmentByTag($"{nameof(SingleTimePickerActivity)}_BottomFragment");
+            if (restoredKeypad != null) SupportFragmentManager.BeginTransaction().Remove(restoredKeypad).CommitNow();
             SetupBottomArea();
         }
 
