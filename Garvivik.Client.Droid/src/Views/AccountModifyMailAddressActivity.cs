@@ -15,7 +15,7 @@ namespace Garvivik.Client.Droid.Views
         WindowSoftInputMode = SoftInput.StateVisible,
         ScreenOrientation = ScreenOrientation.Portrait
     )]
-    public class AccountModifyMailAddressActivity : ViewModelActivityBase<AccountDetailActivity.Args, AccountModifyMailAddressViewModel>
+    public class AccountModifyMailAddressActivity : ViewModelActivityBase<AccountModifyMailAddressActivity.Args, AccountModifyMailAddressViewModel>
     {
         /// <inheritdoc />
         protected override int LayoutResource => Resource.Layout.activity_message_show;
@@ -60,7 +60,7 @@ namespace Garvivik.Client.Droid.Views
             return new AccountModifyMailAddressViewModel(lifecycle);
         }
         /// <inheritdoc />
-        protected override void InitializeViewModel(AccountModifyMailAddressViewModel viewModel, AccountDetailActivity.Args args)
+        protected override void InitializeViewModel(AccountModifyMailAddressViewModel viewModel, Args args)
         {
             viewModel.InitializeAsync().Forget();
         }
