@@ -962,7 +962,9 @@ namespace Garvivik.Client.Droid.Views
                 }
                 case DragAction.Started:
                 {
-                    ViewModel.DeselectStamp();
+                    // The Drag selection StartStampDraggingAsync has just set for this drag stays.
+                    if (page.ViewModel.SelectedStamp.Value?.SelectionType != StampSelectionType.Drag)
+                        ViewModel.DeselectStamp();
                     UpdateShowBorderOrNull();
                     break;
                 }
