@@ -26,11 +26,14 @@ namespace Garvivik.Tests.App
         }
 
         /// <summary>The calendar's routine items in December 2026, by day.</summary>
-        private static RoutineItemBase[] December()
+        private static RoutineItemBase[] December() => Between(new UserDate(2026, 12, 1), new UserDate(2026, 12, 31));
+
+        /// <summary>The calendar's routine items from the first to the last date, by day.</summary>
+        private static RoutineItemBase[] Between(UserDate first, UserDate last)
         {
             var calendar = GarvivikApplication.Current.Calendar;
             var labels = calendar.CalendarSetItems.CalendarLabels.Values.Select(x => x.Id).ToArray();
-            return Routine.GetItems(new UserDate(2026, 12, 1), new UserDate(2026, 12, 31), labels, calendar.Objects).RoutineItems
+            return Routine.GetItems(first, last, labels, calendar.Objects).RoutineItems
                 .OrderBy(x => x.CalendarTerm[0]).ToArray();
         }
 
@@ -105,9 +108,7 @@ namespace Garvivik.Tests.App
         [Fact]
         public async Task Occurrence_turned_into_a_two_day_schedule_leaves_the_repeat()
         {
-            var calendar = GarvivikApplication.Current.Calendar;
-            RoutineItemBase[] January() => Routine.GetItems(new UserDate(2027, 1, 1), new UserDate(2027, 1, 31), calendar.CalendarSetItems.CalendarLabels.Values.Select(x => x.Id).ToArray(), calendar.Objects)
-                .RoutineItems.Where(x => x.Title is "Choir" or "Concert").OrderBy(x => x.CalendarTerm[0]).ToArray();
+            RoutineItemBase[] January() => Between(new UserDate(2027, 1, 1), new UserDate(2027, 1, 31)).Where(x => x.Title is "Choir" or "Concert").ToArray();
 
             // Fridays from 1 January 2027.
             var editor = ScheduleEditor.Create(false, new EditorScheduleTerm(new UserDateTime(2027, 1, 1, 19, 0), new UserDateTime(2027, 1, 1, 20, 0)), new Creation());
