@@ -117,14 +117,16 @@ namespace Garvivik.Client.Droid.Views
                 // request duplicated showAdornerBand.
                 return;
             }
+            // The renderers (which invalidate the view), layout params, translation and visibility
+            // below must be touched on the main thread; a view reused from the pool comes back on
+            // the caller's thread.
+            await UIDispatcher.OnMainThread();
+
             // Renderers are set before the view is positioned and made visible, so it never shows
             // stale bands from an earlier week.
             view.UpdateRenderers(renderers, timestamp, true);
             
             var startDateRect = SizeProvider.GetRect(week.BeginningDayOfWeek);
-            
-            // Layout params, translation and visibility below must be touched on the main thread.
-            await UIDispatcher.OnMainThread();
             
             if (view.LayoutParameters == null)
             {
